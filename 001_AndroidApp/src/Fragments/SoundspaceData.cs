@@ -1,0 +1,7 @@
+namespace AndroidApp.Fragments
+{
+    public class SoundspaceData
+    {
+        public bool CanSoundspace { get; set; }
+    }
+}

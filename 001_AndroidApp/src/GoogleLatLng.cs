@@ -1,0 +1,40 @@
+using Android.Gms.Maps.Model;
+using System;
+using Java.IO;
+using Java.Lang;
+using Double = System.Double;
+
+namespace AndroidApp
+{
+	/// <summary>
+	/// Extends Java.Lang.Object so it can cross into Java code as well as serve the shared
+	/// interface.
+	/// </summary>
+	public class GoogleLatLng : Java.Lang.Object, IGenericLatLng
+	{
+		private readonly LatLng _latLng;
+
+		public GoogleLatLng (LatLng point)
+		{
+			_latLng = point;
+		}
+
+		public GoogleLatLng (double latitude, double longitude)
+		{
+			_latLng = new LatLng (latitude, longitude);
+		}
+
+		public double Latitude
+		{
+			get { return _latLng.Latitude; }
+			// The setters write straight through to the wrapped LatLng.
+			set { _latLng.Latitude = value; }
+		}
+
+		public double Longitude
+		{
+			get { return _latLng.Longitude; }
+			set { _latLng.Longitude = value; }
+		}
+	}
+}

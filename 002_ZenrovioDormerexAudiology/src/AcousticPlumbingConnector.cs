@@ -1,0 +1,14 @@
+namespace Zenrovio.Dormerex.Audiology
+{
+	/// <summary>
+	/// Unspecified is 0, so it is the value of an unset field.
+	/// </summary>
+	public enum AcousticPlumbingConnector
+	{
+		Unspecified = 0,
+		NoConnector = 1,
+		AdultEarhook = 2,
+		PediatricEarhook = 3,
+		ThinTube = 4
+	}
+}

@@ -1,0 +1,11 @@
+namespace Zenrovio.Dormerex.Audiology
+{
+	public enum AudiologyModelCalculationType
+	{
+		/// <summary>
+		/// Values are implicit (0 and 1), so inserting a member shifts the later values.
+		/// </summary>
+		AcousticOutput,
+		AcousticGain
+	}
+}

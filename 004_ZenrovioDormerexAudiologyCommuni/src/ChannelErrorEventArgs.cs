@@ -1,0 +1,26 @@
+using System;
+
+namespace Zenrovio.Dormerex.Audiology.Communications
+{
+    /// <summary>
+    /// Event data raised when a channel error occurs.
+    /// </summary>
+    public class ChannelErrorEventArgs : EventArgs
+    {
+        private string Message_;
+
+        /// <summary>
+        /// Creates the event data with the given message.
+        /// </summary>
+        public ChannelErrorEventArgs(string Message)
+        {
+            // The message is stored as given, with no null check.
+            Message_ = Message;
+        }
+
+        /// <summary>
+        /// Gets the message.
+        /// </summary>
+        public string Message { get { return Message_; } }
+    }
+}

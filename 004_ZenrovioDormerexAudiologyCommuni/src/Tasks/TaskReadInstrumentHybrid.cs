@@ -1,0 +1,38 @@
+using System;
+
+namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
+{
+    [System.Reflection.Obfuscation(Exclude=true)]
+    public class TaskReadInstrumentHybrid : CommunicationAgent.Task
+    {
+        public TaskReadInstrumentHybrid(System.AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent, Side side, InstrumentOperationInitiator initiator)
+            : base(userCallback, stateObject, commAgent, initiator, side, InstrumentOperation.Read)
+        {
+        }
+
+        public override bool IsWriteTask
+        {
+            get { return false; }
+        }
+
+        public override bool AbortOnWriteFailure
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Needs a handle from an earlier identify. The hybrid value is stored on the shared
+        /// instrument.
+        /// </summary>
+        public override void ExecuteBodyOnCommThread()
+        {
+            Instrument instrument = CommunicationAgent._instruments[Side];
+
+            if(instrument.DormerexAudiologyInstrumentHandle == null)
+                throw new InstrumentNotReadException();
+
+            IProgrammingService programmingService = CommunicationAgent.GetInitializedProgrammingService();
+            instrument.Hybrid = programmingService.GetInstrumentHybrid(instrument.DormerexAudiologyInstrumentHandle);
+        }
+    }
+}

@@ -1,0 +1,580 @@
+namespace Zenrovio.Dormerex.Audiology.Definition
+{
+    /// <summary>
+    /// No member sets an explicit value, so each one takes its position in the list, starting at 0.
+    /// Inserting or removing a member shifts the value of every member after it. That breaks any
+    /// stored or exchanged integer form, so add new members at the end only.
+    /// </summary>
+    public enum AudiologyFeature
+    {
+        /// <summary>
+        /// Values in Situ functionality
+        /// </summary>
+        InSitu,
+
+        /// <summary>
+        /// Fit to Verify Loudness functlaity
+        /// </summary>
+        VerifyLoudness,
+
+        /// <summary>
+        /// Fit to Verify Loudness Point Dragging functionality
+        /// </summary>
+        VerifyLoudnessPointDragging,
+
+        /// <summary>
+        /// SoundView Screen functionality
+        /// </summary>
+        SoundView,                                
+
+        /// <summary>
+        /// AutoPath Computing
+        /// </summary>
+        AutoPath,
+
+        /// <summary>
+        /// Compensation control functionality
+        /// </summary>
+        Compensation,
+
+        /// <summary>
+        /// Data logging screen functionality
+        /// </summary>
+        DataLogging,
+        
+        /// <summary>
+        /// Numbered by position like every other member. Its value moves if anything above it is
+        /// added or removed.
+        /// </summary>
+        RealEarMeasurement,
+
+        /// <summary>
+        /// Used to set the canvas for the self diagnostics gauges
+        /// </summary>
+        SelfDiagnostics,
+
+        DigitalDamping,
+
+        /// <summary>
+        /// Indicates the SpeechInNoise functionality (screens, compression, etc)
+        /// </summary>
+        SpeechInNoise,
+
+        AFI,
+
+        /// <summary>
+        /// Indicates Receiver Change
+        /// </summary>
+        ReceiverChange,
+
+        /// <summary>
+        /// The name ties this member to an older firmware generation. Its value still depends only
+        /// on its place in the list.
+        /// </summary>
+        SupportedAutoPathBeforeInspire30,
+
+        /// <summary>
+        /// Indicates SpeechInNoise datalogging feature
+        /// </summary>
+        SpeechInNoiseForDataLoggingOnly,
+
+        /// <summary>
+        /// Indicates support for old data log control look in feel
+        /// </summary>
+        OldDataLogLookAndFeel,
+
+        /// <summary>
+        /// Indicates ATR uses directional mode.
+        /// </summary>
+        ATRUsesDirectionalMode,
+
+        /// <summary>
+        /// Indicates support for full bandwidth real time processing.
+        /// </summary>
+        FullSpeedRealTime,
+
+        /// <summary>
+        /// Indicates current probe tube supports real ear measurements.
+        /// </summary>
+        CurrentEarhookSupportsRealEar,
+
+        /// <summary>
+        /// Indicates firmware supports speech in noise.
+        /// </summary>
+        FirmwareSupportsSpeechInNoise,
+
+        /// <summary>
+        /// Indicates support for channel frequency range group types.
+        /// </summary>
+        ChannelFrequencyRangeGroupTypes,
+
+        /// <summary>
+        /// Indicates Support for Fine Tuning Adjustments.
+        /// </summary>
+        FineTuningAdjustments,
+
+        /// <summary>
+        /// Indicates support for DTMF volume control.
+        /// </summary>
+        DTMFVolumeControl,
+
+        /// <summary>
+        /// Indicates support for dynamic performance strings.  The performance strings are calculated using different stimulu levels depending on the curves and gains.
+        /// </summary>
+        DynamicPerformanceStrings,
+
+        /// <summary>
+        /// Indicates support for 3D speech mapping.
+        /// </summary>
+        ThreeDSpeechMapping,
+
+        /// <summary>
+        /// Indicates support for advanced real ear measurement.
+        /// </summary>
+        AdvancedRealEarMeasurement,
+
+        /// <summary>
+        /// Indicates support for customizable compression ratios in hearxpert and dynamically calculated vc gain.
+        /// </summary>
+        CompressionRatioAdjustment,
+
+        /// <summary>
+        /// Indicates True Speech Settings.
+        /// </summary>
+        TrueSpeech,
+
+        /// <summary>
+        /// Indicates that they want to use speech testing as the normal test.
+        /// </summary>
+        SpeechUsedAsNormal,
+        
+        /// <summary>
+        /// Indicates that Derived Normal is configured.
+        /// </summary>
+        DerivedNormal,
+
+        /// <summary>
+        /// Indicates support for follow up reminder.
+        /// </summary>
+        FollowUpReminder,
+
+        /// <summary>
+        /// Indicates that AFI level dependent speech indicators are defined.
+        /// </summary>
+        LevelDependentSpeechIndicators,
+
+        /// <summary>
+        /// Indicates support for advaned AFI.
+        /// </summary>
+        AdvancedAFI,
+
+        /// <summary>
+        /// Indicates support for powern on indicator.
+        /// </summary>
+        PowerOnIndicator,
+
+        /// <summary>
+        /// Indicates support for new user interface added in 2009.
+        /// </summary>
+        UserInterface2009,
+
+        /// <summary>
+        /// Indicates SingleMic Noise Reduction
+        /// </summary>
+        SingleMicNoiseReduction,
+
+        /// <summary>
+        /// Inidcates minigraphs from the NatalieCollectionTest class should be stored on the hearing in noise.
+        /// </summary>
+        StoreMSGCurves,
+
+        /// <summary>
+        /// Indicates if Whoop management is available to the Firmware
+        /// </summary>
+        WhoopManagement,
+
+        /// <summary>
+        /// DTMF Remote Programming settings will show in Customize, Feedback Screen
+        /// </summary>
+        DTMFRemoteProgramming,
+
+        /// <summary>
+        /// Record the VC ajust level by sound classification type during the data log.
+        /// </summary>
+        VCBySoundClassDataLog,
+
+        /// <summary>
+        /// Displays noise and SIN descriptors in one control for the data log histograms
+        /// </summary>
+        SpeechInNoiseAndNoiseCombinedForDataLogging,
+
+        /// <summary>
+        /// Indicates support for indicators control generation 2.
+        /// </summary>
+        IndicatorsGeneration2,
+
+        /// <summary>
+        /// Indicates support for fitting summary.
+        /// </summary>
+        FittingSummary,
+
+        /// <summary>
+        /// For each memory enable 7 position VC and 2dB step sizes for VC (currently only #389 & #401 & #389A)
+        /// </summary>
+        VCAllows7PositionsAnd2dbStepSize,
+
+        /// <summary>
+        /// Used to populate DAI menu settings in the view
+        /// </summary>
+        DAIAdvanced,
+
+        /// <summary>
+        /// Used to enable fitting report generation 2 settings
+        /// </summary>
+        FittingReportGeneration2,
+
+        /// <summary>
+        /// Used to enable VC tone indexes generation 2
+        /// </summary>
+        VCToneIndexesGeneration2,
+
+        /// <summary>
+        /// Used to enable OTP and Wireless Programming Device (Glacier Firmware, Gutter Firmware, Enterprise Firmware..)
+        /// </summary>
+        WirelessConfiguration,
+
+        /// <summary>
+        /// Used to enable Reserve Gain adjustement feature
+        /// </summary>
+        ReserveGainAdjustments,
+
+        /// <summary>
+        /// Members from here down have no summary text. Their order still fixes their integer
+        /// values.
+        /// </summary>
+        MusicGenre,
+
+        SubjectiveSpace,
+
+        VoiceIQ2,
+
+        SelfLearning,
+
+        FrequencyTranslation,
+
+        DualOmniDirectionality,
+
+        AdjustableVCSprinklerDirection,
+
+        VCToneIndexesGeneration3,
+
+        VentModel,
+        
+        /// <summary>
+        /// SwapFitSource and SwapFitDestination sit next to each other, so their values differ by
+        /// exactly one.
+        /// </summary>
+        SwapFitSource,
+        
+        SwapFitDestination,
+
+        /// <summary>
+        /// Indicates support for dialog during a custom fit.
+        /// </summary>
+        UserControlDialog,
+
+        /// <summary>
+        /// Indicates support for forcing memory envelopes at the time of creation by analog compression.
+        /// </summary>
+        ForceMemEnvAtCreation2,
+
+        //Cadenza firmware and 930 products have user-controllable VC
+        DualCompressionRatios,
+
+        /// <summary>
+        /// Indicates support for Automatic Environment (prinko) Transitions and Independent Aggressiveness.
+        /// </summary>
+        AutomaticAdaptiveDirectionalityParameters,
+
+        /// <summary>
+        ///this is a version of Auto Adaptive Directionality Parameters with an additional metric available
+        /// </summary>
+        AutomaticAdaptiveDirectionalityPlus,
+
+        /// <summary>
+        /// Indicates support for Ear2Ear phone streaming
+        /// </summary>
+        Ear2EarPhoneStreaming,
+
+        /// <summary>
+        /// Indicates support for non acoustic input when computing an effective RTS gain. LESS 5
+        /// </summary>
+        NonAcousticInput,
+
+        /// <summary>
+        /// Used to filter unsupported tests on the validation messages screen
+        /// </summary>
+        FeatureValidationScreen,
+       
+        /// <summary>
+        /// Adding a member anywhere above this point renumbers this block as well.
+        /// </summary>
+        SingleExpertAssistantView,
+
+        BinauralProcessing,
+
+        RollOffToDisplayInBalloon,
+
+        DiamondCase,
+
+        Tinnitus,
+
+        FBCSensitivity,
+
+        Ear2EarCommunication,
+
+        ToneIndicatorGlobalAdjustment,
+
+        BluetoothStreaming,
+
+        MemoryChangeByExternalDeviceOnly,
+
+        iOSRemoteVolumeControl,
+
+        /// <summary>
+        /// Used to determine whether the firmware/product support the Bluetooth Wireless Connectivity - Foxglove
+        /// </summary>
+        BluetoothWirelessConnectivity,
+
+        BluetoothWirelessConfiguration,
+
+        iOSUsesMemory5,
+
+        BandsAreLabeledAsChannels,
+
+        /// <summary>
+        /// Used to determine whether the firmware/product support Wireless Streaming - Bluewave
+        /// </summary>
+        BluWave3,
+        
+        /// <summary>
+        /// Used for firmware-controlled Adaptive Directionalityand Dynamic Soft Noise in Inspire Firmware
+        /// </summary>
+        AdaptiveAndDynamicSupportedPerMemoryInFirmware,
+        
+        /// <summary>
+        /// Used for firmware-controlled Adaptive Directionality and Dynamic Soft Noise
+        /// </summary>
+        AdaptiveAndDynamicSupportedPerMemoryInProduct,
+        
+        /// <summary>
+        /// Used to turn on dependent Wireless Programming elements of HiPro 3.3 + wired Inspire firmware (for Inspire X)
+        /// </summary>
+        WirelessFirmwareButWiredProduct,
+
+        /// <summary>
+        /// Because values follow position, the list must only grow at the end.
+        /// </summary>
+        UseReverseDirectionalSwitchingPositions,      
+
+        /// <summary>
+        /// No SMNR
+        /// </summary>
+        SubstitutesMachineNoiseForSMNR,
+
+        /// <summary>
+        /// INS-8526: Used to indicate whether hearing instrument supports wireless programming over 900MHz.
+        /// </summary>
+        Wireless900MHzProgrammingSupport,
+
+        /// <summary>
+        /// Auto-Acclimatization Parameter
+        /// </summary>
+        AutoAcclimatization,
+
+        /// <summary>
+        /// Tinnitus, Noise Generator, or Sprinkler feature functions as "Auto-Streaming"
+        /// </summary>
+        AutoStreaming,
+
+        WidebandOCL,
+
+        AdaptiveExpansionThresholds,
+
+        /// <summary>
+        /// Hides the diamondcase static FBC option for the product not the firmware because the option is supported by the firmware but not the product.
+        /// </summary>
+        HideStaticFBCOptionForProduct,
+        
+        ExposeAutoStreamingMemory,
+        
+        WirelessConfigurationThroughPhone,
+
+        /// <summary>
+        /// Indicates support for Bonded Gains sliders in the Streaming Tab.  The entire enabling of the BG sliders
+        /// will rely on this feature and the GlobalNormalizationPoints existing to populate the slider's values.
+        /// If this feature is supported, it is assumed that the EarLevels are populated.
+        /// </summary>
+        StreamBoostPlus,
+
+        ApplyTargetMatchToMem6DuringFirstFit,
+
+        MandarinSettingSupport,
+
+        HideAccessoriesScreen,
+
+        OmniAndStaticDirectionalOnly,
+
+        VCIntermediateIndicator,
+
+        MusicFeature,
+
+        AdjacentChannelDifferenceConstraints,
+
+        TargetMatchUsing2CCGainTarget,
+
+        SideLoadOfSoundPointFWDef,
+
+        SideLoadOfTinnitusSoundPointFWDef,
+
+        DisplayAccessoryMicOffsetsForAutoStreamingMemory,
+
+        AcousticAnalyzer,
+
+        VCToneIndexesGeneration4,
+
+        WiCROS,
+        
+        /// <summary>
+        /// The Accessory MicControl is available.
+        /// </summary>
+        RemoteMicCapable,
+
+        ExpandedVolumeControlTable,
+
+        EarPhoneEarAlwaysOnForUserControls,
+
+        /// <summary>
+        /// Hide Audio Streaming, Remote Control, Live Listen from Dropdown Menu and FineTune>Streaming
+        /// </summary>
+        HideStreamingAccessories,
+
+        /// <summary>
+        /// Hide ResitiveID and Visible Bump entries from Yoke
+        /// </summary>
+        ResistiveID,
+
+        /// <summary>
+        /// Hide Graphics for Fixed VC settings to have simple dB range.
+        /// </summary>
+        FixedVCdBRange,
+        
+        WidebandOCLPlus,
+
+        /// <summary>
+        /// Show Microphone mode and acoustic port in realear view.
+        /// </summary>
+        CoburnAcousticOptions,
+
+        /// <summary>
+        /// t2333: true when remote control allows the IOS device to control the global volume
+        /// </summary>
+        iOSDeviceCanControlVolume,
+
+        /// <summary>
+        /// INS-8402 True when hearing instrument supports drag and drop user controls.
+        /// </summary>
+        DragAndDropUserControls,
+        
+        /// <summary>
+        /// INS-8801: True when hearing instrument supports snap-on receiver cables.
+        /// </summary>
+        SnapFitReceiverCables,
+
+        /// <summary>
+        /// Used to enable experience level settings based on 2nd version of the algorithm
+        /// </summary>
+        ExperienceLevelGeneration2,
+
+        /// <summary>
+        /// Used to enable Indicators 3 settings
+        /// </summary>
+        IndicatorsGeneration3,
+
+        CopyTinnitusSettings,
+
+        BluetoothAccessories,
+
+        /// <summary>
+        /// Indicators will be enabled on the product modes that are linked with the
+        /// StreamBoost memory when turned on of the device doesn't support Indicator Formatting.
+        /// 
+        /// This feature will not enable the virtual StreamBoost mode - eww.  This is taking an already
+        /// configured product mode.
+        /// </summary>
+        IndicatorsPlayedThroughStreamBoostMemory,
+
+        /// <summary>
+        /// INS-8019 Spatial Hearing Cues (either Head Shadow or WDRC based).
+        /// </summary>
+        SpatialHearing,
+        /// <summary>
+        /// This member follows SpatialHearing directly, so its value is one higher.
+        /// </summary>
+        ThreeStageDirectionalityFirmware,
+
+        //INS-1467: To get a DVC Curve, <curveID> from CDirectionalCompensation
+        DynamicVolumeControl,
+        //LESS-5431, set VC in Memory as Zero for limiting VC feature
+        VolumeResetOnMemoryChange,
+        /// <summary>
+        /// LowLevelNoiseReduction and NaturalEar are numbered by position, like the rest of the
+        /// list.
+        /// </summary>
+        LowLevelNoiseReduction,
+        NaturalEar,
+
+        /// <summary>
+        /// Napa Firmware Volume Control Indcators in Base Memory is in a different order to every other firmware/product, which
+        /// requires the 'RemapVolumeControlWritesAndReads' flag in the product definitions to be 0 prior to Napa and 1 for Napa
+        /// and all Open TV.  The NapaVCIndicatorStyleSwitching feature is used to determine which "files" to import for Napa vs
+        /// Non-Napa since both firmwares are rendered by the appliation side by side in the tree.
+        /// </summary>
+        NapaVCIndicatorStyleSwitching,
+
+        /// <summary>
+        /// Indicators map to both volume and balance in each memory when volume and balance are ON.
+        /// Indicator assignments are stored in the definitions using UserControlReference, the balance
+        /// and volume indicators exist side by side by product mode. i.e. Binaural, volume, indicators
+        /// series of 6, balance and indicators series of 6 vs Binaural, volume, indicators series of 
+        /// 6 (volume), balance, indicators series of 6 (balance)
+        /// </summary>
+        SeparateVolumeAndBalanceIndicators,
+
+        /// <summary>
+        /// If PowerOff user control is supported the user should be able to select it from Fit => User Controls and add/remove/position it as appropriate.
+        /// This is similar to the other hardware, pr tool toggle user controls which are able to be positioned and moved to various states in the data.
+        /// </summary>
+        PowerOffUserControl,
+
+        /// <summary>
+        /// Still numbered by position. Keep its place in the list.
+        /// </summary>
+        OsloSubbandOCL,
+
+        /// <summary>
+        /// NEW FEATURE DEVELOPMENT......
+        /// 
+        /// Indicates support for an accessory user control stream supported by the firmware that menu switches at the firmware level.  This feature will
+        /// set the stream userControl equal to product mode and turn on the accessories in products that don't support it in a base memory.  
+        /// </summary>
+        AccessoryStreamUserControl,
+
+        CloudFeatures,
+
+        /// <summary>
+        /// Last member, so it has the highest value. New features go after it.
+        /// </summary>
+        Ear2EarCommunicationsViaNFMI,
+    }
+}

@@ -1,0 +1,422 @@
+using System;
+using System.Reflection;
+
+namespace Zenrovio.Dormerex.Audiology.Definition
+{
+    [Obfuscation(Exclude = true)]
+    public enum ProductFamily
+    {
+        /// <summary>
+        /// Pelvitix Bone Conduction Device
+        /// </summary>
+        PelvitixMedBone = 602,
+
+        ///<summary>
+        /// MedTech Instrument
+        /// </summary>
+        NightHawkFlagship = 625,
+        /// <summary>
+        /// Each five-member family runs Flagship, HighEnd, MidLevel, LowEnd, EntryLevel on
+        /// consecutive codes, e.g. NightHawk 625 to 629.
+        /// </summary>
+        NightHawkHighEnd = 626,
+        NightHawkMidLevel = 627,
+        NightHawkLowEnd = 628,
+        NightHawkEntryLevel = 629,
+
+        /// <summary>
+        /// Families sit in blocks of five codes, so a new family must take a fresh block that no
+        /// other member already uses.
+        /// </summary>
+        NewtFlagship = 630,
+        NewtHighEnd = 631,
+        NewtMidLevel = 632,
+        NewtLowEnd = 633,
+        NewtEntryLevel = 634,
+
+        NarwhalFlagship = 635,
+        NarwhalHighEnd = 636,
+        NarwhalMidLevel = 637,
+        NarwhalLowEnd = 638,
+        NarwhalEntryLevel = 639,
+
+           ///<summary>
+        /// Realize 2 instrument
+        /// </summary>
+        AliasInstrument = 703,
+        /// <summary>
+        /// The codes here go down as the listed order goes up, so the numeric order does not follow
+        /// the declaration order.
+        /// </summary>
+        AvanteInstrument = 702,
+        CatenaInstrument = 701,
+
+        /// <summary>
+        /// Realize 2 PDI products
+        /// </summary>
+        AliasPDIInstrument = 723,
+        /// <summary>
+        /// Each PDI code here is the matching plain code plus 20, e.g. Catena 701 becomes 721.
+        /// </summary>
+        AvantePDIInstrument = 722,
+        CatenaPDIInstrument = 721,
+
+        /// <summary>
+        /// Realize 3 instruments.
+        /// </summary>
+        Destiny200Instrument = 724,
+        /// <summary>
+        /// The PDI variant is the plain code plus 1 here, e.g. 724 and 725, unlike the plus-20 rule
+        /// used above.
+        /// </summary>
+        Destiny200PDIInstrument = 725,
+
+        Destiny1600Instrument = 728,
+        Destiny1600PDIInstrument = 729,
+      
+        /// <summary>
+        /// Realize 3 Reno RIC Models
+        /// </summary>
+        RenoRIC1600PDIInstrument = 733,
+        /// <summary>
+        /// These codes are odd numbers two apart, 733 to 741, so the even codes between them belong
+        /// to no member.
+        /// </summary>
+        RenoRIC800PDIInstrument = 737,
+        RenoRIC400PDIInstrument = 739,
+        RenoRIC200PDIInstrument = 741, 
+
+        /// <summary>
+        /// Realize 3 D-Economy Models
+        /// </summary>
+        D8EconomyPDIInstrument = 743,
+        /// <summary>
+        /// Plain and PDI codes do not alternate in a fixed order here: 743 is PDI while 746 is
+        /// plain.
+        /// </summary>
+        D8EconomyInstrument = 744,
+        D4EconomyInstrument = 745,
+        D4EconomyPDIInstrument = 746,
+        D200EconomyInstrument = 748,    
+
+
+        /// <summary>
+        /// Realize Signature instruments
+        /// </summary>
+        Topaz16Instrument = 750,
+        /// <summary>
+        /// The plain model takes the even code and the PDI model the next odd one, e.g. 750 and
+        /// 751.
+        /// </summary>
+        Topaz16PDIInstrument = 751,
+        Topaz12PDIInstrument = 753,
+        Topaz12Instrument = 752,
+        Topaz8PDIInstrument = 755,
+        Topaz8Instrument = 754,
+        Topaz6PDIInstrument = 757,
+        Topaz6Instrument = 756,
+        Topaz4PDIInstrument = 759,
+        Topaz4Instrument = 758,
+
+
+        /// <summary>
+        /// Magnum EAR 2
+        /// </summary>
+        MagnumEar2Platinum = 762,
+        MagnumEar2Gold = 763,
+        MagnumEar2Silver = 764,
+        /// <summary>
+        /// This member shares the Magnum EAR 2 block but has no tier suffix in its name.
+        /// </summary>
+        IndustrialHearingProtection = 765,
+
+        
+        /// <summary>
+        /// Realize MaxumII instruments
+        /// </summary>
+        MaxumFlagshipInstrument = 778,
+        /// <summary>
+        /// These two codes are 778 and 780, so they do not form a consecutive tier block.
+        /// </summary>
+        LeechHighEnd = 780,
+
+
+        /// <summary>
+        /// Realize Signature Three instruments
+        /// </summary>
+        IbexFlagshipInstrument = 785,
+        IbexHighEndInstrument = 786,
+        IbexMidLevelInstrument = 787,
+        IbexLowEndInstrument = 788,
+        IbexEntryLevelInstrument = 789,
+
+        /// <summary>
+        /// The Opal codes run from 790 to 799 in pairs, with the plain model even and the PDI model
+        /// odd, whatever the listed order.
+        /// </summary>
+        Opal8PDIInstrument = 795,
+        Opal8Instrument = 794,
+        Opal6PDIInstrument = 797,
+        Opal6Instrument = 796,
+        Opal4PDIInstrument = 799,
+        Opal4Instrument = 798,
+        Opal16Instrument = 790,
+        Opal16PDIInstrument = 791,
+        Opal12PDIInstrument = 793,
+        Opal12Instrument = 792,
+
+
+        /// <summary>
+        /// Realize Signature Four (Lynx) instruments
+        /// </summary>
+        LynxFlagship = 815,
+        LynxHighEnd = 816,
+        LynxMidLevel = 817,
+        LynxLowEnd = 818,
+        LynxEntryLevel = 819,
+
+
+        /// <summary>
+        /// Realize Signature Five (Lemur) instruments
+        /// </summary>
+        LemurFlagship = 835,
+        LemurHighEnd = 836,
+        LemurMidLevel = 837,
+        LemurLowEnd = 838,
+        LemurEntryLevel = 839,
+
+        /// <summary>
+        /// This block begins at 850, which is just below the Gecko codes that start at 856.
+        /// </summary>
+        Topaz16NXInstrument = 850,
+        Topaz16NXPDIInstrument = 851,
+        Topaz12NXPDIInstrument = 853,
+        Topaz12NXInstrument = 852,
+        Topaz8NXPDIInstrument = 855,
+        Topaz8NXInstrument = 854,
+
+
+        
+        /// <summary>
+        /// Hydra High PowerProducts
+        /// </summary>
+        HydraFlagshipPDIInstrument = 870,
+        /// <summary>
+        /// Only three tiers exist here, so lookups for the low-end or entry-level tier find no
+        /// member.
+        /// </summary>
+        HydraHighEndPDIInstrument = 871,
+        HydraMidLevelPDIInstrument = 872,
+
+        
+
+        /// <summary>
+        /// Realize Signature Six (Otter) instruments
+        /// </summary>
+        OtterFlagship = 875,
+        OtterHighEnd = 876,
+        OtterMidLevel = 877,
+        OtterLowEnd = 878,
+        OtterEntryLevel = 879,
+
+        /// <summary>
+        /// Realize Signature Seven (Impala) instruments
+        /// </summary>
+        ImpalaFlagshipInstrument = 880,
+        ImpalaHighEndInstrument = 881,
+        ImpalaMidLevelInstrument = 882,
+        ImpalaLowEndInstrument = 883,
+        ImpalaEntryLevelInstrument = 884,
+
+        /// <summary>
+        /// Realize Signature Half Shell Models
+        /// </summary>
+        OpalTwo16Instrument = 890,
+        OpalTwo16PDIInstrument = 891,
+        OpalTwo12Instrument = 892,
+        OpalTwo12PDIInstrument = 893,
+        OpalTwo8Instrument = 894,
+        OpalTwo8PDIInstrument = 895,
+        OpalTwo6Instrument = 896,
+        OpalTwo6PDIInstrument = 897,
+        OpalTwo4Instrument = 898,
+        OpalTwo4PDIInstrument = 899,
+
+        /// <summary>
+        /// Realize Signature Eight (Lion) instruments
+        /// </summary>
+        LionFlagship = 900,
+        LionHighEnd = 901,
+        LionMidLevel = 902,
+        LionLowEnd = 903,
+        LionEntryLevel = 904,
+
+        /// <summary>
+        /// Realize 4 and TopazPlus Models
+        /// </summary>
+        TopazFour4EcoPDIInstrument = 909,
+        /// <summary>
+        /// 909 comes before 910 but holds the economy PDI variant of the four-channel model.
+        /// </summary>
+        TopazFour16Instrument = 910,
+        TopazFour16PDIInstrument = 911,
+        TopazFour12Instrument = 912,
+        TopazFour12PDIInstrument = 913,
+        TopazFour8Instrument = 914,
+        TopazFour8PDIInstrument = 915,
+        TopazFour6Instrument = 916,
+        TopazFour6PDIInstrument = 917,
+        TopazFour4Instrument = 918,
+        TopazFour4PDIInstrument = 919,
+
+        /// <summary>
+        /// Realize Signature Nine (Ibex Mandarin) instruments
+        /// </summary>
+        IbexMandarinFlagshipInstrument = 920,
+        IbexMandarinHighEndInstrument = 921,
+        IbexMandarinMidLevelInstrument = 922,
+        IbexMandarinLowEndInstrument = 923,
+        IbexMandarinEntryLevelInstrument = 924,
+
+        /// <summary>
+        /// Realize 4 and TopazPlus Mandarin Models
+        /// </summary>
+        TopazFourMandarin16Instrument = 935,
+        TopazFourMandarin16PDIInstrument = 936,
+        TopazFourMandarin12Instrument = 937,
+        TopazFourMandarin12PDIInstrument = 938,
+        TopazFourMandarin8Instrument = 939,
+        TopazFourMandarin8PDIInstrument = 940,
+        TopazFourMandarin6Instrument = 941,
+        TopazFourMandarin6PDIInstrument = 942,
+        TopazFourMandarin4Instrument = 943,
+        TopazFourMandarin4PDIInstrument = 944,
+
+        /// <summary>
+        /// Realize 3 and TopazPlus3 Models
+        /// </summary>
+        TopazThree16Instrument = 950,
+        TopazThree16PDIInstrument = 951,
+        TopazThree12Instrument = 952,
+        TopazThree12PDIInstrument = 953,
+        TopazThree8Instrument = 954,
+        TopazThree8PDIInstrument = 955,
+        TopazThree6Instrument = 956,
+        TopazThree6PDIInstrument = 957,
+        TopazThree4Instrument = 958,
+        TopazThree4PDIInstrument = 959,
+
+        /// <summary>
+        /// Realize Signature Ten (Pig) instruments
+        /// </summary>
+        PigFlagship = 960,
+        PigHighEnd = 961,
+        PigMidLevel = 962,
+        PigLowEnd = 963,
+        PigEntryLevel = 964,
+
+        /// <summary>
+        ///  Realize Saipan instruments
+        /// </summary>
+        GeckoFlagshipPDIInstrument = 856,
+        /// <summary>
+        /// The Gecko codes are declared out of numeric order; they sit between the Topaz NX and
+        /// Hydra blocks.
+        /// </summary>
+        GeckoHighEndPDIInstrument = 857,
+        GeckoMidLevelPDIInstrument = 858,
+        GeckoLowEndPDIInstrument = 859,
+        GeckoEntryLevelPDIInstrument = 860,
+
+        
+        
+        /// <summary>
+        /// Realize Signature Eleven (Indri) instruments
+        /// </summary>
+        IndriFlagshipInstrument = 970,
+        IndriHighEndInstrument = 971,
+        IndriMidLevelInstrument = 972,
+        IndriLowEndInstrument = 973,
+        IndriEntryLevelInstrument = 974,
+
+
+        /// <summary>
+        /// Realize Signature Seven Products
+        /// </summary>
+        InchwormFlagshipInstrument = 930,
+        /// <summary>
+        /// These codes lie between 930 and 934, declared after the 970 block, so declaration order
+        /// is not a guide to where codes are free.
+        /// </summary>
+        InchwormHighEndInstrument = 931,
+        InchwormMidLevelInstrument = 932,
+        InchwormLowEndInstrument = 933,
+        InchwormEntryLevelInstrument = 934,
+
+        /// <summary>
+        /// Realize Signature Twelve (Jaguar) instruments
+        /// </summary>
+        JaguarFlagship = 980,
+        JaguarHighEnd = 981,
+        JaguarMidLevel = 982,
+        JaguarLowEnd = 983,
+        JaguarEntryLevel = 984,
+
+        /// <summary>
+        /// Realize Signature Thirteen (Gorilla) instruments
+        /// </summary>
+        GorillaFlagshipPDIInstrument = 990,
+        GorillaHighEndPDIInstrument = 991,
+        GorillaMidLevelPDIInstrument = 992,
+        GorillaLowEndPDIInstrument = 993,
+        GorillaEntryLevelPDIInstrument = 994,
+
+        /// <summary>
+        /// Realize Signature Fourteen (Kudu) instruments
+        /// </summary>
+        KuduFlagship = 995,
+        KuduHighEnd = 996,
+        KuduMidLevel = 997,
+        KuduLowEnd = 998,
+        KuduEntryLevel = 999,
+
+        /// <summary>
+        /// Signature Five - Koala
+        /// </summary>
+        KoalaFlagship = 1000,
+        /// <summary>
+        /// This block starts at 1000 and the next one at 1015, so the codes in between are unused.
+        /// </summary>
+        KoalaHighEnd = 1001,
+        KoalaMidLevel = 1002,
+        KoalaLowEnd = 1003,
+        KoalaEntryLevel = 1004,
+
+        /// <summary>
+        /// Realize: Humpback
+        /// </summary>
+        HumpbackFlagship = 1015,
+        HumpbackHighEnd = 1016,
+        HumpbackMidLevel = 1017,
+        HumpbackLowEnd = 1018,
+        HumpbackEntryLevel = 1019,
+    }
+
+    /// <summary>
+    /// Product Family Groups are used for looking up rules and display information.
+    /// For example:
+    ///   Destiny 200 and Destiny 1600 use the 'Destiny' settings and display information. 
+    ///   RenoRIC 200, 400, 800, and 1600 use the 'RenoRIC' settings and display information.
+    /// </summary>
+    [Obfuscation(Exclude = true)]
+    public enum ProductFamilyGroup : int
+    {
+        /// <summary>
+        /// The values are not in declaration order: Topaz is 3 and Opal is 4, and 2 is unused.
+        /// </summary>
+        Destiny = 0,
+        RenoRIC = 1,
+        Opal = 4,
+        Topaz = 3,
+    }
+}

@@ -1,0 +1,18 @@
+namespace Zenrovio.Dormerex.Audiology.Definition
+{
+    public enum ProductTier
+    {
+        /// <summary>
+        /// The tiers start at 1, so a default of 0 matches no tier.
+        /// </summary>
+        EntryLevel = 1,
+        Low = 2,
+        Mid = 3,
+        High = 4,
+        Flagship = 5,
+        /// <summary>
+        /// Economy is 6, above Flagship, so numeric order is not a ranking of tiers.
+        /// </summary>
+        Economy = 6
+    }
+}

@@ -1,0 +1,12 @@
+namespace Zenrovio.Dormerex.Audiology.Definition
+{
+    /// <summary>
+    /// These are implicit codes from 0 to 2, so reordering the members changes their values.
+    /// </summary>
+    public enum ProductType
+    {
+        Custom,
+        Standard,
+        EarMold
+    }
+}

@@ -1,0 +1,21 @@
+namespace Zenrovio.Dormerex.Audiology.Definition
+{
+    /// <summary>
+    /// Unknown is 0, so an unset field reads as Unknown.
+    /// </summary>
+    public enum RICReceiverTypeEnum
+    {
+        /// <summary>
+        /// Unknown receiver type
+        /// </summary>
+        Unknown = 0,
+        /// <summary>
+        /// Stock Receiver
+        /// </summary>
+        StockReceiver = 1,
+        /// <summary>
+        /// Custom Receiver
+        /// </summary>
+        CustomReceiver = 2,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Zenrovio.Dormerex.Audiology.Instrument
+{
+    /// <summary>
+    /// The indicator dependency type determines how to build the indicator when dependencies are
+    /// specified.
+    /// </summary>
+    public enum IndicatorDependencyType
+    {
+        /// <summary>Should only appear in this context</summary>
+        EnablePosition = 0,
+
+        /// <summary>Should only appear in this context</summary>
+        AvailableState = 1,
+    }
+}

@@ -1,0 +1,21 @@
+namespace Zenrovio.Dormerex.Audiology.Instrument
+{
+    /// <summary>
+    /// Defines the indicator play type that is used if multiple play types are supported. If
+    /// the preferred indicator type is not supported the instrument will fall back to the default.
+    /// </summary>
+    public enum IndicatorPresentationType
+    {
+        /// <summary>Indicator is presented with a pure tone sound</summary>
+        PureTone = 0,
+
+        /// <summary>Indicator is presented with a warble tone sound</summary>
+        WarbleTone,
+
+        /// <summary>Indicator is presented with a voice sound</summary>
+        Voice,
+
+        /// <summary>Indicator is presented with a voice numbers sound (1,2,3,...)</summary>
+        VoiceNumbers
+    }
+}

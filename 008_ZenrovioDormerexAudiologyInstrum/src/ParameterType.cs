@@ -1,0 +1,15 @@
+namespace Zenrovio.Dormerex.Audiology.Instrument
+{
+    /// <summary>
+    /// Defines whether a memory parameter is memory specific or not. A system parameter is one which does
+    /// not vary by memory.
+    /// </summary>
+    public enum ParameterType
+    {
+        /// <summary>System parameter (not memory specific)</summary>
+        System = 0,
+
+        /// <summary>Parameter is memory specific</summary>
+        MemorySpecific
+    }
+}

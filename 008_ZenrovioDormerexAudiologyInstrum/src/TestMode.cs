@@ -1,0 +1,17 @@
+namespace Zenrovio.Dormerex.Audiology.Instrument
+{
+    /// <summary>
+    /// Defines the various test modes that may be selected in the instrument.
+    /// </summary>
+    public enum TestMode
+    {
+        /// <summary>Full on gain</summary>
+        FullOnGain = 0,
+
+        /// <summary>User gain</summary>
+        UserGain,
+
+        /// <summary>Reference test gain</summary>
+        ReferenceTestGain
+    }
+}

@@ -1,0 +1,72 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+
+namespace Zenrovio.Dormerex.Audiology.Instrument
+{
+    /// <summary>
+    /// Defines recognized user gestures.
+    /// </summary>
+    [SuppressMessage("Microsoft.Design", "CA1027:MarkEnumsWithFlags")]
+    public enum UserControlGesture
+    {
+        /// <summary>
+        /// Indicates an initialized/unknown state.
+        /// </summary>
+        Unknown = 0,
+
+        /// <summary>
+        /// Push button short press
+        /// </summary>
+        PushButtonShortPress,
+
+        /// <summary>
+        /// Rocker switch short press
+        /// </summary>
+        RockerShortPress,
+
+        /// <summary>
+        /// Capacitive switch short press
+        /// </summary>
+        CapacativeShortPress,
+
+        /// <summary>
+        /// Push button extended press
+        /// </summary>
+        PushButtonExtendedPress,
+
+        /// <summary>
+        /// Rocker switch extended press
+        /// </summary>
+        RockerExtendedPress,
+
+        /// <summary>
+        /// Capacitive switch extended press
+        /// </summary>
+        CapacativeExtendedPress,
+
+        /// <summary>
+        /// Push button long press
+        /// </summary>
+        PushButtonLongPress,
+
+        /// <summary>
+        /// Capacitive switch long press
+        /// </summary>
+        CapacativeLongPress,
+
+        /// <summary>
+        /// Capacitive sweep up then down
+        /// </summary>
+        CapacativeSweep,
+
+        /// <summary>
+        /// Analog Potentiometer rotary
+        /// </summary>
+        AnalogRotate,
+
+        /// <summary>
+        /// Digital Rotary
+        /// </summary>
+        DigitalRotate
+    }
+}

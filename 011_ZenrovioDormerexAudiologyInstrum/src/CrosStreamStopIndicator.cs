@@ -1,0 +1,54 @@
+using System.Linq;
+using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology.Instrument;
+
+namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
+{
+    /// <summary>
+    /// Tone for stopping CROS streaming. It uses the same availability rule as the start tone.
+    /// </summary>
+    public class CrosStreamStopIndicator : HIAIndicator
+    {
+        #region Constructor
+
+        public CrosStreamStopIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
+            : base(IndicatorID.CrosStreamStop, enable, level, freq, alert) { }
+
+        #endregion
+
+        #region Calculations
+
+        public override void CalculateAvailableStateAndEnabledPosition(bool setEnabledPositionAlso, PediatricGroup pediatricGroup)
+        {
+            CalculateCrosStreamStartIndicatorIsAvailable(setEnabledPositionAlso);
+            SyncDependentIndicators(setEnabledPositionAlso);
+        }
+ 
+        private void CalculateCrosStreamStartIndicatorIsAvailable(bool setEnabledPositionAlso)
+        {
+            // Memories that lack a CrosBiCrosMode adjustment are skipped. With no memories at all,
+            // the result is false.
+            bool available = m_parentInstrument.Memories.Any(memory => memory.Adjustments["CrosBiCrosMode"] != null && ((IPositionAdjustment)memory.Adjustments["CrosBiCrosMode"]).Position > 0);
+            SetIsIndicatorAvailableProperty(available);
+
+            if (setEnabledPositionAlso)
+            {
+                ((IPositionAdjustment)Enable).Position = available ? (int)AdjustmentOption.On : (int)AdjustmentOption.Off;
+            }
+        }
+
+        public override string WaveFileKey
+        {
+            get
+            {
+                // Devices with ProgrammedToneLogic use a different tone asset.
+                if (m_parentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.ProgrammedToneLogic))
+                {
+                    return "StopXStrm_Warble_v2";
+                }
+                return "StopXStrm";
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,31 @@
+using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Generic;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
+
+namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
+{
+    public class GenericFailIndicator : HIAIndicator
+    {
+        public GenericFailIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
+            : base(IndicatorID.GENERIC_FAIL, enable, level, freq, alert)
+        { }
+
+        /// <summary>
+        /// Only the dependent indicators are synced. CalculateIndicatorGenericFail is not called
+        /// here, so availability is not set by this method.
+        /// </summary>
+        public override void CalculateAvailableStateAndEnabledPosition(bool setEnabledPositionAlso, PediatricGroup pediatricGroup)
+        {
+            SyncDependentIndicators(setEnabledPositionAlso); 
+        }
+
+        private void CalculateIndicatorGenericFail(bool setEnabledPositionAlso)
+        {
+            if (setEnabledPositionAlso)
+            {
+                ((IPositionAdjustment)Enable).Position = 1;
+            }
+            SetIsIndicatorAvailableProperty(true);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Zenrovio.Dormerex.Audiology.Instrument;
+
+namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
+{
+	public class TatraLowFrequencyGainMultiAdjustment : TatraGainMultiAdjustment
+	{
+		/// <summary>
+		/// Multi-channel gain adjustment registered under the key "LowFrequencyGain".
+		/// </summary>
+		public TatraLowFrequencyGainMultiAdjustment(IMemory parentMemory)
+		: base(parentMemory, "LowFrequencyGain", AudiologyTranslator.GetString(AudiologyStringKeys.LowFrequencyGainAdjustmentDescription), 
+				 AudiologyTranslator.GetString(AudiologyStringKeys.LowFrequencyGainAdjustmentToolTip))
+		{
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
+using Zenrovio.Dormerex.Audiology.Translation;
+using Zenrovio.Dormerex.Engineering.Firmware;
+using Zenrovio.Dormerex.Engineering.Instrument;
+
+namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
+{
+    /// <summary>
+    /// Self-test failure indicator tone frequency. It has no frequency choice and no voice
+    /// positions.
+    /// </summary>
+    public class TopazTwoSelfDiagFailBeepToneFrequency : HIASelfDiagFailBeepToneFrequency
+    {
+        #region Constructors
+        public TopazTwoSelfDiagFailBeepToneFrequency()
+        {
+            m_name = "SelfDiagFailBeepToneFrequency";
+            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.IndicatorToneFreqBase);
+            m_frequencyFirmwareParameter = ParamIdentifier.SelftFailureIndToneGenIdx;
+            m_acousticLevelFirmwareParameter = ParamIdentifierAcoustic.SelftFailureIndToneLevel;
+            m_asToneParameter = ParamIdentifier.SelftFailureIndToneIdx;
+            m_speechIndexParameter = ParamIdentifier.SelftFailureIndSpeechIdx;
+            m_speechLevelParameter = ParamIdentifierAcoustic.SelftFailureIndSpeechLevel;
+            m_indicatorLevelAdjustmentName = "SelfDiagFailBeepToneLevel";
+            m_adjustmentSupportsFrequencies = false;
+            m_positionsForVoice = new List<bool>();
+        }
+        #endregion
+
+        #region Event Overriding
+        protected override void OnParentSet()
+        {
+            // The taper is looked up by the fixed name set in the constructor.
+            m_taper = ( (HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
+
+            m_performanceStringList = ( (HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(Name,
+                new string[] { AudiologyTranslator.GetString(AudiologyStringKeys.VC_WarbleDescription) }, Taper);
+            // Index 0 is read, so the performance list must have at least one entry.
+            m_performanceString = (string)m_performanceStringList.GetValue(0);
+            m_performanceListFilled = true;
+            // A taper with one position offers no choice, so the adjustment is disabled.
+            SetEnabled(Taper.Count > 1);
+
+            // Exactly one false entry per taper position.
+            m_positionsForVoice.Clear();
+            for (int i = 0; i < Taper.Count; i++)
+            {
+                m_positionsForVoice.Add(false);
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,64 @@
+namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
+{
+    using System.Collections.Generic;
+    using Zenrovio.Dormerex.Audiology.Definition;
+    using Zenrovio.Dormerex.Audiology.Instrument;
+
+    /// <summary>
+    /// VC maximum beep-tone level adjustment, limited to Classic and PowerCros CROS/BiCROS device
+    /// types.
+    /// </summary>
+    public class TopazTwoVCMaxBeepTonesLevelAdjustment : HIAVCMaxBeepTonesLevelAdjustment, ICrosBiCrosAdjustment
+    {
+        #region Constructors
+
+        public TopazTwoVCMaxBeepTonesLevelAdjustment()
+            : base()
+        {
+        }
+
+        #endregion Constructors
+
+        #region Methods
+
+        /// <summary>
+        /// Additional position change logic which may be specific to the instrument.  
+        /// This method was added to support Tatra type instruments.
+        /// </summary>
+        protected override void AdditionalPositionChangeLogic()
+        {
+            return;
+        }
+
+        protected override void ChangeThingsThatAffectMyself(AdjustmentPositionChangeAttemptedEventArgs e)
+        {
+            // The parameter depends on the VC index, so it is resolved before the base writes the
+            // value.
+            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMaxBeepTonesLevel");
+            base.ChangeThingsThatAffectMyself(e);
+        }
+
+        protected override void OnSyncPositionWithParameters(bool trusted)
+        {
+            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMaxBeepTonesLevel");
+            base.OnSyncPositionWithParameters(trusted);
+        }
+        public IEnumerable<CrosBiCrosDeviceType> SupportedCrosDeviceTypes
+        {
+
+            get
+            {
+                // A new array is built on every read. It lists the device types this adjustment
+                // applies to.
+                return new CrosBiCrosDeviceType[]
+                {
+                    CrosBiCrosDeviceType.Classic, 
+                    CrosBiCrosDeviceType.PowerCros
+                };
+            }
+
+        }
+
+        #endregion Methods
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zenrovio.Dormerex.Audiology.TargetGeneration
+{
+    /// <summary>
+    /// Base class for Non-Linear manufacturers competitor fitting methodologies
+    /// </summary>
+    internal abstract class NonLinearCompetitorFittingRule : NonLinearFittingRule
+    {
+    }
+}

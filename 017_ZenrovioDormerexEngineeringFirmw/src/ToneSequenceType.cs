@@ -1,0 +1,112 @@
+namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
+{
+    /// <summary>
+    /// Values fall into three bands: tones from 0, events from 64 and voice indicators from 128.
+    /// Implicit values continue within each band.
+    /// </summary>
+    public enum ToneSequenceType : int
+    {
+        Slow = 0,
+        Normal = 1,
+        Fast = 2,
+        Quick = 3,
+        LowBattWarning = 4,
+        Telecoil,
+        LowBattShutDown,
+        Standby,
+        /// <summary>
+        /// Implicit value 8, whereas the Tatra ToneSequenceCodes puts VCBeepTone at 12 and
+        /// DiagPassedTone at 8. Translate between the two by name, never by casting.
+        /// </summary>
+        VCBeepTone,
+        DiagPassedTone,
+        DiagFailedTone,
+        FollowUpReminderTone,
+        CueTone,
+        PowerOnTone,
+        T2WakeTone,
+        SpecialFeatureTone,
+        PhoneAlertTone,
+        Memory1Event = 64,
+        Memory2Event,
+        Memory3Event,
+        Memory4Event,
+        LowBatteryWarningEvent,
+        TelecoilEvent,
+        LowBatteryShutdownEvent,
+        StandbyEvent,
+        SelfDiagPassedEvent,
+        SelfDiagFailedEvent,
+        FollowUpReminderEvent,
+        CueEvent,
+        VCUseGainEvent,
+        Memory5Event,
+        VCMaxEvent,
+        VCMinEvent,
+        VCDefaultEvent,
+        VCIncEvent,
+        VCDecEvent,
+        VCIntEvent,
+        PowerOnEvent,
+        T2WakeEvent,
+        SpecialFeatureEvent,
+        PhoneAlertEvent,
+        TinnitusHomeEvent,
+        TinnitusMinEvent,
+        TinnitusMaxEvent,
+        TinnitusStepEvent,
+        CrosStreamStartEvent,
+        CrosStreamStopEvent,
+        DTMFLock,
+        BalanceHomeEvent,
+        BalanceMinEvent,
+        BalanceMaxEvent,
+        BalanceStepEvent,
+        /// <summary>
+        /// This band counts up implicitly from 128, so an insertion here shifts every later entry.
+        /// </summary>
+        Memory1VoiceIndicator = 128,
+        Memory2VoiceIndicator,
+        Memory3VoiceIndicator,
+        Memory4VoiceIndicator,
+        LowBatteryWarningVoiceIndicator,
+        TelecoilVoiceIndicator,
+        LowBatteryShutdownVoiceIndicator,
+        StandbyVoiceIndicator,
+        SelfDiagPassedVoiceIndicator,
+        SelfDiagFailedVoiceIndicator,
+        FollowUpReminderVoiceIndicator,
+        CueVoiceIndicator,
+        VCUseGainVoiceIndicator,
+        Memory5VoiceIndicator,
+        VCMaxVoiceIndicator,
+        VCMinVoiceIndicator,
+        VCDefaultVoiceIndicator,
+        VCIncVoiceIndicator,
+        VCDecVoiceIndicator,
+        VCIntVoiceIndicator,
+        PowerOnVoiceIndicator,
+        CrosStreamStartIndicator,
+        CrosStreamStopIndicator,
+        ANCSIncomingCall,
+        ANCSMissedCall,
+        ANCSOther,
+        ANCSVoicemail,
+        ANCSSocial,
+        ANCSSchedule,
+        ANCSEmail,
+        ANCSNews,
+        ANCSHealthAndFitness,
+        ANCSBusinessAndFinance,
+        ANCSLocation,
+        ANCSEntertainment,
+        TruLinkStreamBoost,
+        Memory6Event,
+        /// <summary>
+        /// Pinned to 165 explicitly; PowerOffIndicator follows it as 166.
+        /// </summary>
+        Memory6VoiceIndicator = 165
+        ,
+        PowerOffIndicator,
+    };
+}

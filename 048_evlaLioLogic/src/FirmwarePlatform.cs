@@ -1,0 +1,14 @@
+namespace evlaLio.Logic
+{
+	public enum FirmwarePlatform
+	{
+		Unknown,
+		Roxo,
+		Mersenne,
+		Rst,
+		Marconi,
+		Morse,
+		Tesla,
+		Turing
+	}
+}
