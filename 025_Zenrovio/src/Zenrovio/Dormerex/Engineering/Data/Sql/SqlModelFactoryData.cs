@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 
-using Zenrovio.Framework.Common;
 using Zenrovio.Framework.Data;
 using Zenrovio.Framework.Data.Sql;
 

@@ -1,0 +1,9 @@
+namespace Zenrovio.Framework.Logging
+{
+    /// <summary>
+    /// The logger that BasicLogManager hands out; it is an ILog.
+    /// </summary>
+    public interface IBasicLog : ILog
+    {
+    }
+}
