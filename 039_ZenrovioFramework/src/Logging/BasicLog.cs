@@ -29,6 +29,16 @@ namespace Zenrovio.Framework.Logging
         public void Error(object message) { Write("ERROR", message, null); }
         public void Error(object message, Exception t) { Write("ERROR", message, t); }
 
+        public void SwallowedExceptionDebug()
+        {
+            SwallowedExceptionDebug(1, "Exception swallowed", null);
+        }
+
+        public void SwallowedExceptionDebug(object message)
+        {
+            SwallowedExceptionDebug(1, message, message as Exception);
+        }
+
         public void SwallowedExceptionDebug(int whichFrame, object message)
         {
             SwallowedExceptionDebug(whichFrame + 1, message, null);
