@@ -27,5 +27,23 @@ namespace Zenrovio.Dormerex.Audiology
 			100, 125, 160, 200, 250, 315, 400, 500, 630, 750, 800, 1000,
 			1250, 1500, 1600, 2000, 2500, 3000, 3150, 4000, 5000, 6000, 6300, 8000
 		};
+
+		/// <summary>
+		/// The nine audiogram frequencies (Hz) the NAL formulas take thresholds at.
+		/// </summary>
+		public static readonly int[] NALFrequencies = new int[] { 250, 500, 1000, 1500, 2000, 3000, 4000, 6000, 8000 };
+
+		/// <summary>
+		/// The 19 third-octave bands (Hz) the NAL formulas give their results at.
+		/// </summary>
+		public static readonly int[] NALThirdOctaveFrequencies = new int[]
+		{
+			125, 160, 200, 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000
+		};
+
+		/// <summary>
+		/// The lowest third-octave band (Hz).
+		/// </summary>
+		public const int THIRDOCT_125 = 125;
 	}
 }
