@@ -9,7 +9,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Framework.Encryption;
-using Zenrovio.Framework.IE;
 using System.Globalization;
 
 namespace Zenrovio.Dormerex.Engineering.IO

@@ -1,0 +1,13 @@
+namespace Zenrovio.Framework.Logging
+{
+    /// <summary>
+    /// The logger that BasicLogManager hands out; it is an ILog.
+    /// </summary>
+    public interface IBasicLog : ILog
+    {
+        /// <summary>
+        /// Notes at debug level that the caller swallowed an exception.
+        /// </summary>
+        void SwallowedExceptionDebug();
+    }
+}
