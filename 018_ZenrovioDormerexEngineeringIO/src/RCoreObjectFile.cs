@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Framework.Encryption;
 using System.Globalization;
 

@@ -34,6 +34,11 @@ namespace Zenrovio.Framework.Logging
             SwallowedExceptionDebug(1, "exception swallowed", null);
         }
 
+        public void SwallowedExceptionDebug(Exception exception)
+        {
+            SwallowedExceptionDebug(1, "exception swallowed", exception);
+        }
+
         public void SwallowedExceptionDebug(int whichFrame, object message)
         {
             SwallowedExceptionDebug(whichFrame + 1, message, null);

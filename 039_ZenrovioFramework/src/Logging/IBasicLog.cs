@@ -1,3 +1,5 @@
+using System;
+
 namespace Zenrovio.Framework.Logging
 {
     /// <summary>
@@ -9,5 +11,10 @@ namespace Zenrovio.Framework.Logging
         /// Notes at debug level that the caller swallowed an exception.
         /// </summary>
         void SwallowedExceptionDebug();
+
+        /// <summary>
+        /// Notes at debug level the exception that the caller swallowed.
+        /// </summary>
+        void SwallowedExceptionDebug(Exception exception);
     }
 }
