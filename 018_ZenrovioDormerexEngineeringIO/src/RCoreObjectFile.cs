@@ -231,7 +231,7 @@ namespace Zenrovio.Dormerex.Engineering.IO
 
                     flashMemoryBlock.BaseInstrumentAddress = objectFileRange.StartAddress;
                     flashMemoryBlock.MemoryType = objectFileRange.MemoryTypeID;
-                    flashMemoryBlock.ParentMemoryType = MemoryTypeID.NoMemType;
+                    flashMemoryBlock.ParentMemoryType = MemoryTypeID.None;
                     flashMemoryBlock.VirtualAddress = 0;
                     switch (objectFileRange.MemoryTypeID)
                     {

@@ -3,7 +3,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
     /// <summary>
     /// Identifies a memory block type of the instrument firmware. Values are unique (the block
     /// definitions map each value to itself) and are stored by number in exported image files.
-    /// NotDefined (-1) is the parent of a top level block; ids added by name at run time (see
+    /// NotDefined (-1) is the parent id a block starts with; a block whose parent is None (0) owns
+    /// its data (see MemoryBlockDefinition.SetParentBlock). Ids added by name at run time (see
     /// MemoryTypeIDStrings) lie outside these values.
     /// </summary>
     public enum MemoryTypeID
