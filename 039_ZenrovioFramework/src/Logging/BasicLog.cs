@@ -31,12 +31,12 @@ namespace Zenrovio.Framework.Logging
 
         public void SwallowedExceptionDebug()
         {
-            SwallowedExceptionDebug(1, "exception swallowed", null);
+            SwallowedExceptionDebug(1, "Exception swallowed", null);
         }
 
-        public void SwallowedExceptionDebug(Exception exception)
+        public void SwallowedExceptionDebug(object message)
         {
-            SwallowedExceptionDebug(1, "exception swallowed", exception);
+            SwallowedExceptionDebug(1, message, message as Exception);
         }
 
         public void SwallowedExceptionDebug(int whichFrame, object message)
