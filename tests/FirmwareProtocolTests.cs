@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.IO;
+using Zenrovio.Dormerex.HardwareProgrammer;
+using Zenrovio.Framework.Serialization;
 using Xunit;
 
 namespace Tests
@@ -127,6 +129,38 @@ namespace Tests
             {
                 Assert.Throws<ApplicationException>(() => reader.ReadBlockInfo());
             }
+        }
+
+        [Fact]
+        public void ProgrammerHandleRoundTripsThroughGpbAndItsStringIsParsedIntoHandleInfo()
+        {
+            var handle = new ProgrammerHandle(ProgrammerType.BLEProgrammer);
+            handle.Properties.Add("Name", "Noahlink Wireless 2");
+            handle.Properties.Add("SerialNumber", "A1B2");
+
+            // Each property is a tagged key followed by its untagged value; the type survives too.
+            var copy = GpbSerializer.Deserialize(GpbSerializer.Serialize(handle), new ProgrammerHandle(ProgrammerType.HIPRO));
+            Assert.True(copy == handle);
+            Assert.Equal(ProgrammerType.BLEProgrammer, copy.ProgrammerType);
+
+            var info = ProgrammerHandleParser.ParseHandle(handle);
+            Assert.Equal(ProgrammerType.BLEProgrammer, info.ProgrammerType);
+            Assert.Equal("Noahlink Wireless", info.InvariantName);
+            Assert.Equal("A1B2", info.SerialNumber);
+            Assert.True(info.IsWireless);
+            Assert.False(info.IsRemote);
+
+            // A remote handle reports the host's programmer type and custom name.
+            var remote = ProgrammerHandleParser.ParseHandle("Type=RemoteProgrammer,HostProgrammerType=HIPRO,CustomName=Bench,status=Busy");
+            Assert.True(remote.IsRemote);
+            Assert.True(remote.IsHiPro);
+            Assert.Equal("Bench", remote.CustomName);
+            Assert.Equal("HiPro", remote.InvariantName);
+
+            // Only version 1 of the stored handle is read.
+            var buffer = new byte[CodedOutputStream.ComputeInt32Size(1, 2)];
+            new CodedOutputStream(buffer).WriteInt32(1, 2);
+            Assert.Throws<System.Data.VersionNotFoundException>(() => GpbSerializer.Deserialize(buffer, new ProgrammerHandle(ProgrammerType.HIPRO)));
         }
     }
 }
