@@ -15,5 +15,21 @@ namespace Zenrovio.Dormerex
         {
             return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         }
+
+        /// <summary>
+        /// The application setting of that name as a boolean; null when it is not set or is not
+        /// true or false.
+        /// </summary>
+        public static bool? GetAppSettingBool(string key)
+        {
+            string value;
+            bool result;
+            if (Zenrovio.Framework.ConfigurationManager.AppSettings.TryGetValue(key, out value) && bool.TryParse(value, out result))
+            {
+                return result;
+            }
+
+            return null;
+        }
     }
 }
