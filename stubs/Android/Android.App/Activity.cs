@@ -136,13 +136,19 @@ namespace Android.App
 			DispatchFragments(FragmentCore.StartedState);
 		}
 
-		internal void PerformRestart()
+		/// <summary>A stopped activity coming back: OnRestart and the start (not yet the resume).</summary>
+		internal void PerformRestartIfStopped()
 		{
 			if (!Started)
 			{
 				OnRestart();
 				PerformStart();
 			}
+		}
+
+		internal void PerformRestart()
+		{
+			PerformRestartIfStopped();
 			PerformResume();
 		}
 
@@ -179,9 +185,10 @@ namespace Android.App
 			App?.DispatchLifecycle(c => c.OnActivitySaveInstanceState(this, outState));
 		}
 
+		/// <summary>Fragments stop with the activity and keep their views.</summary>
 		internal void PerformStop()
 		{
-			DispatchFragments(FragmentCore.Created);
+			DispatchFragments(FragmentCore.ActivityCreated);
 			Started = false;
 			OnStop();
 			App?.DispatchLifecycle(c => c.OnActivityStopped(this));

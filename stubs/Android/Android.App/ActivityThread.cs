@@ -274,17 +274,14 @@ namespace Android.App
 					activity.PerformPause();
 				lock (_lock)
 					_activities.Remove(activity);
+				var next = wasTop ? TopActivity : null;
+				if (next != null)
+					next.PerformRestartIfStopped();
 				var caller = activity.Caller;
 				if (activity.RequestCode >= 0 && caller != null && !caller.Destroyed)
-				{
 					caller.DeliverResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
-				}
-				if (wasTop)
-				{
-					var next = TopActivity;
-					if (next != null && !next.Resumed)
-						next.PerformRestart();
-				}
+				if (next != null && !next.Resumed)
+					next.PerformResume();
 				Destroy(activity);
 			});
 		}

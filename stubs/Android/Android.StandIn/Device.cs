@@ -184,7 +184,7 @@ namespace Android.StandIn
 		{
 			ResourceTable.Entry e;
 			if (v.Id > 0 && ResourceTable.TryGetEntry(v.Id, out e) && e.Type == "id")
-				return (e.Platform ? "android:" : "") + e.Name;
+				return e.Platform ? "android:" + e.Name.ToLowerInvariant() : e.Name;
 			return null;
 		}
 
