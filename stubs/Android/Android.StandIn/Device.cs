@@ -43,6 +43,8 @@ namespace Android.StandIn
 			ResourceTable.Configure(resourceClass, resourceDirectory);
 			if (dataDirectory != null)
 				ActivityThread.DataDirectory = dataDirectory;
+			// Xamarin's Personal folder is the app's files folder.
+			System.Environment.SetEnvironmentVariable("HOME", ActivityThread.Folder("files"));
 		}
 
 		/// <summary>Where the phone's log lines go.</summary>
