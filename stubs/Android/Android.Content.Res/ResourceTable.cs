@@ -149,8 +149,7 @@ namespace Android.Content.Res
 			if (string.IsNullOrEmpty(text) || (text[0] != '@' && text[0] != '?'))
 				return 0;
 			var body = text.Substring(1);
-			bool create = body.StartsWith("+", StringComparison.Ordinal);
-			if (create)
+			if (body.StartsWith("+", StringComparison.Ordinal))
 				body = body.Substring(1);
 			bool platform = body.StartsWith("android:", StringComparison.Ordinal);
 			if (platform)
@@ -165,7 +164,7 @@ namespace Android.Content.Res
 			if (text[0] == '?')
 				kind = "attr";
 			if (kind == "id" && !platform)
-				return create ? GetOrCreateId(name) : (GetId("id", name, false) is int i && i != 0 ? i : GetOrCreateId(name));
+				return GetOrCreateId(name);
 			return GetId(kind, name, platform);
 		}
 
