@@ -539,12 +539,18 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         }
 
         /// <summary>
-        /// A curve on the nine NAL audiogram frequencies in whole dB, 999 where it has no value.
+        /// A curve on the nine NAL audiogram frequencies in whole dB (999 everywhere when it has no value).
         /// </summary>
         private static int[] ToNalThresholds(Curve curve)
         {
             var nal = new Curve(Constants.NALFrequencies);
             nal.CopyNalThirdOctaveByIndex(curve.CloneCurve());
+            if (nal.CountOfValid > 0)
+            {
+                // The engines take a threshold at every NAL frequency; gaps between and beyond the
+                // measured ones are filled in log frequency.
+                nal.InterpolateMissingUsingLog10();
+            }
             var thresholds = new int[NAL_NUMBER_OF_FREQUENCIES];
             for (int i = 0; i < NAL_NUMBER_OF_FREQUENCIES; i++)
             {
