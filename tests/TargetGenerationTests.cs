@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using DSLIOWrapper;
 using Xunit;
+using Zenrovio.Dormerex;
 using Zenrovio.Dormerex.Audiology;
+using Zenrovio.Dormerex.Audiology.BestFit;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 
@@ -11,7 +14,7 @@ namespace Tests
 {
     // Targets for an audiogram through the target manager and its fitting rules (the app's
     // product, a Tesla-firmware Lion, goes through the Tatra generator), and the DSL engine the
-    // DSL rules rest on.
+    // DSL rules rest on; the best fit rules a fitting starts from.
     public class TargetGenerationTests
     {
         private static AudiogramCurve Points(params (int Frequency, double Level)[] points)
@@ -141,6 +144,37 @@ namespace Tests
             Assert.Equal(new[] { 40, 60, 80 }, sinusoid.Keys.ToArray());
             SortedList<int, SortedList<int, double>> speech = generator.GetReigSpeechTargetCurves(new[] { 50, 65, 80 }, new[] { 1000, 2000 });
             Assert.True(speech[65][2000] < sinusoid[60][2000]);
+        }
+
+        [Fact]
+        public void BestFitRulesOfAFamilyAreReadSectionBySectionWithTheirDefaults()
+        {
+            // The best fit rules come from the configuration folder: Defaults, TargetMatching and
+            // Rules sections of the family, each holding memory nodes (no attribute: every
+            // memory) whose children are the rules.
+            string path = Path.Combine(Path.GetTempPath(), "BestFitRules-" + Guid.NewGuid().ToString("N") + ".xml");
+            string configPath = string.IsNullOrEmpty(SDKAppSettings.ConfigPath) ? Path.GetPathRoot(path) : SDKAppSettings.ConfigPath;
+            string fileName = Path.GetRelativePath(configPath, path);
+            File.WriteAllText(path,
+                "<BestFitRules><ProductFamily ProductFamilyID='900'>" +
+                "<Rules><Memory index='2'><SetTargetLevel adjustment='Beep' levelOffsetFromThreshold='15' minimumLevel='40' /></Memory></Rules>" +
+                "<Defaults><All><!-- every memory --><SetAdjustment adjustment='Noise' position='3' channelIndex='1' /></All></Defaults>" +
+                "</ProductFamily><ProductFamily ProductFamilyID='901'><Rules><Memory><SetAdjustment adjustment='Other' position='1' /></Memory></Rules></ProductFamily></BestFitRules>");
+            try
+            {
+                Rules rules = BestFitSettings.GetBestFitRules(fileName, 900);
+                Assert.Equal(2, rules.Count);
+                Assert.Equal(("Defaults", "SetAdjustment", int.MinValue, 3, 1), (rules[0].RuleType, rules[0].RuleName, rules[0].MemoryIndex, rules[0].AdjustmentPosition, rules[0].ChannelIndex));
+                Assert.Equal(("Rules", 2, "Beep", 15, 40, int.MaxValue), (rules[1].RuleType, rules[1].MemoryIndex, rules[1].AdjustmentName, rules[1].LevelOffsetFromThreshold, rules[1].MinimumLevel, rules[1].MaximumLevel));
+                Assert.Equal(int.MinValue, rules[1].AdjustmentPosition);
+                Assert.Equal("Other", BestFitSettings.GetBestFitRules(fileName, 901)[0].AdjustmentName);
+                Assert.Equal(0, BestFitSettings.GetBestFitRules(fileName, 902).Count);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+            Assert.Throws<FileNotFoundException>(() => BestFitSettings.GetBestFitRules(fileName, 900));
         }
     }
 }
