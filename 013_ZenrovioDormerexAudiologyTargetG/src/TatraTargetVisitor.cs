@@ -372,7 +372,9 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         /// <summary>
         /// One input level's target in the requested form: the insertion gain (interpolated
         /// between the stored levels for a compression target) as ear canal output, converted to
-        /// the coupler when asked, limited by the maximum target, and back to gain in gain mode.
+        /// the coupler for any coupler but the real ear (and the insertion gain's Coupling),
+        /// limited by the maximum target, and back to gain in gain mode (insertion gain in the
+        /// ear).
         /// </summary>
         private Curve DisplayTarget(int inputLevel, FittingRule rule)
         {
@@ -387,7 +389,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             Curve reug = Curve.SpectralConvert(rule.GetREUGCurve(), curve.Keys.ToArray());
             curve = curve.AddCurve(reug).AddCurve(inputLevel);
 
-            if (inputs.Coupler != Coupler.RealEar)
+            bool inTheEar = inputs.Coupler == Coupler.RealEar || inputs.Coupler == Coupler.Coupling;
+            if (!inTheEar)
             {
                 // Ear canal to coupler: the DSL rules carry their own transform per level.
                 Curve transform;
@@ -408,7 +411,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             if (inputs.Mode == TargetMode.Gain)
             {
                 curve.SubtractCurve(inputLevel);
-                if (inputs.Coupler == Coupler.RealEar)
+                if (inTheEar)
                 {
                     curve.SubtractCurve(reug);
                 }
