@@ -10,6 +10,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Pelvitix Bone Conduction Device
         /// </summary>
         PelvitixMedBone = 602,
+        /// <summary>
+        /// The partner product a target is built for when no instrument gives the family.
+        /// </summary>
+        FireflyTwo = PelvitixMedBone,
 
         ///<summary>
         /// MedTech Instrument
@@ -434,6 +438,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         CateraTwoPDIInstrument = 707,
 
         TopazOneFlagshipInstrument = 800,
+
+        /// <summary>
+        /// The Topaz One family a target is built for when no instrument gives the family, and the
+        /// family new target inputs start with.
+        /// </summary>
+        TopazParadise = TopazOneFlagshipInstrument,
+        INDOWS = TopazOneFlagshipInstrument,
         TopazOneHighEndInstrument = 801,
         TopazOneMidLevelInstrument = 802,
         TopazOneLowEndInstrument = 803,
@@ -471,5 +482,18 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         RenoRIC = 1,
         Opal = 4,
         Topaz = 3,
+        /// <summary>
+        /// The groups under the names the transformations and target generation use: the Roxo
+        /// firmware groups (ATC, Siria, Firmware_Roxo) and the Tatra ones (Cello, Invent).
+        /// </summary>
+        ATC = Destiny,
+        Siria = RenoRIC,
+        Firmware_Roxo = Destiny,
+        Cello = Topaz,
+        Invent = Opal,
+        /// <summary>
+        /// The linear instruments of other product lines; no catalog family is in it.
+        /// </summary>
+        Linear = 1001,
     }
 }

@@ -596,6 +596,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         }
 
         /// <summary>
+        /// Ototronix is the Velradex family.
+        /// </summary>
+        public static bool IsOtotronixProductFamily(this ProductFamily family)
+        {
+            return family.IsVelradexProductFamily();
+        }
+
+        /// <summary>
         /// Checks if is velradex product family.
         /// </summary>
         public static bool IsVelradexProductFamily(this ProductFamily family)
