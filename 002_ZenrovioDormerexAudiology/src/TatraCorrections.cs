@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Zenrovio.Framework;
-using Zenrovio.Dormerex.Audiology.Corrections;
 
 namespace Zenrovio.Dormerex.Audiology
 {

@@ -15,5 +15,14 @@ namespace Zenrovio.Dormerex
         {
             return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         }
+
+        /// <summary>
+        /// The folder holding the audiology SDK's configuration and data files: the same folder the
+        /// application's data files are copied to.
+        /// </summary>
+        public static string ConfigPath
+        {
+            get { return EngineeringSDKConfigPath(); }
+        }
     }
 }
