@@ -400,6 +400,59 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         HumpbackMidLevel = 1017,
         HumpbackLowEnd = 1018,
         HumpbackEntryLevel = 1019,
+
+        /// <summary>
+        /// S series, Roxo firmware.
+        /// </summary>
+        SFlagship = 640,
+        SHighEnd = 641,
+        SMidLevel = 642,
+        SLowEnd = 643,
+        SEntryLevel = 644,
+        SFlagshipPDI = 645,
+        SHighEndPDI = 646,
+        SMidLevelPDI = 647,
+        SLowEndPDI = 648,
+        SEntryLevelPDI = 649,
+
+        IgniteWireless1Instrument = 650,
+        IgniteWireless2Instrument = 651,
+        IgniteWireless3Instrument = 652,
+        IgniteWireless4Instrument = 653,
+
+        TourWireless4SingleQuest = 655,
+        TourWireless4Quest = 656,
+        TourWireless6Explore = 657,
+        TourWireless6Quest = 658,
+
+        /// <summary>
+        /// Catera One and Two take the Catena feature set.
+        /// </summary>
+        CateraOneInstrument = 704,
+        CateraOnePDIInstrument = 705,
+        CateraTwoInstrument = 706,
+        CateraTwoPDIInstrument = 707,
+
+        TopazOneFlagshipInstrument = 800,
+        TopazOneHighEndInstrument = 801,
+        TopazOneMidLevelInstrument = 802,
+        TopazOneLowEndInstrument = 803,
+        TopazOneEntryLevelInstrument = 804,
+        TopazOneFlagshipPDIInstrument = 805,
+        TopazOneHighEndPDIInstrument = 806,
+        TopazOneMidLevelPDIInstrument = 807,
+        TopazOneLowEndPDIInstrument = 808,
+        TopazOneEntryLevelPDIInstrument = 809,
+
+        /// <summary>
+        /// Topaz Two has a PDI member at the Flagship tier only.
+        /// </summary>
+        TopazTwoFlagshipInstrument = 820,
+        TopazTwoHighEndInstrument = 821,
+        TopazTwoMidLevelInstrument = 822,
+        TopazTwoLowEndInstrument = 823,
+        TopazTwoEntryLevelInstrument = 824,
+        TopazTwoFlagshipPDIInstrument = 825,
     }
 
     /// <summary>

@@ -6,6 +6,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     public enum Style
     {
         /// <summary>
+        /// Undefined and Unknown are no catalog style; StyleToShellCode rejects them.
+        /// </summary>
+        Undefined = -1,
+        Unknown = 0,
+        /// <summary>
         /// The codes have gaps: 6, 9 to 12, and 19 to 32 are unused.
         /// </summary>
         ITE = 1, 
@@ -28,6 +33,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OTE312 = 33,
         RIC10 = 34,
         RIC312 = 35,
-        RIC13 = 36
+        RIC13 = 36,
+        /// <summary>
+        /// Styles with no shell code; StyleToShellCode rejects them.
+        /// </summary>
+        TwinRetro = 37,
+        Kiss = 38,
+        Petite = 39,
+        Petite12 = 40
     }
 }

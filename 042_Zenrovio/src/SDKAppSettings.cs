@@ -17,12 +17,43 @@ namespace Zenrovio.Dormerex
         }
 
         /// <summary>
+        /// The application setting of that name as a boolean; null when it is not set or is not
+        /// true or false.
+        /// </summary>
+        public static bool? GetAppSettingBool(string key)
+        {
+            string value;
+            bool result;
+            if (Zenrovio.Framework.ConfigurationManager.AppSettings.TryGetValue(key, out value) && bool.TryParse(value, out result))
+            {
+                return result;
+            }
+
+            return null;
+        }
+
+        /// <summary>
         /// The folder holding the audiology SDK's configuration and data files: the same folder the
         /// application's data files are copied to.
         /// </summary>
         public static string ConfigPath
         {
             get { return EngineeringSDKConfigPath(); }
+        }
+
+        /// <summary>
+        /// The setting of that name from the application settings, or else from the configuration
+        /// file; null when neither holds it.
+        /// </summary>
+        public static string GetAppSettingFromAnywhere(string key)
+        {
+            string value;
+            if (Zenrovio.Framework.ConfigurationManager.AppSettings.TryGetValue(key, out value))
+            {
+                return value;
+            }
+
+            return Zenrovio.Framework.ConfigurationManagerProxy.GetConfigurationValue(key);
         }
     }
 }
