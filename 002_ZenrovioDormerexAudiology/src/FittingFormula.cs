@@ -28,6 +28,7 @@ namespace Zenrovio.Dormerex.Audiology
 
         NAL_R = 4,
         NAL = NAL_R,
+        Nal = NAL_R,
         NAL2 = NAL_R,
 
         NAL_RP = 5,

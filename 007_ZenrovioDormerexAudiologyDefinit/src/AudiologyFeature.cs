@@ -592,5 +592,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         StreamUserControl,
 
         DecoupleVolumeControlToneFlagFromFitting,
+
+        /// <summary>
+        /// The aid keeps mobile indicator blocks beside its global parameters (read and written
+        /// together by the app).
+        /// </summary>
+        ANCSLudicrous,
     }
 }

@@ -8,6 +8,30 @@ namespace Zenrovio.Dormerex
     public static class SDKAppSettings
     {
         /// <summary>
+        /// The folder holding the audiology SDK's configuration and data files: the same folder the
+        /// application's data files are copied to.
+        /// </summary>
+        public static string ConfigPath
+        {
+            get { return EngineeringSDKConfigPath(); }
+        }
+
+        /// <summary>
+        /// The setting of that name from the application settings, or else from the configuration
+        /// file; null when neither holds it.
+        /// </summary>
+        public static string GetAppSettingFromAnywhere(string key)
+        {
+            string value;
+            if (Zenrovio.Framework.ConfigurationManager.AppSettings.TryGetValue(key, out value))
+            {
+                return value;
+            }
+
+            return Zenrovio.Framework.ConfigurationManagerProxy.GetConfigurationValue(key);
+        }
+
+        /// <summary>
         /// The folder holding the engineering SDK's configuration files: the folder the
         /// application's data files are copied to.
         /// </summary>
@@ -30,30 +54,6 @@ namespace Zenrovio.Dormerex
             }
 
             return null;
-        }
-
-        /// <summary>
-        /// The folder holding the audiology SDK's configuration and data files: the same folder the
-        /// application's data files are copied to.
-        /// </summary>
-        public static string ConfigPath
-        {
-            get { return EngineeringSDKConfigPath(); }
-        }
-
-        /// <summary>
-        /// The setting of that name from the application settings, or else from the configuration
-        /// file; null when neither holds it.
-        /// </summary>
-        public static string GetAppSettingFromAnywhere(string key)
-        {
-            string value;
-            if (Zenrovio.Framework.ConfigurationManager.AppSettings.TryGetValue(key, out value))
-            {
-                return value;
-            }
-
-            return Zenrovio.Framework.ConfigurationManagerProxy.GetConfigurationValue(key);
         }
     }
 }
