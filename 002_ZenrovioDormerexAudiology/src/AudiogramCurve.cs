@@ -30,31 +30,41 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
-        /// A copy with copies of the points, so changing a point of the copy leaves this curve as
-        /// it is.
+        /// The number of points that hold a threshold (not the -32767 marker).
         /// </summary>
-        public object Clone()
+        public int CountOfValid
         {
-            AudiogramCurve copy = new AudiogramCurve(this.Count);
-            foreach (KeyValuePair<int, AudiogramPoint> point in this)
-            {
-                copy.Add(point.Key, new AudiogramPoint(point.Value.Value, point.Value.AudiogramPointType));
-            }
-            return copy;
+            get { return this.Values.Count(point => point.Value != Constants.UNUSED_DATA); }
         }
 
         /// <summary>
-        /// The pure-tone average (the mean threshold) of each set of frequencies, in the order of the
-        /// sets. Frequencies the curve has no point at are left out of their set's average; a set
-        /// with none of its frequencies gives NaN.
+        /// A copy with copies of the points, so changing the copy leaves this curve as it is.
         /// </summary>
-        public List<double> CalculatePureToneAverageOfAllFrequencySets(IEnumerable<int[]> frequencySets)
+        public object Clone()
         {
-            List<double> averages = new List<double>();
+            var clone = new AudiogramCurve(this.Count);
+            foreach (KeyValuePair<int, AudiogramPoint> point in this)
+            {
+                clone.Add(point.Key, new AudiogramPoint(point.Value.Value, point.Value.AudiogramPointType));
+            }
+            return clone;
+        }
+
+        /// <summary>
+        /// The pure tone average (dB HL) of each set of frequencies, in the order of the sets,
+        /// from the thresholds the curve holds at those frequencies; a set without any threshold
+        /// gives the -32767 marker.
+        /// </summary>
+        public List<double> CalculatePureToneAverageOfAllFrequencySets(List<int[]> frequencySets)
+        {
+            var averages = new List<double>(frequencySets.Count);
             foreach (int[] frequencies in frequencySets)
             {
-                double[] thresholds = frequencies.Where(this.ContainsKey).Select(frequency => this[frequency].Value).ToArray();
-                averages.Add(thresholds.Length == 0 ? double.NaN : thresholds.Average());
+                double[] thresholds = frequencies
+                    .Where(frequency => this.ContainsKey(frequency) && this[frequency].Value != Constants.UNUSED_DATA)
+                    .Select(frequency => this[frequency].Value)
+                    .ToArray();
+                averages.Add(thresholds.Length == 0 ? Constants.UNUSED_DATA : thresholds.Average());
             }
             return averages;
         }

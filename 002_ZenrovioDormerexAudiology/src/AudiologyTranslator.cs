@@ -1,30 +1,28 @@
-using System;
 using System.Globalization;
 using Zenrovio.Translation;
 
 namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
-    /// The audiology layer's user-facing text, from the "Audiology" string table of the current
-    /// target audience and locale. A string key is looked up by its number.
+    /// The audiology layer's display strings in the user's language, from the "Audiology" string
+    /// tables of the translation manager. A string key's number is its key in the table.
     /// </summary>
     public static class AudiologyTranslator
     {
-        private static readonly Lazy<TranslationManager> s_translationManager =
-            new Lazy<TranslationManager>(() => new TranslationManager("Audiology"));
+        private static readonly System.Lazy<TranslationManager> Manager = new System.Lazy<TranslationManager>(() => new TranslationManager("Audiology"));
 
         public static string GetString(AudiologyStringKeys key)
         {
-            return GetString(((int)key).ToString(CultureInfo.InvariantCulture));
+            return Manager.Value.GetString(((int)key).ToString(CultureInfo.InvariantCulture));
         }
 
         public static string GetString(string key)
         {
-            return s_translationManager.Value.GetString(key);
+            return Manager.Value.GetString(key);
         }
 
         /// <summary>
-        /// The locale the text is given in, e.g. "en" or "zh-TW".
+        /// The locale the strings are given in (e.g. "en", "zh-TW").
         /// </summary>
         public static string Locale()
         {

@@ -3,11 +3,14 @@ using System;
 namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
-    /// Hands out correction curves by name, building a curve with the given function only when
-    /// the cache does not hold it yet.
+    /// Keeps correction curves (RECD, REUG, MLE, speech spectra ...) by name for the length of one
+    /// calculation, so each is built once.
     /// </summary>
     public interface ICorrectionCache
     {
+        /// <summary>
+        /// The curve kept under the name, built with the given function the first time.
+        /// </summary>
         FixedFrequencySetCurve GetAndCacheCorrectionCurve(string correctionName, Func<Curve> getCurveIfNotAlreadyCached);
     }
 }

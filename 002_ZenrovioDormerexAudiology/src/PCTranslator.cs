@@ -1,21 +1,18 @@
-using System;
 using Zenrovio.Translation;
 
 namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
-    /// The product catalog's display names (styles, product lines, circuit features, acoustic
-    /// plumbing), from the "ProductCatalog" string table of the current target audience and
-    /// locale, by their catalog string keys such as "PC_STYLE_3".
+    /// The product catalog's display strings (keys "PC_...") in the user's language, from the "PC"
+    /// string tables of the translation manager.
     /// </summary>
     public static class PCTranslator
     {
-        private static readonly Lazy<TranslationManager> s_translationManager =
-            new Lazy<TranslationManager>(() => new TranslationManager("ProductCatalog"));
+        private static readonly System.Lazy<TranslationManager> Manager = new System.Lazy<TranslationManager>(() => new TranslationManager("PC"));
 
         public static string GetString(string key)
         {
-            return s_translationManager.Value.GetString(key);
+            return Manager.Value.GetString(key);
         }
     }
 }

@@ -1,10 +1,9 @@
 namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
-    /// How the real-ear-to-coupler difference was obtained. Average (0) is no measured RECD; the
-    /// others are measured with an HA1 or HA2 coupler through a foam plug or the earmold, or taken
-    /// from the advanced real-ear model (ARE). Their numbers are those of the matching
-    /// Acoustic_Transform_Procedures.
+    /// Where a real-ear-to-coupler difference comes from: Average (0) is the predicted one; the
+    /// others are measured on an HA-1 or HA-2 coupler with a foam plug or the wearer's earmould, or
+    /// by the advanced real-ear model (ARE).
     /// </summary>
     public enum Recd_Type
     {
@@ -13,6 +12,6 @@ namespace Zenrovio.Dormerex.Audiology
         HA2_FoamPlug = 2,
         HA1_EarMold = 3,
         HA2_EarMold = 4,
-        ARE = 9
+        ARE = 5
     }
 }

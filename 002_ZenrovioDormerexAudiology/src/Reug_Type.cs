@@ -1,11 +1,12 @@
 namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
-    /// How the real-ear unaided gain was obtained. Average (0) is the average REUG; any other value
-    /// is a measured one.
+    /// Where a real-ear unaided gain comes from: Average (0) is the typical one, Measured the
+    /// wearer's own.
     /// </summary>
     public enum Reug_Type
     {
-        Average = 0
+        Average = 0,
+        Measured = 1
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Zenrovio.Framework;
+using static Zenrovio.Dormerex.Audiology.Corrections;
 
 namespace Zenrovio.Dormerex.Audiology
 {

@@ -8,15 +8,6 @@ namespace Zenrovio.Dormerex
     public static class SDKAppSettings
     {
         /// <summary>
-        /// The folder holding the audiology SDK's configuration and data files: the same folder the
-        /// application's data files are copied to.
-        /// </summary>
-        public static string ConfigPath
-        {
-            get { return EngineeringSDKConfigPath(); }
-        }
-
-        /// <summary>
         /// The setting of that name from the application settings, or else from the configuration
         /// file; null when neither holds it.
         /// </summary>
@@ -38,6 +29,28 @@ namespace Zenrovio.Dormerex
         public static string EngineeringSDKConfigPath()
         {
             return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        }
+
+        /// <summary>
+        /// The folder holding the audiology SDK's configuration and data files (the curve data
+        /// tables): the folder the application's data files are copied to.
+        /// </summary>
+        public static string ConfigPath
+        {
+            get { return EngineeringSDKConfigPath(); }
+        }
+
+        /// <summary>
+        /// A folder whose configuration files are used in place of those in ConfigPath: the
+        /// "ConfigurationOverridePath" application setting, empty when it is not set.
+        /// </summary>
+        public static string ConfigurationOverridePath
+        {
+            get
+            {
+                string value;
+                return Zenrovio.Framework.ConfigurationManager.AppSettings.TryGetValue("ConfigurationOverridePath", out value) ? value : string.Empty;
+            }
         }
 
         /// <summary>
