@@ -299,5 +299,24 @@ namespace Tests
             lookup.CatalogID = 9;
             Assert.Equal(-1, selection.GetProductLineID(lookup));
         }
+        [Fact]
+        public void MemoryEnvironmentOffsetsAreReadForTheStyleGroupInSortOrder()
+        {
+            var environments = Open<SQLiteAudiologyMemoryEnvironmentData>();
+            Insert("ADJUSTMENT", "ID", 1, "NAME", "Gain");
+            Insert("ADJUSTMENT", "ID", 2, "NAME", "Compression");
+            // Style 35 belongs to style group 7; the music environment (3) of family 700 lowers the
+            // gain and then changes the compression of that group.
+            Insert("ENVIRONMENTSTYLEGROUPITEM", "ENVIRONMENTSTYLEGROUP", 7, "STYLE", 35);
+            Insert("ENVIRONMENTADJUSTMENTMAP", "ADJUSTMENT", 2, "ENVIRONMENTSTYLEGROUP", 7, "ENVIRONMENT", 3, "PRODUCTFAMILY", 700, "SORTORDER", 2, "POSITIONCHANGE", 1.0, "INCLUDEINTARGETMATCH", "N");
+            Insert("ENVIRONMENTADJUSTMENTMAP", "ADJUSTMENT", 1, "ENVIRONMENTSTYLEGROUP", 7, "ENVIRONMENT", 3, "PRODUCTFAMILY", 700, "SORTORDER", 1, "POSITIONCHANGE", -3.0, "INCLUDEINTARGETMATCH", "Y");
+            Insert("ENVIRONMENTADJUSTMENTMAP", "ADJUSTMENT", 1, "ENVIRONMENTSTYLEGROUP", 7, "ENVIRONMENT", 4, "PRODUCTFAMILY", 700, "SORTORDER", 1, "POSITIONCHANGE", 2.0, "INCLUDEINTARGETMATCH", "Y");
+
+            var rows = environments.GetMemoryEnvironmentOffsets(700, 3, 35).Tables["MemoryEnvironments"].Rows.Cast<DataRow>().ToArray();
+            Assert.Equal(new[] { "Gain", "Compression" }, rows.Select(r => (string)r["NAME"]));
+            Assert.Equal(-3.0, Convert.ToDouble(rows[0]["POSITIONCHANGE"]));
+            Assert.Equal("Y", rows[0]["INCLUDEINTARGETMATCH"]);
+            Assert.Empty(environments.GetMemoryEnvironmentOffsets(700, 3, 34).Tables["MemoryEnvironments"].Rows);
+        }
     }
 }
