@@ -93,24 +93,40 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
-        /// The class of an input level: up to 55 dB soft, up to 75 dB average (moderate), below
-        /// 90 dB loud, and 90 dB and above the maximum output (headroom) level of a sinusoid.
+        /// Input levels (dB SPL) below this are soft.
+        /// </summary>
+        private const int SOFT_LEVEL_LIMIT = 60;
+
+        /// <summary>
+        /// Input levels from the soft limit up to below this are average (moderate).
+        /// </summary>
+        private const int AVERAGE_LEVEL_LIMIT = 80;
+
+        /// <summary>
+        /// Input levels from the average limit up to this are loud; above it an input is a
+        /// maximum output (headroom) input, such as the 110 dB sinusoid or the headroom curve.
+        /// </summary>
+        private const int LOUD_LEVEL_LIMIT = 100;
+
+        /// <summary>
+        /// The class of an input level: soft below 60 dB SPL, average below 80, loud up to 100 and
+        /// maximum output above. The default model levels 50, 70 and 90 are soft, average and loud.
         /// </summary>
         public static InputLevel DetermineInputLevel(int inputLevel)
         {
-            if (inputLevel >= 90)
+            if (inputLevel < SOFT_LEVEL_LIMIT)
             {
-                return InputLevel.MaxOutput;
+                return InputLevel.Soft;
             }
-            if (inputLevel > 75)
-            {
-                return InputLevel.Loud;
-            }
-            if (inputLevel > 55)
+            if (inputLevel < AVERAGE_LEVEL_LIMIT)
             {
                 return InputLevel.Average;
             }
-            return InputLevel.Soft;
+            if (inputLevel <= LOUD_LEVEL_LIMIT)
+            {
+                return InputLevel.Loud;
+            }
+            return InputLevel.MaxOutput;
         }
 
         /// <summary>
@@ -131,8 +147,8 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
-        /// The age in whole months on the given day, the form the DSL engine takes. A birth date
-        /// after that day gives zero or less.
+        /// The age in whole months on the given day, the form the DSL engine takes, and 0 for a
+        /// birth date on or after that day.
         /// </summary>
         public static int GetDSLIOAge(DateTime now, DateTime birthDate)
         {
@@ -141,7 +157,7 @@ namespace Zenrovio.Dormerex.Audiology
             {
                 months--;
             }
-            return months;
+            return Math.Max(months, 0);
         }
 
         /// <summary>

@@ -4,39 +4,41 @@ using System.Linq;
 namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
-    /// A curve on a frequency set chosen when it is built; other frequency sets are taken from it
-    /// with GetSubset.
+    /// A curve on a frequency set chosen when it is made. A new curve on a set of frequencies
+    /// starts at 0 dB, so adding it changes nothing; a curve given on other frequencies is taken
+    /// onto the set by log-frequency interpolation.
     /// </summary>
     public class FixedFrequencySetCurve : Curve
     {
-        public FixedFrequencySetCurve(SortedList<int, double> curve)
+        public FixedFrequencySetCurve(int[] frequencies)
+            : base(frequencies, new double[frequencies.Length])
+        {
+        }
+
+        public FixedFrequencySetCurve(int[] frequencies, double[] values)
+            : base(frequencies, values)
+        {
+        }
+
+        public FixedFrequencySetCurve(IDictionary<int, double> curve)
             : base(curve)
         {
         }
 
-        public FixedFrequencySetCurve(int[] frequencies)
-            : base(frequencies)
+        public FixedFrequencySetCurve(IDictionary<int, double> curve, int[] frequencies)
+            : base(frequencies, new Curve(curve).GetValuesForFrequencySetInterpolated(frequencies))
         {
         }
 
         /// <summary>
-        /// The curve's values on the given frequencies, interpolated in log frequency where the
-        /// curve has no point.
-        /// </summary>
-        public FixedFrequencySetCurve(Curve curve, int[] frequencies)
-            : base(Curve.SpectralConvert(curve, frequencies))
-        {
-        }
-
-        /// <summary>
-        /// This curve on the given frequencies: the values it holds there, the others interpolated
-        /// in log frequency.
+        /// The curve on the given frequencies: the values this curve holds at them, interpolated
+        /// where it holds none.
         /// </summary>
         public FixedFrequencySetCurve GetSubset(int[] frequencies)
         {
-            if (frequencies.All(ContainsKey))
+            if (frequencies.All(this.ContainsKey))
             {
-                return new FixedFrequencySetCurve(new Curve(frequencies, frequencies.Select(f => this[f]).ToArray()));
+                return new FixedFrequencySetCurve(frequencies, frequencies.Select(frequency => this[frequency]).ToArray());
             }
             return new FixedFrequencySetCurve(this, frequencies);
         }

@@ -1,7 +1,8 @@
 namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
-    /// A curve calculation whose result keeps the frequency set it started with.
+    /// A curve calculation whose curves all lie on one frequency set, so its values can be
+    /// refreshed in place from a newer curve on that set.
     /// </summary>
     public class FixedFrequencySetCurveCalculation : CurveCalculation
     {
@@ -10,12 +11,17 @@ namespace Zenrovio.Dormerex.Audiology
         {
         }
 
+        public FixedFrequencySetCurveCalculation(Curve curve, string staticDescription)
+            : base(curve, staticDescription, string.Empty)
+        {
+        }
+
         /// <summary>
-        /// Takes the curve's values at the frequencies of the result; the frequency set stays.
+        /// Copies into the result the values the curve holds at the result's frequencies.
         /// </summary>
         public override void CopyValuesFrom(Curve curve)
         {
-            GetResult().CopyValuesFrom(curve);
+            base.GetResult().CopyValuesFrom(curve);
         }
     }
 }
