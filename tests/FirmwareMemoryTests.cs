@@ -68,7 +68,7 @@ namespace Tests
         [Fact]
         public void ChildBlocksMapTheirWordsOntoParentWords()
         {
-            var parent = new MemoryBlockDefinition(16, 16, true);
+            var parent = new MemoryBlockDefinition(16, 16, true) { ParentMemoryType = MemoryTypeID.None };
 
             // 24-bit words over a 16-bit parent: three child words take four and a half parent
             // words, and writing one keeps the neighbouring child word intact.
@@ -106,7 +106,7 @@ namespace Tests
         [Fact]
         public void BlocksTrackWhatDiffersFromTheInstrumentCopy()
         {
-            var block = new MemoryBlockDefinition(20, 16, true);
+            var block = new MemoryBlockDefinition(20, 16, true) { ParentMemoryType = MemoryTypeID.None };
             Assert.False(block.IsLocationDirty(2));
 
             block.SetDataRange(0, new byte[20], 0, 20, true);

@@ -6,15 +6,12 @@ using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
 {
     /// <summary>
-    /// The memory block definitions of one firmware definition, keyed by memory id. Blocks added
-    /// here find their parent blocks through this collection, and a block whose MemoryType changes
-    /// is filed again under its new id.
+    /// The memory block definitions of one instrument, keyed by memory id. A block added here
+    /// finds its parent block through this collection.
     /// </summary>
     public class MemoryBlockCollection : IMemoryBlockDataCollection, IMemoryBlockSpecifications, IEnumerable<MemoryBlockDefinition>
     {
         private readonly Dictionary<int, MemoryBlockDefinition> _blocks = new Dictionary<int, MemoryBlockDefinition>();
-        // Kept in the order blocks were added; MemoryTypes hands out this list itself.
-        private readonly List<MemoryTypeID> _memoryTypes = new List<MemoryTypeID>();
 
         public int Count
         {
@@ -22,37 +19,12 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         }
 
         /// <summary>
-        /// Adds the block and makes this collection its ParentCollection. A block with the same id
-        /// replaces the one held.
+        /// Adds the block, replacing one of the same id, and makes this its parent collection.
         /// </summary>
         public void Add(MemoryBlockDefinition block)
         {
-            if (block == null)
-                throw new ArgumentNullException("block");
-
-            MemoryBlockDefinition previous;
-            if (_blocks.TryGetValue(block.MemoryID, out previous) && !ReferenceEquals(previous, block))
-            {
-                previous.MemoryBlockIdChanged -= Block_MemoryBlockIdChanged;
-            }
-            else if (!_blocks.ContainsKey(block.MemoryID))
-            {
-                _memoryTypes.Add(block.MemoryType);
-            }
-            _blocks[block.MemoryID] = block;
             block.ParentCollection = this;
-            block.MemoryBlockIdChanged -= Block_MemoryBlockIdChanged;
-            block.MemoryBlockIdChanged += Block_MemoryBlockIdChanged;
-        }
-
-        public bool Remove(MemoryBlockDefinition block)
-        {
-            if (block == null || !_blocks.ContainsKey(block.MemoryID) || !ReferenceEquals(_blocks[block.MemoryID], block))
-                return false;
-            _blocks.Remove(block.MemoryID);
-            _memoryTypes.Remove(block.MemoryType);
-            block.MemoryBlockIdChanged -= Block_MemoryBlockIdChanged;
-            return true;
+            _blocks[block.MemoryID] = block;
         }
 
         public MemoryBlockDefinition Find(MemoryTypeID memType)
@@ -61,7 +33,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         }
 
         /// <summary>
-        /// Returns null for an id that no block in the collection has.
+        /// Returns the block of the id, or null when there is none.
         /// </summary>
         public MemoryBlockDefinition Find(int memoryId)
         {
@@ -71,48 +43,52 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         }
 
         /// <summary>
-        /// Finds a block by its memory name; a name that maps to no memory id finds nothing.
+        /// Returns the block of the memory name, or null when there is none.
         /// </summary>
         public MemoryBlockDefinition Find(string memoryName)
         {
             if (string.IsNullOrEmpty(memoryName))
+            {
                 return null;
+            }
             foreach (MemoryBlockDefinition block in _blocks.Values)
             {
                 if (block.MemoryName == memoryName)
+                {
                     return block;
+                }
             }
-            int id = MemoryBlockDefinition.GetIdOfMemoryString(memoryName);
-            return (id == -1) ? null : Find(id);
+            return null;
         }
 
         /// <summary>
-        /// Copies the data of one block onto another of the same size and word width.
+        /// The blocks are defined when the collection is loaded, so this finds the block of the
+        /// type; null when the type is not defined.
         /// </summary>
+        public IMemoryBlockData CreateOrFind(MemoryTypeID memType)
+        {
+            return Find(memType);
+        }
+
         public void Copy(MemoryTypeID sourceMemType, MemoryTypeID destMemType)
         {
             Copy(sourceMemType, destMemType, false);
         }
 
         /// <summary>
-        /// Copies the data of one block onto another; with copyInstrumentState the destination also
-        /// takes the source's instrument copy and known flags, as when the instrument itself
-        /// copied the block.
+        /// Copies the data words of one block into another of the same size; with
+        /// copyInstrumentState the copy of the instrument's memory and which of it is known are
+        /// copied too.
         /// </summary>
         public void Copy(MemoryTypeID sourceMemType, MemoryTypeID destMemType, bool copyInstrumentState)
         {
-            Copy(Find(sourceMemType), Find(destMemType), copyInstrumentState);
-        }
+            MemoryBlockDefinition source = Find(sourceMemType);
+            MemoryBlockDefinition dest = Find(destMemType);
 
-        public void Copy(string sourceMemName, string destMemName, bool copyInstrumentState)
-        {
-            Copy(Find(sourceMemName), Find(destMemName), copyInstrumentState);
-        }
-
-        private static void Copy(MemoryBlockDefinition source, MemoryBlockDefinition dest, bool copyInstrumentState)
-        {
             if (source == null || dest == null)
+            {
                 throw new EngineeringException("MemoryBlockCollection.Copy: Memory block id not found");
+            }
 
             source.CopyTo(dest);
 
@@ -126,31 +102,43 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
             }
         }
 
-        #region IMemoryBlockDataCollection
-
         /// <summary>
-        /// Definition blocks are made when the definition is loaded, so this only finds them.
+        /// Copy by memory names, as the string-keyed RAM to EEPROM maps name the blocks.
         /// </summary>
-        public IMemoryBlockData CreateOrFind(MemoryTypeID memType)
+        public void Copy(string sourceMemName, string destMemName, bool copyInstrumentState)
         {
-            return Find(memType);
+            MemoryBlockDefinition source = Find(sourceMemName);
+            MemoryBlockDefinition dest = Find(destMemName);
+
+            if (source == null || dest == null)
+            {
+                throw new EngineeringException("MemoryBlockCollection.Copy: Memory block not found");
+            }
+
+            Copy(source.MemoryType, dest.MemoryType, copyInstrumentState);
         }
 
-        #endregion
-
-        #region IMemoryBlockSpecifications
-
+        /// <summary>
+        /// The memory types of the blocks, in id order.
+        /// </summary>
         public List<MemoryTypeID> MemoryTypes
         {
-            get { return _memoryTypes; }
+            get
+            {
+                List<MemoryTypeID> types = new List<MemoryTypeID>();
+                foreach (MemoryBlockDefinition block in _blocks.Values)
+                {
+                    types.Add(block.MemoryType);
+                }
+                types.Sort();
+                return types;
+            }
         }
 
         public IMemoryBlockSpecification GetMemoryBlockSpecification(MemoryTypeID memType)
         {
             return Find(memType);
         }
-
-        #endregion
 
         public IEnumerator<MemoryBlockDefinition> GetEnumerator()
         {
@@ -160,20 +148,6 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
-        }
-
-        private void Block_MemoryBlockIdChanged(object sender, MemoryBlockIdChangedEventArgs e)
-        {
-            MemoryBlockDefinition block = (MemoryBlockDefinition)sender;
-            MemoryBlockDefinition held;
-            if (_blocks.TryGetValue(e.OldIdentifier, out held) && ReferenceEquals(held, block))
-            {
-                _blocks.Remove(e.OldIdentifier);
-                _memoryTypes.Remove((MemoryTypeID)e.OldIdentifier);
-            }
-            _blocks[e.NewIdentifier] = block;
-            if (!_memoryTypes.Contains(block.MemoryType))
-                _memoryTypes.Add(block.MemoryType);
         }
     }
 }

@@ -1,18 +1,13 @@
-using System;
-
 namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
 {
     /// <summary>
-    /// Memory space a block lives in. A new block definition starts in None under the name
-    /// "EEPROM_Group"; group names read from definitions that are not members are numbered by
-    /// MemoryGroupIDStrings above the largest member.
+    /// The memory space a block lives in. Values are stored by number in exported image files.
     /// </summary>
     public enum MemoryGroupID
     {
         None = 0,
-        EEPROM_Group,
-        PRAM,
-        XRAM,
-        YRAM
+        PRAM = 1,
+        XRAM = 2,
+        YRAM = 3
     }
 }

@@ -125,7 +125,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
 
         public override int GetHashCode()
         {
-            return ((((PlatformID * 31) + PlatformVersion) * 31 + FirmwareID) * 31 + FittingBreakingVersion) * 31 + FittingCompatibleVersion;
+            return (PlatformID << 24) ^ (PlatformVersion << 16) ^ (FirmwareID << 8) ^ (FittingBreakingVersion << 4) ^ FittingCompatibleVersion;
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
 
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "Platform {0}.{1}, Firmware {2}.{3}.{4}",
+            return string.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}.{3}.{4}",
                 PlatformID, PlatformVersion, FirmwareID, FittingBreakingVersion, FittingCompatibleVersion);
         }
 

@@ -71,7 +71,9 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
 
         public IFirmwareSpecification FirmwareSpecification { get; private set; }
 
-        public FirmwareConfig FirmwareConfig { get; private set; }
+        public FirmwareConfig FirmwareConfig { get; set; }
+
+        public string Description { get; set; }
 
         public IParameterValues ParameterValues
         {
@@ -183,12 +185,21 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         }
 
         /// <summary>
-        /// The blocks that hold memory of their own; reading or writing them moves all the data
-        /// of the definition, the windows onto them included.
+        /// The blocks that hold memory of their own (the blocks the parameters are stored in), in
+        /// id order; reading or writing them moves all the data of the definition, the windows onto
+        /// them included.
+        /// </summary>
+        public MemoryTypeID[] GetParameterMemoryBlocks()
+        {
+            return _blockOrder.Where(b => b.Allocated).Select(b => b.MemoryType).OrderBy(t => t).ToArray();
+        }
+
+        /// <summary>
+        /// The blocks a full read or write of the definition moves: those of GetParameterMemoryBlocks.
         /// </summary>
         public MemoryTypeID[] GetCriticalMemoryBlocks()
         {
-            return _blockOrder.Where(b => b.Allocated).Select(b => b.MemoryType).ToArray();
+            return GetParameterMemoryBlocks();
         }
 
         /// <summary>
@@ -244,8 +255,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
             block.Description = blockSpecification.Description;
             block.MemoryGroup = blockSpecification.MemoryGroup;
             _memoryBlocks.Add(block);
-            // A top-level block allocates its buffer here; a window links to its parent.
-            block.ParentMemoryType = blockSpecification.Allocated ? MemoryTypeID.NotDefined : blockSpecification.ParentMemoryType;
+            // A top-level block (parent None) allocates its buffer here; a window links to its parent.
+            block.ParentMemoryType = blockSpecification.Allocated ? MemoryTypeID.None : blockSpecification.ParentMemoryType;
             block.DefinitionModified = false;
             block.MemoryBlockDataChanged += (sender, e) => Block_MemoryBlockDataChanged(block, e);
             _blockOrder.Add(block);

@@ -4,15 +4,16 @@ using System.Text;
 namespace Zenrovio.Framework.Serialization
 {
     /// <summary>
-    /// Writes protocol buffer wire format into a byte array sized beforehand by ComputeSize. A
-    /// tagged write puts the field number and wire type before the value; a WithoutTag write puts
-    /// the bare value, which the reader takes back in the same order.
+    /// Writes protocol buffer wire format into a fixed-size array. A tagged write puts the field
+    /// number and wire type in front of the value; a WithoutTag write puts the bare value, which
+    /// the reader reads back in the same order inside the field it belongs to.
     /// </summary>
     public sealed class CodedOutputStream
     {
         internal const int WireTypeVarint = 0;
         internal const int WireTypeFixed64 = 1;
         internal const int WireTypeLengthDelimited = 2;
+        internal const int WireTypeFixed32 = 5;
         internal const int TagTypeBits = 3;
 
         private readonly byte[] _buffer;
@@ -32,8 +33,9 @@ namespace Zenrovio.Framework.Serialization
         }
 
         /// <summary>
-        /// Thrown when the data does not fit the array, e.g. when the object changed between
-        /// sizing and writing. ArrayData holds the array as written up to that point.
+        /// Thrown when the data written does not fit the array sized by ComputeSize, for instance
+        /// when the object changed between sizing and writing. ArrayData holds the bytes written
+        /// up to that point.
         /// </summary>
         public sealed class OutOfSpaceException : System.IO.IOException
         {
@@ -46,7 +48,7 @@ namespace Zenrovio.Framework.Serialization
             public byte[] ArrayData { get; private set; }
         }
 
-        #region Tagged writes
+        #region Write with tag
 
         public void WriteInt32(int fieldNumber, int value)
         {
@@ -60,10 +62,28 @@ namespace Zenrovio.Framework.Serialization
             WriteRawVarint64(value);
         }
 
+        public void WriteSInt32(int fieldNumber, int value)
+        {
+            WriteTag(fieldNumber, WireTypeVarint);
+            WriteRawVarint64(EncodeZigZag32(value));
+        }
+
+        public void WriteBool(int fieldNumber, bool value)
+        {
+            WriteTag(fieldNumber, WireTypeVarint);
+            WriteBoolWithoutTag(value);
+        }
+
+        public void WriteDouble(int fieldNumber, double value)
+        {
+            WriteTag(fieldNumber, WireTypeFixed64);
+            WriteDoubleWithoutTag(value);
+        }
+
         public void WriteString(int fieldNumber, string value)
         {
             WriteTag(fieldNumber, WireTypeLengthDelimited);
-            WriteBytesWithoutTag(Encoding.UTF8.GetBytes(value ?? string.Empty));
+            WriteStringwithoutTag(value);
         }
 
         public void WriteBytes(int fieldNumber, byte[] value)
@@ -73,7 +93,7 @@ namespace Zenrovio.Framework.Serialization
         }
 
         /// <summary>
-        /// Writes a nested object as a length-delimited field; a null object writes nothing.
+        /// Writes a nested object as a length-delimited field. A null object is not written.
         /// </summary>
         public void WriteObject(int fieldNumber, IGpbSerializable value)
         {
@@ -85,7 +105,7 @@ namespace Zenrovio.Framework.Serialization
 
         #endregion
 
-        #region Untagged writes
+        #region Write without tag
 
         public void WriteInt32WithoutTag(int value)
         {
@@ -105,13 +125,12 @@ namespace Zenrovio.Framework.Serialization
                 WriteRawByte((byte)(bits >> (8 * i)));
         }
 
-        public void WriteObjectWithoutTag(IGpbSerializable value)
+        public void WriteStringwithoutTag(string value)
         {
-            WriteRawVarint64((uint)value.ComputeSize());
-            value.Serialize(this);
+            WriteBytesWithoutTag(Encoding.UTF8.GetBytes(value ?? string.Empty));
         }
 
-        private void WriteBytesWithoutTag(byte[] value)
+        public void WriteBytesWithoutTag(byte[] value)
         {
             int length = value == null ? 0 : value.Length;
             WriteRawVarint64((uint)length);
@@ -119,9 +138,15 @@ namespace Zenrovio.Framework.Serialization
                 WriteRawByte(value[i]);
         }
 
+        public void WriteObjectWithoutTag(IGpbSerializable value)
+        {
+            WriteRawVarint64((uint)value.ComputeSize());
+            value.Serialize(this);
+        }
+
         #endregion
 
-        #region Sizes
+        #region Size computation
 
         public static int ComputeInt32Size(int fieldNumber, int value)
         {
@@ -133,16 +158,29 @@ namespace Zenrovio.Framework.Serialization
             return ComputeTagSize(fieldNumber) + ComputeRawVarint64Size(value);
         }
 
+        public static int ComputeSInt32Size(int fieldNumber, int value)
+        {
+            return ComputeTagSize(fieldNumber) + ComputeRawVarint64Size(EncodeZigZag32(value));
+        }
+
+        public static int ComputeBoolSize(int fieldNumber, bool value)
+        {
+            return ComputeTagSize(fieldNumber) + ComputeBoolSizeWithoutTag(value);
+        }
+
+        public static int ComputeDoubleSize(int fieldNumber, double value)
+        {
+            return ComputeTagSize(fieldNumber) + ComputeDoubleSizeWithoutTag(value);
+        }
+
         public static int ComputeStringSize(int fieldNumber, string value)
         {
-            int length = Encoding.UTF8.GetByteCount(value ?? string.Empty);
-            return ComputeTagSize(fieldNumber) + ComputeRawVarint64Size((uint)length) + length;
+            return ComputeTagSize(fieldNumber) + ComputeStringSizeWithoutTag(value);
         }
 
         public static int ComputeBytesSize(int fieldNumber, byte[] value)
         {
-            int length = value == null ? 0 : value.Length;
-            return ComputeTagSize(fieldNumber) + ComputeRawVarint64Size((uint)length) + length;
+            return ComputeTagSize(fieldNumber) + ComputeBytesSizeWithoutTag(value);
         }
 
         public static int ComputeObjectSize(int fieldNumber, IGpbSerializable value)
@@ -157,14 +195,26 @@ namespace Zenrovio.Framework.Serialization
             return ComputeRawVarint64Size((ulong)(long)value);
         }
 
+        public static int ComputeBoolSizeWithoutTag(bool value)
+        {
+            return 1;
+        }
+
         public static int ComputeDoubleSizeWithoutTag(double value)
         {
             return 8;
         }
 
-        public static int ComputeBoolSizeWithoutTag(bool value)
+        public static int ComputeStringSizeWithoutTag(string value)
         {
-            return 1;
+            int length = Encoding.UTF8.GetByteCount(value ?? string.Empty);
+            return ComputeRawVarint64Size((uint)length) + length;
+        }
+
+        public static int ComputeBytesSizeWithoutTag(byte[] value)
+        {
+            int length = value == null ? 0 : value.Length;
+            return ComputeRawVarint64Size((uint)length) + length;
         }
 
         public static int ComputeObjectSizeWithoutTag(IGpbSerializable value)
@@ -173,12 +223,16 @@ namespace Zenrovio.Framework.Serialization
             return ComputeRawVarint64Size((uint)size) + size;
         }
 
-        private static int ComputeTagSize(int fieldNumber)
+        #endregion
+
+        #region Raw encoding
+
+        internal static int ComputeTagSize(int fieldNumber)
         {
             return ComputeRawVarint64Size((uint)(fieldNumber << TagTypeBits));
         }
 
-        private static int ComputeRawVarint64Size(ulong value)
+        internal static int ComputeRawVarint64Size(ulong value)
         {
             int size = 1;
             while ((value >>= 7) != 0)
@@ -186,9 +240,10 @@ namespace Zenrovio.Framework.Serialization
             return size;
         }
 
-        #endregion
-
-        #region Raw output
+        internal static ulong EncodeZigZag32(int value)
+        {
+            return (uint)((value << 1) ^ (value >> 31));
+        }
 
         private void WriteTag(int fieldNumber, int wireType)
         {
@@ -207,8 +262,8 @@ namespace Zenrovio.Framework.Serialization
 
         private void WriteRawByte(byte value)
         {
-            if (_position >= _buffer.Length)
-                throw new OutOfSpaceException(_buffer);
+            if (_position == _buffer.Length)
+                throw new OutOfSpaceException((byte[])_buffer.Clone());
             _buffer[_position++] = value;
         }
 

@@ -5,8 +5,8 @@ using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
 {
     /// <summary>
-    /// Layout of one memory block. A block without a parent (ParentMemoryType NotDefined) holds
-    /// its own bytes; any other block is a window onto its parent, starting at
+    /// Layout of one memory block. A block without a parent (ParentMemoryType NotDefined or None)
+    /// holds its own bytes; any other block is a window onto its parent, starting at
     /// BaseInstrumentAddress, which counts in the parent's words.
     /// </summary>
     public class MemoryBlockSpecification : IMemoryBlockSpecification
@@ -22,7 +22,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
 
         public bool Allocated
         {
-            get { return ParentMemoryType == MemoryTypeID.NotDefined; }
+            get { return ParentMemoryType == MemoryTypeID.NotDefined || ParentMemoryType == MemoryTypeID.None; }
         }
 
         public MemoryTypeID MemoryType { get; set; }
