@@ -45,6 +45,8 @@ namespace Android.StandIn
 				ActivityThread.DataDirectory = dataDirectory;
 			// Xamarin's Personal folder is the app's files folder.
 			System.Environment.SetEnvironmentVariable("HOME", ActivityThread.Folder("files"));
+			// .NET on Linux takes Personal from XDG_DOCUMENTS_DIR (else HOME/Documents, "" when missing).
+			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", ActivityThread.Folder("files"));
 		}
 
 		/// <summary>Where the phone's log lines go.</summary>
