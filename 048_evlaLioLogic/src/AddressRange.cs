@@ -62,7 +62,7 @@ namespace evlaLio.Logic
                 if (_bitMaskCache == null)
                 {
                     _bitMaskCache = new byte[ByteCount];
-                    _bitMaskCache.FillWith(0xFF);
+                    _bitMaskCache.FillWith<byte>(0xFF);
                     _bitMaskCache.ClearBitsOutsideOfRange(this);
                 }
                 return _bitMaskCache;

@@ -26,7 +26,7 @@ namespace evlaLio.Logic
                 byteOffset,
                 minValue,
                 maxValue,
-                isSigned:false,
+                signed:false,
                 defaultValue: defaultValue,
                 wordByteSize: wordByteSize,
                 mask: mask,

@@ -7,14 +7,14 @@ namespace evlaLio.Logic
         public static Endianness EffectiveEndianness(this Endianness input,Endianness ifTarget=Endianness.TargetPlatform)
         {
             // Default resolves to the byte order of the platform running this code.
-            if( Endianness.Default == input )
+            if( Endianness.CurrentPlatform == input )
             {
                 if( BitConverter.IsLittleEndian )
                     return Endianness.LittleEndian;
                 else
                     return Endianness.BigEndian;
             }
-            else if(Endianness.TargetPlatform == input && Endianness.Default != ifTarget)
+            else if(Endianness.TargetPlatform == input && Endianness.CurrentPlatform != ifTarget)
             {
                 return ifTarget;
             }

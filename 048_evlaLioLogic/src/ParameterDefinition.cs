@@ -116,6 +116,14 @@ namespace evlaLio.Logic
         /// </summary>
         public abstract T DecodeValue(IRandomAccessBuffer memory, OutOfRangeCallback outOfRange);
 
+        /// <summary>
+        /// Reads the value from the given memory buffer, discarding out-of-range events.
+        /// </summary>
+        public T DecodeValue(IRandomAccessBuffer memory)
+        {
+            return DecodeValue(memory, DiscardOutOfRangeEvent);
+        }
+
         #endregion
 
         #region Value Packing

@@ -143,7 +143,8 @@ namespace evlaLio.Logic
         CurrentPlatform,
         BigEndian,
         LittleEndian,
-        TargetPlatform
+        TargetPlatform,
+        Unknown
     }
 
     public enum AddressUnit
