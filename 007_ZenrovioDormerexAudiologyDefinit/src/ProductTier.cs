@@ -13,6 +13,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// <summary>
         /// Economy is 6, above Flagship, so numeric order is not a ranking of tiers.
         /// </summary>
-        Economy = 6
+        Economy = 6,
+        NightHawk = 7,
+        TeslaGreen = 8,
+        TeslaGray = 9,
+        TeslaBlack = 10,
+        TeslaBlue = 11,
+        TeslaBaseline = 12
     }
 }

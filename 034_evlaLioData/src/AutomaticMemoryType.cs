@@ -10,6 +10,8 @@ namespace evlaLio.Data
         Other, 
         Phone,
         IBeacon,
-        Off = -1
+        Off = -1,
+        AutoStreaming = 4,
+        PhoneAutostreaming = Phone
     }
 }

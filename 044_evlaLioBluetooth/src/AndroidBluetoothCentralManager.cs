@@ -10,7 +10,6 @@ using ShipGatt = Com.Zenrovio.Bledevice.SHIPGattAttributes;
 using Com.Zenrovio.Bledevice;
 using Android.Runtime;
 using System.Text;
-using evlaLio.Common.Utils;
 using evlaLio.Common;
 using System.Threading.Tasks;
 using System.Threading;

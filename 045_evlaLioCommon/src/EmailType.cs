@@ -16,7 +16,10 @@ namespace evlaLio.Common
       Right = 0,
       Left = 1,
       Both = 2,
-      None = -1
+      None = -1,
+      Binaural = Both,
+      Unknown = None,
+      NoConfiguration = None
    }
 
    public enum Side
@@ -39,6 +42,8 @@ namespace evlaLio.Common
       None = -1,
       Off = 0,
       On = 1,
+      NotApplicable = None,
+      Active = On,
    }
 
    public enum Tier
@@ -53,5 +58,14 @@ namespace evlaLio.Common
       High = 4,
       Flagship = 5,
       Economy = 6,
+      NotAvailable = Unknown,
+      NONEVOLV_LOW = Low,
+      NightHawk = 7,
+      TeslaIota = 8,
+      TeslaLambda = 9,
+      TeslaKappa = 10,
+      TeslaEpsilon = 11,
+      TeslaTheta = 12,
+      NotSpecifiedTier = 13,
    }
 }

@@ -28,7 +28,7 @@ namespace evlaLio.Logic
 		/// </summary>
 		public bool Animate { get; set; }
 
-		public SideVolumeChangedEventArgs(Side side, int volume, bool animate)
+		public SideVolumeChangedEventArgs(Side side, int volume, bool animate = false)
 		{
 			Side = side;
 			Volume = volume;

@@ -170,7 +170,7 @@ namespace evlaLio.Logic
 				// so an aid still being read is never flagged.
 				return LeftAid != null && RightAid != null &&
 				       AreMemoriesLoaded &&
-					   LeftAid.ProductTier != Tier.UNKNOWN && RightAid.ProductTier != Tier.UNKNOWN &&
+					   LeftAid.ProductTier != Tier.Unknown && RightAid.ProductTier != Tier.Unknown &&
 				       LeftAid.ProductTier != RightAid.ProductTier;
 			}
 		}
@@ -380,7 +380,7 @@ namespace evlaLio.Logic
                 return;
             }
             
-            var tier = productFamilyId.ToString().FromProductFamilyId();
+            var tier = TierHelper.FromProductFamilyId(productFamilyId.ToString());
 
             _aids[e.Side.ToFS()].ProductTier = tier;
             Logger.Debug($"{e.Side} side product tier is {tier}");
@@ -888,6 +888,12 @@ namespace evlaLio.Logic
 			return _aidCharacteristicSource.WriteActiveMemoryToAllPeripherals(memoryID, raiseChangeEvents);
 		}
 
+		/// <summary>
+		/// A streaming memory is a user-created memory pushed into one aid's RAM, which takes the
+		/// fitting behind the dispenser.
+		/// </summary>
+		public abstract Task<bool> WriteActiveStreamingMemoryToAllPeripherals(int memoryID, FittingSide side, bool raiseChangeEvents = true, CancellationToken externalCancellationToken = default(CancellationToken));
+
 		public void WriteTinnitusLevel(int value, Side side, bool useThrottling = true)
 		{
 			if (useThrottling)
@@ -1139,7 +1145,7 @@ namespace evlaLio.Logic
 			// When the other side has already completed discovery, or in demo mode, replacement
 			// checks are skipped; otherwise the first side to complete decides whether the stored
 			// aid IDs still match.
-			if (_aidsComplete [side.OppositeSide().ToFS()] || PersistentApplicationDefaults.GetBoolForKey (Constants.DemoModeKey)) {
+			if (_aidsComplete [side.ToFS().OppositeSide()] || PersistentApplicationDefaults.GetBoolForKey (Constants.DemoModeKey)) {
 				// both are here, continue on, no replacement processing needed
 				shouldContinue = true;
 			} else {

@@ -15,34 +15,4 @@ namespace evlaLio.Logic
 
 		event EventHandler<BoolCharacteristicEventArgs> NoiseControlChanged;
 	}
-
-	/// <summary>
-	/// Connection change for one side of the aids.
-	/// </summary>
-	public class ConnectionStateChangedEventArgs : EventArgs
-	{
-		public ConnectionStateChangedEventArgs (Side side, bool isConnected)
-		{
-			Side = side;
-			IsConnected = isConnected;
-		}
-
-		public Side Side { 
-			get;}
-
-		public bool IsConnected { get; }
-	}
-
-	public class BatteryLevelChangedEventArgs : EventArgs
-	{
-		public BatteryLevelChangedEventArgs (Side side, int batteryLevel)
-		{
-			Side = side;
-			BatteryLevel = batteryLevel;
-		}
-
-		public Side Side { get; }
-
-		public int BatteryLevel { get; }
-	}
 }
