@@ -6,7 +6,7 @@ namespace evlaLio.Location.Android
 {
     public static class GoogleGeofenceHelpers
     {
-        public static IGeofence CreateRegion(global::Android.Locations.Location location, int id)
+        public static IGeofence CreateRegion(this global::Android.Locations.Location location, int id)
         {
 			// 300 m circle around the location that never expires and fires on both entry and
 			// exit. Responsiveness 0 asks for notification without delay.

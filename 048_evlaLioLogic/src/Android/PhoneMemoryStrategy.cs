@@ -29,7 +29,7 @@ namespace evlaLio.Logic.Android
 				return;
 			}
 			try {
-				_dispenser.PlayTone (IndicatorTone.PrePostTone, playRepeat);
+				_dispenser.PlayTone (IndicatorTone.Phone, playRepeat);
 			} catch (Exception ex) {
 				Logger.Debug ("PhoneMemoryStrategy.PlayPhoneTone: Exception : " + ex.Message + ex.StackTrace);
 			}

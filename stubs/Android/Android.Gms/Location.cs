@@ -107,6 +107,43 @@ namespace Android.Gms.Location
 		}
 	}
 
+	public sealed class DetectedActivity : Java.Lang.Object
+	{
+		public const int InVehicle = 0;
+		public const int OnBicycle = 1;
+		public const int OnFoot = 2;
+		public const int Still = 3;
+		public const int Unknown = 4;
+		public const int Tilting = 5;
+		public const int Walking = 7;
+		public const int Running = 8;
+
+		public DetectedActivity(int activityType, int confidence) { Type = activityType; Confidence = confidence; }
+
+		public int Type { get; }
+		public int Confidence { get; }
+	}
+
+	/// <summary>A recognition result carried in the intent sent to the requester's pending intent.</summary>
+	public sealed class ActivityRecognitionResult : Java.Lang.Object
+	{
+		const string ExtraType = "com.google.android.location.internal.EXTRA_ACTIVITY_TYPE";
+		const string ExtraConfidence = "com.google.android.location.internal.EXTRA_ACTIVITY_CONFIDENCE";
+
+		public ActivityRecognitionResult(DetectedActivity mostProbableActivity) { MostProbableActivity = mostProbableActivity; }
+
+		public DetectedActivity MostProbableActivity { get; }
+
+		public static bool HasResult(Intent intent) { return intent != null && intent.HasExtra(ExtraType); }
+
+		public static ActivityRecognitionResult ExtractResult(Intent intent)
+		{
+			if (!HasResult(intent))
+				return null;
+			return new ActivityRecognitionResult(new DetectedActivity(intent.GetIntExtra(ExtraType, DetectedActivity.Unknown), intent.GetIntExtra(ExtraConfidence, 0)));
+		}
+	}
+
 	public interface IGeofence : IJavaObject
 	{
 		string RequestId { get; }
