@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using evlaLio.Bluetooth;
@@ -10,9 +11,17 @@ using Xunit;
 namespace Tests
 {
 	// The app's logic: which automatic memory change wins, and how the dispenser tracks the aids it
-	// is told about and what it writes back to them.
+	// is told about and what it writes back to them. The processor and the app's data folder are
+	// process-wide, so these run one after another with the other tests of that folder.
+	[Collection("App data folder")]
 	public class AppLogicTests
 	{
+		// A fresh app data folder: no preferences and no stored memories.
+		static void FreshAppData()
+		{
+			Android.StandIn.Device.Configure(null, null, Path.Combine(Path.GetTempPath(), "applogic-tests-" + Guid.NewGuid().ToString("N")), null);
+		}
+
 		// The dispenser raises its events on the main looper; work posted before this runs first.
 		static void Drain()
 		{
@@ -152,7 +161,7 @@ namespace Tests
 		[Fact]
 		public void DispenserTracksAidsAsTheyConnectAndDisconnect()
 		{
-			PersistentApplicationDefaults.SetBoolForKey(true, Constants.DemoModeKey);
+			FreshAppData();
 			var link = new Link();
 			var dispenser = new Dispenser(link);
 			var discovered = new List<Side>();
@@ -197,9 +206,9 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DispenserVolumeMuteTinnitusAndStreamingRules()
+		public void DispenserVolumeTinnitusAndStreamingRules()
 		{
-			PersistentApplicationDefaults.SetBoolForKey(true, Constants.DemoModeKey);
+			FreshAppData();
 			var link = new Link();
 			var dispenser = new Dispenser(link);
 			link.Connect(Side.Left, "L2", "R2");
@@ -221,8 +230,6 @@ namespace Tests
 			dispenser.WriteDeviceVolume(-4, Side.Right, false);
 			Assert.Equal(new[] { "volume Left 255 90", "volume Right 0 0" }, link.Writes);
 
-			dispenser.LeftAid.Volume = 120;
-
 			// Tinnitus levels are clamped to 0..255 and 0 or below mutes.
 			link.Writes.Clear();
 			dispenser.WriteTinnitusLevel(-5, Side.Left, false);
@@ -237,6 +244,7 @@ namespace Tests
 			// keeps the volume from before streaming.
 			var noiseEnabled = new List<bool>();
 			dispenser.NoiseControlEnablementToggled += (s, e) => noiseEnabled.Add(e.Value);
+			link.Volume(Side.Left, 120);
 			link.Streaming(Side.Left, 3);
 			Assert.True(dispenser.AreHAStreaming());
 			Assert.Equal(FeatureState.On, dispenser.LeftAid.StreamingStatus);
