@@ -23,11 +23,13 @@ namespace Tests
             "<Parameter ID=\"Volume\" Channel=\"1\" Value=\"9\" />" +
             "</Memory></Footprint>";
 
+        // The app opens its memory database once per process, so the tests share one data folder.
+        public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
+
         [Fact]
         public void MemoriesAreKeptPerAidInTheTableStoreAndMovedToTheDocumentStoreOnFirstStart()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "appcommon-tests-" + Guid.NewGuid().ToString("N"));
-            Android.StandIn.Device.Configure(null, null, folder, null);
+            Android.StandIn.Device.Configure(null, null, DataFolder, null);
             PersistentApplicationDefaults.SetBoolForKey(false, Constants.UseCouchbaseOptions);
 
             var store = new GeoMemoryStore("SN-LEFT");
@@ -84,9 +86,6 @@ namespace Tests
             store.DeleteMemory(moved);
             Assert.Empty(store.GetUserMemories());
             Assert.False(GeoMemoryUtilities.IsCarMemoryInDatabase());
-
-            CouchbaseDatabase.ReleaseDatabase();
-            Directory.Delete(folder, true);
         }
 
         [Fact]
