@@ -1,5 +1,4 @@
 using System;
-using Zenrovio.Dormerex.Engineering.Logic;
 
 namespace Zenrovio.Dormerex.Engineering.Data
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Logic = Zenrovio.Dormerex.Engineering;
 
 namespace Zenrovio.Dormerex.Engineering.Data
 {

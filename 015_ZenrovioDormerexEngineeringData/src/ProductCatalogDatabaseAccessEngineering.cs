@@ -33,7 +33,7 @@ namespace Zenrovio.Dormerex.Engineering.Data
         /// Written as "resolver class,assembly name". The Instance getter splits it on the comma
         /// and needs exactly two parts.
         /// </summary>
-        private const string DefaultConfig = "Zenrovio.Hia.Engineering.Data.SQLite.SQLiteClassNameResolver,Zenrovio.Hia.Engineering.Data.SQLite";
+        private const string DefaultConfig = "Zenrovio.Dormerex.Engineering.Data.SQLite.SQLiteClassNameResolver,Zenrovio.Dormerex";
         /// <summary>
         /// {0} is where the database folder goes. The connection opens read-only and fails if the
         /// file is missing.

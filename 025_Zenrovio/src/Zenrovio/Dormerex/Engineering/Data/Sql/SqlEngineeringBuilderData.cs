@@ -260,7 +260,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
             try
             {
                 string SqlQuery = string.Format(CultureInfo.InvariantCulture,
-                    LOCATE_SHELL_CODE, EngineeringInstrumentID, (int)Zenrovio.Dormerex.Engineering.BuilderModelPartType.Shell);
+                    LOCATE_SHELL_CODE, EngineeringInstrumentID, (int)ModelPartType.Shell);
 
                 // SingleRow: if the configuration holds several shell parts, only the first is
                 // used.
@@ -427,7 +427,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
             {
                 string SqlQuery = string.Format(CultureInfo.InvariantCulture,
                     LOCATE_SHELL_CODE_BY_HARDWARE_CONFIG, HardwareConfigurationID,
-                    (int)Zenrovio.Dormerex.Engineering.BuilderModelPartType.Shell);
+                    (int)ModelPartType.Shell);
 
                 // SingleRow: only the first shell part of the configuration is considered.
                 dr = CreateDataReader(SqlQuery, CommandBehavior.SingleRow);

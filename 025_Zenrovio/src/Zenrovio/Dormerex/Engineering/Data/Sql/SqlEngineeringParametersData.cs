@@ -141,7 +141,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql {
 					CultureInfo.InvariantCulture,
 					LOAD_BASICPARAMETERSET_BY_IDENTITY,
 					FirmwareID, EscapeSqlLiteral(FirmwareRevision), PlatformID, EscapeSqlLiteral(PlatformRevision),
-					(int)BasicParameterSetType.DefaultForFirmwareAndPlatformRevisions);
+					(int)ParameterSetType.Basic);
 
                 // With SequentialAccess, columns must be read in order. That holds here only
                 // because the query selects the single column PARAMETERSETXML.
@@ -188,7 +188,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql {
                 // Argument {0} is the instrument ID and {1} the basic set type code.
                 selectString.AppendFormat
                     (CultureInfo.InvariantCulture, LOAD_BASICPARAMETERSET_BY_EID, EngineeringInstrumentID,
-                    (int)BasicParameterSetType.DefaultForFirmwareAndPlatformRevisions);
+                    (int)ParameterSetType.Basic);
                 dataReader = CreateDataReader(selectString.ToString(), CommandBehavior.SequentialAccess);
                 // Only the first row is used, and that is the newest mapping because of the
                 // query's ordering.
@@ -236,7 +236,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql {
 					CultureInfo.InvariantCulture,
 					LOAD_FEATUREPARAMETERSET_BY_IDENTITY,
 					FirmwareID, EscapeSqlLiteral(FirmwareRevision), PlatformID,
-					EscapeSqlLiteral(PlatformRevision), FirmwareFeaturePackageID, (int)BasicParameterSetType.FeatureParameterSet);
+					EscapeSqlLiteral(PlatformRevision), FirmwareFeaturePackageID, (int)ParameterSetType.Feature);
 
                 // SequentialAccess works here because only one column is selected and it is read
                 // once.
@@ -273,7 +273,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql {
                 // Argument {0} is the instrument ID and {1} the feature set type code.
                 selectString.AppendFormat
                     (CultureInfo.InvariantCulture, LOAD_FEATUREPARAMETERSET_BY_EID, EngineeringInstrumentID,
-                    (int)BasicParameterSetType.FeatureParameterSet);
+                    (int)ParameterSetType.Feature);
                 dataReader = CreateDataReader(selectString.ToString(), CommandBehavior.SequentialAccess);
                 // Only the first row is taken, and that is the highest current feature package map
                 // ID.

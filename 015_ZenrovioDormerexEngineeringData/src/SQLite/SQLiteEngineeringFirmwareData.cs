@@ -1,0 +1,18 @@
+using Zenrovio.Dormerex.Engineering.Data.Sql;
+using Zenrovio.Framework.Data.Sql;
+
+namespace Zenrovio.Dormerex.Engineering.Data.SQLite
+{
+    /// <summary>
+    /// SqlEngineeringFirmwareData on an SQLite database.
+    /// </summary>
+    public class SQLiteEngineeringFirmwareData : SqlEngineeringFirmwareData
+    {
+        public override IDatabaseFactory GetDatabaseFactory(string connectionData)
+        {
+            IDatabaseFactory factory = new SQLiteDatabaseFactory();
+            factory.Initialize(connectionData);
+            return factory;
+        }
+    }
+}
