@@ -165,6 +165,17 @@ namespace Zenrovio.Dormerex.Engineering {
         PreAmpGain = 76,
         DecimationFilterGain = 77,
         ReceiverSaturationOclPlus = 80,
+        ColorOutput = 81,
+        HBXLOverrideMaxOutput = 82,
+        HBXLOverrideMaxOutputWBPlus = 83,
+        HearClear = 84,
+        HearClearLevelAdjust = 85,
+        HybridOutput = 86,
+        MaxOutput = 87,
+        MaxOutputOffset = 88,
+        Output150dB70dB = 89,
+        Output150dB90dB = 90,
+        TympCR = 91,
     }
     
     /// <summary>
