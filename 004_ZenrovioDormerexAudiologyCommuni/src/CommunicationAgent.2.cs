@@ -5,9 +5,7 @@ using Audiology.Instrument;
 using Engineering.Firmware.Data;
 using Engineering.Firmware.Memory;
 using Engineering.Hardware.Programmer.Utilities;
-using Zenrovio.Framework.Interop;
 using Zenrovio.Framework.Logging;
-using Zenrovio.Hardware.Programmer.Interface;
 using Zenrovio.Dormerex.Audiology.Communications.Tasks;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Instrument.ToneBurstInSitu;
@@ -17,8 +15,6 @@ using Zenrovio.Dormerex.Engineering.Instrument.Memory;
 using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Dormerex.Instrument.Measure.ToneBurstInSitu;
-using Zenrovio.Measure;
-using HWEnum = Zenrovio.Hardware.Programmer.Interface.Enumerations;
 using Enumerations = Zenrovio.Dormerex.Data.Enumerations;
 
 namespace Zenrovio.Dormerex.Audiology.Communications

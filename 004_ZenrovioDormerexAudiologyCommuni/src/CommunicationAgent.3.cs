@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Zenrovio.Framework.Fitting.CustomException;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology.Communications.Tasks;
 using Zenrovio.Dormerex.Audiology.Definition;

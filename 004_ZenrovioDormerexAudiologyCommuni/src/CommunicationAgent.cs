@@ -6,7 +6,6 @@ using System.Xml;
 
 using Zenrovio.Framework;
 using Zenrovio.Framework.Logging;
-using Zenrovio.Framework.Logging.Loggers;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Net.NetworkInformation;
 using HIA.ProductCode;
-using Zenrovio.Framework.Linq;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenrovio.Framework.Common;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Framework;
 

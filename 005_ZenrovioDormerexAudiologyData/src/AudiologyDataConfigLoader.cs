@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Schema;
-using Zenrovio.Framework.AppSettings;
 
 namespace Zenrovio.Dormerex.Audiology.Data
 {

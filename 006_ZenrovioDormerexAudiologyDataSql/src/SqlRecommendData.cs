@@ -1,7 +1,6 @@
 using System.Data;
 using System.Globalization;
 using System.Reflection;
-using Zenrovio.Framework.Toolkit;
 using Zenrovio.Framework.Data.Sql;
 
 namespace Zenrovio.Dormerex.Audiology.Data.Sql

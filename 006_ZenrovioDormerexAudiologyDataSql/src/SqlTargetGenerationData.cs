@@ -3,7 +3,6 @@ using System.Data;
 using System.Globalization;
 using System.Reflection;
 using Zenrovio.Framework.Logging;
-using Zenrovio.Framework.Toolkit;
 using Zenrovio.Framework.Data.Sql;
 using Zenrovio.Dormerex.Audiology.Definition;
 

@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Reflection;
 using System.Xml;
-using Zenrovio.Framework.Diagnostics;
 using Zenrovio.Framework.IO;
 using Zenrovio.Dormerex.Audiology.Definition;
 

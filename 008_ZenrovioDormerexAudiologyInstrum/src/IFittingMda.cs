@@ -3,7 +3,6 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
-using Zenrovio.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

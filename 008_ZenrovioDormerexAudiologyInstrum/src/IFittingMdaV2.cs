@@ -1,5 +1,4 @@
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Firmware.MemoryEnums;
 
 
 namespace Zenrovio.Dormerex.Audiology.Instrument

@@ -1,6 +1,5 @@
 using System;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

@@ -1,7 +1,6 @@
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

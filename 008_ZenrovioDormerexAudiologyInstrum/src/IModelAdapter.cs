@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

@@ -12,10 +12,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     using Zenrovio.Framework;
     using Zenrovio.Framework.Logging;
     using Zenrovio.Framework.Serialization;
-    using Zenrovio.Framework.TranslationResourceModel;
-    using Zenrovio.Framework.Utils;
-    using Zenrovio.Framework.Utils.Collections;
-    using Zenrovio.Framework.Utils.EnumTools;
     using Zenrovio.Dormerex.Audiology.Data;
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Audiology.Instrument.Data;

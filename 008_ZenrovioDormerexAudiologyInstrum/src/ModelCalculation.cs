@@ -4,7 +4,6 @@ using System.Linq;
 using Audiology.Settings;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Hia;
-using Zenrovio.Utils.Log;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument    {
 

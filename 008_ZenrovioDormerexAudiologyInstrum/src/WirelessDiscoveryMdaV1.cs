@@ -6,7 +6,6 @@ using System.Xml;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Framework.IO;
 using System.Reflection;
-using Zenrovio.Framework.Extensions;
 using Zenrovio.Dormerex.Audiology.Definition;
 
 

@@ -6,7 +6,6 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Framework.Extensions;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia

@@ -7,7 +7,6 @@ using System.Diagnostics.Contracts;
 using System.Linq;
 using System.IO;
 using System.Xml.XPath;
-using Zenrovio.Framework.Common.Utility;
 using Zenrovio.Framework.IO;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology.Data;

@@ -1,4 +1,3 @@
-using Zenrovio.DSL.Framework;
 
 namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Runtime.Serialization;
 
 namespace Zenrovio.Dormerex.Engineering
@@ -19,5 +20,15 @@ namespace Zenrovio.Dormerex.Engineering
 
         protected EngineeringException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
+
+        private readonly StringDictionary _additionalInformation = new StringDictionary();
+
+        /// <summary>
+        /// Named details added by the thrower; a name that was never added reads null.
+        /// </summary>
+        public StringDictionary AdditionalInformation
+        {
+            get { return _additionalInformation; }
+        }
     }
 }

@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Engineering.Firmware.Tone;
 
 namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
 {

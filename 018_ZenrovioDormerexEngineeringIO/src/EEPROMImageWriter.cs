@@ -7,7 +7,6 @@ using Zenrovio.Framework;
 using System.Xml.Serialization;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using System.Globalization;
 
 namespace Zenrovio.Dormerex.Engineering.IO

@@ -2,7 +2,6 @@ using System.Xml.XPath;
 using System.Xml.Serialization;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Framework;
 
 namespace Zenrovio.Dormerex.Engineering.IO

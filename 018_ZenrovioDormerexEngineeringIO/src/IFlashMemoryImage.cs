@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Engineering.IO
 {

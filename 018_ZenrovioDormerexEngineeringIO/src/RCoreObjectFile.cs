@@ -7,9 +7,7 @@ using System.Xml.Serialization;
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Framework.Encryption;
-using Zenrovio.Framework.IE;
 using System.Globalization;
 
 namespace Zenrovio.Dormerex.Engineering.IO
@@ -233,7 +231,7 @@ namespace Zenrovio.Dormerex.Engineering.IO
 
                     flashMemoryBlock.BaseInstrumentAddress = objectFileRange.StartAddress;
                     flashMemoryBlock.MemoryType = objectFileRange.MemoryTypeID;
-                    flashMemoryBlock.ParentMemoryType = MemoryTypeID.NoMemType;
+                    flashMemoryBlock.ParentMemoryType = MemoryTypeID.None;
                     flashMemoryBlock.VirtualAddress = 0;
                     switch (objectFileRange.MemoryTypeID)
                     {

@@ -8,7 +8,6 @@ using Zenrovio.Framework.IO;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using System.Linq;
 using System.Globalization;
 

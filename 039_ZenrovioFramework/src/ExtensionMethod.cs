@@ -14,6 +14,26 @@ namespace Zenrovio.Framework
         /// </summary>
         HorizontalExtension,
         ExtrapolateEndPoints,
-        ExtrapolateEndPointsWithLimits
+        ExtrapolateEndPointsWithLimits,
+
+        /// <summary>
+        /// Other names callers use: the flat end value (no slope carried past the last point) ...
+        /// </summary>
+        Constant = HorizontalExtension,
+        Zeroth = HorizontalExtension,
+        NearestNeighbor = HorizontalExtension,
+        None = HorizontalExtension,
+        NoExtrapolation = HorizontalExtension,
+        ExtrapolateNone = HorizontalExtension,
+
+        /// <summary>
+        /// ... and the end segment's slope in log frequency carried on past the last point.
+        /// </summary>
+        Linear = ExtrapolateEndPoints,
+        Linearly = ExtrapolateEndPoints,
+        LogLinear = ExtrapolateEndPoints,
+        Log10Extrapolation = ExtrapolateEndPoints,
+        ExtrapolateAlways = ExtrapolateEndPoints,
+        ExtrapolateIfNecessary = ExtrapolateEndPoints
     }
 }

@@ -9,6 +9,7 @@ namespace Zenrovio.Framework
         /// <summary>
         /// Values are implicit, 0 and 1.
         /// </summary>
-        AkimaSpline
+        AkimaSpline,
+        Akima = AkimaSpline
     }
 }

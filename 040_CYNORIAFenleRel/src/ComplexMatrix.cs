@@ -145,11 +145,11 @@ namespace CYNORIA.FenleRel
         }
 
         /// <summary>
-        /// Explicit cast operator from double to complexmatrix.
+        /// Implicit cast operator from double to complexmatrix.
         /// </summary>
         /// <param name="matrix"></param>
         /// <returns></returns>
-        public static explicit operator ComplexMatrix(DoubleMatrix matrix)
+        public static implicit operator ComplexMatrix(DoubleMatrix matrix)
         {
             ComplexMatrix converted = new ComplexMatrix(matrix.RowCount, matrix.ColumnCount);
             for (int i = 0; i < matrix.RowCount; i++)

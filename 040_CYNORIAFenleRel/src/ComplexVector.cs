@@ -1003,11 +1003,11 @@ namespace CYNORIA.FenleRel
             return new ComplexVector(result);
         }
 
-        /// <summary>Performs an explicit conversion from a <see cref="DoubleVector"/> to a <see cref="ComplexVector"/>.</summary>
+        /// <summary>Performs an implicit conversion from a <see cref="DoubleVector"/> to a <see cref="ComplexVector"/>.</summary>
         /// <param name="doubleVector">The double vector.</param>
         /// <returns>The result of the conversion.</returns>
         /// <exception cref="System.ArgumentNullException">Thrown when <paramref name="doubleVector"/> is <see langword="null"/>.</exception>
-        public static explicit operator ComplexVector(DoubleVector doubleVector)
+        public static implicit operator ComplexVector(DoubleVector doubleVector)
         {
             if (ReferenceEquals(doubleVector, null))
             {

@@ -413,7 +413,7 @@ namespace CYNORIA.FenleRel
             int[] result = new int[Length];
             // BlockCopy counts bytes, which is why Length is multiplied by sizeof(int).
             System.Buffer.BlockCopy(Value, 0, result, 0, Length * sizeof(int));
-            return result;
+            return (IntegerVector)result;
         }
     }
 }

@@ -703,48 +703,6 @@ namespace CYNORIA.FenleRel
     }
 
     /// <summary>
-    /// Represents is a two dimensional generic matrix.
-    /// </summary>
-    /// <typeparam name="TValue">The generic data type.</typeparam>
-    public interface IMatrix<TValue> : ICloneable where TValue : new()
-    {
-        /// <summary>
-        /// Gets the data type of the matrix.
-        /// </summary>
-        TValue[][] Value { get; }
-
-        /// <summary>
-        /// Gets the column count.
-        /// <remarks>
-        /// This matches the current width of the data matrix.
-        /// </remarks>
-        /// </summary>
-        int ColumnCount { get; }
-
-        /// <summary>
-        /// Gets the row count.
-        /// <remarks>
-        /// This matches the current height of the data matrix.
-        /// </remarks>
-        /// </summary>
-        int RowCount { get; }
-
-        /// <summary>
-        /// Gets or sets the <see cref="TValue"/> with the specified <c>i</c>.
-        /// </summary>
-        /// <param name="i">The row index.</param>
-        /// <param name="j">The column index.</param>
-        /// <returns></returns>
-        TValue this[int i, int j] { get; set; }
-
-        /// <summary>
-        /// Sets all elements to the specified value.
-        /// </summary>
-        /// <param name="value">The value of all elements.</param>
-        void Set(TValue value);
-    }
-
-    /// <summary>
     /// Represents a scalar data type.
     /// </summary>
     /// <typeparam name="T">The value data type.</typeparam>
@@ -754,51 +712,6 @@ namespace CYNORIA.FenleRel
         /// Gets or sets the value.
         /// </summary>
         T Value { get; set; }
-    }
-
-    /// <summary>
-    /// Represents a vector data type, a list of elements.
-    /// </summary>
-    /// <typeparam name="TValue">The vector data type.</typeparam>
-    public interface IVector<TValue> : IEnumerable<TValue>, System.Collections.IEnumerable, 
-        ICloneable where TValue : new() 
-    {
-        /// <summary>
-        /// Gets the data value.
-        /// </summary>
-        TValue[] Value { get; }
-
-        /// <summary>
-        /// Gets the length.
-        /// <remarks>
-        /// This matches the current size of the data array.
-        /// </remarks>
-        /// </summary>
-        int Length { get; }
-
-        /// <summary>
-        /// Gets or sets an element at the specified <c>index</c>.
-        /// </summary>
-        /// <param name="index">The index.</param>
-        /// <returns></returns>
-        TValue this[int index] { get; set; }
-
-        /// <summary>
-        /// Circular shifts the specified <c>shift</c>.
-        /// </summary>
-        /// <param name="shift">The shift length.</param>
-        void CircularShift(int shift);
-
-        /// <summary>
-        /// Gets a text description of the instance.
-        /// </summary>
-        string Text { get; }
-
-        /// <summary>
-        /// Sets all elements to the specified value.
-        /// </summary>
-        /// <param name="value">The value of all elements.</param>
-        void Set(TValue value);
     }
 
     public enum WolaStacking

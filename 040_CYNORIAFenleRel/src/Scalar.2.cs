@@ -8,20 +8,6 @@ namespace CYNORIA.FenleRel
     /// <typeparam name="TValue"></typeparam>
     public abstract partial class Scalar<TValue> : IComparable, IComparable<TValue>, IComparable<Scalar<TValue>>, IEquatable<TValue>, IEquatable<Scalar<TValue>>
     {
-        protected Scalar(TValue value)
-        {
-            Value = value;
-        }
-        /// <summary>
-        /// Returns the wrapped value of this scalar.
-        /// </summary>
-        public TValue Value { get; private set; }
-        /// <summary>
-        /// Clones this scalar.
-        /// </summary>
-        /// <returns></returns>
-        public abstract Scalar<TValue> Clone();
-
         /// <summary>
         /// Compares this object with the specified object.
         /// </summary>
@@ -64,21 +50,21 @@ namespace CYNORIA.FenleRel
         {
             if (object.ReferenceEquals(other, null)) return 1;
             // Null wrapped values sort before non-null ones, and two nulls are equal.
-            if (Value == null) return other.Value == null ? 0 : -1;
-            else if (other.Value == null) return 1;
+            if ((object)Value == null) return (object)other.Value == null ? 0 : -1;
+            else if ((object)other.Value == null) return 1;
             return CompareTo(other.Value);
         }
 
         public bool Equals(Scalar<TValue> other)
         {
             if (object.ReferenceEquals(other, null)) return false;
-            if (other.Value == null) return Value == null;
+            if ((object)other.Value == null) return (object)Value == null;
             return Equals(other.Value);
         }
         public bool Equals(TValue other)
         {
-            if (Value == null) return (other == null);
-            if (other == null) return false;
+            if ((object)Value == null) return ((object)other == null);
+            if ((object)other == null) return false;
             return Value.Equals(other);
         }
 
@@ -227,6 +213,11 @@ namespace CYNORIA.FenleRel
         public static bool operator !=(TValue v1, Scalar<TValue> v2)
         {
             return v2.ComparisonMethodInverse(v1) != 0;
+        }
+
+        private int ComparisonMethodInverse(TValue other)
+        {
+            return -CompareTo(other);
         }
 
         private class SimpleScalar : Scalar<TValue>

@@ -2,16 +2,16 @@ using System;
 
 namespace CYNORIA.FenleRel
 {
-	public abstract class Scalar<T> : IScalar<T>, System.ICloneable
-		where T:struct, IEquatable<T>
+	public abstract partial class Scalar<TValue> : IScalar<TValue>, System.ICloneable
+		where TValue:struct, IEquatable<TValue>
 	{
 
-		protected Scalar(T value)
+		protected Scalar(TValue value)
 		{
 			this.Value = value;
 		}
 
-		public T Value
+		public TValue Value
 		{
 			set;
 			get;
@@ -21,14 +21,14 @@ namespace CYNORIA.FenleRel
 		/// Converting a null scalar throws NullReferenceException, because Value is read without a
 		/// null check.
 		/// </summary>
-		public static implicit operator T(Scalar<T> scalar)
+		public static implicit operator TValue(Scalar<TValue> scalar)
 		{
 			return scalar.Value;
 		}
 
 		#region ICloneable Members
 
-		public abstract Scalar<T> Clone ();
+		public abstract Scalar<TValue> Clone ();
 
 		/// <summary>
 		/// Routes the untyped interface call to the derived type's Clone.

@@ -535,7 +535,7 @@ namespace CYNORIA.FenleRel
 
             // The copied array becomes a new vector through the implicit conversion from UInt32[],
             // so the clone shares no storage with this vector.
-            return copy;
+            return (UnsignedIntegerVector)copy;
         }
         #endregion Methods
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Zenrovio.Communications;
 using Zenrovio.Programming.Communication;
 using evlaLio.Common;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Zenrovio.Communications;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Instrument.Hydra;
 using Zenrovio.Dormerex.Audiology.Data.SQLite;

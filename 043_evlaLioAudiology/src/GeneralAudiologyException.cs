@@ -3,7 +3,6 @@ using Android.Util;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Zenrovio.Communications;
 
 namespace evlaLio.Audiology
 {

@@ -1,4 +1,4 @@
-namespace Zenrovio.Dormerex.Audiology.Definition
+namespace Zenrovio.Dormerex.Audiology
 {
     /// <summary>
     /// Holds the matrix dimensions and a flat data array. Nothing checks that Data.Length equals

@@ -6,6 +6,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using Zenrovio.Dormerex.Engineering.Data;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
@@ -263,6 +264,16 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         public double GetDAIModeParamValue(MemoryTypeID memType, ParamIdentifier paramId)
         {
             return GetParamValue(memType, paramId, 0);
+        }
+
+        /// <summary>
+        /// The firmware versions the engineering firmware data offers for an engineering
+        /// instrument.
+        /// </summary>
+        public static IEnumerable<FirmwareVersionInfo> GetFirmwareVersions(int engineeringInstrumentId)
+        {
+            var firmwareData = (IEngineeringFirmwareData)new EngineeringDataFactory().Create(typeof(IEngineeringFirmwareData).Name);
+            return firmwareData.GetFirmwareVersions(engineeringInstrumentId);
         }
 
         #endregion

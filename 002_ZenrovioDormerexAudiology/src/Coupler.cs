@@ -1,0 +1,32 @@
+namespace Zenrovio.Dormerex.Audiology
+{
+	/// <summary>
+	/// The acoustic reference a response or target is given for: a coupler, the real ear or an
+	/// ear simulator. Real_Ear and Zc (the historical name for the RECD measured at the occluded
+	/// eardrum) are other names of RealEar.
+	/// </summary>
+	public enum Coupler
+	{
+		Coupling,
+		Standard,
+		IEC711,
+		HA_IEC711,
+		RealEar,
+		REAR,
+		RECD,
+		REUM,
+		ReferenceEquivalentEar,
+		ANSIRealEar,
+		SK2ccDefault,
+		Audioscan2CC,
+		CoreLink2cc,
+		TwoCCMill,
+		DTKEMC,
+		Ear,
+		I0cm,
+		O,
+		SourceReference,
+		Real_Ear = RealEar,
+		Zc = RealEar
+	}
+}

@@ -1,0 +1,4 @@
+namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
+{
+    public delegate void FBCInitProgressEventHandler(object sender, FBCInitProgressEventArgs e);
+}
