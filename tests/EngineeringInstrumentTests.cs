@@ -22,8 +22,10 @@ namespace Tests
     // same id, referred to the full scale levels of the instrument's model.
     public class EngineeringInstrumentTests : IDisposable
     {
-        private static readonly MemoryTypeID Memory1 = (MemoryTypeID)1;
-        private static readonly MemoryTypeID Memory2 = (MemoryTypeID)2;
+        // Memory types the enum does not name get their values from the names the firmware
+        // definitions give them, and are serialized under those names.
+        private static readonly MemoryTypeID Memory1 = (MemoryTypeID)MemoryTypeIDStrings.Instance.AddStringIfNeeded("EEPROM_Memory1");
+        private static readonly MemoryTypeID Memory2 = (MemoryTypeID)MemoryTypeIDStrings.Instance.AddStringIfNeeded("EEPROM_Memory2");
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "enginstr-" + Guid.NewGuid().ToString("N"));
 
@@ -67,7 +69,7 @@ namespace Tests
             }
 
             // Read-only parameters are not written.
-            Assert.Equal("<Memory Type=\"1\" SerializationParameterFormat=\"Digital\">"
+            Assert.Equal("<Memory Type=\"EEPROM_Memory1\" SerializationParameterFormat=\"Digital\">"
                 + "<Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"0\" Value=\"0.30000000000000004\" />"
                 + "<Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"1\" Value=\"-12.5\" />"
                 + "<Parameter ID=\"AidType\" Channel=\"0\" Value=\"2\" />"
@@ -75,7 +77,7 @@ namespace Tests
 
             // Only the memory type changes, so equal memories convert to equal strings.
             string converted = EngineeringInstrument.ConvertSerializationToMemoryType(Memory2, serialized);
-            Assert.Equal(serialized.Replace("Type=\"1\"", "Type=\"2\""), converted);
+            Assert.Equal(serialized.Replace("Type=\"EEPROM_Memory1\"", "Type=\"EEPROM_Memory2\""), converted);
 
             // AidType is not in memory 2, so it is skipped.
             instrument.DeserializeParameters(converted);
@@ -87,10 +89,10 @@ namespace Tests
             // Catalog parameter sets: several Memory elements, in a wrapper, with read-only,
             // unknown and undefined parameters and unknown memory types, which are all skipped.
             instrument.DeserializeParameters("<Set>\r\n"
-                + "<Memory Type=\"1\" SerializationParameterFormat=\"Digital\"><Parameter ID=\"AidType\" Channel=\"0\" Value=\"1\" />"
+                + "<Memory Type=\"EEPROM_Memory1\" SerializationParameterFormat=\"Digital\"><Parameter ID=\"AidType\" Channel=\"0\" Value=\"1\" />"
                 + "<Parameter ID=\"CHECKSUM_OUT\" Channel=\"0\" Value=\"9\" /><Parameter ID=\"NoSuchParameter\" Channel=\"0\" Value=\"9\" /></Memory>"
                 + "<Memory Type=\"NoSuchMemory\" SerializationParameterFormat=\"Digital\"><Parameter ID=\"AidType\" Channel=\"0\" Value=\"3\" /></Memory>"
-                + "<Memory Type=\"2\"><Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"1\" Value=\"7\" /><Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"5\" Value=\"7\" /></Memory>"
+                + "<Memory Type=\"EEPROM_Memory2\"><Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"1\" Value=\"7\" /><Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"5\" Value=\"7\" /></Memory>"
                 + "</Set>");
             Assert.Equal(1, instrument.GetParamValue(Memory1, ParamIdentifier.AidType));
             Assert.False(firmware.HasValue(Memory1, ParamIdentifier.CHECKSUM_OUT, 0));
@@ -111,7 +113,7 @@ namespace Tests
             firmware.Define(Memory1, ParamIdentifier.HardwareGainAtKneepoint, 0, -20, 40);
             firmware.Define(Memory1, ParamIdentifier.AidType, 0, 0, 3);
             var instrument = firmware.CreateInstrument();
-            string tooHigh = "<Memory Type=\"1\" SerializationParameterFormat=\"Digital\"><Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"0\" Value=\"55\" /></Memory>";
+            string tooHigh = "<Memory Type=\"EEPROM_Memory1\" SerializationParameterFormat=\"Digital\"><Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"0\" Value=\"55\" /></Memory>";
 
             Assert.Throws<ArgumentOutOfRangeException>(() => instrument.DeserializeParameters(tooHigh));
             instrument.DeserializeParameters(tooHigh, true);
@@ -119,7 +121,7 @@ namespace Tests
 
             var other = new Firmware();
             other.Define(Memory1, ParamIdentifier.AidType, 0, 0, 3);
-            Assert.Equal("<Memory Type=\"1\" SerializationParameterFormat=\"Digital\"><Parameter ID=\"AidType\" Channel=\"0\" Value=\"0\" /></Memory>",
+            Assert.Equal("<Memory Type=\"EEPROM_Memory1\" SerializationParameterFormat=\"Digital\"><Parameter ID=\"AidType\" Channel=\"0\" Value=\"0\" /></Memory>",
                 instrument.SerializeCommonParametersByMemoryType(Memory1, EngineeringInstrument.SerializationParameterFormat.NameValuePairs, other.CreateInstrument()));
         }
 
@@ -187,7 +189,7 @@ namespace Tests
             instrument.SetParamValue(Memory1, ParamIdentifierAcoustic.GSoft, 0, 45);
             instrument.SetParamValue(Memory1, ParamIdentifierAcoustic.CompRatio, 0, 2);
             string acoustic = instrument.SerializeParametersByMemoryType(Memory1, EngineeringInstrument.SerializationParameterFormat.ASCCommands);
-            Assert.Equal("<Memory Type=\"1\" SerializationParameterFormat=\"Acoustic\">"
+            Assert.Equal("<Memory Type=\"EEPROM_Memory1\" SerializationParameterFormat=\"Acoustic\">"
                 + "<Parameter ID=\"CompressionThreshold60\" Channel=\"0\" Value=\"65\" />"
                 + "<Parameter ID=\"AlertBeepLevel\" Channel=\"0\" Value=\"90\" />"
                 + "<Parameter ID=\"GSoft\" Channel=\"0\" Value=\"45\" />"

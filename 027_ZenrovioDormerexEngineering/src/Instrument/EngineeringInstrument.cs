@@ -311,7 +311,7 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         {
             bool acoustic = format == SerializationParameterFormat.Acoustic;
             var sb = new StringBuilder();
-            sb.AppendFormat(CultureInfo.InvariantCulture, "<{0} {1}=\"{2}\" {3}=\"{4}\">", MemoryElement, TypeAttribute, memType, FormatAttribute, acoustic ? "Acoustic" : "Digital");
+            sb.AppendFormat(CultureInfo.InvariantCulture, "<{0} {1}=\"{2}\" {3}=\"{4}\">", MemoryElement, TypeAttribute, MemoryTypeName(memType), FormatAttribute, acoustic ? "Acoustic" : "Digital");
 
             IParameterCollection collection = m_firmwareData.GetParameterCollection(memType);
             if (collection != null)
@@ -390,7 +390,7 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
                     }
 
                     MemoryTypeID memType;
-                    bool known = Enum.TryParse(reader.GetAttribute(TypeAttribute), false, out memType);
+                    bool known = TryParseMemoryType(reader.GetAttribute(TypeAttribute), out memType);
                     bool acoustic = string.Equals(reader.GetAttribute(FormatAttribute), "Acoustic", StringComparison.Ordinal);
                     bool apply = known && (memoryTypeFilter == null || memoryTypeFilter(memType));
                     if (reader.IsEmptyElement)
@@ -463,7 +463,7 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
             {
                 return serializedParameters;
             }
-            string typeName = memType.ToString();
+            string typeName = MemoryTypeName(memType);
             return s_memoryType.Replace(serializedParameters, m => m.Groups[1].Value + typeName + m.Groups[3].Value);
         }
 
@@ -505,6 +505,40 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
                 return null;
             }
             return serializedParameters.ConvertAll(s => RemoveNodesFromParameterString(s, removalList));
+        }
+
+        /// <summary>
+        /// The name of a memory type: its enum name, or the name a firmware definition gave it.
+        /// </summary>
+        private static string MemoryTypeName(MemoryTypeID memType)
+        {
+            return MemoryTypeIDStrings.Instance.EnumToStringMap[(int)memType] as string ?? ((int)memType).ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The memory type of a name (an enum name or one a firmware definition gave) or of a
+        /// number; false for a name no definition knows.
+        /// </summary>
+        private static bool TryParseMemoryType(string name, out MemoryTypeID memType)
+        {
+            memType = MemoryTypeID.NotDefined;
+            if (string.IsNullOrEmpty(name))
+            {
+                return false;
+            }
+            object value = MemoryTypeIDStrings.Instance.StringToEnumMap[name];
+            if (value != null)
+            {
+                memType = (MemoryTypeID)(int)value;
+                return true;
+            }
+            int number;
+            if (int.TryParse(name, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
+            {
+                memType = (MemoryTypeID)number;
+                return true;
+            }
+            return false;
         }
 
         private static XmlReader CreateFragmentReader(string text)
