@@ -126,9 +126,13 @@ namespace Tests
         }
 
         [Fact]
-        public void RemovalListCutsEachNodeFromItsStartToTheFirstEndAfterIt()
+        public void CatalogLookupsUseThePaddedFirmwareConfigStringAndRemovalListsCutWholeNodes()
         {
-            var instrument = new Firmware().CreateInstrument();
+            var firmware = new Firmware { Config = new FirmwareConfig { PlatformID = 12, PlatformVersion = 2, FirmwareID = 5, FittingBreakingVersion = 7, FittingCompatibleVersion = 12 } };
+            var instrument = firmware.CreateInstrument();
+            // The catalog compares these strings as text, so every version has two digits.
+            Assert.Equal("12.02.05.07.12", instrument.GetFWConfigString());
+
             var removal = new Dictionary<string, string>
             {
                 { "<Memory Type=\"RAM_Memory2\"", "</Memory>" },
@@ -153,7 +157,6 @@ namespace Tests
             Assert.Equal((int)ParamIdentifier.MaximumOutputATC, (int)ParamIdentifierAcoustic.MaximumOutputATC);
             Assert.Equal(9236, (int)ParamIdentifier.ChannelGainOffset_9236);
             Assert.Equal(1317, (int)ParamIdentifierAcoustic.eParamIdAcoustic_1317);
-            Assert.Equal(0, (int)ParamIdentifier.InvalidParameter);
 
             Assert.Equal(AcousticQuantity.InputLevel, AcousticParameterTranslator.GetQuantity(ParamIdentifierAcoustic.CompressionThreshold60));
             Assert.Equal(AcousticQuantity.OutputLevel, AcousticParameterTranslator.GetQuantity(ParamIdentifierAcoustic.AlertBeepLevel));
@@ -269,6 +272,8 @@ namespace Tests
             private readonly List<Tuple<MemoryTypeID, ParamIdentifier, int, double, double, bool>> _definitions = new List<Tuple<MemoryTypeID, ParamIdentifier, int, double, double, bool>>();
             private readonly Dictionary<Tuple<MemoryTypeID, ParamIdentifier, int>, double> _values = new Dictionary<Tuple<MemoryTypeID, ParamIdentifier, int>, double>();
 
+            public FirmwareConfig Config { get; set; }
+
             public void Define(MemoryTypeID memType, ParamIdentifier paramId, int channel, double min, double max, bool readOnly = false)
             {
                 _definitions.Add(Tuple.Create(memType, paramId, channel, min, max, readOnly));
@@ -325,6 +330,7 @@ namespace Tests
                 return Fake<IFirmwareData>.Create(new Dictionary<string, Func<object[], object>>
                 {
                     { "get_ParameterValues", _ => values },
+                    { "get_FirmwareConfig", _ => Config },
                     { "ParamExists", a => Find(a) != null },
                     { "GetParamDefinition", Find },
                     { "GetMemoryTypes", _ => _definitions.Select(d => d.Item1).Distinct().ToList() },

@@ -267,6 +267,18 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         }
 
         /// <summary>
+        /// The firmware configuration as the product catalog compares it:
+        /// "platform.platformVersion.firmware.breaking.compatible" with the versions as two
+        /// digits, e.g. "12.02.05.07.02".
+        /// </summary>
+        public string GetFWConfigString()
+        {
+            FirmwareConfig config = m_firmwareData.FirmwareConfig;
+            return string.Format(CultureInfo.InvariantCulture, "{0}.{1:00}.{2:00}.{3:00}.{4:00}",
+                config.PlatformID, config.PlatformVersion, config.FirmwareID, config.FittingBreakingVersion, config.FittingCompatibleVersion);
+        }
+
+        /// <summary>
         /// The firmware versions the engineering firmware data offers for an engineering
         /// instrument.
         /// </summary>

@@ -8,6 +8,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Interfaces
     /// </summary>
     public interface IFirmwareData
     {
+        FirmwareConfig FirmwareConfig { get; }
+
         IParameterValues ParameterValues { get; }
 
         bool ParamExists(MemoryTypeID memType, ParamIdentifier paramId, int channel);
