@@ -203,6 +203,41 @@ namespace Tests
         }
 
         [Fact]
+        public void EngineeringIdentityEncodesItsFieldsBigEndianAndRoundTripsThroughXmlAndBuffers()
+        {
+            var identity = (ManufacturableEngineeringIdentityMdaV1)EngineeringIdentityMdaBase.Create(typeof(ManufacturableEngineeringIdentityMdaV1));
+            // Fixed at manufacture: Read access rejects the change.
+            Assert.Throws<Zenrovio.Dormerex.MdaAccessViolationException>(() => identity.HybridId = new HybridID(1, 2, 3));
+            identity.AccessMode = EngineeringIdentityMdaAccessMode.Write;
+            identity.HybridId = new HybridID(0x1234, 0x56, 0x7890);
+            identity.EngineeringInstrumentID = 1526;
+
+            // Release and development version (6 bits each), hybrid id parts, instrument id.
+            Assert.Equal(new byte[] { 0x04, 0x10, 0x12, 0x34, 0x00, 0x56, 0x78, 0x90, 0x00, 0x00, 0x05, 0xF6 }, identity.GetBuffer());
+
+            var instrument = new EngineeringInstrument(new Firmware().CreateInstrumentFirmwareData(), null, identity, null, null);
+            var copy = new EngineeringInstrument();
+            Assert.Equal("0", copy.SerializeIdentity());
+            copy.DeserializeIdentity("0");
+            Assert.Null(copy.EngineeringInstrumentIdentity);
+            copy.DeserializeIdentity(instrument.SerializeIdentity());
+            Assert.IsType<ManufacturableEngineeringIdentityMdaV1>(copy.EngineeringInstrumentIdentity);
+            Assert.Equal(identity.GetBuffer(), copy.EngineeringInstrumentIdentity.GetBuffer());
+            Assert.Equal(new HybridID(0x1234, 0x56, 0x7890), copy.EngineeringInstrumentIdentity.HybridId);
+
+            // A buffer is read by the class of its release version within the family; an empty
+            // buffer takes the class asked for.
+            var v16 = EngineeringIdentityMdaBase.Create(typeof(EngineeringIdentityMdaV16));
+            copy.SetEngineeringInstrumentIdentityFromDeserializedBuffer(v16.GetBuffer());
+            Assert.Equal(16u, copy.EngineeringInstrumentIdentity.ReleaseVersion);
+            Assert.IsType<EngineeringIdentityMdaV16>(copy.EngineeringInstrumentIdentity);
+            var empty = EngineeringIdentityMdaBase.CreateFromBufferOrType(new Zenrovio.Framework.IO.ByteBuffer(new byte[12]), typeof(ManufacturableEngineeringIdentityMdaV1));
+            Assert.Equal(1u, empty.ReleaseVersion);
+            Assert.Equal(1526, ((IManufacturableEngineeringIdentityMdaV1)EngineeringIdentityMdaBase.CreateFromBufferOrType(
+                new Zenrovio.Framework.IO.ByteBuffer(identity.GetBuffer()), typeof(EngineeringIdentityMdaV16))).EngineeringInstrumentID);
+        }
+
+        [Fact]
         public void ModelDataIsReadFromTheCatalogAndAPlumbingItemReplacesTheFilterForEveryMemory()
         {
             Directory.CreateDirectory(_folder);
@@ -287,6 +322,11 @@ namespace Tests
             public EngineeringInstrument CreateInstrument(IModel model = null)
             {
                 return new EngineeringInstrument(CreateFirmwareData(), model, null, null, null);
+            }
+
+            public IFirmwareData CreateInstrumentFirmwareData()
+            {
+                return CreateFirmwareData();
             }
 
             private IParamDefinition Find(object[] a)

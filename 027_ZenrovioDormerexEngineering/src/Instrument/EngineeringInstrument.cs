@@ -10,6 +10,7 @@ using Zenrovio.Dormerex.Engineering.Data;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
+using Zenrovio.Framework.IO;
 
 namespace Zenrovio.Dormerex.Engineering.Instrument
 {
@@ -564,6 +565,59 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
                 IgnoreWhitespace = true
             };
             return XmlReader.Create(new StringReader(text), settings);
+        }
+
+        #endregion
+
+        #region Identity
+
+        /// <summary>
+        /// The engineering identity as XML; "0" when the instrument has none.
+        /// </summary>
+        public string SerializeIdentity()
+        {
+            EngineeringIdentityMdaBase identity = m_identity as EngineeringIdentityMdaBase;
+            if (identity != null)
+            {
+                return identity.ToXml();
+            }
+            if (m_identity == null)
+            {
+                return "0";
+            }
+            var sb = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(new StringWriter(sb, CultureInfo.InvariantCulture), new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment }))
+            {
+                m_identity.WriteXml(writer);
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Takes the engineering identity SerializeIdentity wrote; null, empty or "0" (no identity
+        /// was saved) leaves the identity as it is.
+        /// </summary>
+        public void DeserializeIdentity(string serializedIdentity)
+        {
+            if (string.IsNullOrEmpty(serializedIdentity) || serializedIdentity.Trim() == "0")
+            {
+                return;
+            }
+            m_identity = EngineeringIdentityMdaBase.CreateFromXml(serializedIdentity.Trim());
+        }
+
+        /// <summary>
+        /// Takes the engineering identity held in a buffer (the bytes GetBuffer of an identity
+        /// gave), read as the family of the current identity.
+        /// </summary>
+        public void SetEngineeringInstrumentIdentityFromDeserializedBuffer(byte[] identityBuffer)
+        {
+            if (identityBuffer == null)
+            {
+                throw new ArgumentNullException("identityBuffer");
+            }
+            Type family = m_identity != null ? m_identity.GetType() : typeof(ManufacturableEngineeringIdentityMdaV1);
+            m_identity = EngineeringIdentityMdaBase.CreateFromBufferOrType(new ByteBuffer((byte[])identityBuffer.Clone()), family);
         }
 
         #endregion
