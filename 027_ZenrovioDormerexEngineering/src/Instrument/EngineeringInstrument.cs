@@ -11,6 +11,7 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Framework.IO;
+using Zenrovio.Framework.Serialization;
 
 namespace Zenrovio.Dormerex.Engineering.Instrument
 {
@@ -143,6 +144,16 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         /// them; null otherwise.
         /// </summary>
         public Func<float[]> GetAutoAccOffsets { get; set; }
+
+        /// <summary>
+        /// Writes the instrument to, and reads it from, a protocol buffer (see GpbSerializer):
+        /// its firmware data (which must be serializable itself), identity, configuration and
+        /// parts. The model is not stored; it is catalog data.
+        /// </summary>
+        public object Serializer
+        {
+            get { return new InstrumentSerializer(this); }
+        }
 
         public bool IsMemoryBlockDataChangedEventSuspended
         {
@@ -668,6 +679,170 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
             {
                 Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: {1} parameters changed during read: {2}",
                     side, m_paramsChangedDuringRead.Count, string.Join("; ", m_paramsChangedDuringRead)), "EngineeringInstrument");
+            }
+        }
+
+        #endregion
+
+        #region Serialization of the instrument
+
+        private sealed class InstrumentSerializer : IGpbSerializable
+        {
+            private const int Version = 1;
+            private const int VersionField = 1;
+            private const int FirmwareDataTypeField = 2;
+            private const int FirmwareDataField = 3;
+            private const int IdentityTypeField = 4;
+            private const int IdentityBufferField = 5;
+            private const int EngineeringInstrumentIdField = 6;
+            private const int ShellCodeField = 7;
+            private const int PartTypeField = 8;
+            private const int PartNameField = 9;
+
+            private readonly EngineeringInstrument m_instrument;
+            private string m_firmwareDataType;
+            private string m_identityType;
+            private string m_partType;
+
+            public InstrumentSerializer(EngineeringInstrument instrument)
+            {
+                m_instrument = instrument;
+            }
+
+            private IGpbSerializable SerializableFirmwareData
+            {
+                get
+                {
+                    IGpbSerializable firmwareData = m_instrument.m_firmwareData as IGpbSerializable;
+                    if (m_instrument.m_firmwareData != null && firmwareData == null)
+                    {
+                        throw new EngineeringException("EngineeringInstrument: " + m_instrument.m_firmwareData.GetType().Name + " cannot be serialized.");
+                    }
+                    return firmwareData;
+                }
+            }
+
+            private EngineeringInstrumentConfigManufacturableAcousticModel Config
+            {
+                get { return m_instrument.m_config as EngineeringInstrumentConfigManufacturableAcousticModel; }
+            }
+
+            public int ComputeSize()
+            {
+                int size = CodedOutputStream.ComputeInt32Size(VersionField, Version);
+                IGpbSerializable firmwareData = SerializableFirmwareData;
+                if (firmwareData != null)
+                {
+                    size += CodedOutputStream.ComputeStringSize(FirmwareDataTypeField, firmwareData.GetType().FullName);
+                    size += CodedOutputStream.ComputeObjectSize(FirmwareDataField, firmwareData);
+                }
+                if (m_instrument.m_identity != null)
+                {
+                    size += CodedOutputStream.ComputeStringSize(IdentityTypeField, m_instrument.m_identity.GetType().FullName);
+                    size += CodedOutputStream.ComputeBytesSize(IdentityBufferField, m_instrument.m_identity.GetBuffer());
+                }
+                if (Config != null)
+                {
+                    size += CodedOutputStream.ComputeInt32Size(EngineeringInstrumentIdField, Config.EngineeringInstrumentId);
+                    size += CodedOutputStream.ComputeInt32Size(ShellCodeField, (int)Config.ShellCode);
+                }
+                foreach (KeyValuePair<string, string> part in m_instrument.m_parts)
+                {
+                    size += CodedOutputStream.ComputeStringSize(PartTypeField, part.Key);
+                    size += CodedOutputStream.ComputeStringSize(PartNameField, part.Value ?? string.Empty);
+                }
+                return size;
+            }
+
+            public void Serialize(CodedOutputStream stream)
+            {
+                stream.WriteInt32(VersionField, Version);
+                IGpbSerializable firmwareData = SerializableFirmwareData;
+                if (firmwareData != null)
+                {
+                    // The type is written before the data, so the reader can create it first.
+                    stream.WriteString(FirmwareDataTypeField, firmwareData.GetType().FullName);
+                    stream.WriteObject(FirmwareDataField, firmwareData);
+                }
+                if (m_instrument.m_identity != null)
+                {
+                    stream.WriteString(IdentityTypeField, m_instrument.m_identity.GetType().FullName);
+                    stream.WriteBytes(IdentityBufferField, m_instrument.m_identity.GetBuffer());
+                }
+                if (Config != null)
+                {
+                    stream.WriteInt32(EngineeringInstrumentIdField, Config.EngineeringInstrumentId);
+                    stream.WriteInt32(ShellCodeField, (int)Config.ShellCode);
+                }
+                foreach (KeyValuePair<string, string> part in m_instrument.m_parts)
+                {
+                    stream.WriteString(PartTypeField, part.Key);
+                    stream.WriteString(PartNameField, part.Value ?? string.Empty);
+                }
+            }
+
+            public void BeginDeserialize(CodedInputStream stream)
+            {
+                m_instrument.m_parts.Clear();
+                stream.BeginDeserialize(DeserializeField);
+            }
+
+            public void DeserializeField(int fieldNumber, CodedInputStream stream)
+            {
+                switch (fieldNumber)
+                {
+                    case VersionField:
+                        if (stream.ReadInt32() != Version)
+                        {
+                            throw new EngineeringException("EngineeringInstrument: Version Mismatch");
+                        }
+                        break;
+                    case FirmwareDataTypeField:
+                        m_firmwareDataType = stream.ReadString();
+                        break;
+                    case FirmwareDataField:
+                        var firmwareData = (IGpbSerializable)Activator.CreateInstance(FindType(m_firmwareDataType), true);
+                        m_instrument.m_firmwareData = (IFirmwareData)stream.ReadObject(firmwareData);
+                        break;
+                    case IdentityTypeField:
+                        m_identityType = stream.ReadString();
+                        break;
+                    case IdentityBufferField:
+                        m_instrument.m_identity = EngineeringIdentityMdaBase.CreateFromBufferOrType(new ByteBuffer(stream.ReadBytes()), FindType(m_identityType));
+                        break;
+                    case EngineeringInstrumentIdField:
+                        m_instrument.m_config = new EngineeringInstrumentConfigManufacturableAcousticModel { EngineeringInstrumentId = stream.ReadInt32() };
+                        break;
+                    case ShellCodeField:
+                        int shellCode = stream.ReadInt32();
+                        if (m_instrument.m_config != null)
+                        {
+                            m_instrument.m_config.ShellCode = (ShellCode)shellCode;
+                        }
+                        break;
+                    case PartTypeField:
+                        m_partType = stream.ReadString();
+                        break;
+                    case PartNameField:
+                        m_instrument.m_parts[m_partType] = stream.ReadString();
+                        break;
+                    default:
+                        throw new EngineeringException("EngineeringInstrument: DeSerialization error.");
+                }
+            }
+
+            public void EndDeserialize()
+            {
+            }
+
+            private static Type FindType(string fullName)
+            {
+                Type type = fullName == null ? null : (typeof(EngineeringInstrument).Assembly.GetType(fullName) ?? Type.GetType(fullName));
+                if (type == null)
+                {
+                    throw new EngineeringException("EngineeringInstrument: unknown type " + fullName + ".");
+                }
+                return type;
             }
         }
 
