@@ -11,7 +11,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Instrument.ToneBurstInSitu;
 using Zenrovio.Dormerex.Data;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.Instrument.Memory;
 using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Dormerex.Instrument.Measure.ToneBurstInSitu;

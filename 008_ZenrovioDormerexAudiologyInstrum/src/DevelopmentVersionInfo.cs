@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Zenrovio.Dormerex.Engineering.Instrument.Langauge;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

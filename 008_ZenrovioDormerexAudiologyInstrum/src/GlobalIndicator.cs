@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Utility;
-using Zenrovio.Dormerex.Engineering.Instrument.Utility;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

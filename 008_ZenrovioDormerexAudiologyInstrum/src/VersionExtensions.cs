@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Zenrovio.Dormerex.Engineering.Instrument.Langauge;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

@@ -1,5 +1,4 @@
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Engineering.Instrument.Model.Hia.Definition;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {
