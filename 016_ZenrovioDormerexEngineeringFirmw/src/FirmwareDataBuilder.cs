@@ -19,11 +19,11 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
         /// <param name="firmwareConfig"></param>
         /// <param name="firmwareDefinitionType"></param>
         /// <returns>IFirmwareData instance</returns>
-        public static IFirmwareData CreateFirmwareData(ConsumerApplicationType applicationType, FirmwareConfig firmwareConfig, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Standard)
+        public static IFirmwareData CreateFirmwareData(ConsumerApplicationType applicationType, FirmwareConfig firmwareConfig, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.FirmwareDefinition)
         {
             // Only Extended builds a FirmwareData; every other value falls through to the standard
             // definition builder.
-            if (firmwareDefinitionType == FirmwareDefinitionType.Extended)
+            if (firmwareDefinitionType == FirmwareDefinitionType.FirmwareData)
                 return new FirmwareData(firmwareConfig);
 
             //Assume standard firmware

@@ -293,8 +293,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 				if (memBlock != null)
 				{
 					UpdateBuffer(memBlock, 0, memBlock.Length, forceWrite);
-					if (transactionTarget == WriteTransactionTarget.RamEeprom ||
-						transactionTarget == WriteTransactionTarget.RamOverRam)
+					if (transactionTarget == WriteTransactionTarget.NonVolatile ||
+						transactionTarget == WriteTransactionTarget.VolatileCopiedToNonVolatile)
 					{
 						// For ram, include EEPROM
 						if (fwDef.FirmwareSpecification.RamEepromSpecification.ContainsKey(memID))
@@ -307,7 +307,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 								// For RamOverRam the RAM contents are also copied onto the
 								// mirrored EEPROM block before cloning, so the clone holds the
 								// EEPROM as it will be written.
-								if (transactionTarget == WriteTransactionTarget.RamOverRam)
+								if (transactionTarget == WriteTransactionTarget.VolatileCopiedToNonVolatile)
 								{
 									fwDef.MemoryBlockCollection.Copy(memID,
 										fwDef.FirmwareSpecification.RamEepromSpecification[memID]);
@@ -340,13 +340,13 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 				if (memBlock != null)
 				{
 					// Update the instrument states.
-					if (transactionTarget == WriteTransactionTarget.Ram ||
-						transactionTarget == WriteTransactionTarget.RamOverRam)
+					if (transactionTarget == WriteTransactionTarget.Volatile ||
+						transactionTarget == WriteTransactionTarget.VolatileCopiedToNonVolatile)
 					{
 						UpdateInstrumentState(memBlock, 0, memBlock.Length, forceWrite);
 					}
-					if ((transactionTarget == WriteTransactionTarget.RamEeprom ||
-						transactionTarget == WriteTransactionTarget.RamOverRam) &&
+					if ((transactionTarget == WriteTransactionTarget.NonVolatile ||
+						transactionTarget == WriteTransactionTarget.VolatileCopiedToNonVolatile) &&
 						fwDef.FirmwareSpecification.RamEepromSpecification.ContainsKey(memID))
 					{
 						// Include EEPROM
@@ -356,7 +356,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 						{
 							// For RamEeprom only the EEPROM targets are recorded as affected; with
 							// RamOverRam the RAM list itself is used below.
-							if (transactionTarget == WriteTransactionTarget.RamEeprom)
+							if (transactionTarget == WriteTransactionTarget.NonVolatile)
 							{
 								ramAffectedByTransaction.Add(eepromDest);
 							}
@@ -375,7 +375,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 			}
 			// RamEeprom reports the EEPROM destinations, every other target reports the requested
 			// RAM blocks unchanged.
-			MemoryTypeID[] affectedRAM = (transactionTarget == WriteTransactionTarget.RamEeprom)
+			MemoryTypeID[] affectedRAM = (transactionTarget == WriteTransactionTarget.NonVolatile)
 				? ramAffectedByTransaction.ToArray() : ramBlocksToCapture;
 
 			return new MemoryDataWriteTransaction(
@@ -383,7 +383,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 				theClonedfwDef,
 				theClonedSavedBuffers,
 				fwDef.FirmwareSpecification.RamEepromSpecification,
-				(transactionTarget == WriteTransactionTarget.RamOverRam));
+				(transactionTarget == WriteTransactionTarget.VolatileCopiedToNonVolatile));
 		}
 
 

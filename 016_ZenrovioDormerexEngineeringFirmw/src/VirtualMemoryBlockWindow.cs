@@ -5,7 +5,6 @@ using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 {

@@ -43,6 +43,25 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         }
 
         /// <summary>
+        /// Returns the block of the memory name, or null when there is none.
+        /// </summary>
+        public MemoryBlockDefinition Find(string memoryName)
+        {
+            if (string.IsNullOrEmpty(memoryName))
+            {
+                return null;
+            }
+            foreach (MemoryBlockDefinition block in _blocks.Values)
+            {
+                if (block.MemoryName == memoryName)
+                {
+                    return block;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The blocks are defined when the collection is loaded, so this finds the block of the
         /// type; null when the type is not defined.
         /// </summary>
@@ -81,6 +100,22 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                 dest.SetInstrumentDataRange(0, instrumentData, 0, length);
                 dest.SetInstrumentKnownRange(source.GetInstrumentKnownRange(0, length), 0, length);
             }
+        }
+
+        /// <summary>
+        /// Copy by memory names, as the string-keyed RAM to EEPROM maps name the blocks.
+        /// </summary>
+        public void Copy(string sourceMemName, string destMemName, bool copyInstrumentState)
+        {
+            MemoryBlockDefinition source = Find(sourceMemName);
+            MemoryBlockDefinition dest = Find(destMemName);
+
+            if (source == null || dest == null)
+            {
+                throw new EngineeringException("MemoryBlockCollection.Copy: Memory block not found");
+            }
+
+            Copy(source.MemoryType, dest.MemoryType, copyInstrumentState);
         }
 
         /// <summary>

@@ -1,14 +1,27 @@
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+using Zenrovio.Dormerex.Engineering.Firmware.Specification;
+using Zenrovio.Framework.Serialization;
 
 namespace Zenrovio.Dormerex.Engineering.Firmware
 {
     /// <summary>
-    /// Identifies the firmware of an instrument: platform and its version, firmware id and the
-    /// fitting breaking and compatible versions.
+    /// Identifies a firmware configuration: DSP platform and its version, firmware and the fitting
+    /// breaking/compatible versions. Two configurations are equal when these five numbers are.
+    /// FirmwareDatabaseVersion selects which definition of the configuration to use; -1 means
+    /// the newest one available.
     /// </summary>
-    public class FirmwareConfig
+    public class FirmwareConfig : IComparable
     {
+        private const string ElementName = "FirmwareConfig";
+
+        public FirmwareConfig()
+        {
+            FirmwareDatabaseVersion = -1;
+        }
+
         public int PlatformID { get; set; }
 
         public int PlatformVersion { get; set; }
@@ -18,6 +31,86 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         public int FittingBreakingVersion { get; set; }
 
         public int FittingCompatibleVersion { get; set; }
+
+        public int FirmwareDatabaseVersion { get; set; }
+
+        /// <summary>
+        /// Reads and writes this configuration's numbers in protocol buffer form.
+        /// </summary>
+        public IGpbSerializable Serializer
+        {
+            get { return new ConfigSerializer(this); }
+        }
+
+        /// <summary>
+        /// The configurations file entry for this configuration (the configuration itself when it
+        /// is one), or null when the configurations file lists none.
+        /// </summary>
+        public FirmwareConfigFileEntry FirmwareConfigFileEntry
+        {
+            get { return (this as FirmwareConfigFileEntry) ?? FirmwareSpecificationCollection.LoadConfigFileEntry(this); }
+        }
+
+        /// <summary>
+        /// True when both run on the same DSP platform version.
+        /// </summary>
+        public bool PlatformEqual(FirmwareConfig other)
+        {
+            return other != null && PlatformID == other.PlatformID && PlatformVersion == other.PlatformVersion;
+        }
+
+        /// <summary>
+        /// The configuration as an XML element, without an XML declaration.
+        /// </summary>
+        public string Serialize()
+        {
+            XElement element = new XElement(ElementName);
+            CopyTo(element);
+            return element.ToString(SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>
+        /// Reads a configuration written by Serialize; the element may be the root or nested
+        /// anywhere in the given XML.
+        /// </summary>
+        public static FirmwareConfig Deserialize(string xml)
+        {
+            if (string.IsNullOrEmpty(xml))
+                throw new FirmwareDefinitionException("FirmwareConfig.Deserialize: no firmware configuration given.");
+
+            XElement root = XElement.Parse(xml.Trim());
+            XElement element = (root.Name.LocalName == ElementName) ? root : root.Descendants(ElementName).FirstOrDefault();
+            if (element == null)
+                throw new FirmwareDefinitionException("FirmwareConfig.Deserialize: no " + ElementName + " element found.");
+
+            FirmwareConfig config = new FirmwareConfig();
+            config.ReadFrom(element);
+            return config;
+        }
+
+        internal void CopyTo(XElement element)
+        {
+            element.SetAttributeValue("PlatformID", PlatformID.ToString(CultureInfo.InvariantCulture));
+            element.SetAttributeValue("PlatformVersion", PlatformVersion.ToString(CultureInfo.InvariantCulture));
+            element.SetAttributeValue("FirmwareID", FirmwareID.ToString(CultureInfo.InvariantCulture));
+            element.SetAttributeValue("FittingBreakingVersion", FittingBreakingVersion.ToString(CultureInfo.InvariantCulture));
+            element.SetAttributeValue("FittingCompatibleVersion", FittingCompatibleVersion.ToString(CultureInfo.InvariantCulture));
+        }
+
+        internal void ReadFrom(XElement element)
+        {
+            PlatformID = ReadInt(element, "PlatformID", 0);
+            PlatformVersion = ReadInt(element, "PlatformVersion", 0);
+            FirmwareID = ReadInt(element, "FirmwareID", 0);
+            FittingBreakingVersion = ReadInt(element, "FittingBreakingVersion", 0);
+            FittingCompatibleVersion = ReadInt(element, "FittingCompatibleVersion", 0);
+        }
+
+        internal static int ReadInt(XElement element, string name, int defaultValue)
+        {
+            XAttribute attribute = element.Attribute(name);
+            return attribute == null ? defaultValue : int.Parse(attribute.Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
+        }
 
         public override bool Equals(object obj)
         {
@@ -35,10 +128,111 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
             return (PlatformID << 24) ^ (PlatformVersion << 16) ^ (FirmwareID << 8) ^ (FittingBreakingVersion << 4) ^ FittingCompatibleVersion;
         }
 
+        /// <summary>
+        /// Orders by platform, platform version, firmware, breaking and compatible version.
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            FirmwareConfig other = obj as FirmwareConfig;
+            if (other == null)
+                return 1;
+            int result = PlatformID.CompareTo(other.PlatformID);
+            if (result == 0) result = PlatformVersion.CompareTo(other.PlatformVersion);
+            if (result == 0) result = FirmwareID.CompareTo(other.FirmwareID);
+            if (result == 0) result = FittingBreakingVersion.CompareTo(other.FittingBreakingVersion);
+            if (result == 0) result = FittingCompatibleVersion.CompareTo(other.FittingCompatibleVersion);
+            return result;
+        }
+
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}.{3}.{4}",
                 PlatformID, PlatformVersion, FirmwareID, FittingBreakingVersion, FittingCompatibleVersion);
+        }
+
+        /// <summary>
+        /// Protocol buffer form of a configuration; reading fills the configuration it was taken
+        /// from.
+        /// </summary>
+        private sealed class ConfigSerializer : IGpbSerializable
+        {
+            private const int VersionField = 1;
+            private const int Version = 1;
+            private const int PlatformIDField = 2;
+            private const int PlatformVersionField = 3;
+            private const int FirmwareIDField = 4;
+            private const int FittingBreakingVersionField = 5;
+            private const int FittingCompatibleVersionField = 6;
+            private const int FirmwareDatabaseVersionField = 7;
+
+            private readonly FirmwareConfig _config;
+
+            public ConfigSerializer(FirmwareConfig config)
+            {
+                _config = config;
+            }
+
+            public int ComputeSize()
+            {
+                return CodedOutputStream.ComputeInt32Size(VersionField, Version)
+                    + CodedOutputStream.ComputeInt32Size(PlatformIDField, _config.PlatformID)
+                    + CodedOutputStream.ComputeInt32Size(PlatformVersionField, _config.PlatformVersion)
+                    + CodedOutputStream.ComputeInt32Size(FirmwareIDField, _config.FirmwareID)
+                    + CodedOutputStream.ComputeInt32Size(FittingBreakingVersionField, _config.FittingBreakingVersion)
+                    + CodedOutputStream.ComputeInt32Size(FittingCompatibleVersionField, _config.FittingCompatibleVersion)
+                    + CodedOutputStream.ComputeInt32Size(FirmwareDatabaseVersionField, _config.FirmwareDatabaseVersion);
+            }
+
+            public void Serialize(CodedOutputStream stream)
+            {
+                stream.WriteInt32(VersionField, Version);
+                stream.WriteInt32(PlatformIDField, _config.PlatformID);
+                stream.WriteInt32(PlatformVersionField, _config.PlatformVersion);
+                stream.WriteInt32(FirmwareIDField, _config.FirmwareID);
+                stream.WriteInt32(FittingBreakingVersionField, _config.FittingBreakingVersion);
+                stream.WriteInt32(FittingCompatibleVersionField, _config.FittingCompatibleVersion);
+                stream.WriteInt32(FirmwareDatabaseVersionField, _config.FirmwareDatabaseVersion);
+            }
+
+            public void BeginDeserialize(CodedInputStream stream)
+            {
+                stream.BeginDeserialize(DeserializeField);
+            }
+
+            public void DeserializeField(int fieldNumber, CodedInputStream stream)
+            {
+                switch (fieldNumber)
+                {
+                    case VersionField:
+                        if (stream.ReadInt32() != Version)
+                            throw new System.Data.VersionNotFoundException("FirmwareConfig.DeserializeField: Version Mismatch");
+                        break;
+                    case PlatformIDField:
+                        _config.PlatformID = stream.ReadInt32();
+                        break;
+                    case PlatformVersionField:
+                        _config.PlatformVersion = stream.ReadInt32();
+                        break;
+                    case FirmwareIDField:
+                        _config.FirmwareID = stream.ReadInt32();
+                        break;
+                    case FittingBreakingVersionField:
+                        _config.FittingBreakingVersion = stream.ReadInt32();
+                        break;
+                    case FittingCompatibleVersionField:
+                        _config.FittingCompatibleVersion = stream.ReadInt32();
+                        break;
+                    case FirmwareDatabaseVersionField:
+                        _config.FirmwareDatabaseVersion = stream.ReadInt32();
+                        break;
+                    default:
+                        throw new EngineeringException("FirmwareConfig: DeSerialization error.");
+                }
+            }
+
+            public void EndDeserialize()
+            {
+            }
         }
     }
 }
