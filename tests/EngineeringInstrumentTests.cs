@@ -10,6 +10,8 @@ using Xunit;
 using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Data.SQLite;
 using Zenrovio.Dormerex.Engineering.Firmware;
+using Zenrovio.Dormerex.Engineering.Firmware.Data;
+using Zenrovio.Dormerex.Engineering.Firmware.Specification;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
@@ -104,6 +106,46 @@ namespace Tests
             Assert.Equal(-12.5, instrument.GetParamValue(Memory1, ParamIdentifier.HardwareGainAtKneepoint, 1));
             Assert.Equal(11, instrument.GetParamValue(Memory2, ParamIdentifier.HardwareGainAtKneepoint, 1));
             Assert.Equal(2, changedEvents);
+        }
+
+        [Fact]
+        public void ParametersOfTheFirmwareDataMoveBetweenMemoryBlocksAndFollowTheirBytes()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllText(Path.Combine(_folder, "InstrumentDefinition.xml"),
+                "<FirmwareDefinition>"
+                + "<MemoryBlock Name='EEPROM_Memory1' Length='16' BitsPerWord='16' BigEndian='true' />"
+                + "<MemoryBlock Name='EEPROM_Memory2' Length='16' BitsPerWord='16' BigEndian='true' />"
+                + "<Parameter Name='HardwareGainAtKneepoint' Memory='EEPROM_Memory1' Address='1' Channels='2' Bits='8' Signed='true' Step='0.5' Min='-20' Max='40' />"
+                + "<Parameter Name='HardwareGainAtKneepoint' Memory='EEPROM_Memory2' Address='1' Channels='2' Bits='8' Signed='true' Step='0.5' Min='-20' Max='40' />"
+                + "<Parameter Name='CHECKSUM_OUT' Memory='EEPROM_Memory1' Address='7' Bits='16' Min='0' Max='65535' ReadOnly='true' />"
+                + "</FirmwareDefinition>");
+            var specification = new FirmwareSpecification(new FirmwareConfigFileEntry { ParameterDefinitionFile = "InstrumentDefinition.xml", PlatformID = 98 }, _folder);
+            var data = new FirmwareData(specification) { FirmwareConfig = specification.FirmwareConfigFileEntry };
+            data.ParameterValues = new ParameterValues(data);
+            data.MemoryBlockCollection = new MemoryBlockDataCollection(data);
+            var instrument = new EngineeringInstrument(data, null, null, null, null);
+            int changedEvents = 0;
+            instrument.MemoryBlockDataChanged += (s, e) => changedEvents++;
+
+            instrument.SetParamValue(Memory1, ParamIdentifier.HardwareGainAtKneepoint, 0, 3.5);
+            instrument.SetParamValue(Memory1, ParamIdentifier.HardwareGainAtKneepoint, 1, -12);
+            string serialized = instrument.SerializeParametersByMemoryType(Memory1);
+            Assert.Equal("<Memory Type=\"EEPROM_Memory1\" SerializationParameterFormat=\"Digital\">"
+                + "<Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"0\" Value=\"3.5\" />"
+                + "<Parameter ID=\"HardwareGainAtKneepoint\" Channel=\"1\" Value=\"-12\" />"
+                + "</Memory>", serialized);
+
+            instrument.DeserializeParameters(EngineeringInstrument.ConvertSerializationToMemoryType(Memory2, serialized));
+            Assert.Equal(-12, instrument.GetParamValue(Memory2, ParamIdentifier.HardwareGainAtKneepoint, 1));
+
+            // Raw bytes go in whatever the definitions say; word 1 is channel 0, its low byte the
+            // value in half steps: 0xF9 is -7 steps.
+            instrument.SetMemoryValues(Memory1, 2, new byte[] { 0x00, 0xF9 });
+            Assert.Equal(-3.5, instrument.GetParamValue(Memory1, ParamIdentifier.HardwareGainAtKneepoint, 0));
+            Assert.Equal(-12, instrument.GetParamValue(Memory1, ParamIdentifier.HardwareGainAtKneepoint, 1));
+            Assert.Equal(2, changedEvents);
+            Assert.Throws<EngineeringException>(() => instrument.SetMemoryValues((MemoryTypeID)MemoryTypeIDStrings.Instance.AddStringIfNeeded("NotInThisFirmware"), 0, new byte[1]));
         }
 
         [Fact]

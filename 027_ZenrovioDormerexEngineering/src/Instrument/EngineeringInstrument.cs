@@ -10,6 +10,7 @@ using Zenrovio.Dormerex.Engineering.Data;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
+using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 using Zenrovio.Framework.IO;
 using Zenrovio.Framework.Serialization;
 
@@ -62,8 +63,8 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         private readonly List<string> m_paramsChangedDuringRead = new List<string>();
 
         /// <summary>
-        /// Raised after parameters were deserialized into the instrument, unless the event is
-        /// suspended.
+        /// Raised after parameters were deserialized into the instrument or bytes were written into
+        /// its memory, unless the event is suspended.
         /// </summary>
         public event EventHandler MemoryBlockDataChanged;
 
@@ -101,6 +102,14 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         public IFirmwareData FirmwareData
         {
             get { return m_firmwareData; }
+        }
+
+        /// <summary>
+        /// The definitions of the firmware's memory blocks and parameters.
+        /// </summary>
+        public IFirmwareSpecification FirmwareSpecification
+        {
+            get { return m_firmwareData == null ? null : m_firmwareData.FirmwareSpecification; }
         }
 
         /// <summary>
@@ -268,6 +277,27 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
                     GetInstrumentParameter(memType, definition.ParameterIdentifier, channel)));
             }
             return parameters;
+        }
+
+        /// <summary>
+        /// Writes bytes into a memory block, whatever parameters they hold (the parameter
+        /// definitions neither limit nor check them); the parameters in those bytes take the
+        /// values the bytes give.
+        /// </summary>
+        /// <exception cref="EngineeringException">The firmware has no such memory block.</exception>
+        public void SetMemoryValues(MemoryTypeID memType, uint byteOffset, byte[] bytes)
+        {
+            if (bytes == null)
+            {
+                throw new ArgumentNullException("bytes");
+            }
+            IMemoryBlockData block = m_firmwareData.MemoryBlockCollection.CreateOrFind(memType);
+            if (block == null)
+            {
+                throw new EngineeringException("EngineeringInstrument.SetMemoryValues: the firmware has no memory block " + MemoryTypeName(memType) + ".");
+            }
+            block.SetDataRange((int)byteOffset, bytes, 0, bytes.Length);
+            OnMemoryBlockDataChanged();
         }
 
         /// <summary>
