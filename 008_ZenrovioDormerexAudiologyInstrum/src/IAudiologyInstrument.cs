@@ -8,7 +8,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Framework.IO;
 using Zenrovio.Framework.Serialization;
-using Zenrovio.Dormerex.Engineering.Instrument.Implementation.Firmware;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
