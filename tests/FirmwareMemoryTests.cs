@@ -196,6 +196,15 @@ namespace Tests
             Assert.Empty(block.FindModifiedRanges());
             definition.RestoreInstrumentStateGivenFailedTransaction(write);
             Assert.Single(block.FindModifiedRanges());
+
+            // Saved and read back: values, data and what the instrument holds come back.
+            definition.SetParamValue(ram, Param("TestWide"), 0, 0x1234);
+            var copy = GpbSerializer.Deserialize(GpbSerializer.Serialize(definition), new FirmwareDefinition(_specification));
+            var copyBlock = copy.MemoryBlocks.Find(ram);
+            Assert.Equal(0x1234, copy.GetParamValue(ram, Param("TestWide"), 0));
+            Assert.Equal(-1.0, copy.GetParamValue(ram, Param("TestGainCopy"), 0));
+            Assert.Equal(0x12ul, copyBlock.Data(4));
+            Assert.Equal(new[] { 3u }, copyBlock.FindModifiedRanges().Select(r => r.StartAddress));
         }
 
         [Fact]

@@ -9,7 +9,6 @@ using Android.Graphics.Drawables;
 using Android.Net;
 using Android.OS;
 using Android.Text;
-using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using Android.Provider;

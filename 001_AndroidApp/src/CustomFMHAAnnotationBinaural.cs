@@ -1,6 +1,5 @@
 using System;
 using Android.Support.V4.View;
-using Com.Ostebaronen.Droid.Viewpagerindicator;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using evlaLio.Common;

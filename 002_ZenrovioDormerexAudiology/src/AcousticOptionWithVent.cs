@@ -20,10 +20,10 @@ namespace Zenrovio.Dormerex.Audiology
         /// </summary>
         /// <param name="eiId">engineering instrument ID.</param>
         /// <param name="receiverType">receiver type enum.</param>
-        public AcousticOptionWithVent(int eiId, RICReceiverTypeEnum receiverType = RICReceiverTypeEnum.Standard)
+        public AcousticOptionWithVent(int eiId, RICReceiverTypeEnum receiverType = RICReceiverTypeEnum.StockReceiver)
         {
             // RICReceiverTypeEnum has a private setter, so only the constructors can set it; when
-            // omitted it is Standard.
+            // omitted it is the stock (standard) receiver.
             EngineeringInstrumentId = eiId;
             RICReceiverTypeEnum = receiverType;
         }

@@ -7,6 +7,8 @@ namespace Zenrovio.Dormerex.Audiology
     {
 		Normal = 0,
 		NoResponse = 1,
-		Estimated = 2
+		Estimated = 2,
+		AC = Normal,
+		Air = Normal
     }
 }

@@ -45,5 +45,42 @@ namespace Zenrovio.Dormerex.Audiology
 		/// The lowest third-octave band (Hz).
 		/// </summary>
 		public const int THIRDOCT_125 = 125;
+		/// <summary>
+		/// Marks a curve point that holds no data, as an integer and as a double.
+		/// </summary>
+		public const int INVALID_DATAPOINT = -32767;
+		public const double INVALID_FREQUENCY_DOUBLE = -32767.0;
+
+		/// <summary>
+		/// The third-octave bands (Hz) a data table without its own frequency list is given at.
+		/// </summary>
+		public static readonly int[] THIRDOCTAVE_FREQUENCIES = new int[]
+		{
+			100, 125, 160, 200, 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000
+		};
+
+		/// <summary>
+		/// The audiometric frequencies (Hz) targets and UCLs are shown at; all are default curve
+		/// frequencies.
+		/// </summary>
+		public static readonly int[] DISPLAY_FREQUENCIES = new int[] { 250, 500, 750, 1000, 1500, 2000, 3000, 4000, 6000, 8000 };
+
+		/// <summary>
+		/// The audiometric frequencies (Hz) thresholds in dB SPL are shown at.
+		/// </summary>
+		public static readonly int[] SPL_DISPAY_FREQUENCIES = new int[] { 250, 500, 750, 1000, 1500, 2000, 3000, 4000, 6000, 8000 };
+
+		/// <summary>
+		/// The audiometric frequencies (Hz) the Seewald maximum output table is given at.
+		/// </summary>
+		public static readonly int[] SEEWALD_FREQUENCIES = new int[] { 250, 500, 750, 1000, 1500, 2000, 3000, 4000, 6000 };
+
+		/// <summary>
+		/// The soft, average and loud input levels (dB SPL) of a music target; music is played
+		/// louder than speech.
+		/// </summary>
+		public const int SOFT_INPUT_LEVEL_MUSIC = 55;
+		public const int AVERAGE_INPUT_LEVEL_MUSIC = 75;
+		public const int LOUD_INPUT_LEVEL_MUSIC = 90;
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
-using Zenrovio.Dormerex.Firmware;
 
 namespace Zenrovio.Dormerex.Audiology
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Zenrovio.Framework;
-using Zenrovio.Dormerex.Audiology.Corrections;
+using static Zenrovio.Dormerex.Audiology.Corrections;
 
 namespace Zenrovio.Dormerex.Audiology
 {

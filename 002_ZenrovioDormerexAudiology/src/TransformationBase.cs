@@ -51,6 +51,23 @@ namespace Zenrovio.Dormerex.Audiology
             return reig.AddCurve(reug).AddCurve(inputLevels);
         }
 
+        /// <summary>
+        /// Real-ear insertion gain to the HA-2 coupler level: the open ear's REUG comes in, the
+        /// RECD and microphone location effect go out, and the input is added.
+        /// </summary>
+        public Curve Convert_Real_Ear_Insertion_Gain_To_2cc_Coupler_SPL(Curve reig, Curve inputLevels, Curve recd, Curve reug, Curve mle)
+        {
+            return reig.CloneCurve().AddCurve(reug).SubtractCurve(recd).SubtractCurve(mle).AddCurve(inputLevels);
+        }
+
+        /// <summary>
+        /// The inverse of Convert_Real_Ear_Insertion_Gain_To_2cc_Coupler_SPL.
+        /// </summary>
+        public Curve Convert_2cc_Coupler_SPL_To_Real_Ear_Insertion_Gain(Curve couplerSpl, Curve inputLevels, Curve recd, Curve reug, Curve mle)
+        {
+            return couplerSpl.CloneCurve().SubtractCurve(inputLevels).SubtractCurve(reug).AddCurve(recd).AddCurve(mle);
+        }
+
         public abstract Curve ConvertLinearTargetInSinusoidToSpeech(Curve sinusoid);
 
         /// <summary>

@@ -3,7 +3,6 @@ using System;
 using System.Globalization;
 // This class will use the Config Loader to find the BestFitServices assoicated with Product Family Keys, create instances of those
 // classes (casted as IBestFit Interface)and return those instances back to the caller.
-using Hia.Configuration;
 namespace Zenrovio.Dormerex.Audiology.BestFit
 {
     /// <summary>

@@ -21,19 +21,8 @@ using Zenrovio.Dormerex.Audiology.TargetGeneration;
 
 namespace Zenrovio.Dormerex.Audiology.BestFit
 {
-    /// <summary>
-    /// A flag to let users change the gain qualifier.
-    /// </summary>
-    public delegate void ChangingReserveGain(ref bool bAllow, IAudiologyInstrument inst);
-
-    /// <summary>
-    /// A flag to let users change the target curves.
-    /// </summary>
-    public delegate void UseOptimizedTargetCurves(ref bool bAllow, int[] miscData);
-    
-
     //our Class Interface
-    public interface IBestFit
+    public partial interface IBestFit
     {
         /// <summary>
         /// This event is fired whenever BestFit calculations are made and

@@ -17,7 +17,7 @@ namespace Zenrovio.Dormerex.Audiology.Data
         /// Format is "TypeName,AssemblyName": the resolver type first, then the assembly that
         /// contains it.
         /// </summary>
-        private const string DefaultConfig = "Zenrovio.Hia.Audiology.Data.SQLite.SQLiteClassNameResolver,Zenrovio.Hia.Audiology.Data.SQLite";
+        private const string DefaultConfig = "Zenrovio.Dormerex.Audiology.Data.SQLite.SQLiteClassNameResolver,Zenrovio.Dormerex";
         /// <summary>
         /// The {0} slot is a format placeholder within the provider's connection settings.
         /// </summary>
@@ -141,16 +141,16 @@ namespace Zenrovio.Dormerex.Audiology.Data
         public Object CreateClass(string interfaceName)
         {
             Object oReturnObject = null;
-            IGenericData uiGenericData = null;
+            Zenrovio.Framework.Data.IGenericData uiGenericData = null;
 
             try
             {
                 string resolvedName = ClassNameResolver.Resolve(interfaceName);
                 oReturnObject = DataAccessAssembly.CreateInstance(resolvedName);
 
-                if (oReturnObject is IGenericData)
+                if (oReturnObject is Zenrovio.Framework.Data.IGenericData)
                 {
-                    uiGenericData = oReturnObject as IGenericData;
+                    uiGenericData = oReturnObject as Zenrovio.Framework.Data.IGenericData;
                 }
                 else
                 {

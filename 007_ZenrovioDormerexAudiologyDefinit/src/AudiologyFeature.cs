@@ -573,8 +573,30 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         CloudFeatures,
 
         /// <summary>
-        /// Last member, so it has the highest value. New features go after it.
+        /// Features added later follow it at the end of the list, so they have higher values.
         /// </summary>
         Ear2EarCommunicationsViaNFMI,
+
+        TunnelingGeneratingRTHz,
+
+        TunnelingGeneratingLTHz,
+
+        InSituMeasurementForIIC,
+
+        DisableStreamingBeepsForAmpliFi,
+
+        ShellCodeSylkFu,
+
+        CrossHearingAidDifferentChannels,
+
+        StreamUserControl,
+
+        DecoupleVolumeControlToneFlagFromFitting,
+
+        /// <summary>
+        /// The aid keeps mobile indicator blocks beside its global parameters (read and written
+        /// together by the app).
+        /// </summary>
+        ANCSLudicrous,
     }
 }

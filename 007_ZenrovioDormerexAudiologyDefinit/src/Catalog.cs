@@ -172,6 +172,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         BrarilioInternationalSpanish = 755,
         SyleDorInternationalSpanish = 756,
         TaldaVanInternationalSpanish = 757,
+        AudioSyncProAkustik = 758,
+        Lisound = 759,
         /// <summary>
         /// Last and highest value. New catalogs need a number that is not already used.
         /// </summary>

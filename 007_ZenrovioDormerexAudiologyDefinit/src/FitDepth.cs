@@ -8,6 +8,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         Aperture = 0,
         FirstBend = 1,
-        SecondBend = 2
+        SecondBend = 2,
+        /// <summary>
+        /// No depth given, and the full shell depth of other product lines.
+        /// </summary>
+        Unknown = -1,
+        FullShell = 3
     }
 }

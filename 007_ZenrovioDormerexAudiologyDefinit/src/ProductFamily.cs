@@ -10,6 +10,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Pelvitix Bone Conduction Device
         /// </summary>
         PelvitixMedBone = 602,
+        /// <summary>
+        /// The partner product a target is built for when no instrument gives the family.
+        /// </summary>
+        FireflyTwo = PelvitixMedBone,
 
         ///<summary>
         /// MedTech Instrument
@@ -400,6 +404,66 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         HumpbackMidLevel = 1017,
         HumpbackLowEnd = 1018,
         HumpbackEntryLevel = 1019,
+
+        /// <summary>
+        /// S series, Roxo firmware.
+        /// </summary>
+        SFlagship = 640,
+        SHighEnd = 641,
+        SMidLevel = 642,
+        SLowEnd = 643,
+        SEntryLevel = 644,
+        SFlagshipPDI = 645,
+        SHighEndPDI = 646,
+        SMidLevelPDI = 647,
+        SLowEndPDI = 648,
+        SEntryLevelPDI = 649,
+
+        IgniteWireless1Instrument = 650,
+        IgniteWireless2Instrument = 651,
+        IgniteWireless3Instrument = 652,
+        IgniteWireless4Instrument = 653,
+
+        TourWireless4SingleQuest = 655,
+        TourWireless4Quest = 656,
+        TourWireless6Explore = 657,
+        TourWireless6Quest = 658,
+
+        /// <summary>
+        /// Catera One and Two take the Catena feature set.
+        /// </summary>
+        CateraOneInstrument = 704,
+        CateraOnePDIInstrument = 705,
+        CateraTwoInstrument = 706,
+        CateraTwoPDIInstrument = 707,
+
+        TopazOneFlagshipInstrument = 800,
+
+        /// <summary>
+        /// The Topaz One family a target is built for when no instrument gives the family, and the
+        /// family new target inputs start with.
+        /// </summary>
+        TopazParadise = TopazOneFlagshipInstrument,
+        INDOWS = TopazOneFlagshipInstrument,
+        TopazOneHighEndInstrument = 801,
+        TopazOneMidLevelInstrument = 802,
+        TopazOneLowEndInstrument = 803,
+        TopazOneEntryLevelInstrument = 804,
+        TopazOneFlagshipPDIInstrument = 805,
+        TopazOneHighEndPDIInstrument = 806,
+        TopazOneMidLevelPDIInstrument = 807,
+        TopazOneLowEndPDIInstrument = 808,
+        TopazOneEntryLevelPDIInstrument = 809,
+
+        /// <summary>
+        /// Topaz Two has a PDI member at the Flagship tier only.
+        /// </summary>
+        TopazTwoFlagshipInstrument = 820,
+        TopazTwoHighEndInstrument = 821,
+        TopazTwoMidLevelInstrument = 822,
+        TopazTwoLowEndInstrument = 823,
+        TopazTwoEntryLevelInstrument = 824,
+        TopazTwoFlagshipPDIInstrument = 825,
     }
 
     /// <summary>
@@ -418,5 +482,18 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         RenoRIC = 1,
         Opal = 4,
         Topaz = 3,
+        /// <summary>
+        /// The groups under the names the transformations and target generation use: the Roxo
+        /// firmware groups (ATC, Siria, Firmware_Roxo) and the Tatra ones (Cello, Invent).
+        /// </summary>
+        ATC = Destiny,
+        Siria = RenoRIC,
+        Firmware_Roxo = Destiny,
+        Cello = Topaz,
+        Invent = Opal,
+        /// <summary>
+        /// The linear instruments of other product lines; no catalog family is in it.
+        /// </summary>
+        Linear = 1001,
     }
 }

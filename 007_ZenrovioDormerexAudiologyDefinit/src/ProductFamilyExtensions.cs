@@ -16,14 +16,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         public static Firmware ToFirmware(this ProductFamily pfToConvert)
         {
             // The group decides the firmware before any per-family test runs. A family whose group
-            // is SSeries or WildLife gets Roxo even if it would also pass IsFaraday or IsTatra.
+            // is Destiny or RenoRIC gets Roxo even if it would also pass IsFaraday or IsTatra.
             ProductFamilyGroup productFamilyGroup = pfToConvert.GetProductFamilyGroup();
 
-            if (productFamilyGroup == ProductFamilyGroup.SSeries || productFamilyGroup == ProductFamilyGroup.WildLife)
+            if (productFamilyGroup == ProductFamilyGroup.Destiny || productFamilyGroup == ProductFamilyGroup.RenoRIC)
             {
                 return Firmware.Roxo;
             }
-            else if (productFamilyGroup == ProductFamilyGroup.Genesis || productFamilyGroup == ProductFamilyGroup.Tesla)
+            else if (productFamilyGroup == ProductFamilyGroup.Topaz || productFamilyGroup == ProductFamilyGroup.Opal)
             {
                 // Faraday is tested before Tatra. Pig families, the only Faraday ones, are not in
                 // the Tatra list, so swapping the two checks leaves results unchanged today. A
@@ -31,7 +31,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 if (pfToConvert.IsFaraday()) { return Firmware.Faraday; }
                 if (IsTatra(pfToConvert)) { return Firmware.Tatra; }
 
-                // A Genesis or Tesla group family that matches neither set falls through to Tesla.
+                // A Topaz or Opal group family that matches neither set falls through to Tesla.
                 // For example, Koala, Narwhal and Otter, which are in neither set, get Tesla.
                 return Firmware.Tesla;
             }
@@ -593,6 +593,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         public static bool IsPelvitixMedBoneProductFamily(this ProductFamily family)
         {
             return family == ProductFamily.PelvitixMedBone;
+        }
+
+        /// <summary>
+        /// Ototronix is the Velradex family.
+        /// </summary>
+        public static bool IsOtotronixProductFamily(this ProductFamily family)
+        {
+            return family.IsVelradexProductFamily();
         }
 
         /// <summary>

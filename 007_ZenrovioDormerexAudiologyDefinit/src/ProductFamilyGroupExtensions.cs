@@ -38,7 +38,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition {
                 pfToConvert.IsImpalaProductFamily() ||
                 pfToConvert.IsIndriProductFamily() ||
                 pfToConvert.IsInchwormOrLeechProductFamily() ||
-                pfToConvert.IsOtotronixProductFamily() ||
+                pfToConvert.IsVelradexProductFamily() ||
                 pfToConvert.IsKoalaProductFamily() ||
                 pfToConvert.IsLemurProductFamily() ||
                 pfToConvert.IsNarwhalProductFamily() ||

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Messages.Audiology.Models;
 
 namespace Zenrovio.Dormerex.Audiology.Definition
 {
@@ -263,7 +262,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         yield return TopazThreeFeatures;
                         yield return OpalOneFeatures;
                         yield return OpalTwoFeatures;
-                        yield return VelradexFeatures;
+                        yield return OtotronixFeatures;
                     }
                     else if (ProductFamilyExtensions.IsInchwormProductFamily(definition.AudiologyInstrumentConfig.ProductFamily))
                     {

@@ -9,7 +9,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     /// AudiologyFeature to on/off; base tables list defaults and the per-line builders list only
     /// the entries that differ for that line.
     /// </summary>
-    public static class ProductFeatures
+    public static partial class ProductFeatures
     {
         private static bool IsSoundViewSupported(AudiologyInstrumentDefinition definition)
         {

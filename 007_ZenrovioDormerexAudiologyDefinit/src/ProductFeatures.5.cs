@@ -9,7 +9,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     /// mapping a feature to on/off; a feature not listed is left to whatever consumes the table, so
     /// leaving out a key is not the same as setting it to false.
     /// </summary>
-    public static class ProductFeatures
+    public static partial class ProductFeatures
     {
         private static Dictionary<AudiologyFeature, bool> OpalTwoFeatures(AudiologyInstrumentDefinition definition)
         {
@@ -382,7 +382,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
             // A missing or unparsable setting is treated as false, so cloud features stay off
             // unless the setting is explicitly true. The setting is read on every call, before the
             // tier is checked.
-            bool enableCloudFeatures = Zenrovio.Dormerex.Engineering.SDKAppSettings.GetAppSettingBool("EnableCloudFunctionality") ?? false;
+            bool enableCloudFeatures = Zenrovio.Dormerex.SDKAppSettings.GetAppSettingBool("EnableCloudFunctionality") ?? false;
 
             // Economy is not in this list, so an Economy Hydra product reaches the default branch
             // and throws, unlike Opal Two and Gorilla, which accept Economy.

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Zenrovio.Dormerex.Engineering.Devices.Definition;
 
 namespace Zenrovio.Dormerex.Audiology.Definition
 {
-    public static class ProductFeatures
+    public static partial class ProductFeatures
     {
         /// <summary>
         /// Returns a new feature-to-enabled map for the instrument's product tier. A feature with

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Zenrovio.Dormerex.Audiology.Definition.Policies;
-using Zenrovio.Dormerex.Audiology.Definition.Policies.PolicyTypes;
-using Zenrovio.Dormerex.Core.Entities;
-using Zenrovio.Dormerex.Core.Extensions;
-using Zenrovio.Dormerex.Core.Extensions.TypeExtensions;
 using Zenrovio.Translation;
 
 namespace Zenrovio.Dormerex.Audiology.Definition
@@ -14,7 +9,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     /// Stateless lookup of feature switches per instrument family. Every call builds and returns a
     /// new dictionary, so callers may change the result without affecting later calls.
     /// </summary>
-    public static class ProductFeatures
+    public static partial class ProductFeatures
     {
         /// <summary>
         ///  Returns the current Koala features and set them to true or false
@@ -40,7 +35,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     {
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInFirmware, true },
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInProduct, isDirectionalUnlocked },
-                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Core.Entities.HearingInstruments.Style.CIC },
+                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Style.CIC },
                         { AudiologyFeature.AutomaticAdaptiveDirectionalityPlus, definition.SupportsCircuitFeature(CircuitFeatures.Directional) },
                         { AudiologyFeature.AutoAcclimatization, true },
                         { AudiologyFeature.AutoStreaming, true },
@@ -78,7 +73,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.AcousticAnalyzer, true },
                         { AudiologyFeature.WiCROS, true },
                         { AudiologyFeature.StoreMSGCurves, true },
-                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Core.Entities.HearingInstruments.Style.RIC312 },
+                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Style.RIC312 },
                         { AudiologyFeature.RemoteMicCapable, true },
                         { AudiologyFeature.DragAndDropUserControls, true },
                         { AudiologyFeature.ResistiveID, definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC },
@@ -89,7 +84,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     {
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInFirmware, true },
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInProduct, isDirectionalUnlocked },
-                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Core.Entities.HearingInstruments.Style.CIC },
+                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Style.CIC },
                         { AudiologyFeature.AutomaticAdaptiveDirectionalityPlus, definition.SupportsCircuitFeature(CircuitFeatures.Directional) },
                         { AudiologyFeature.AutoAcclimatization, true },
                         { AudiologyFeature.AutoStreaming, true },
@@ -127,7 +122,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.AcousticAnalyzer, true },
                         { AudiologyFeature.WiCROS, true },
                         { AudiologyFeature.StoreMSGCurves, true },
-                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Core.Entities.HearingInstruments.Style.RIC312 },
+                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Style.RIC312 },
                         { AudiologyFeature.RemoteMicCapable, true },
                         { AudiologyFeature.DragAndDropUserControls, true },
                         { AudiologyFeature.ResistiveID, definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC },
@@ -138,7 +133,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     {
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInFirmware, true },
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInProduct, isDirectionalUnlocked },
-                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Core.Entities.HearingInstruments.Style.CIC },
+                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Style.CIC },
                         { AudiologyFeature.AutomaticAdaptiveDirectionalityPlus, definition.SupportsCircuitFeature(CircuitFeatures.Directional) },
                         { AudiologyFeature.AutoAcclimatization, true },
                         { AudiologyFeature.AutoStreaming, true },
@@ -176,7 +171,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.AcousticAnalyzer, true },
                         { AudiologyFeature.WiCROS, true },
                         { AudiologyFeature.StoreMSGCurves, true },
-                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Core.Entities.HearingInstruments.Style.RIC312 },
+                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Style.RIC312 },
                         { AudiologyFeature.RemoteMicCapable, true },
                         { AudiologyFeature.DragAndDropUserControls, true },
                         { AudiologyFeature.ResistiveID, definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC },
@@ -189,7 +184,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     {
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInFirmware, true },
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInProduct, isDirectionalUnlocked },
-                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Core.Entities.HearingInstruments.Style.CIC },
+                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Style.CIC },
                         { AudiologyFeature.AutomaticAdaptiveDirectionalityPlus, false },
                         { AudiologyFeature.AutoAcclimatization, true },
                         { AudiologyFeature.AutoStreaming, true },
@@ -226,7 +221,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.WirelessConfigurationThroughPhone, false },
                         { AudiologyFeature.AcousticAnalyzer, true },
                         { AudiologyFeature.StoreMSGCurves, true },
-                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Core.Entities.HearingInstruments.Style.RIC312 },
+                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Style.RIC312 },
                         { AudiologyFeature.RemoteMicCapable, true },
                         { AudiologyFeature.DragAndDropUserControls, true },
                         { AudiologyFeature.ResistiveID, definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC },
@@ -240,7 +235,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     {
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInFirmware, true },
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInProduct, false },
-                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Core.Entities.HearingInstruments.Style.CIC },
+                        { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, definition.AudiologyInstrumentConfig.Style != Style.CIC },
                         { AudiologyFeature.AutomaticAdaptiveDirectionalityPlus, false },
                         { AudiologyFeature.AutoAcclimatization, false },
                         { AudiologyFeature.AutoStreaming, false },
@@ -282,7 +277,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.WirelessConfigurationThroughPhone, false },
                         { AudiologyFeature.AcousticAnalyzer, true },
                         { AudiologyFeature.StoreMSGCurves, true },
-                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Core.Entities.HearingInstruments.Style.RIC312 },
+                        { AudiologyFeature.DiamondCase, definition.AudiologyInstrumentConfig.Style == Style.RIC312 },
                         { AudiologyFeature.RemoteMicCapable, true },
                         { AudiologyFeature.DragAndDropUserControls, true },
                         { AudiologyFeature.ResistiveID, definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC },

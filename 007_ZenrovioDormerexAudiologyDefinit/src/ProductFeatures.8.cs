@@ -12,7 +12,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     /// We do this due to the potential of feature overlap grading between model and firmware versions and to give us
     /// the flexibility for future products that do not support a given legacy technology.
     /// </summary>
-    public static class ProductFeatures
+    public static partial class ProductFeatures
     {
         /// <summary>
         /// SDB-2495 These features and their supported setting is the same for all members of the Lion family

@@ -15,12 +15,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// <exception cref="System.InvalidOperationException">Unknown channel count when determining channel relationships.</exception>
         public static List<FrequencyChannelRelationship> VerifyComfortFrequencyChannelRelationshipsFor(AudiologyInstrumentDefinition definition)
         {
-            // Jaguar is checked first and returns on every path, so later firmware comparisons
-            // never see Jaguar devices. Each entry maps a test frequency in Hz to the zero-based
+            // Roxo is checked first and returns on every path, so later firmware comparisons
+            // never see Roxo devices. Each entry maps a test frequency in Hz to the zero-based
             // channel indices that serve it.
-            if (definition.AudiologyInstrumentConfig.Firmware == Firmware.Jaguar)
+            if (definition.AudiologyInstrumentConfig.Firmware == Firmware.Roxo)
             {
-                // OTE Jaguar devices have no 250 and 500 Hz entries, so channels 0 and 1 are never
+                // OTE Roxo devices have no 250 and 500 Hz entries, so channels 0 and 1 are never
                 // listed for them.
                 if (definition.AudiologyInstrumentConfig.ShellCode == ShellCode.OTE)
                 {
@@ -34,7 +34,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     };
                 }
 
-                // For non-OTE Jaguar devices, 6000 Hz is served by two channels (6 and 7), so the
+                // For non-OTE Roxo devices, 6000 Hz is served by two channels (6 and 7), so the
                 // highest index listed is 7.
                 return new List<FrequencyChannelRelationship>
                 {
@@ -186,7 +186,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 }
             }
 
-            // This is reached only for firmware older than Tesla that is neither Jaguar nor Tatra.
+            // This is reached only for firmware older than Tesla that is neither Roxo nor Tatra.
             throw new System.InvalidOperationException("Unknown firmware type when determining channel relationships.");
         }
 
@@ -197,7 +197,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// <returns>The calibrations required for that instrument.</returns>
         public static CalibrationType CalibrationsFor(AudiologyInstrumentDefinition definition)
         {
-            // This is the starting set. The Jaguar path adjusts it, while the Tatra-or-newer path
+            // This is the starting set. The Roxo path adjusts it, while the Tatra-or-newer path
             // replaces it entirely.
             CalibrationType result = CalibrationType.InputStage |
                                      CalibrationType.OutputStage |
@@ -214,7 +214,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 }
             }
 
-            // The two feature checks below only affect Jaguar devices, because the Tatra branch
+            // The two feature checks below only affect Roxo devices, because the Tatra branch
             // overwrites the result.
             if (definition.SupportsAudiologyFeature(AudiologyFeature.DualOmniDirectionality))
             {
@@ -226,7 +226,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 result |= CalibrationType.RealEarMeasurmentCalibrated;
             }
 
-            if (definition.AudiologyInstrumentConfig.Firmware == Firmware.Jaguar)
+            if (definition.AudiologyInstrumentConfig.Firmware == Firmware.Roxo)
             {
                 // The Roxo rules toggle OutputStage, so the product-family switch below sees the
                 // result after that toggle.
@@ -250,7 +250,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     case ProductFamily.RenoRIC200PDIInstrument:
                         EnableOutputStage();
                         return result;
-                    // Economy Jaguar devices need no calibration at all, whatever features were
+                    // Economy Roxo devices need no calibration at all, whatever features were
                     // added above.
                     case ProductFamily.D8EconomyInstrument:
                     case ProductFamily.D4EconomyInstrument:
@@ -260,7 +260,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 }
             }
 
-            // This also covers Tesla and later firmware, because Jaguar has already returned.
+            // This also covers Tesla and later firmware, because Roxo has already returned.
             if (definition.AudiologyInstrumentConfig.Firmware.IsGreaterThanOrEqualTo(Firmware.Tatra))
             {
                 // The base set is rebuilt here, so DualOmniMismatch and the real-ear flag added
@@ -291,7 +291,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
 
             // Because && binds tighter than ||, a Davinci675 style qualifies on its own. Otherwise
             // the device must be a Roxo-group RIC that supports directionality.
-            if (definition.AudiologyInstrumentConfig.ProductFamilyGroup == ProductFamilyGroup.Roxo &&
+            if (definition.AudiologyInstrumentConfig.Firmware == Firmware.Roxo &&
                 (definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC &&
                  definition.SupportsCircuitFeature(CircuitFeatures.Directional)) ||
                  definition.AudiologyInstrumentConfig.Style == Style.Davinci675)

@@ -239,7 +239,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
             // With no firmware the dialog never applies, whatever controls the circuit reports.
             // Otherwise any one hardware volume control, or DTMF volume or wireless configuration
             // in the result, is enough.
-            return (definition.AudiologyInstrumentConfig.Firmware != FirmwareVersion.None
+            return (definition.AudiologyInstrumentConfig.Firmware != Firmware.None
                      && (definition.SupportsCircuitFeature(CircuitFeatures.VolumeControl)
                     || definition.SupportsCircuitFeature(CircuitFeatures.DigitalVolumeControl)
                     || definition.SupportsCircuitFeature(CircuitFeatures.CapSwitchVolumeControl)

@@ -14,6 +14,25 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         BTE = 101,
         OTE = 103,
         MLD = 104,
-        RIC = 105
+        RIC = 105,
+        /// <summary>
+        /// Shell codes of other product lines, which StyleToShellCode never gives a catalog style.
+        /// </summary>
+        A = 1001,
+        C = 1002,
+        D = 1003,
+        I_D = 1004,
+        SC7 = 1005,
+        IEC = 1006,
+        HEBTE = 1007,
+        BiSym = 1008,
+        BiCross = 1009,
+        Boomset = 1010,
+        SuperPower = 1011,
+        Open_Style = 1012,
+        ITC_Open = 1013,
+        ITE_Half_Open = 1014,
+        Micro_CIC = 1015,
+        Micro_Canal = 1016
     }
 }

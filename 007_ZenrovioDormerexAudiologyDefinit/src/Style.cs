@@ -6,6 +6,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     public enum Style
     {
         /// <summary>
+        /// Undefined and Unknown are no catalog style; StyleToShellCode rejects them.
+        /// </summary>
+        Undefined = -1,
+        Unknown = 0,
+        /// <summary>
         /// The codes have gaps: 6, 9 to 12, and 19 to 32 are unused.
         /// </summary>
         ITE = 1, 
@@ -28,6 +33,45 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OTE312 = 33,
         RIC10 = 34,
         RIC312 = 35,
-        RIC13 = 36
+        RIC13 = 36,
+        /// <summary>
+        /// Styles with no shell code; StyleToShellCode rejects them.
+        /// </summary>
+        TwinRetro = 37,
+        Kiss = 38,
+        Petite = 39,
+        Petite12 = 40,
+        /// <summary>
+        /// The same styles under the names the target generation uses.
+        /// </summary>
+        BTE_312 = BTE312,
+        BTE_13 = BTE13,
+        /// <summary>
+        /// Styles of other product lines and of the reserve gain grid, which no catalog
+        /// instrument has; StyleToShellCode gives them RIC.
+        /// </summary>
+        BTE = 1001,
+        ThreeP = 1002,
+        CROS = 1003,
+        RI = 1004,
+        NonStd = 1005,
+        FlexTip = 1006,
+        HS_BTE = 1007,
+        HS_CIC = 1008,
+        HS_Custom = 1009,
+        HS_FullShell = 1010,
+        HS_ITC = 1011,
+        HS_Millie = 1012,
+        WF_Bullet = 1013,
+        WF_FilterCan = 1014,
+        WF_StrawTip = 1015,
+        BE_UP_BTE = 1016,
+        BE_UP_Mini_BTE = 1017,
+        RITE = 1018,
+        Resound_SE38_Micro_CIC = 1019,
+        TDemo = 1020,
+        IEC = 1021,
+        ZenrovioON = 1022,
+        RICZenrovioITERIC = 1023
     }
 }

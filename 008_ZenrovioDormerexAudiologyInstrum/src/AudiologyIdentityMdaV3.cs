@@ -6,7 +6,6 @@ using Zenrovio.Framework.IO;
 
 using Zenrovio.Dormerex;    // ManufacturerDataAreaBase
 using Zenrovio.Dormerex.Audiology.Definition; // MdaDefinitionsAudiologyIdentity
-using Zenrovio.Dormerex.Audiology.Definition.Mda; // AidBasicMdaV4
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

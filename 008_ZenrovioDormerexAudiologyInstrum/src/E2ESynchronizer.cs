@@ -13,7 +13,6 @@ using DataLayer = Zenrovio.Dormerex.Audiology.Data.Portable;
 using Zenrovio.Dormerex.Audiology.Translation.Library;
 using Zenrovio.Dormerex.Translation.Translator;
 using System.Globalization;
-using Zenrovio.Dormerex.Audiology.Definition.InstrumentItems.Adjustment;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

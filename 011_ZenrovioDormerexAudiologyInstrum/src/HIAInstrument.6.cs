@@ -10,7 +10,6 @@ using Zenrovio.Dormerex.Engineering.Firmware.Utilities;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces.Profiles;
-using Zenrovio.Dormerex.Audiology.Definition.Primitives;
 using Zenrovio.Dormerex.Audiology.Instrument.Profiles;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;

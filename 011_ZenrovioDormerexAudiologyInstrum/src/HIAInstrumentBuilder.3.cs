@@ -24,7 +24,6 @@ using Zenrovio.Dormerex.Engineering.Firmware ;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory ;
 using Zenrovio.Dormerex.Engineering.Instrument ;
 using Zenrovio.Dormerex.Framework ;
-using PhysicalConstants = Zenrovio.Dormerex.Audiology.Definition.PhysicalConstants;
 using Audiology = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia

@@ -10,7 +10,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using System.Linq;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Audiology.Definition.Adjustments;
 using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;

@@ -12,7 +12,9 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
     public enum Binaural_Type
     {
         Monaural,
-        Binaural
+        Binaural,
+        None,
+        BinauralCorrection
     }
 
     /// <summary>
@@ -271,13 +273,19 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 
         CouplerGain,
         CouplerOutputSPL,
-        SpeechOGream
+        SpeechOGream,
+        InsertionGain,
+        SPLOPO,
+        InterAuralInsertionGain,
+        InterAuralSplOpo
     };
 
     public enum CouplerTargetType
     {
         UseReserveGain,
-        NoReserveGain
+        NoReserveGain,
+        Custom,
+        EarSimulator
     };
 
     /// <summary>

@@ -4,7 +4,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
     {
         public BergerRule()
         {
-            this.FittingFormula = Definition.FittingFormula.BergerNA;
+            this.FittingFormula = FittingFormula.BergerNA;
         }
         internal override void CalculateLinearTarget(Curve audiogram, Curve realEarInsertionGain)
         {

@@ -79,7 +79,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 		/// <param name="inputLevel">the input level</param>
 		private void PutCurveInTargetData(Curve curve, int index, int inputLevel)
 		{
-			RoxoTransformations roxoTransformations = (RoxoTransformations)_fittingRuleGenerator.Transformations;
+			TransformationBase roxoTransformations = _fittingRuleGenerator.Transformations;
 			Curve curveInputs = new Curve(curve.Keys);
 			curveInputs.SetAllTo(inputLevel);
 

@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Corrections;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Corrections.AirBoneGap;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Corrections.Competitor;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Corrections.RECD;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Corrections.SpeechCorrections;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Corrections.StyleCorrections;
 
 namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 {
@@ -429,7 +423,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                     {
                         interpolateTarget = new Curve(maxTargetCurve.TransferKeysOut());
                     }
-                    interpolateTarget.Copy(maxTargetCurve);
+                    interpolateTarget.Copy(maxTargetCurve, InterpolationType.UseLog10Interpolation);
                     curveToModifyWithLimit.LimitBy(interpolateTarget);
                 }
                 else

@@ -1,5 +1,4 @@
 using System;
-using NL1Wrapper;
 
 
 namespace Zenrovio.Dormerex.Audiology.TargetGeneration

@@ -247,8 +247,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 
                 LinearInterpolatorExtrapolator gainVsLogFrequencyInterpolator
                     = new LinearInterpolatorExtrapolator(
-                        inputVariable: (reigGainsAtInputLevel.Keys.Select(f => Math.Log10(f))),
-                        outputVariable: reigGainsAtInputLevel.Values);
+                        (reigGainsAtInputLevel.Keys.Select(f => Math.Log10(f))),
+                        reigGainsAtInputLevel.Values);
 
                 returnGainVsLogFrequencyInterpolators.Add(requestedInputLevel, gainVsLogFrequencyInterpolator);
             }

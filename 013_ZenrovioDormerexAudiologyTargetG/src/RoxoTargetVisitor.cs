@@ -426,7 +426,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             nalFreqAudioGram.Replace(-32767.0, 999.0);
             
             // Convert Audiology Style to NAL Style
-            NalStyle nalStyle = TargetGeneration.Corrections.ConvertAudiologyStyleToNalStyle(m_nalNonLinearRule.TargetInputs.Style);
+            NalStyle nalStyle = Corrections.ConvertAudiologyStyleToNalStyle(m_nalNonLinearRule.TargetInputs.Style);
 
             // The tubing code depends only on whether the style maps to a NAL BTE.
             int nalDeviceSelection = int.MinValue;
@@ -1011,7 +1011,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         /// <returns>Birthdate for the NAL library</returns>
         protected int GetNALBirthDate()
         {
-            return TargetGeneration.Corrections.GetNALBirthDate(m_nalNonLinearRule.TargetInputs.BirthDate);
+            return Corrections.GetNALBirthDate(m_nalNonLinearRule.TargetInputs.BirthDate);
         }
 
         /// <summary>

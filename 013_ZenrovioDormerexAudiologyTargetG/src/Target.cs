@@ -1,10 +1,8 @@
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Dslio5;
 using Zenrovio.Dormerex.Audiology.NL2Wrapper;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Transformations;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -2268,6 +2266,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                     _fittingRuleGenerator = new RoxoTargetVisitor(m_targetInputs.FrequencySetProvider);
                     break;
                 case Firmware.Topaz:
+                case Firmware.Tesla:
+                case Firmware.Faraday:
                     // This depends on FittingRule, so changing the formula has to rerun this
                     // method, which the FittingRule setter does.
                     if (this.FittingRule.IsCompetitiveFit())

@@ -62,13 +62,13 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             {
                 {Side.Left, new TargetInputs
                     {
-                        AcousticOptionWithVent = new AcousticOptionWithVent(-1, RICReceiverTypeEnum.Normal)
+                        AcousticOptionWithVent = new AcousticOptionWithVent(-1, RICReceiverTypeEnum.StockReceiver)
                     }
                 },
 
                 {Side.Right, new TargetInputs
                     {
-                        AcousticOptionWithVent = new AcousticOptionWithVent(-1, RICReceiverTypeEnum.Normal)
+                        AcousticOptionWithVent = new AcousticOptionWithVent(-1, RICReceiverTypeEnum.StockReceiver)
                     }
                 }
             };

@@ -1,5 +1,3 @@
-using Zenrovio.Dormerex.Audiology.CommonDefinition;
-using Zenrovio.Dormerex.DataModel;
 
 namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 {

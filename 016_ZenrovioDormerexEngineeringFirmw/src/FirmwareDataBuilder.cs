@@ -19,11 +19,11 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
         /// <param name="firmwareConfig"></param>
         /// <param name="firmwareDefinitionType"></param>
         /// <returns>IFirmwareData instance</returns>
-        public static IFirmwareData CreateFirmwareData(ConsumerApplicationType applicationType, FirmwareConfig firmwareConfig, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.FirmwareDefinition)
+        public static IFirmwareData CreateFirmwareData(ConsumerApplicationType applicationType, FirmwareConfig firmwareConfig, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Standard)
         {
             // Only Extended builds a FirmwareData; every other value falls through to the standard
             // definition builder.
-            if (firmwareDefinitionType == FirmwareDefinitionType.FirmwareData)
+            if (firmwareDefinitionType == FirmwareDefinitionType.Extended)
                 return new FirmwareData(firmwareConfig);
 
             //Assume standard firmware

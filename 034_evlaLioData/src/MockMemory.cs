@@ -6,7 +6,7 @@ namespace evlaLio.Data
 	/// <summary>
 	/// Mock memory.
 	/// </summary>
-	public class MockMemory : evlaLio.Common.IGeoMemory
+	public class MockMemory : IGeoMemory
 	{
 		private string _name;
 
@@ -83,7 +83,7 @@ namespace evlaLio.Data
 		/// Each get returns a new location at 0,0 with radius 100, and set discards the value, so
 		/// nothing assigned is kept.
 		/// </summary>
-		public Common.IGeoMemoryLocation Location
+		public IGeoMemoryLocation Location
 		{
 			get
 			{
@@ -100,7 +100,7 @@ namespace evlaLio.Data
 		/// <summary>
 		/// The beacon region is likewise rebuilt on every get and assignments are ignored.
 		/// </summary>
-		public Common.IBeaconRegion BeaconRegion
+		public IBeaconRegion BeaconRegion
 		{
 			get
 			{

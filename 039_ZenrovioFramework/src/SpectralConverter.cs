@@ -20,7 +20,7 @@ namespace Zenrovio.Framework
         /// <summary>
         /// Uses piecewise linear interpolation on log frequency.
         /// </summary>
-        public static double[] ConvertFrequencySet(int[] sourceFrequencies, double[] sourceValues, int[] destinationFrequencies, ExtensionMethod lowEndExtension, ExtensionMethod highEndExtension)
+        public static double[] ConvertFrequencySet(int[] sourceFrequencies, double[] sourceValues, int[] destinationFrequencies, ExtensionMethod lowEndExtension = default(ExtensionMethod), ExtensionMethod highEndExtension = default(ExtensionMethod))
         {
             InterpolationMethod method = InterpolationMethod.PiecewiseLinear;
             return ConvertFrequencySet_CoreMethod(sourceFrequencies, sourceValues, destinationFrequencies, method, lowEndExtension, highEndExtension);

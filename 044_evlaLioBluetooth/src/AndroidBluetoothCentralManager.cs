@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Bluetooth;
-using Android.Bluetooth.LE;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -11,7 +10,6 @@ using ShipGatt = Com.Zenrovio.Bledevice.SHIPGattAttributes;
 using Com.Zenrovio.Bledevice;
 using Android.Runtime;
 using System.Text;
-using evlaLio.Common.Utils;
 using evlaLio.Common;
 using System.Threading.Tasks;
 using System.Threading;
@@ -26,7 +24,7 @@ namespace evlaLio.Bluetooth
         Dictionary<string, AndroidDeviceConnection> _devices;
         BluetoothLeService _bleService;
         BLEServiceConnection _serviceConnection;
-        Android.OS.Handler _connectHandler;
+        global::Android.OS.Handler _connectHandler;
         const int TimeoutMs = 60 * 1000;
 
         public event EventHandler<PeripheralArgs> AidConnected;
@@ -36,7 +34,7 @@ namespace evlaLio.Bluetooth
 
         IEnumerable<string> _savedAddresses;
 
-        public AndroidBluetoothCentralManager(Android.OS.Handler communicationHandler)
+        public AndroidBluetoothCentralManager(global::Android.OS.Handler communicationHandler)
         {
             _handler = CreateHandler("AndroidBluetoothCentralManagerhandler");
             Application.Context.RegisterReceiver(this, GattUpdateIntentFilter(), null, _handler);

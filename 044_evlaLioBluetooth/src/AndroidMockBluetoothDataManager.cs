@@ -6,7 +6,6 @@ using System.Timers;
 using Android.Bluetooth;
 using evlaLio.Common;
 using evlaLio.Bluetooth.Android;
-using BLENativeLibrary;
 using System.Collections.ObjectModel;
 
 namespace evlaLio.Bluetooth

@@ -176,6 +176,24 @@ namespace evlaLio.Bluetooth
             AidDisconnected.SafeInvoke(this, new SideEventArgs(Side.Right));
         }
 
+        public void AddConnectedHearingAid(IBluetoothConnection peripheral)
+        {
+            lock (_connectionListLock)
+            {
+                _androidConnections.RemoveAll(x => x.ToString() == peripheral.ToString());
+                _androidConnections.Add(peripheral);
+            }
+        }
+
+        public void Remove(IBluetoothConnection peripheral)
+        {
+            lock (_connectionListLock)
+            {
+                _peripheralSides.Remove(peripheral.ToString());
+                _androidConnections.Remove(peripheral);
+            }
+        }
+
         public void RaiseNeedAllAidRetrieved()
         {
             if (NeedAllAidsRetrieved != null)

@@ -477,7 +477,7 @@ namespace evlaLio.Bluetooth
             var connectedPeripherals = new List<IBluetoothConnection>(ConnectedPeripherals);
             foreach (var peripheral in connectedPeripherals)
             {
-                if (speed == ConnectionSpeed.HIGH)
+                if (speed == ConnectionSpeed.High)
                 {
                     peripheral.EnableLudicrousSpeed();
                 }

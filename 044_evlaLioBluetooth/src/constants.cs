@@ -1,8 +1,10 @@
+namespace evlaLio.Common;
+
 /// <summary>
 /// Identifiers, byte layouts and limits shared by the radio code. Identifier strings are mixed
 /// case, so compare them case-insensitively.
 /// </summary>
-public static class Constants
+public static partial class Constants
 {
     /// <summary>
     /// Points at a value whose text mixes lower and upper case, unlike its neighbours.

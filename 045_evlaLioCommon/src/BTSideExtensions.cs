@@ -1,5 +1,4 @@
 using System;
-using com.ZenrovioLabs.Common;
 
 namespace evlaLio.Common
 {

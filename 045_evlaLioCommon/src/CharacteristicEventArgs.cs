@@ -1,4 +1,3 @@
-using com.ZenrovioLabs.Common;
 using System.Collections.Generic;
 
 namespace evlaLio.Common

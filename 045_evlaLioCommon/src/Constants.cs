@@ -4,7 +4,7 @@ namespace evlaLio.Common
 	/// Keys, event names and limits shared across the app; stored keys must keep their exact
 	/// strings or saved values stop being found.
 	/// </summary>
-	public static class Constants
+	public static partial class Constants
 	{
 		public const string DisplayWhatsNewKey = "DisplayWhatsNew";
 		public static string HaveReadTierKey { get { return "HaveReadTier"; } }

@@ -47,7 +47,7 @@ namespace evlaLio.Common
             {
                 // Retries with code page 437 as the entry name encoding. This changes a
                 // library-wide static, so it stays in effect for every later zip in the process.
-                ZipConstants.DefaultEncoding = Encoding.GetEncoding(437);
+                ZipStrings.CodePage = 437;
                 _zipArchiveStream.PutNextEntry(entry);
             }
 

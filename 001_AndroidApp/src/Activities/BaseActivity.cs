@@ -12,7 +12,6 @@ using Android.Views;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
 
-using Couchbase.Lite.Support;
 
 using HockeyApp.Android;
 using evlaLio.Common;

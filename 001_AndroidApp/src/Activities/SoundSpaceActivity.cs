@@ -10,12 +10,10 @@ using Android.Support.V4.App;
 using Android.Support.V7.Widget;
 using Android.Support.V7.App;
 using Android.Content.PM;
-using Android.Support.V4.Util;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 
-using Com.Zenrovio.Android.Aap.Aapdk.TargetGain;
 using Coachmarks.Android;
 
 using evlaLio.Common;

@@ -14,7 +14,6 @@ using evlaLio.Common;
 using evlaLio.Logic;
 using evlaLio.Audiology;
 using evlaLio.Bluetooth;
-using Android.Text.Style;
 using Android.Text;
 using Android.Content;
 using Coachmarks.Android;

@@ -15,7 +15,6 @@ using Android.Widget;
 using AndroidApp.Activities;
 using AndroidApp.Maps;
 using AndroidApp.Maps.GenericInterfaces;
-using Com.Ostebaronen.Droid.Viewpagerindicator;
 using evlaLio.Common;
 using evlaLio.Data;
 using evlaLio.Location.Android;

@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Support.V7.Widget;
 using Android.Views;
 using AndroidApp.Activities;
-using Com.Ostebaronen.Droid.Viewpagerindicator;
 using evlaLio.Common;
 using evlaLio.Data;
 using evlaLio.Location.Android;

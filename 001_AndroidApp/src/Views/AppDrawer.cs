@@ -7,7 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
-using Com.Ostebaronen.Droid.Viewpagerindicator;
 using evlaLio.Common;
 using Android.Support.V4.Widget;
 using Android.OS;

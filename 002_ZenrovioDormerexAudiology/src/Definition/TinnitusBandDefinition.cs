@@ -1,4 +1,4 @@
-namespace Zenrovio.Dormerex.Audiology.Definition
+namespace Zenrovio.Dormerex.Audiology
 {
     using System;
 

@@ -6,7 +6,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Definition.Adjustment;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

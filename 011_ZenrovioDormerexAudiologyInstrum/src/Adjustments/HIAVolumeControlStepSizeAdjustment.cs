@@ -5,7 +5,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.DataTypes.Context;
 using Zenrovio.Dormerex.DataTypes;
-using Zenrovio.Dormerex.Audiology.Definition.Adjustment;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Definition.AudiologyFeatures;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Engineering;

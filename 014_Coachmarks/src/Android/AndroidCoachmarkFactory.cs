@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.OS;
-using Android.Speech.Tts;
 using Android.Views;
 using Android.Widget;
 using Coachmarks.Core.Abstract;

@@ -7,6 +7,7 @@ using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
+using Zenrovio.Framework.Serialization;
 
 namespace Zenrovio.Dormerex.Engineering.Firmware
 {
@@ -17,10 +18,10 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
     /// its word is read (memory block updaters); data put into a block (a read from the
     /// instrument, a copy) is decoded back into the parameters of the words it changed.
     /// </summary>
-    public class FirmwareDefinition : IFirmwareData
+    public class FirmwareDefinition : IFirmwareData, IGpbSerializable
     {
-        private readonly List<string> _validFirmwareFileMask;
-        private readonly ParameterValues _parameterValues;
+        private List<string> _validFirmwareFileMask;
+        private ParameterValues _parameterValues;
         private readonly MemoryBlockCollection _memoryBlocks = new MemoryBlockCollection();
         // Blocks in the order they were made, parents first; transactions clone them in this order.
         private readonly List<MemoryBlockDefinition> _blockOrder = new List<MemoryBlockDefinition>();
@@ -29,6 +30,16 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         // Set while parameters and memory are being synchronised, so that the writes and reads
         // this makes do not start another round.
         private bool _syncing;
+
+        /// <summary>
+        /// An empty definition for deserialization to fill.
+        /// </summary>
+        public FirmwareDefinition()
+        {
+            REMDataManager = new REMDataManager();
+            AdvancedREMDataManager = new AdvancedREMDataManager();
+            MSGData = new MSGDataManager();
+        }
 
         /// <summary>
         /// Builds the definition of the configuration listed in the configurations file.
@@ -43,18 +54,21 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         /// switched on.
         /// </summary>
         public FirmwareDefinition(IFirmwareSpecification firmwareSpecification)
+            : this()
         {
             if (firmwareSpecification == null)
                 throw new ArgumentNullException("firmwareSpecification");
 
+            SetSpecification(firmwareSpecification);
+            BuildMemoryBlocks();
+        }
+
+        private void SetSpecification(IFirmwareSpecification firmwareSpecification)
+        {
             FirmwareSpecification = firmwareSpecification;
             FirmwareConfig = firmwareSpecification.FirmwareConfigFileEntry;
             _validFirmwareFileMask = new List<string> { Specification.FirmwareSpecification.FileNameToUseForKey(firmwareSpecification.FirmwareConfigFileEntry.ParameterDefinitionFile) };
-            REMDataManager = new REMDataManager();
-            AdvancedREMDataManager = new AdvancedREMDataManager();
-            MSGData = new MSGDataManager();
             _parameterValues = new ParameterValues(this);
-            BuildMemoryBlocks();
         }
 
         private static FirmwareConfigFileEntry FindEntry(FirmwareConfig firmwareConfig)
@@ -514,6 +528,210 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
             return FirmwareSpecification.RamEepromSpecification
                 .Where(p => _memoryBlocks.Find(p.Key) != null && _memoryBlocks.Find(p.Value) != null)
                 .ToDictionary(p => p.Key, p => p.Value);
+        }
+
+        #endregion
+            #region Serialization
+
+        private const int VersionField = 1;
+        private const int Version = 1;
+        private const int FirmwareConfigField = 2;
+        private const int DefinitionFileField = 3;
+        private const int MemoryBlockField = 4;
+        private const int ParameterValuesField = 5;
+
+        // Blocks go before the parameter values, so that restoring the blocks cannot overwrite
+        // values that were set but not yet written into them.
+        public int ComputeSize()
+        {
+            int size = CodedOutputStream.ComputeInt32Size(VersionField, Version)
+                + CodedOutputStream.ComputeObjectSize(FirmwareConfigField, FirmwareConfig.Serializer);
+            foreach (string key in _validFirmwareFileMask)
+                size += CodedOutputStream.ComputeStringSize(DefinitionFileField, key);
+            foreach (MemoryBlockDefinition block in _blockOrder.Where(b => b.Allocated))
+                size += CodedOutputStream.ComputeObjectSize(MemoryBlockField, new BlockState(this, block));
+            return size + CodedOutputStream.ComputeObjectSize(ParameterValuesField, _parameterValues);
+        }
+
+        public void Serialize(CodedOutputStream stream)
+        {
+            stream.WriteInt32(VersionField, Version);
+            stream.WriteObject(FirmwareConfigField, FirmwareConfig.Serializer);
+            foreach (string key in _validFirmwareFileMask)
+                stream.WriteString(DefinitionFileField, key);
+            foreach (MemoryBlockDefinition block in _blockOrder.Where(b => b.Allocated))
+                stream.WriteObject(MemoryBlockField, new BlockState(this, block));
+            stream.WriteObject(ParameterValuesField, _parameterValues);
+        }
+
+        public void BeginDeserialize(CodedInputStream stream)
+        {
+            stream.BeginDeserialize(DeserializeField);
+        }
+
+        public void DeserializeField(int fieldNumber, CodedInputStream stream)
+        {
+            switch (fieldNumber)
+            {
+                case VersionField:
+                    if (stream.ReadInt32() != Version)
+                        throw new System.Data.VersionNotFoundException("FirmwareDefinition.DeserializeField: Version Mismatch");
+                    break;
+                case FirmwareConfigField:
+                    FirmwareConfig config = new FirmwareConfig();
+                    stream.ReadObject(config.Serializer);
+                    if (FirmwareSpecification == null)
+                    {
+                        SetSpecification(Specification.FirmwareSpecificationCollection.GetFirmwareSpecification(FindEntry(config)));
+                        _validFirmwareFileMask.Clear();
+                    }
+                    break;
+                case DefinitionFileField:
+                    string key = stream.ReadString();
+                    if (!_validFirmwareFileMask.Contains(key))
+                        _validFirmwareFileMask.Add(key);
+                    break;
+                case MemoryBlockField:
+                    EnsureBuilt();
+                    stream.ReadObject(new BlockState(this, null));
+                    break;
+                case ParameterValuesField:
+                    EnsureBuilt();
+                    stream.ReadObject<IGpbSerializable>(_parameterValues);
+                    break;
+                default:
+                    throw new EngineeringException("FirmwareDefinition: DeSerialization error.");
+            }
+        }
+
+        public void EndDeserialize()
+        {
+            EnsureBuilt();
+        }
+
+        // A definition read back switches on the files it was saved with; the blocks are made
+        // once the first of them is restored.
+        private void EnsureBuilt()
+        {
+            if (_blockOrder.Count == 0 && FirmwareSpecification != null)
+            {
+                if (_validFirmwareFileMask.Count == 0)
+                    _validFirmwareFileMask.Add(Specification.FirmwareSpecification.FileNameToUseForKey(FirmwareSpecification.FirmwareConfigFileEntry.ParameterDefinitionFile));
+                Specification.FirmwareSpecification specification = FirmwareSpecification as Specification.FirmwareSpecification;
+                if (specification != null)
+                {
+                    foreach (string key in _validFirmwareFileMask)
+                        specification.AppendToFirmwareDefinition(key, null);
+                }
+                BuildMemoryBlocks();
+            }
+        }
+
+        /// <summary>
+        /// One top-level block: its data, the instrument's copy of it and which bytes of that copy
+        /// are known.
+        /// </summary>
+        private sealed class BlockState : IGpbSerializable
+        {
+            private const int MemoryTypeField = 1;
+            private const int DataField = 2;
+            private const int InstrumentDataField = 3;
+            private const int KnownField = 4;
+
+            private readonly FirmwareDefinition _owner;
+            private MemoryBlockDefinition _block;
+
+            public BlockState(FirmwareDefinition owner, MemoryBlockDefinition block)
+            {
+                _owner = owner;
+                _block = block;
+            }
+
+            private byte[] Data()
+            {
+                byte[] data = new byte[_block.Length];
+                _block.GetDataRange(0, ref data, 0, data.Length);
+                return data;
+            }
+
+            private byte[] InstrumentData()
+            {
+                byte[] data = new byte[_block.Length];
+                _block.GetInstrumentDataRange(0, ref data, 0, data.Length);
+                return data;
+            }
+
+            private byte[] Known()
+            {
+                System.Collections.BitArray known = _block.GetInstrumentKnownRange(0, (int)_block.Length);
+                byte[] bytes = new byte[(known.Length + 7) / 8];
+                known.CopyTo(bytes, 0);
+                return bytes;
+            }
+
+            public int ComputeSize()
+            {
+                return CodedOutputStream.ComputeInt32Size(MemoryTypeField, _block.MemoryID)
+                    + CodedOutputStream.ComputeBytesSize(DataField, Data())
+                    + CodedOutputStream.ComputeBytesSize(InstrumentDataField, InstrumentData())
+                    + CodedOutputStream.ComputeBytesSize(KnownField, Known());
+            }
+
+            public void Serialize(CodedOutputStream stream)
+            {
+                stream.WriteInt32(MemoryTypeField, _block.MemoryID);
+                stream.WriteBytes(DataField, Data());
+                stream.WriteBytes(InstrumentDataField, InstrumentData());
+                stream.WriteBytes(KnownField, Known());
+            }
+
+            public void BeginDeserialize(CodedInputStream stream)
+            {
+                stream.BeginDeserialize(DeserializeField);
+            }
+
+            public void DeserializeField(int fieldNumber, CodedInputStream stream)
+            {
+                if (fieldNumber == MemoryTypeField)
+                {
+                    _block = _owner._memoryBlocks.Find(stream.ReadInt32());
+                    if (_block == null)
+                        throw new EngineeringException("FirmwareDefinition: DeSerialization error, unknown memory block.");
+                    return;
+                }
+                if (_block == null)
+                    throw new EngineeringException("FirmwareDefinition: DeSerialization error, block data before its type.");
+
+                byte[] bytes = stream.ReadBytes();
+                int length = Math.Min(bytes.Length, (int)_block.Length);
+                switch (fieldNumber)
+                {
+                    case DataField:
+                        // Restoring data is not a change of the parameters, which are restored after.
+                        _owner._syncing = true;
+                        try
+                        {
+                            _block.SetDataRange(0, bytes, 0, length, false);
+                        }
+                        finally
+                        {
+                            _owner._syncing = false;
+                        }
+                        break;
+                    case InstrumentDataField:
+                        _block.SetInstrumentDataRange(0, bytes, 0, length);
+                        break;
+                    case KnownField:
+                        _block.SetInstrumentKnownRange(new System.Collections.BitArray(bytes), 0, (int)_block.Length);
+                        break;
+                    default:
+                        throw new EngineeringException("FirmwareDefinition: DeSerialization error.");
+                }
+            }
+
+            public void EndDeserialize()
+            {
+            }
         }
 
         #endregion

@@ -111,7 +111,15 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
                 if (_loadedKeys.Contains(key))
                     return true;
                 if (!File.Exists(file))
-                    return false;
+                {
+                    // Keys are upper case, so a file named by its key is looked for by key.
+                    string directory = Path.GetDirectoryName(file);
+                    file = Directory.Exists(directory)
+                        ? Directory.EnumerateFiles(directory).FirstOrDefault(f => FileNameToUseForKey(f) == key)
+                        : null;
+                    if (file == null)
+                        return false;
+                }
 
                 XElement root = XDocument.Load(file).Root;
                 foreach (XElement element in root.Elements("MemoryBlock"))

@@ -1,0 +1,27 @@
+namespace Zenrovio.Dormerex.Audiology
+{
+    /// <summary>
+    /// A curve calculation whose curves all lie on one frequency set, so its values can be
+    /// refreshed in place from a newer curve on that set.
+    /// </summary>
+    public class FixedFrequencySetCurveCalculation : CurveCalculation
+    {
+        public FixedFrequencySetCurveCalculation(Curve curve, string staticDescription, string dynamicMetadata)
+            : base(curve, staticDescription, dynamicMetadata)
+        {
+        }
+
+        public FixedFrequencySetCurveCalculation(Curve curve, string staticDescription)
+            : base(curve, staticDescription, string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Copies into the result the values the curve holds at the result's frequencies.
+        /// </summary>
+        public override void CopyValuesFrom(Curve curve)
+        {
+            base.GetResult().CopyValuesFrom(curve);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Zenrovio.Dormerex.Audiology.Data.Sql;
+using Zenrovio.Framework.Data.Sql;
+
+namespace Zenrovio.Dormerex.Audiology.Data.SQLite
+{
+    /// <summary>
+    /// SqlRecommendData on the SQLite product catalog database.
+    /// </summary>
+    public class SQLiteRecommendData : SqlRecommendData
+    {
+        public override IDatabaseFactory GetDatabaseFactory(string connectionData)
+        {
+            IDatabaseFactory factory = new SQLiteAudiologyDatabaseFactory();
+            factory.Initialize(connectionData);
+            return factory;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+// Stands in for Android.Appwidget: no home screen holds the app's widget, so updates are kept (by
+// provider) and nothing is drawn; an update broadcast reaches the provider's OnUpdate.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Widget;
+
+namespace Android.Appwidget
+{
+	public sealed class AppWidgetManager : Java.Lang.Object
+	{
+		public const string ActionAppwidgetUpdate = "android.appwidget.action.APPWIDGET_UPDATE";
+		public const string ExtraAppwidgetIds = "appWidgetIds";
+
+		static readonly AppWidgetManager _instance = new AppWidgetManager();
+		readonly Dictionary<string, RemoteViews> _views = new Dictionary<string, RemoteViews>();
+
+		public static AppWidgetManager GetInstance(Context context) { return _instance; }
+
+		public void UpdateAppWidget(ComponentName provider, RemoteViews views) { lock (_views) _views[provider.FlattenToString()] = views; }
+		public void UpdateAppWidget(int[] appWidgetIds, RemoteViews views) { }
+		public void UpdateAppWidget(int appWidgetId, RemoteViews views) { }
+
+		/// <summary>No widget of the app is placed on the stand-in.</summary>
+		public int[] GetAppWidgetIds(ComponentName provider) { return new int[0]; }
+	}
+
+	public class AppWidgetProvider : BroadcastReceiver
+	{
+		public override void OnReceive(Context context, Intent intent)
+		{
+			if (intent.Action == AppWidgetManager.ActionAppwidgetUpdate)
+			{
+				var ids = intent.GetIntArrayExtra(AppWidgetManager.ExtraAppwidgetIds);
+				if (ids != null && ids.Length > 0)
+					OnUpdate(context, AppWidgetManager.GetInstance(context), ids);
+			}
+		}
+
+		public virtual void OnUpdate(Context context, AppWidgetManager appWidgetManager, int[] appWidgetIds) { }
+		public virtual void OnDeleted(Context context, int[] appWidgetIds) { }
+		public virtual void OnEnabled(Context context) { }
+		public virtual void OnDisabled(Context context) { }
+	}
+}

@@ -1,0 +1,375 @@
+// The stand-in's own entry point (no Android counterpart): what the phone does around the app. The host
+// configures it (the app's Resource class, its Resources folder, a data folder), launches the app's
+// Application and launcher activity, and acts as the user: tap, type, move a seek bar, press back,
+// choose a menu item, read the screen. Everything runs on the main looper; each action waits until
+// the work it posted has run.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.StandIn
+{
+	public static class Device
+	{
+		static readonly List<Exception> _crashes = new List<Exception>();
+
+		static Device()
+		{
+			Looper.UncaughtException += e =>
+			{
+				lock (_crashes)
+					_crashes.Add(e);
+				Android.Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main\n" + e);
+			};
+		}
+
+		/// <summary>Sets the app's Resource designer class, its Resources folder, the folder the app's
+		/// data (preferences, files, databases) is kept in, and its package name.</summary>
+		public static void Configure(Type resourceClass, string resourceDirectory, string dataDirectory, string packageName)
+		{
+			if (packageName != null)
+				ActivityThread.PackageName = packageName;
+			ResourceTable.Configure(resourceClass, resourceDirectory);
+			if (dataDirectory != null)
+				ActivityThread.DataDirectory = dataDirectory;
+			// Xamarin's Personal folder is the app's files folder.
+			System.Environment.SetEnvironmentVariable("HOME", ActivityThread.Folder("files"));
+			// .NET on Linux takes Personal from XDG_DOCUMENTS_DIR (else HOME/Documents, "" when missing).
+			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", ActivityThread.Folder("files"));
+		}
+
+		/// <summary>Where the phone's log lines go.</summary>
+		public static System.IO.TextWriter LogWriter
+		{
+			get { return Android.Util.Log.Writer; }
+			set { Android.Util.Log.Writer = value; }
+		}
+
+		/// <summary>The exceptions the app's main-thread work threw since the last call.</summary>
+		public static Exception[] TakeCrashes()
+		{
+			lock (_crashes)
+			{
+				var r = _crashes.ToArray();
+				_crashes.Clear();
+				return r;
+			}
+		}
+
+		/// <summary>The texts of toasts shown since the last call.</summary>
+		public static string[] TakeToasts() { return Toast.TakeShown(); }
+
+		/// <summary>The app's launcher activity ([Activity(MainLauncher = true)]), or null.</summary>
+		public static Type LauncherActivity { get { return ActivityThread.LauncherActivity; } }
+
+		public static Activity CurrentActivity { get { return ActivityThread.TopActivity; } }
+
+		/// <summary>Runs work on the main thread and waits for it and the work it posts.</summary>
+		public static T Run<T>(Func<T> work)
+		{
+			T result = default(T);
+			Exception error = null;
+			var done = new ManualResetEventSlim();
+			ActivityThread.Main.Post(() =>
+			{
+				try { result = work(); }
+				catch (Exception e) { error = e; }
+				finally { done.Set(); }
+			});
+			done.Wait();
+			WaitIdle();
+			if (error != null)
+				throw new TargetInvocationException(error);
+			return result;
+		}
+
+		public static void Run(Action work) { Run(() => { work(); return 0; }); }
+
+		/// <summary>Waits until the main looper has nothing due soon (false after the timeout).</summary>
+		public static bool WaitIdle()
+		{
+			return Looper.MainLooper.WaitIdle(TimeSpan.FromMilliseconds(300), TimeSpan.FromSeconds(5));
+		}
+
+		/// <summary>Starts the app as Android does: makes the Application (with the
+		/// (IntPtr, JniHandleOwnership) constructor Xamarin uses, else the default one) and runs its
+		/// OnCreate, then starts the launcher activity if there is one.</summary>
+		public static Application Launch(Type applicationType)
+		{
+			MapNativeLibraries(applicationType.Assembly);
+			var app = Run(() =>
+			{
+				var ctor = applicationType.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);
+				var instance = (Application)(ctor != null
+					? ctor.Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer })
+					: Activator.CreateInstance(applicationType, true));
+				ActivityThread.Application = instance;
+				instance.OnCreate();
+				return instance;
+			});
+			var launcher = LauncherActivity;
+			if (launcher != null)
+				StartActivity(launcher);
+			return app;
+		}
+
+		public static void StartActivity(Type activityType)
+		{
+			Run(() =>
+			{
+				var intent = new Intent(ActivityThread.AppContext, activityType);
+				intent.SetAction(Intent.ActionMain);
+				intent.AddCategory(Intent.CategoryLauncher);
+				intent.AddFlags(ActivityFlags.NewTask);
+				ActivityThread.AppContext.StartActivity(intent);
+			});
+		}
+
+		/// <summary>Mono.Android ships SQLite as libsqlite3_xamarin.so; here that name is the bundled
+		/// e_sqlite3 (the one SQLitePCL uses).</summary>
+		static void MapNativeLibraries(Assembly app)
+		{
+			try
+			{
+				NativeLibrary.SetDllImportResolver(app, (name, assembly, path) =>
+					name == "libsqlite3_xamarin.so" ? NativeLibrary.Load("e_sqlite3", typeof(SQLitePCL.raw).Assembly, null) : IntPtr.Zero);
+			}
+			catch (InvalidOperationException)
+			{
+				// A resolver was set already.
+			}
+		}
+
+		// ---- the screen
+
+		/// <summary>The windows on screen, bottom first: the top activity's, overlays, then dialogs.</summary>
+		static IEnumerable<View> Windows()
+		{
+			var activity = ActivityThread.TopActivity;
+			if (activity != null && !activity.Destroyed)
+				yield return activity.Window.DecorView;
+			foreach (var v in WindowManagerImpl.Instance.Views)
+				yield return v;
+			foreach (var d in Dialog.Showing)
+				yield return d.Window.DecorView;
+		}
+
+		static bool Shown(View v)
+		{
+			if (v.Visibility != ViewStates.Visible)
+				return false;
+			for (var c = v; c.Parent is ViewGroup p; c = p)
+				if (!p.IsChildShown(c) || p.Visibility != ViewStates.Visible)
+					return false;
+			return true;
+		}
+
+		static IEnumerable<View> Descendants(View root)
+		{
+			yield return root;
+			if (root is ViewGroup g)
+				foreach (var c in g.Children.ToArray())
+					foreach (var d in Descendants(c))
+						yield return d;
+		}
+
+		static string IdName(View v)
+		{
+			ResourceTable.Entry e;
+			if (v.Id > 0 && ResourceTable.TryGetEntry(v.Id, out e) && e.Type == "id")
+				return e.Platform ? "android:" + e.Name.ToLowerInvariant() : e.Name;
+			return null;
+		}
+
+		static string Text(View v)
+		{
+			switch (v)
+			{
+				case Android.Webkit.WebView w: return w.Url;
+				case TextView t: return t.Text;
+				default: return null;
+			}
+		}
+
+		/// <summary>The shown view the user means by a name: an id name (the app's, then the platform's),
+		/// else a tag, else a text; the topmost window first.</summary>
+		public static View FindView(string name)
+		{
+			var shown = Windows().Reverse().SelectMany(w => Descendants(w)).Where(Shown).ToList();
+			bool IdIs(View v, StringComparison c)
+			{
+				var id = IdName(v);
+				return id != null && (string.Equals(id, name, c) || string.Equals(id, "android:" + name, c));
+			}
+			return shown.FirstOrDefault(v => IdIs(v, StringComparison.Ordinal))
+				?? shown.FirstOrDefault(v => IdIs(v, StringComparison.OrdinalIgnoreCase))
+				?? shown.FirstOrDefault(v => v.Tag != null && v.Tag.ToString() == name)
+				?? shown.FirstOrDefault(v => Text(v) == name);
+		}
+
+		static View Require(string name)
+		{
+			var v = FindView(name);
+			if (v == null)
+				throw new ArgumentException("No view '" + name + "' on screen");
+			return v;
+		}
+
+		/// <summary>The screen as a tree: each shown view with its id name, text and state.</summary>
+		public static string Screen()
+		{
+			return Run(() =>
+			{
+				var sb = new StringBuilder();
+				var activity = ActivityThread.TopActivity;
+				if (activity == null || activity.Destroyed)
+					sb.AppendLine("(no activity: the app is not showing)");
+				foreach (var w in Windows())
+				{
+					var dialog = Dialog.Showing.FirstOrDefault(d => d.Window.DecorView == w);
+					sb.AppendLine(dialog != null ? "== dialog " + dialog.GetType().Name : w == activity?.Window.DecorView ? "== " + activity.GetType().FullName : "== overlay");
+					Describe(sb, w, 0);
+				}
+				foreach (var n in NotificationManager.Shared.Posted)
+					sb.AppendLine("notification " + n.Key + ": " + (n.Value.ContentText ?? n.Value.ContentTitle ?? ""));
+				return sb.ToString();
+			});
+		}
+
+		static void Describe(StringBuilder sb, View v, int depth)
+		{
+			if (!v.Visibility.Equals(ViewStates.Visible))
+				return;
+			var line = new StringBuilder(new string(' ', depth * 2)).Append(v.GetType().Name);
+			var id = IdName(v);
+			if (id != null)
+				line.Append(" #").Append(id);
+			var text = Text(v);
+			if (!string.IsNullOrEmpty(text))
+				line.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+			if (v is TextView tv && string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(tv.Hint))
+				line.Append(" hint=\"").Append(tv.Hint).Append('"');
+			if (v is ICheckable c)
+				line.Append(c.Checked ? " [on]" : " [off]");
+			if (v is ProgressBar p && !p.Indeterminate)
+				line.Append(" progress=").Append(p.Progress).Append('/').Append(p.Max);
+			if (!v.Enabled)
+				line.Append(" [disabled]");
+			if (v.Tag != null && !(v.Tag is Java.Lang.JavaObjectWrapper))
+				line.Append(" tag=").Append(v.Tag);
+			sb.AppendLine(line.ToString());
+			if (v is ViewGroup g)
+				foreach (var child in g.Children.ToArray())
+					if (g.IsChildShown(child))
+						Describe(sb, child, depth + 1);
+		}
+
+		// ---- the user's actions
+
+		/// <summary>A finger on the view: down and up go to the view, else to the first parent that takes
+		/// the touch; a row of an adapter view is an item click.</summary>
+		public static void Tap(string name)
+		{
+			Run(() =>
+			{
+				var view = Require(name);
+				var now = SystemClock.UptimeMillis();
+				var down = MotionEvent.Obtain(now, now, MotionEventActions.Down, view.Width / 2f, view.Height / 2f, MetaKeyStates.None);
+				var up = MotionEvent.Obtain(now, now + 50, MotionEventActions.Up, view.Width / 2f, view.Height / 2f, MetaKeyStates.None);
+				View child = null;
+				for (var v = view; v != null; child = v, v = v.Parent as View)
+				{
+					if (v is AdapterView list && child != null && v != view)
+					{
+						var position = list.IndexOfChild(child);
+						if (list.IsItemEnabled(position))
+							list.PerformItemClick(child, position, list.GetItemIdAtPosition(position));
+						return;
+					}
+					if (v.DispatchTouchEvent(down))
+					{
+						v.DispatchTouchEvent(up);
+						return;
+					}
+				}
+				throw new InvalidOperationException("Nothing takes a tap on '" + name + "'");
+			});
+		}
+
+		/// <summary>Types text into a text field (replacing what it held).</summary>
+		public static void Type(string name, string text)
+		{
+			Run(() =>
+			{
+				var view = Require(name) as TextView;
+				if (view == null)
+					throw new ArgumentException("'" + name + "' is not a text field");
+				if (!view.Enabled)
+					throw new InvalidOperationException("'" + name + "' is disabled");
+				view.RequestFocus();
+				view.Text = text;
+			});
+		}
+
+		/// <summary>Moves a seek bar (the view, or the first seek bar inside it) to a value.</summary>
+		public static void Seek(string name, int value)
+		{
+			Run(() =>
+			{
+				var view = Require(name);
+				var bar = view as SeekBar ?? Descendants(view).OfType<SeekBar>().FirstOrDefault(Shown);
+				if (bar == null)
+					throw new ArgumentException("'" + name + "' is not a seek bar and holds none");
+				if (!bar.Enabled)
+					throw new InvalidOperationException("'" + name + "' is disabled");
+				bar.MoveByUser(value);
+			});
+		}
+
+		/// <summary>The back key: the top dialog takes it first, then the activity.</summary>
+		public static void Back()
+		{
+			Run(() =>
+			{
+				var dialog = Dialog.Showing.LastOrDefault();
+				if (dialog != null)
+				{
+					dialog.OnBackPressed();
+					return;
+				}
+				var activity = ActivityThread.TopActivity;
+				if (activity == null)
+					throw new InvalidOperationException("No activity");
+				activity.DispatchBack();
+			});
+		}
+
+		/// <summary>Chooses an options menu item (or the up button, "home") by its id name.</summary>
+		public static bool Menu(string name)
+		{
+			return Run(() =>
+			{
+				var activity = ActivityThread.TopActivity;
+				if (activity == null)
+					throw new InvalidOperationException("No activity");
+				var id = ResourceTable.GetId("id", name, false);
+				if (id == 0)
+					id = ResourceTable.GetId("id", name, true);
+				if (id == 0)
+					throw new ArgumentException("No id '" + name + "'");
+				return activity.PerformOptionsItem(id);
+			});
+		}
+	}
+}
