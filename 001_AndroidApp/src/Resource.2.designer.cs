@@ -481,6 +481,161 @@ namespace AndroidApp
 			
 			// aapt resource value: 0x7f04009a
 			public const int widget_loading = 2130968730;
+			
+			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// aapt resource value: 0x7f04009b
+			public const int AutomaticMemoryLayout = 2130968731;
+			
+			// aapt resource value: 0x7f04009c
+			public const int CustomMemoryEdit = 2130968732;
+			
+			// aapt resource value: 0x7f04009d
+			public const int FindHearingAidActivityLayout = 2130968733;
+			
+			// aapt resource value: 0x7f04009e
+			public const int FragmentFindHearingAidsMap = 2130968734;
+			
+			// aapt resource value: 0x7f04009f
+			public const int FragmentFindHearingAidsSearch = 2130968735;
+			
+			// aapt resource value: 0x7f0400a0
+			public const int FragmentWebview = 2130968736;
+			
+			// aapt resource value: 0x7f0400a1
+			public const int LayoutFragmentSetupConfirmation = 2130968737;
+			
+			// aapt resource value: 0x7f0400a2
+			public const int LayoutNoiseManagementCard = 2130968738;
+			
+			// aapt resource value: 0x7f0400a3
+			public const int LayoutPopupActivity = 2130968739;
+			
+			// aapt resource value: 0x7f0400a4
+			public const int LayoutSoundspaceStartCard = 2130968740;
+			
+			// aapt resource value: 0x7f0400a5
+			public const int NoiseControlDirectionalityPage = 2130968741;
+			
+			// aapt resource value: 0x7f0400a6
+			public const int RemoteControlSimple = 2130968742;
+			
+			// aapt resource value: 0x7f0400a7
+			public const int SettingsLayout = 2130968743;
+			
+			// aapt resource value: 0x7f0400a8
+			public const int SwipeableHelpLayout = 2130968744;
+			
+			// aapt resource value: 0x7f0400a9
+			public const int TinnitusFragment = 2130968745;
+			
+			// aapt resource value: 0x7f0400aa
+			public const int actionbar = 2130968746;
+			
+			// aapt resource value: 0x7f0400ab
+			public const int activity_lobby = 2130968747;
+			
+			// aapt resource value: 0x7f0400ac
+			public const int beacon_list_item = 2130968748;
+			
+			// aapt resource value: 0x7f0400ad
+			public const int color_spinner_layout = 2130968749;
+			
+			// aapt resource value: 0x7f0400ae
+			public const int component_connection_indicator = 2130968750;
+			
+			// aapt resource value: 0x7f0400af
+			public const int fmha_marker_custom = 2130968751;
+			
+			// aapt resource value: 0x7f0400b0
+			public const int fragment_beacon_list = 2130968752;
+			
+			// aapt resource value: 0x7f0400b1
+			public const int fragment_soundspace_v2 = 2130968753;
+			
+			// aapt resource value: 0x7f0400b2
+			public const int homeWidget = 2130968754;
+			
+			// aapt resource value: 0x7f0400b3
+			public const int homeWidget_disc = 2130968755;
+			
+			// aapt resource value: 0x7f0400b4
+			public const int layout_appdrawer = 2130968756;
+			
+			// aapt resource value: 0x7f0400b5
+			public const int layout_soundspace_orb = 2130968757;
+			
+			// aapt resource value: 0x7f0400b6
+			public const int list_item_delete = 2130968758;
+			
+			// aapt resource value: 0x7f0400b7
+			public const int list_item_memory_option = 2130968759;
+			
+			// aapt resource value: 0x7f0400b8
+			public const int map_info_window = 2130968760;
+			
+			// aapt resource value: 0x7f0400b9
+			public const int map_memory_handling_view = 2130968761;
+			
+			// aapt resource value: 0x7f0400ba
+			public const int memory_hub = 2130968762;
+			
+			// aapt resource value: 0x7f0400bb
+			public const int memory_list = 2130968763;
+			
+			// aapt resource value: 0x7f0400bc
+			public const int memory_list_item = 2130968764;
+			
+			// aapt resource value: 0x7f0400bd
+			public const int memory_summary = 2130968765;
+			
+			// aapt resource value: 0x7f0400be
+			public const int noisemanagementpage = 2130968766;
+			
+			// aapt resource value: 0x7f0400bf
+			public const int noisemanagementview = 2130968767;
+			
+			// aapt resource value: 0x7f0400c0
+			public const int notification_main = 2130968768;
+			
+			// aapt resource value: 0x7f0400c1
+			public const int search_bar = 2130968769;
+			
+			// aapt resource value: 0x7f0400c2
+			public const int setupconfirm_list_combobutton = 2130968770;
+			
+			// aapt resource value: 0x7f0400c3
+			public const int setupconfirm_list_item = 2130968771;
+			
+			// aapt resource value: 0x7f0400c4
+			public const int small_notification_main = 2130968772;
+			
+			// aapt resource value: 0x7f0400c5
+			public const int soundspacestart = 2130968773;
+			
+			// aapt resource value: 0x7f0400c6
+			public const int view_connection_help_appsettings = 2130968774;
+			
+			// aapt resource value: 0x7f0400c7
+			public const int view_connection_help_bluetooth = 2130968775;
+			
+			// aapt resource value: 0x7f0400c8
+			public const int view_connection_help_hatchups = 2130968776;
+			
+			// aapt resource value: 0x7f0400c9
+			public const int view_connection_help_restart = 2130968777;
+			
+			// aapt resource value: 0x7f0400ca
+			public const int view_noise_management_directionality_page = 2130968778;
+			
+			// aapt resource value: 0x7f0400cb
+			public const int whatsnew = 2130968779;
+			
+			// aapt resource value: 0x7f0400cc
+			public const int xf_mapsummary_fragment = 2130968780;
+			
+			// aapt resource value: 0x7f0400cd
+			public const int xf_memorysummarylist_fragment = 2130968781;
+			
 		}
 		
 		public class Menu
@@ -524,6 +679,14 @@ namespace AndroidApp
 			
 			// aapt resource value: 0x7f120009
 			public const int webview_print_menu = 2131886089;
+			
+			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// aapt resource value: 0x7f12000a
+			public const int map_page_menu_actions = 2131886090;
+			
+			// aapt resource value: 0x7f12000b
+			public const int webview_menu_actions = 2131886091;
+			
 		}
 		
 		public class Mipmap
@@ -568,6 +731,11 @@ namespace AndroidApp
 			
 			// aapt resource value: 0x7f090004
 			public const int wind = 2131296260;
+			
+			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// aapt resource value: 0x7f090005
+			public const int support_offline = 2131296261;
+			
 		}
 	}
 }

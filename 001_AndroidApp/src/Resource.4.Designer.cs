@@ -27,6 +27,23 @@ namespace AndroidApp {
 			private Style()
 			{
 			}
+			
+			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// aapt resource value: 0x7f110000
+			public const int ActivityDialogWithCorners = 2131820544;
+			
+			// aapt resource value: 0x7f110001
+			public const int AppTheme = 2131820545;
+			
+			// aapt resource value: 0x7f110002
+			public const int AppThemeNormalActionBar = 2131820546;
+			
+			// aapt resource value: 0x7f110003
+			public const int Base_Theme_AppCompat_Light_Dialog = 2131820547;
+			
+			// aapt resource value: 0x7f110004
+			public const int Theme_Transparent = 2131820548;
+			
 		}
 		
 		public partial class Xml
@@ -55,6 +72,14 @@ namespace AndroidApp {
 			private Xml()
 			{
 			}
+			
+			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// aapt resource value: 0x7f080005
+			public const int Settings = 2131230725;
+			
+			// aapt resource value: 0x7f080006
+			public const int application_defaults = 2131230726;
+			
 		}
 	}
 }

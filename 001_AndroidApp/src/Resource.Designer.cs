@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("AndroidApp.Resource", IsApplication=true)]
+
 namespace AndroidApp {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
     public partial class Resource {
@@ -9,6 +11,74 @@ namespace AndroidApp {
             }
             private Drawable() {
             }
+            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            
+            public const int CoachmarksDownArrowRed = 2130837504;
+            
+            public const int arrow_down = 2130837505;
+            
+            public const int arrowright = 2130837506;
+            
+            public const int automatic_button_rest = 2130837507;
+            
+            public const int beacon_wifi = 2130837508;
+            
+            public const int btn_gray = 2130837509;
+            
+            public const int coach_drag_animated = 2130837510;
+            
+            public const int coach_point_animated = 2130837511;
+            
+            public const int green_round_button = 2130837512;
+            
+            public const int location_button_rest = 2130837513;
+            
+            public const int logo_allamerican = 2130837514;
+            
+            public const int logo_brarilio = 2130837515;
+            
+            public const int logo_kind = 2130837516;
+            
+            public const int logo_lanravel = 2130837517;
+            
+            public const int logo_notification = 2130837518;
+            
+            public const int logo_prinovan = 2130837519;
+            
+            public const int logo_syledor = 2130837520;
+            
+            public const int logo_taldavan = 2130837521;
+            
+            public const int mar_muted = 2130837522;
+            
+            public const int mar_unmuted = 2130837523;
+            
+            public const int marker_both_centered = 2130837524;
+            
+            public const int microphone_down = 2130837525;
+            
+            public const int microphone_up = 2130837526;
+            
+            public const int mute_button = 2130837527;
+            
+            public const int notification_exclamation = 2130837528;
+            
+            public const int progress = 2130837529;
+            
+            public const int rounded_corner = 2130837530;
+            
+            public const int single_tail_left_centered = 2130837531;
+            
+            public const int single_tail_right_centered = 2130837532;
+            
+            public const int unmute_button = 2130837533;
+            
+            public const int widget_button = 2130837534;
+            
+            public const int widget_button_blue = 2130837535;
+            
+            public const int zenrovio_logo = 2130837536;
+            
         }
         public class Id {
             public const int Adapter_BluetoothDeviceList_Check = 2131689635;
@@ -1110,6 +1180,384 @@ namespace AndroidApp {
             }
             private Id() {
             }
+            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            
+            public const int Button = 2131690019;
+            
+            public const int CaretRight = 2131690020;
+            
+            public const int ComboButton = 2131690021;
+            
+            public const int Connect = 2131690022;
+            
+            public const int DemoPoweredByText = 2131690023;
+            
+            public const int DeviceScroll = 2131690024;
+            
+            public const int EditText = 2131690025;
+            
+            public const int FakeOverlay = 2131690026;
+            
+            public const int HeaderNoiseManagement = 2131690027;
+            
+            public const int NoBondedDevicesFound = 2131690028;
+            
+            public const int NoiseManagement = 2131690029;
+            
+            public const int SoundspaceStartUI = 2131690030;
+            
+            public const int TextView = 2131690031;
+            
+            public const int TextView_Name = 2131690032;
+            
+            public const int appdrawer_memory_summary = 2131690033;
+            
+            public const int appdrawer_settings = 2131690034;
+            
+            public const int autoMemChg = 2131690035;
+            
+            public const int back_button = 2131690036;
+            
+            public const int beaconId = 2131690037;
+            
+            public const int beaconListView = 2131690038;
+            
+            public const int beaconMemoryName = 2131690039;
+            
+            public const int beaconMinor = 2131690040;
+            
+            public const int beaconSwipeRefresh = 2131690041;
+            
+            public const int btle_device_custom_tv = 2131690042;
+            
+            public const int btle_device_selection = 2131690043;
+            
+            public const int callout_aid_connected = 2131690044;
+            
+            public const int callout_aid_header = 2131690045;
+            
+            public const int callout_aid_lastlocation = 2131690046;
+            
+            public const int callout_aid_right_connected = 2131690047;
+            
+            public const int callout_aid_right_header = 2131690048;
+            
+            public const int cancelButton = 2131690049;
+            
+            public const int cancel_button = 2131690050;
+            
+            public const int carImageView = 2131690051;
+            
+            public const int car_other_memory = 2131690052;
+            
+            public const int car_this_memory = 2131690053;
+            
+            public const int change_button = 2131690054;
+            
+            public const int checkMark = 2131690055;
+            
+            public const int clear_name_button = 2131690056;
+            
+            public const int connected_in_car_switch = 2131690057;
+            
+            public const int connection_indicator_image = 2131690058;
+            
+            public const int connection_indicator_pb = 2131690059;
+            
+            public const int connection_status_container = 2131690060;
+            
+            public const int demo_mode_textview = 2131690061;
+            
+            public const int directionality_circle_all_off = 2131690062;
+            
+            public const int directionality_circle_all_on = 2131690063;
+            
+            public const int doneButton = 2131690064;
+            
+            public const int drawer_handler_button = 2131690065;
+            
+            public const int firmwareupgradebuttoncontainer = 2131690066;
+            
+            public const int firmwareupgrademessage = 2131690067;
+            
+            public const int firmwareupgradepopupicon = 2131690068;
+            
+            public const int firmwareupgradetitle = 2131690069;
+            
+            public const int fitting_speed_left_slider = 2131690070;
+            
+            public const int fitting_speed_right_slider = 2131690071;
+            
+            public const int fragment = 2131690072;
+            
+            public const int fragmentBottomInclude = 2131690073;
+            
+            public const int fragmentTopInclude = 2131690074;
+            
+            public const int fragment_placeholder = 2131690075;
+            
+            public const int fullscreen_container_bl = 2131690076;
+            
+            public const int headerBarView = 2131690077;
+            
+            public const int hearing_aid_list = 2131690078;
+            
+            public const int hearing_aid_progress = 2131690079;
+            
+            public const int helpButton = 2131690080;
+            
+            public const int imageViewPoweredBy = 2131690081;
+            
+            public const int infoButton = 2131690082;
+            
+            public const int launch = 2131690083;
+            
+            public const int layersImageButton = 2131690084;
+            
+            public const int layout = 2131690085;
+            
+            public const int lblCurrentMemory = 2131690086;
+            
+            public const int leftArrow = 2131690087;
+            
+            public const int leftVolumeSlider = 2131690088;
+            
+            public const int left_connection_status = 2131690089;
+            
+            public const int levelCircle = 2131690090;
+            
+            public const int levelCircleBackground = 2131690091;
+            
+            public const int logo = 2131690092;
+            
+            public const int map = 2131690093;
+            
+            public const int mapContainer = 2131690094;
+            
+            public const int mapFragmentContainer = 2131690095;
+            
+            public const int mapLayoutContainer = 2131690096;
+            
+            public const int mapOverlayContainer = 2131690097;
+            
+            public const int mapTypeButton = 2131690098;
+            
+            public const int map_balloon_snippet = 2131690099;
+            
+            public const int map_balloon_title = 2131690100;
+            
+            public const int map_hub_root = 2131690101;
+            
+            public const int map_name_box = 2131690102;
+            
+            public const int maptypebutton = 2131690103;
+            
+            public const int memoryListCheckbox = 2131690104;
+            
+            public const int memoryListCheckboxHolder = 2131690105;
+            
+            public const int memoryListEditButton = 2131690106;
+            
+            public const int memoryListItemName = 2131690107;
+            
+            public const int memoryListLeftTV = 2131690108;
+            
+            public const int memoryListProgressSpinner = 2131690109;
+            
+            public const int memoryListRightTV = 2131690110;
+            
+            public const int memoryName = 2131690111;
+            
+            public const int memoryOptionBtn = 2131690112;
+            
+            public const int memoryOptionImage = 2131690113;
+            
+            public const int memorySummaryDetailViewHolder = 2131690114;
+            
+            public const int memorySummaryDetailViewSwitcher = 2131690115;
+            
+            public const int memory_list_item_textview = 2131690116;
+            
+            public const int memory_option = 2131690117;
+            
+            public const int menu_my_locations = 2131690118;
+            
+            public const int middlebutton = 2131690119;
+            
+            public const int moveToLocationButton = 2131690120;
+            
+            public const int moveToPinButton = 2131690121;
+            
+            public const int musicImageView = 2131690122;
+            
+            public const int mute_button = 2131690123;
+            
+            public const int nameTextView = 2131690124;
+            
+            public const int next = 2131690125;
+            
+            public const int noiseInfoButton = 2131690126;
+            
+            public const int noiseLevel1 = 2131690127;
+            
+            public const int noiseLevel2 = 2131690128;
+            
+            public const int noiseLevel3 = 2131690129;
+            
+            public const int noiseLevel4 = 2131690130;
+            
+            public const int noiseManageInfo = 2131690131;
+            
+            public const int noiseManageInfoLower = 2131690132;
+            
+            public const int noiseManageTitle = 2131690133;
+            
+            public const int noiseManagementViewPager = 2131690134;
+            
+            public const int noisePlaceholder = 2131690135;
+            
+            public const int noiseProgress = 2131690136;
+            
+            public const int noiseSettingsSwitch = 2131690137;
+            
+            public const int noiseVideoView = 2131690138;
+            
+            public const int noise_control_button = 2131690139;
+            
+            public const int noisemgmt_page_title = 2131690140;
+            
+            public const int notification_bottom_left = 2131690141;
+            
+            public const int notification_bottom_middle = 2131690142;
+            
+            public const int notification_volume_down = 2131690143;
+            
+            public const int notification_volume_up = 2131690144;
+            
+            public const int on_this_phone_switch = 2131690145;
+            
+            public const int overlayContainer = 2131690146;
+            
+            public const int phoneImageView = 2131690147;
+            
+            public const int phone_selected_memory = 2131690148;
+            
+            public const int phone_this_memory = 2131690149;
+            
+            public const int proggressBar = 2131690150;
+            
+            public const int progress_bar = 2131690151;
+            
+            public const int pulse_image = 2131690152;
+            
+            public const int removePinButton = 2131690153;
+            
+            public const int rightArrow = 2131690154;
+            
+            public const int rightVolumeSlider = 2131690155;
+            
+            public const int right_connection_status = 2131690156;
+            
+            public const int save_button = 2131690157;
+            
+            public const int search_bar_background = 2131690158;
+            
+            public const int search_bar_container = 2131690159;
+            
+            public const int search_bar_foreground = 2131690160;
+            
+            public const int search_indicator = 2131690161;
+            
+            public const int search_status = 2131690162;
+            
+            public const int side_text = 2131690163;
+            
+            public const int slider = 2131690164;
+            
+            public const int soundSpaceContainer = 2131690165;
+            
+            public const int soundspaceStartButton = 2131690166;
+            
+            public const int soundspaceStartProgress = 2131690167;
+            
+            public const int stereoPad = 2131690168;
+            
+            public const int stupidEffingOrb = 2131690169;
+            
+            public const int summaryList = 2131690170;
+            
+            public const int summary_name = 2131690171;
+            
+            public const int tab_layout = 2131690172;
+            
+            public const int tinnituh_show_both = 2131690173;
+            
+            public const int tinnitusChoicesSpinner = 2131690174;
+            
+            public const int tinnitusImageView = 2131690175;
+            
+            public const int tinnitusSideSwitch = 2131690176;
+            
+            public const int tinnitus_current_tinnitus_right_textView = 2131690177;
+            
+            public const int tinnitus_disabled_view = 2131690178;
+            
+            public const int tinnitus_progressBar = 2131690179;
+            
+            public const int tinnitus_side_layout_1 = 2131690180;
+            
+            public const int tinnitus_side_layout_1_option_fast = 2131690181;
+            
+            public const int tinnitus_side_layout_1_option_medium = 2131690182;
+            
+            public const int tinnitus_side_layout_1_option_none = 2131690183;
+            
+            public const int tinnitus_side_layout_1_option_slow = 2131690184;
+            
+            public const int tinnitus_side_layout_2 = 2131690185;
+            
+            public const int tinnitus_side_layout_2_option_fast = 2131690186;
+            
+            public const int tinnitus_side_layout_2_option_medium = 2131690187;
+            
+            public const int tinnitus_side_layout_2_option_none = 2131690188;
+            
+            public const int tinnitus_side_layout_2_option_slow = 2131690189;
+            
+            public const int tinnitus_side_webview_layout_1 = 2131690190;
+            
+            public const int tinnitus_side_webview_layout_2 = 2131690191;
+            
+            public const int tinnitus_slider = 2131690192;
+            
+            public const int tinnitus_viewswitcher = 2131690193;
+            
+            public const int tinnitush_current_tinnitus_left_textView = 2131690194;
+            
+            public const int toolbar = 2131690195;
+            
+            public const int trulinkList = 2131690196;
+            
+            public const int trulink_name = 2131690197;
+            
+            public const int trulink_progress = 2131690198;
+            
+            public const int trulinkbtnoverlay = 2131690199;
+            
+            public const int txt_info_noisemgmt = 2131690200;
+            
+            public const int version_text = 2131690201;
+            
+            public const int viewpager = 2131690202;
+            
+            public const int volumedown = 2131690203;
+            
+            public const int volumeup = 2131690204;
+            
+            public const int webview = 2131690205;
+            
+            public const int whatIsBeaconButton = 2131690206;
+            
         }
         
         public class Integer {
@@ -1168,6 +1616,134 @@ namespace AndroidApp {
             }
             private Interpolator() {
             }
+        }
+        
+        public partial class Animation {
+            
+            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            
+            public const int abc_grow_fade_in_from_bottom = 2131034112;
+            
+            public const int abc_shrink_fade_out_from_bottom = 2131034113;
+            
+            public const int directionality_intro_dynamic_animation = 2131034114;
+            
+            public const int pulse = 2131034115;
+            
+            static Animation() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            private Animation() {
+            }
+        }
+        
+        public partial class Array {
+            
+            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            
+            public const int tinnitus_fragment_choices = 2131361792;
+            
+            static Array() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            private Array() {
+            }
+        }
+        
+        public partial class Attribute {
+            
+            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            
+            public const int comboText = 2130771968;
+            
+            public const int comboTextButton = 2130771969;
+            
+            public const int isTinnitus = 2130771970;
+            
+            static Attribute() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            private Attribute() {
+            }
+        }
+        
+        public partial class Color {
+            
+            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            
+            public const int Orange = 2131492864;
+            
+            public const int OrangeAlt = 2131492865;
+            
+            public const int SettingsBlue = 2131492866;
+            
+            public const int black = 2131492867;
+            
+            public const int blue = 2131492868;
+            
+            public const int blue_vol = 2131492869;
+            
+            public const int bluebutton = 2131492870;
+            
+            public const int brandGray1 = 2131492871;
+            
+            public const int pale_grey = 2131492872;
+            
+            public const int partner_coachmark_text = 2131492873;
+            
+            public const int red = 2131492874;
+            
+            public const int transparentWhite = 2131492875;
+            
+            public const int white = 2131492876;
+            
+            public const int whitePure = 2131492877;
+            
+            public const int xf_app_common_lightblue = 2131492878;
+            
+            public const int xf_black = 2131492879;
+            
+            public const int zenroviogrey = 2131492880;
+            
+            static Color() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            private Color() {
+            }
+        }
+        
+        public partial class Styleable {
+            
+            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            
+            public static int[] combobutton = new int[] {
+                    2130771968,
+                    2130771969};
+            
+            public const int combobutton_comboText = 0;
+            
+            public const int combobutton_comboTextButton = 1;
+            
+            public static int[] slidepad = new int[] {
+                    2130771970};
+            
+            public const int slidepad_isTinnitus = 0;
+            
+            static Styleable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            private Styleable() {
+            }
+        }
+        
+        // Gives the library resource classes compiled into the app (the coachmarks, 014) the app's
+        // values for the resources they use, as the generated designer does; ResourceIdManager calls it.
+        public static void UpdateIdValues() {
+            global::Coachmarks.Google.Resource.Color.black = global::AndroidApp.Resource.Color.black;
+            global::Coachmarks.Google.Resource.Id.indicator = global::AndroidApp.Resource.Id.indicator;
+            global::Coachmarks.Google.Resource.Id.pager = global::AndroidApp.Resource.Id.pager;
+            global::Coachmarks.Google.Resource.Layout.CoachmarkActivityLayout = global::AndroidApp.Resource.Layout.CoachmarkActivityLayout;
+            global::Coachmarks.Google.Resource.Style.Theme_Transparent = global::AndroidApp.Resource.Style.Theme_Transparent;
         }
     }
 }

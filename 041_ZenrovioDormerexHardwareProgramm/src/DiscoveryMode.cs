@@ -10,5 +10,6 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
 		CallForAllAids = 1,
 		CallForAllAidsPeriodic = 2,
 		ListenForSelfAnnouncePeriodic = 3,
+		Long = 4,
 	}
 }

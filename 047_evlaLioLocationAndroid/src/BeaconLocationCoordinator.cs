@@ -301,7 +301,7 @@ namespace evlaLio.Location.Android
         {
             // MemoryIndex becomes the region UniqueId, so duplicates are dropped. Memories without
             // a beacon region are skipped.
-            var memories = GeoMemoryUtilities.GetAllNonMockMemories().DistinctBy(x => x.MemoryIndex);
+            var memories = evlaLio.Common.Extensions.DistinctBy(GeoMemoryUtilities.GetAllNonMockMemories(), x => x.MemoryIndex);
 
             if (memories != null)
             {

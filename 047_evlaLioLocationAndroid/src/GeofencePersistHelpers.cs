@@ -1,4 +1,3 @@
-using System.Linq;
 using Android.Gms.Common;
 using Android.Gms.Common.Apis;
 using Android.Gms.Location;

@@ -123,6 +123,11 @@ namespace Android.Content.Res
 					return text;
 				throw new NotFoundException("Platform string " + entry.Name + " is not in the stand-in");
 			}
+			// As on Android, another value resource gives its value as text: a colour as #aarrggbb.
+			if (entry.Type == "color")
+				return "#" + ((uint)GetColor(id).ToArgb()).ToString("x8");
+			if (entry.Type == "dimen" || entry.Type == "integer" || entry.Type == "bool")
+				return Resolve(Value(id, entry.Type).Value.Trim());
 			var e = Value(id, "string");
 			var raw = e.Value;
 			if (raw.StartsWith("@", StringComparison.Ordinal))

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace Android.Runtime
 {
@@ -49,12 +50,35 @@ namespace Android.Runtime
 		public bool IsApplication { get; set; }
 	}
 
-	/// <summary>Library resource classes call this from their static constructors; the app's resource
-	/// class keeps its own values here, so there is nothing to copy.</summary>
+	/// <summary>Library resource classes call this from their static constructors: as on Android, the
+	/// app's resource class (the assembly's [ResourceDesigner(IsApplication = true)]) is asked once, by
+	/// its static UpdateIdValues, to give the library classes the app's values; the app's own resource
+	/// class keeps its values.</summary>
 	public static class ResourceIdManager
 	{
+		static readonly object _lock = new object();
+		static bool _updated;
+
 		public static void UpdateIdValues()
 		{
+			lock (_lock)
+			{
+				if (_updated)
+					return;
+				foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					var designer = assembly.GetCustomAttribute<ResourceDesignerAttribute>();
+					if (designer == null || !designer.IsApplication)
+						continue;
+					// Set first: the app's method touches the library classes, whose static
+					// constructors call back here.
+					_updated = true;
+					var method = assembly.GetType(designer.FullName)?.GetMethod("UpdateIdValues", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+					if (method != null)
+						method.Invoke(null, null);
+					return;
+				}
+			}
 		}
 	}
 

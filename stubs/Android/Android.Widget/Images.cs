@@ -75,8 +75,9 @@ namespace Android.Widget
 
 		public bool Indeterminate { get; set; }
 		public int SecondaryProgress { get; set; }
-		public Drawable ProgressDrawable { get; set; }
-		public Drawable IndeterminateDrawable { get; set; }
+		// The theme's default drawables, as on Android.
+		public Drawable ProgressDrawable { get; set; } = new Drawable();
+		public Drawable IndeterminateDrawable { get; set; } = new Drawable();
 
 		public virtual int Max
 		{
@@ -117,7 +118,7 @@ namespace Android.Widget
 		protected AbsSeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 		protected AbsSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-		public Drawable Thumb { get; set; }
+		public Drawable Thumb { get; set; } = new Drawable();
 		public int ThumbOffset { get; set; }
 		public void SetThumb(Drawable thumb) { Thumb = thumb; }
 	}

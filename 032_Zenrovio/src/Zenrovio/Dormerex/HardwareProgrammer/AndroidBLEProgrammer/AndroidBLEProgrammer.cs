@@ -88,7 +88,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer.AndroidBLEProgrammer
         /// </summary>
         public override void InitializeProtocol(ProtocolIdentifier protocol)
         {
-            if (protocol != ProtocolIdentifier.SSI)
+            if (protocol != ProtocolIdentifier.Protocol_SSI)
             {
                 throw new NotImplementedException();
             }
