@@ -50,7 +50,7 @@ namespace evlaLio.Location.Android
         private void IfAllAidsAreDisconnectedCheckForGeoTaggedMemoriesWhenTheyRestart()
         {
             // Waits for reconnection only when no side is still active.
-            if (_aids.ActiveSide == HearingDevicePosition.None)
+            if (_aids.ActiveSide == FittingSide.None)
             {
                 _aids.NewAidDiscovered += AidReconnectedHandler;
             }
