@@ -1,6 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Zenrovio.Dormerex.Engineering;
+using Zenrovio.Dormerex.Engineering.Firmware;
+using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
+using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
+using Zenrovio.Dormerex.Engineering.FirmwareCommunications;
+using Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra;
+using Zenrovio.Dormerex.Engineering.Instrument;
+using Zenrovio.Dormerex.Engineering.InstrumentCommunications;
 using Zenrovio.Dormerex.Engineering.IO;
 using Zenrovio.Dormerex.HardwareProgrammer;
 using Zenrovio.Framework.Serialization;
@@ -161,6 +171,141 @@ namespace Tests
             var buffer = new byte[CodedOutputStream.ComputeInt32Size(1, 2)];
             new CodedOutputStream(buffer).WriteInt32(1, 2);
             Assert.Throws<System.Data.VersionNotFoundException>(() => GpbSerializer.Deserialize(buffer, new ProgrammerHandle(ProgrammerType.HIPRO)));
+        }
+
+        [Fact]
+        public void ToneSequencesCarryTheSensitivityOfTheModelLessTheLinearityOfTheFrequencysBand()
+        {
+            // The aid plays the sequence: a stand-in for its firmware commands records it.
+            IToneGeneratorCommandData played = null;
+            var commands = EngineeringInstrumentTests.Fake<IFirmwareCommands>.Create(new Dictionary<string, Func<object[], object>>
+            {
+                { "IsCommandSupported", a => true },
+                { "StartToneSequence", a => played = (IToneGeneratorCommandData)a[0] },
+            });
+            var programmer = new InstrumentProgrammer(null);
+            Func<int, int, InstrumentHandle> handle = (platform, firmwareId) =>
+            {
+                var h = new InstrumentHandle { Programmer = new ProgrammerHandle(ProgrammerType.HIPRO), ProgrammerChannel = (ulong)platform,
+                    FirmwareConfig = new FirmwareConfig { PlatformID = platform, PlatformVersion = 1, FirmwareID = firmwareId } };
+                programmer.FirmwareProtocols[h] = EngineeringInstrumentTests.Fake<IFirmwareProtocol>.Create(new Dictionary<string, Func<object[], object>>
+                {
+                    { "GetFirmwareCommands", a => commands },
+                });
+                return h;
+            };
+
+            // Receiver sensitivity 100 dB at 500 Hz and 110 dB at 2000 Hz, interpolated on log
+            // frequency; band 2 (750-1250 Hz) of the linearity is 4 dB, band 15 (7250-8000 Hz) 1 dB.
+            var modelData = new ModelData();
+            modelData.SetValueSet(ModelDataComponent.ReceiverSensivity, new Dictionary<int, double> { { 500, 100 }, { 2000, 110 } });
+            modelData.SetValueSet(ModelDataComponent.AdultGreenFilter, new Dictionary<int, double> { { 1000, 0 } });
+            var linearity = new Dictionary<Tuple<MemoryTypeID, int>, double>
+            {
+                { Tuple.Create(MemoryTypeID.ROXO_ENGINEERING, 2), 4 }, { Tuple.Create(MemoryTypeID.ROXO_ENGINEERING, 15), 1 },
+                { Tuple.Create(MemoryTypeID.TATRA_ENGINEERING, 0), 0.5 }, { Tuple.Create(MemoryTypeID.TATRA_ENGINEERING, 2), 4 },
+            };
+            Func<FirmwareConfig, EngineeringInstrument> instrument = config => new EngineeringInstrument(
+                EngineeringInstrumentTests.Fake<IFirmwareData>.Create(new Dictionary<string, Func<object[], object>>
+                {
+                    { "get_FirmwareConfig", a => config },
+                    { "ParamExists", a => linearity.ContainsKey(Tuple.Create((MemoryTypeID)a[0], (int)a[2])) },
+                    { "GetParamValue", a => { double v; return linearity.TryGetValue(Tuple.Create((MemoryTypeID)a[0], (int)a[2]), out v) ? v : 0; } },
+                }), new EngineeringModel(modelData, 1), null, null, null);
+
+            InstrumentHandle roxo = handle(AllegroPlatform.ROXO, 5);
+            var sequence = new ToneGeneratorCommandData();
+            sequence.ToneGeneratorFreqLevelData.Add(sequence.ToneFactory(1000, false));
+            sequence.ToneGeneratorFreqLevelData.Add(sequence.ToneFactory(7300, false));
+            programmer.GetInstrumentCommand(roxo, instrument(roxo.FirmwareConfig)).StartAcousticToneSequence(sequence);
+            Assert.Same(sequence, played);
+            Assert.Equal(105 - 4, sequence.ToneGeneratorFreqLevelData[0].AcousticSensitivity, 9);
+            Assert.Equal(110 - 1, sequence.ToneGeneratorFreqLevelData[1].AcousticSensitivity, 9);
+
+            // Above 8000 Hz no band holds a linearity: the sensitivity is NaN, which a tone refuses.
+            var tooHigh = new ToneGeneratorCommandData();
+            tooHigh.ToneGeneratorFreqLevelData.Add(tooHigh.ToneFactory(9000, false));
+            played = null;
+            Assert.Throws<ArgumentException>(() => programmer.GetInstrumentCommand(roxo, instrument(roxo.FirmwareConfig)).StartAcousticToneSequence(tooHigh));
+            Assert.Null(played);
+
+            // Roxo firmware definitions before 12.01.05.00 hold no linearity.
+            InstrumentHandle oldRoxo = handle(AllegroPlatform.ROXO, 4);
+            programmer.GetInstrumentCommand(oldRoxo, instrument(oldRoxo.FirmwareConfig)).StartAcousticToneSequence(sequence);
+            Assert.Equal(105, sequence.ToneGeneratorFreqLevelData[0].AcousticSensitivity, 9);
+
+            // A digital damper model (no acoustic damper filter) uses the maximum output offset.
+            InstrumentHandle tatra = handle(AllegroPlatform.TATRA2, 5);
+            modelData = new ModelData();
+            modelData.SetValueSet(ModelDataComponent.MaxOutputOffset, new Dictionary<int, double> { { 1000, 90 } });
+            programmer.GetInstrumentCommand(tatra, instrument(tatra.FirmwareConfig)).StartAcousticToneSequence(sequence);
+            Assert.Equal(90 - 4, sequence.ToneGeneratorFreqLevelData[0].AcousticSensitivity, 9);
+
+            // Only Roxo and the Tatra-class platforms have commands; an identity needs its block.
+            InstrumentHandle hydra = handle(10, 1);
+            Assert.Throws<EngineeringException>(() => programmer.GetInstrumentCommand(hydra, instrument(hydra.FirmwareConfig)));
+            var noBlocks = EngineeringInstrumentTests.Fake<IFirmwareData>.Create(new Dictionary<string, Func<object[], object>>
+            {
+                { "get_MemoryBlockCollection", a => EngineeringInstrumentTests.Fake<IMemoryBlockDataCollection>.Create(
+                    new Dictionary<string, Func<object[], object>> { { "CreateOrFind", b => null } }) },
+            });
+            var error = Assert.Throws<EngineeringException>(() => programmer.WriteIdentity(tatra, noBlocks, new EngineeringIdentityMdaV16()));
+            Assert.Contains("IDENTITY", error.Message);
+        }
+
+        [Fact]
+        public void FbcValidationFindsTheFeedbackPathItsStaticFilterAndCurvesBelowTheHeadroom()
+        {
+            // A periodic noise stimulus comes back through a feedback path of 0.1 at 12 taps and a
+            // tail of 0.001 at 200 taps, past the reach of the static filter.
+            int n = 320;
+            var random = new Random(7);
+            double[] stimulus = Enumerable.Range(0, n).Select(i => random.NextDouble() - 0.5).ToArray();
+            double[] response = Enumerable.Range(0, n).Select(i => 0.1 * stimulus[(i - 12 + n) % n] + 0.001 * stimulus[(i - 200 + n) % n]).ToArray();
+            var inputs = new MaxStableGainInputs
+            {
+                Stimulus = stimulus, MeasuredOmniResponse = response, MeasuredDirResponse = response, StimulusLeveldBFS = -20, nTapToUpdate = 2,
+                OutputCalibrationdB = Enumerable.Repeat(2.0, 16).ToArray(), MicrophoneFrequencyResponseCalibrationdB = Enumerable.Repeat(1.0, 16).ToArray(),
+            };
+
+            // MaxProcessGain of the JMA weights is the headroom (dB) kept below the curves.
+            var specification = EngineeringInstrumentTests.Fake<IFirmwareSpecification>.Create(new Dictionary<string, Func<object[], object>>
+            {
+                { "get_MaxStableGainCalculations", a => new MaxStableGainCalculations() },
+            });
+            var values = EngineeringInstrumentTests.Fake<IParameterValues>.Create(new Dictionary<string, Func<object[], object>> { { "GetParamValue", a => 3.0 } });
+            var data = EngineeringInstrumentTests.Fake<IFirmwareData>.Create(new Dictionary<string, Func<object[], object>>
+            {
+                { "get_FirmwareSpecification", a => specification },
+                { "get_ParameterValues", a => values },
+                { "GetParameterCollection", a => EngineeringInstrumentTests.Fake<IParameterCollection>.Create(new Dictionary<string, Func<object[], object>>()) },
+                { "GetParamDefinition", a => EngineeringInstrumentTests.Fake<IParamDefinition>.Create(new Dictionary<string, Func<object[], object>>()) },
+            });
+            var fbc = new FBCInitializationImpl(new InstrumentHandle(), data) { MSGInputs = inputs };
+            fbc.PerformFBCDataValidation();
+            MaxStableGainResults results = fbc.MSGResults;
+
+            Assert.True(fbc.FBCCalculationsValid());
+            Assert.Equal(MaxStableGainValidity.Validated, results.Validity);
+            Assert.Equal(10u, results.BulkDelay);
+            Assert.Equal(0.1, results.SubBandFilters[0][2], 9);
+            Assert.Equal(0.0, results.SubBandFilters[1][3], 9);
+            // The stored MSG frequencies are all among the result frequencies.
+            Assert.All(new[] { 200, 500, 1000, 4000, 7500 }, f => Assert.Contains((double)f, results.FrequencyHz));
+            for (int i = 0; i < results.FrequencyHz.Length; i++)
+            {
+                // 20 dB of loop loss (+-0.1 from the tail), calibration 3 dB, headroom 3 dB; with
+                // the filter only the tail's 60 dB is left.
+                Assert.InRange(results.FbcOffOmniCurve[i], 19.9, 20.1);
+                Assert.Equal(60, results.FbcOnOmniCurve[i], 6);
+                Assert.Equal(results.FbcOnDirectionalCurve[i] - results.FbcOffDirectionalCurve[i], results.ErledB[i], 6);
+            }
+
+            // Silence in place of the stimulus fails its check and the results.
+            inputs.Stimulus = new double[n];
+            fbc.PerformFBCDataValidation();
+            Assert.False(fbc.FBCCalculationsValid());
+            Assert.Equal(0, fbc.MSGResults.SuccessValue[0]);
         }
     }
 }

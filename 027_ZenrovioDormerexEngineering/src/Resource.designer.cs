@@ -109,6 +109,8 @@ namespace Zenrovio.Dormerex.Engineering {
         FirmwareInputToHearingInstrumentOutputLevel = 35,
         InputToLevelDetectForWOLAChannel = 36,
         ApproximatedOCLGain = 37,
+        MaxGainFreqResponseOffset = 38,
+        MaxPowerFreqResponseOffset = 39,
     }
     
     /// <summary>

@@ -66,6 +66,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
 		EnableIPhoneHSM = 57,
 		DisableIPhoneHSM = 58,
 		PowerOff = 59, // Undocumented in Command Ref 
+		GetFirmwareCommands = 60,
 
 	}
 }

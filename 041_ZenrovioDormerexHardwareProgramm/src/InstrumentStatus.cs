@@ -24,6 +24,8 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
 		SubprogramRunning,
 		ResistiveIDResultsReady = 16,
 		IPhoneHSM,
-		NFMI_Enabled
+		NFMI_Enabled,
+		DspIdle,
+		OPERATION_STATUS
 	}
 }

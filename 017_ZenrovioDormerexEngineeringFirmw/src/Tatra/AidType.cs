@@ -9,5 +9,8 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
         Omni,
         Directional,
         DirectionalOnly,
+        AdaptivityDisabled,
+        OmniAdaptivity,
+        JMA,
     };
 }

@@ -8,6 +8,7 @@ using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
+using Zenrovio.Dormerex.Engineering.IO;
 
 
 namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra

@@ -9,6 +9,7 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
 using Zenrovio.Dormerex.HardwareProgrammer;
+using Memory = Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
 {

@@ -144,6 +144,84 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
             return result;
         }
 
+        public static bool operator <(FirmwareConfig config1, FirmwareConfig config2)
+        {
+            return Compare(config1, config2) < 0;
+        }
+
+        public static bool operator >(FirmwareConfig config1, FirmwareConfig config2)
+        {
+            return Compare(config1, config2) > 0;
+        }
+
+        // Orders as CompareTo does, with null before any configuration.
+        private static int Compare(FirmwareConfig config1, FirmwareConfig config2)
+        {
+            if ((object)config1 == null)
+                return (object)config2 == null ? 0 : -1;
+            return config1.CompareTo(config2);
+        }
+
+        #region Feature predicates
+
+        /// <summary>
+        /// The SA&amp;SSI firmware, which the Tatra feature checks leave out of the hearing aid
+        /// features.
+        /// </summary>
+        private const int SaSSIFirmwareID = 31;
+
+        /// <summary>
+        /// Orders this configuration against a firmware definition version: its numbers are
+        /// compared in turn with the configuration's PlatformID, PlatformVersion, FirmwareID,
+        /// FittingBreakingVersion and FittingCompatibleVersion, as many as the version has.
+        /// Less than zero when the configuration is older, zero when it is that version, greater
+        /// than zero when it is newer.
+        /// </summary>
+        public int CompareFWDefVersion(FWDefVersion version)
+        {
+            if (version == null)
+                throw new ArgumentNullException("version");
+
+            int[] own = { PlatformID, PlatformVersion, FirmwareID, FittingBreakingVersion, FittingCompatibleVersion };
+            int[] numbers = version.Numbers;
+            for (int i = 0; i < numbers.Length; i++)
+            {
+                int result = own[i].CompareTo(numbers[i]);
+                if (result != 0)
+                    return result;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// True for a configuration of the second Tatra-class platform (the Denver and Duluth
+        /// firmware).
+        /// </summary>
+        public bool IsTatra2FWconfig()
+        {
+            return PlatformID == AllegroPlatform.TATRA2;
+        }
+
+        /// <summary>
+        /// True for the SA&amp;SSI firmware: an instrument that is not fitted as a hearing aid of
+        /// its own, so the other side's fitting and vent are not taken from it.
+        /// </summary>
+        public bool IsSaSSI
+        {
+            get { return FirmwareID == SaSSIFirmwareID; }
+        }
+
+        /// <summary>
+        /// True when the firmware keeps release 16 of the engineering identity: the Tatra-class
+        /// platforms do; Roxo keeps release 1 of the manufacturable identity.
+        /// </summary>
+        public bool SupportsEngineeringIdentityV16()
+        {
+            return AllegroPlatform.IsTatra(PlatformID);
+        }
+
+        #endregion
+
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}.{3}.{4}",

@@ -369,6 +369,38 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
 
         #endregion
 
+        #region Data changed events
+
+        /// <summary>
+        /// Holds back the data changed events of every memory block, so that data copied into
+        /// several blocks is not decoded while it is half written.
+        /// </summary>
+        public void SuspendMemoryBlockDataChangedEvent()
+        {
+            foreach (MemoryBlockDefinition block in _blockOrder)
+            {
+                block.SuspendMemoryBlockDataChangedEvent();
+            }
+        }
+
+        /// <summary>
+        /// Lets the blocks raise their data changed events again, and raises one covering each
+        /// whole block, since the events held back are not queued.
+        /// </summary>
+        public void ResumeMemoryBlockDataChangedEvent()
+        {
+            foreach (MemoryBlockDefinition block in _blockOrder)
+            {
+                block.ResumeMemoryBlockDataChangedEvent();
+            }
+            foreach (MemoryBlockDefinition block in _blockOrder)
+            {
+                block.FireDataChangedEvent(0, block.BufferLengthInWords);
+            }
+        }
+
+        #endregion
+
         #region Definition files
 
         /// <summary>

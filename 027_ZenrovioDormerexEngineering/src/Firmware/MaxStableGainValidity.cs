@@ -7,6 +7,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
     /// </summary>
     public enum MaxStableGainValidity
     {
-        Invalid
+        Invalid,
+        Validated
     }
 }

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Zenrovio.Dormerex.Engineering.Firmware.Memory;
+using Zenrovio.Framework;
 
 namespace Zenrovio.Dormerex.Engineering.Instrument
 {
@@ -36,6 +40,59 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         public int MemoryCount
         {
             get { return m_memoryCount; }
+        }
+
+        public double GetResultValue(ModelCalculationType calculationType, MemoryTypeID memoryType, int frequency)
+        {
+            return Calculate(calculationType, frequency);
+        }
+
+        public ModelElement CalculateResponsePoint(ModelCalculationType calculationType, int memoryIndex, ModelElement element)
+        {
+            if (element == null)
+            {
+                throw new ArgumentNullException("element");
+            }
+            return new ModelElement(element.Frequency, Calculate(calculationType, (int)Math.Round(element.Frequency)));
+        }
+
+        /// <summary>
+        /// The frequency response offsets of the output path, which no memory setting changes: at
+        /// maximum gain the receiver sensitivity, at maximum power the maximum output offset, each
+        /// with the response of the fitted acoustic filter added. Values between the measured
+        /// frequencies are interpolated on log frequency; outside them the end value holds.
+        /// </summary>
+        private double Calculate(ModelCalculationType calculationType, int frequency)
+        {
+            ModelDataComponent component;
+            switch (calculationType)
+            {
+                case ModelCalculationType.MaxGainFreqResponseOffset:
+                    component = ModelDataComponent.ReceiverSensivity;
+                    break;
+                case ModelCalculationType.MaxPowerFreqResponseOffset:
+                    component = ModelDataComponent.MaxOutputOffset;
+                    break;
+                default:
+                    throw new EngineeringException("EngineeringModel: no " + calculationType + " calculation.");
+            }
+
+            double value = ValueAt(component, frequency);
+            if (m_modelData.Contains(ModelDataComponent.Filter))
+            {
+                value += ValueAt(ModelDataComponent.Filter, frequency);
+            }
+            return value;
+        }
+
+        private double ValueAt(ModelDataComponent component, int frequency)
+        {
+            SortedList<int, double> valueSet = m_modelData.GetValueSet(component);
+            if (valueSet.Count == 0)
+            {
+                throw new EngineeringException("EngineeringModel: the " + component + " data holds no values.");
+            }
+            return SpectralConverter.ConvertFrequencySet(valueSet.Keys.ToArray(), valueSet.Values.ToArray(), new[] { frequency })[0];
         }
 
         /// <summary>

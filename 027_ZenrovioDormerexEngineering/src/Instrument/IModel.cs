@@ -1,4 +1,5 @@
 using System;
+using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Engineering.Instrument
 {
@@ -12,5 +13,16 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         event EventHandler<ModelChangedEventArgs> ModelChanged;
 
         ModelData ModelData { get; }
+
+        /// <summary>
+        /// The value of a model calculation at a frequency (Hz) for a memory.
+        /// </summary>
+        double GetResultValue(ModelCalculationType calculationType, MemoryTypeID memoryType, int frequency);
+
+        /// <summary>
+        /// The value of a model calculation at the frequency of the given element, for a memory
+        /// by its index; the element passed in is left as it is.
+        /// </summary>
+        ModelElement CalculateResponsePoint(ModelCalculationType calculationType, int memoryIndex, ModelElement element);
     }
 }

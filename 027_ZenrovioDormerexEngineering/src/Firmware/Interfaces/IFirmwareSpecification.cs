@@ -22,6 +22,11 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Interfaces
 
         ParamTranslatorFactory ParamTranslatorFactory { get; }
 
+        /// <summary>
+        /// The maximum stable gain calculation an FBC initialization of this firmware runs.
+        /// </summary>
+        MaxStableGainCalculations MaxStableGainCalculations { get; }
+
         IParamDefinition GetParamDefinition(MemoryTypeID memType, ParamIdentifier paramId, int channel, List<string> mask);
 
         IParamDefinition GetParamDefinition(ParamSetType paramSetType, ParamIdentifier paramId, int channel, List<string> mask);

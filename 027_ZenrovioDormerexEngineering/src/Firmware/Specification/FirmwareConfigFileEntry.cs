@@ -6,8 +6,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
     /// <summary>
     /// A firmware configuration as the configurations file lists it, with the files that define
     /// and build it: parameter definitions (base, private, wireless, monitor), the firmware image
-    /// and its verify and REM variants. Files are named relative to the engineering SDK
-    /// configuration folder.
+    /// and its verify and REM variants, and the FBC initialization extension. Files are named
+    /// relative to the engineering SDK configuration folder.
     /// </summary>
     public class FirmwareConfigFileEntry : FirmwareConfig
     {
@@ -26,6 +26,12 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
         public string REMFirmware { get; set; }
 
         /// <summary>
+        /// The definition file that adds the FBC initialization blocks (FBCInitData ...) to the
+        /// configuration's definition.
+        /// </summary>
+        public string FirmwareDefinitionExtension { get; set; }
+
+        /// <summary>
         /// Reads an entry from a FirmwareConfig element of the configurations file; attributes
         /// that are missing leave their file null.
         /// </summary>
@@ -41,6 +47,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
             entry.FirmwareFilename = (string)element.Attribute("FirmwareFilename");
             entry.VerifyFirmware = (string)element.Attribute("VerifyFirmware");
             entry.REMFirmware = (string)element.Attribute("REMFirmware");
+            entry.FirmwareDefinitionExtension = (string)element.Attribute("FirmwareDefinitionExtension");
             return entry;
         }
     }

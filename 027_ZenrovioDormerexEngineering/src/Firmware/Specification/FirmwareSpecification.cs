@@ -40,6 +40,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
         private readonly HashSet<string> _loadedKeys = new HashSet<string>();
         private readonly IMemoryBlockMap _ramEepromSpecification = new MemoryBlockMap();
         private readonly ParamTranslatorFactory _paramTranslatorFactory = new ParamTranslatorFactory();
+        private readonly MaxStableGainCalculations _maxStableGainCalculations = new MaxStableGainCalculations();
 
         /// <summary>
         /// Loads the entry's parameter definition file from the engineering SDK configuration
@@ -88,6 +89,11 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
         public ParamTranslatorFactory ParamTranslatorFactory
         {
             get { return _paramTranslatorFactory; }
+        }
+
+        public MaxStableGainCalculations MaxStableGainCalculations
+        {
+            get { return _maxStableGainCalculations; }
         }
 
         #region Loading
