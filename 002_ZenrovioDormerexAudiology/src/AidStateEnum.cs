@@ -7,6 +7,7 @@ namespace Zenrovio.Dormerex.Audiology
 	{
 		UninitializedHybrid = 0,
 		BrandedForManufacturing = 1,
-		FinalProgramShipSettings = 8
+		FinalProgramShipSettings = 8,
+		Primary = 9,
 	}
 }

@@ -6,6 +6,12 @@ namespace Zenrovio.Dormerex.Audiology
 	public enum AudiologyIdentityMdaAccessMode
 	{
 		FullAccess = 1,
-		ReadOnly = 2
+		ReadOnly = 2,
+		Clinician = 3,
+		Developer = 4,
+		Normal = 5,
+		Privileged = 6,
+		Read = 7,
+		Write = 8,
 	}
 }

@@ -130,6 +130,16 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
+        /// The receiver type a matrix stands for: the one a receiver matrix carries, None for a
+        /// matrix that names no receiver.
+        /// </summary>
+        public static RICReceiverTypeEnum GetReceiverTypeFromMatrix(Matrix matrix)
+        {
+            RICReceiverMatrix receiverMatrix = matrix as RICReceiverMatrix;
+            return receiverMatrix != null ? receiverMatrix.RICRcvrType : RICReceiverTypeEnum.None;
+        }
+
+        /// <summary>
         /// True when the soft level raised by 5 dB stays below the moderate level, e.g. 50/65
         /// (55 is below 65) but not 62/65.
         /// </summary>

@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         /// <param name="catalogEdition">The current catalog edition.</param>
         /// <returns>True if AIC should use IIC Type in the product selection name.</returns>
-        public static bool UseIICinProductSelectionName(int catalogEdition)
+        public static bool UseIICinProductSelectionName(this int catalogEdition)
         {
             // catalogEdition is cast without a range check. Any value other than KIND or Lisound,
             // including an undefined one, gives false.

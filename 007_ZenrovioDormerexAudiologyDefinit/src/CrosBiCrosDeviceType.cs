@@ -8,6 +8,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     {
         HearingAidOnly,
         Transmitter,
-        Receiver
+        Receiver,
+        NotCrosBiCros,
+        Baha,
+        Bluetooth,
+        IsCBCReceiver,
+        Undefined,
     }
 }

@@ -34,6 +34,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         O_1Series = -7,
         Seewald = -6,
         V16 = -5,
-        V89 = -4
+        V89 = -4,
+        Unknown = None,
+        Version003 = 3,
+        Version004 = 4,
+        Version2 = 2,
+        Baldwin = 5,
     }
 }

@@ -19,6 +19,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         TeslaGray = 9,
         TeslaBlack = 10,
         TeslaBlue = 11,
-        TeslaBaseline = 12
+        TeslaBaseline = 12,
+        Five = 5,
+        Four = 4,
+        Three = 3,
+        Classic = 13,
+        FuseII = 14,
+        Plus = 15,
+        Premium = 16,
     }
 }

@@ -17,5 +17,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Custom Receiver
         /// </summary>
         CustomReceiver = 2,
+        /// <summary>
+        /// No receiver type: the option does not apply
+        /// </summary>
+        None = 3,
+        RICRcvrUnknown = Unknown,
+        RICRcvrStandard = 4,
+        RICRcvrHybrid = 5,
+        OL = 6,
     }
 }

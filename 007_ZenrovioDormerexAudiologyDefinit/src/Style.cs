@@ -72,6 +72,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         TDemo = 1020,
         IEC = 1021,
         ZenrovioON = 1022,
-        RICZenrovioITERIC = 1023
+        RICZenrovioITERIC = 1023,
+        ENEXXShellED = 1024,
+        ENReAuxMono = 1025,
+        ENReAuxPc = 1026,
+        ENReAuxRic = 1027,
+        InsertPhone = 1028,
+        RIC = 1029,
+        RICRD = 1030,
+        RIT = 1031,
     }
 }

@@ -910,7 +910,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             get
             {
-                return this.Definition.SupportsAudiologyFeature(AudiologyFeature.SelfLearing);
+                return this.Definition.SupportsAudiologyFeature(AudiologyFeature.SelfLearning);
             }
         }
 
@@ -1245,7 +1245,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             get
             {
-                return this.Definition.SupportsAudiologyFeature(AudiologyFeature.AdvanceRealEarMeasurement);
+                return this.Definition.SupportsAudiologyFeature(AudiologyFeature.AdvancedRealEarMeasurement);
             }
         }
 
@@ -1422,7 +1422,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // This is true only when a baseline was attempted and captured, diagnostics reached a
             // completed state, and the diagnostics did not pass. It is false when self-diagnosis
             // is not supported.
-            get { return SelfDiagnostics != null && SelfDiagnostics.BaselineAttempted && SelfDiagnostics.BaselineCaptured && SelfDiagnostics.DiagnosticsCompletedState != SelfDiagnosticsCompletedState.None && !SelfDiagnostics.DiagnosticsPassed; }
+            get { return SelfDiagnostics != null && SelfDiagnostics.BaselineAttempted && SelfDiagnostics.BaselineCaptured && SelfDiagnostics.DiagnosticsCompletedState != DiagnosticsCompletedState.None && !SelfDiagnostics.DiagnosticsPassed; }
         }
 
         public ISelfDiagnostics SelfDiagnostics
@@ -2085,7 +2085,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
         }
 
-        public virtual Zenrovio.Dormerex.Audiology.Definition.EarpieceType EarpieceType
+        public virtual Zenrovio.Dormerex.Audiology.EarpieceType EarpieceType
         {
             get
             {
@@ -2093,7 +2093,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
             set
             {
-                if (value != Zenrovio.Dormerex.Audiology.Definition.EarpieceType.Undefined)
+                if (value != Zenrovio.Dormerex.Audiology.EarpieceType.Undefined)
                 {
                     throw new AudiologyException("This instrument does not support the following EarpieceType: " + value.ToString());
                 }

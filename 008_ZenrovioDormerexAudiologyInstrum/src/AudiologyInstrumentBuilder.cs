@@ -7,7 +7,6 @@ using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Data;
-using Zenrovio.Dormerex.Audiology.Translation;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 using Zenrovio.Framework.Serialization;
 using Zenrovio.Framework.Logging;
@@ -1953,7 +1952,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 AudiologyInstrumentConfigLoader aicl = new AudiologyInstrumentConfigLoader();
                 aicl.Keys.Add("ProductFamilyID", config.ProductFamilyID.ToString(CultureInfo.InvariantCulture));
-                AudiologyInstrumentConfigEntry entry = aicl.SelectConfigEntry();
+                System.Xml.XmlElement entry = aicl.SelectConfigEntry();
 
                 // Finding an entry is enough; the configured class is not created or checked
                 // against IInstrumentBuilder here.
@@ -2134,7 +2133,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 // Keys.Add on a fresh loader. Each call builds its own loader, so either form
                 // leaves exactly one ProductFamilyID key for the selection.
                 aicl.Keys.Set("ProductFamilyID", productFamilyID.ToString(CultureInfo.InvariantCulture));
-                AudiologyInstrumentConfigEntry entry = aicl.SelectConfigEntry();
+                System.Xml.XmlElement entry = aicl.SelectConfigEntry();
                 object obj = null;
 
                 // Starts as true and is cleared only when a config entry exists and its object was

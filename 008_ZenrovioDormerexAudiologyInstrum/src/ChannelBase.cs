@@ -85,7 +85,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                         {
                             _softFineTuningAdjustment = new FineTuningMusicAdjustmentSoft(this, Adjustments["GSoft"]);
                         }
-                        else if (instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DualCompressionRatio))
+                        else if (instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DualCompressionRatios))
                         {
                             _softFineTuningAdjustment = new FineTuningAdjustmentDualCompRatioSoft(this, Adjustments["GSoft"]);
                         }
@@ -113,7 +113,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                         {
                             _loudFineTuningAdjustment = new FineTuningMusicAdjustmentLoud(this, Adjustments["GLoud"]);
                         }
-                        else if (instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DualCompressionRatio))
+                        else if (instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DualCompressionRatios))
                         {
                             _loudFineTuningAdjustment = new FineTuningAdjustmentDualCompRatioLoud(this, Adjustments["GLoud"]);
                         }
@@ -133,7 +133,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 // Null whenever dual compression ratio is supported; otherwise it is created once
                 // over GLoud and GSoft.
-                if (!m_parentMemory.ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DualCompressionRatio)
+                if (!m_parentMemory.ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DualCompressionRatios)
                     && _compressionRatioAdjustment == null)
                 {
                     _compressionRatioAdjustment = new CompressionRatioAdjustment(Adjustments["GLoud"], Adjustments["GSoft"], this);

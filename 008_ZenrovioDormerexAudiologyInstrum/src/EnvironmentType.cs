@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Audiology.Instrument.MemoryTypes;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

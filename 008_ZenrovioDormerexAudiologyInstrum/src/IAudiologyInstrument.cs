@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument.InstrumentServices;
-using Zenrovio.Dormerex.Audiology.Instrument.MemoryTypes;
 using Zenrovio.Dormerex.Audiology.Instrument.Services;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Instrument;

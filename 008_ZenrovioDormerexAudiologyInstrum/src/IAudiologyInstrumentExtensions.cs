@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
-using Zenrovio.Dormerex.Audiology.Data.FirmwareEnums;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Engineering;
+using ShellCode = Zenrovio.Dormerex.Audiology.Definition.ShellCode;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
@@ -84,7 +84,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // Spatial-hearing offsets need all four conditions. The null test comes before the
             // Position read, so a memory without the SpatialHearingEnabled adjustment yields false
             // instead of throwing.
-            param.ApplySpatialHearingOffsets = thisInstrument.FittingMDA.FittingFormula.IsSpatialHearingSupported()
+            param.ApplySpatialHearingOffsets = ((IFittingMdaV1)thisInstrument.FittingMDA).FittingFormula.IsSpatialHearingSupported()
                 && param.MemoryEnvironment.IsSpatialHearingSupported()
                 && thisInstrument.GetMemory(memoryIndex).Adjustments["SpatialHearingEnabled"] != null
                 && thisInstrument.GetMemory(memoryIndex).Adjustments["SpatialHearingEnabled"].Position == (int)SpatialHearingState.Enabled;
@@ -119,14 +119,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         public static void CorrectAutoFitHasRunFlag(this IAudiologyInstrument thisInstrument)
         {
-            IFittingMdaV1 fimda = thisInstrument.FittingMDA;
+            IFittingMdaV1 fimda = (IFittingMdaV1)thisInstrument.FittingMDA;
             // FitTime and BrandTime decide which feature gates the flag. Without the relevant
             // feature, AutoFitHasRun is forced true so automatic fitting does not run.
             if (!fimda.ProcessedAutoPathCondition)
             {
                 fimda.ProcessedAutoPathCondition = true;
                 // old instrument, old brand, use 3.2.4
-                if (fimda.FitTime < thisInstrument.IdentityMDA.BrandTime)
+                if (fimda.FitTime < ((IAudiologyIdentityMdaV1)thisInstrument.IdentityMDA).BrandTime)
                 {
                     if (!thisInstrument.Has(AudiologyFeature.Fitting_AutoFit_Multi_ChildAudittory_3_2_0)) 
                         fimda.AutoFitHasRun = true;
@@ -155,7 +155,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 // Restore the serial number, which had been cleared when the device was reset.
                 thisInstrument.IdentityMDA.AccessMode = AudiologyIdentityMdaAccessMode.Developer;
-                thisInstrument.IdentityMDA.SerialNumber = cachedSerialNumber;
+                ((IAudiologyIdentityMdaV1)thisInstrument.IdentityMDA).SerialNumber = cachedSerialNumber;
                 thisInstrument.IdentityMDA.AccessMode = AudiologyIdentityMdaAccessMode.Clinician;
             }
         }
@@ -262,7 +262,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             if (thisInstrument.Adjustments[StandardAdjustmentNames.VoiceLanguage] != null)
             {
                 // Get the presentation adjustments and filter out just the frequency controls
-                var presentationAdjustments = thisInstrument.Adjustments
+                var presentationAdjustments = thisInstrument.Adjustments.Values
                     .Where(a => a.Name.Contains("Frequency"))
                     .Cast<IPresentationAdjustment>();
 
@@ -282,7 +282,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                             else
                             {
                                 // set the adjustment position to voice (the highest voice Taper position)
-                                adj.Position = adj.Taper.Count - 1;
+                                ((IAdjustment)adj).Position = ((IAdjustment)adj).Taper.Count - 1;
                             }
                         }
                     }
@@ -316,7 +316,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             // Binaural correction needs a non-pediatric fitting on both sides with neither
             // instrument being Baha. A missing other side does not block it.
-            if (ai.FittingMDA.PediatricGroup == PediatricGroup.None 
+            if (((IFittingMdaV1)ai.FittingMDA).PediatricGroup == PediatricGroup.None 
                 && fittingSupportedSide == Side.Both
                 && ai.CrosBiCrosDeviceType != CrosBiCrosDeviceType.Baha)
             {
@@ -340,8 +340,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // Writes back into FittingMDA when the MDA says None on a RIC shell and the config
             // gives a type. The matrix fallback in ValidateReceiverType is returned but not
             // stored.
-            IFittingMdaV1 fittingMda = ai.FittingMDA;
-            RICReceiverTypeEnum receiverType = ai.FittingMDA.RICReceiverType;
+            IFittingMdaV1 fittingMda = (IFittingMdaV1)ai.FittingMDA;
+            RICReceiverTypeEnum receiverType = fittingMda.RICReceiverType;
             ShellCode shellCode = ai.Definition.AudiologyInstrumentConfig.ShellCode;
 
 
@@ -543,7 +543,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         static public bool IsValidAudiogram(this IAudiologyInstrument ai)
         {
-            IFittingMdaV1 fimda = ai.FittingMDA;
+            IFittingMdaV1 fimda = (IFittingMdaV1)ai.FittingMDA;
             Audiogram audiogram = fimda.GetAudiogramCopy(true);
             FittingFormula formula = fimda.FittingFormula;
             Side side = fimda.Side;

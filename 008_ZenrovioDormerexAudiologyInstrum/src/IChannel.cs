@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using System;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument

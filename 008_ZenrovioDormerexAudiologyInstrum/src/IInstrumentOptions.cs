@@ -12,7 +12,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Unknown,
         Omni,
         Directional,
-        Binaural
+        Binaural,
+        Undefined = Unknown,
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Voice,
 
         /// <summary>Indicator is presented with a voice numbers sound (1,2,3,...)</summary>
-        VoiceNumbers
+        VoiceNumbers,
+        Off,
     }
 }

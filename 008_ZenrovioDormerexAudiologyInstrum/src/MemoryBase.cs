@@ -7,7 +7,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     using System.Linq;
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Audiology.TargetGeneration;
-    using Zenrovio.Dormerex.Audiology.Translation;
     using Zenrovio.Dormerex.Audiology.Instrument.InstrumentCommands;
     using Zenrovio.Dormerex.Audiology.Instrument.Services;
 
@@ -1562,7 +1561,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             switch (alert)
             {
-                case MemoryAlert.Intent:
+                case MemoryAlert.MemoryIntent:
                     return !MemoryBaseCommandBuilder.BuildCommand<ICalculateMemoryIntentCommand>().Execute(this);
                 default:
                     throw new System.ArgumentException("Unhandled MemoryAlert in MemoryBase.MemoryHasAlert");

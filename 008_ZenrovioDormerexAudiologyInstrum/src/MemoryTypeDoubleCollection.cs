@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.PrescriptiveRules;
 using System.Xml;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument

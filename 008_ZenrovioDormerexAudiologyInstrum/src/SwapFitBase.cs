@@ -1,8 +1,5 @@
 using System;
-using Zenrovio.Dormerex.Audiology.Data.Xml;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Data.Nthm.Xml;
-using Zenrovio.Dormerex.NCOM;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

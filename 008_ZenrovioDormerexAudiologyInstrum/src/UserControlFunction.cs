@@ -80,6 +80,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// streaming only but could extend to include requests to turn on streaming for
         /// paired devices, etc.
         /// </summary>
-        AccessoryStream
+        AccessoryStream,
+        Front,
     }
 }

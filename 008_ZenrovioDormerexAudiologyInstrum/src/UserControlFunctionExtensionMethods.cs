@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Framework.Utilities;
 using System.Linq;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument

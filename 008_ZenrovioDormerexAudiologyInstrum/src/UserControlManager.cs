@@ -552,7 +552,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             if (DeviceHasAnalogRotaryVolumeControl)
             {
-                int userControlFunction = enable ? (int)UserControlFunction.Front : (int)UserControlFunction.Disable;
+                int userControlFunction = enable ? (int)UserControlFunction.Front : (int)UserControlFunction.Disabled;
                 _instrument.Adjustments["GestureRotate"].Position = userControlFunction;
             }
         }
@@ -565,7 +565,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             if (DeviceHasDigitalRotaryVolumeControl)
             {
-                int userControlFunction = enable ? (int)UserControlFunction.Front : (int)UserControlFunction.Disable;
+                int userControlFunction = enable ? (int)UserControlFunction.Front : (int)UserControlFunction.Disabled;
                 _instrument.Adjustments["GestureRotate"].Position = userControlFunction;
             }
         }
@@ -585,7 +585,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 // Unmuting sets the position to Disable, not back to the function that was there
                 // before muting.
-                userControls.Single().Position = enable ? (int)UserControlFunction.Mute : (int)UserControlFunction.Disable;
+                userControls.Single().Position = enable ? (int)UserControlFunction.Mute : (int)UserControlFunction.Disabled;
                 return true;
             }
             return false;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
-using Symphony.Core;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

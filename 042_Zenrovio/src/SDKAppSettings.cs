@@ -54,6 +54,15 @@ namespace Zenrovio.Dormerex
         }
 
         /// <summary>
+        /// Whether CROS/BiCROS systems may be fitted: the "AllowCrosBiCros" application setting,
+        /// false when it is not set.
+        /// </summary>
+        public static bool AllowCrosBiCros
+        {
+            get { return GetAppSettingBool("AllowCrosBiCros") ?? false; }
+        }
+
+        /// <summary>
         /// The application setting of that name as a boolean; null when it is not set or is not
         /// true or false.
         /// </summary>

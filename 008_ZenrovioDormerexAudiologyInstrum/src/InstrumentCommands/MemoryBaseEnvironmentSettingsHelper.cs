@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using Zenrovio.Dormerex.Audiology.Data;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.InstrumentCommands
 {
