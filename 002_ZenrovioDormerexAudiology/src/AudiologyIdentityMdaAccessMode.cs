@@ -7,11 +7,19 @@ namespace Zenrovio.Dormerex.Audiology
 	{
 		FullAccess = 1,
 		ReadOnly = 2,
-		Clinician = 3,
-		Developer = 4,
-		Normal = 5,
-		Privileged = 6,
-		Read = 7,
-		Write = 8,
+		// Modes that allow every field of the identity MDA to be written.
+		Initialize = FullAccess,
+		Initializing = FullAccess,
+		Write = FullAccess,
+		Developer = FullAccess,
+		// Modes that allow the fields a fitting changes (such as fit depth) to be written.
+		ReadWrite = 3,
+		Normal = ReadWrite,
+		Standard = ReadWrite,
+		Clinician = ReadWrite,
+		// Modes that allow no field to be written.
+		Read = ReadOnly,
+		Locked = ReadOnly,
+		Privileged = 4
 	}
 }

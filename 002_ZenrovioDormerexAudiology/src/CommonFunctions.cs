@@ -10,16 +10,6 @@ namespace Zenrovio.Dormerex.Audiology
     public static class CommonFunctions
     {
         /// <summary>
-        /// True for a music memory (MECO) that gets the music targets: a music environment on any
-        /// family but the partner's bone conduction device, whose music memory keeps the normal
-        /// target.
-        /// </summary>
-        public static bool IsMusicMECO(MemoryEnvironment memoryEnvironment, ProductFamily productFamily)
-        {
-            return memoryEnvironment.IsMusicMECOEnvironment() && !productFamily.IsPelvitixMedBoneProductFamily();
-        }
-
-        /// <summary>
         /// The user control kinds whose packages pair only with a package of the same kind, longest
         /// name first so that a touch package is not taken for another touch package.
         /// </summary>
@@ -53,6 +43,16 @@ namespace Zenrovio.Dormerex.Audiology
         {
             string name = package.ToString();
             return SpecialControlKinds.FirstOrDefault(kind => name.Contains("_" + kind)) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// True for a music memory (MECO) that gets the music targets: a music environment on any
+        /// family but the partner's bone conduction device, whose music memory keeps the normal
+        /// target.
+        /// </summary>
+        public static bool IsMusicMECO(MemoryEnvironment memoryEnvironment, ProductFamily productFamily)
+        {
+            return memoryEnvironment.IsMusicMECOEnvironment() && !productFamily.IsPelvitixMedBoneProductFamily();
         }
     }
 }

@@ -39,6 +39,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Version003 = 3,
         Version004 = 4,
         Version2 = 2,
-        Baldwin = 5,
+        Baldwin = 6,
     }
 }

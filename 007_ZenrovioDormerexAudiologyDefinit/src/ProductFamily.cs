@@ -652,9 +652,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Linear = 1001,
         Group3 = 3,
         Group4 = 4,
-        Pure = 1002,
-        PureCic = 1003,
-        PureSpecialized = 1004,
-        Spirit = 1005,
+        Pure = 1003,
+        PureCic = 1004,
+        PureSpecialized = 1005,
+        Spirit = 1006,
     }
 }

@@ -22,8 +22,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         None = 3,
         RICRcvrUnknown = Unknown,
-        RICRcvrStandard = 4,
-        RICRcvrHybrid = 5,
-        OL = 6,
+        RICRcvrStandard = 7,
+        RICRcvrHybrid = 8,
+        OL = 9,
     }
 }
