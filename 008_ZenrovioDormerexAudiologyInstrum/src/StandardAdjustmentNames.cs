@@ -1,8 +1,8 @@
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
     /// <summary>
-    /// The names under which instruments register their common adjustments (keys of
-    /// IAudiologyInstrument.Adjustments and IMemory.Adjustments).
+    /// Names under which the instruments, memories and channels keep their standard adjustments.
+    /// Adjustment lookups depend on these exact strings.
     /// </summary>
     public static class StandardAdjustmentNames
     {
