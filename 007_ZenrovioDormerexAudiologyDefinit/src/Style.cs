@@ -72,6 +72,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         TDemo = 1020,
         IEC = 1021,
         ZenrovioON = 1022,
-        RICZenrovioITERIC = 1023
+        RICZenrovioITERIC = 1023,
+        ENEXXShellED = 1028,
+        ENReAuxMono = 1029,
+        ENReAuxPc = 1030,
+        ENReAuxRic = 1031,
+        InsertPhone = 1032,
+        RIC = 1033,
+        RICRD = 1034,
+        RIT = 1035,
     }
 }
