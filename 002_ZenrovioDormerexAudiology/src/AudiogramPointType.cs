@@ -9,6 +9,8 @@ namespace Zenrovio.Dormerex.Audiology
 		NoResponse = 1,
 		Estimated = 2,
 		AC = Normal,
-		Air = Normal
+		Air = Normal,
+		OutOfRange = 3,
+		NonTestPoint = 4
     }
 }

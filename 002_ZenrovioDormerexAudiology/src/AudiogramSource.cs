@@ -7,6 +7,8 @@ namespace Zenrovio.Dormerex.Audiology
 	{
 		Fitting = 0,
 		InSitu = 1,
-		Manufacturing = 2
+		Manufacturing = 2,
+		NoAudiogram = 3,
+		Manufacturer = Manufacturing
 	}
 }

@@ -1875,6 +1875,21 @@ namespace Zenrovio.Dormerex.Audiology
         Fitting_Undo_SingleAction = 1296260,
         Programmer_Error_Firmware_Not_Valid = 1297087,
         /// <summary>
+        /// Names of the voice and tone indicators, and the separator between a voice language and its gender.
+        /// </summary>
+        CopyMoveMemoryException_LinkedMemoryRule = 1317324,
+        CopyMoveMemoryException_OnlyOnePhoneStreaming = 1317325,
+        LowBattery = 1317314,
+        MemoryChange = 1317315,
+        Reminder = 1317316,
+        SelfDiagnosticPass = 1317317,
+        Shutdown = 1317318,
+        Standby = 1317319,
+        Telephone = 1317320,
+        VoiceLanguagesGenderSeparator = 1317321,
+        VolumeControl = 1317322,
+        WarbleTone = 1317323,
+        /// <summary>
         /// The Zenrovio_ members repeat a namespace path in their names. They are still ordinary
         /// keys in the same table as every other member.
         /// </summary>

@@ -16,5 +16,68 @@ namespace Zenrovio.Dormerex.Audiology
         {
             return memoryEnvironment.IsMusicMECOEnvironment() && !productFamily.IsPelvitixMedBoneProductFamily();
         }
+
+        /// <summary>
+        /// True when the two families are different tiers of one product line, so a fitting can
+        /// move from one to the other as a product upgrade.
+        /// </summary>
+        public static bool CompareProductFamiliesForProductUpgrade(ProductFamily productFamily, ProductFamily otherProductFamily)
+        {
+            if (productFamily == otherProductFamily)
+            {
+                return false;
+            }
+            foreach (var isProductLine in ProductLines)
+            {
+                if (isProductLine(productFamily) && isProductLine(otherProductFamily))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// True when the two circuit feature packages are the same once the family's conversion
+        /// is applied: the Maracas and Cobra families run an Opus Direct package as the Dual PSP
+        /// package with the same microphone count.
+        /// </summary>
+        public static bool ConvertandCompareCircuitFeaturePackages(ProductFamily productFamily, CircuitFeaturePackageID circuitFeaturePackage, CircuitFeaturePackageID otherCircuitFeaturePackage)
+        {
+            return ConvertCircuitFeaturePackage(productFamily, circuitFeaturePackage) == ConvertCircuitFeaturePackage(productFamily, otherCircuitFeaturePackage);
+        }
+
+        private static CircuitFeaturePackageID ConvertCircuitFeaturePackage(ProductFamily productFamily, CircuitFeaturePackageID circuitFeaturePackage)
+        {
+            if (productFamily == ProductFamily.Maracas || productFamily == ProductFamily.Cobra)
+            {
+                if (circuitFeaturePackage == CircuitFeaturePackageID._OpusDirectDualMic)
+                    return CircuitFeaturePackageID._DualPspDualMic;
+                if (circuitFeaturePackage == CircuitFeaturePackageID._OpusDirectSingleMic)
+                    return CircuitFeaturePackageID._DualPspSingleMic;
+            }
+            return circuitFeaturePackage;
+        }
+
+        /// <summary>
+        /// The product lines whose tiers share one platform.
+        /// </summary>
+        private static readonly System.Func<ProductFamily, bool>[] ProductLines =
+        {
+            ProductFamilyExtensions.IsNightHawkProductFamily, ProductFamilyExtensions.IsNewtProductFamily,
+            ProductFamilyExtensions.IsNarwhalProductFamily, ProductFamilyExtensions.IsOtterProductFamily,
+            ProductFamilyExtensions.IsPigProductFamily, ProductFamilyExtensions.IsKoalaProductFamily,
+            ProductFamilyExtensions.IsKuduProductFamily, ProductFamilyExtensions.IsLionProductFamily,
+            ProductFamilyExtensions.IsLynxProductFamily, ProductFamilyExtensions.IsLemurProductFamily,
+            ProductFamilyExtensions.IsJaguarProductFamily, ProductFamilyExtensions.IsHydraProductFamily,
+            ProductFamilyExtensions.IsGeckoProductFamily, ProductFamilyExtensions.IsHumpbackProductFamily,
+            ProductFamilyExtensions.IsIbexProductFamily, ProductFamilyExtensions.IsIbexMandarinProductFamily,
+            ProductFamilyExtensions.IsIndriProductFamily, ProductFamilyExtensions.IsInchwormProductFamily,
+            ProductFamilyExtensions.IsImpalaProductFamily, ProductFamilyExtensions.IsGorillaProductFamily,
+            ProductFamilyExtensions.IsOpalOneProductFamily, ProductFamilyExtensions.IsOpalTwoProductFamily,
+            ProductFamilyExtensions.IsTopazOneProductFamily, ProductFamilyExtensions.IsTopazTwoProductFamily,
+            ProductFamilyExtensions.IsTopazThreeProductFamily, ProductFamilyExtensions.IsTopazFourProductFamily,
+            ProductFamilyExtensions.IsTopazFourMandarinProductFamily,
+        };
     }
 }

@@ -13,6 +13,7 @@ namespace Zenrovio.Dormerex.Audiology
 		Left = 1,
 		Right = 2,
 		Both = Left | Right,
-		Binaural = Both
+		Binaural = Both,
+		EitherSide = None
 	}
 }

@@ -598,5 +598,33 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// together by the app).
         /// </summary>
         ANCSLudicrous,
+
+        /// <summary>
+        /// Indicator, remote, ear-to-ear and user control features the instrument layer and its
+        /// synchronizers check.
+        /// </summary>
+        Indicators,
+        TrulinkTransitionAccessory,
+        MDAStreaming,
+        SupportsWireless,
+        MPower,
+        TruLinkAppAsRemoteControl,
+        AdministerTruLinkApp,
+        MobileRemote,
+        VoiceLevelRepresentation,
+        VCModifyTargetLanguageV2,
+        UnifyGestureFeature,
+        UnifyModeGestureFeature,
+        E2EGestureEarToEar,
+        E2EMuteEarToEar,
+        E2EGestureMuteEarToEar,
+        EarToEarVolumeControlIndicatorStyleToggle,
+        E2ETelephoneStreamFrom,
+        VolumeControlRangeControl,
+        UCIndicators,
+        StarUI,
+        BalancePanning,
+        AutomaticAdaptiveDirectionality,
+        RotaryHardware,
     }
 }

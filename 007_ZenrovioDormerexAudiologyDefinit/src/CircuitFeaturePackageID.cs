@@ -262,5 +262,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Four_Memory_TouchVCandAnalogVC_ATR_AV = 355,
         Four_Memory_TouchVCandAnalogVC_IndCoil = 356,
         Four_Memory_TouchVCandAnalogVC_IndCoil_AV = 357,
+
+        // Dual PSP and Opus Direct packages, single and dual microphone
+        _DualPspDualMic = 358,
+        _DualPspSingleMic = 359,
+        _OpusDirectDualMic = 360,
+        _OpusDirectSingleMic = 361,
     }
 }

@@ -77,5 +77,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
 
         //Rocker switch device similar to Wildcards
         RockerSwitch = 95,
+
+        // Two microphones, the directional feature
+        DualMicrophone = Directional,
+
+        // Volume and tinnitus level controls
+        DigitalRotaryVolumeControl = 96,
+        OnDeviceVolumeControl = 97,
+        OneE2EVolumeControlSensor = 98,
+        OneE2ETinnitusLevelControl = 99,
     }
 }

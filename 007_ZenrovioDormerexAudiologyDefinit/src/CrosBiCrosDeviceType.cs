@@ -8,6 +8,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     {
         HearingAidOnly,
         Transmitter,
-        Receiver
+        Receiver,
+        Standard = HearingAidOnly,
+        Normal = HearingAidOnly,
+        None = HearingAidOnly,
+        Cros = Transmitter,
+        BiCros = Receiver
     }
 }

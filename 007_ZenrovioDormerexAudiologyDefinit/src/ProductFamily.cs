@@ -464,6 +464,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         TopazTwoLowEndInstrument = 823,
         TopazTwoEntryLevelInstrument = 824,
         TopazTwoFlagshipPDIInstrument = 825,
+
+        /// <summary>
+        /// Families whose circuit packages convert between Dual PSP and Opus Direct.
+        /// </summary>
+        Maracas = 1020,
+        Cobra = 1021,
     }
 
     /// <summary>
@@ -495,5 +501,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// The linear instruments of other product lines; no catalog family is in it.
         /// </summary>
         Linear = 1001,
+        Iros2 = 1002,
+        Iros3 = 1003,
+        TrueFit = 1004,
     }
 }

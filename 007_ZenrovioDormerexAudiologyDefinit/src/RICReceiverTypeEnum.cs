@@ -17,5 +17,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Custom Receiver
         /// </summary>
         CustomReceiver = 2,
+        /// <summary>
+        /// No receiver fitted
+        /// </summary>
+        NoReceiver = 3,
+        /// <summary>
+        /// Normal receiver: the stock one
+        /// </summary>
+        Normal = StockReceiver,
     }
 }

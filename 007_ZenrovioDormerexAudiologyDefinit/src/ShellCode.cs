@@ -15,6 +15,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OTE = 103,
         MLD = 104,
         RIC = 105,
+        _105 = RIC,
         /// <summary>
         /// Shell codes of other product lines, which StyleToShellCode never gives a catalog style.
         /// </summary>
@@ -33,6 +34,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         ITC_Open = 1013,
         ITE_Half_Open = 1014,
         Micro_CIC = 1015,
-        Micro_Canal = 1016
+        Micro_Canal = 1016,
+        Serenade = 1017
     }
 }

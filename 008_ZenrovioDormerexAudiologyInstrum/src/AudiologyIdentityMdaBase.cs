@@ -197,6 +197,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             return result;
         }
 
+        /// <summary>
+        /// Adjustments carry over between two instruments whose identities are compatible.
+        /// </summary>
+        public bool IsInstrumentAdjustmentCompatible(IAudiologyIdentityMda otherInstrumentMda)
+        {
+            return IsIdentityCompatible(otherInstrumentMda);
+        }
+
         #region Protected Methods
         protected static BitMaskField GetDevelopmentVersionField(IByteBuffer byteBuffer)
         {

@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Zenrovio.Dormerex.Audiology.Data.Portable.SessionData;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Instrument.E2EAdjustments;
-using Zenrovio.Dormerex.Audiology.Instrument.InstrumentLayer;
 using Zenrovio.Dormerex.Audiology.Instrument.InstrumentServices;
 using Zenrovio.Dormerex.Audiology.Instrument.Services;
-using DataLayer = Zenrovio.Dormerex.Audiology.Data.Portable;
-using Zenrovio.Dormerex.Audiology.Translation.Library;
-using Zenrovio.Dormerex.Translation.Translator;
+using AdjustmentKey = Zenrovio.Dormerex.Audiology.Instrument.MemoryAdjustment;
 using System.Globalization;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Xml;
+using Zenrovio.Framework;
 using Zenrovio.Framework.IO;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Framework.Xml;
@@ -22,9 +23,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         private static readonly ILog m_log = BasicLogManager.GetLogger(typeof(IFittingMdaV1));
 
         // Instantiate BitMaskFields for all of the elements in the MDA.
-        private BitMaskField _fittingFormula;
-        private BitMaskField _fitTime;
-        private BitMaskField _dataLogClearedTimeInUTC;
+        protected BitMaskField _fittingFormula;
+        protected BitMaskField _fitTime;
+        protected BitMaskField _dataLogClearedTimeInUTC;
         private BitMaskField _memory0Crossover0;
         private BitMaskField _memory0Crossover1;
         private BitMaskField _memory0Crossover2;
@@ -37,56 +38,56 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         private BitMaskField _memory3Crossover0;
         private BitMaskField _memory3Crossover1;
         private BitMaskField _memory3Crossover2;
-        private BitMaskField _memoryEnvironment0;
-        private BitMaskField _memoryEnvironment1;
-        private BitMaskField _memoryEnvironment2;
-        private BitMaskField _memoryEnvironment3;
+        protected BitMaskField _memoryEnvironment0;
+        protected BitMaskField _memoryEnvironment1;
+        protected BitMaskField _memoryEnvironment2;
+        protected BitMaskField _memoryEnvironment3;
         private BitMaskField _sessionID;
-        private BitMaskField _side;
-        private BitMaskField _fittedAsBinaural;
-        private readonly List<BitMaskField> _acThresholds = new List<BitMaskField>(11);
-        private readonly List<BitMaskField> _ucls = new List<BitMaskField>(11);
-        private readonly List<BitMaskField> _bcThresholds = new List<BitMaskField>(11);
-        private BitMaskField _audiogramThresholdSource;
-        private BitMaskField _audiogramUCLSource;
-        private readonly List<BitMaskField> _acAudiogramPointTypes = new List<BitMaskField>(11);
-        private readonly List<BitMaskField> _bcAudiogramPointTypes = new List<BitMaskField>(11);
+        protected BitMaskField _side;
+        protected BitMaskField _fittedAsBinaural;
+        protected readonly List<BitMaskField> _acThresholds = new List<BitMaskField>(11);
+        protected readonly List<BitMaskField> _ucls = new List<BitMaskField>(11);
+        protected readonly List<BitMaskField> _bcThresholds = new List<BitMaskField>(11);
+        protected BitMaskField _audiogramThresholdSource;
+        protected BitMaskField _audiogramUCLSource;
+        protected readonly List<BitMaskField> _acAudiogramPointTypes = new List<BitMaskField>(11);
+        protected readonly List<BitMaskField> _bcAudiogramPointTypes = new List<BitMaskField>(11);
         private BitMaskField _UIReserveGainControlSetting;
-        private BitMaskField _aidInTestMode;
-        private BitMaskField _userTestMode;
-        private BitMaskField _acousticPlumbingItemId;
-        private BitMaskField _AFIStateIsValid;
-        private BitMaskField _BestFitParameterSetVersion;
-        private BitMaskField _useMeasuredRECD;
-        private BitMaskField _useAdvancedRealEarModelError;
-        private BitMaskField _autoFitHasRun;
+        protected BitMaskField _aidInTestMode;
+        protected BitMaskField _userTestMode;
+        protected BitMaskField _acousticPlumbingItemId;
+        protected BitMaskField _AFIStateIsValid;
+        protected BitMaskField _BestFitParameterSetVersion;
+        protected BitMaskField _useMeasuredRECD;
+        protected BitMaskField _useAdvancedRealEarModelError;
+        protected BitMaskField _autoFitHasRun;
         private BitMaskField _reminderDateInterval;
-        private BitMaskField _audiogramBCLSource;
-        private BitMaskField _HAFirmwareUpgradeStatus;
-        private BitMaskField _processedAutoPathCondition;
-        private BitMaskField _receiverChangePromptOccurred;
-        private BitMaskField _receiverChangeInProgress;
-        private BitMaskField _isRealEarCapable;
-        private BitMaskField _isTestREMToneLevelSetToPediatric;
+        protected BitMaskField _audiogramBCLSource;
+        protected BitMaskField _HAFirmwareUpgradeStatus;
+        protected BitMaskField _processedAutoPathCondition;
+        protected BitMaskField _receiverChangePromptOccurred;
+        protected BitMaskField _receiverChangeInProgress;
+        protected BitMaskField _isRealEarCapable;
+        protected BitMaskField _isTestREMToneLevelSetToPediatric;
         private BitMaskField _memoryEnvironment0_MSBits;
         private BitMaskField _memoryEnvironment1_MSBits;
         private BitMaskField _memoryEnvironment2_MSBits;
         private BitMaskField _memoryEnvironment3_MSBits;
-        private BitMaskField _softAREInputLevel;
-        private BitMaskField _averageAREInputLevel;
-        private BitMaskField _tatraTelephoneBeepTonesEnabled;
+        protected BitMaskField _softAREInputLevel;
+        protected BitMaskField _averageAREInputLevel;
+        protected BitMaskField _tatraTelephoneBeepTonesEnabled;
         private BitMaskField _tatraTelephoneBeepTonesLevel;
-        private BitMaskField _tatraTelephoneBeepTonesLevelOffsetFrom60dB;
-        private BitMaskField _tatraTelephoneBackCompatHasBeenRun;
-        private BitMaskField _touchMemoryAndVolumeControlConfigurationPromptOccurred;
-        private BitMaskField _pediatricGroup;
-        private BitMaskField _subscriptionEnabled;
-        private BitMaskField _changedByBestFitPro;
-        private BitMaskField _ventID;
-        private BitMaskField _ventSetByInspire;
-        private BitMaskField _ricReceiverType;
-        private BitMaskField _adaptiveExpansionApplied;
-        private BitMaskField _checkForFittingFormulaConflict;
+        protected BitMaskField _tatraTelephoneBeepTonesLevelOffsetFrom60dB;
+        protected BitMaskField _tatraTelephoneBackCompatHasBeenRun;
+        protected BitMaskField _touchMemoryAndVolumeControlConfigurationPromptOccurred;
+        protected BitMaskField _pediatricGroup;
+        protected BitMaskField _subscriptionEnabled;
+        protected BitMaskField _changedByBestFitPro;
+        protected BitMaskField _ventID;
+        protected BitMaskField _ventSetByInspire;
+        protected BitMaskField _ricReceiverType;
+        protected BitMaskField _adaptiveExpansionApplied;
+        protected BitMaskField _checkForFittingFormulaConflict;
 
         private const uint _currentReleaseVersion = 1;
         private const uint _currentDevelopmentVersion = 3;
@@ -369,7 +370,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             this.IsTestREMToneLevelSetToPediatric = mdaElement.ConvertChildText("IsTestREMToneLevelSetToPediatric", Convert.ToBoolean);
             // A missing element falls back to level 2, the same default that LoadDefaultValues
             // uses.
-            this.ExperienceManagerLevel = mdaElement.ConvertChildText("ExperienceManagerLevel", XmlConvert.ToUInt32, 2);
+            this.ExperienceManagerLevel = mdaElement.ConvertChildText("ExperienceManagerLevel", XmlConvert.ToUInt32, 2u);
             this.UseAdvancedRealEarModelError = mdaElement.ConvertChildText("UseAdvancedRealEarModelError", Convert.ToBoolean);
             // Older XML without this element falls back to 50, which is in the Soft table. A
             // default outside the table would make the setter throw.
@@ -427,7 +428,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                    env == MemoryEnvironment.MusicOrchestra;
         }
 
-        private void DeserializeAudiogramPointTypeForACLCurves(XmlElement mdaElement)
+        protected void DeserializeAudiogramPointTypeForACLCurves(XmlElement mdaElement)
         {
             if (mdaElement == null)
             {
@@ -457,7 +458,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
         }
 
-        private void DeserializeAudiogramPointTypeForBCLCurves(XmlElement mdaElement)
+        protected void DeserializeAudiogramPointTypeForBCLCurves(XmlElement mdaElement)
         {
             if (mdaElement == null)
             {
@@ -665,19 +666,19 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             private FittingMdaV1 _parentMDA;
             private int _uiReserveGainControlSetting;
-            private AudiogramSource _audiogramThresholdSource;
-            private AudiogramSource _audiogramUCLSource;
-            private AudiogramSource _audiogramBCLSource;
-            private Side _side;
-            private bool _fittedAsBinaural;
+            protected AudiogramSource _audiogramThresholdSource;
+            protected AudiogramSource _audiogramUCLSource;
+            protected AudiogramSource _audiogramBCLSource;
+            protected Side _side;
+            protected bool _fittedAsBinaural;
             private int[] _audiogramThreshold;
             private int[] _boneConductionThreshold;
             private int[] _ucl;
-            private DateTime _dataLogClearedTimeInUTC;
-            private DateTime _fitTime;
+            protected DateTime _dataLogClearedTimeInUTC;
+            protected DateTime _fitTime;
             private AudiogramPointType[] _ACAudiogramPointType = null;
             private AudiogramPointType[] _BCAudiogramPointType = null;
-            private bool _aidInTestMode;
+            protected bool _aidInTestMode;
 
 
             internal FieldsToStore(FittingMdaV1 parentMDA)
@@ -2129,7 +2130,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 return _tatraTelephoneBackCompatHasBeenRun.ValueAsBool;
             }
-            private set
+            protected set
             {
                 if (value != _tatraTelephoneBackCompatHasBeenRun.ValueAsBool)
                 {
@@ -2384,7 +2385,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             return GetAudiogramThreshold(Audiogram.GetAudiogramIndexByFrequency(frequency), out nullPoint);
         }
 
-        private int GetAudiogramThreshold(int index, out bool nullPoint)
+        protected int GetAudiogramThreshold(int index, out bool nullPoint)
         {
             //*****************************************************************
             // THIS MUST STAY AN INSTANCE FUNCTION!!!
@@ -2417,7 +2418,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             SetAudiogramThreshold(index, value, nullPoint);
         }
 
-        private bool SetAudiogramThreshold(int index, int value, bool nullPoint)
+        protected bool SetAudiogramThreshold(int index, int value, bool nullPoint)
         {
             bool changed = false;
             if (nullPoint)
@@ -2460,7 +2461,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             return GetBoneConductionThreshold(Audiogram.GetAudiogramIndexByFrequency(frequency), out nullPoint);
         }
 
-        private int GetBoneConductionThreshold(int index, out bool nullPoint)
+        protected int GetBoneConductionThreshold(int index, out bool nullPoint)
         {
             //*****************************************************************
             // THIS MUST STAY AN INSTANCE FUNCTION!!!
@@ -2512,7 +2513,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             SetBoneConductionThreshold(index, value, nullPoint);
         }
 
-        private bool SetBoneConductionThreshold(int index, int value, bool nullPoint)
+        protected bool SetBoneConductionThreshold(int index, int value, bool nullPoint)
         {
             bool changed = false;
 
@@ -2560,7 +2561,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             return GetUCL(Audiogram.GetAudiogramIndexByFrequency(frequency), out nullPoint);
         }
 
-        private int GetUCL(int index, out bool nullPoint)
+        protected int GetUCL(int index, out bool nullPoint)
         {
             //*****************************************************************
             // THIS MUST STAY AN INSTANCE FUNCTION!!!
@@ -2588,7 +2589,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             SetUCL(Audiogram.GetAudiogramIndexByFrequency(frequency), value, nullPoint);
         }
 
-        private bool SetUCL(int index, int value, bool nullPoint)
+        protected bool SetUCL(int index, int value, bool nullPoint)
         {
             bool changed = false;
 
@@ -2630,7 +2631,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         #region AudiogramPoint type handling
 
-        private AudiogramPointType GetACAudiogramPointType(int index, int level)
+        protected AudiogramPointType GetACAudiogramPointType(int index, int level)
         {
             //*****************************************************************
             // THIS MUST STAY AN INSTANCE FUNCTION!!!
@@ -2666,7 +2667,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
         }
 
-        private AudiogramPointType GetBCAudiogramPointType(int index, int level)
+        protected AudiogramPointType GetBCAudiogramPointType(int index, int level)
         {
             //*****************************************************************
             // THIS MUST STAY AN INSTANCE FUNCTION!!!

@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Audiology.Instrument.MDA.v3;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using System.Reflection;
 namespace Zenrovio.Dormerex.Audiology.Instrument

@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Audiology.Instrument.MDA.v4;
 using System.Reflection;
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

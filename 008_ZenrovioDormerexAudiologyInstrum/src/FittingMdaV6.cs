@@ -13,9 +13,7 @@ using Zenrovio.Framework.IO;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

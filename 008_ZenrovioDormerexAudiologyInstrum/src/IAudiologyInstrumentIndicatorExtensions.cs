@@ -47,11 +47,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 // after InitializeGlobalIndicators, so re-initialising does not overwrite it.
                 if (thisInstrument.Adjustments[StandardAdjustmentNames.VCIncreaseBeepTonesEnabled] != null)
                 {
-                    thisInstrument.Adjustments[StandardAdjustmentNames.VCIncreaseBeepTonesEnabled].SyncIndicatorWithParams(IndicatorID.VCIncrease);
+                    ((IIndicatorRefreshFromParams)thisInstrument.Adjustments[StandardAdjustmentNames.VCIncreaseBeepTonesEnabled]).SyncIndicatorWithParams(IndicatorID.VCIncrease);
                 }
                 if (thisInstrument.Adjustments[StandardAdjustmentNames.VCDecreaseBeepTonesEnabled] != null)
                 {
-                    thisInstrument.Adjustments[StandardAdjustmentNames.VCDecreaseBeepTonesEnabled].SyncIndicatorWithParams(IndicatorID.VCDecrease);
+                    ((IIndicatorRefreshFromParams)thisInstrument.Adjustments[StandardAdjustmentNames.VCDecreaseBeepTonesEnabled]).SyncIndicatorWithParams(IndicatorID.VCDecrease);
                 }
             }
 

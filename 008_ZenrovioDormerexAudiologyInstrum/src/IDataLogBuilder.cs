@@ -1,7 +1,5 @@
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Data;
-using Zenrovio.Dormerex.Audiology.Data.FirmwareEnums;
-using MemoryEnvironment = Zenrovio.Dormerex.Audiology.Data.FirmwareEnums.MemoryEnvironment;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

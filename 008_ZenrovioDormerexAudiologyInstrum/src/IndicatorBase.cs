@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.General.Interfaces;
 using Zenrovio.Dormerex.Audiology.Definition;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Fitting;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

@@ -16,6 +16,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Voice,
 
         /// <summary>Indicator is presented with a voice numbers sound (1,2,3,...)</summary>
-        VoiceNumbers
+        VoiceNumbers,
+
+        /// <summary>Indicators presented with a tone of either kind, as one group</summary>
+        Tone = PureTone
     }
 }

@@ -15,6 +15,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// when the environment changes in one memory, the target memory changes,
         /// but not vice versa
         /// </summary>
-        OneWay = 1
+        OneWay = 1,
+
+        /// <summary>
+        /// the linked memories change together, both ways
+        /// </summary>
+        And = TwoWay
     }
 }

@@ -1,6 +1,7 @@
 namespace Zenrovio.Dormerex.Audiology.Instrument {
 
     using Zenrovio.Dormerex.Audiology.Definition;
+    using Adjustment = Zenrovio.Dormerex.Audiology.Instrument.InstrumentAdjustment;
 
     /// <summary>UserControlSynchronizer class</summary>
     public static class UserControlSynchronizer {

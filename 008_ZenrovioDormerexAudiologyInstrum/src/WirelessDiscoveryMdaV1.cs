@@ -226,7 +226,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             this.CircuitFeaturePackageId = XmlConvert.ToInt32(GetElementText(mdaElement, "CircuitFeaturePackageId"));
             // Side is written as its integer value. Enum.Parse accepts both that numeric text and
             // the member name.
-            this.Side = (Definition.Side)Enum.Parse(typeof(Definition.Side),
+            this.Side = (Side)Enum.Parse(typeof(Side),
                 GetElementText(mdaElement, "Side"));
             this.FirmwareVersionMajor = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareVersionMajor"));
             this.FirmwareVersionMinor = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareVersionMinor"));

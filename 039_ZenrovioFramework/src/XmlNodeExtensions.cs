@@ -31,9 +31,9 @@ namespace Zenrovio.Framework
             return ConvertChildTextToEnum<T>(node, xpath, default(T));
         }
 
-        public static T ConvertChildTextToEnum<T>(this XmlNode node, string xpath, T defaultValue)
+        public static T ConvertChildTextToEnum<T>(this XmlNode node, string name, T defaultValue)
         {
-            var target = node.SelectSingleNode(xpath);
+            var target = node.SelectSingleNode(name);
 
             if (target != null)
             {

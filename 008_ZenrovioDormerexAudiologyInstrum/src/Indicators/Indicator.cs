@@ -58,7 +58,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
         private Sound _selectedSound;
         private bool _enabled = true;
 
-        protected readonly string WarbleTone = AudiologyTranslator.GetString(AudiologyStringKeys.WarbleTone);
+        protected static readonly string WarbleTone = AudiologyTranslator.GetString(AudiologyStringKeys.WarbleTone);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Indicator"/> class.

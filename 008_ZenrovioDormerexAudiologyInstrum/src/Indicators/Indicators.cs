@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments;
  
 namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
 {

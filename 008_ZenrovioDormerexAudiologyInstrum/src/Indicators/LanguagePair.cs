@@ -1,7 +1,6 @@
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Instrument.Indicators;
-using Zenrovio.Dormerex.Common;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
 {
