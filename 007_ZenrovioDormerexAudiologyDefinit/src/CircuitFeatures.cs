@@ -106,5 +106,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         SupportsTelecoil = 122,
         VolumeControlDat4 = 123,
         ZivaSupport = 124,
+
+        // Two microphones, the directional feature
+        DualMicrophone = Directional,
+
+        // Volume and tinnitus level controls
+        OnDeviceVolumeControl = 125,
+        OneE2EVolumeControlSensor = 126,
+        OneE2ETinnitusLevelControl = 127,
     }
 }

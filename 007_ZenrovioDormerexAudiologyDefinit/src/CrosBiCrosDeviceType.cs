@@ -14,5 +14,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Bluetooth,
         IsCBCReceiver,
         Undefined,
+        Standard = HearingAidOnly,
+        Normal = HearingAidOnly,
+        None = HearingAidOnly,
+        Cros = Transmitter,
+        BiCros = Receiver
     }
 }

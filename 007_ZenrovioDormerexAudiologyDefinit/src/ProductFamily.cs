@@ -619,6 +619,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Sonic = 1027,
         Topaz = 1028,
         TopazNx = 1029,
+
+        /// <summary>
+        /// Families whose circuit packages convert between Dual PSP and Opus Direct.
+        /// </summary>
+        Maracas = 1020,
+        Cobra = 1021,
     }
 
     /// <summary>
@@ -656,5 +662,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PureCic = 1004,
         PureSpecialized = 1005,
         Spirit = 1006,
+        Iros2 = 1002,
+        Iros3 = 1003,
+        TrueFit = 1004,
     }
 }

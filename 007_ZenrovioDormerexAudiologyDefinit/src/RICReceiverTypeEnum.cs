@@ -25,5 +25,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         RICRcvrStandard = 7,
         RICRcvrHybrid = 8,
         OL = 9,
+        /// No receiver fitted
+        /// </summary>
+        NoReceiver = 3,
+        /// <summary>
+        /// Normal receiver: the stock one
+        /// </summary>
+        Normal = StockReceiver,
     }
 }

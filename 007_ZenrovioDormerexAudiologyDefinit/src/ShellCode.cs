@@ -15,6 +15,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OTE = 103,
         MLD = 104,
         RIC = 105,
+        _105 = RIC,
         /// <summary>
         /// Shell codes of other product lines, which StyleToShellCode never gives a catalog style.
         /// </summary>
@@ -36,5 +37,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Micro_Canal = 1016,
         Code105 = 105,
         PhoenixHa = 1017,
+        Serenade = 1018
     }
 }

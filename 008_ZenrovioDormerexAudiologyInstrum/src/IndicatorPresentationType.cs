@@ -18,5 +18,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>Indicator is presented with a voice numbers sound (1,2,3,...)</summary>
         VoiceNumbers,
         Off,
+
+        /// <summary>Indicators presented with a tone of either kind, as one group</summary>
+        Tone = PureTone
     }
 }
