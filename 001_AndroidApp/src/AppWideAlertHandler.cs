@@ -260,7 +260,7 @@ namespace AndroidApp
 
 			// Starts the help timer only when no aid is left connected, no reset is pending, and
 			// trusted devices are saved.
-			if (_aids.ActiveSide == Side.None &&
+			if (_aids.ActiveSide == FittingSide.None &&
 				!PersistentApplicationDefaults.GetBoolForKey (UIConstants.NeedAppResetKey) &&
 				PersistentApplicationDefaults.HasTrustedAddresses())
 			{

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Coachmarks.Core;
 using Coachmarks.Core.UI;
 using Coachmarks.Android;
-using Coachmarks.Core.Styling;
 using evlaLio.Common.Android;
 
 namespace AndroidApp

@@ -30,7 +30,7 @@ namespace AndroidApp
 			bool retVal = true;
 
 			// If we have no aids, toggle false.
-			if (ConnectionState.Instance.AidDispenser == null || ConnectionState.Instance.AidDispenser.ActiveSide == FittingSide.NONE)
+			if (ConnectionState.Instance.AidDispenser == null || ConnectionState.Instance.AidDispenser.ActiveSide == FittingSide.None)
 			{
 				return false;
 			}

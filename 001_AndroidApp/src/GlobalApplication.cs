@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Preferences;
 
 using evlaLio.Audiology;
-using evlaLio.Audiology.SoundImage;
 using evlaLio.Bluetooth;
 using evlaLio.Common;
 using evlaLio.Common.Android;

@@ -1,5 +1,6 @@
 using System;
 using Android.Gms.Maps.Model;
+using AndroidApp.Maps.GenericInterfaces;
 
 using Object = Java.Lang.Object;
 

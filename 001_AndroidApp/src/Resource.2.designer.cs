@@ -636,6 +636,9 @@ namespace AndroidApp
 			// aapt resource value: 0x7f0400cd
 			public const int xf_memorysummarylist_fragment = 2130968781;
 			
+			// aapt resource value: 0x7f0400ce
+			public const int activity_automatic_memory = 2130968782;
+			
 		}
 		
 		public class Menu

@@ -79,6 +79,10 @@ namespace AndroidApp {
             
             public const int zenrovio_logo = 2130837536;
             
+            public const int search_bar_gradient = 2130837537;
+            
+            public const int noise_management_placeholder = 2130837538;
+            
         }
         public class Id {
             public const int Adapter_BluetoothDeviceList_Check = 2131689635;
@@ -1736,7 +1740,7 @@ namespace AndroidApp {
             }
         }
         
-        // Gives the library resource classes compiled into the app (the coachmarks, 014) the app's
+        // Gives the library resource classes compiled into the app (the coachmarks, 014; 045) the app's
         // values for the resources they use, as the generated designer does; ResourceIdManager calls it.
         public static void UpdateIdValues() {
             global::Coachmarks.Google.Resource.Color.black = global::AndroidApp.Resource.Color.black;
@@ -1744,6 +1748,8 @@ namespace AndroidApp {
             global::Coachmarks.Google.Resource.Id.pager = global::AndroidApp.Resource.Id.pager;
             global::Coachmarks.Google.Resource.Layout.CoachmarkActivityLayout = global::AndroidApp.Resource.Layout.CoachmarkActivityLayout;
             global::Coachmarks.Google.Resource.Style.Theme_Transparent = global::AndroidApp.Resource.Style.Theme_Transparent;
+            global::evlaLio.Common.Android.Resource.String.cancel = global::AndroidApp.Resource.String.cancel;
+            global::evlaLio.Common.Android.Resource.String.ok = global::AndroidApp.Resource.String.ok;
         }
     }
 }

@@ -189,33 +189,33 @@ namespace AndroidApp
             {
                 if (String.IsNullOrEmpty(side))
                 {
-                    var newLeftVolume = GetNextVolume(Side.LEFT, isUp);
-                    var newRightVolume = GetNextVolume(Side.RIGHT, isUp);
+                    var newLeftVolume = GetNextVolume(Side.Left, isUp);
+                    var newRightVolume = GetNextVolume(Side.Right, isUp);
 
                     if (newLeftVolume.HasValue)
                     {
-						ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.LEFT, newLeftVolume.Value);
+						ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.Left, newLeftVolume.Value);
                     }
 
                     if (newRightVolume.HasValue)
                     {
-                        ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.RIGHT, newRightVolume.Value);
+                        ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.Right, newRightVolume.Value);
                     }
                 }
                 else if(side == WearableConstants.LEFT)
                 {
-                    var newLeftVolume = GetNextVolume(Side.LEFT, isUp);
+                    var newLeftVolume = GetNextVolume(Side.Left, isUp);
                     if (newLeftVolume.HasValue)
                     {
-						ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.LEFT, newLeftVolume.Value);
+						ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.Left, newLeftVolume.Value);
                     }
                 }
                 else if(side == WearableConstants.RIGHT)
                 {
-                    var newRightVolume = GetNextVolume(Side.RIGHT, isUp);
+                    var newRightVolume = GetNextVolume(Side.Right, isUp);
                     if (newRightVolume.HasValue)
                     {
-                        ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.RIGHT, newRightVolume.Value);
+                        ConnectionState.Instance.RemoteControlManager.SetDeviceVolume(Side.Right, newRightVolume.Value);
                     }
                 }
             }

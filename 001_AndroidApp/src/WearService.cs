@@ -118,8 +118,8 @@ namespace AndroidApp
 
 		void SendDataToWearable ()
 		{
-			var firstSelectedAid = ConnectionState.Instance.AidDispenser.GetAid (FittingSide.LEFT);
-			var secondSelectedAid = ConnectionState.Instance.AidDispenser.GetAid (FittingSide.RIGHT);
+			var firstSelectedAid = ConnectionState.Instance.AidDispenser.GetAid (FittingSide.Left);
+			var secondSelectedAid = ConnectionState.Instance.AidDispenser.GetAid (FittingSide.Right);
 
 			// GetVolume is not nullable
 			var leftVolume = (firstSelectedAid != null) ? firstSelectedAid.Volume : 0;
@@ -167,7 +167,7 @@ namespace AndroidApp
 			int currentMemoryIndex = 0;
 
 			// The left aid is preferred; the right side is used only when no left aid exists.
-			var fittingSide = (ConnectionState.Instance.AidDispenser.LeftAid != null) ? FittingSide.LEFT : FittingSide.RIGHT;
+			var fittingSide = (ConnectionState.Instance.AidDispenser.LeftAid != null) ? FittingSide.Left : FittingSide.Right;
 			if (ConnectionState.Instance.AidDispenser.GetAid (fittingSide) == null)
 			{
 				Logger.Debug ("WearService:MemoryListToPutDataRequest: No aids detected");

@@ -7,6 +7,8 @@ namespace AssetCopier
 	{
 	    Success = 0,
 	    OutOfDiskSpace = 1,
-	    GenericError = 2
+	    GenericError = 2,
+	    NoStorageSpace = OutOfDiskSpace,
+	    UnknownError = GenericError
 	}
 }

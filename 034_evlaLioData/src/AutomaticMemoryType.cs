@@ -12,6 +12,10 @@ namespace evlaLio.Data
         IBeacon,
         Off = -1,
         AutoStreaming = 4,
-        PhoneAutostreaming = Phone
+        PhoneAutostreaming = Phone,
+        DaysSince = 5,
+        WHEREAMI = 6,
+        LastIPhoneMemory = 7,
+        LastIAudioMemory = 8
     }
 }

@@ -39,7 +39,12 @@ namespace evlaLio.Audiology
         SpeechAndNoise,
         WindNoise,
         MachineNoise,
-        Directionality
+        Directionality,
+        Restaurant = SpeechAndNoise,
+        SpeechInNoise = SpeechAndNoise,
+        Wind = WindNoise,
+        Noise = MachineNoise,
+        Tv = Directionality
     }
 
     /// <summary>

@@ -7,6 +7,8 @@ namespace evlaLio.Bluetooth
     {
         High = 0,
         Default = 1,
-        Low = 2
+        Low = 2,
+        Fast = High,
+        Slow = Low
     }
 }

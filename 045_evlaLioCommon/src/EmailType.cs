@@ -19,7 +19,10 @@ namespace evlaLio.Common
       None = -1,
       Binaural = Both,
       Unknown = None,
-      NoConfiguration = None
+      NoConfiguration = None,
+      Bilateral = Both,
+      NoConnectionSelected = None,
+      Tinnitus = 3
    }
 
    public enum Side

@@ -9,6 +9,7 @@ namespace evlaLio.Common
 		Hour,
 		Day,
 		Week,
-		Month
+		Month,
+		Daily = Day
 	}
 }

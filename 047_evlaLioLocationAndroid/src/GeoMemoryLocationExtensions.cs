@@ -1,10 +1,11 @@
+using Android.Gms.Maps.Model;
 using Android.Locations;
 using evlaLio.Data;
 
 namespace evlaLio.Location.Android
 {
     /// <summary>
-    /// A located memory's centre as an Android location, for its geofence.
+    /// A located memory's centre as an Android location, for its geofence, or as a map coordinate.
     /// </summary>
     public static class GeoMemoryLocationExtensions
     {
@@ -15,6 +16,14 @@ namespace evlaLio.Location.Android
                 Latitude = location.Latitude,
                 Longitude = location.Longitude
             };
+        }
+
+        /// <summary>
+        /// A located memory's centre as a map coordinate.
+        /// </summary>
+        public static LatLng ToLatLng(this IGeoMemoryLocation location)
+        {
+            return new LatLng(location.Latitude, location.Longitude);
         }
 
         /// <summary>

@@ -132,7 +132,7 @@ namespace evlaLio.Logic
         /// the last stored volume, so an unmute returns to the level before the drop. If no volume
         /// was seen yet, that value is still Int32.MinValue.
         /// </summary>
-        public void SetDeviceVolume(Side side, int volume, bool useThrotting)
+        public void SetDeviceVolume(Side side, int volume, bool useThrotting = false)
         {
             if (side == Side.Left)
             {

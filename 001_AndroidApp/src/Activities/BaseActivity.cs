@@ -15,7 +15,6 @@ using Android.Support.V7.Widget;
 
 using HockeyApp.Android;
 using evlaLio.Common;
-using evlaLio.Common.Mail;
 using evlaLio.Data;
 using evlaLio.Location.Android;
 using Coachmarks.Android;
@@ -26,6 +25,8 @@ namespace AndroidApp.Activities
 {
 	public interface IParent
 	{
+		void StartShowingActivityIndicator(string message);
+		void StopShowingActivityIndicator();
 	}
 
 

@@ -8,7 +8,6 @@ using AndroidApp.Helpers;
 using Android.Util;
 using Android.Content.PM;
 using Com.Zenrovio.Feedback;
-using AndroidApp.Base;
 using AndroidApp.Services;
 using Android.Runtime;
 using Android.Views;

@@ -19,7 +19,6 @@ using evlaLio.Common.Android;
 using evlaLio.Data;
 using evlaLio.Logic;
 using evlaLio.Location.Android;
-using xF.Service.Android;
 
 using AssetCopier;
 using AndroidApp.Fragments.Setup;

@@ -32,6 +32,7 @@ namespace AndroidApp.Activities
         int MemoryIndex { get; }
 		void CancelSoundspacing();
 		void DoneSoundspacing(int memoryIndex, bool replaceCustom = false);
+		void SetHelpIconVisibility(bool isVisible);
     }
 
 	[Activity(ParentActivity = typeof(MainActivity))]

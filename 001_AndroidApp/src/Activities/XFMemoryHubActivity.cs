@@ -788,7 +788,7 @@ namespace AndroidApp.Activities
                                     RelativeLocation = Coachmarks.Core.RelativeLocation.Bottom,
                                     TopOffset = 25
                                 },
-                                Resource.Drawable.CoachmarksDownArrowRed.ToString()
+                                Resource.Drawable.CoachmarksDownArrowRed.ToString(), 0
                             )
                         }
                     }

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using AndroidApp.Activities;
 using Android.Graphics;
 
-using xF.Domain.Entities;
 
 namespace AndroidApp.Fragments
 {

@@ -241,7 +241,7 @@ namespace AndroidApp.Fragments
 				AndroidUtils.ShowPromptWithTwoOptions(Activity, Resources.GetString(Resource.String.assigned_memory_title), Resources.GetString(Resource.String.assigned_memory_body), Resources.GetString(Resource.String.yes_delete_memory), Resources.GetString(Resource.String.no_thanks), () => {
 					_parent.DeleteGeoLocation = true;
 					AssignBeaconToMemory(_beaconsAvailable.ElementAt(elementIndex).Beacon);
-				}, null, true, Activity);
+				}, null, true, Activity as IDialogInterfaceOnDismissListener);
 			    _promptDisplayed = true;
 			}
 			else {

@@ -4,7 +4,6 @@ using Android.Widget;
 using evlaLio.CoreService.Android;
 using evlaLio.Logic;
 using evlaLio.Common;
-using evlaLio.Common.Data.Abstract;
 using AndroidApp.Views;
 using System.Threading.Tasks;
 using Android.Graphics;
@@ -18,7 +17,6 @@ using System.Collections.Generic;
 using Android.OS;
 using Coachmarks.Core.UI;
 using AndroidApp.Activities;
-using Xamarin.Controls;
 using Android.App;
 using Coachmarks.Google;
 

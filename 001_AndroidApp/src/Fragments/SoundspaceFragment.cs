@@ -815,7 +815,7 @@ namespace AndroidApp.Fragments
 							TopOffset = -40
 						},
 						textOptions: CoachmarksHelpers.GetTextOptions(),
-						options: CoachmarksHelpers.GetBackgroundOptions()
+						backgroundOptions: CoachmarksHelpers.GetBackgroundOptions()
 					)
 				}
 			});
@@ -832,7 +832,7 @@ namespace AndroidApp.Fragments
 							TopOffset = -40
 						},
 						textOptions: CoachmarksHelpers.GetTextOptions(),
-						options: CoachmarksHelpers.GetBackgroundOptions())
+						backgroundOptions: CoachmarksHelpers.GetBackgroundOptions())
 				}
 		    });
 
@@ -848,7 +848,7 @@ namespace AndroidApp.Fragments
 							TopOffset = -40
 						},
 						textOptions: CoachmarksHelpers.GetTextOptions(),
-						options: CoachmarksHelpers.GetBackgroundOptions()),
+						backgroundOptions: CoachmarksHelpers.GetBackgroundOptions()),
 					new Coachmarks.Core.UI.Graphic(
 						position: new Coachmarks.Core.ElementPosition()
 						{
@@ -856,8 +856,8 @@ namespace AndroidApp.Fragments
 							RelativeLocation = Coachmarks.Core.RelativeLocation.TopOf,
 							TopOffset = 5
 						},
-						imageResource: Resource.Drawable.arrow_down.ToString(),
-						imageResourcePosition: 0)
+						filepath: Resource.Drawable.arrow_down.ToString(),
+						rotation: 0)
 				}
 		    });
 			return scenes;

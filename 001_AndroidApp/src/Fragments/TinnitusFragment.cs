@@ -12,7 +12,6 @@ using Android.Widget;
 using AndroidApp.Activities;
 using AndroidApp.Adapters;
 using AndroidApp.CustomEventArgs;
-using AndroidApp.Managers;
 using AndroidApp.Views;
 using evlaLio.Common;
 using evlaLio.Logic;

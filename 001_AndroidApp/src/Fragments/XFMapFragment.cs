@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using evlaLio.Common;
-using xF.Coords;
 using evlaLio.Data;
 using evlaLio.Logic;
 using evlaLio.Location.Android;
@@ -631,7 +630,7 @@ namespace AndroidApp.Fragments
 
                     AndroidUtils.ShowPromptWithTwoOptions(Activity, Resources.GetString(Resource.String.rememberliveroom),
                         Resources.GetString(Resource.String.rememberliveroommessage),
-                        Resources.GetString(Resource.String.action), Resources.GetString(evlaLio.Common.Resource.String.cancel),
+                        Resources.GetString(Resource.String.action), Resources.GetString(evlaLio.Common.Android.Resource.String.cancel),
                         () =>
                             {
                                 _parent.RemoveBeaconRequested = true;
@@ -647,7 +646,7 @@ namespace AndroidApp.Fragments
             {
                 AndroidUtils.ShowPromptWithOneOption(Activity, Resources.GetString(Resource.String.maximumLocations),
                     String.Format(Resources.GetString(Resource.String.maximumLocationsMessage), Constants.MaxNumberOfLocationMemories.ToString()),
-                    Resources.GetString(evlaLio.Common.Resource.String.ok), null);
+                    Resources.GetString(evlaLio.Common.Android.Resource.String.ok), null);
                 return;
             }
 
@@ -657,7 +656,7 @@ namespace AndroidApp.Fragments
             {
                 AndroidUtils.ShowPromptWithOneOption(Activity, Resources.GetString(Resource.String.memoryAlreadyTagged),
                     Resources.GetString(Resource.String.memoryAlreadyTaggedMessage),
-                    Resources.GetString(evlaLio.Common.Resource.String.ok), null);
+                    Resources.GetString(evlaLio.Common.Android.Resource.String.ok), null);
                 return;
             }
 
@@ -840,7 +839,7 @@ namespace AndroidApp.Fragments
             {
                 AndroidUtils.ShowPromptWithOneOption(Activity, Resources.GetString(Resource.String.noInternetTitle),
                     Resources.GetString(Resource.String.noInternetBody),
-                    Resources.GetString(evlaLio.Common.Resource.String.ok), null);
+                    Resources.GetString(evlaLio.Common.Android.Resource.String.ok), null);
                 SetMapEnabledness(false);
             }
             else

@@ -196,7 +196,7 @@ namespace AndroidApp.Fragments
             if(IsAdded)
             {
                 // With no dispenser or no active side, the app goes back to MainActivity.
-                if (ConnectionState.Instance.AidDispenser == null || ConnectionState.Instance.AidDispenser.ActiveSide == BinauralSides.None)
+                if (ConnectionState.Instance.AidDispenser == null || ConnectionState.Instance.AidDispenser.ActiveSide == FittingSide.None)
                 {
                     Intent guiIntent = new Intent(Application.Context, typeof(MainActivity));
                     

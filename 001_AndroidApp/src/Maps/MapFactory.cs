@@ -12,7 +12,7 @@ namespace AndroidApp.Maps
 	/// </summary>
 	public static class MapFactory
 	{
-		public static IGenericMapFragment GetMapFragment(Context context, bool zoomControlsEnabled)
+		public static IGenericMapFragment GetMapFragment(Context context, bool zoomControlsEnabled = false)
 		{		
 			return new GoogleMapFragmentImpl();
 		}

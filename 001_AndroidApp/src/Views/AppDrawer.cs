@@ -13,9 +13,6 @@ using Android.OS;
 
 using Android.Graphics;
 using evlaLio.Data;
-using evlaLio.CoreService.Common;
-using evlaLio.CoreService.Droid;
-using evlaLio.Logic.Common;
 
 namespace AndroidApp.Views
 {

@@ -103,7 +103,7 @@ namespace AndroidApp.Views
 			}
 		}
 
-		public void SetProgress(int value, bool animate)
+		public void SetProgress(int value, bool animate = false)
 		{
 			// A disabled slider ignores set values, so it stays at 0 after being disabled.
 			if(!_seekbar.Enabled)

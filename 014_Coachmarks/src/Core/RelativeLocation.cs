@@ -11,6 +11,8 @@ namespace Coachmarks.Core
         /// BelowCenter and Center place the element relative to its partner's middle rather than an
         /// edge.
         /// </summary>
-        ToLeft, ToRight, Above, Below, Center, BelowCenter
+        ToLeft, ToRight, Above, Below, Center, BelowCenter,
+        Top = Above, TopOf = Above, TopCenter = Above, Bottom = Below, BottomOf = Below, BottomCenter = Below,
+        LeftCenter = ToLeft, MiddleLeft = ToLeft, RightCenter = ToRight, BelowCentered = BelowCenter
     }
 }

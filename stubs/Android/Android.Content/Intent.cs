@@ -1,5 +1,6 @@
-// Stands in for Android.Content Intent, IntentFilter, ComponentName and ActivityFlags: an intent names
-// an app class (by its .NET type) or an action, and carries extras in a Bundle.
+// Stands in for Android.Content Intent, IntentFilter, ComponentName, ActivityFlags and
+// ActivityNotFoundException: an intent names an app class (by its .NET type) or an action, and carries
+// extras in a Bundle.
 using System;
 using System.Collections.Generic;
 using Android.OS;
@@ -7,6 +8,14 @@ using Android.Runtime;
 
 namespace Android.Content
 {
+	/// <summary>Thrown by Android when no activity takes an intent; the stand-in sends such intents
+	/// outside the app instead (see ActivityThread).</summary>
+	public class ActivityNotFoundException : Java.Lang.RuntimeException
+	{
+		public ActivityNotFoundException() { }
+		public ActivityNotFoundException(string message) : base(message) { }
+	}
+
 	[Flags]
 	public enum ActivityFlags
 	{

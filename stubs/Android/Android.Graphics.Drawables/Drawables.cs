@@ -99,4 +99,12 @@ namespace Android.Graphics.Drawables.Shapes
 	public class OvalShape : RectShape
 	{
 	}
+
+	/// <summary>An arc of an oval: angles in degrees, clockwise from the 3 o'clock position.</summary>
+	public class ArcShape : RectShape
+	{
+		public ArcShape(float startAngle, float sweepAngle) { StartAngle = startAngle; SweepAngle = sweepAngle; }
+		public float StartAngle { get; }
+		public float SweepAngle { get; }
+	}
 }

@@ -1,5 +1,6 @@
 // Stands in for Mono.Android's Android.Runtime namespace: the peer interface, binding attributes,
-// JavaCast, JavaDictionary, the unhandled-exception hook and the resource id updater.
+// JavaCast, JavaDictionary, the unhandled-exception hook and the resource id updater; and for the Mono
+// runtime's Mono.Runtime (its display name).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -143,5 +144,17 @@ namespace Android.Runtime
 		public bool Remove(KeyValuePair<K, V> item) { return ((IDictionary<K, V>)_items).Remove(item); }
 		public bool TryGetValue(K key, out V value) { return _items.TryGetValue(key, out value); }
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+	}
+}
+
+namespace Mono
+{
+	/// <summary>The runtime the app runs on; here the .NET runtime this stand-in runs on.</summary>
+	public static class Runtime
+	{
+		public static string GetDisplayName()
+		{
+			return System.Runtime.InteropServices.RuntimeInformation.FrameworkDescription;
+		}
 	}
 }

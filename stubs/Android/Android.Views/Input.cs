@@ -1,5 +1,6 @@
-// Stands in for Android.Views input types: KeyEvent and Keycode, MotionEvent and its actions, and
-// GestureDetector with its listeners (a single tap is a down and an up at one place).
+// Stands in for Android.Views input types: KeyEvent and Keycode, MotionEvent and its actions,
+// GestureDetector with its listeners (a single tap is a down and an up at one place), and the
+// gesture timings of ViewConfiguration.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -93,6 +94,13 @@ namespace Android.Views
 	public enum MetaKeyStates
 	{
 		None = 0
+	}
+
+	public class ViewConfiguration : Java.Lang.Object
+	{
+		/// <summary>Android's time after a tap, in milliseconds, within which a second tap makes a
+		/// double tap.</summary>
+		public static int DoubleTapTimeout { get { return 300; } }
 	}
 
 	public class GestureDetector : Java.Lang.Object

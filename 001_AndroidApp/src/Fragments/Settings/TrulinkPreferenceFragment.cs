@@ -309,7 +309,7 @@ namespace AndroidApp.Fragments.Settings
 		bool ShouldShowNoiseControl()
 		{
 			return (ConnectionState.Instance.AidDispenser != null 
-			        && ConnectionState.Instance.AidDispenser.ActiveSide != xF.Domain.Entities.EarSide.Tinnitus 
+			        && ConnectionState.Instance.AidDispenser.ActiveSide != FittingSide.Tinnitus 
 			        && AudioConfigInfo.SupportsNoiseControl)
 				|| PersistentApplicationDefaults.GetBoolForKey(Constants.DemoModeKey);
 		}

@@ -10,6 +10,7 @@ namespace AndroidApp.Fragments.Settings
 	using System.IO;
 	using evlaLio.Common;
 	using evlaLio.Common.Android;
+	using Resource = AndroidApp.Resource;
 
 	/// <summary>
 	/// Shows the page named by the KeyWebviewUrl argument, falling back to a bundled offline copy

@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 
-using xF.Domain.Entities;
 using evlaLio.Logic;
 using evlaLio.Common;
 

@@ -21,7 +21,7 @@ namespace AndroidApp.Maps.GenericInterfaces
         /// Descriptor is nullable; a null value leaves the choice of marker image to the
         /// implementation.
         /// </summary>
-        IGenericMarker AddMarker(IGenericLatLng coordinate, int? descriptor);
+        IGenericMarker AddMarker(IGenericLatLng coordinate, int? descriptor = null);
         void Clear();
         void AnimateCamera (IGenericLatLng coordinate, float zoom);
         /// <summary>

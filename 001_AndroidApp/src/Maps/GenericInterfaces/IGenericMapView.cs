@@ -5,7 +5,7 @@ namespace AndroidApp.Maps.GenericInterfaces
     public interface IGenericMapView
     {
         void SetCameraPosition(IGenericLatLng location);
-        IGenericMarker AddMarker(IGenericLatLng coordinate);
+        IGenericMarker AddMarker(IGenericLatLng latLng);
 
         IViewParent Parent { get; }
         View View { get; }
