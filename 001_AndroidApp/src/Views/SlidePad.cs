@@ -23,7 +23,7 @@ namespace AndroidApp.Views
 		float _lastY;
 		float _pendingSteps;
 		bool _moved;
-		long _lastTapUpTime = long.MinValue;
+		long? _lastTapUpTime;
 
 		public SlidePad(Context context) : base(context) { Initialize(null); }
 		public SlidePad(Context context, IAttributeSet attrs) : base(context, attrs) { Initialize(attrs); }
@@ -65,9 +65,9 @@ namespace AndroidApp.Views
 					_pendingSteps = 0;
 					_moved = false;
 					TouchDown?.Invoke(this, EventArgs.Empty);
-					if (e.EventTime - _lastTapUpTime <= ViewConfiguration.DoubleTapTimeout)
+					if (_lastTapUpTime.HasValue && e.EventTime - _lastTapUpTime.Value <= ViewConfiguration.DoubleTapTimeout)
 					{
-						_lastTapUpTime = long.MinValue;
+						_lastTapUpTime = null;
 						DoubleTapped?.Invoke(this, EventArgs.Empty);
 					}
 					return true;
