@@ -9,6 +9,11 @@ namespace Zenrovio.Dormerex.Audiology
 		NoConnector = 1,
 		AdultEarhook = 2,
 		PediatricEarhook = 3,
-		ThinTube = 4
+		ThinTube = 4,
+		None = NoConnector,
+		AudHook = 5,
+		CBHook = 6,
+		MiniWindsor = 7,
+		FlexEarhook = 8,
 	}
 }

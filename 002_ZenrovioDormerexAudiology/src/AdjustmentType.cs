@@ -7,5 +7,6 @@ namespace Zenrovio.Dormerex.Audiology
 	{
 		Absolute = 0,
 		Relative = 1,
+		AbsoluteValueAdjustment = Absolute,
 	}
 }

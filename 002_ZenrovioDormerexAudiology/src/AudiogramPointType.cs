@@ -9,6 +9,7 @@ namespace Zenrovio.Dormerex.Audiology
 		NoResponse = 1,
 		Estimated = 2,
 		AC = Normal,
-		Air = Normal
+		Air = Normal,
+		UncomfortableLevel = 3,
     }
 }

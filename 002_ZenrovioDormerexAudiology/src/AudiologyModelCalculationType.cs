@@ -6,6 +6,9 @@ namespace Zenrovio.Dormerex.Audiology
 		/// Values are implicit (0 and 1), so inserting a member shifts the later values.
 		/// </summary>
 		AcousticOutput,
-		AcousticGain
+		AcousticGain,
+		Output = AcousticOutput,
+		ActualGain = AcousticGain,
+		InputStimulusControlled = 2,
 	}
 }

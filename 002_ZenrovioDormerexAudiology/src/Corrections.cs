@@ -267,6 +267,15 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
+        /// Whether a kind of RECD is the average one or one of the wearer's own (measured on a
+        /// coupler or from the advanced real-ear model), whose curve the model keeps.
+        /// </summary>
+        public static RealEarMode GetRealEarMode(Recd_Type recdType)
+        {
+            return recdType == Recd_Type.Average ? RealEarMode.Average : RealEarMode.Custom;
+        }
+
+        /// <summary>
         /// The Seewald maximum output table: for a frequency and a threshold (dB HL) the
         /// uncomfortable level the DSL engine predicts for that ear, in dB SPL (HA-2 coupler),
         /// keyed "frequency_threshold" for the whole-dB thresholds from -10 to 120 dB HL.

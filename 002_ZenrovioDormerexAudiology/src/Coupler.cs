@@ -27,6 +27,7 @@ namespace Zenrovio.Dormerex.Audiology
 		O,
 		SourceReference,
 		Real_Ear = RealEar,
-		Zc = RealEar
+		Zc = RealEar,
+		NoEarMold = 19,
 	}
 }

@@ -251,6 +251,7 @@ namespace Zenrovio.Dormerex.Audiology
         MUSIC = Music,
         NOISY = Noisy,
         QUIET = Quiet,
-        Tv = TV
+        Tv = TV,
+        BinauralCoupling = 242,
     }
 }

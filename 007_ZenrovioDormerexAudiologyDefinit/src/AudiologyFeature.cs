@@ -598,5 +598,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// together by the app).
         /// </summary>
         ANCSLudicrous,
+        MslamtaEarwaxManagement,
+        ReceiverLengthMatrix,
+        RECDMeasurement,
+        MECOFineTuning,
+        AdvancedRealEarDisplay,
+        TwoExpatsPerMemory,
     }
 }

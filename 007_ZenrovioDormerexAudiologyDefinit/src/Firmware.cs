@@ -34,6 +34,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         O_1Series = -7,
         Seewald = -6,
         V16 = -5,
-        V89 = -4
+        V89 = -4,
+        ES = 4,
+        SpeechAnalyzer_2 = 5,
     }
 }

@@ -7,6 +7,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     {
         Custom,
         Standard,
-        EarMold
+        EarMold,
+        Ric = 3,
     }
 }

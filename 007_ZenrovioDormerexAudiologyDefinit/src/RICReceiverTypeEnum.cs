@@ -17,5 +17,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Custom Receiver
         /// </summary>
         CustomReceiver = 2,
+        /// <summary>
+        /// No receiver type: the option does not apply
+        /// </summary>
+        None = 3,
+        NoReceiver = 4,
+        Telecoil = 5,
+        Speaker = 6,
     }
 }

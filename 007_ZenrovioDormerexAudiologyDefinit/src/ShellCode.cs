@@ -33,6 +33,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         ITC_Open = 1013,
         ITE_Half_Open = 1014,
         Micro_CIC = 1015,
-        Micro_Canal = 1016
+        Micro_Canal = 1016,
+        RIC3x = RIC,
     }
 }

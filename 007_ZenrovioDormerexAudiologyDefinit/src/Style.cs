@@ -72,6 +72,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         TDemo = 1020,
         IEC = 1021,
         ZenrovioON = 1022,
-        RICZenrovioITERIC = 1023
+        RICZenrovioITERIC = 1023,
+        RicOpen = 1024,
+        FullCosmeticsBTE = 1025,
+        ThinTube = 1026,
+        MiniCanal = 1027,
     }
 }

@@ -27,8 +27,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// An empty string rather than null marks a tube size that does not apply.
         /// </summary>
         private const string tubeSizeEmptyType = "";
-        private const EarpieceType earpieceEmptyType = EarpieceType.Unknown;
-        private const EarbudType earbudEmptyType = EarbudType.Unknown;
+        private const EarpieceType earpieceEmptyType = Audiology.EarpieceType.Unknown;
+        private const EarbudType earbudEmptyType = Audiology.EarbudType.Unknown;
         private const ModelingVent ventEmptyType = ModelingVent.Undefined;
 
         #endregion defaults

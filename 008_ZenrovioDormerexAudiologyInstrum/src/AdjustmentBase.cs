@@ -8,7 +8,6 @@ using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Zenrovio.Dormerex.ResourceNamespace;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
@@ -238,14 +237,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                         var rng = (IMemoryAdjustment)this;
                         // Only a disabled memory in a binaural coupling environment rejects the
                         // change. Disabled memories in other environments still accept it.
-                        if (!rng.ParentMemory.Enabled && rng.ParentMemory.TargetMemoryEnvironment == Definition.MemoryEnvironment.BinauralCoupling)
+                        if (!rng.ParentMemory.Enabled && rng.ParentMemory.TargetMemoryEnvironment == MemoryEnvironment.BinauralCoupling)
                             throw new AudiologyException(string.Format(CultureInfo.InvariantCulture, "The '{0}' adjustment cannot be changed because memory index {1} is disabled.", rng.Name, rng.ParentMemory.MemoryIndex));
                     }
 
                     if (this is IChannelAdjustment)
                     {
                         var rng = (IChannelAdjustment)this;
-                        if (!rng.ParentChannel.ParentMemory.Enabled && rng.ParentChannel.ParentMemory.TargetMemoryEnvironment == Definition.MemoryEnvironment.BinauralCoupling)
+                        if (!rng.ParentChannel.ParentMemory.Enabled && rng.ParentChannel.ParentMemory.TargetMemoryEnvironment == MemoryEnvironment.BinauralCoupling)
                             throw new AudiologyException(string.Format(CultureInfo.InvariantCulture, "The '{0}' CH{1} adjustment cannot be changed because memory index {2} is disabled.", rng.Name, rng.ParentChannel.ChannelIndex, rng.ParentChannel.ParentMemory.MemoryIndex));
                     }
 
@@ -854,8 +853,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // For enable/disable, the word comes before the base text, for example "Enabled"
             // followed by the name.
             string formatString = "{0} {1}";
-            string suffix = enabling ? AudiologyTranslator.GetString(AudiologyStringKeys.EnabledAdjustmentStringKey) :
-                AudiologyTranslator.GetString(AudiologyStringKeys.DisabledAdjustmentStringKey);
+            string suffix = enabling ? AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_AdjustmentBase_Enable) :
+                AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_AdjustmentBase_Disable);
             return string.Format(CultureInfo.CurrentCulture, formatString, suffix.Trim(), baseUndoText);
         }
 
@@ -866,8 +865,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 includeIncreaseDecreaseSuffixColon ? AudiologyTranslator.GetString(AudiologyStringKeys.IncreasedDecreasedAdjustmentColonStringKey) : "{0} {1}";
 
             string suffix =
-                increasing ? AudiologyTranslator.GetString(AudiologyStringKeys.IncreasedAdjustmentStringKey) :
-                AudiologyTranslator.GetString(AudiologyStringKeys.DecreasedAdjustmentStringKey);
+                increasing ? AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_AdjustmentBase_Increase) :
+                AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_AdjustmentBase_Decrease);
             // A missing translation yields no suffix instead of throwing.
             string suffixTrimmed = suffix != null ? suffix.Trim() : string.Empty;
 

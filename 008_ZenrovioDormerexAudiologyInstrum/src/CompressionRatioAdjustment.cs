@@ -134,7 +134,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         public string UndoText
         {
-            get { return Translation.AudiologyTranslator.GetString(Translation.AudiologyStringKeys.IDS_UNDO_ADJUST_COMPRESSION_RATIO); }
+            get { return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_CompressionRatioAdjustment_CompressionRatioUndo); }
         }
 
         public string ToolTipTextWithSide
@@ -148,7 +148,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         public string ToolTipTextBase
         {
-            get { return Translation.AudiologyTranslator.GetString(Translation.AudiologyStringKeys.IDS_UserInfoTooltip_ADJUST_COMPRESSION_RATIO); }
+            get { return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_CompressionRatioAdjustment_CompressionRatioTooltip); }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenrovio.Dormerex.Audiology.Execution;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

@@ -92,16 +92,16 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
             var targetManager = new TargetManager(false)
             {
-                Audiogram = fitting.GetAudiogramCopy(applyInterpolation: true),
+                Audiogram = fitting.GetAudiogramCopy(performProcessing: true),
                 Mode = TargetMode.None,
-                Coupler = Definition.Coupler.NoEarMold,
+                Coupler = Coupler.NoEarMold,
                 LoudInputLevel = 80,
                 AverageInputLevel = 65,
                 SoftInputLevel = 50,
                 InputStimulus = InputStimulus.Speech
             };
 
-            Symphony.Core.Side side = memory.ParentInstrument.Side;
+            Side side = memory.ParentInstrument.Side;
             FittingFormula formula = fitting.FittingFormula;
             targetManager.SetFittingFormula(side, formula);
             Target t = targetManager.GetTarget(creationParams);

@@ -17,12 +17,12 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         public override string UndoText
         {
-            get { return AudiologyTranslator.GetString(AudiologyStringKeys.AdjustmentBand); }
+            get { return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_FineTuningAdjustmentBand_UndoText); }
         }
 
         public override string ToolTipTextBase
         {
-            get { return AudiologyTranslator.GetString(AudiologyStringKeys.BandToolTip); }
+            get { return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_FineTuningAdjustmentBand_ToolTipText); }
         }
     }
 }

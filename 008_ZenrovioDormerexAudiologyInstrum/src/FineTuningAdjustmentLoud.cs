@@ -55,7 +55,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             get
             {
                 // get the translated string for step 
-                return AudiologyTranslator.GetString(AudiologyStringKeys.EDIT_UNDO_FINE_TUNING_ADJUSTMENT_LOUD);
+                return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_FineTuningAdjustmentLoud_UndoText);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             get
             {
                 // get the translated string for step 
-                return AudiologyTranslator.GetString(AudiologyStringKeys.TOOLTIP_FINE_TUNING_ADJUSTMENT_LOUD);
+                return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_FineTuningAdjustmentLoud_ToolTipText);
             }
         }
     }

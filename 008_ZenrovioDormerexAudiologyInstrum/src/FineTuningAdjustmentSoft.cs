@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             get
             {
                 // get the translated string for step 
-                return AudiologyTranslator.GetString(AudiologyStringKeys.EDIT_UNDO_FINE_TUNING_ADJUSTMENT_SOFT);
+                return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_FineTuningAdjustmentSoft_UndoText);
             }
         }
 
@@ -50,7 +50,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             get
             {
                 // get the translated string for step 
-                return AudiologyTranslator.GetString(AudiologyStringKeys.TOOLTIP_FINE_TUNING_ADJUSTMENT_SOFT);
+                return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_FineTuningAdjustmentSoft_ToolTipText);
             }
         }
     }

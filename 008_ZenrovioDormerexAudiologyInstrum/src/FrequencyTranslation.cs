@@ -1,9 +1,5 @@
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Instrument.Memory;
-using Zenrovio.Dormerex.Audiology.Instrument.model;
-using Zenrovio.Dormerex.Audiology.Model;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -255,7 +251,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
             // Resamples the copy so that the octave lookups below, at frequency and frequency*2,
             // have values on the shared grid.
-            Zenrovio.Framework.SpectralConverter.ConvertFrequencySet(audiogramConvertedToKHz);
+            Zenrovio.Framework.SpectralConverter.ConvertFrequencySet(audiogramConvertedToKHz, default(ExtensionMethod), default(ExtensionMethod));
 
             // Check "at least 25dB drop between any two consecutive thresholds between 500 - 4000 Hz (inclusive)"
             bool bConditionMet = false;

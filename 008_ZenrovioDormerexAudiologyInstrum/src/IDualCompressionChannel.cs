@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

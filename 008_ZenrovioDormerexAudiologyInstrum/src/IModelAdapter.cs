@@ -6,11 +6,6 @@ using Zenrovio.Dormerex.Audiology.Definition;
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
     /// <summary>
-    /// Delegate definition for model changing event
-    /// </summary>
-    public delegate void ModelChangedEventHandler(object sender, ModelChangedEventArgs e);
-
-    /// <summary>
     /// Model adapter interface
     /// </summary>
     public interface IModelAdapter:  IDisposable

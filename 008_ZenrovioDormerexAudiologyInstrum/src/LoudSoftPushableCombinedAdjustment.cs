@@ -27,8 +27,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
             this.m_name = "LoudSoftPushableCombined";
             
-            this.m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.CH_PUSH_LOUD_SOFT_KEY);
-            this.m_baseToolTipText = AudiologyTranslator.GetString(AudiologyStringKeys.CH_PUSH_LOUD_SOFT_HINT);
+            this.m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_LoudSoftPushableCombinedAdjustment_UndoText);
+            this.m_baseToolTipText = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Instrument_LoudSoftPushableCombinedAdjustment_ToolTipText);
 
             // grant access to group members
             this.Adjustments.Add(gloud.Name, gloud);

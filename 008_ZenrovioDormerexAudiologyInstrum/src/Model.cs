@@ -14,13 +14,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     using Zenrovio.Framework.Serialization;
     using Zenrovio.Dormerex.Audiology.Data;
     using Zenrovio.Dormerex.Audiology.Definition;
-    using Zenrovio.Dormerex.Audiology.Instrument.Data;
-    using Zenrovio.Dormerex.Definition; // for DataSetProvider
-    using Zenrovio.Dormerex.Ectools;
-    using Zenrovio.Dormerex.RealTimeServices;
-    using Zenrovio.Dormerex.RealTimeServices.DataTypes;
-    using Zenrovio.Dormerex.RealTimeServices.Instrument;
-    using Zenrovio.Dormerex.Services.Common;
     using Enumerable = System.Linq.Enumerable;
 
     /// <summary>
@@ -3852,7 +3845,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 throw new ArgumentNullException("api");
             }
 
-            Assert(this.m_parentInstrument.Definition.AudiologyInstrumentConfig.ProductType != ProductType.Earmold, "ProductType cannot be EarMold");
+            Assert(this.m_parentInstrument.Definition.AudiologyInstrumentConfig.ProductType != ProductType.EarMold, "ProductType cannot be EarMold");
             Assert(options.Count >= 1, "Must have at least one RIC / BTE Acoustic Option in the list.");
 
             RICReceiverTypeEnum receiverType = this.m_parentInstrument.GetReceiverTypeForAcousticOptions();

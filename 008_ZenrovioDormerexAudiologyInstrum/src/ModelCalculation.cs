@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Audiology.Settings;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Hia;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument    {
 

@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Common;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Zenrovio.Dormerex.Definition;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument

@@ -249,7 +249,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         /// Gain is 0, so a default-initialised TargetMode is Gain.
         /// </summary>
         Gain = 0,
-        Output = 1
+        Output = 1,
+        None = 2,
     }
 
     /// <summary>

@@ -1,0 +1,9 @@
+namespace Zenrovio.Dormerex.Audiology.Instrument
+{
+	/// <summary>
+	/// How the model plot is printed.
+	/// </summary>
+	public enum PrintMode
+	{
+	}
+}
