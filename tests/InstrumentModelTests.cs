@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+using Zenrovio.Dormerex.Audiology;
+using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology.Instrument;
+
+namespace Tests
+{
+    // The instrument model's rules: the matrix a wearer's thresholds rank for (the RIC matrix
+    // recommendation) and the smoothing of model curves.
+    public class InstrumentModelTests
+    {
+        private static AudiogramCurve Points(params (int Frequency, double Level, AudiogramPointType Type)[] points)
+        {
+            var curve = new AudiogramCurve();
+            foreach (var point in points)
+            {
+                curve.Add(point.Frequency, new AudiogramPoint(point.Level, point.Type));
+            }
+            return curve;
+        }
+
+        [Fact]
+        public void MatrixRankPicksTheMatrixWhoseGainMeetsTheStylesTargetGain()
+        {
+            string[] matrices = { "110/30", "115/40", "120/50" };
+            int index;
+            bool appropriate;
+
+            // No usable threshold: an average of 50, times the BTE factor 0.726 is 36.3, met by 40.
+            MatrixRank.Rank(null, matrices, Style.BTE, out index, out appropriate);
+            Assert.Equal(1, index);
+            Assert.True(appropriate);
+
+            // Air 40 and an uncomfortable level (counted as 130) average 85; 0.739 * 85 = 62.8 for
+            // the full cosmetics BTE: no gain meets it, the highest below falls short by more than 10.
+            var thresholds = Points((500, 40, AudiogramPointType.Air), (1000, 0, AudiogramPointType.UncomfortableLevel),
+                (1250, 90, AudiogramPointType.Air));
+            MatrixRank.Rank(thresholds, matrices, Style.FullCosmeticsBTE, out index, out appropriate);
+            Assert.Equal(2, index);
+            Assert.False(appropriate);
+
+            // A BTE average of 87 or more takes 0.8 instead of 0.726: 90 asks 72 (met by 75, not 70).
+            MatrixRank.Rank(Points((1000, 90, AudiogramPointType.Air)), new[] { "125/70", "130/75" }, Style.BTE, out index, out appropriate);
+            Assert.Equal(1, index);
+
+            // 119/60 is never a candidate, so 30 is taken and is within 10 dB of 36.3.
+            MatrixRank.Rank(null, new[] { "119/60", "110/30" }, Style.RIC13, out index, out appropriate);
+            Assert.Equal(1, index);
+            Assert.True(appropriate);
+
+            Assert.Throws<ArgumentOutOfRangeException>(() => MatrixRank.Rank(null, new string[0], Style.BTE, out index, out appropriate));
+        }
+
+        [Fact]
+        public void CurveSmootherRunsItsMethodsInOrder()
+        {
+            var curve = new Curve(new[] { 100, 200, 300, 500, 750, 1000, 1250 }, new double[] { 0, 0, 20, 99, 14, 50, 20 });
+            CurveSmoother.SmoothCurve(curve, new List<SmoothingMethod> { SmoothingMethod.Speech200HzSlope, SmoothingMethod.ReplaceBandCenters });
+
+            // 200 Hz is 2 dB under 300 Hz and 100 Hz 4 dB under that.
+            Assert.Equal(18, curve[200]);
+            Assert.Equal(14, curve[100]);
+            // Band centres at multiples of 500 Hz take their neighbours' mean.
+            Assert.Equal(17, curve[500]);
+            Assert.Equal(17, curve[1000]);
+            Assert.Equal(14, curve[750]);
+
+            // An unknown method throws after the earlier ones have changed the curve.
+            var other = new Curve(new[] { 100, 200, 300 }, new double[] { 0, 0, 10 });
+            Assert.Throws<NotImplementedException>(() =>
+                CurveSmoother.SmoothCurve(other, new List<SmoothingMethod> { SmoothingMethod.Speech200HzSlope, (SmoothingMethod)99 }));
+            Assert.Equal(8, other[200]);
+        }
+    }
+}
