@@ -1873,9 +1873,9 @@ namespace Zenrovio.Dormerex.Audiology
         Fitting_Undo_Action = 1296259,
         Fitting_Undo_Actions = 1296258,
         Fitting_Undo_SingleAction = 1296260,
-        IncreasedDecreasedAdjustmentColonStringKey = 1317314,
+        IncreasedDecreasedAdjustmentColonStringKey = 1317500,
         Programmer_Error_Firmware_Not_Valid = 1297087,
-        String0971 = 1317315,
+        String0971 = 1317501,
         /// <summary>
         /// The Zenrovio_ members repeat a namespace path in their names. They are still ordinary
         /// keys in the same table as every other member.

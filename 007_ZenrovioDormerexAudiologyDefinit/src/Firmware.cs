@@ -35,7 +35,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Seewald = -6,
         V16 = -5,
         V89 = -4,
-        ES = 4,
-        SpeechAnalyzer_2 = 5,
+        ES = 8,
+        SpeechAnalyzer_2 = 9,
     }
 }

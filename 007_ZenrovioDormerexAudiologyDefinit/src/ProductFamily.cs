@@ -495,6 +495,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// The linear instruments of other product lines; no catalog family is in it.
         /// </summary>
         Linear = 1001,
-        Primary = 1002,
+        Primary = 1010,
     }
 }

@@ -73,9 +73,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         IEC = 1021,
         ZenrovioON = 1022,
         RICZenrovioITERIC = 1023,
-        RicOpen = 1024,
-        FullCosmeticsBTE = 1025,
-        ThinTube = 1026,
-        MiniCanal = 1027,
+        RicOpen = 1040,
+        FullCosmeticsBTE = 1041,
+        ThinTube = 1042,
+        MiniCanal = 1043,
     }
 }
