@@ -6,7 +6,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     /// Interface for the acoustic option recommendation objects - to assist with the genearlization of a feature that displays the
     /// recommended acoustic option information.
     /// </summary>
-    public interface IAcousticOptionRecommendation
+    public partial interface IAcousticOptionRecommendation
     {
         /// <summary>
         /// The receiver type is not applicable - I/O clears stored value, uses available value or default definition value (with isRecommended
