@@ -21,8 +21,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// No receiver type: the option does not apply
         /// </summary>
         None = 3,
-        NoReceiver = 7,
-        Telecoil = 8,
-        Speaker = 9,
+        NoReceiver = 4,
+        Telecoil = 5,
+        Speaker = 6,
     }
 }
