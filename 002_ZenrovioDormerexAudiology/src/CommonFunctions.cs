@@ -18,53 +18,13 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
-        /// The vent the model starts with for an ear: the larger the low-frequency loss (the mean
-        /// air threshold at 250 and 500 Hz of earSide), the smaller the vent; an ear with no
-        /// thresholds entered there is occluded (Vent 1), the default for every product.
+        /// The vent the model starts with when no acoustic option says otherwise (VIP-9887, at the
+        /// callers): every product defaults to occluded and an open RIC to Vent 1.
         /// </summary>
         public static ModelingVent GetDefaultModelingVent(Audiogram audiogram, Matrix matrix, int styleId, RICReceiverTypeEnum receiverType,
             Side side, Side earSide, ProductFamily productFamily)
         {
-            if (audiogram == null || (earSide != Side.Left && earSide != Side.Right))
-            {
-                return ModelingVent.Occluded;
-            }
-
-            AudiogramCurve thresholds = audiogram.GetATLCurve(earSide);
-            var lowFrequencyThresholds = new System.Collections.Generic.List<double>();
-            foreach (int frequency in new[] { 250, 500 })
-            {
-                AudiogramPoint point;
-                if (thresholds != null && thresholds.TryGetValue(frequency, out point) && point != null &&
-                    point.AudiogramPointType == AudiogramPointType.Air && point.Value != -32767)
-                {
-                    lowFrequencyThresholds.Add(point.Value);
-                }
-            }
-
-            if (lowFrequencyThresholds.Count == 0)
-            {
-                return ModelingVent.Occluded;
-            }
-
-            double lowFrequencyLoss = System.Linq.Enumerable.Average(lowFrequencyThresholds);
-            if (lowFrequencyLoss <= 20)
-            {
-                return ModelingVent.Open;
-            }
-            if (lowFrequencyLoss <= 30)
-            {
-                return ModelingVent.Large;
-            }
-            if (lowFrequencyLoss <= 40)
-            {
-                return ModelingVent.Medium;
-            }
-            if (lowFrequencyLoss <= 55)
-            {
-                return ModelingVent.Small;
-            }
-            return ModelingVent.Occluded;
+            return (Style)styleId == Style.RicOpen ? ModelingVent.Vent1Occluded : ModelingVent.Occluded;
         }
     }
 }
