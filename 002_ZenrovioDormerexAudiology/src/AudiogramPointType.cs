@@ -10,6 +10,6 @@ namespace Zenrovio.Dormerex.Audiology
 		Estimated = 2,
 		AC = Normal,
 		Air = Normal,
-		UncomfortableLevel = 3,
+		UncomfortableLevel = 4,
     }
 }

@@ -21,7 +21,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// No receiver type: the option does not apply
         /// </summary>
         None = 3,
-        NoReceiver = 4,
+        NoReceiver = None,
         Telecoil = 5,
         Speaker = 6,
     }
