@@ -11,6 +11,7 @@ namespace Zenrovio.Dormerex.Audiology
 		AC = Normal,
 		Air = Normal,
 		OutOfRange = 3,
-		NonTestPoint = 4
+		NonTestPoint = 4,
+		UncomfortableLevel = 5,
     }
 }

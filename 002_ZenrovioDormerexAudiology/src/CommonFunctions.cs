@@ -117,5 +117,14 @@ namespace Zenrovio.Dormerex.Audiology
             ProductFamilyExtensions.IsTopazThreeProductFamily, ProductFamilyExtensions.IsTopazFourProductFamily,
             ProductFamilyExtensions.IsTopazFourMandarinProductFamily,
         };
+
+        /// The vent the model starts with when no acoustic option says otherwise (VIP-9887, at the
+        /// callers): every product defaults to occluded and an open RIC to Vent 1.
+        /// </summary>
+        public static ModelingVent GetDefaultModelingVent(Audiogram audiogram, Matrix matrix, int styleId, RICReceiverTypeEnum receiverType,
+            Side side, Side earSide, ProductFamily productFamily)
+        {
+            return (Style)styleId == Style.RicOpen ? ModelingVent.Vent1Occluded : ModelingVent.Occluded;
+        }
     }
 }

@@ -705,5 +705,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         StarUI,
         BalancePanning,
         RotaryHardware,
+        MslamtaEarwaxManagement,
+        ReceiverLengthMatrix,
+        RECDMeasurement,
+        MECOFineTuning,
+        AdvancedRealEarDisplay,
+        TwoExpatsPerMemory,
     }
 }

@@ -40,5 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Version004 = 4,
         Version2 = 2,
         Baldwin = 6,
+        ES = 8,
+        SpeechAnalyzer_2 = 9,
     }
 }

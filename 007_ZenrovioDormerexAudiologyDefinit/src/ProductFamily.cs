@@ -623,8 +623,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// <summary>
         /// Families whose circuit packages convert between Dual PSP and Opus Direct.
         /// </summary>
-        Maracas = 1020,
-        Cobra = 1021,
+        Maracas = 1030,
+        Cobra = 1031,
     }
 
     /// <summary>
@@ -662,8 +662,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PureCic = 1004,
         PureSpecialized = 1005,
         Spirit = 1006,
-        Iros2 = 1002,
-        Iros3 = 1003,
-        TrueFit = 1004,
+        Iros2 = 1007,
+        Iros3 = 1008,
+        TrueFit = 1009,
+        Primary = 1010,
     }
 }

@@ -8,6 +8,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Custom,
         Standard,
         EarMold,
-        BTE = Standard
+        BTE = Standard,
+        Ric = 3,
     }
 }

@@ -32,5 +32,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Normal receiver: the stock one
         /// </summary>
         Normal = StockReceiver,
+        Telecoil = 5,
+        Speaker = 6,
     }
 }

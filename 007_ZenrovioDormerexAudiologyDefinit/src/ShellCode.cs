@@ -37,6 +37,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Micro_Canal = 1016,
         Code105 = 105,
         PhoenixHa = 1017,
-        Serenade = 1018
+        Serenade = 1018,
+        RIC3x = RIC,
     }
 }

@@ -81,5 +81,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         RIC = 1033,
         RICRD = 1034,
         RIT = 1035,
+        RicOpen = 1040,
+        FullCosmeticsBTE = 1041,
+        ThinTube = 1042,
+        MiniCanal = 1043,
     }
 }
