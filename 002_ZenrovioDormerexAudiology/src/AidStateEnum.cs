@@ -9,5 +9,7 @@ namespace Zenrovio.Dormerex.Audiology
 		BrandedForManufacturing = 1,
 		FinalProgramShipSettings = 8,
 		Primary = 9,
+		// The aid is being fitted (best fit sets it before the first fitting).
+		FittingMode = 5,
 	}
 }

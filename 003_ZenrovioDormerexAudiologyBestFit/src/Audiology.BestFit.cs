@@ -211,7 +211,7 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
                         // DIR bool is bits 6 and 3 in byte 2 of the DIR
                         // Total bools - 2 bits.
                         // Second bit has 2 positions - when 1 enabled, when 0 disabled.
-                        IInstrumentAdjustment dir2 = mem.Adjustments["Directionality"];
+                        IMemoryAdjustment dir2 = mem.Adjustments["Directionality"];
                         // A missing or disabled directionality adjustment is left alone. Position
                         // 0 is the omni setting the comment above refers to.
                         if (dir2 != null && dir2.Enabled)
@@ -243,7 +243,7 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
                     IBestFit bestFit = BestFitServiceFactory.Create(instrument.Definition.AudiologyInstrumentConfig.ProductFamilyID);
 
                     // Enable FC so that the prescription isn't incorrectly altered
-                    IInstrumentAdjustment fc = instrument.Memories[0].Adjustments["FeedbackCancellation"];
+                    IMemoryAdjustment fc = instrument.Memories[0].Adjustments["FeedbackCancellation"];
                     // Feedback cancellation is switched on before the best-fit parameters are
                     // loaded and the beep-tone rules run.
                     if (fc != null && fc.Enabled)
@@ -593,7 +593,7 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
         {
             instrument.Memories[3].MemoryEnvironment = TelephoneEnviromentFor4MInstrument(instrument);
 
-            IInstrumentAdjustment E2EPhone1_6Streaming = instrument.Memories[3].Adjustments["E2EPhoneStreamingMode"];
+            IMemoryAdjustment E2EPhone1_6Streaming = instrument.Memories[3].Adjustments["E2EPhoneStreamingMode"];
             if (E2EPhone1_6Streaming != null)
             {
                 E2EPhone1_6Streaming.Position = 0;

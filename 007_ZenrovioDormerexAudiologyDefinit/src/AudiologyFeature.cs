@@ -711,5 +711,32 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         MECOFineTuning,
         AdvancedRealEarDisplay,
         TwoExpatsPerMemory,
+
+        /// <summary>
+        /// Indicator, memory-change, data log recommendation and best-fit features the HIA indicators,
+        /// data log and best fit check.
+        /// </summary>
+        Allow7PositionIn2dBSteps,
+        BridgedNXT2OrNxT2,
+        ComfortRecommendations,
+        DTMF,
+        DirectionalMicrophoneWhenCos,
+        DirectionalityAdaptation,
+        EnableNoiseControlIndicator,
+        Environment_Classifier_Based_Volume_Control,
+        InstrumentControls_KoilFNA,
+        MachineNoise,
+        MemoriesAndVolumeContolViaRFEnabled,
+        Mic2FrontEnabled,
+        NexckyT2,
+        ProgrammedToneLogic,
+        RemoteControl,
+        RioNe,
+        SupportsVolumeControlV2,
+        SupportsWTGV2R2Changes,
+        auto_streaming_adult_telephone,
+        is_app_based_notifiations,
+        non_visible_memory,
+        Baseline,
     }
 }

@@ -114,5 +114,25 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OnDeviceVolumeControl = 125,
         OneE2EVolumeControlSensor = 126,
         OneE2ETinnitusLevelControl = 127,
+
+        // Memory switching, wheel, telecoil, dynamic directional and streaming capabilities the HIA
+        // indicators, data log and best fit check
+        MemorySwitching = 1101,
+        EightPositionWheel = 1102,
+        T1 = 1103,
+        T2CapSwitch = 1104,
+        DynamicDirectional = 1105,
+        AvantDynamicAdaptivFiltering = 1106,
+        NX_24_GestureCapacitveMemory = 1107,
+        Preselected_MPD = 1108,
+        TMT401_streaming_capability = 1109,
+        TMT600_streaming_capability = 1110,
+        TMT700_streaming_capability = 1111,
+        TMT800_streaming_capability = 1112,
+        TMT801_streaming_capability = 1113,
+        TMT802_streaming_capability = 1114,
+        TMT806_streaming_capability = 1115,
+        TMT808_streaming_capability = 1116,
+        MicrophoneTestAvailable = 1117,
     }
 }

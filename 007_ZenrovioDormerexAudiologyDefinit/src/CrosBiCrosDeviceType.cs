@@ -18,6 +18,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = HearingAidOnly,
         None = HearingAidOnly,
         Cros = Transmitter,
-        BiCros = Receiver
+        BiCros = Receiver,
+        // The hearing aid that receives from the CROS/BiCROS transmitter
+        PartnerInCrosBiCrosSystem = Receiver
     }
 }

@@ -42,5 +42,15 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Baldwin = 6,
         ES = 8,
         SpeechAnalyzer_2 = 9,
+        /// <summary>
+        /// Earlier HIA firmware releases the indicators, data log and best fit compare against; like the
+        /// generations above they sort below every catalog firmware.
+        /// </summary>
+        Hiada_1 = -46,
+        FS0x3F00 = -45,
+        XgD1_THH = -44,
+        E2Firmware = -43,
+        Baker = -42,
+        f5_1_0 = -41,
     }
 }

@@ -10,5 +10,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         EarMold,
         BTE = Standard,
         Ric = 3,
+        // Product lines the best fit treats apart
+        Evolv = 40,
+        Summit = 41,
     }
 }

@@ -121,6 +121,15 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Memory6,
 
         /// <summary>IDJ "PowerOff" indicator</summary>
-        PowerOff
+        PowerOff,
+
+        /// <summary>Memory indicator of the hearing aid memories</summary>
+        HearingAidIndicator = 140,
+
+        /// <summary>Memory indicator of the music memory</summary>
+        MusicIndicator = 141,
+
+        /// <summary>Memory change indicator played as two short tones</summary>
+        MemoryChangeTwoShortTones = 142
     }
 }

@@ -10,5 +10,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// This option indicates the memory value should change based upon memory intent.
         /// </summary>
         MemoryIntent = 0,
+
+        /// <summary>
+        /// The memory's feedback canceller reports aggressive feedback, so the memory is not usable as it is.
+        /// </summary>
+        FeedbackCancellation = 21,
     }
 }

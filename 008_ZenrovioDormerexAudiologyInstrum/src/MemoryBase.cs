@@ -1563,6 +1563,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 case MemoryAlert.MemoryIntent:
                     return !MemoryBaseCommandBuilder.BuildCommand<ICalculateMemoryIntentCommand>().Execute(this);
+                case MemoryAlert.FeedbackCancellation:
+                    return FeedbackCancellationState == FeedbackCancellationState.AggressiveFeedback;
                 default:
                     throw new System.ArgumentException("Unhandled MemoryAlert in MemoryBase.MemoryHasAlert");
             }

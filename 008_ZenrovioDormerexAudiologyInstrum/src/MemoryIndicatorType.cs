@@ -14,6 +14,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Telephone,
 
         /// <summary>All indicators</summary>
-        All
+        All,
+
+        /// <summary>The indicator stands for both the music and the hearing aid memories</summary>
+        BothMusicAndHearingAid = 10
     }
 }

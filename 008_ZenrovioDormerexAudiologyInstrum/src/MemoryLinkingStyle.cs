@@ -20,6 +20,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// the linked memories change together, both ways
         /// </summary>
-        And = TwoWay
+        And = TwoWay,
+
+        /// <summary>
+        /// the memory is linked with the same memory of the other side
+        /// </summary>
+        BinauralLinking = 7
     }
 }

@@ -29,6 +29,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Memory5,
 
         /// <summary> The sixth memory. May or may not exist on all platforms. </summary>
-        Memory6
+        Memory6,
+
+        /// <summary> Not a memory: the share of time the data log does not place in any memory. </summary>
+        NA = 70
     }
 }

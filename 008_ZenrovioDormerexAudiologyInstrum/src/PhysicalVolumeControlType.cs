@@ -30,6 +30,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// The volume is controlled only through a remote, with no control on the device.
         /// </summary>
-        RemoteOnly
+        RemoteOnly,
+
+        // Wheels that also switch memories
+        EightPositionWheel = 20,
+        AnalogWheel = 21,
+        ThumbWheel = 22
     }
 }

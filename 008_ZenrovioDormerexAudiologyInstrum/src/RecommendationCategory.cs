@@ -9,7 +9,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     /// </summary>
     [Obfuscation(Exclude = true)]
     [Flags]
-    public enum RecommendationCategory : int
+    public enum RecommendationCategory : long
     {
         /// <summary>
         /// Single-bit values combine with OR; test membership with a bitwise AND.
@@ -45,6 +45,36 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// Every screen category, leaving out the memory bits.
         /// </summary>
         AllScreens = DAI | SelfCheck | CapSwitch | NoiseOnly | Quiet | SpeechInNoise | OwnVoice
-        | MachineNoise | WindNoise | Directionality | SummaryOnly | T2 | UserVolume
+        | MachineNoise | WindNoise | Directionality | SummaryOnly | T2 | UserVolume,
+
+        /// <summary>
+        /// The HIA data log recommendations' categories, one bit each above the int range. Always
+        /// selects a recommendation for every memory; Comfort is the highest kind of recommendation
+        /// (the data log's recommendation manager takes every bit up to Comfort as a kind).
+        /// </summary>
+        Always = 0x100000000,
+        Counseling = 0x200000000,
+        Tuning = 0x400000000,
+        Equipment = 0x800000000,
+        Upgrade = 0x1000000000,
+        Change = 0x2000000000,
+        DataLog = 0x4000000000,
+        RepairDevice = 0x8000000000,
+        MaintenanceCounseling = 0x10000000000,
+        GenReports = 0x20000000000,
+        EnvironmentAdjustments = 0x40000000000,
+        SettingsOptimization = 0x80000000000,
+        DirectionalityCharacteristics = 0x100000000000,
+        Noise = 0x200000000000,
+        NoiseDevice = 0x400000000000,
+        WornInstruments = 0x800000000000,
+        Memory = 0x1000000000000,
+        HearingAlerts = 0x2000000000000,
+        Compression = 0x4000000000000,
+        Circuit = 0x8000000000000,
+        Output = 0x10000000000000,
+        Amplification = 0x20000000000000,
+        Comfort = 0x40000000000000,
+        AllMemoriesMask = AllMemories
     }
 }

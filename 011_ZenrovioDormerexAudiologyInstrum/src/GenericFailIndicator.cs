@@ -1,5 +1,4 @@
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Generic;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
@@ -7,7 +6,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     public class GenericFailIndicator : HIAIndicator
     {
         public GenericFailIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.GENERIC_FAIL, enable, level, freq, alert)
+            : base(IndicatorID.GenericFail, enable, level, freq, alert)
         { }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             get
             {
-                return Frequency != null && ((IPresentationAdjustment)Frequency).CurrentPresentationType == IndicatorPresentationType.VoiceMessage;
+                return Frequency != null && ((IPresentationAdjustment)Frequency).CurrentPresentationType == IndicatorPresentationType.Voice;
             }
         }
 
@@ -96,7 +96,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 {
                     // Only power-on and memory-change tones are keyed by their frequency string;
                     // other tones use a fixed warble key per ID.
-                    waveFileKey = ID == IndicatorID.PowerOn || ID == IndicatorID.MemoryChange
+                    waveFileKey = ID == IndicatorID.PowerOn || ID == IndicatorID.MemChange
                         ? "PureToneSingle_" + WaveFileString
                         : ID + "_WarbleTone";
 
@@ -132,7 +132,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 // Instruments older than Tesla put every indicator in the Other group.
                 if (!m_parentInstrument.IsTeslaOrNewer())
-                    return IndicatorGroupType.Other;
+                    return IndicatorGroupType.Ungrouped;
 
                 if (ID.IsVolumeIndicator())
                     return IndicatorGroupType.Volume;
@@ -142,7 +142,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     return IndicatorGroupType.Balance;
                 if (ID.IsMemoryIndicator())
                     return IndicatorGroupType.Memory;
-                return IndicatorGroupType.Other;
+                return IndicatorGroupType.Ungrouped;
             }
         }
 

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         #region Constructors
 
         public MemChangeIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.MemoryChange, enable, level, freq, alert)
+            : base(IndicatorID.MemChange, enable, level, freq, alert)
         { }
 
 

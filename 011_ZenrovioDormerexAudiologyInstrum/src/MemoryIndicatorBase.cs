@@ -64,7 +64,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     // entertainment device for the EasyListen case.
                     bool typeOrCellPhone = (remoteControlType != null && remoteControlType.Position == 0) ||
                                            (cellPhoneEntertainment != null && cellPhoneEntertainment.Position == PositionLock.Unlocked);
-                    bool easyListen = specialFeature != null && specialFeature.Position == RemoteControlSpecialFeature.EasyListen;
+                    bool easyListen = specialFeature != null && specialFeature.Position == (int)RemoteControlSpecialFeature.EasyListen;
                     bool controlAvailable = (remoteControlEnabled != null && remoteControlEnabled.Position == PositionLock.Unlocked) ||
                                             (cellPhoneEntertainment != null && cellPhoneEntertainment.Position == PositionLock.Unlocked) ||
                                             this.m_parentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.Mic2FrontEnabled) ||

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         #region Constructors
 
         public NoiseControlIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.EnableNoiseControl, enable, level, freq, alert)
+            : base(IndicatorID.NoiseControl, enable, level, freq, alert)
         {
         }
 

@@ -12,7 +12,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         #region Constructors
 
         public PhoneAlertIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.PhoneAlert, enable, level, freq, alert)
+            : base(IndicatorID.PhoneAlertIndicator, enable, level, freq, alert)
         {
         }
         #endregion
@@ -46,7 +46,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         private void CalculateIndicatorPhoneAlert(bool setEnabledPositionAlso)
         {
             // A missing adjustment counts the same as disabled.
-            if (m_parentInstrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null && m_parentInstrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position == (int)CellPhoneEntertainmentDeviceEnabledAdjustment.Enabled)
+            if (m_parentInstrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null && m_parentInstrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position == (int)HIAEnableAdjustment.Enabled)
             {
                 SetIsIndicatorAvailableProperty(true);
                 if (setEnabledPositionAlso)

@@ -39,7 +39,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             // Only an explicit disabled position turns it off; a missing adjustment leaves it
             // available.
-            if (m_parentInstrument.Adjustments["SelfDiagEnable"] != null && m_parentInstrument.Adjustments["SelfDiagEnable"].Position == (int)SelfDiagEnableAdjustment.Disabled)
+            if (m_parentInstrument.Adjustments["SelfDiagEnable"] != null && m_parentInstrument.Adjustments["SelfDiagEnable"].Position == (int)HIAEnableAdjustment.Disabled)
                 active = false;
 
             SetIsIndicatorAvailableProperty(active);

@@ -47,8 +47,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             // Available if either DTMF volume control or DTMF remote programming is enabled;
             // missing adjustments count as disabled.
-            if ((m_parentInstrument.Adjustments["DTMFVolumeControlEnabled"] != null && m_parentInstrument.Adjustments["DTMFVolumeControlEnabled"].Position == (int)DTMFVolumeControlEnabledAdjustment.Enabled) ||
-                (m_parentInstrument.Adjustments["DTMFRemoteProgrammingEnable"] != null && m_parentInstrument.Adjustments["DTMFRemoteProgrammingEnable"].Position == (int)DTMFRemoteProgrammingEnableAdjustment.Enabled))
+            if ((m_parentInstrument.Adjustments["DTMFVolumeControlEnabled"] != null && m_parentInstrument.Adjustments["DTMFVolumeControlEnabled"].Position == (int)HIAEnableAdjustment.Enabled) ||
+                (m_parentInstrument.Adjustments["DTMFRemoteProgrammingEnable"] != null && m_parentInstrument.Adjustments["DTMFRemoteProgrammingEnable"].Position == (int)HIAEnableAdjustment.Enabled))
             {
                 SetIsIndicatorAvailableProperty(true);
                 if (setEnabledPositionAlso)

@@ -14,7 +14,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         #region Constructor
 
         public TruLinkStreamBoostMemoryChangeIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.StreamBoostMemoryChange, enable, level, freq, alert)
+            : base(IndicatorID.TruLinkStreamBoostMemoryChange, enable, level, freq, alert)
         {
             //This control will be disabled during the download from remote, we need to know the user cant change it.
             var enableAdj = enable as HIABeepTonesEnabledAdjustmentBase;
@@ -57,7 +57,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 bool available = false;
                 // Looks up the single-tone memory indicator first and falls back to the
                 // two-short-tones variant.
-                MemoryIndicatorBase memIndicator = (MemoryIndicatorBase) (m_parentInstrument.IndicatorMgr.Indicators[IndicatorID.MemoryChangeTone] ??
+                MemoryIndicatorBase memIndicator = (MemoryIndicatorBase) (m_parentInstrument.IndicatorMgr.Indicators[IndicatorID.MemChange] ??
                                                    m_parentInstrument.IndicatorMgr.Indicators[IndicatorID.MemoryChangeTwoShortTones]);
                 if (memIndicator != null)
                 {

@@ -8,7 +8,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         #region Constructors
 
         public VolumeControlDecreaseIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.VolumeControlDecrease, enable, level, freq, alert)
+            : base(IndicatorID.VCDecrease, enable, level, freq, alert)
         {
         }
 
@@ -33,7 +33,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             // The extra end tone is cleared first so a stale true never survives a recalculation.
             bool active = true;
-            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlDecrease] = false;
+            m_tonesWithExtraToneAtEnd[IndicatorID.VCDecrease] = false;
 
             // Without cap switch or 7-position 2 dB mode, the indicator stays active with no extra
             // tone.
@@ -54,11 +54,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                             break;
                         case 2:
                             if (m_parentInstrument.VolumeControlManager.DistanceFromBottom == 2)
-                                m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlDecrease] = true;
+                                m_tonesWithExtraToneAtEnd[IndicatorID.VCDecrease] = true;
                             break;
                         case 4:
                             if (m_parentInstrument.VolumeControlManager.DistanceFromBottom >= 2 && m_parentInstrument.VolumeControlManager.DistanceFromBottom < 6)
-                                m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlDecrease] = true;
+                                m_tonesWithExtraToneAtEnd[IndicatorID.VCDecrease] = true;
                             break;
                     }
                     // Within two positions of the bottom there is no decrease left to signal, so

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     public class VolumeControlIncreaseIndicator : VolumeControlIndicatorBase
     {
         public VolumeControlIncreaseIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.VolumeControlIncrease, enable, level, freq, alert) { }
+            : base(IndicatorID.VCIncrease, enable, level, freq, alert) { }
  
         #region Calculations
  
@@ -29,7 +29,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
  
             // Cleared on every pass so that a flag set on an earlier position does not persist
             // after the volume moves.
-            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlIncrease] = false;
+            m_tonesWithExtraToneAtEnd[IndicatorID.VCIncrease] = false;
  
             // Try to update availability based on position, but only is there is a companion VC control (i.e., T2 CS or 7 position indicator is the available)
             if (IsVCCapSwitchOrAllow7PositionIn2dBSteps())
@@ -49,7 +49,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         // Distance from bottom = 38 is the second to the top value
                         if (m_parentInstrument.VolumeControlManager.DistanceFromBottom == 38)
                         {
-                            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlIncrease] = true;
+                            m_tonesWithExtraToneAtEnd[IndicatorID.VCIncrease] = true;
                         }
                     }
                     else if (vcStepSize == 4)
@@ -58,7 +58,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         // so all of them take the extra end tone.
                         if (m_parentInstrument.VolumeControlManager.DistanceFromBottom >= 36 && m_parentInstrument.VolumeControlManager.DistanceFromBottom <= 38)
                         {
-                            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlIncrease] = true;
+                            m_tonesWithExtraToneAtEnd[IndicatorID.VCIncrease] = true;
                         }
                     }
 

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         #region Constructor
 
         public VolumeControlIntermediateIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.VolumeControlIntermediate, enable, level, freq, alert) { }
+            : base(IndicatorID.VCIntermediate, enable, level, freq, alert) { }
 
         #endregion
 
@@ -28,7 +28,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             const bool enableVCBasedOnPosition = true;
  
             // The intermediate tone always carries the extra end tone.
-            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlIntermediate] = true;
+            m_tonesWithExtraToneAtEnd[IndicatorID.VCIntermediate] = true;
  
             UpdateVCIndicator(setEnabledPositionAlso, pediatricGroup, enableVCBasedOnPosition);
         }

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     public class VolumeControlMaxIndicator : VolumeControlIndicatorBase
     {
         public VolumeControlMaxIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.VolumeControlMaximum, enable, level, freq, alert) { }
+            : base(IndicatorID.VCMax, enable, level, freq, alert) { }
         
         #region Calculations
 
@@ -26,7 +26,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             bool enableVCBasedOnPosition = true;
 
             // Reset on every pass. This indicator never sets the flag.
-            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlMaximum] = false;
+            m_tonesWithExtraToneAtEnd[IndicatorID.VCMax] = false;
 
             #region Predominantly Older Instruments
 

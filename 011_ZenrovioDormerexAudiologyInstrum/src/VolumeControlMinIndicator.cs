@@ -10,7 +10,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     public class VolumeControlMinIndicator : VolumeControlIndicatorBase
     {
         public VolumeControlMinIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.VolumeControlMinimum, enable, level, freq, alert) { }
+            : base(IndicatorID.VCMin, enable, level, freq, alert) { }
 
         #region Calculations
 
@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             bool enableVCBasedOnPosition = true;
 
             // Reset on every pass. This indicator never sets the flag.
-            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlMinimum] = false;
+            m_tonesWithExtraToneAtEnd[IndicatorID.VCMin] = false;
 
             #region Predominantly Older Instruments
 

@@ -9,7 +9,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     public class VolumeControlProgrammedIndicator : VolumeControlIndicatorBase
     {
         public VolumeControlProgrammedIndicator(IAdjustment enable, IAdjustment level, IAdjustment freq, IAdjustment alert)
-            : base(IndicatorID.VolumeControlProgrammed, enable, level, freq, alert) { }
+            : base(IndicatorID.VCProgrammed, enable, level, freq, alert) { }
 
         #region Calculations
 
@@ -22,7 +22,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         protected virtual void CalculateIndicatorVCProgrammed(bool setEnabledPositionAlso, PediatricGroup pediatricGroup)
         {
             // Reset on every pass. The flag is set below only at the ends of the range.
-            m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlProgrammed] = false;
+            m_tonesWithExtraToneAtEnd[IndicatorID.VCProgrammed] = false;
  
             if (AtLeastOneAdjustmentIsEnabledToMoveTheVC())
             {
@@ -47,7 +47,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     !(m_parentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.ProgrammedToneLogic))
                     )            
                 {
-                    m_tonesWithExtraToneAtEnd[IndicatorID.VolumeControlProgrammed] = true;
+                    m_tonesWithExtraToneAtEnd[IndicatorID.VCProgrammed] = true;
                 }
  
                 // Availability does not depend on position, only on there being a way to move the

@@ -1,3 +1,4 @@
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog

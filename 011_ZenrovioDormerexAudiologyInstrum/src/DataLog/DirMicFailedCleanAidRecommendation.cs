@@ -24,7 +24,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             _Counseling = true;
             // Counseling tip with no automatic change, so ApplyRecommendation is empty and no undo
             // text is set.
-            _displayText = Translation.AudiologyTranslator.GetString(AudiologyStringKeys.DirMicFailedCleanAidRecommendationBtn4);
+            _displayText = AudiologyTranslator.GetString(AudiologyStringKeys.DirMicFailedCleanAidRecommendationBtn4);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 {
                     // Overwritten on each pass, so after the loop the field holds the last
                     // memory's adjustment; it is not read anywhere else here.
-                    _directionalityAdj = memory.Adjustments[AdjustmentConstants.Directionality];
+                    _directionalityAdj = memory.Adjustments[AdjustmentTypeKeys.Directionality];
                     // Any one enabled memory with directionality at position 1 or 2 is enough,
                     // since results are OR-ed; the mic check needs exactly 50.0 percent good, an
                     // exact double comparison.

@@ -23,7 +23,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 RecommendationCategory.Compression | RecommendationCategory.HearingAlerts | RecommendationCategory.MaintenanceCounseling;
             _Counseling = true;
             // Counseling only; ApplyRecommendation does nothing.
-            _displayText = Translation.AudiologyTranslator.GetString(AudiologyStringKeys.DirMicFailedConsiderRepairRecommendationBtn5);
+            _displayText = AudiologyTranslator.GetString(AudiologyStringKeys.DirMicFailedConsiderRepairRecommendationBtn5);
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             {
                 foreach (var memory in AudiologyInstrument.GetAllMemories())
                 {
-                    _directionalityAdj = memory.Adjustments[AdjustmentConstants.Directionality];
+                    _directionalityAdj = memory.Adjustments[AdjustmentTypeKeys.Directionality];
                     // AND-ed over all memories, so one disabled memory, missing directionality or
                     // position other than 0 hides the tip; with no memories the earlier result
                     // stands.

@@ -27,11 +27,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             _dataLogMemory = DataLog.GetDataLogMemory(MemoryType);
             // Adjustment is looked up once here, so later changes to which adjustment the memory
             // holds are not seen; it can be null.
-            _directionalityAdj = AudiologyInstrument.GetMemory(MemoryIndex).Adjustments[AdjustmentConstants.Directionality];
+            _directionalityAdj = AudiologyInstrument.GetMemory(MemoryIndex).Adjustments[AdjustmentTypeKeys.Directionality];
             // Shown to the user one-based: memory index 0 appears as memory 1.
-            _displayText = string.Format(CultureInfo.CurrentCulture, Translation.AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationBtn3Init), memoryIndex + 1);
+            _displayText = string.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationBtn3Init), memoryIndex + 1);
             // Falls back to a fixed undo string when the memory has no directionality adjustment.
-            _undoText = _directionalityAdj != null ? ((IUpDownAdjustment)_directionalityAdj).UndoText : Translation.AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationUndoBtn3);
+            _undoText = _directionalityAdj != null ? ((IUpDownAdjustment)_directionalityAdj).UndoText : AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationUndoBtn3);
         }
 
         /// <summary>

@@ -21,8 +21,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         public DisableMemoryRecommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex):base(audiologyInstrument,dataLog,memoryIndex)
         {
             _Category = RecommendationBase.RecommendationCategoryForMemoryIndex(memoryIndex) | RecommendationCategory.EnvironmentAdjustments | RecommendationCategory.SettingsOptimization;
-            _displayText = string.Format(CultureInfo.CurrentCulture, Translation.AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationBtn4Init), memoryIndex+1); 
-            _undoText = string.Format(CultureInfo.CurrentCulture, Translation.AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationUndoBtn4), memoryIndex + 1); 
+            _displayText = string.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationBtn4Init), memoryIndex+1); 
+            _undoText = string.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationUndoBtn4), memoryIndex + 1); 
         }
 
         /// <summary>

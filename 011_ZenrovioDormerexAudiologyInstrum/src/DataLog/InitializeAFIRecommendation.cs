@@ -21,11 +21,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 RecommendationCategory.Compression | RecommendationCategory.HearingAlerts;
             // Counseling only; ApplyRecommendation makes no change.
             _Counseling = true;
-            _displayText = Translation.AudiologyTranslator.GetString(AudiologyStringKeys.InitializeAFIBtn);
+            _displayText = AudiologyTranslator.GetString(AudiologyStringKeys.InitializeAFIBtn);
             // Any firmware other than XgD1_THH gets the alternate display text.
             if(AudiologyInstrument.Definition.AudiologyInstrumentConfig.Firmware != Zenrovio.Dormerex.Audiology.Definition.Firmware.XgD1_THH)
             {
-                _displayText = Translation.AudiologyTranslator.GetString(AudiologyStringKeys.InitializeAFIBtnUnk);
+                _displayText = AudiologyTranslator.GetString(AudiologyStringKeys.InitializeAFIBtnUnk);
             }
         }
 

@@ -687,18 +687,18 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             if (sum == 0)
             {
                 // All zero ticks would divide by zero, so the percentages are set to 0 directly.
-                m_memoryPercentage[MemoryType.HybridActive_Normal] = 0;
-                m_memoryPercentage[MemoryType.AltMemory1] = 0;
-                m_memoryPercentage[MemoryType.Music] = 0;
-                m_memoryPercentage[MemoryType.AltMemory2] = 0;
+                m_memoryPercentage[MemoryType.Memory1] = 0;
+                m_memoryPercentage[MemoryType.Memory2] = 0;
+                m_memoryPercentage[MemoryType.Memory3] = 0;
+                m_memoryPercentage[MemoryType.Memory4] = 0;
             }
             else
             {
                 // ratio of each memory type
-                m_memoryPercentage[MemoryType.HybridActive_Normal] = m_memoryTicks[(int)MemoryType.HybridActive_Normal] / sum;
-                m_memoryPercentage[MemoryType.AltMemory1] = m_memoryTicks[(int)MemoryType.AltMemory1] / sum;
-                m_memoryPercentage[MemoryType.Music] = m_memoryTicks[(int)MemoryType.Music] / sum;
-                m_memoryPercentage[MemoryType.AltMemory2] = m_memoryTicks[(int)MemoryType.AltMemory2] / sum;
+                m_memoryPercentage[MemoryType.Memory1] = m_memoryTicks[(int)MemoryType.Memory1] / sum;
+                m_memoryPercentage[MemoryType.Memory2] = m_memoryTicks[(int)MemoryType.Memory2] / sum;
+                m_memoryPercentage[MemoryType.Memory3] = m_memoryTicks[(int)MemoryType.Memory3] / sum;
+                m_memoryPercentage[MemoryType.Memory4] = m_memoryTicks[(int)MemoryType.Memory4] / sum;
             }
 
             // Add NA to our collection with 100% , since this instrument doesn't really support it, but the UI needs it to display the lists.

@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 && memory.MemoryEnvironment != MemoryEnvironment.CoilNoise
                 && !CommonAdjustmentFunctions.IsCoilMemoryEnvironment(memory.MemoryEnvironment)
                 && memory. MemoryEnvironment != MemoryEnvironment.LipReading
-                && _dataLogMemory.EnvironmentPercentage[EnvironmentType.Machine] > DOUBLE_MODERATE_THRESHOLD;
+                && _dataLogMemory.EnvironmentPercentage[EnvironmentType.MachineNoise] > DOUBLE_MODERATE_THRESHOLD;
         }
 
         public override void ApplyRecommendation()

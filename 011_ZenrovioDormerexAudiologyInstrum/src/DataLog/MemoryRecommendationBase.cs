@@ -22,19 +22,19 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 			// memories cannot build these recommendations.
 			if( memoryIndex == 0 )
 			{
-				_MemoryType = MemoryType.One;
+				_MemoryType = MemoryType.Memory1;
 			}
 			else if( memoryIndex == 1 )
 			{
-				_MemoryType = MemoryType.Two;
+				_MemoryType = MemoryType.Memory2;
 			}
 			else if( memoryIndex == 2 )
 			{
-				_MemoryType = MemoryType.Three;
+				_MemoryType = MemoryType.Memory3;
 			}
 			else if( memoryIndex == 3 )
 			{
-				_MemoryType = MemoryType.Four;
+				_MemoryType = MemoryType.Memory4;
 			}
 			else
 			{

@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             ConditionMet =
                 DataLog.GetMemoryPercentageValue(MemoryType) > 0
                 && (totalPercentageOfLoudSounds > DOUBLE_HIGH_THRESHOLD
-                || _dataLogMemory.EnvironmentPercentage[EnvironmentType.Noise] > DOUBLE_MODERATE_THRESHOLD)
+                || _dataLogMemory.EnvironmentPercentage[EnvironmentType.NoiseOnly] > DOUBLE_MODERATE_THRESHOLD)
                 && _noiseAdj != null
                 && _noiseAdj.Enabled
                 && _noiseAdj.Position == AdjustmentPositionNames.Off

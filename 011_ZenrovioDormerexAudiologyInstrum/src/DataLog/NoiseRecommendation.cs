@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         protected override bool EnvPercentageConditionMet()
         {
             // Any logged noise time at all, even a fraction of a percent, satisfies this check.
-            return _dataLogMemory.EnvironmentPercentage[EnvironmentType.Noise] > 0.0;
+            return _dataLogMemory.EnvironmentPercentage[EnvironmentType.NoiseOnly] > 0.0;
         }
     }
 }

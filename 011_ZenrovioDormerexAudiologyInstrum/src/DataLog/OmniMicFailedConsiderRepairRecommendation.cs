@@ -32,7 +32,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 
             if (conditionMet)
             {
-                IMemory[] memories = AudiologyInstrument.GetAllMemories();
+                var memories = AudiologyInstrument.GetAllMemories();
                 // Every memory must have a directionality adjustment that is at MinActive,
                 // disabled, or sits in a disabled memory; one failing memory ends the scan.
                 foreach (IMemory memory in memories)

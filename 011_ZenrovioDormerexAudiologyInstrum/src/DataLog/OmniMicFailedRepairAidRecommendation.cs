@@ -31,7 +31,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 && AudiologyInstrument.SelfDiagnostics.OmniMicPercentGood == SELF_TEST_OPEN;
             if (conditionMet)
             {
-                IMemory[] memories = AudiologyInstrument.GetAllMemories();
+                var memories = AudiologyInstrument.GetAllMemories();
                 // Every memory must lack a directionality adjustment; the first memory having one
                 // rules this suggestion out. With no memories the self-test result alone decides.
                 foreach (IMemory memory in memories)

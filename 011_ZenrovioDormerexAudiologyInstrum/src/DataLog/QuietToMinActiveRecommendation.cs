@@ -23,9 +23,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         {
             //check combined low and quiet to be reported in here
             double combinedPercentage = 0;
-            // Sums every firmware input level from In through Lo inclusive, relying on the enum
+            // Sums every firmware input level from Below40 through Between45and50 (under 50 dB) inclusive, relying on the enum
             // order between them.
-            for (FirmwareInputLevel inputLevel = FirmwareInputLevel.In; inputLevel <= FirmwareInputLevel.Lo; ++inputLevel)
+            for (FirmwareInputLevel inputLevel = FirmwareInputLevel.Below40; inputLevel <= FirmwareInputLevel.Between45and50; ++inputLevel)
             {
                 combinedPercentage += _dataLogMemory.FirmwareInputLevelPercentage[inputLevel];
             }

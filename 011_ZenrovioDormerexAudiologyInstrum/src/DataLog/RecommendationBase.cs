@@ -22,6 +22,28 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 
 		#endregion //Constructor
 
+		#region Constants
+
+		/// <summary>
+		/// Shares of logged time (0 to 1) the recommendations compare against: a few, a moderate and
+		/// a high share of the time.
+		/// </summary>
+		protected const double DOUBLE_FEW_THRESHOLD = 0.05;
+		protected const double DOUBLE_MODERATE_THRESHOLD = 0.20;
+		protected const double DOUBLE_HIGH_THRESHOLD = 0.40;
+
+		/// <summary>
+		/// Added to a memory index to give the memory's number as the user sees it (index 0 is memory 1).
+		/// </summary>
+		protected const int INDEX_TO_MEMORY_PROPERTY = 1;
+
+		/// <summary>
+		/// Self diagnostics percent-good of a part found open (failed): none of it is good.
+		/// </summary>
+		protected const int SELF_TEST_OPEN = 0;
+
+		#endregion //Constants
+
 		#region Properties
 
 		private bool _ConditionMet;

@@ -47,7 +47,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 		/// <param name="audiologyInstrument">Audiology instrument to generate Recommendations for.</param>
 		/// <param name="dataLog">Datalog to use to generate recommendations from.</param>
 		public RecommendationsManager( IAudiologyInstrument audiologyInstrument, IDataLog dataLog )
-			: this( audiologyInstrument, dataLog, MemoryType.All )
+			: this( audiologyInstrument, dataLog, MemoryType.AllMemories )
 		{
 		}
 
@@ -116,7 +116,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 			// With All, one set of memory recommendations is added for each memory the instrument
 			// reports. Otherwise the enum value is cast straight to a memory index, which must
 			// fall in 0 to 3 or the memory recommendation constructors throw.
-			if( memoryType == MemoryType.All )
+			if( memoryType == MemoryType.AllMemories )
 			{
 				foreach( IMemory memory in _audiologyInstrument.BaseMemories )
 				{

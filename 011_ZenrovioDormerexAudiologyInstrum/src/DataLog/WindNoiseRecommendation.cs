@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 		protected override bool EnvPercentageConditionMet()
 		{
 			// Any logged wind time above zero meets the condition.
-			return _dataLogMemory.EnvironmentPercentage[ EnvironmentType.Wind ] > 0;
+			return _dataLogMemory.EnvironmentPercentage[ EnvironmentType.WindNoise ] > 0;
 		}
 	}
 }

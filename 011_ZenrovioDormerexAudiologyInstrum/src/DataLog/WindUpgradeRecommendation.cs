@@ -60,7 +60,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 				memory.MemoryEnvironment != MemoryEnvironment.CoilTMode &&
 				!CommonAdjustmentFunctions.IsCoilMemoryEnvironment( memory.MemoryEnvironment ) &&
 				memory.MemoryEnvironment != MemoryEnvironment.PassThrough &&
-				_dataLogMemory.EnvironmentPercentage[EnvironmentType.Wind] > 0.01; //any usage in wind
+				_dataLogMemory.EnvironmentPercentage[EnvironmentType.WindNoise] > 0.01; //any usage in wind
 
 			ConditionMet = condition;
 		}

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using System.Reflection;
 
@@ -243,17 +245,17 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         {
             switch (memoryType)
             {
-                case MemoryType.MemoryTypeNormal:
+                case MemoryType.Memory1:
                     return 0;
-                case MemoryType.MemoryTypeMemo1:
+                case MemoryType.Memory2:
                     return 1;
-                case MemoryType.MemoryTypeMemo2:
+                case MemoryType.Memory3:
                     return 2;
-                case MemoryType.MemoryTypeMemo3:
+                case MemoryType.Memory4:
                     return 3;
-                case MemoryType.MemoryTypeMemo4:
+                case MemoryType.Memory5:
                     return 4;
-                case MemoryType.MemoryTypeMemo5:
+                case MemoryType.Memory6:
                     return 5;
                 default:
                     return 0;
@@ -334,7 +336,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         {
             get
             {
-                return GetPercentageArrayBasedOnDataAmountLogged(m_windNoiseGainReduction, EnvironmentType.Wind);
+                return GetPercentageArrayBasedOnDataAmountLogged(m_windNoiseGainReduction, EnvironmentType.WindNoise);
             }
         }
 
@@ -342,7 +344,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         {
             get
             {
-                return GetPercentageArrayBasedOnDataAmountLogged(m_machineNoiseGainReduction, EnvironmentType.Machine);
+                return GetPercentageArrayBasedOnDataAmountLogged(m_machineNoiseGainReduction, EnvironmentType.MachineNoise);
             }
         }
 
@@ -446,6 +448,15 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         #region IDataLogMemory Helper Methods
 
         /// <summary>
+        /// The sound classes this memory's log keeps a share of time for: every environment type
+        /// the instrument classifies (each value once).
+        /// </summary>
+        protected virtual IEnumerable<EnvironmentType> GetSupportedEnvironmentTypes()
+        {
+            return ((EnvironmentType[])Enum.GetValues(typeof(EnvironmentType))).Distinct();
+        }
+
+        /// <summary>
         /// Expects a count element followed by exactly that many value elements inside nodeName. A
         /// count of 0 yields an empty array. A non-numeric count or value makes XmlConvert throw,
         /// and a negative count fails when the array is allocated.
@@ -519,22 +530,22 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         /// </summary>
         protected void InitializeFirmwareInputLevelDecibels()
         {
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_35] = 35;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_40] = 42.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_45] = 47.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_50] = 52.6;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_55] = 57.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_60] = 62.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_65] = 67.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_70] = 72.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_75] = 77.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_80] = 82.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_85] = 87.5;
-            m_firmwareInputLevelDecibels[FirmwareInputLevel.LL_90] = 95.0;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Below40] = 35;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between40and45] = 42.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between45and50] = 47.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between50and55] = 52.6;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between55and60] = 57.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between60and65] = 62.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between65and70] = 67.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between70and75] = 72.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between75and80] = 77.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between80and85] = 82.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Between85and90] = 87.5;
+            m_firmwareInputLevelDecibels[FirmwareInputLevel.Above90] = 95.0;
         }
 
         /// <summary>
-        /// Tick-weighted mean. For example, 10 ticks at LL_35 (35 dB) and 30 at LL_65 (67.5 dB)
+        /// Tick-weighted mean. For example, 10 ticks at Below40 (35 dB) and 30 at Between65and70 (67.5 dB)
         /// give (350 + 2025) / 40 = 59.375 dB.
         /// </summary>
         protected void CalculateAverageInputLevel()
