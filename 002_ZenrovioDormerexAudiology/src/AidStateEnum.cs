@@ -9,5 +9,10 @@ namespace Zenrovio.Dormerex.Audiology
 		BrandedForManufacturing = 1,
 		FinalProgramShipSettings = 8,
 		Primary = 9,
+		ManufacturingMode = BrandedForManufacturing,
+		InFactory = BrandedForManufacturing,
+		FittingInProgress = BrandedForManufacturing,
+		Battery = 12,
+		Inactive = 13,
 	}
 }

@@ -7,5 +7,7 @@ namespace Zenrovio.Dormerex.Audiology
 	{
         AudiologyIdentityMda = 0,
         FittingMda = 1,
+        ReadWrite = 5101,
+        ReadOnly = 5102,
 	}
 }

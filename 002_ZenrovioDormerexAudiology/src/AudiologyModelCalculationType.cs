@@ -10,5 +10,7 @@ namespace Zenrovio.Dormerex.Audiology
 		Output = AcousticOutput,
 		ActualGain = AcousticGain,
 		InputStimulusControlled = 2,
+		GAIN = AcousticGain,
+		COUPLER_RESPONSE = AcousticOutput,
 	}
 }

@@ -50,6 +50,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// <summary>
         /// The MAP has been adjusted to match CTE-2 measurements of sound pressure level in the output.
         /// </summary>
-        RealEarMeasurmentCalibrated = 64
+        RealEarMeasurmentCalibrated = 64,
+        InputStageCalibration = InputStage,
+        OutputStageCalibration = OutputStage,
+        ArtifactCancellation = ArtifactCancelationCalibration,
+        DualOmniCalibration = DualOmniMismatch,
+        RealEarMeasurement = RealEarMeasurmentCalibrated,
     }
 }

@@ -178,6 +178,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Last and highest value. New catalogs need a number that is not already used.
         /// </summary>
         ZenrovioDenmark = 760,
+        CA_C4C_UNI = 5101,
+        CA_C4_UNI = 5102,
 
     }
 }

@@ -42,5 +42,16 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Baldwin = 6,
         ES = 8,
         SpeechAnalyzer_2 = 9,
+        Legacy = -3,
+        Hia = 5101,
+        Florence = 5102,
+        Argentum = 5103,
+        PA = 5104,
+        BATI = 5105,
+        APRIORI = 5106,
+        WarrowT49 = 5107,
+        eVocOtter424 = 5108,
+        TeslaDfu = 5109,
+        V2_4_X_X = 5110,
     }
 }

@@ -27,5 +27,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FuseII = 14,
         Plus = 15,
         Premium = 16,
+        Tier1 = EntryLevel,
+        Tier2 = Low,
+        Tier3 = Mid,
+        Tier4 = High,
+        Tier5 = Flagship,
+        Tier6 = Economy,
     }
 }

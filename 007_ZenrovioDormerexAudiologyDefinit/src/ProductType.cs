@@ -10,5 +10,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         EarMold,
         BTE = Standard,
         Ric = 3,
+        Behind_The_Ear = BTE,
+        Cic = 5101,
+        Di = 5102,
+        None = 5103,
+        niRIC = 5104,
     }
 }

@@ -39,5 +39,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PhoenixHa = 1017,
         Serenade = 1018,
         RIC3x = RIC,
+        Ric = RIC,
+        HearingAids = 5101,
+        Mic = 5102,
+        Mini_BTE = 5103,
+        Power_BTE = 5104,
+        SlimTipMiniBTE = 5105,
     }
 }

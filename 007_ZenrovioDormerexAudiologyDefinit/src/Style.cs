@@ -85,5 +85,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FullCosmeticsBTE = 1041,
         ThinTube = 1042,
         MiniCanal = 1043,
+        Ric = RIC,
+        AcBte = 5101,
+        BTEcSSt = 5102,
+        Earhook = 5103,
+        HS = 5104,
+        ITEFilled = 5105,
+        Receiver = 5106,
+        SuperPowerBTE = 5107,
+        UssBte = 5108,
     }
 }

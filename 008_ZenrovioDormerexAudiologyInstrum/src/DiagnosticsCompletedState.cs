@@ -11,6 +11,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         None,
         Default,
         Cached,
-        Actual
+        Actual,
+        NotCompleted = None,
+        BaselineCompleted = 5101,
+        BaselineNotCompleted = 5102,
+        Unknown = 5103,
     }
 }

@@ -25,7 +25,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             Neither,
             FirstOnly,
             SecondOnly,
-            Both
+            Both,
+            SupportedByDestinationOnly = SecondOnly,
+            NotSameBehavior = 5101,
         }
 
         /// <summary>

@@ -19,6 +19,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Balance,
 
         /// <summary>Memory control indicator</summary>
-        Memory
+        Memory,
+        VC = Volume,
+        BVC = Balance,
     }
 }

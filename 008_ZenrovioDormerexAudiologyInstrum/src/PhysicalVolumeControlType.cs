@@ -30,6 +30,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// The volume is controlled only through a remote, with no control on the device.
         /// </summary>
-        RemoteOnly
+        RemoteOnly,
+        Unknown = None,
+        HaRemote = RemoteOnly,
     }
 }

@@ -13,6 +13,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         DataTracking,
 
         /// <summary>Serialization for cloud.</summary>
-        Cloud
+        Cloud,
+        Standard = Normal,
     }
 }

@@ -12,6 +12,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         UserGain,
 
         /// <summary>Reference test gain</summary>
-        ReferenceTestGain
+        ReferenceTestGain,
+        ReadOnly = FullOnGain,
+        UserTest = UserGain,
+        Reference = ReferenceTestGain,
     }
 }

@@ -9,8 +9,7 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using System.Globalization;
-using Zenrovio.Dormerex.Engineering.Firmware.FirmwareEnums;
-using Zenrovio.Dormerex.Audiology.Instrument.Impl;
+using ShellCode = Zenrovio.Dormerex.Engineering.ShellCode;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 {

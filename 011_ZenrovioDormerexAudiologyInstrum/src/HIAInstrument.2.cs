@@ -24,11 +24,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			this.m_isFixedDirectional = newValue;
 		}
 
-		public EngineeringInstrument EngineeringInstrument
-		{
-			get { return m_engineeringInstrument; }
-		}
-
 		internal void SuspendReserveGainForVolumeControlChangeHandling()
 		{
 			_allowVolumeControlChangeHandling = false;

@@ -785,17 +785,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
         #region Abstract and virtual methods subclasses must implement
 
-        /// <summary>
-        /// Will serialize the AudiologyInstrument.
-        /// Previously serialized states can be re serialized back into the state they were
-        /// when they were serialized.
-        /// </summary>
-        /// <param name="serializingFromUndo">
-        /// if set to <c>true</c> it will return a string formatted for undo functionality.
-        /// if set to <c>false</c> it will return a string formatted for general serialization.
-        /// </param>
-        /// <returns>A string representation of the AudiologyInstrument, encoded for the serialization type.</returns>
-        protected abstract string Serialize(bool serializingFromUndo);
 
         #endregion
         #endregion

@@ -46,6 +46,146 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             return memoryTypeID;
         }
 
+        /// <summary>
+        /// The memory block that holds a memory type on this instrument. Default behavior is a
+        /// pass through; instruments that keep a block elsewhere override it.
+        /// </summary>
+        public virtual MemoryTypeID GetMemoryType(MemoryTypeID memoryTypeID)
+        {
+            return memoryTypeID;
+        }
+
+        #region Parameter access
+
+        /// <summary>
+        /// The firmware data (parameters and memory blocks) of the engineering instrument.
+        /// </summary>
+        public IFirmwareData FirmwareData
+        {
+            get { return m_engineeringInstrument.FirmwareData; }
+        }
+
+        /// <summary>
+        /// The definitions of the firmware's memory blocks and parameters.
+        /// </summary>
+        public IFirmwareSpecification FirmwareSpecification
+        {
+            get { return m_engineeringInstrument.FirmwareSpecification; }
+        }
+
+        public virtual double GetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID)
+        {
+            return m_engineeringInstrument.GetParamValue(memoryTypeID, paramID);
+        }
+
+        public virtual double GetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
+        {
+            return m_engineeringInstrument.GetParamValue(memoryTypeID, paramID, channelIndex);
+        }
+
+        /// <summary>
+        /// Gets the acoustic value of an acoustic parameter.
+        /// </summary>
+        public virtual double GetParamValue(MemoryTypeID memoryTypeID, ParamIdentifierAcoustic acousticParamID, int channelIndex)
+        {
+            return m_engineeringInstrument.GetParamValue(memoryTypeID, acousticParamID, channelIndex);
+        }
+
+        /// <summary>
+        /// Sets a parameter on channel 0 and returns the value it now holds.
+        /// </summary>
+        public virtual double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, double value)
+        {
+            return m_engineeringInstrument.SetParamValue(memoryTypeID, paramID, value);
+        }
+
+        /// <summary>
+        /// Sets a parameter and returns the value it now holds (quantized by the firmware).
+        /// </summary>
+        /// <param name="clipIfValueOutOfBounds">True to clip a value outside the parameter's range
+        /// to the range; false to have it rejected.</param>
+        public virtual double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex, double value, bool clipIfValueOutOfBounds = false)
+        {
+            return m_engineeringInstrument.SetParamValue(memoryTypeID, paramID, channelIndex, value, clipIfValueOutOfBounds);
+        }
+
+        /// <summary>
+        /// Sets an acoustic parameter from an acoustic value and returns the acoustic value it now
+        /// holds.
+        /// </summary>
+        public virtual double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifierAcoustic acousticParamID, int channelIndex, double value)
+        {
+            return m_engineeringInstrument.SetParamValue(memoryTypeID, acousticParamID, channelIndex, value);
+        }
+
+        public virtual double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifierAcoustic acousticParamID, int channelIndex, double value, bool clipIfValueOutOfBounds)
+        {
+            return m_engineeringInstrument.SetParamValue(memoryTypeID, acousticParamID, channelIndex, value, clipIfValueOutOfBounds);
+        }
+
+        /// <summary>
+        /// The definition of a parameter on channel 0; null when the firmware has no such
+        /// parameter.
+        /// </summary>
+        public IParamDefinition GetParamDefinition(MemoryTypeID memoryTypeID, ParamIdentifier paramID)
+        {
+            return GetParamDefinition(memoryTypeID, paramID, 0);
+        }
+
+        /// <summary>
+        /// The definition of a parameter; null when the firmware has no such parameter.
+        /// </summary>
+        public virtual IParamDefinition GetParamDefinition(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
+        {
+            return m_engineeringInstrument.FirmwareData.ParamExists(memoryTypeID, paramID, channelIndex)
+                ? m_engineeringInstrument.FirmwareData.GetParamDefinition(memoryTypeID, paramID, channelIndex)
+                : null;
+        }
+
+        [Obsolete("Only used with old FirmwareDefinition. Use GetParamDefinition.  This method will go away after Lyon release.", true)]
+        public virtual ParamDefinition GetParameterDefinition(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
+        {
+            return GetParamDefinition(memoryTypeID, paramID, channelIndex) as ParamDefinition;
+        }
+
+        /// <summary>
+        /// The value the firmware holds for a parameter, as it is kept in the firmware data.
+        /// </summary>
+        public virtual double GetFirmwareParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
+        {
+            return m_engineeringInstrument.FirmwareData.GetParamValue(memoryTypeID, paramID, channelIndex);
+        }
+
+        public virtual double SetFirmwareParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex, double value)
+        {
+            return m_engineeringInstrument.FirmwareData.SetParamValue(memoryTypeID, paramID, channelIndex, value);
+        }
+
+        /// <summary>
+        /// The direct audio input mode of a memory.
+        /// </summary>
+        public virtual double GetDAIModeParamValue(MemoryTypeID memType, ParamIdentifier paramId)
+        {
+            return m_engineeringInstrument.GetDAIModeParamValue(memType, paramId);
+        }
+
+        public virtual double SetDAIModeParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, double value)
+        {
+            return m_engineeringInstrument.SetParamValue(memoryTypeID, paramID, 0, value, false);
+        }
+
+        public virtual double GetMinValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
+        {
+            return m_engineeringInstrument.FirmwareData.GetMinValue(memoryTypeID, paramID, channelIndex);
+        }
+
+        public virtual double GetMaxValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
+        {
+            return m_engineeringInstrument.FirmwareData.GetMaxValue(memoryTypeID, paramID, channelIndex);
+        }
+
+        #endregion
+
 
         #endregion
 

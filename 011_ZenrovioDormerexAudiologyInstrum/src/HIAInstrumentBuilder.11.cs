@@ -28,27 +28,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     {
         #region IInstrumentBuilder Implementation
 
-        /// <summary>
-        /// Blob has FittingMDA, Identity, and other data. Get instrument created, along with that blob-specified data.
-        ///<remarks>Lots of hard to understand dependencies of DeserializeInstrumentsOnBehalfOfSb** on this method.
-        /// Necessary for when the blob doesn't include the fitting morphology - some systems cannot handle that.  (Inoriginal 10  instruments - why?)
-        ///</remarks>
-        /// </summary>
-        /// <param name="serializedData"></param>
-        /// <param name="firmwareDefinitionType">BROKEN: This used to determine the firmware definition, but
-        /// doing so required calling both this and the other overload with a config as a parameter.</param>
-        /// <returns></returns>
-        public abstract IAudiologyInstrument DeserializeInstrument(string serializedData, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Dfu); //Depends on higher level blobbing (from HALO) Known as DeserializeSelfAndSkeletonIntoInstrumentalSkull in SB and TI
 
-        /// <summary>
-        /// Use this method when you are deserializing with a fitting MDA definition
-        /// </summary>
-        /// <param name="serializedData"></param>
-        /// <param name="fwConfig"></param>
-        /// <param name="firmwareDefinitionType">BROKEN: This used to determine the firmware definition, but
-        /// doing so required calling both this and the other overload with a config as a parameter.</param>
-        /// <returns></returns>
-        public abstract IAudiologyInstrument DeserializeInstrument(string serializedData, IFirmwareConfiguration fwConfig, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Dfu); //Depends on higher level blobbing (from HALO) Known as DeserializeSelfAndSkeletonIntoInstrumentalSkull in SB and TI
 
         /// <summary>
         /// DeserializeInstrumentOnBehalfOfSubclasses - was used for HandShake.

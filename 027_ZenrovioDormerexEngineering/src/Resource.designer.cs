@@ -45,6 +45,11 @@ namespace Zenrovio.Dormerex.Engineering {
         BTE = 101,
         OTE = 103,
         RIC = 105,
+        Vertical = 5101,
+        Vertical_OpenFit = 5102,
+        Minicanal = 5103,
+        Microcanal_MicroRIC_CustomIIC = 5104,
+        RITE = 5105,
     }
     
     /// <summary>

@@ -20,6 +20,10 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         public const int TATRA5 = 9;
 
         public const int ROXO = 12;
+        /// <summary>
+        /// The platform that followed the Tatra class (Faraday).
+        /// </summary>
+        public const int FARADAY = 11;
 
         /// <summary>
         /// True for the five Tatra-class platforms.

@@ -203,6 +203,80 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         }
 
         /// <summary>
+        /// The first firmware of the Evanston, Florence and Geneva generations on the Mersenne
+        /// (Tatra 1) and Marconi (Tatra 2) platforms; each generation runs up to the next one.
+        /// </summary>
+        private const int MersenneEvanstonFirmwareID = 5;
+        private const int MersenneFlorenceFirmwareID = 9;
+        private const int MersenneGenevaFirmwareID = 11;
+        private const int MarconiEvanstonFirmwareID = 5;
+        private const int MarconiFlorenceFirmwareID = 10;
+        private const int MarconiGenevaFirmwareID = 12;
+
+        /// <summary>
+        /// True when this is firmware of the given platform from the first firmware ID up to
+        /// (not including) the last; the SA&amp;SSI firmware is none of them.
+        /// </summary>
+        private bool IsPlatformFirmware(int platformID, int firstFirmwareID, int endFirmwareID)
+        {
+            return PlatformID == platformID && FirmwareID >= firstFirmwareID && FirmwareID < endFirmwareID && !IsSaSSI;
+        }
+
+        /// <summary>True for the Evanston firmware on the Mersenne platform.</summary>
+        public bool IsMersenneFWconfig()
+        {
+            return IsPlatformFirmware(AllegroPlatform.TATRA1, MersenneEvanstonFirmwareID, MersenneFlorenceFirmwareID);
+        }
+
+        /// <summary>True for the Florence firmware on the Mersenne platform.</summary>
+        public bool IsMersenneFlorenceFWconfig()
+        {
+            return IsPlatformFirmware(AllegroPlatform.TATRA1, MersenneFlorenceFirmwareID, MersenneGenevaFirmwareID);
+        }
+
+        /// <summary>True for the Geneva (and later) firmware on the Mersenne platform.</summary>
+        public bool IsMersenneGenevaFWconfig()
+        {
+            return IsPlatformFirmware(AllegroPlatform.TATRA1, MersenneGenevaFirmwareID, int.MaxValue);
+        }
+
+        /// <summary>True for the Evanston firmware on the Marconi platform.</summary>
+        public bool IsMarconiFWconfig()
+        {
+            return IsPlatformFirmware(AllegroPlatform.TATRA2, MarconiEvanstonFirmwareID, MarconiFlorenceFirmwareID);
+        }
+
+        /// <summary>True for the Florence firmware on the Marconi platform.</summary>
+        public bool IsMarconiFlorenceFWconfig()
+        {
+            return IsPlatformFirmware(AllegroPlatform.TATRA2, MarconiFlorenceFirmwareID, MarconiGenevaFirmwareID);
+        }
+
+        /// <summary>True for the Geneva (and later) firmware on the Marconi platform.</summary>
+        public bool IsMarconiGenevaFWconfig()
+        {
+            return IsPlatformFirmware(AllegroPlatform.TATRA2, MarconiGenevaFirmwareID, int.MaxValue);
+        }
+
+        /// <summary>True for firmware of the Tesla platform.</summary>
+        public bool IsTeslaFWconfig()
+        {
+            return PlatformID == AllegroPlatform.TATRA4;
+        }
+
+        /// <summary>True for firmware of the Turing platform.</summary>
+        public bool IsTuringFWconfig()
+        {
+            return PlatformID == AllegroPlatform.TATRA5;
+        }
+
+        /// <summary>True for firmware of the Faraday platform.</summary>
+        public bool IsFaradayFWconfig()
+        {
+            return PlatformID == AllegroPlatform.FARADAY;
+        }
+
+        /// <summary>
         /// True for the SA&amp;SSI firmware: an instrument that is not fitted as a hearing aid of
         /// its own, so the other side's fitting and vent are not taken from it.
         /// </summary>
