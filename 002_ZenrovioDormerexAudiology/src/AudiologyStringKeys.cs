@@ -2170,5 +2170,6 @@ namespace Zenrovio.Dormerex.Audiology
         standardText = 1341180,
         threeQuarterPartsNavigatorMode = 1341181,
         titanText = 1341182,
+        AA_SetRemoteControlAddress = 1341183,
     }
 }

@@ -171,6 +171,21 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
+        /// The age (in months) from which a wearer takes the adult test tone levels, as the DSL
+        /// rule counts adults.
+        /// </summary>
+        private const int PediatricToneLevelsBelowAgeInMonths = 60;
+
+        /// <summary>
+        /// True when the wearer born on the given day is a child today, whose real-ear test tones
+        /// are played at the pediatric (lower) level.
+        /// </summary>
+        public static bool ShouldUsePediatricToneLevels(DateTime birthDate)
+        {
+            return GetDSLIOAge(DateTime.Now, birthDate) < PediatricToneLevelsBelowAgeInMonths;
+        }
+
+        /// <summary>
         /// The NAL-NL1 aid type of a style: CIC, ITC and ITE shells keep their own, every other
         /// style is worn behind the ear.
         /// </summary>

@@ -14,6 +14,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Directional,
         Binaural,
         Undefined = Unknown,
+        Monomic = 5101,
     }
 
     /// <summary>

@@ -87,7 +87,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             if (ai.Has(AudiologyFeature.SelfCheck))
             {
-                instrument.ClearSelfCheckData();
+                CommonAdjustmentFunctions.ClearSelfDiagnosisData(instrument);
             }
 
             if (initialSettingsInstrument.Adjustments.ContainsKey("IncludeLastMemoryInRotation"))

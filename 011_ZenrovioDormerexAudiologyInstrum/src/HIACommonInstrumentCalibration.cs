@@ -15,6 +15,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 	{
 		private EngineeringInstrument instrument;
 
+		/// <summary>
+		/// The channel of a parameter that has no channels.
+		/// </summary>
+		private const int NoChanIndx = 0;
+
 		internal HIACommonInstrumentCalibration(EngineeringInstrument instrument)
 		{
 			this.instrument = instrument;
@@ -82,7 +87,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			{
 				throw new AudiologyException("Aid does not support Real Ear Measurement.");
 			}
-			if (calibrations.HasFlag(CalibrationType.DualOmniCalibration) && !instrument.FirmwareData.ParamExists(MemoryTypeID.HardwareVis, FirmwareParameters.omnidualmemsmmenbl, ParamIdentifier.NoChanIndx))
+			if (calibrations.HasFlag(CalibrationType.DualOmniCalibration) && !instrument.FirmwareData.ParamExists(MemoryTypeID.HardwareVis, FirmwareParameters.omnidualmemsmmenbl, NoChanIndx))
 			{
 				throw new AudiologyException("Aid does not support Dual Omni Mic Calibration.");
 			}
@@ -93,7 +98,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			get
 			{
 				return 1 == instrument.GetInstrumentParameter(MemoryTypeID.HardwareVis,
-						HardwareParameters.inptanlgtrim, ParamIdentifier.NoChanIndx);
+						HardwareParameters.inptanlgtrim, NoChanIndx);
 			}
 		}
 
@@ -102,7 +107,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			get
 			{
 				return 1 == instrument.GetInstrumentParameter(MemoryTypeID.HardwareVis,
-						HardwareParameters.outsgnlgnstrim, ParamIdentifier.NoChanIndx);
+						HardwareParameters.outsgnlgnstrim, NoChanIndx);
 			}
 		}
 
@@ -111,7 +116,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			get
 			{
 				return 1 == instrument.GetInstrumentParameter(MemoryTypeID.HardwareVis,
-					HardwareParameters.artfctcancltnenbl, ParamIdentifier.NoChanIndx);
+					HardwareParameters.artfctcancltnenbl, NoChanIndx);
 			}
 		}
 
@@ -122,9 +127,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 				// Directional compensation counts as done when either omni magnitude is non-zero,
 				// unlike the other checks, which need a value of exactly 1.
 				return 0 != instrument.GetInstrumentParameter(MemoryTypeID.HardwareVis,
-					HardwareParameters.omni1mmcnstmag, ParamIdentifier.NoChanIndx) ||
+					HardwareParameters.omni1mmcnstmag, NoChanIndx) ||
 					0 != instrument.GetInstrumentParameter(MemoryTypeID.HardwareVis,
-						HardwareParameters.omni0mmcnstmag, ParamIdentifier.NoChanIndx);
+						HardwareParameters.omni0mmcnstmag, NoChanIndx);
 			}
 		}
 
@@ -133,7 +138,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			get
 			{
 				return 1 == instrument.GetInstrumentParameter(MemoryTypeID.HardwareVis,
-					HardwareParameters.mnlclbrtnenbl, ParamIdentifier.NoChanIndx);
+					HardwareParameters.mnlclbrtnenbl, NoChanIndx);
 			}
 		}
 
@@ -142,7 +147,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			get
 			{
                 return 1 == instrument.GetInstrumentParameter(MemoryTypeID.HardwareVis,
-					HardwareParameters.omnidualmemsmmenbl, ParamIdentifier.NoChanIndx);
+					HardwareParameters.omnidualmemsmmenbl, NoChanIndx);
 			}
 		}
 
@@ -151,7 +156,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			get
 			{
 				return 1 == instrument.GetInstrumentParameter(MemoryTypeID.RealEarMeasurement,
-				   RealEarMeasurementParameters.domenable_grp0, ParamIdentifier.NoChanIndx);
+				   RealEarMeasurementParameters.domenable_grp0, NoChanIndx);
 			}
 		}
 	}

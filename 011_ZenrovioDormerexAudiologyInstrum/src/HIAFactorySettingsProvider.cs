@@ -237,6 +237,21 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             bestFitService.BestFitAndInitializeEnvironmentsAfterCreation(ai, target, bestFitPreferences, (AudiogramCurve)null);
 		}
 
+		/// <summary>
+		/// The target the device is best fitted to: its unfitted audiogram with the target
+		/// creation parameters (fitting formula, style, vent...) of its first memory.
+		/// </summary>
+		private static Target CreateAndPopulateTarget(IAudiologyInstrument ai)
+		{
+			var fittingMda = (IFittingMdaV1)ai.FittingMDA;
+			var targetCreationParameters = ai.ConstructTargetCreationParameters(ai.Memories[0].MemoryIndex, false);
+			return new TargetManager(false)
+			{
+				Audiogram = fittingMda.GetAudiogramCopy(true),
+				Coupler = ai.Model.Coupler,
+			}.GetTarget(targetCreationParameters);
+		}
+
 		private static FittingFormula DetermineDefaultFittingFormula(IAudiologyInstrument ai)
 		{
 			if (ai.Has(AudiologyFeature.SpatialHearingAid))

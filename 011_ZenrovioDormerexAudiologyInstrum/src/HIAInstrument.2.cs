@@ -198,6 +198,36 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 		}
 
 		/// <summary>
+		/// The memory blocks of the firmware that hold data log data: the data logging sections,
+		/// data log memories and the impressions list.
+		/// </summary>
+		protected virtual IList<MemoryTypeID> GetDataLogDataBlocks()
+		{
+			return EngineeringInstrument.FirmwareData.GetMemoryTypes()
+				.Where(memoryType =>
+				{
+					string name = memoryType.ToString();
+					return name.IndexOf("DATALOG", StringComparison.OrdinalIgnoreCase) >= 0 ||
+						   name.IndexOf("IMPRESSIONS", StringComparison.OrdinalIgnoreCase) >= 0;
+				})
+				.ToList();
+		}
+
+		/// <summary>
+		/// The private data log parameters a data log reset leaves alone: the writable parameters
+		/// of the private data logging section.
+		/// </summary>
+		protected virtual IEnumerable<IParamDefinition> GetDataLogParamsToSkipDuringResetDataLogOperation()
+		{
+			IParameterCollection privateSection = EngineeringInstrument.FirmwareData.GetParameterCollection(MemoryTypeID.DATALOGGING_PRIVATESECTION);
+			if (privateSection == null)
+			{
+				return Enumerable.Empty<IParamDefinition>();
+			}
+			return privateSection.ParameterDefinitionList.Where(definition => !definition.ReadOnly).ToList();
+		}
+
+		/// <summary>
 		/// Retrieves Private Data Log Params that are blacklisted so users cannot reset them.
 		/// </summary>
 		/// <returns>Returns Keyvalue pairs of params and values from the Data Log or Impression Data List (if blacklisted)</returns>
@@ -217,10 +247,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			// Parameteres to skip during reset should be non-resettable, and thus shouldn't be read only
 			foreach (var param in GetDataLogParamsToSkipDuringResetDataLogOperation())
 			{
-				if (instrument.FirmwareData.ParamExists(dataMemory, param.ParameterIdentifier, param.Channel))
+				if (instrument.FirmwareData.ParamExists(dataMemory, param.ParameterIdentifier, (int)param.Channel))
 				{
 					// Read values from the data memory and store them per param X channel.
-					double value = GetParamValue(dataMemory, param.ParameterIdentifier, param.Channel);
+					double value = GetParamValue(dataMemory, param.ParameterIdentifier, (int)param.Channel);
 					// Dictionary.Add throws if the skip list contains the same definition twice.
 					dataLogData.Add(param, value);
 				}
@@ -335,7 +365,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 				int index = 0;
 				foreach (var definition in collection.ParameterDefinitionList)
 				{
-					result[index] = GetParamValue(id, definition.ParameterIdentifier, definition.Channel);
+					result[index] = GetParamValue(id, definition.ParameterIdentifier, (int)definition.Channel);
 					index++;
 				}
 				return result;
@@ -354,7 +384,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 				int index = 0;
 				foreach (var definition in collection.ParameterDefinitionList)
 				{
-					result[index] = temp.GetParamValue(MemoryTypeID.DATALOGGING_PRIVATESECTION, definition.ParameterIdentifier, definition.Channel);
+					result[index] = temp.GetParamValue(MemoryTypeID.DATALOGGING_PRIVATESECTION, definition.ParameterIdentifier, (int)definition.Channel);
 					index++;
 				}
 				return result;
@@ -397,11 +427,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			// Only restore params that are writable
             foreach (var data in dataLogData.AsEnumerable())
 			{
-				IParamDefinition param = inst.FirmwareData.GetParamDefinition(dataMemory, data.Key.ParameterIdentifier, data.Key.Channel);
+				IParamDefinition param = inst.FirmwareData.GetParamDefinition(dataMemory, data.Key.ParameterIdentifier, (int)data.Key.Channel);
 
 				if (param != null && !param.ReadOnly)
 				{
-					SetParamValue(dataMemory, data.Key.ParameterIdentifier, data.Key.Channel, data.Value);
+					SetParamValue(dataMemory, data.Key.ParameterIdentifier, (int)data.Key.Channel, data.Value);
 				}
 			}
 		}
@@ -423,7 +453,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 				{
 					if (!definition.ReadOnly)
 					{
-						SetParamValue(id, definition.ParameterIdentifier, definition.Channel, data[i], updateRealTimeClient);
+						SetParamValue(id, definition.ParameterIdentifier, (int)definition.Channel, data[i], updateRealTimeClient);
 					}
 					i++;
 				}

@@ -17,7 +17,6 @@ using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Framework;
 using Zenrovio.Framework.Logging;
-using Zenrovio.Dormerex.Audiology.BestFit.wdrc;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 {

@@ -11,7 +11,6 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.Memory.EnumTypes;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 using Zenrovio.Framework.IO;
 using Zenrovio.Framework.Logging;
@@ -363,12 +362,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         public override FirmwareInfo[] GetAvailableFirmwarePrograms()
         {
 
-            IEnumerable<FirmwareVersions> fwVersions =
+            IEnumerable<Engineering.FirmwareVersionInfo> fwVersions =
                 EngineeringInstrument.GetFirmwareVersions(
                     ((EngineeringInstrumentConfigManufacturableAcousticModel)
                         m_engineeringInstrument.EngineeringInstrumentConfig).EngineeringInstrumentId);
 
-            return fwVersions.Cast<FirmwareInfo>().ToArray();
+            return fwVersions.Select(version => (FirmwareInfo)version).ToArray();
         }
 
         /// <summary>

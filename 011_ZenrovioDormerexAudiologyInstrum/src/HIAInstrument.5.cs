@@ -3,7 +3,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using System;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
@@ -202,8 +201,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         /// </remarks>
         public override void ExitTestMode()
         {
-            FittingMDA.UserTestMode = false;
-            FittingMDA.AidInTestMode = false;
+            ((IFittingMdaV1)FittingMDA).UserTestMode = false;
+            ((IFittingMdaV1)FittingMDA).AidInTestMode = false;
 
             // Turn the telephone switch parameters back on for the first autocoil or
             // assisted memory.
@@ -442,7 +441,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             //if this is a BTE
             if (Definition.AudiologyInstrumentConfig.ShellCode == ShellCode.BTE)
             {
-                AudiogramCurve atlCurve = FittingMDA.GetAudiogramCopy(true).GetATLCurve(this.Side);
+                AudiogramCurve atlCurve = ((IFittingMdaV1)FittingMDA).GetAudiogramCopy(true).GetATLCurve(this.Side);
                 // When no audiogram has been entered, the ATL curve has no 500 Hz point and the
                 // output mode is left as it is.
                 if (atlCurve.ContainsKey(500)) //sanity check. Bcuz if user never entered an audiogram, atl curve will be empty
@@ -457,7 +456,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     // If no item matches, the tube is treated as not thin.
                     foreach(var plumbing_item in this.Model.AvailableAcousticPlumbingItems)
                     {
-                        if(plumbing_item.MdaIndex == this.FittingMDA.AcousticPlumbingItemId)
+                        if(plumbing_item.MdaIndex == ((IFittingMdaV1)this.FittingMDA).AcousticPlumbingItemId)
                         {
                             if(plumbing_item.IsThinTube == false)
                             {
@@ -651,16 +650,33 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 HIAInstrumentBuilder.ReflectInstrumentAndMemoryAdjustments(
                     this,
-                    beingWrittenTo: true,
-                    considerTrustedParameters: true);
+                    trusted: true);
             }
             else
             {
                 HIAInstrumentBuilder.ReflectInstrumentAndMemoryAdjustments(
                     this,
-                    beingWrittenTo: false,
-                    considerTrustedParameters: false);
+                    trusted: false);
             }
+        }
+
+        /// <summary>
+        /// The same synchronization as SyncAdjustmentsWithUntrustedParameters, for the
+        /// adjustments of one memory only (its memory, channel and band adjustments).
+        /// </summary>
+        /// <param name="memoryIndex">The memory to synchronize; a memory the instrument does not
+        /// have is left alone.</param>
+        public virtual void SyncAdjustmentsWithUntrustedParametersPerMemory(int memoryIndex)
+        {
+            IMemory memory = GetMemory(memoryIndex);
+            if (memory == null)
+            {
+                return;
+            }
+            var identifyMda = (IAudiologyIdentityMdaV1)IdentityMDA;
+            bool considerTrustedParameters = IdentityMDA.IsMinimumVersion(1, 3) &&
+                identifyMda.AidState == AidStateEnum.Battery;
+            HIAInstrumentBuilder.ReflectMemoryAdjustments(memory, considerTrustedParameters);
         }
 
         /// <summary>
@@ -680,11 +696,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             if (IdentityMDA.IsMinimumVersion(1, 3) &&
                 identifyMda.AidState == AidStateEnum.Battery)
             {
-                HIAInstrumentBuilder.ReflectInstrumentAdjustments(this, beingWrittenTo: true);
+                HIAInstrumentBuilder.ReflectInstrumentAdjustments(this, trusted: true);
             }
             else
             {
-                HIAInstrumentBuilder.ReflectInstrumentAdjustments(this, beingWrittenTo: false);
+                HIAInstrumentBuilder.ReflectInstrumentAdjustments(this, trusted: false);
             }
         }
 
@@ -708,7 +724,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             // The order of these two steps depends on whether adaptive expansion was applied. The
             // translator runs first when it has already been applied, and the adjustments sync
             // first when it has not.
-            if (FittingMDA.AdaptiveExpansionApplied)
+            if (((IFittingMdaV1)FittingMDA).AdaptiveExpansionApplied)
             {
                 // adaptive makes adjustments to the parameters based on audiogram,
                 // etc.  We don't want to do that because we want our memory to reflect

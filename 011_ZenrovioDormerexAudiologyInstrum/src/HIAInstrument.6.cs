@@ -5,22 +5,12 @@ using System.Runtime.InteropServices;
 using System.Globalization;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Reflection.Extensions;
-using Zenrovio.Dormerex.Engineering.Firmware.Utilities;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
-using Zenrovio.Dormerex.Engineering.Firmware.Interfaces.Profiles;
-using Zenrovio.Dormerex.Audiology.Instrument.Profiles;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
-using Zenrovio.Dormerex.Audiology.Instrument.Objects;
-using Zenrovio.Dormerex.Audiology.Instrument.Collections;
 using Zenrovio.Dormerex.Audiology.Instrument.Services;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Instrument.DataDictionaries;
-using Zenrovio.Dormerex.Engineering.Firmware.Specification.DataDictionaries;
-using ZenrovioHia.Engineering.Reflection.Services;
-using Zenrovio.Dormerex.Audiology.Instrument.BestFit.Sprint;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
@@ -142,6 +132,15 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 : null;
         }
 
+        /// <summary>
+        /// The definition of the firmware parameter that holds an acoustic parameter; null when
+        /// the firmware has no such parameter.
+        /// </summary>
+        public virtual IParamDefinition GetParamDefinition(MemoryTypeID memoryTypeID, ParamIdentifierAcoustic acousticParamID, int channelIndex)
+        {
+            return GetParamDefinition(memoryTypeID, (ParamIdentifier)acousticParamID, channelIndex);
+        }
+
         [Obsolete("Only used with old FirmwareDefinition. Use GetParamDefinition.  This method will go away after Lyon release.", true)]
         public virtual ParamDefinition GetParameterDefinition(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
         {
@@ -182,6 +181,113 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         public virtual double GetMaxValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex)
         {
             return m_engineeringInstrument.FirmwareData.GetMaxValue(memoryTypeID, paramID, channelIndex);
+        }
+
+        /// <summary>
+        /// Clears what the feedback canceller initialization left in the instrument: the
+        /// initialization-complete and max stable gain valid flags go back to 0, and the max
+        /// stable gain data and curves are dropped, so the initialization must be run again.
+        /// </summary>
+        /// <param name="originalFbcState">Whether the feedback canceller was initialized.</param>
+        /// <param name="originalGsmState">Whether the instrument held valid max stable gain
+        /// data.</param>
+        public void ClearFBCData(out bool originalFbcState, out bool originalGsmState)
+        {
+            originalFbcState = ClearFlagInAllMemoryTypes(ParamIdentifier.FBCInitComplete);
+            IFirmwareData firmwareData = m_engineeringInstrument.FirmwareData;
+            originalGsmState = ClearFlagInAllMemoryTypes(ParamIdentifier.MSGValid) ||
+                               firmwareData.MSGData != null && firmwareData.MSGData.MaxStableGainResults != null;
+
+            if (firmwareData.MSGData != null)
+            {
+                firmwareData.MSGData.MaxStableGainInputs = null;
+                firmwareData.MSGData.MaxStableGainResults = null;
+                firmwareData.MSGData.FBCDiagnosticsData = null;
+                firmwareData.MSGData.ClearDigitalMSGCurves();
+            }
+            Model.ClearMSGCurves();
+        }
+
+        /// <summary>
+        /// How far (in dB) OCL Plus raises the output limit of the instrument: the broadband
+        /// difference between the receiver saturation with and without OCL Plus when OCL Plus is
+        /// on, else 0.
+        /// </summary>
+        public double GetAppliedOCLPlusOffset()
+        {
+            if (!m_engineeringInstrument.FirmwareData.ParamExists(MemoryTypeID.DEVICE, ParamIdentifier.WidebandOCLPlusEnabled, 0) ||
+                GetParamValue(MemoryTypeID.DEVICE, ParamIdentifier.WidebandOCLPlusEnabled) == 0)
+            {
+                return 0;
+            }
+            ModelData modelData = m_engineeringInstrument.Model == null ? null : m_engineeringInstrument.Model.ModelData;
+            if (modelData == null ||
+                !modelData.Contains(Engineering.ModelDataComponent.ReceiverSaturationOclPlus) ||
+                !modelData.Contains(Engineering.ModelDataComponent.ReceiverSaturation))
+            {
+                return 0;
+            }
+            var withOclPlus = modelData.GetValueSet(Engineering.ModelDataComponent.ReceiverSaturationOclPlus).Values;
+            var withoutOclPlus = modelData.GetValueSet(Engineering.ModelDataComponent.ReceiverSaturation).Values;
+            if (withOclPlus.Count == 0 || withoutOclPlus.Count == 0)
+            {
+                return 0;
+            }
+            return withOclPlus.Average() - withoutOclPlus.Average();
+        }
+
+        /// <summary>
+        /// While a change made on the other side is applied to this instrument, the end of its
+        /// adjustment position change sequence is not announced. Each Begin must be matched by
+        /// one End.
+        /// </summary>
+        public void BeginSuppressionOfPositionChangedNotificationsForChangesFromOtherSide()
+        {
+            TrySetSuppressFiringAdjustmentPositionChangeSequenceFinished(true);
+        }
+
+        public void EndSuppressionOfPositionChangedNotificationsForChangesFromOtherSide()
+        {
+            TrySetSuppressFiringAdjustmentPositionChangeSequenceFinished(false);
+        }
+
+        private int m_availableProgramsChangeCount;
+
+        /// <summary>
+        /// How many times a memory of the instrument changed whether it is an available program
+        /// (enabled), so that a view of the available programs knows to refresh.
+        /// </summary>
+        public int AvailableProgramsChangeCount
+        {
+            get { return m_availableProgramsChangeCount; }
+        }
+
+        /// <summary>
+        /// Counts a change of the available programs: a memory is about to be enabled or
+        /// disabled.
+        /// </summary>
+        public void IncrementAvailablePrograms()
+        {
+            m_availableProgramsChangeCount++;
+        }
+
+        /// <summary>
+        /// Sets a flag parameter to 0 in every memory type that has it; true when it was set
+        /// (non-zero) in any of them.
+        /// </summary>
+        private bool ClearFlagInAllMemoryTypes(ParamIdentifier flag)
+        {
+            bool wasSet = false;
+            IFirmwareData firmwareData = m_engineeringInstrument.FirmwareData;
+            foreach (MemoryTypeID memoryType in firmwareData.GetMemoryTypes())
+            {
+                if (firmwareData.ParamExists(memoryType, flag, 0))
+                {
+                    wasSet |= m_engineeringInstrument.GetParamValue(memoryType, flag, 0) != 0;
+                    m_engineeringInstrument.SetParamValue(memoryType, flag, 0, 0, true);
+                }
+            }
+            return wasSet;
         }
 
         #endregion
@@ -327,12 +433,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         public override bool IsE2EPairAddressValid()
         {
             // This compares strings, so the address must be formatted the same way as
-            // GetInvalidAddress(includeFormatting: true) for the check to work.
-            return E2EPairedAddress != GetInvalidAddress(includeFormatting: true);
+            // GetInvalidAddress(isE2E: true) for the check to work.
+            return E2EPairedAddress != GetInvalidAddress(isE2E: true);
         }
         public override void InvalidateE2EPairAddress()
         {
-            E2EPairedAddress = GetInvalidAddress(includeFormatting: true);
+            E2EPairedAddress = GetInvalidAddress(isE2E: true);
         }
         public virtual string E2EPairedAddress
         {
@@ -384,9 +490,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     // reset-memory RAM. Florence-or-higher firmware uses three separate
                     // identifiers, while older firmware uses three byte indexes of
                     // REMOTE_CTRL_ADDRESS__1.
-                    if (((HiaFirmwareConfiguration)FirmwareConfig).FirmwareConfig.NeedToWriteRemoteControlAddressToM2RAMLocations())
+                    if (CommonAdjustmentFunctions.NeedToWriteRemoteControlAddressToM2RAMLocations(((HiaFirmwareConfiguration)FirmwareConfig).FirmwareConfig))
                     {
-                        if (this.IsFlorenceFirmwareVersionOrHigher())
+                        if (HIAInstrumentBuilder.IsFlorenceFirmwareVersionOrHigher(this))
                         {
                             SetParamValue(MemoryTypeID.MEMORY_TYPE_RESET_MEMORY_2__RAM, ParamIdentifier.REMOTE_CTRL_ADDRESS__1, 0,
                                     byte1, false);
@@ -469,7 +575,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             get
             {
-                if (((HiaFirmwareConfiguration)FirmwareConfig).FirmwareConfig.NeedToWriteRemoteControlAddressToM2RAMLocations())
+                if (CommonAdjustmentFunctions.NeedToWriteRemoteControlAddressToM2RAMLocations(((HiaFirmwareConfiguration)FirmwareConfig).FirmwareConfig))
                 {
                     // Which layout to use depends on whether E2EPAIRED_ADDRESSM__3 is defined.
                     // Without it, the mid and high bytes go to indexes 1 and 2 of
@@ -551,7 +657,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         protected virtual HIAInstrumentRemoteControlBehavior DefaultHIAInstrumentRemoteControlBehaviorForThisInstrument()
         {
             return new HIAInstrumentRemoteControlBehavior(
-                getActualRemoteControlAddress: () =>
+                addressGetter: () =>
                 {
                     // HIAWirelessAddress is built here as high, mid, low.
                     return new HIAWirelessAddress(
@@ -559,7 +665,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         Convert.ToUInt32(GetParamValue(Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.MEMORY_TYPE_DEVICE_M__B__ADJUSTMENTS, ParamIdentifier.E2EPAIRED_ADDRESSM__1)),
                         Convert.ToUInt32(GetParamValue(Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.MEMORY_TYPE_DEVICE_M__B__ADJUSTMENTS, ParamIdentifier.E2EPAIRED_ADDRESSL__1)));
                 },
-                setE2EAddressValuesInRamToExactValue: addy =>
+                addressSetter: addy =>
                 {
                     // All the writes below are grouped into one undo transaction. The finally
                     // block ends the transaction even if a write throws.
@@ -581,7 +687,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         FireUndoTransactionEnd();
                     }
                 },
-                determineDisabledAddress: () =>
+                addressWhenUnpaired: () =>
                 {
                     // Impress 2.5.x introduced fog 4.6, which supports 'true' mute mode
                     if (this.IsCPEDEnabled())
@@ -589,6 +695,20 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     else
                         return new HIAWirelessAddress(HIAInstrumentRemoteControlBehavior.BroadcastAddress);
                 });
+        }
+
+        /// <summary>
+        /// True when the instrument's firmware supports a cell phone or entertainment device
+        /// (CPED) and the device is turned on.
+        /// </summary>
+        public bool IsCPEDEnabled()
+        {
+            if (!HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigherAndSupportsCPED(this))
+            {
+                return false;
+            }
+            var cellPhoneEntertainmentDevice = Adjustments[DefinitionManager.CellPhoneEntertainmentDeviceEnabled] as IPositionAdjustment;
+            return cellPhoneEntertainmentDevice != null && cellPhoneEntertainmentDevice.Position == 1;
         }
 
         [Obsolete(@"This functionality is exposed as part of the InstrumentRemoteControlFeature property.")]
@@ -627,7 +747,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             IMemory memory = GetMemory(memoryIndex);
             // A missing memory or a missing Directionality adjustment counts as not directional.
             if (memory != null && memory.Adjustments["Directionality"] != null &&
-                ((IPositionAdjustment)memory.Adjustments["Directionality"]).Position == (int)EnumDirectionality.Directional)
+                ((IPositionAdjustment)memory.Adjustments["Directionality"]).Position == (int)DirectionalityMode.Directional)
                 return true;
 
             return false;
@@ -698,7 +818,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             //get the serialization for the memory we care about
             //create an MT81 [iOS Temporary Memory] from the serialization.
-            string memXML = EngineeringInstrument.SerializeParametersByMemoryType(GetMemoryType(index.GetFirmwareMemory()));
+            string memXML = EngineeringInstrument.SerializeParametersByMemoryType(GetMemoryType(CommonAdjustmentFunctions.GetFirmwareMemory(index)));
             EngineeringInstrument.DeserializeParameters(EngineeringInstrument.ConvertSerializationToMemoryType(MemoryTypeID.MEMORY_TYPE_IOS_TEMPORARY_MEMORY, memXML));
 
             //phone is on BLE
@@ -963,7 +1083,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
         public virtual ParamIdentifier GetParameterForVCorTinnitusIndicatorTones(string adjustment)
         {
-            return this.GetFirmwareParameterBasedOnVCIndexAndAdj(adjustment);
+            return CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(this, adjustment);
         }
 
         /// <summary>

@@ -6,17 +6,10 @@ using Zenrovio.Framework;
 using Zenrovio.Framework.Collections;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology;
-using Zenrovio.Dormerex.Audiology.BestFit.Interfaces;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Exceptions;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Enums;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.PMF.Segments;
 using Zenrovio.Dormerex.Engineering;
-using Zenrovio.Dormerex.Engineering.Firmware.Algorithm;
-using Zenrovio.Dormerex.Engineering.Firmware.Hardware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia

@@ -7,9 +7,7 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.ReagussMaps;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SynonymResolution;
-using Zenrovio.Dormerex.Audiology.Instrument.BestFit;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
@@ -525,6 +523,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                DeserializeCalReceiverLinearityDataV2AndLater(dataWithNoAudMDAs, Convert.ToInt32(serVer, CultureInfo.InvariantCulture), skipAidIsKingData);
                break;
          }
+      }
+
+      /// <summary>
+      /// The binary container carries the engineering instrument whole, the calibrated receiver
+      /// linearity with it, so there is nothing more to restore here.
+      /// </summary>
+      protected virtual void DeserializeCalReceiverLinearityData(IContainerForFastSerialization stateData, bool skipAidIsKingData)
+      {
       }
 
       private const string CalReceiverLinTag = "[SerializeReceiverLinearity]";

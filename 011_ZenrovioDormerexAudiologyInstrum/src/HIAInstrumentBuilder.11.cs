@@ -6,14 +6,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Engineering.Instrument;
-    using Zenrovio.Dormerex.Engineering.Instrument.Identifiers;
     using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
-    using Zenrovio.Dormerex.Engineering.Firmware.Enums;
-    using Zenrovio.Dormerex.Audiology.Adjustments;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
     using Zenrovio.Dormerex.Engineering.Firmware;
     using Zenrovio.Dormerex.Audiology.TargetGeneration;
-    using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
     using Zenrovio.Dormerex.Audiology.BestFit;
     using Zenrovio.Framework;
 
@@ -95,7 +91,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             engineeringInstrument.ResumeMemoryBlockDataChangedEvent();
 
             // Set up member objects deserialized instrument's identity into audiologyInstrument
-            this.SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
+            SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
 
             // we need to defer some updates, primarily the modeling vent change
             // which triggers a dependent "dirty" event which would in this instance
@@ -110,7 +106,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             // After deserialize need to reset identity and config and mda
             // deserialization from our companion apps that sets these.
-            this.SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
+            SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
             
             // This function is implemented in this base class but just calls a
             // method in the TargetGeneration library.

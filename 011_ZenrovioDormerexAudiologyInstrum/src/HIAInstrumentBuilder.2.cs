@@ -11,11 +11,7 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.Parameters;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Engineering.Model;
-using Zenrovio.Dormerex.Engineering.Model.Adjustment;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia {
 
@@ -536,15 +532,15 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia {
                 }
 
                 if (reflectAdjustments) {
-                    if (hiaInstrument.FittingMDA.AcousticPlumbingItemId == 0) {
-                        this.SetDefaultAcousticPlumbingItem(hiaInstrument, loadParameters);
+                    if (((IFittingMdaV1)hiaInstrument.FittingMDA).AcousticPlumbingItemId == 0) {
+                        SetDefaultAcousticPlumbingItem(hiaInstrument, loadParameters);
                     }
 
                     // to preserve the vents that are already in memory, don't reset the values, do a new read from RAM.
                     hiaInstrument.Model.SetModelingVentAndAcousticPlumbingItemFromMDAWithoutLevelUpdates(loadParameters);
 
-                    this.ReflectInstrumentAdjustments(hiaInstrument, false);
-                    this.ReflectAllMemoryAdjustments(hiaInstrument, false, false);
+                    ReflectInstrumentAdjustments(hiaInstrument, false);
+                    ReflectAllMemoryAdjustments(hiaInstrument, false, false);
                     
                     var productFamily = hiaInstrument.Definition.AudiologyInstrumentConfig.ProductFamily.ToFirmware();
                     bool noUpdateFloppyConditions = (productFamily == Definition.Firmware.APRIORI || productFamily == Definition.Firmware.BATI);
@@ -558,18 +554,18 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia {
                         }
                     }
 
-                    this.EnsureMemoriesAreSetValid(hiaInstrument);
+                    EnsureMemoriesAreSetValid(hiaInstrument);
 
                     // Calculate availability states
                     hiaInstrument.VolumeControlManager.RefreshIsAnyVolumeControlEnabled();
 
-                    CommonAdjustmentFunctions.CalculateAvailableIndicatorAndAlertState(hiaInstrument, false, new List<IndicatorID>(){AudiologyInstrumentBase.NoChangeIndicatorId});
+                    CommonAdjustmentFunctions.CalculateAvailableIndicatorAndAlertState(hiaInstrument, false, new List<IndicatorID>(){IndicatorID.NONE});
                 }
 
                 SetParametersForWhichNoAdjustmentWasCreated(hiaInstrument);
             }
             finally {
-                modelAdapter.ModelChangeSequenceFinished(true);
+                modelAdapter.ModelChangeSequenceFinished(true, false);
             }
 
             this.CheckAidIsStartingInValidState(hiaInstrument);

@@ -6,24 +6,16 @@ using System.Linq ;
 using System.Security.Cryptography.X509Certificates ;
 using System.Text ;
 using Zenrovio.Dormerex.Audiology.Definition ;
-using Zenrovio.Dormerex.Audiology.DomainObjects ;
 using Zenrovio.Dormerex.Audiology.Instrument ;
-using Zenrovio.Dormerex.Audiology.NoahDomainExtensionMethods ;
 using Zenrovio.Dormerex.Audiology.TargetGeneration ;
 using Zenrovio.Dormerex.Audiology.Data ;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia ;
 using Zenrovio.Dormerex.Audiology.BestFit ;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Algorithms ;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Algorithms.AlgorithmLibraries ;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Algorithms.AlgorithmLibraries.Hia ;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments ;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.InstrumentSpecifications ;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.TargetGeneration ;
 using Zenrovio.Dormerex.Engineering.Data ;
 using Zenrovio.Dormerex.Engineering.Firmware ;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory ;
 using Zenrovio.Dormerex.Engineering.Instrument ;
-using Zenrovio.Dormerex.Framework ;
 using Audiology = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
@@ -303,18 +295,18 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
         private void AddVCBeepToneLevel(HIAInstrument hiaInstrument)
         {
-            // All three level adjustments are added with adjustVolumeControl set, unlike the
-            // frequency and enabled groups.
-            AddInstrumentAdjustmentToInstrument(CreateVCBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, adjustVolumeControl: true);
-            AddInstrumentAdjustmentToInstrument(CreateVCMaxBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, adjustVolumeControl: true);
-            AddInstrumentAdjustmentToInstrument(CreateVCMinBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, adjustVolumeControl: true);
+            // All three level adjustments are added as indicator tone level adjustments, unlike
+            // the frequency and enabled groups.
+            AddInstrumentAdjustmentToInstrument(CreateVCBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, indicatorToneLevelAdjustment: true);
+            AddInstrumentAdjustmentToInstrument(CreateVCMaxBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, indicatorToneLevelAdjustment: true);
+            AddInstrumentAdjustmentToInstrument(CreateVCMinBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, indicatorToneLevelAdjustment: true);
         }
 
         private void AddCapSwitchVCBeepToneLevel(HIAInstrument hiaInstrument)
         {
             // Only the main beep-tone level is added with adjustVolumeControl here. The max and
             // min levels use the default, which is where this differs from AddVCBeepToneLevel.
-            AddInstrumentAdjustmentToInstrument(CreateVCBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, adjustVolumeControl: true);
+            AddInstrumentAdjustmentToInstrument(CreateVCBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, indicatorToneLevelAdjustment: true);
             AddInstrumentAdjustmentToInstrument(CreateVCMaxBeepToneLevelAdjustment(hiaInstrument), hiaInstrument);
             AddInstrumentAdjustmentToInstrument(CreateVCMinBeepToneLevelAdjustment(hiaInstrument), hiaInstrument);
         }

@@ -10,18 +10,15 @@ using System.Xml.XPath;
 using Zenrovio.Framework.IO;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology.Data;
-using Zenrovio.Dormerex.Audiology.Data.Challenge;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Algorithms;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Engineering.Firmware.Data.ParameterDefinition;
 
 #endregion
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
@@ -98,7 +95,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 AddInstrumentAdjustmentToInstrument(CreateSelfDiagFailBeepToneEnabled(), hiaInstrument);
                 // The combined self-diagnosis-fail and reminder frequency is preferred. The
                 // fail-only frequency is used only when the combined one is not available.
-                var adjustment = CreateSelfDiagFailAndReminderBeepToneFrequency();
+                HIABeepTonesFrequencyAdjustmentBase adjustment = CreateSelfDiagFailAndReminderBeepToneFrequency();
 
                 if (adjustment == null)
                     adjustment = CreateSelfDiagFailBeepToneFrequencyAdjustment();
@@ -336,16 +333,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             // IS this a Topaz-16 based instrument ?
             if (config.ProductFamily.IsTopazBased16Instrument() && mda.IsMusicGenreMemoryEnvOutOfSynch)
             {
-                if (mda.GetMemoryEnvironment(0).IsMusicGenreMemoryEnvironment())
+                if (CommonAdjustmentFunctions.IsMusicGenreMemoryEnvironment(mda.GetMemoryEnvironment(0)))
                     mda.SetMemoryEnvironment(0, MemoryEnvironment.MusicGenreMinimumCationFormulaApplied);
 
-                if (mda.GetMemoryEnvironment(1).IsMusicGenreMemoryEnvironment())
+                if (CommonAdjustmentFunctions.IsMusicGenreMemoryEnvironment(mda.GetMemoryEnvironment(1)))
                     mda.SetMemoryEnvironment(1, MemoryEnvironment.MusicGenreMinimumCationFormulaApplied);
 
-                if (mda.GetMemoryEnvironment(2).IsMusicGenreMemoryEnvironment())
+                if (CommonAdjustmentFunctions.IsMusicGenreMemoryEnvironment(mda.GetMemoryEnvironment(2)))
                     mda.SetMemoryEnvironment(2, MemoryEnvironment.MusicGenreMinimumCationFormulaApplied);
 
-                if (mda.GetMemoryEnvironment(3).IsMusicGenreMemoryEnvironment())
+                if (CommonAdjustmentFunctions.IsMusicGenreMemoryEnvironment(mda.GetMemoryEnvironment(3)))
                     mda.SetMemoryEnvironment(3, MemoryEnvironment.MusicGenreMinimumCationFormulaApplied);
             }
 

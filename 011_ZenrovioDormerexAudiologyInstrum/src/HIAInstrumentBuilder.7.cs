@@ -1,31 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
-using Zenrovio.Dormerex.Audiology.Adjustments;
-using Zenrovio.Dormerex.Audiology.Calculations;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.AgingMatrix;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.BinauralClarityFirmware;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.LineFitting;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.LineFitting.Matlab;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.MPOCorrectionCurve;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.MpoSenTarget;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Indicator;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Memory;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.PlatformAccess;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Resources;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SelfDiagnostics;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Serializers;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Resources;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using AdjLine = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.LineFitting.AdjustmentLine;
-using MATLABAgingMatrix = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Fittings.LineFitting.Matlab.AgingMatrix;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 {

@@ -4,11 +4,9 @@ using System.Linq;
 using Engineering;
 using Zenrovio.Dormerex.Audiology.BestFit;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument.Services;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.Algorithms.FirmwareAlgorithms;
 using Zenrovio.Dormerex.Engineering.Firmware;
 
 using CommonAdjustmentFunctions = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.CommonAdjustmentFunctions;
@@ -92,9 +90,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             foreach (var mem in hiaInstrument.GetAllMemories())
             {
-                // createMemoriesForManufacturing is false here because the instrument-wide
-                // creation above has already run once. Doing it per memory would repeat it.
-                ReflectMemoryAdjustments(mem, trusted, createMemoriesForManufacturing: false, isTestMode: isTestMode);
+                // Manufacturing memories were created instrument-wide above, once; each memory
+                // then reflects its adjustments and its environment.
+                ReflectMemoryAdjustments(mem, trusted, reflectEnvironmentAlso: true, isTestMode: isTestMode);
             }
 
             var desynchronizableMemoryAdjs = new List<IMemorySyncronizeAdjustment>();
@@ -182,9 +180,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
         internal static void ReflectMemoryAdjustments(IMemory memory, bool trusted)
         {
-            // The single-memory overload always asks for manufacturing memory creation, unlike the
-            // call in ReflectAllMemoryAdjustments.
-            ReflectMemoryAdjustments(memory, trusted, true);
+            // The single-memory overload reflects the memory's environment too, outside test mode.
+            ReflectMemoryAdjustments(memory, trusted, true, false);
         }
 
         #region Beeps

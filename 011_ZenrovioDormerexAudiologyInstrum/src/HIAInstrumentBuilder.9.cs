@@ -2,9 +2,7 @@ using System;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.Instrument.Hal;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory;
-using Zenrovio.Dormerex.Audiology.Interfaces;
 using Engineering = Zenrovio.Dormerex.Engineering;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia

@@ -53,6 +53,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         public abstract IFittingMda DeserializeFittingMDA(string serializedData);
         public abstract IAudiologyInstrument DeserializeInstrument(string serializedData, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Unknown);
         public abstract IAudiologyInstrument DeserializeInstrument(string serializedData, IFirmwareConfiguration fwConfig, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Unknown);
+        public abstract IAudiologyInstrument DeserializeInstrument(byte[] serializedData);
         #endregion
 
         #region Add Adjustment methods

@@ -13,7 +13,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
     using Audiology;
     using Audiology.BestFit;
-    using Hia.v1;
 
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Audiology.Instrument;
@@ -21,6 +20,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     using Zenrovio.Dormerex.Engineering.Firmware;
     using Zenrovio.Dormerex.Engineering.Firmware.Memory;
     using Zenrovio.Dormerex.Engineering.Instrument;
+    using MicMode = Zenrovio.Dormerex.Audiology.Instrument.MicMode;
 
     [DebuggerDisplay("[{m_memoryIndex}], Enabled:{m_enabled}, {MemoryEnvironment}, {MemoryEnvironmentType}")]
 #pragma warning disable CA1001 // Types that own disposable fields should be disposable

@@ -14,7 +14,6 @@ using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Data;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
-using Zenrovio.Dormerex.Engineering.Firmware.Engineering;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
@@ -868,7 +867,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 }
 
                 // Occlusion and Open, Closed Behind the Ear can control 2 registers
-                if (m_hiaInstrument.HasAudiologyFeature(AudiologyFeature.DualOutputAmplificationStrategy))
+                if (m_hiaInstrument.Has(AudiologyFeature.DualOutputAmplificationStrategy))
                 {
                     IEnumerable<MemoryTypeID> memoryTypes = from m in CommonAdjustmentFunctions.Tesla.GetGen3IndicatorBlocks()
                                                             where m_hiaInstrument.EngineeringInstrument.FirmwareData.MemoryBlockExists(m)
@@ -1045,7 +1044,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     AdrsModelMeasurementSet = engineeringItems[i].AdrsModelMeasurementSet,
                     MdaIndex = engineeringItems[i].MdaIndex,
                     EarhookAndFilterValue = engineeringItems[i].EarhookAndFilterValue,
-                    Icon = engineeringItems[i].Icon,
+                    Icon = (AcousticPlumbingIconType)engineeringItems[i].Icon,
                     IsFittingDefault = engineeringItems[i].IsFittingDefault,
                     IsMfgDefault = engineeringItems[i].IsMfgDefault,
                     IsCategoryDefault = engineeringItems[i].IsCategoryDefault,
@@ -1058,12 +1057,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     Name = PCTranslator.GetString(string.Format(CultureInfo.InvariantCulture, "{0}", engineeringItems[i].StringKey)),
                     CategoryName = PCTranslator.GetString(string.Format(CultureInfo.InvariantCulture, "{0}", engineeringItems[i].CategoryStringKey)),
                     SupportsIntegratedRealEarMeasurements = engineeringItems[i].SupportsIntegratedRealEarMeasurements,
-                    OccludedType = engineeringItems[i].OcclusionType,
+                    OccludedType = (OccludedType)engineeringItems[i].OcclusionType,
                     ParameterSetXml = engineeringItems[i].ParameterSetXml,
                     IsPediatricFittingDefaultGroup1 = engineeringItems[i].IsPediatricFittingDefaultGroup1,
                     IsPediatricFittingDefaultGroup2 = engineeringItems[i].IsPediatricFittingDefaultGroup2,
                     IsPediatricFittingDefaultGroup3 = engineeringItems[i].IsPediatricFittingDefaultGroup3,
-                    AcousticPlumbingConnector = engineeringItems[i].Connector
+                    AcousticPlumbingConnector = (AcousticPlumbingConnector)engineeringItems[i].Connector
                 };
 
                 ai.Add(item);

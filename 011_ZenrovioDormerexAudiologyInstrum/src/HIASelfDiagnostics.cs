@@ -56,7 +56,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			m_instr = Inst;
             // Both fields hold the same instrument; device reads go through the engineering
             // instrument view.
-            m_ParentEngineeringInstrument = Inst;
+            m_ParentEngineeringInstrument = (Zenrovio.Dormerex.Engineering.Instrument.EngineeringInstrument)Inst;
 			
 			// Private Instance Variables
 			m_useSessionData = true;           

@@ -203,7 +203,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             aiDestination.Model.Gender = aiSource.Model.Gender;
 
             //Create the default instrument
-            var aiDefaults = HIAFactorySettingsProvider.CreateSimulatedInstrument(aiDestination, includeAccessoryOptions: true, configureAsDefault: true, bestFitDeviceBinaurally: bestFitDeviceBinaurally);
+            var aiDefaults = HIAFactorySettingsProvider.CreateSimulatedInstrument(aiDestination, bestFitBinaurally: bestFitDeviceBinaurally);
 
             if (aiDefaults.Definition.SupportsAudiologyFeature(AudiologyFeature.AcousticOptionsForWithNonVent))
             {
@@ -527,7 +527,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             var usedAdjustments = new HashSet<IAdjustment>(orderedAdjustments);
             // The HashSet stops priority adjustments from being added a second time.
-            orderedAdjustments.AddRange(audInst.Adjustments.Where(adj => !usedAdjustments.Contains(adj)));
+            orderedAdjustments.AddRange(audInst.Adjustments.Values.Where(adj => !usedAdjustments.Contains(adj)));
             return orderedAdjustments;
         }
 
@@ -604,7 +604,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         /// <param name="defaultInstrument">The default instrument, as a reference for restoring the default position of individual indicators.</param>
         private void SetBeepTonesToDefaultIfNecessary(IAudiologyInstrument sourceInstrument, IAudiologyInstrument destinationInstrument, IAudiologyInstrument defaultInstrument)
         {
-            var enabledAdjustments = destinationInstrument.Adjustments.Where(adjustment => adjustment is HIABeepTonesEnabledAdjustmentBase).Cast<HIABeepTonesEnabledAdjustmentBase>();
+            var enabledAdjustments = destinationInstrument.Adjustments.Values.Where(adjustment => adjustment is HIABeepTonesEnabledAdjustmentBase).Cast<HIABeepTonesEnabledAdjustmentBase>();
 
             bool allVCIndicatorAdjustmentNeedsDefault = AllVCIndicatorAdjustmentsNeedsToBeDefault(sourceInstrument, destinationInstrument);
 

@@ -6,8 +6,6 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
@@ -66,9 +64,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
           // The DAI mode parameter is read only when the firmware defines it for this memory;
           // otherwise the adjustment keeps whatever enabled state it was created with.
-          if (enginInstr.FirmwareData.ParamExists(memoryIndex.GetFirmwareMemory(), (ParamIdentifier)70, 0))
+          if (enginInstr.FirmwareData.ParamExists(CommonAdjustmentFunctions.GetFirmwareMemory(memoryIndex), (ParamIdentifier)70, 0))
           {
-            DAIType daiSetting = (DAIType)(Int32)enginInstr.GetDAIModeParamValue(memoryIndex.GetFirmwareMemory(), (ParamIdentifier)70);
+            DAIType daiSetting = (DAIType)(Int32)enginInstr.GetDAIModeParamValue(CommonAdjustmentFunctions.GetFirmwareMemory(memoryIndex), (ParamIdentifier)70);
 
             // Both plain On and On with AVC enable the adjustment, while the telephone variant
             // counts as disabled here; any other DAIType value leaves the state unchanged.
@@ -179,7 +177,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
       AddMemoryAdjustment(CreateMusicMECOEnableAdjustment(parentInstrument.Definition), hiaMemory);
       // CROS/BiCROS is added only when the firmware defines this parameter for the memory, not
       // from a circuit feature flag.
-      if (parentHiaInstrument.GetParamDefinition(memoryIndex.GetFirmwareMemory(), ParamIdentifier.WidexCrosAdjustSpeechLoudness_I10487, 0) != null)
+      if (parentHiaInstrument.GetParamDefinition(CommonAdjustmentFunctions.GetFirmwareMemory(memoryIndex), ParamIdentifier.WidexCrosAdjustSpeechLoudness_I10487, 0) != null)
         AddMemoryAdjustment(this.CreateCrosBiCrosAdjustment(parentInstrument), hiaMemory);
 
       HIAOverallMaxOutputMultiAdjustment outputMultiAdjustment = this.CreateOverallMaxOutputMultiAdjustment(hiaMemory);
@@ -221,7 +219,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
           // Each band joins exactly one of the low or high groups, chosen by its lower edge
           // against the separation frequency; a band spanning that frequency counts as high only
           // if its lower edge is at or above it.
-          if (band.LowFrequency < HIAInstrumentBuilder.QuickFitLowHighSeparationFrequency)
+          if (band.LowFrequency < this.QuickFitLowHighSeparationFrequency)
           {
             if (lowGainMultiAdjustment != null)
               lowGainMultiAdjustment.Adjustments.Add(adjustment.Name, positionAdj);
@@ -229,7 +227,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
           else if (highGainMultiAdjustment != null)
             highGainMultiAdjustment.Adjustments.Add(adjustment.Name, positionAdj);
 
-          if (band.BandIndex <= HIAInstrumentBuilder.UltraLowFeqLastBandIndex && ultraLowGainMultiAdjustment != null)
+          if (band.BandIndex <= this.UltraLowFeqLastBandIndex && ultraLowGainMultiAdjustment != null)
             ultraLowGainMultiAdjustment.Adjustments.Add(adjustment.Name, band.Adjustment);
 
           if (overallGainMultiAdjustment != null)
@@ -464,7 +462,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
       try
       {
-        ReflectInnerInstrument(audiologyInstrumentConfig, innerInstrum, isLoading: true, isSetFromDataFile: true);
+        ReflectInnerInstrument(audiologyInstrumentConfig, innerInstrum, loadParameters: true, reflectAdjustments: true);
       }
       finally
       {
@@ -495,12 +493,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
       hiaInstrument.OnSetFittingMDA(fittingMDA);
 
       hiaInstrument.DeserializeCalReceiverLinearityData(serializedData);
-      this.SetConfigAndMDA(hiaInstrument, identity, audiologyInstrumentConfig, fittingMDA);
+      SetConfigAndMDA(hiaInstrument, identity, audiologyInstrumentConfig, fittingMDA);
       hiaInstrument.Model.SetModelingVentAndAcousticPlumbingItemFromMDAWithoutLevelUpdates(false);
       
       hiaInstrument.DeserializeDataWithNoMDAsInto(serializedData);
-      this.SetConfigAndMDA(hiaInstrument, identity, audiologyInstrumentConfig, fittingMDA);
-      ReflectInnerInstrument(audiologyInstrumentConfig, hiaInstrument, false);
+      SetConfigAndMDA(hiaInstrument, identity, audiologyInstrumentConfig, fittingMDA);
+      ReflectInnerInstrument(audiologyInstrumentConfig, hiaInstrument, false, true);
       hiaInstrument.DeserializeSelfLearningWithNoMDAsInto(serializedData);
 
       // Model change events are fired for each memory by hand because the restore steps above set

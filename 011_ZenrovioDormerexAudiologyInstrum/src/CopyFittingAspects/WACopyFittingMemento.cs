@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Instrument.CopyFittingAspects;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Memory;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
-using Zenrovio.Dormerex.Framework;
 using System.Linq;
-using Zenrovio.Dormerex.Engineering.Firmware.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.CopyFittingAspects

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenrovio.Dormerex.Audiology.Services.Localization.Synonyms;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SynonymResolution
 {

@@ -904,6 +904,18 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         ML_201_ContinuousCompensationOffset_SysPublic_201017 = 201017,
         ML_201_CompensationLimit_Overall_SysPublic_201029 = 201029,
         SYS_AutoPipeControlCwglDetectedTooHigh_SysPrivate_701014 = 701014,
-        SYS_AutoPipeControlCwglDetectedTooLow_SysPrivate_701015 = 701015
+        SYS_AutoPipeControlCwglDetectedTooLow_SysPrivate_701015 = 701015,
+        ADRCActive = 951001,
+        OutputAdjustA = 951002,
+        Vexp = 951003,
+        artfctcancltnenbl = 951004,
+        domenable_grp0 = 951005,
+        inptanlgtrim = 951006,
+        mnlclbrtnenbl = 951007,
+        omni0mmcnstmag = 951008,
+        omni1mmcnstmag = 951009,
+        omnidualmemsmmenbl = 951010,
+        outsgnlgnstrim = 951011,
+        rmsden = 951012
     }
 }

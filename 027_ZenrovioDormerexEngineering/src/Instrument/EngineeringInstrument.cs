@@ -321,6 +321,29 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         }
 
         /// <summary>
+        /// The number of acoustic conditions the model keeps a curve for: coupler (open ear),
+        /// 2 cc (pediatric, REAR), clinical RECD, ear to canal (REUG), REAV at 9 cm and the bell
+        /// at 15 cm, in that order.
+        /// </summary>
+        public const int AcousticCurveCount = 6;
+
+        /// <summary>
+        /// The acoustic curves of the model, one per acoustic condition (see AcousticCurveCount),
+        /// in that order. The value sets of this engineering model (ModelDataComponent) hold no
+        /// measured curve for these conditions, so each element carries no data and the
+        /// audiology model builds an empty curve from it.
+        /// </summary>
+        public List<ModelElements> GetAcousticCurves()
+        {
+            var curves = new List<ModelElements>(AcousticCurveCount);
+            for (int i = 0; i < AcousticCurveCount; i++)
+            {
+                curves.Add(new ModelElements());
+            }
+            return curves;
+        }
+
+        /// <summary>
         /// The firmware versions the engineering firmware data offers for an engineering
         /// instrument.
         /// </summary>
