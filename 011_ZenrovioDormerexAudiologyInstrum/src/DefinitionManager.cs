@@ -1,15 +1,14 @@
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 {
     /// <summary>
-    /// Names of the adjustments the instrument definition gives an HIA instrument and its
-    /// memories, for lookups in their adjustment collections. Each value is the adjustment's
-    /// name.
+    /// Names under which the instrument and its memories keep the adjustments the indicators and
+    /// the directionality manager look up.
     /// </summary>
     public static class DefinitionManager
     {
         public const string CellPhoneEntertainmentDeviceEnabled = "CellPhoneEntertainmentDeviceEnabled";
-        public const string DTMFVolumeControlEnabled = "DTMFVolumeControlEnabled";
         public const string Directionality = "Directionality";
+        public const string DTMFVolumeControlEnabled = "DTMFVolumeControlEnabled";
         public const string IncludeLastMemoryInRotation = "IncludeLastMemoryInRotation";
         public const string MediumPushAndHoldEnabled = "MediumPushAndHoldEnabled";
         public const string PushAndHoldSwitchMemoriesEnabled = "PushAndHoldSwitchMemoriesEnabled";
