@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Definition;
 
@@ -21,18 +20,6 @@ namespace Zenrovio.Dormerex.Audiology
         };
 
         /// <summary>
-        /// The memory types a load leaves alone when it must not touch the MECO (music) memory:
-        /// each entry runs from a memory's start tag to its end tag in the serialized parameters.
-        /// </summary>
-        public static Dictionary<string, string> GetMECORemovalList()
-        {
-            return new Dictionary<string, string>
-            {
-                { "<Memory Type=\"EEPROM_MecoMemory\"", "</Memory>" },
-            };
-        }
-
-        /// <summary>
         /// True when a family can be fitted with a formula: a formula of one maker's line is
         /// offered only on that line's families; every other known formula on any family.
         /// </summary>
@@ -51,27 +38,6 @@ namespace Zenrovio.Dormerex.Audiology
                 return productFamily.IsPelvitixMedBoneProductFamily();
             }
             return true;
-        }
-
-        /// <summary>
-        /// True when the best fit should turn spatial hearing on: an unaided adult fitting with an
-        /// audiogram whose high frequencies are still usable, so that the spatial cues above 2 kHz
-        /// can be heard. A loss that makes the fitting a frequency translation candidate (on
-        /// either side, as FrequencyTranslation judges it) is not one; nor is a DomeRite fitting.
-        /// </summary>
-        public static bool IsSpatialHearingBestFitCandidate(Curve audiogram, PediatricGroup pediatricGroup,
-            AudiogramCurve otherSideACAudiogramCurve, FittingFormula thisSideFittingFormula, FittingFormula otherSideFittingFormula)
-        {
-            if (audiogram == null || audiogram.CountOfValid == 0 || pediatricGroup != PediatricGroup.Unaided)
-            {
-                return false;
-            }
-            if (thisSideFittingFormula == FittingFormula.DomeRite || otherSideFittingFormula == FittingFormula.DomeRite)
-            {
-                return false;
-            }
-            return !Instrument.FrequencyTranslation.IsBorderlineBestFitCandidate(audiogram, pediatricGroup,
-                otherSideACAudiogramCurve, thisSideFittingFormula, otherSideFittingFormula);
         }
 
         /// <summary>

@@ -20,7 +20,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     using Zenrovio.Dormerex.Engineering.Firmware;
     using Zenrovio.Dormerex.Engineering.Firmware.Memory;
     using Zenrovio.Dormerex.Engineering.Instrument;
-    using MicMode = Zenrovio.Dormerex.Audiology.Instrument.MicMode;
 
     [DebuggerDisplay("[{m_memoryIndex}], Enabled:{m_enabled}, {MemoryEnvironment}, {MemoryEnvironmentType}")]
 #pragma warning disable CA1001 // Types that own disposable fields should be disposable

@@ -338,7 +338,7 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
             var curves = new List<ModelElements>(AcousticCurveCount);
             for (int i = 0; i < AcousticCurveCount; i++)
             {
-                curves.Add(new ModelElements());
+                curves.Add(new ModelElements(null, null));
             }
             return curves;
         }
