@@ -11,5 +11,10 @@ namespace Zenrovio.Dormerex.Audiology
 		Primary = 9,
 		// The aid is being fitted (best fit sets it before the first fitting).
 		FittingMode = 5,
+		ManufacturingMode = BrandedForManufacturing,
+		InFactory = BrandedForManufacturing,
+		FittingInProgress = BrandedForManufacturing,
+		Battery = 12,
+		Inactive = 13,
 	}
 }

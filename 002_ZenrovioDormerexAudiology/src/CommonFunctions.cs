@@ -20,6 +20,27 @@ namespace Zenrovio.Dormerex.Audiology
         };
 
         /// <summary>
+        /// True when a family can be fitted with a formula: a formula of one maker's line is
+        /// offered only on that line's families; every other known formula on any family.
+        /// </summary>
+        public static bool IsFittingFormulaSupportedForProductFamily(ProductFamily productFamily, FittingFormula fittingFormula)
+        {
+            if (fittingFormula == FittingFormula.Undefined)
+            {
+                return false;
+            }
+            if (fittingFormula.IsOtotronixSpecific())
+            {
+                return productFamily.IsVelradexProductFamily();
+            }
+            if (fittingFormula.IsPelvitixSpecific())
+            {
+                return productFamily.IsPelvitixMedBoneProductFamily();
+            }
+            return true;
+        }
+
+        /// <summary>
         /// True when the package (a CircuitFeaturePackageID value) carries the assistive listening
         /// (AV) input: its name ends in _AV.
         /// </summary>

@@ -20,6 +20,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Cros = Transmitter,
         BiCros = Receiver,
         // The hearing aid that receives from the CROS/BiCROS transmitter
-        PartnerInCrosBiCrosSystem = Receiver
+        PartnerInCrosBiCrosSystem = Receiver,
+        CrosDll = 5101,
     }
 }

@@ -13,5 +13,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         // Product lines the best fit treats apart
         Evolv = 40,
         Summit = 41,
+        Behind_The_Ear = BTE,
+        Cic = 5101,
+        Di = 5102,
+        None = 5103,
+        niRIC = 5104,
     }
 }

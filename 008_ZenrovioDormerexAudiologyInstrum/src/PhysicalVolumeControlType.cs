@@ -35,6 +35,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         // Wheels that also switch memories
         EightPositionWheel = 20,
         AnalogWheel = 21,
-        ThumbWheel = 22
+        ThumbWheel = 22,
+        Unknown = None,
+        HaRemote = RemoteOnly,
     }
 }

@@ -6,14 +6,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Engineering.Instrument;
-    using Zenrovio.Dormerex.Engineering.Instrument.Identifiers;
     using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
-    using Zenrovio.Dormerex.Engineering.Firmware.Enums;
-    using Zenrovio.Dormerex.Audiology.Adjustments;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
     using Zenrovio.Dormerex.Engineering.Firmware;
     using Zenrovio.Dormerex.Audiology.TargetGeneration;
-    using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
     using Zenrovio.Dormerex.Audiology.BestFit;
     using Zenrovio.Framework;
 
@@ -28,27 +24,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     {
         #region IInstrumentBuilder Implementation
 
-        /// <summary>
-        /// Blob has FittingMDA, Identity, and other data. Get instrument created, along with that blob-specified data.
-        ///<remarks>Lots of hard to understand dependencies of DeserializeInstrumentsOnBehalfOfSb** on this method.
-        /// Necessary for when the blob doesn't include the fitting morphology - some systems cannot handle that.  (Inoriginal 10  instruments - why?)
-        ///</remarks>
-        /// </summary>
-        /// <param name="serializedData"></param>
-        /// <param name="firmwareDefinitionType">BROKEN: This used to determine the firmware definition, but
-        /// doing so required calling both this and the other overload with a config as a parameter.</param>
-        /// <returns></returns>
-        public abstract IAudiologyInstrument DeserializeInstrument(string serializedData, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Dfu); //Depends on higher level blobbing (from HALO) Known as DeserializeSelfAndSkeletonIntoInstrumentalSkull in SB and TI
 
-        /// <summary>
-        /// Use this method when you are deserializing with a fitting MDA definition
-        /// </summary>
-        /// <param name="serializedData"></param>
-        /// <param name="fwConfig"></param>
-        /// <param name="firmwareDefinitionType">BROKEN: This used to determine the firmware definition, but
-        /// doing so required calling both this and the other overload with a config as a parameter.</param>
-        /// <returns></returns>
-        public abstract IAudiologyInstrument DeserializeInstrument(string serializedData, IFirmwareConfiguration fwConfig, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.Dfu); //Depends on higher level blobbing (from HALO) Known as DeserializeSelfAndSkeletonIntoInstrumentalSkull in SB and TI
 
         /// <summary>
         /// DeserializeInstrumentOnBehalfOfSubclasses - was used for HandShake.
@@ -115,7 +91,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             engineeringInstrument.ResumeMemoryBlockDataChangedEvent();
 
             // Set up member objects deserialized instrument's identity into audiologyInstrument
-            this.SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
+            SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
 
             // we need to defer some updates, primarily the modeling vent change
             // which triggers a dependent "dirty" event which would in this instance
@@ -130,7 +106,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             // After deserialize need to reset identity and config and mda
             // deserialization from our companion apps that sets these.
-            this.SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
+            SetConfigAndMDA(audiologyInstrument, identity, audiologyInstrumentConfig, fittingMDA);
             
             // This function is implemented in this base class but just calls a
             // method in the TargetGeneration library.

@@ -13,7 +13,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
     using Audiology;
     using Audiology.BestFit;
-    using Hia.v1;
 
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Audiology.Instrument;
