@@ -6,6 +6,9 @@ namespace Zenrovio.Dormerex.Audiology
 	public enum AdjustmentAffectingTVSMode
 	{
 		AudioStreamingEnabled = 0,
-		AudioStreamingMode = 1
+		AudioStreamingMode = 1,
+		AudioRemoteAuto = 1100,
+		InvalidSelection = 1101,
+		TelephoneStreamingEnabled = 1102,
 	}
 }

@@ -9,5 +9,6 @@ namespace Zenrovio.Dormerex.Audiology
 		BrandedForManufacturing = 1,
 		FinalProgramShipSettings = 8,
 		Primary = 9,
+		ActiveAid = 1100,
 	}
 }

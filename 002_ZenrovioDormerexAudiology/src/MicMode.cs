@@ -17,6 +17,9 @@ namespace Zenrovio.Dormerex.Audiology
         DAIOnly = 8,
         StaticMicMute = 9,
         StaticMicUnmute = 10,
-        WIDZ = 11
+        WIDZ = 11,
+        Unknown = -1,
+        Undefined = Unknown,
+        Binaural = 1100,
     }
 }

@@ -178,6 +178,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Last and highest value. New catalogs need a number that is not already used.
         /// </summary>
         ZenrovioDenmark = 760,
+        Florence = 1170,
 
     }
 }

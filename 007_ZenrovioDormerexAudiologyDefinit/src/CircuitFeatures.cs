@@ -114,5 +114,16 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OnDeviceVolumeControl = 125,
         OneE2EVolumeControlSensor = 126,
         OneE2ETinnitusLevelControl = 127,
+        BTE_T2_Volume_Control = 1100,
+        BTE_Volume_Function_0db_Position = 1101,
+        CustomReceiverHasCapSwitch = 1102,
+        DisableVCSoftLimiterBreakpointConstraint = 1103,
+        FirmwareControlledDigitalVC = 1104,
+        ModVolCtrl2ClickEnabled = 1105,
+        RTOCM = 1106,
+        VCToSecondSideWithCout2 = 1107,
+        VC_Functional_Matrix = 1108,
+        VcRange16Db = 1109,
+        VolumeControlFeatureMask = 1110,
     }
 }

@@ -18,6 +18,15 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = HearingAidOnly,
         None = HearingAidOnly,
         Cros = Transmitter,
-        BiCros = Receiver
+        BiCros = Receiver,
+        Bicros = BiCros,
+        BtvoStreamingMic = 1100,
+        CrosBiCrosDeviceType_BiCrosPocket = 1101,
+        CrosBiCrosDeviceType_CrosMono = 1102,
+        CrosBiCrosDeviceType_None = None,
+        Left = 1103,
+        Master = 1104,
+        Right = 1105,
+        Slave = 1106,
     }
 }

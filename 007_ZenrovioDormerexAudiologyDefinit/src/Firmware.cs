@@ -42,5 +42,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Baldwin = 6,
         ES = 8,
         SpeechAnalyzer_2 = 9,
+        DYNAMIC = 1100,
+        Evanston = 1101,
+        MateAndElite = 1102,
+        Second = Tatra,
+        Undefined = None,
+        Version8_0_330_p25 = 1103,
+        Version8_1_500 = 1104,
+        Version9_0_100 = 1105,
+        ZERO = Roxo,
     }
 }

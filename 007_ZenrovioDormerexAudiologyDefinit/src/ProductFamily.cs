@@ -625,6 +625,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         Maracas = 1030,
         Cobra = 1031,
+        Florence = 1170,
+        FlorenceWave2ProAkustikSeries = 1171,
     }
 
     /// <summary>
@@ -666,5 +668,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Iros3 = 1008,
         TrueFit = 1009,
         Primary = 1010,
+        AICO = 1170,
+        EVANSTON = 1171,
+        Enzo = 1172,
+        Lucerne = 1173,
+        MIC_CUSTOM = 1174,
+        Plateau = 1175,
+        Yoda = 1176,
     }
 }

@@ -10,5 +10,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         EarMold,
         BTE = Standard,
         Ric = 3,
+        Smart = 1100,
     }
 }

@@ -34,5 +34,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = StockReceiver,
         Telecoil = 5,
         Speaker = 6,
+        Native = 1100,
     }
 }

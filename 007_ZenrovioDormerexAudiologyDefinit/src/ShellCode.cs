@@ -39,5 +39,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PhoenixHa = 1017,
         Serenade = 1018,
         RIC3x = RIC,
+        Pss = 1170,
+        ShellCode_RITE_HPP = 1171,
+        ShellCode_RITE_RP = 1172,
     }
 }

@@ -85,5 +85,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FullCosmeticsBTE = 1041,
         ThinTube = 1042,
         MiniCanal = 1043,
+        Solo = 1170,
+        SoloPlus = 1171,
     }
 }

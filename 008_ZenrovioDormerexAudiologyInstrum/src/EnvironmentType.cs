@@ -24,6 +24,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// A new class needs the same value added in the firmware definition before it is used
         /// here.
         /// </summary>
-        Music                       = 7
+        Music                       = 7,
+        MusicNR = 1100,
     };    
 }

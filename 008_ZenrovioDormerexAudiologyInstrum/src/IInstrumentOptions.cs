@@ -5,18 +5,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
     /// <summary>
-    /// Microphone mode of a memory; Unknown is the first and default value.
-    /// </summary>
-    public enum MicMode
-    {
-        Unknown,
-        Omni,
-        Directional,
-        Binaural,
-        Undefined = Unknown,
-    }
-
-    /// <summary>
     /// A maximum output adjustment interface
     /// </summary>
     public interface IMaxOutputAdjustment : IChannelAdjustment, IAdjustment, IMinMaxMeasurableAdjustment, IPositionAdjustment, IUpDownAdjustment, IToolTipAdjustment

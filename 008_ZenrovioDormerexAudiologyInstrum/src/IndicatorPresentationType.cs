@@ -20,6 +20,15 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Off,
 
         /// <summary>Indicators presented with a tone of either kind, as one group</summary>
-        Tone = PureTone
+        Tone = PureTone,
+        Normal = 1100,
+        Phrase = 1101,
+        PureTone1K = 1102,
+        SPEECH_ALERT = 1103,
+        ToneOnly = 1104,
+        VOICE = Voice,
+        VoiceAndTone = 1105,
+        VoiceFullList = 1106,
+        Warble = WarbleTone,
     }
 }

@@ -23,6 +23,25 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// Display no text for the undo function.
         /// </summary>
-        NoActionText
+        NoActionText,
+        Adjustment = 1100,
+        AdjustmentNameSideLabel = 1101,
+        AdjustmentValueToString = 1102,
+        AttackRelease = 1103,
+        ColonDelineated = 1104,
+        Default = 1105,
+        GenericAdjustment = 1106,
+        GenericImproveSound = 1107,
+        GenericOfAdjustment = 1108,
+        IdentifiesGroup = 1109,
+        IncludesOnOff = 1110,
+        IncludesSetting = 1111,
+        Level = 1112,
+        None = 1113,
+        On_Off = 1114,
+        PrefixOnly = 1115,
+        Tag = 1116,
+        ToggleUndo = 1117,
+        UndoTextType_Attack_Time = 1118,
     }
 }

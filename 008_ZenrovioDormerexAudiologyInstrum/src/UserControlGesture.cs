@@ -67,6 +67,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// Digital Rotary
         /// </summary>
-        DigitalRotate
+        DigitalRotate,
+        BeepTonesCapSwitch = 1100,
+        GestureCapacativeSweep = CapacativeSweep,
+        ShortPressBoth = 1101,
     }
 }

@@ -34,6 +34,20 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// Indicates a condition where reserve gain is &lt; -5 db.
         /// </summary>
-        ZeroReserveGain
+        ZeroReserveGain,
+        AboveZeroDb = 1100,
+        FullOn = 1101,
+        High = 1102,
+        Min = 1103,
+        NoVC = 1104,
+        Norm = 1105,
+        OverReservedGain = 1106,
+        Power = 1107,
+        ReserveGain = 1108,
+        Super = 1109,
+        UnderReservedGain = 1110,
+        UpperNearZeroDb = 1111,
+        UsableGainMax = 1112,
+        ZeroDb = 1113,
     }
 }

@@ -64,6 +64,8 @@ namespace Zenrovio.Dormerex.Engineering {
     public enum StimulisMode {
         Broadband = 0,
         Puretone = 1,
+        Sequential = 1100,
+        Undefined = 1101,
     }
     
     /// <summary>
@@ -111,6 +113,8 @@ namespace Zenrovio.Dormerex.Engineering {
         ApproximatedOCLGain = 37,
         MaxGainFreqResponseOffset = 38,
         MaxPowerFreqResponseOffset = 39,
+        MECO = 1100,
+        Transform = 1101,
     }
     
     /// <summary>
