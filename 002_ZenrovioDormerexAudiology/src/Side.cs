@@ -14,6 +14,8 @@ namespace Zenrovio.Dormerex.Audiology
 		Right = 2,
 		Both = Left | Right,
 		Binaural = Both,
-		EitherSide = None
+		EitherSide = None,
+		LeftSide = Left,
+		RightSide = Right,
 	}
 }

@@ -775,5 +775,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         VCLinkFullAccess = 11061,
         VifthAHL = 11062,
         Volume_Settings = 11063,
+        DvMvWarpMan = 11064,
+        DvDwdrcMvDwdrcWarpMan = 11065,
+        HivRechargeable = 11066,
     }
 }

@@ -28,5 +28,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Master = 1104,
         Right = 1105,
         Slave = 1106,
+        ContinuousCros = 1109,
     }
 }

@@ -436,6 +436,9 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         VolumeControl551 = 551,
         MEMORY555 = 555,
         Class_2280 = 2280,
-        t10092_SpcTbl_ToneSpec_Index_Frq = 10092
+        t10092_SpcTbl_ToneSpec_Index_Frq = 10092,
+        Current = 91100,
+        Single = 91101,
+        program_rotation_pairing = 91102,
     }
 }

@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Audiology.Target;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Zenrovio.Dormerex.Audiology.BestFit;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.GainTarget;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Data;
 using Zenrovio.Dormerex.Engineering.Firmware;

@@ -8,7 +8,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory;
 using System.Globalization;
 using Zenrovio.Dormerex.Audiology.BestFit;

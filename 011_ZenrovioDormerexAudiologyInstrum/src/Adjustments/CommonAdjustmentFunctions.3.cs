@@ -1,14 +1,12 @@
 using System;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using HIA.Audiology.Instrument;
+using MemoryTypeIDs = Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
+using ParamIDs = Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Dormerex.Audiology.Data;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.AdjustmentHelpers;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
@@ -393,7 +391,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             paramIndex = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMaxBeepTonesIndex");
             // A value of -1 marks a parameter the firmware lacks. When either of the pair is -1,
             // the tone is left untouched.
-            ParamIdentifierAcoustic paramLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMaxBeepTonesLevel");
+            ParamIdentifierAcoustic paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMaxBeepTonesLevel");
             if (paramIndex != (ParamIdentifier)(-1) && (int)paramLevel != -1)
             {
                 // if the VC is set to max VC
@@ -422,7 +420,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Increase Beep
             paramIndex = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCIncreaseBeepTonesIndex");
-            paramLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCIncreaseBeepTonesLevel");
+            paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCIncreaseBeepTonesLevel");
             if (paramIndex != (ParamIdentifier)(-1) && (int)paramLevel != -1)
             {
                 // if the VC is set to max VC
@@ -450,7 +448,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Volume control beep
             paramIndex = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VolumeControlBeepTonesIndex");
-            paramLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VolumeControlBeepTonesLevel");
+            paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VolumeControlBeepTonesLevel");
             if (paramIndex != (ParamIdentifier)(-1) && (int)paramLevel != -1)
             {
                 // If the position is at either end, set it to the higher level
@@ -477,7 +475,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             paramIndex = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCDecreaseBeepTonesIndex");
             // The tone is chosen before the parameters are checked. The -1 and definition checks
             // below decide whether anything is written.
-            paramLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCDecreaseBeepTonesLevel");
+            paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCDecreaseBeepTonesLevel");
             {
                 // Min Position
                 if (e.NewPosition == ((IPositionAdjustment)csvc).MaxPosition)
@@ -494,7 +492,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 }
 
                 if (paramIndex != (ParamIdentifier)(-1) && (int)paramLevel != -1
-                    && hia.GetParamDefinition(MemoryTypeIDs.Single, paramIndex, 0) != null && hia.GetParamDefinition(MemoryTypeIDs.Single, paramLevel, 0) != null)
+                    && hia.GetParamDefinition(MemoryTypeIDs.Single, paramIndex, 0) != null && hia.GetParamDefinition(MemoryTypeIDs.Single, (ParamIdentifier)paramLevel, 0) != null)
                 {
                     // Only write the value if it has to change
                     if (hia.GetParamValue(MemoryTypeIDs.Single, paramIndex) != levelValue)
@@ -508,7 +506,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Min Beep
             paramIndex = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMinBeepTonesIndex");
-            paramLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMinBeepTonesLevel");
+            paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMinBeepTonesLevel");
             {
                 // Min Position
                 if (e.NewPosition == ((IPositionAdjustment)csvc).MaxPosition)
@@ -525,7 +523,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 }
 
                 if (paramIndex != (ParamIdentifier)(-1) && (int)paramLevel != -1
-                    && hia.GetParamDefinition(MemoryTypeIDs.Single, paramIndex, 0) != null && hia.GetParamDefinition(MemoryTypeIDs.Single, paramLevel, 0) != null)
+                    && hia.GetParamDefinition(MemoryTypeIDs.Single, paramIndex, 0) != null && hia.GetParamDefinition(MemoryTypeIDs.Single, (ParamIdentifier)paramLevel, 0) != null)
                 {
                     // Only write the value if it has to change
                     if (hia.GetParamValue(MemoryTypeIDs.Single, paramIndex) != levelValue)
@@ -543,10 +541,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // With NoAlertTones the intermediate tone is fixed at index 18 whatever the
                 // position.
                 paramIndex = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCIntermediateBeepTonesIndex");
-                paramLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCIntermediateBeepTonesLevel");
+                paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCIntermediateBeepTonesLevel");
                 {
                     if (paramIndex != (ParamIdentifier)(-1) && (int)paramLevel != -1
-                    && hia.GetParamDefinition(MemoryTypeIDs.Single, paramIndex, 0) != null && hia.GetParamDefinition(MemoryTypeIDs.Single, paramLevel, 0) != null)
+                    && hia.GetParamDefinition(MemoryTypeIDs.Single, paramIndex, 0) != null && hia.GetParamDefinition(MemoryTypeIDs.Single, (ParamIdentifier)paramLevel, 0) != null)
                     {
                         double tempBeep = hia.GetParamValue(MemoryTypeIDs.Single, paramIndex);
                         levelValue = 18;

@@ -9,7 +9,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     using Zenrovio.Dormerex.Engineering;
     using Zenrovio.Dormerex.Engineering.Firmware;
     using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-    using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
+    using Zenrovio.Dormerex.Audiology.Instrument;
+    using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Engineering.Instrument;
     using Zenrovio.Dormerex.Audiology;
     using System.Xml.Serialization;
@@ -147,7 +148,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 enableBeepIndex);
 
             ParamIdentifier vCMaxBeepTones = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMaxBeepTonesIndex");
-            ParamIdentifierAcoustic vCMaxBeepTonesLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMaxBeepTonesLevel");
+            ParamIdentifierAcoustic vCMaxBeepTonesLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMaxBeepTonesLevel");
 
             // A slot is written only when both its index and its level parameter are mapped.
             // Either one being UnmappedParameterId skips that slot.
@@ -185,7 +186,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
 
             ParamIdentifier volumeControlBeepTones = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VolumeControlBeepTonesIndex");
-            ParamIdentifierAcoustic volumeControlBeepTonesLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VolumeControlBeepTonesLevel");
+            ParamIdentifierAcoustic volumeControlBeepTonesLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VolumeControlBeepTonesLevel");
 
             if ((int)volumeControlBeepTones != UnmappedParameterId && (int)volumeControlBeepTonesLevel != UnmappedParameterId)
             {
@@ -213,7 +214,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
 
             ParamIdentifier vCMinBeepTones = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMinBeepTonesIndex");
-            ParamIdentifierAcoustic vCMinBeepTonesLevel = GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMinBeepTonesLevel");
+            ParamIdentifierAcoustic vCMinBeepTonesLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMinBeepTonesLevel");
 
             if ((int)vCMinBeepTones != UnmappedParameterId && (int)vCMinBeepTonesLevel != UnmappedParameterId)
             {
@@ -472,7 +473,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                 TatraTransformations transformations = new TatraTransformations(audInst.Model.FrequencySetProvider);
                 FittingFormula formula = currentMemory.IsMusicMECOMemory() ? FittingFormula.MecoMusic : FittingFormula.Meco;
-                Zenrovio.Dormerex.Audiology.TargetGeneration.Curve broadbandInput100 = transformations.GetBroadbandInput100Hz(broadBand, formula);
+                Zenrovio.Dormerex.Audiology.Curve broadbandInput100 = transformations.GetBroadbandInput100Hz(broadBand, formula);
 
                 // The transformed curve gives one value per firmware channel. Acoustic
                 // environments then add the MLE correction per channel.
@@ -482,7 +483,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
             else
             {
-                string[] possibleHAIXML = ParametersFactory.GetCreationParameters(audiologyInstrumentConfig, GetFWConfigString(engInstrument));
+                string[] possibleHAIXML = ParametersFactory.GetCreationParameters(audiologyInstrumentConfig, GetFWConfigString(engInstrument)).ToArray();
                 foreach (string possibleHAIXMLString in possibleHAIXML)
                 {
                     // Creation-parameter documents are tried in order, and the first that holds
@@ -566,7 +567,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             HIAInstrument hia = (HIAInstrument)ai;
 
             AudiologyMetadata metadata = new AudiologyMetadata { Style = hia.Definition.AudiologyInstrumentConfig.Style, FitDepth = hia.Definition.AudiologyInstrumentConfig.FitDepth };
-            Zenrovio.Dormerex.Audiology.TargetGeneration.Curve consolidatedMleCurve = new CurveData().GetConsolidatedMLECurve(metadata, channelCenterFrequencies);
+            Zenrovio.Dormerex.Audiology.Curve consolidatedMleCurve = new CurveData().GetConsolidatedMLECurve(metadata, channelCenterFrequencies);
 
             // The MLE curve must have at least as many points as thresholds. Index i is matched to
             // channel i.

@@ -7,16 +7,11 @@ using System.Xml.Linq;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.Instrument.Hia.Connexx;
-using Zenrovio.Dormerex.Audiology.Instrument.Parameter;
-using Zenrovio.Dormerex.Audiology.TargetGeneration.TargetDataModel;
 
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Engineering.Firmware.API;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {
@@ -156,7 +151,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             AudiologyDataFactory factory = new AudiologyDataFactory();
             IAudiologyParametersData data = factory.Create("IAudiologyParametersData") as IAudiologyParametersData;
             AudiologyInstrumentConfig config = hiaInstrument.Definition.AudiologyInstrumentConfig;
-            string fwConfig = GetFWConfigString(hiaInstrument);
+            string fwConfig = GetFWConfigString((EngineeringInstrument)hiaInstrument);
             string[] l = data.GetBestFitParameterSet(memoryIndex, config.ProductFamilyID, config.StyleID, config.Matrix.Output, config.Matrix.Gain, config.Matrix.Slope, config.DesignGroupID, config.CircuitFeaturePackageID, fwConfig);
             XmlDocument xd = new XmlDocument();
             // The best-fit memory type comes from the given memory index, so each program's values
@@ -227,7 +222,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             AudiologyDataFactory factory = new AudiologyDataFactory();
             IAudiologyParametersData data = factory.Create("IAudiologyParametersData") as IAudiologyParametersData;
             AudiologyInstrumentConfig config = hiaInstrument.Definition.AudiologyInstrumentConfig;
-            string fwConfig = GetFWConfigString(hiaInstrument);
+            string fwConfig = GetFWConfigString((EngineeringInstrument)hiaInstrument);
             // This follows the same lookup as the best-fit reader, but it has no memory index and
             // takes the creation parameter set for the instrument configuration.
             string[] l = data.GetCreationParameters(config.ProductFamilyID, config.StyleID, config.Matrix.Output, config.Matrix.Gain, config.Matrix.Slope, config.DesignGroupID, config.CircuitFeaturePackageID, fwConfig).ToArray();

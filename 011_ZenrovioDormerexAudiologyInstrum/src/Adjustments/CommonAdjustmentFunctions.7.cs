@@ -5,7 +5,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     using Zenrovio.Dormerex.Audiology.Definition;
 
     using Instrument;
-    using Logging;
 
     public partial class CommonAdjustmentFunctions
     {

@@ -1,21 +1,13 @@
-using Zenrovio.Dormerex.Audiology.BestFit.Rules;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.AdjustmentExceptionHandling;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Hia.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Engineering.Firmware.Data;
 using Engineering.Firmware.Memory;
-using MemoryAccessRights = Zenrovio.Dormerex.Audiology.Instrument.MemoryAccessRights;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
-using FirmwareConstants = Zenrovio.Dormerex.Engineering.Firmware.FirmwareConstants;
-using Zenrovio.Dormerex.DataAccessAbstractionLayer.Definition.Interfaces;
-using Zenrovio.Dormerex.Audiology.Instrument.Instrument_V1.General_interfaces;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.IndicatorTones;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

@@ -13,10 +13,7 @@ using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
-using Zenrovio.Dormerex.Engineering.Firmware.Specification.Interfaces;
-using Zenrovio.Dormerex.Engineering.Firmware.ModelData;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Engineering.Instrument.Demonstration.NoiseReduction;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

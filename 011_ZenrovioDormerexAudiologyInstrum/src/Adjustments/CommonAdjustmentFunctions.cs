@@ -7,7 +7,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Engineering.Instrument.Firmware.Specification.Sets;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {
@@ -135,7 +134,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     // Evanston uses the AICO rule only on new enough firmware with a step-size
                     // adjustment. Otherwise only Topaz Three with an analog rotary control gets 8
                     // dB, and every remaining case falls through to the preferences.
-                    if (instrument.IsEvanstonFirmwareVersionOrHigher() && instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE] != null)
+                    if (HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigher(instrument) && instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE] != null)
                     {
                         if (instrument.VolumeControlManager.IsAnyVolumeControlEnabled)
                         {
@@ -697,7 +696,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // All parameters that are part of SelfDiagnosis and do not control whether or not the self-diagnosis
             // occurs will be reset back to their default values here.
-            EngineeringInstrument instrument = hiaInstrument;
+            EngineeringInstrument instrument = (EngineeringInstrument)hiaInstrument;
             foreach (IParamDefinition parameterDefinition in
                 instrument.FirmwareData.GetParameterCollection(MemoryTypeID.SELF_DIAGNOSIS).ParameterDefinitionList)
             {

@@ -45,7 +45,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			int newPosition = 0;
 			int currentPosition = Position;
 			HIAInstrument instrument = (HIAInstrument)this.ParentInstrument;
-            ParamDefinition parmDef = instrument.GetParamDefinition(MemoryTypeID.Toolbox, ParamIdentifier.InstrumentTransmitEnabled, 0);
+            var parmDef = instrument.GetParamDefinition(MemoryTypeID.Toolbox, ParamIdentifier.InstrumentTransmitEnabled, 0);
 			
             if (parmDef != null)
             {

@@ -8,7 +8,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     /// adjustments (<see cref="SetPositionInternally"/>) reaches <see cref="OnSetPositionInternally"/>.
     /// <see cref="SyncPositionWithParameters(bool)"/> moves the position to the firmware parameters.
     /// </summary>
-    public abstract class HIAAdjustmentBase : AdjustmentBase
+    public abstract class HIAAdjustmentBase : AdjustmentBase, IAdjustmentBase
     {
         private Model m_subscribedModel;
 
@@ -135,6 +135,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         #endregion
 
         #region Parent instrument
+
+        IAudiologyInstrument IAdjustmentBase.ParentInstrument
+        {
+            get { return m_parentInstrument; }
+        }
 
         protected HIAInstrument HIAParentInstrument
         {

@@ -118,11 +118,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // mobile is enabled; otherwise EntermMicMode stays 1.0, which is treated as Off.
             if (instrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null || remoteMicOrMiniMobileEnabled)
             {
-                EntermMicMode = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.StreamerMicMode);
+                EntermMicMode = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicMode);
             }
 
             bool streamingOptionEnabled = false;
-            double streamingOption = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem);
+            double streamingOption = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem);
             // AudioStreamingOptionInMem values 1.0 and 2.0 both count as streaming on; 0.0 means
             // the memory has no streaming override.
             if (streamingOption == 2.0 || streamingOption == 1.0)
@@ -140,7 +140,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
             else if (cpedEnabled || streamingOptionEnabled || remoteMicOrMiniMobileEnabled)
             {
-                imValue = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.StreamerMicVolumeControl);
+                imValue = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicVolumeControl);
                 {
                     // CPED or remote mic takes priority over the per-memory streaming option when
                     // both are on.
@@ -265,20 +265,20 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // Turning the mic off switches the option to 1 (Never), but only if the memory
                 // already has streaming on, so a memory with option 0 is never switched on by
                 // this.
-                if (instrument.GetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem, 0) != 0.0)
-                    instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem, 1);
+                if (instrument.GetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem, 0) != 0.0)
+                    instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem, 1);
             }
             else
             {
                 // MIC_OFF never reaches this point, so TranslatePosition here always returns 0, 3,
                 // 6 or 9.
                 double value = TranslatePosition(e.NewPosition);
-                instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.StreamerMicVolumeControl, value);
+                instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicVolumeControl, value);
 
                 // going from "OFF" to on
-                if (e.OldPosition == MIC_OFF && instrument.GetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem, 0) != 0.0)
+                if (e.OldPosition == MIC_OFF && instrument.GetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem, 0) != 0.0)
                 {
-                    instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem, 2);
+                    instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem, 2);
                 }
             }
 
@@ -421,7 +421,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             int tsMuteMicOn = ((((cpedAdjustment != null && ((IPositionAdjustment)cpedAdjustment).Position == 1) /*always on*/) || remoteMicOrMiniMobileEnabled) && (base.Position == MIC_OFF)) ? 1 : 0;
 
             MemoryTypeID memory = CommonAdjustmentFunctions.GetFirmwareMemory(MemoryIndex);
-            instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.StreamerMicMode, tsMuteMicOn);
+            instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicMode, tsMuteMicOn);
         }
 
         /// <summary>

@@ -54,14 +54,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             double iValue = -1.0;
             // AudioStreamingMode 1 maps to position 0; the value is inverted relative to the
             // position.
-            double audioStreamingModeValue = instrument.GetParamValue(MemoryTypeID.Generic, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingMode, 0);
+            double audioStreamingModeValue = instrument.GetParamValue(MemoryTypeID.Generic, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingMode, 0);
             double streamingOptionValue = 0.0;
             bool streamingOptionEnabled = false;
             // Only the first memory with option 1 or 2 matters; finding one stops the search.
             foreach (IMemory memory in instrument.GetAllMemories())
             {
                 var memoryType = CommonAdjustmentFunctions.GetFirmwareMemory(memory.MemoryIndex);
-                streamingOptionValue = instrument.GetParamValue(memoryType, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem);
+                streamingOptionValue = instrument.GetParamValue(memoryType, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem);
                 if (streamingOptionValue == 1.0 || streamingOptionValue == 2.0)
                 {
                     streamingOptionEnabled = true;
@@ -131,11 +131,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // sync mapping.
             if (e.NewPosition == 0)
             {
-                instrument.SetParamValue(MemoryTypeID.Generic, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingMode, 1);
+                instrument.SetParamValue(MemoryTypeID.Generic, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingMode, 1);
             }
             else
             {
-                instrument.SetParamValue(MemoryTypeID.Generic, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingMode, 0);
+                instrument.SetParamValue(MemoryTypeID.Generic, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingMode, 0);
             }
 
             CalculateAndSetPerformanceString(e.NewPosition);

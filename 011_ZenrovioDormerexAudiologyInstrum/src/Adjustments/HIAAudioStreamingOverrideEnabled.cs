@@ -88,7 +88,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         break;
                 }
             }
-            instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem/*Never or Always*/, paramValue);
+            instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem/*Never or Always*/, paramValue);
 
             // Update performance string
             CalculateAndSetPerformanceString(e.NewPosition);
@@ -237,7 +237,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             MemoryTypeID memory = CommonAdjustmentFunctions.GetFirmwareMemory(this.ParentMemory.MemoryIndex);
             double currentValue = this.Value;
 
-            double paramValue = instrument.GetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.Translator.ParamID.AudioStreamingOptionInMem);   // Never or Always
+            double paramValue = instrument.GetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem);   // Never or Always
 
             int currentPosition = this.Position;
             int newPosition = -1;

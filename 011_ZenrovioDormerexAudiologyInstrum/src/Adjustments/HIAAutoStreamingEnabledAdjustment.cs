@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenrovio.Dormerex.Audiology.BestFit.Definition;
-using Zenrovio.Dormerex.Audiology.Data.Definition;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Base;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Device;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;

@@ -1,6 +1,5 @@
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;

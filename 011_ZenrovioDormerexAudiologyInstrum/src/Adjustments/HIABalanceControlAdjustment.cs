@@ -57,7 +57,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             double existingPercentage = Value;
 
             // Get the parameters and convert to position
-            double balanceLevelParameter = instr.GetParamValue(MemoryTypeID.Global, ParamIdentifier.BalanceLevel, 0.0);
+            double balanceLevelParameter = instr.GetParamValue(MemoryTypeID.Global, ParamIdentifier.BalanceLevel, 0);
             // The raw parameter is truncated to an int and used as a taper index. That value is
             // then mapped back to the nearest position. The parameter must therefore lie inside
             // the taper's index range.

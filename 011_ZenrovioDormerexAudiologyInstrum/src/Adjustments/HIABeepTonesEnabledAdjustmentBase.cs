@@ -107,7 +107,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             ((HIABeepTonesEnabledAdjustmentBase)m_parentInstrument.Adjustments[this.m_name]).RefreshFirmwareParameterBasedOnVCIndex();
             ((HIABeepTonesLevelAdjustmentBase)m_parentInstrument.Adjustments[this.m_levelAdjustmentName]).ReCalculateFirmware();
 
-            IndicatorBase tmpIndicator = m_parentInstrument.IndicatorMgr.Indicators[indicatorID];
+            IndicatorBase tmpIndicator = (IndicatorBase)m_parentInstrument.IndicatorMgr.Indicators[indicatorID];
 
             tmpIndicator.CalculateAvailableStateAndEnabledPosition(
                 ((IFittingMdaV1)m_parentInstrument.FittingMDA).PediatricGroup);

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataValidation;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.XmlConfiguration;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Audiology.Definition;

@@ -228,7 +228,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     taperSuffix = ProductType.Custom.ToString();
                 }
 
-                EngineeringInstrument engineeringInstrument = (HIAInstrument)m_parentInstrument;
+                EngineeringInstrument engineeringInstrument = (EngineeringInstrument)(HIAInstrument)m_parentInstrument;
                 double firmwareVersion = engineeringInstrument.GetParamValue(MemoryTypeID.FirmwareInformation, ParamIdentifier.FirmwareVersion, 0);
                 // Platform 12 always, and platform 5 outside families 850 and 851, only support
                 // the command from firmware 2.13 on, or where the version reads 0; firmware ID 1
@@ -558,7 +558,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             if (areDynamicTapersSupported())
             {
-                ModelData modelData = ((HIAInstrument)ParentInstrument).Model.ModelData;
+                ModelData modelData = ((HIAInstrument)ParentInstrument).EngineeringInstrument.Model.ModelData;
                 Curve outputCurve = new Curve((IDictionary<int, double>)modelData.GetValueSet(ModelDataComponent.MaxOutput));
                 if (modelData.Contains(ModelDataComponent.MaxOutputOffset))
                 {

@@ -1,8 +1,6 @@
 using System.Linq;
-using Zenrovio.Dormerex.Audiology.BestFit.Definition.Fitting;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Device;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 

@@ -3,7 +3,6 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

@@ -57,7 +57,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // taper entries still maps to one position.
             int positionFromParameter = Taper.FindNearestPositionForValue(valueFromParameters);
 
-            MemoryEnvironment memoryEnvironment = m_parentInstrument.FittingMDA.GetMemoryEnvironment(ParentMemory.MemoryIndex);
+            MemoryEnvironment memoryEnvironment = ((IFittingMdaV1)m_parentInstrument.FittingMDA).GetMemoryEnvironment(ParentMemory.MemoryIndex);
 
             // Let's make sure the position reflects what's allowed based on the current memory environment.
             if (positionFromParameter == (int)E2EPhoneStreamingMode.a_11kHz
@@ -149,7 +149,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             HIAInstrument hia = getHIAInstrument(ParentMemory.ParentInstrument);
             MemoryTypeID firmwareMemory = CommonAdjustmentFunctions.GetFirmwareMemory(ParentMemory.MemoryIndex);
             double valueToSet = Taper[e.NewPosition];
-            MemoryEnvironment memoryEnvironment = m_parentInstrument.FittingMDA.GetMemoryEnvironment(ParentMemory.MemoryIndex);
+            MemoryEnvironment memoryEnvironment = ((IFittingMdaV1)m_parentInstrument.FittingMDA).GetMemoryEnvironment(ParentMemory.MemoryIndex);
 
             // Make sure that the value is sensible for the instrument's current memory env.
             // Music also allows 11Khz

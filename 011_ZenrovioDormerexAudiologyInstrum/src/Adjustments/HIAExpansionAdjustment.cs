@@ -50,11 +50,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // The shell code picks the taper, using "ExpansionOTE", "ExpansionRIC" or the plain
             // name. Each named taper has to exist in the lookup.
-            if (ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == ShellCode.OTE)
+            if (ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == Definition.ShellCode.OTE)
             {
                 m_taper = getHIAInstrument(m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name + "OTE");
             }
-            else if (ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC)
+            else if (ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == Definition.ShellCode.RIC)
             {
                 m_taper = getHIAInstrument(m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name + "RIC");
             }
@@ -81,7 +81,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Get the position votes
             foreach (HIAChannel ch in this.ParentMemory.Channels)
             {
-                foreach (DSPChannel dspCh in ch.DSPChannels)
+                foreach (HIAChannelFrequency dspCh in ch.DSPChannels)
                 {
                     double valueFromParameter = hia.GetParamValue(
                         firmwareMemory,
@@ -160,7 +160,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // In test mode no parameters are written and the performance string is not updated
             // either.
-            if (ParentMemory.ParentInstrument.FittingMDA.AidInTestMode)
+            if (((IFittingMdaV1)ParentMemory.ParentInstrument.FittingMDA).AidInTestMode)
             {
                 return;
             }

@@ -1,5 +1,4 @@
 using System;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Diffs;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;

@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Diffs;
 using Zenrovio.Dormerex.Engineering.Firmware;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments

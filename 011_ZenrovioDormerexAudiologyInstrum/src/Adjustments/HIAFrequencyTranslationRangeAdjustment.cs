@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Diffs;
 using System;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Instrument;

@@ -1,5 +1,6 @@
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments

@@ -43,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
             if (oldPosition == newPosition) {
                 if (!trusted) {
                     if (oldVal != value) {
-                        OnSetPositionInternally(new AdjustmentPositionChangeAttemptedEventArgs(oldPosition, newPosition));
+                        OnSetPositionInternally(new AdjustmentPositionChangeAttemptedEventArgs(oldPosition, newPosition, newPosition));
                     }
                 }
             } else {

@@ -56,8 +56,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Get the parameter value
 
-            double partnerMemoryInRotationValue = Instrument.GetParamValue(MemoryTypeID.RuntimeNotParsed.program_rotation_pairing,
-                                          ParamIdentifier.Amplifier_Advanced.OtherCustomMemoryPairInRotation, 4);
+            double partnerMemoryInRotationValue = Instrument.GetParamValue(MemoryTypeID.program_rotation_pairing,
+                                          ParamIdentifier.OtherCustomMemoryPairInRotation, 4);
 
             // Get the position in the taper for that parameter value.
             int positionForParameterValue = Taper.FindNearestPositionForValue(partnerMemoryInRotationValue);
@@ -121,8 +121,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // The trailing false is passed through with the same record and argument 4 used by the
             // read in sync.
-            Instrument.SetParamValue(MemoryTypeID.RuntimeNotParsed.program_rotation_pairing,
-                                ParamIdentifier.Amplifier_Advanced.OtherCustomMemoryPairInRotation, 4, Taper[e.NewPosition], false);
+            Instrument.SetParamValue(MemoryTypeID.program_rotation_pairing,
+                                ParamIdentifier.OtherCustomMemoryPairInRotation, 4, Taper[e.NewPosition], false);
 
             CalculateAndSetPerformanceString(e.NewPosition);
         }

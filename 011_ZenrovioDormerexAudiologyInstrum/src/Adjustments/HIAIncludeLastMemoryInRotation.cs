@@ -53,7 +53,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
                     // The memory count is compared against Value, which is the position-derived
                     // value, not the raw count.
                     if (oldVal != currentNumMemories) {
-                        OnSetPositionInternally(new AdjustmentPositionChangeAttemptedEventArgs(oldPosition, newPosition));
+                        OnSetPositionInternally(new AdjustmentPositionChangeAttemptedEventArgs(oldPosition, newPosition, newPosition));
                     }
                 }
             } else {

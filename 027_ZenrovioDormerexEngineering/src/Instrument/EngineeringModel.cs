@@ -57,6 +57,24 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         }
 
         /// <summary>
+        /// The input level at each of the input's frequencies plus the calculation's offset at
+        /// that frequency.
+        /// </summary>
+        public SortedList<int, double> CalculateResponse(ModelCalculationType calculationType, StimulisMode stimulusMode, int memoryIndex, SortedList<int, double> input)
+        {
+            if (input == null)
+            {
+                throw new ArgumentNullException("input");
+            }
+            SortedList<int, double> response = new SortedList<int, double>(input.Count);
+            foreach (KeyValuePair<int, double> point in input)
+            {
+                response.Add(point.Key, point.Value + Calculate(calculationType, point.Key));
+            }
+            return response;
+        }
+
+        /// <summary>
         /// The frequency response offsets of the output path, which no memory setting changes: at
         /// maximum gain the receiver sensitivity, at maximum power the maximum output offset, each
         /// with the response of the fitted acoustic filter added. Values between the measured

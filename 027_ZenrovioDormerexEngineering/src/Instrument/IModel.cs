@@ -8,7 +8,7 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
     /// calculated from. ModelChanged tells, per memory index, that responses must be calculated
     /// again.
     /// </summary>
-    public interface IModel
+    public interface IModel : IModelCalculation
     {
         event EventHandler<ModelChangedEventArgs> ModelChanged;
 
