@@ -16,5 +16,6 @@ namespace Zenrovio.Dormerex.Audiology
 		FittingInProgress = BrandedForManufacturing,
 		Battery = 12,
 		Inactive = 13,
+		ActiveAid = 1100,
 	}
 }

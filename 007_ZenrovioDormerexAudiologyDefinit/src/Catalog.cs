@@ -180,6 +180,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         ZenrovioDenmark = 760,
         CA_C4C_UNI = 5101,
         CA_C4_UNI = 5102,
+        Florence = 1170,
 
     }
 }

@@ -22,5 +22,15 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         // The hearing aid that receives from the CROS/BiCROS transmitter
         PartnerInCrosBiCrosSystem = Receiver,
         CrosDll = 5101,
+        Bicros = BiCros,
+        BtvoStreamingMic = 1100,
+        CrosBiCrosDeviceType_BiCrosPocket = 1101,
+        CrosBiCrosDeviceType_CrosMono = 1102,
+        CrosBiCrosDeviceType_None = None,
+        Left = 1103,
+        Master = 1104,
+        Right = 1105,
+        Slave = 1106,
+        ContinuousCros = 1109,
     }
 }

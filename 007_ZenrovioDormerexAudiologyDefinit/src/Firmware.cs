@@ -63,5 +63,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         eVocOtter424 = 5108,
         TeslaDfu = 5109,
         V2_4_X_X = 5110,
+        DYNAMIC = 1100,
+        Evanston = 1101,
+        MateAndElite = 1102,
+        Second = Tatra,
+        Undefined = None,
+        Version8_0_330_p25 = 1103,
+        Version8_1_500 = 1104,
+        Version9_0_100 = 1105,
+        ZERO = Roxo,
     }
 }

@@ -684,6 +684,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         XPhone = 5157,
         XPhonePlus = 5158,
         XPhoneRechargeable = 5159,
+        Florence = 1170,
+        FlorenceWave2ProAkustikSeries = 1171,
     }
 
     /// <summary>
@@ -732,5 +734,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Hydra = 5104,
         NightTime = 5105,
         Orion = 5106,
+        AICO = 1170,
+        EVANSTON = 1171,
+        Enzo = 1172,
+        Lucerne = 1173,
+        MIC_CUSTOM = 1174,
+        Plateau = 1175,
+        Yoda = 1176,
     }
 }

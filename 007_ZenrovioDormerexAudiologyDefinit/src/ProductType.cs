@@ -18,5 +18,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Di = 5102,
         None = 5103,
         niRIC = 5104,
+        Smart = 1100,
     }
 }

@@ -35,5 +35,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Telecoil = 5,
         Speaker = 6,
         Remote = 5101,
+        Native = 1100,
     }
 }

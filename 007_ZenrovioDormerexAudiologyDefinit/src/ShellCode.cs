@@ -45,5 +45,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Mini_BTE = 5103,
         Power_BTE = 5104,
         SlimTipMiniBTE = 5105,
+        Pss = 1170,
+        ShellCode_RITE_HPP = 1171,
+        ShellCode_RITE_RP = 1172,
     }
 }

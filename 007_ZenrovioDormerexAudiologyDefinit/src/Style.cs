@@ -94,5 +94,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Receiver = 5106,
         SuperPowerBTE = 5107,
         UssBte = 5108,
+        Solo = 1170,
+        SoloPlus = 1171,
     }
 }
