@@ -9,5 +9,8 @@ namespace Zenrovio.Dormerex.Audiology
 		BrandedForManufacturing = 1,
 		FinalProgramShipSettings = 8,
 		Primary = 9,
+		Am = 4401,
+		Production = 4402,
+		Test = 4403,
 	}
 }

@@ -114,5 +114,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OnDeviceVolumeControl = 125,
         OneE2EVolumeControlSensor = 126,
         OneE2ETinnitusLevelControl = 127,
+        DectCompliant = 4401,
+        SingleRockerDispenserOnly = 4402,
+        UseDRUC = 4403,
+        UseSpun = 4404,
+        WirelessDirectional = 4405,
     }
 }

@@ -18,6 +18,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = HearingAidOnly,
         None = HearingAidOnly,
         Cros = Transmitter,
-        BiCros = Receiver
+        BiCros = Receiver,
+        CrosBiCros = 4401,
+        CrosTransmitter = Transmitter,
+        ReceiverInTheCanalCROS = 4402,
+        Slave = 4403,
+        StreamCROSTypeIIa = 4404,
+        TelecoilStreaming = 4405,
     }
 }

@@ -42,5 +42,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Baldwin = 6,
         ES = 8,
         SpeechAnalyzer_2 = 9,
+        Crossbow = 4401,
     }
 }

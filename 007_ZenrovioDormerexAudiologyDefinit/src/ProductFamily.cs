@@ -625,6 +625,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         Maracas = 1030,
         Cobra = 1031,
+        Camille1 = 4401,
     }
 
     /// <summary>
@@ -666,5 +667,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Iros3 = 1008,
         TrueFit = 1009,
         Primary = 1010,
+        Aero = 4401,
+        Axent = 4402,
+        Axon = 4403,
+        TruLinkHearingControlApp = 4404,
+        Z_Series_PilotV2 = 4405,
     }
 }

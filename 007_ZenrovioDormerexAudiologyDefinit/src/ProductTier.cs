@@ -27,5 +27,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FuseII = 14,
         Plus = 15,
         Premium = 16,
+        BasicSetting = 4401,
+        GoodSetting = 4402,
+        SimplySetting = 4403,
+        White = 4404,
     }
 }

@@ -39,5 +39,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PhoenixHa = 1017,
         Serenade = 1018,
         RIC3x = RIC,
+        Amigo16 = 4401,
+        Flat11_MIC_CASLITE = 4402,
+        Flat35 = 4403,
+        Flexsion16 = 4404,
     }
 }

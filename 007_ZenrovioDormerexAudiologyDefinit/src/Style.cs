@@ -85,5 +85,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FullCosmeticsBTE = 1041,
         ThinTube = 1042,
         MiniCanal = 1043,
+        CIC_1 = 4401,
+        ITE_1 = 4402,
+        MCIC = 4403,
+        ML_1 = 4404,
+        SM_1 = 4405,
+        S_1 = 4406,
     }
 }

@@ -19,6 +19,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Balance,
 
         /// <summary>Memory control indicator</summary>
-        Memory
+        Memory,
+        VolumeControlIndicator = Volume,
     }
 }

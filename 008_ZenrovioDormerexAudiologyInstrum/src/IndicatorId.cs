@@ -121,6 +121,22 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Memory6,
 
         /// <summary>IDJ "PowerOff" indicator</summary>
-        PowerOff
+        PowerOff,
+        ImmersionBassAdjustment = 4401,
+        Loudness = 4402,
+        MaximumOutput = 4403,
+        ModeButtonPress = 4404,
+        PowerOffIndicator = PowerOff,
+        PushAndHold = 4405,
+        PushAndHoldOnPosition = 4406,
+        TRAININDICATORTONE = 4407,
+        UsageDuration = 4408,
+        VentOcclusion = 4409,
+        VolumeControlAdjustment = 4410,
+        VolumeControlDecrementIndicator = VCDecrease,
+        VolumeControlHomeIndicator = VCProgrammed,
+        VolumeControlIncrementIndicator = VCIncrease,
+        VolumeControlMaxIndicator = VCMax,
+        VolumeControlMinIndicator = VCMin,
     }
 }

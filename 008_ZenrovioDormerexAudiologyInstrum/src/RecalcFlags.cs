@@ -24,6 +24,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// All three derivations; each flag is a single bit, so they combine freely.
         /// </summary>
-        SelfTandemAdjacent = Self | Tandem | Adjacent
+        SelfTandemAdjacent = Self | Tandem | Adjacent,
+        Max = Self,
+        Min = Self,
+        Recalculate = Self,
+        RecalculatePositions = SelfTandem,
     }
 }

@@ -15,6 +15,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         SpeechLoud,
 
         /// <summary>Evalutate ideal setting based upon a custom input level</summary>
-        Custom
+        Custom,
+        Average = SpeechLoud,
+        Flat = Custom,
+        GAverage = SpeechAverage,
+        Soft = SpeechSoft,
     }
 }

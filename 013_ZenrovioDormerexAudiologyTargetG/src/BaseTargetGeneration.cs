@@ -251,6 +251,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         Gain = 0,
         Output = 1,
         None = 2,
+        FullOnGain = 4401,
     }
 
     /// <summary>

@@ -436,6 +436,12 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         VolumeControl551 = 551,
         MEMORY555 = 555,
         Class_2280 = 2280,
-        t10092_SpcTbl_ToneSpec_Index_Frq = 10092
+        t10092_SpcTbl_ToneSpec_Index_Frq = 10092,
+        PowerOffInd = 4401,
+        VCDecrementIndicator = 4402,
+        VCHomeIndicator = 4403,
+        VCIncrementIndicator = 4404,
+        VCMaxIndicator = 4405,
+        VCMinIndicator = 4406,
     }
 }

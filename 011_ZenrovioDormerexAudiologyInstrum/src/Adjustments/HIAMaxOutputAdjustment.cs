@@ -1,5 +1,4 @@
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.BestFit;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using System;
@@ -79,10 +78,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             AudiologyInstrumentConfig instConfig = ParentChannel.ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig;
             // These shell and family combinations allow up to 16 steps (30 dB of reduction); all
             // others are capped at 11 steps (20 dB).
-            if (instConfig.ShellCode == ShellCode.Flat11_MIC_CASLITE ||
+            if (instConfig.ShellCode == Definition.ShellCode.Flat11_MIC_CASLITE ||
                 instConfig.ProductFamilyGroup == ProductFamilyGroup.Aero ||
                 (instConfig.ProductFamilyGroup == ProductFamilyGroup.Axent || instConfig.ProductFamilyGroup == ProductFamilyGroup.Axon) &&
-                instConfig.ShellCode == ShellCode.Flat35)
+                instConfig.ShellCode == Definition.ShellCode.Flat35)
                 tempBaseTaperLength = 16;
             else
                 tempBaseTaperLength = 11;

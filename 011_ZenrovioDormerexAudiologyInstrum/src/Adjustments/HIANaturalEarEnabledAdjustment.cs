@@ -1,6 +1,5 @@
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Engineering.Firmware.BlockParam;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments

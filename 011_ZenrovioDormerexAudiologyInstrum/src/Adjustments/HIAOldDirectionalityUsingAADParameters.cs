@@ -22,7 +22,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 return "TwoPositionDirectionality";
             }
-            if(ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ProductFamily == Engineering.ProductFamily.Camille1)
+            if(ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ProductFamily == ProductFamily.Camille1)
             {
                 return "OlderDirectionalityUsingAADParameters";
             }

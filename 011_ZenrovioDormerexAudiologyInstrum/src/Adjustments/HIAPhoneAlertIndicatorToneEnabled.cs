@@ -29,7 +29,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
         public IEnumerable<CrosBiCrosDeviceType> SupportedCrosDeviceTypes
         {
-            get { return new CrosBiCrosDeviceType[] { CrosBiCrosDeviceType.None, CrosBiCrosDeviceType.Bicros }; }
+            get { return new CrosBiCrosDeviceType[] { CrosBiCrosDeviceType.None, CrosBiCrosDeviceType.BiCros }; }
         }
     }
 }

@@ -3,13 +3,11 @@ using System.Linq;
 using System.Text;
 
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustment.Base;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Audiology.Instrument.Helpers;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

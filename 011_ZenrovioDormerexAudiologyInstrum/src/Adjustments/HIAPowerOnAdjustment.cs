@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustment.Base;
-using Zenrovio.Dormerex.Audiology.Instrument.Definition;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.Firmware.DataSvc;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Instrument;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.Firmware.DataSvc;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Instrument;
 

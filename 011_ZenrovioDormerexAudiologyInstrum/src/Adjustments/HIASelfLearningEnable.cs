@@ -1,9 +1,7 @@
 using System;
 using System.Text;
 using Zenrovio.Dormerex.Audiology.BestFit;
-using Zenrovio.Dormerex.Audiology.BestFit.Algorithms;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.SoundThresholds;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
@@ -43,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // The taper can only be fetched once the parent instrument exists, which is why this
             // is not done in the constructor.
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
             // Fills the performance string for the current position so the display is valid before
             // any sync runs.
             CalculateAndSetPerformanceString(m_position);
@@ -152,7 +150,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // unless the flag is cleared.
             if (!m_performanceListFilled)
             {
-                m_performanceStringList = m_parentInstrument.TaperLookup.FillPerformanceStringList(Name, Taper);
+                m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(Name, Taper);
                 m_performanceListFilled = true;
             }
 

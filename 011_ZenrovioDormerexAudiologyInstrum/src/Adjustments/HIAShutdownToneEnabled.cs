@@ -4,7 +4,6 @@ using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Audiology.BestFit;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
-using TargetAdjustmentIdentifier = Zenrovio.Dormerex.Audiology.TargetGeneration.TargetAdjustmentIdentifier;
 using Zenrovio.Dormerex.Engineering.Firmware;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
@@ -35,7 +34,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // Only the taper is loaded here; the base class handles enabling and the parameter
             // writes.
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
         }
     }
 }

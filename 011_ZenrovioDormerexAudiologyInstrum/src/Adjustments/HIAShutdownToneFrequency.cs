@@ -5,7 +5,6 @@ using System.Text;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using TargetAdjustmentIdentifier = Zenrovio.Dormerex.Audiology.TargetGeneration.TargetAdjustmentIdentifier;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
 using Zenrovio.Dormerex.Engineering.Firmware;
 
@@ -67,7 +66,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 Roxo1SupportsShutDownFrequency = false;
             }
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
 
             // The voice flags must line up one for one with taper positions; all start as tone
             // positions.
@@ -166,7 +165,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // Reloading the taper drops any phrases added by an earlier call, so phrase entries
             // never pile up.
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
             m_positionsForVoice.Clear();
 
             for (int i = 0; i < this.Taper.Count; i++)
@@ -187,7 +186,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     textList[pos] = entry.Text;
                     pos++;
                 }
-                m_performanceStringList = m_parentInstrument.TaperLookup.FillPerformanceStringList(m_name, textList, Taper);
+                m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(m_name, textList, Taper);
                 m_ToolTipList = m_performanceStringList;
                 // Once phrases exist the value is a phrase index, so sync must stop reading it as
                 // a frequency.
@@ -196,7 +195,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
             else
             {
-                m_performanceStringList = m_parentInstrument.TaperLookup.FillPerformanceStringList(m_name, Taper);
+                m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(m_name, Taper);
             }
 
             // A shorter taper can leave the old position out of range; it falls back to the

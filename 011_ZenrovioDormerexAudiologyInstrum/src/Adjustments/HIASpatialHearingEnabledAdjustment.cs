@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Data;
-using Zenrovio.Dormerex.Engineering.Firmware.Mdt;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
@@ -114,7 +113,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
 			}
 
 			// Per the ASD suggestion this supercedes the Frequency Translation.
-			IInstrumentAdjustment adj = ParentMemory?.Adjustments["FrequencyTranslationEnabled"];
+			IMemoryAdjustment adj = ParentMemory?.Adjustments["FrequencyTranslationEnabled"];
 			// Turning spatial hearing on switches off frequency translation in this memory.
 			// Turning it off leaves frequency translation alone.
 			if( e.NewPosition == 1 && adj != null ) {

@@ -5,7 +5,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using TargetAdjustmentIdentifier = Zenrovio.Dormerex.Audiology.TargetGeneration.TargetAdjustmentIdentifier;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {
@@ -36,7 +35,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         protected override void OnParentSet()
         {
             // The taper is available only once the parent instrument is set.
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
-using TargetAdjustmentIdentifier = Zenrovio.Dormerex.Audiology.TargetGeneration.TargetAdjustmentIdentifier;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {
@@ -41,10 +40,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         /// </summary>
         protected override void OnParentSet()
         {
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
             // Tone positions all read the "None" string until phrases are added through a taper
             // update.
-            m_performanceStringList = m_parentInstrument.TaperLookup.FillPerformanceStringList(this.Name, new[] { AudiologyTranslator.GetString(AudiologyStringKeys.NoneString) }, this.Taper);
+            m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(this.Name, new[] { AudiologyTranslator.GetString(AudiologyStringKeys.NoneString) }, this.Taper);
             m_performanceString = (string)m_performanceStringList.GetValue(0);
             m_performanceListFilled = true;
             // A single-position taper leaves the control disabled until phrases extend it.

@@ -10,7 +10,6 @@ using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Specification;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
-using TargetAdjustmentIdentifier = Zenrovio.Dormerex.Audiology.TargetGeneration.TargetAdjustmentIdentifier;
 
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments

@@ -4,7 +4,6 @@ using Zenrovio.Dormerex.Audiology.BestFit;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using TargetAdjustmentIdentifier = Zenrovio.Dormerex.Audiology.TargetGeneration.TargetAdjustmentIdentifier;
 using Zenrovio.Dormerex.Engineering.Firmware;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
@@ -39,8 +38,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         /// </summary>
         protected override void OnParentSet()
         {
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
-            m_performanceStringList = m_parentInstrument.TaperLookup.FillPerformanceStringList(this.Name, new[] { AudiologyTranslator.GetString(AudiologyStringKeys.NoneString) }, this.Taper);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
+            m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(this.Name, new[] { AudiologyTranslator.GetString(AudiologyStringKeys.NoneString) }, this.Taper);
             // Position 0's text is shown before any sync has run.
             m_performanceString = (string)m_performanceStringList.GetValue(0);
             m_performanceListFilled = true;

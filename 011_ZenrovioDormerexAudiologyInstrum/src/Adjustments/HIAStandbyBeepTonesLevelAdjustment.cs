@@ -3,7 +3,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Audiology.BestFit;
-using TargetAdjustmentIdentifier = Zenrovio.Dormerex.Audiology.TargetGeneration.TargetAdjustmentIdentifier;
 using Zenrovio.Dormerex.Engineering.Firmware;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments

@@ -34,7 +34,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         /// </summary>
         protected override void OnParentSet()
         {
-            m_taper = m_parentInstrument.TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         protected double GetExpansionThresholdDefault(int channelIndex, int dspChannelIndexForThisHiaChannel)
         {
             HIAChannel tChannel = this.ParentMemory.Channels[channelIndex] as HIAChannel;
-            return Zenrovio.Dormerex.Audiology.Instrument.CommonFunctions.LookupAugmentedCompressionThreshold(
+            return CommonFunctions.LookupAugmentedCompressionThreshold(
                 tChannel.DSPChannels[dspChannelIndexForThisHiaChannel].LowFrequency,
                 tChannel.DSPChannels[dspChannelIndexForThisHiaChannel].HighFrequency, 
                 ((HIAInstrument)this.ParentMemory.ParentInstrument).Definition.AudiologyInstrumentConfig);

@@ -76,8 +76,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             int index;
 
             //clamp the style to a valid value
-            index = hiaInstrument.GetParamValue(MemoryTypeID.Amplifier_Advanced.VCMinIndicator,
-                                                          ParamIdentifier.Tone.TonesPostCueOff) != 0 ? 1 : 0;
+            index = hiaInstrument.GetParamValue(MemoryTypeID.VCMinIndicator,
+                                                          ParamIdentifier.TonesPostCueOff) != 0 ? 1 : 0;
 
             //DRUC configurations should NOT allow the volume control indicator
             //to be user-selectable.
@@ -322,44 +322,44 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // Every field is written, including the zeros, so values left over from the other
             // scheme are cleared. The home tone index is never written.
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCMaxIndicator,
-                    ParamIdentifier.Tone.TonesPostCueOff, settings.VCMaxPostCueEnable);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCMaxIndicator,
+                    ParamIdentifier.TonesPostCueOff, settings.VCMaxPostCueEnable);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCMaxIndicator,
-                ParamIdentifier.Tone.TonesRepeatCount, settings.VCMaxRepeatCount);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCMaxIndicator,
+                ParamIdentifier.TonesRepeatCount, settings.VCMaxRepeatCount);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCIncrementIndicator,
-                ParamIdentifier.Tone.TonesPostCueOff, settings.VCIncrementPostCueEnable);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCIncrementIndicator,
+                ParamIdentifier.TonesPostCueOff, settings.VCIncrementPostCueEnable);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCIncrementIndicator,
-                ParamIdentifier.Tone.TonesRepeatCount, settings.VCIncrementRepeatCount);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCIncrementIndicator,
+                ParamIdentifier.TonesRepeatCount, settings.VCIncrementRepeatCount);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCIncrementIndicator,
-                ParamIdentifier.Tone.TonesIndex, settings.VCIncrementToneIndex);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCIncrementIndicator,
+                ParamIdentifier.TonesIndex, settings.VCIncrementToneIndex);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCHomeIndicator,
-                ParamIdentifier.Tone.TonesPostCueOff, settings.VCHomePostCueEnable);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCHomeIndicator,
+                ParamIdentifier.TonesPostCueOff, settings.VCHomePostCueEnable);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCHomeIndicator,
-                ParamIdentifier.Tone.TonesRepeatCount, settings.VCHomeRepeatCount);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCHomeIndicator,
+                ParamIdentifier.TonesRepeatCount, settings.VCHomeRepeatCount);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCDecrementIndicator,
-                ParamIdentifier.Tone.TonesPostCueOff, settings.VCDecrementPostCueEnable);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCDecrementIndicator,
+                ParamIdentifier.TonesPostCueOff, settings.VCDecrementPostCueEnable);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCDecrementIndicator,
-                ParamIdentifier.Tone.TonesRepeatCount, settings.VCDecrementRepeatCount);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCDecrementIndicator,
+                ParamIdentifier.TonesRepeatCount, settings.VCDecrementRepeatCount);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCDecrementIndicator,
-                ParamIdentifier.Tone.TonesIndex, settings.VCDecrementToneIndex);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCDecrementIndicator,
+                ParamIdentifier.TonesIndex, settings.VCDecrementToneIndex);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCMinIndicator,
-                ParamIdentifier.Tone.TonesPostCueOff, settings.VCMinPostCueEnable);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCMinIndicator,
+                ParamIdentifier.TonesPostCueOff, settings.VCMinPostCueEnable);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCMinIndicator,
-                ParamIdentifier.Tone.TonesRepeatCount, settings.VCMinRepeatCount);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCMinIndicator,
+                ParamIdentifier.TonesRepeatCount, settings.VCMinRepeatCount);
 
-            ParentHIAInstrument.SetParamValue(MemoryTypeID.Amplifier_Advanced.VCMinIndicator,
-                ParamIdentifier.Tone.TonesIndex, settings.VCMinToneIndex);
+            ParentHIAInstrument.SetParamValue(MemoryTypeID.VCMinIndicator,
+                ParamIdentifier.TonesIndex, settings.VCMinToneIndex);
         }
 
         /// <summary>
@@ -395,7 +395,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (indicator == IndicatorID.VolumeControlMaxIndicator)
             {
                 holderKeyForValue = reserveGainHigh
-                    ? MemoryTypeID.Amplifier_Advanced.VCMaxIndicator
+                    ? MemoryTypeID.VCMaxIndicator
                     : NoMemoryTypeID;
                 isEnabled = reserveGainHigh;
                 isVisible = reserveGainHigh;
@@ -406,11 +406,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // indicator's parameters, since scheme 2 puts the max repeats and post-cue there.
                 if (reserveGainIsOn)
                 {
-                    holderKeyForValue = MemoryTypeID.Amplifier_Advanced.VCMaxIndicator;
+                    holderKeyForValue = MemoryTypeID.VCMaxIndicator;
                 }
                 else if (reserveGainLowAsOpposedToOff)
                 {
-                    holderKeyForValue = MemoryTypeID.Amplifier_Advanced.VCIncrementIndicator;
+                    holderKeyForValue = MemoryTypeID.VCIncrementIndicator;
                 }
                 else
                 {
@@ -422,7 +422,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             else if (indicator == IndicatorID.VolumeControlHomeIndicator)
             {
                 // Always have home in scheme two.
-                holderKeyForValue = MemoryTypeID.Amplifier_Advanced.VCHomeIndicator;
+                holderKeyForValue = MemoryTypeID.VCHomeIndicator;
                 isEnabled = true;
                 isVisible = !reserveGainLowAsOpposedToOff;
             }
@@ -431,8 +431,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // At range 1 the decrement indicator reads from the min holder, where scheme 2
                 // placed the single repeat.
                 holderKeyForValue = volumeControlIndicatorRangeLow
-                    ? MemoryTypeID.Amplifier_Advanced.VCMinIndicator
-                    : MemoryTypeID.Amplifier_Advanced.VCDecrementIndicator;
+                    ? MemoryTypeID.VCMinIndicator
+                    : MemoryTypeID.VCDecrementIndicator;
 
                 isEnabled = volumeControlIndicatorRangeEnabled;
                 isVisible = volumeControlIndicatorRangeLow;
@@ -440,7 +440,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             else if (indicator == IndicatorID.VolumeControlMinIndicator)
             {
                 holderKeyForValue = volumeControlIndicatorRangeHigh
-                    ? MemoryTypeID.Amplifier_Advanced.VCMinIndicator
+                    ? MemoryTypeID.VCMinIndicator
                     : NoMemoryTypeID;
 
                 isEnabled = volumeControlIndicatorRangeHigh;
@@ -475,19 +475,19 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                     switch (configuration.Item3)
                     {
-                        case MemoryTypeID.Amplifier_Advanced.VCMaxIndicator:
+                        case MemoryTypeID.VCMaxIndicator:
                             underlyingIndicator = IndicatorID.VolumeControlMaxIndicator;
                             break;
 
-                        case MemoryTypeID.Amplifier_Advanced.VCIncrementIndicator:
+                        case MemoryTypeID.VCIncrementIndicator:
                             underlyingIndicator = IndicatorID.VolumeControlIncrementIndicator;
                             break;
 
-                        case MemoryTypeID.Amplifier_Advanced.VCDecrementIndicator:
+                        case MemoryTypeID.VCDecrementIndicator:
                             underlyingIndicator = IndicatorID.VolumeControlDecrementIndicator;
                             break;
 
-                        case MemoryTypeID.Amplifier_Advanced.VCMinIndicator:
+                        case MemoryTypeID.VCMinIndicator:
                             underlyingIndicator = IndicatorID.VolumeControlMinIndicator;
                             break;
                     }

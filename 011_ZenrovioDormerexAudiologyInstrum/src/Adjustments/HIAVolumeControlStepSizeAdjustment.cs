@@ -3,8 +3,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.DataTypes.Context;
-using Zenrovio.Dormerex.DataTypes;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

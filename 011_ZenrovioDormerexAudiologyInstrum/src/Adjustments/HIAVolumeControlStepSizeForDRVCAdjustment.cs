@@ -3,7 +3,6 @@ using System.Text;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.AdjustmentFacades;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {

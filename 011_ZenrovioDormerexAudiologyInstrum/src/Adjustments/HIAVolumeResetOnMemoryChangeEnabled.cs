@@ -2,8 +2,6 @@ using System.Text;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.Firmware.BlockParam;
-using Zenrovio.Dormerex.Engineering.Firmware.EnumObjects;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments

@@ -2,6 +2,7 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
+using Zenrovio.Dormerex.Engineering.Instrument;
 
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
@@ -16,8 +17,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.HiaAdjustmentGainReductionUndoText);
             m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.HiaAdjustmentWindNoiseToolTip);
             m_undoTextType = UndoTextType.GainReductionAdjustments;
-            m_firmwareParameter = ParamIdentifierAcoustic.AGCiMaxGR;
-            m_firmwareFlagParameter = ParamIdentifierAcoustic.VCutoff_SelSwitch;
+            m_firmwareParameter = (ParamIdentifier)ParamIdentifierAcoustic.AGCiMaxGR;
+            m_firmwareFlagParameter = (ParamIdentifier)ParamIdentifierAcoustic.VCutoff_SelSwitch;
         }
 
         #endregion Constructors
@@ -30,7 +31,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Some devices use a taper stored under a suffixed name. The same suffix must be used
             // for the performance labels.
-            if(CommonAdjustmentFunctions.IsSolleNiaDefeaturedZSeriesDevice(m_parentInstrument.Definition))
+            if(CommonAdjustmentFunctions.IsProAkustikDefeaturedZSeriesDevice(m_parentInstrument.Definition))
             {
                 nameSuffix = CommonStrings.kZSeriesSolleNiaSuffix;
             }
@@ -51,7 +52,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     {
                         string nameSuffix = string.Empty;
 
-                        if(CommonAdjustmentFunctions.IsSolleNiaDefeaturedZSeriesDevice(m_parentInstrument.Definition))
+                        if(CommonAdjustmentFunctions.IsProAkustikDefeaturedZSeriesDevice(m_parentInstrument.Definition))
                         {
                             nameSuffix = CommonStrings.kZSeriesSolleNiaSuffix;
                         }
@@ -83,9 +84,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 		public void SetToBestFitSetting()
 		{
 			//--DO NOT ADD ANY MORE STUFF HERE -THIS IS THE BIG LEAGUES NOW--
-			ParameterState bestFitParam = new ParameterState(ParamIdentifierAcoustic.VCutoff_SelSwitch, 0, -99.0);
+			ParameterState bestFitParam = new ParameterState((ParamIdentifier)ParamIdentifierAcoustic.VCutoff_SelSwitch, 0, -99.0);
 
-			ParameterState ParameterToBestFit = new ParameterState(ParamIdentifierAcoustic.AGCiMaxGR, 0, -99.0);
+			ParameterState ParameterToBestFit = new ParameterState((ParamIdentifier)ParamIdentifierAcoustic.AGCiMaxGR, 0, -99.0);
 
 			ParameterStates paramsToBestFit = new ParameterStates();
 			paramsToBestFit.Add(bestFitParam);
@@ -110,7 +111,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 string nameSuffix = string.Empty;
 
-                if(CommonAdjustmentFunctions.IsSolleNiaDefeaturedZSeriesDevice(m_parentInstrument.Definition))
+                if(CommonAdjustmentFunctions.IsProAkustikDefeaturedZSeriesDevice(m_parentInstrument.Definition))
                 {
                     nameSuffix = CommonStrings.kZSeriesSolleNiaSuffix;
                 }

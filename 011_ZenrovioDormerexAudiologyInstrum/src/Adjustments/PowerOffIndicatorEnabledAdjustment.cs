@@ -20,8 +20,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             m_frequencyAdjustmentName = "PowerOffIndicatorFrequency";
             m_levelAdjustmentName = "PowerOffIndicatorLevel";
-            m_enabledFirmwareParameter = ParamIdentifier.Amplifier_Advanced.PowerOffInd;
-            m_memoryTypeID = MemoryTypeID.Amplifier_Advanced.PowerOffInd;
+            m_enabledFirmwareParameter = ParamIdentifier.PowerOffInd;
+            m_memoryTypeID = MemoryTypeID.PowerOffInd;
             m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.spb_HIAPowerOffIndicatorEnabled);
         }
 
@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (ParentInstrument.CrosBiCrosDeviceType == CrosBiCrosDeviceType.CrosTransmitter)
             {
                 var hia = (HIAInstrument) ParentInstrument;
-                hia.SetParamValue(m_memoryTypeID, ParamIdentifier.Tone.TonesPostCueOff,
+                hia.SetParamValue(m_memoryTypeID, ParamIdentifier.TonesPostCueOff,
                     hia.GetParamValue(m_memoryTypeID, m_enabledFirmwareParameter));
             }
         }

@@ -17,12 +17,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         /// Both table values are fixed per indicator and tone type, so they are read once at
         /// construction.
         /// </summary>
-        private readonly int _tstWarbleToneSpecificationIndex = CommonAdjustmentFunctions.GetToneSpecificationIndexInTST(IndicatorID.PowerOffIndicator, IndicatorPresentationType.TONE);
+        private readonly int _tstWarbleToneSpecificationIndex = CommonAdjustmentFunctions.GetToneSpecificationIndexInTST(IndicatorID.PowerOffIndicator, IndicatorPresentationType.Tone);
 
         /// <summary>
         /// The number of tones available for display.
         /// </summary>
-        private readonly int _tstWarbleToneCount = CommonAdjustmentFunctions.GetToneCountInTST(IndicatorID.PowerOffIndicator, IndicatorPresentationType.TONE);
+        private readonly int _tstWarbleToneCount = CommonAdjustmentFunctions.GetToneCountInTST(IndicatorID.PowerOffIndicator, IndicatorPresentationType.Tone);
 
         /// <summary>
         /// Constructor fills in all the data members for this class
@@ -30,14 +30,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         public PowerOffIndicatorFrequencyAdjustment()
         {
             m_name = "PowerOffIndicatorFrequency";
-            m_asToneParameter = ParamIdentifier.Amplifier_Advanced.PwrOffIndAsTone;
-            m_speechIndexParameter = ParamIdentifier.Tone.TonesSpeechIndex;
-            m_toneSpecificationIndexFirmwareParameter = ParamIdentifier.Tone.TonesIndex;
-            m_acousticLevelFirmwareParameter = (ParamIdentifierAcoustic)ParamIdentifier.Amplifier_Advanced.PwrOffIndToneLevelAnsi;
-            m_speechLevelParameter = (ParamIdentifierAcoustic)ParamIdentifier.Tone.TonesSpeechLevelPressure;
-            m_frequencyFirmwareParameter = ParamIdentifier.Amplifier_Advanced.PwrOffIndToneFrequency;
-            m_chanIndexFirmwareParameter = ParamIdentifier.Tone.TonesChannelIndex;
-            m_memoryTypeID = MemoryTypeID.Amplifier_Advanced.PowerOffInd;
+            m_asToneParameter = ParamIdentifier.PwrOffIndAsTone;
+            m_speechIndexParameter = ParamIdentifier.TonesSpeechIndex;
+            m_toneSpecificationIndexFirmwareParameter = ParamIdentifier.TonesIndex;
+            m_acousticLevelFirmwareParameter = (ParamIdentifierAcoustic)ParamIdentifier.PwrOffIndToneLevelAnsi;
+            m_speechLevelParameter = (ParamIdentifierAcoustic)ParamIdentifier.TonesSpeechLevelPressure;
+            m_frequencyFirmwareParameter = ParamIdentifier.PwrOffIndToneFrequency;
+            m_chanIndexFirmwareParameter = ParamIdentifier.TonesChannelIndex;
+            m_memoryTypeID = MemoryTypeID.PowerOffInd;
 
             m_positionsForVoice = new List<bool>();
         }

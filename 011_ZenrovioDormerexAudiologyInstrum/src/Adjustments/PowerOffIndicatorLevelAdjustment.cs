@@ -18,10 +18,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             m_name = "PowerOffIndicatorLevel";
             m_indicatorFrequencyAdjustmentName = "PowerOffIndicatorFrequency";
 
-            m_acousticLevelFirmwareParameter = (ParamIdentifierAcoustic)ParamIdentifier.Amplifier_Advanced.PwrOffIndToneLevelAnsi;
-            m_acousticSpeechLevelFirmwareParameter = (ParamIdentifierAcoustic)ParamIdentifier.Tone.TonesSpeechLevelPressure;
-            m_speechLevelFirmwareParameter = ParamIdentifier.Tone.TonesSpeechLevelPressure;
-            m_memoryTypeID = MemoryTypeID.Amplifier_Advanced.PowerOffInd;
+            m_acousticLevelFirmwareParameter = (ParamIdentifierAcoustic)ParamIdentifier.PwrOffIndToneLevelAnsi;
+            m_acousticSpeechLevelFirmwareParameter = (ParamIdentifierAcoustic)ParamIdentifier.TonesSpeechLevelPressure;
+            m_speechLevelFirmwareParameter = ParamIdentifier.TonesSpeechLevelPressure;
+            m_memoryTypeID = MemoryTypeID.PowerOffInd;
         }
     }
 }

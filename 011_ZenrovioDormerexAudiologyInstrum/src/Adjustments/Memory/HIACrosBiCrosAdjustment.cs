@@ -3,8 +3,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory
     using Audiology.Definition;
     using Audiology.Instrument;
     using Audiology.Instrument.Services;
-    using Audiology.Instrument.Utility;
     using Enums;
+    using Engineering.Firmware;
     using Framework;
     using System;
     using System.Collections.Generic;

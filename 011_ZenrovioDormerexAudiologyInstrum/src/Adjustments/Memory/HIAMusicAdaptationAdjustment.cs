@@ -6,6 +6,7 @@ using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware;
+using ParamId = Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory
 {

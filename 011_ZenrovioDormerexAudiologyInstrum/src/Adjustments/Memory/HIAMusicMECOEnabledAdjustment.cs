@@ -3,15 +3,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory
     using Audiology.Definition;
     using Audiology.Instrument;
     using Audiology.Instrument.Services;
-    using Audiology.QuickFit;
     using Audiology.TargetGeneration;
     using Engineering.Firmware.Memory;
+    using Enums;
     using Zenrovio.Framework;
-    using Zenrovio.Dormerex.Audiology.IndicatorSystems;
-    using Zenrovio.Dormerex.Audiology.Instrument.Fitting;
-    using Zenrovio.Dormerex.Audiology.Instrument.QuickFit;
-    using Zenrovio.Dormerex.Audiology.Instrument.Utility;
-    using Zenrovio.Dormerex.Audiology.QuickFit;
     using Zenrovio.Dormerex.Engineering.Firmware;
     using Zenrovio.Dormerex.Engineering.Instrument;
     using System;

@@ -7,7 +7,6 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 
 
 

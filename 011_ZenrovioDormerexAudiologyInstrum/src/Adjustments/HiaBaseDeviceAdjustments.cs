@@ -1,0 +1,16 @@
+namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
+{
+    /// <summary>
+    /// Names of the HIA device adjustments: their keys in the adjustment collections and the
+    /// taper lookup.
+    /// </summary>
+    public static class HiaBaseDeviceAdjustments
+    {
+        public const string AudioStreamingEnabled = "AudioStreamingEnabled";
+        public const string AudioStreamingMicrophoneEnabledPerMemory = "AudioStreamingMicrophoneEnabledPerMemory";
+        public const string AudioStreamingMode = "AudioStreamingMode";
+        public const string AudioStreamingOverrideEnabled = "AudioStreamingOverrideEnabled";
+        public const string AutoStreamingEnabled = "AutoStreamingEnabled";
+        public const string OverallMaxOutput = "OverallMaxOutput";
+    }
+}
