@@ -126,5 +126,64 @@ namespace Zenrovio.Dormerex.Audiology
         {
             return (Style)styleId == Style.RicOpen ? ModelingVent.Vent1Occluded : ModelingVent.Occluded;
         }
+
+        /// <summary>
+        /// Third-octave centre frequencies (Hz) of the long-term average speech spectrum below.
+        /// </summary>
+        private static readonly int[] SpeechSpectrumThirdOctaveFrequencies =
+        {
+            100, 125, 160, 200, 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000, 10000
+        };
+
+        /// <summary>
+        /// Long-term average speech spectrum in third octaves (dB SPL) at 70 dB SPL overall, as the
+        /// target corrections use it.
+        /// </summary>
+        private static readonly double[] SpeechSpectrumThirdOctaveLevels =
+        {
+            55.5, 56.6, 57.8, 58.9, 59.8, 60.9, 62.1, 62.1, 60.5, 56.8, 53.7, 53.0, 52.0, 48.7, 48.1, 46.8, 45.6, 44.5, 44.3, 43.7, 43.4
+        };
+
+        /// <summary>
+        /// Soft speech (55 dB SPL overall) lies this far below the 70 dB spectrum.
+        /// </summary>
+        private const double SoftSpeechBelowSpectrumLevel = 15.0;
+
+        /// <summary>
+        /// The compression threshold (dB SPL) of a channel from lowFrequency to highFrequency (Hz):
+        /// the level of soft speech in that band. The third-octave bands whose centres lie in the
+        /// channel are summed in power; a channel narrower than a third octave takes the share of
+        /// the nearest band that its width covers.
+        /// </summary>
+        public static double LookupAugmentedCompressionThreshold(double lowFrequency, double highFrequency, AudiologyInstrumentConfig config)
+        {
+            double power = 0.0;
+            for (int i = 0; i < SpeechSpectrumThirdOctaveFrequencies.Length; i++)
+            {
+                int frequency = SpeechSpectrumThirdOctaveFrequencies[i];
+                if (frequency >= lowFrequency && frequency < highFrequency)
+                {
+                    power += Math.Pow(10.0, SpeechSpectrumThirdOctaveLevels[i] / 10.0);
+                }
+            }
+
+            if (power == 0.0)
+            {
+                double centre = Math.Sqrt(Math.Max(lowFrequency, 1.0) * Math.Max(highFrequency, 1.0));
+                int nearest = 0;
+                for (int i = 1; i < SpeechSpectrumThirdOctaveFrequencies.Length; i++)
+                {
+                    if (Math.Abs(Math.Log(SpeechSpectrumThirdOctaveFrequencies[i] / centre)) < Math.Abs(Math.Log(SpeechSpectrumThirdOctaveFrequencies[nearest] / centre)))
+                    {
+                        nearest = i;
+                    }
+                }
+                double thirdOctaveWidth = SpeechSpectrumThirdOctaveFrequencies[nearest] * (Math.Pow(2.0, 1.0 / 6.0) - Math.Pow(2.0, -1.0 / 6.0));
+                double share = Math.Min(1.0, Math.Max(highFrequency - lowFrequency, 1.0) / thirdOctaveWidth);
+                power = Math.Pow(10.0, SpeechSpectrumThirdOctaveLevels[nearest] / 10.0) * share;
+            }
+
+            return 10.0 * Math.Log10(power) - SoftSpeechBelowSpectrumLevel;
+        }
     }
 }

@@ -715,7 +715,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         AUDENRICHMENTPUSHHOLDTTLGROUPINGS = 4402,
         AdjustmentAcousticUserVolumeControl = 4403,
         AdjustmentAcousticVolumeControl = 4404,
-        AnalogRotaryVolumeControl = 4405,
         BinauralMonauralFamily = 4406,
         HasAlertBeepProfiles = 4407,
         HasfullRangeDTMFVolumeControl = 4408,

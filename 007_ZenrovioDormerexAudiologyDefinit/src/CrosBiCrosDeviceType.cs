@@ -22,7 +22,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         CrosBiCros = 4401,
         CrosTransmitter = Transmitter,
         ReceiverInTheCanalCROS = 4402,
-        Slave = 4403,
         StreamCROSTypeIIa = 4404,
         TelecoilStreaming = 4405,
     }

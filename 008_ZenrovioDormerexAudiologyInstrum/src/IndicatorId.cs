@@ -126,7 +126,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Loudness = 4402,
         MaximumOutput = 4403,
         ModeButtonPress = 4404,
-        PowerOffIndicator = PowerOff,
         PushAndHold = 4405,
         PushAndHoldOnPosition = 4406,
         TRAININDICATORTONE = 4407,

@@ -24,18 +24,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// Display no text for the undo function.
         /// </summary>
         NoActionText,
-        Adjustment = 4401,
         AdjustmentNoModuleUpdate = 4402,
         AfterAdjusted = 4403,
-        AttackRelease = 4404,
         DefinedText = 4405,
         GainReductionAdjustments = 4406,
-        IdentifiesGroup = 4407,
         LiteralCut = 4408,
         Logics = 4409,
         NotApplicable = 4410,
         On = 4411,
-        On_Off = 4412,
         PROPER_NAME_PROPER_UNITS = 4413,
         Position = 4414,
         UNDOCHANGE = 4415,

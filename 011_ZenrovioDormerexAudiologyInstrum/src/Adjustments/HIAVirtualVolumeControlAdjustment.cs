@@ -75,7 +75,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
 			//  First translate the firmware value to the virtual volume control value
 			//  Get the firmware value from the first channel which is supposed to be affected by this adjustment
-            double firmwareValue = instrument.GetParamValue(memoryType, ParamIdentifierAcoustic.VolumeControl);
+            double firmwareValue = instrument.GetParamValue(memoryType, ParamIdentifierAcoustic.VolumeControl, 0);
 		    // The firmware parameter is an index into firmwareVolumeControlTaper. It is converted
 		    // to that table's value before being compared with this taper.
 		    firmwareValue = CommonAdjustmentFunctions.firmwareVolumeControlTaper[(int) firmwareValue];
@@ -166,7 +166,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			// Firmware sets -99 when volume control value is larger than zero as firmware volume control is always negative
 			// Rare chance that value could be negative at this point, this would mean that the client set it to a non zero value in an EXE (which they should never do)
 			// Look to 135's SetParamValue to see how it handles this. If volControl < 0 it will handle it. If not then it will just crash.
-			instrument.SetParamValue(memoryType, ParamIdentifierAcoustic.VolumeControl, levelFirmwareTaper);
+			instrument.SetParamValue(memoryType, ParamIdentifierAcoustic.VolumeControl, 0, levelFirmwareTaper);
 
 			((HIAModelAdapter)ParentMemory.ParentInstrument.Model.ModelAdapter).ManuallyFireModelChangedEvent(ParentMemory.MemoryIndex);
 			

@@ -1,8 +1,7 @@
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 {
     /// <summary>
-    /// Names of the HIA device adjustments: their keys in the adjustment collections and the
-    /// taper lookup.
+    /// Names under which the HIA instruments and memories keep their device adjustments.
     /// </summary>
     public static class HiaBaseDeviceAdjustments
     {
