@@ -28,5 +28,17 @@ namespace Zenrovio.Dormerex.Audiology
 		UI = 1117,
 		Undefined = 1118,
 		UserControl = 1119,
+		Adaption = 4401,
+		Classic = 4402,
+		Custom = 4403,
+		Global = 4409,
+		HIA = 4410,
+		Medium = 4411,
+		Mode = 4412,
+		ProgrammingFitting = 4413,
+		Selection = 4414,
+		SimpleIteration = 4415,
+		USERDEFINED = 4416,
+		Value = 4418,
 	}
 }

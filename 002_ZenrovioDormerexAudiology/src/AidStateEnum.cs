@@ -17,5 +17,8 @@ namespace Zenrovio.Dormerex.Audiology
 		Battery = 12,
 		Inactive = 13,
 		ActiveAid = 1100,
+		Am = 4401,
+		Production = 4402,
+		Test = 4403,
 	}
 }

@@ -198,5 +198,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         VC_Functional_Matrix = 1108,
         VcRange16Db = 1109,
         VolumeControlFeatureMask = 1110,
+        DectCompliant = 4401,
+        SingleRockerDispenserOnly = 4402,
+        UseDRUC = 4403,
+        UseSpun = 4404,
+        WirelessDirectional = 4405,
     }
 }

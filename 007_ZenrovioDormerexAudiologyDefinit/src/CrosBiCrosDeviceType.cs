@@ -32,5 +32,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Right = 1105,
         Slave = 1106,
         ContinuousCros = 1109,
+        CrosBiCros = 4401,
+        CrosTransmitter = Transmitter,
+        ReceiverInTheCanalCROS = 4402,
+        StreamCROSTypeIIa = 4404,
+        TelecoilStreaming = 4405,
     }
 }

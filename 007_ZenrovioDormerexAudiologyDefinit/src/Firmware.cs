@@ -72,5 +72,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Version8_1_500 = 1104,
         Version9_0_100 = 1105,
         ZERO = Roxo,
+        Crossbow = 4401,
     }
 }

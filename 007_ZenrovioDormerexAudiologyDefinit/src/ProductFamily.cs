@@ -686,6 +686,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         XPhoneRechargeable = 5159,
         Florence = 1170,
         FlorenceWave2ProAkustikSeries = 1171,
+        Camille1 = 4401,
     }
 
     /// <summary>
@@ -741,5 +742,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         MIC_CUSTOM = 1174,
         Plateau = 1175,
         Yoda = 1176,
+        Aero = 4401,
+        Axent = 4402,
+        Axon = 4403,
+        TruLinkHearingControlApp = 4404,
+        Z_Series_PilotV2 = 4405,
     }
 }

@@ -33,5 +33,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Tier4 = High,
         Tier5 = Flagship,
         Tier6 = Economy,
+        BasicSetting = 4401,
+        GoodSetting = 4402,
+        SimplySetting = 4403,
+        White = 4404,
     }
 }

@@ -48,5 +48,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Pss = 1170,
         ShellCode_RITE_HPP = 1171,
         ShellCode_RITE_RP = 1172,
+        Amigo16 = 4401,
+        Flat11_MIC_CASLITE = 4402,
+        Flat35 = 4403,
+        Flexsion16 = 4404,
     }
 }

@@ -96,5 +96,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         UssBte = 5108,
         Solo = 1170,
         SoloPlus = 1171,
+        CIC_1 = 4401,
+        ITE_1 = 4402,
+        MCIC = 4403,
+        ML_1 = 4404,
+        SM_1 = 4405,
+        S_1 = 4406,
     }
 }

@@ -22,5 +22,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Memory,
         VC = Volume,
         BVC = Balance,
+        VolumeControlIndicator = Volume,
     }
 }

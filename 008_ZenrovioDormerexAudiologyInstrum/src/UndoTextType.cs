@@ -43,5 +43,17 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Tag = 1116,
         ToggleUndo = 1117,
         UndoTextType_Attack_Time = 1118,
+        AdjustmentNoModuleUpdate = 4402,
+        AfterAdjusted = 4403,
+        DefinedText = 4405,
+        GainReductionAdjustments = 4406,
+        LiteralCut = 4408,
+        Logics = 4409,
+        NotApplicable = 4410,
+        On = 4411,
+        PROPER_NAME_PROPER_UNITS = 4413,
+        Position = 4414,
+        UNDOCHANGE = 4415,
+        UpdatingParameters = 4416,
     }
 }

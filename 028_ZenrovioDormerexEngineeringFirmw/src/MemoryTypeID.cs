@@ -440,5 +440,11 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         Current = 91100,
         Single = 91101,
         program_rotation_pairing = 91102,
+        PowerOffInd = 4401,
+        VCDecrementIndicator = 4402,
+        VCHomeIndicator = 4403,
+        VCIncrementIndicator = 4404,
+        VCMaxIndicator = 4405,
+        VCMinIndicator = 4406,
     }
 }
