@@ -15,5 +15,12 @@ namespace Zenrovio.Dormerex.Audiology
 		CBHook = 6,
 		MiniWindsor = 7,
 		FlexEarhook = 8,
+
+		/// <summary>
+		/// Earhooks the Tatra acoustic options name.
+		/// </summary>
+		SmallHook = 1200,
+		MediumHook = 1201,
+		StraightThruHook = 1202,
 	}
 }

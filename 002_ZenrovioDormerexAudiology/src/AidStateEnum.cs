@@ -9,5 +9,10 @@ namespace Zenrovio.Dormerex.Audiology
 		BrandedForManufacturing = 1,
 		FinalProgramShipSettings = 8,
 		Primary = 9,
+
+		/// <summary>
+		/// The state of an aid in use after fitting.
+		/// </summary>
+		ACTIVE = 1200,
 	}
 }

@@ -10,5 +10,12 @@ namespace Zenrovio.Dormerex.Audiology
 		Output = AcousticOutput,
 		ActualGain = AcousticGain,
 		InputStimulusControlled = 2,
+
+		/// <summary>
+		/// Calculations the Tatra model adaptor and best fit ask for.
+		/// </summary>
+		Approximated = 1200,
+		CalculateEntireModel = 1201,
+		MaximumAcousticGainWithoutFeedbackSuppressionNotSoftened = 1202,
 	}
 }

@@ -1,6 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
+using Zenrovio.Dormerex.Engineering.Firmware;
 
 namespace Zenrovio.Dormerex.Audiology
 {
@@ -125,6 +132,147 @@ namespace Zenrovio.Dormerex.Audiology
             Side side, Side earSide, ProductFamily productFamily)
         {
             return (Style)styleId == Style.RicOpen ? ModelingVent.Vent1Occluded : ModelingVent.Occluded;
+        }
+
+        /// <summary>
+        /// The serialized parameter nodes a parameter set loses on Evanston firmware or newer: the
+        /// MECO memory (its dynamic domain), from its start tag to its end tag.
+        /// </summary>
+        public static Dictionary<string, string> GetMECORemovalList()
+        {
+            return new Dictionary<string, string>
+            {
+                { "<Memory Type=\"EEPROM_MecoMemory\"", "</Memory>" },
+            };
+        }
+
+        /// <summary>
+        /// The serialized parameter nodes a parameter set loses where the memory's maximum output
+        /// (MEMPO) sets the output limiting: the output compression limiting thresholds.
+        /// </summary>
+        public static Dictionary<string, string> GetThresholdRemovalList()
+        {
+            return new Dictionary<string, string>
+            {
+                { "<Parameter ID=\"MOCL_", "/>" },
+            };
+        }
+
+        /// <summary>
+        /// True when the audiogram is fitted with spatial hearing rather than frequency
+        /// translation: it holds valid thresholds, neither side is fitted with DomeRite, and it is
+        /// no frequency translation candidate (the two exclude each other in a memory).
+        /// </summary>
+        public static bool IsSpatialHearingBestFitCandidate(Curve audiogram, PediatricGroup pediatricGroup,
+            AudiogramCurve otherSideACAudiogramCurve, FittingFormula thisSideFittingFormula, FittingFormula otherSideFittingFormula)
+        {
+            if (thisSideFittingFormula == FittingFormula.DomeRite || otherSideFittingFormula == FittingFormula.DomeRite)
+            {
+                return false;
+            }
+
+            if (audiogram == null || audiogram.CountOfValid == 0)
+            {
+                return false;
+            }
+
+            return !FrequencyTranslation.IsBestFitCandidate(audiogram, pediatricGroup, otherSideACAudiogramCurve,
+                thisSideFittingFormula, otherSideFittingFormula);
+        }
+
+        /// <summary>
+        /// The firmware update post-processing rules of a Tatra platform: platform 5 (Tatra 1) has
+        /// its own file, every later platform the Tatra 2 file.
+        /// </summary>
+        public static string GetFFUPostProcessingFilename(int platformID)
+        {
+            return platformID == 5
+                ? Path.Combine(SDKAppSettings.GetProgramDataDataUnitsPath(), "FFU-Tatra1", "Current", "Tatra1FFUPostProcessor.xml")
+                : Path.Combine(SDKAppSettings.GetProgramDataDataUnitsPath(), "FFU-Tatra2", "Current", "Tatra2FFUPostProcessor.xml");
+        }
+
+        /// <summary>
+        /// The product upgrade post-processing rules of a Tatra platform, laid out like the firmware
+        /// update rules.
+        /// </summary>
+        public static string GetTatraProductUpgradePostProcessingFilename(int platformID)
+        {
+            return platformID == 5
+                ? Path.Combine(SDKAppSettings.GetProgramDataDataUnitsPath(), "ProductUpgrade-Tatra1", "Current", "Tatra1ProductUpgradePostProcessor.xml")
+                : Path.Combine(SDKAppSettings.GetProgramDataDataUnitsPath(), "ProductUpgrade-Tatra2", "Current", "Tatra2ProductUpgradePostProcessor.xml");
+        }
+
+        /// <summary>
+        /// The rule of the post-processing file for a firmware update from the source to the
+        /// destination firmware (ids as "platform.version.firmware.breaking.compatible"): the
+        /// first element whose Source and Destination attributes are those ids, as XML holding its
+        /// Products. Null when the file or such a rule does not exist.
+        /// </summary>
+        public static string TatraGetFFUPostProcessingXMLstring(string sourceId, string destinationId, string fileName)
+        {
+            XDocument rules = LoadPostProcessingRules(fileName);
+            if (rules == null)
+            {
+                return null;
+            }
+
+            XElement rule = rules.Descendants().FirstOrDefault(element =>
+                (string)element.Attribute("Source") == sourceId && (string)element.Attribute("Destination") == destinationId);
+            return rule == null ? null : rule.ToString(SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>
+        /// Reads the product upgrade rules (elements named elementName whose Source and Destination
+        /// attributes list the product family ids, and whose Version, where given, is the one
+        /// asked for). Of each rule's Products, those without attributes and those whose Style or
+        /// Matrix lists the destination's give their parameters marked AidIsKing. A missing file
+        /// gives nothing.
+        /// </summary>
+        public static void TatraGetProductUpgradePostProcessingData(string version, string fileName, string elementName,
+            string sourceProductFamily, string destinationProductFamily, int style, string matrix,
+            out List<HIAParameterStateExtended> parameters, out List<string> elements)
+        {
+            parameters = new List<HIAParameterStateExtended>();
+            elements = new List<string>();
+
+            XDocument rules = LoadPostProcessingRules(fileName);
+            if (rules == null)
+            {
+                return;
+            }
+
+            string styleText = style.ToString(CultureInfo.InvariantCulture);
+            foreach (XElement rule in rules.Descendants(elementName).Where(rule =>
+                ListsValue(rule, "Source", sourceProductFamily) && ListsValue(rule, "Destination", destinationProductFamily)
+                && (rule.Attribute("Version") == null || (string)rule.Attribute("Version") == version)))
+            {
+                elements.Add(rule.ToString(SaveOptions.DisableFormatting));
+                var products = rule.Descendants("Product").Where(product => !product.HasAttributes
+                    || ListsValue(product, "Style", styleText) || ListsValue(product, "Matrix", matrix));
+                foreach (XElement parameter in products.Descendants("Parameter").Where(parameter =>
+                    Convert.ToBoolean((string)parameter.Attribute("AidIsKing"), CultureInfo.InvariantCulture)))
+                {
+                    parameters.Add(new HIAParameterStateExtended(
+                        (string)parameter.Attribute("Block"),
+                        (ParamIdentifier)Enum.Parse(typeof(ParamIdentifier), (string)parameter.Attribute("Name")),
+                        Convert.ToInt32((string)parameter.Attribute("Chan"), CultureInfo.InvariantCulture),
+                        0.0));
+                }
+            }
+        }
+
+        private static XDocument LoadPostProcessingRules(string fileName)
+        {
+            return string.IsNullOrEmpty(fileName) || !File.Exists(fileName) ? null : XDocument.Load(fileName);
+        }
+
+        /// <summary>
+        /// True when the attribute (a comma-separated list) holds the value.
+        /// </summary>
+        private static bool ListsValue(XElement element, string attributeName, string value)
+        {
+            XAttribute attribute = element.Attribute(attributeName);
+            return attribute != null && attribute.Value.Split(',').Contains(value);
         }
     }
 }

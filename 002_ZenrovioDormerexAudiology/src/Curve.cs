@@ -774,7 +774,7 @@ namespace Zenrovio.Dormerex.Audiology
         /// Only frequencies this curve already has are copied, so the key set never grows. An
         /// unknown interpolation type falls to the default case and is treated as no interpolation.
         /// </summary>
-        public void Copy(Curve source, InterpolationType interpolationType)
+        public void Copy(Curve source, InterpolationType interpolationType = InterpolationType.UseNoInterpolation)
         {
             foreach(int frequency in source.Keys)
             {

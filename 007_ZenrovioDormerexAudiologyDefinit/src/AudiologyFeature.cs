@@ -329,6 +329,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
 
         Tinnitus,
 
+        Tinnitus_SoundTherapy_TinnitusRelief = Tinnitus,
+
         FBCSensitivity,
 
         Ear2EarCommunication,
@@ -391,6 +393,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Auto-Acclimatization Parameter
         /// </summary>
         AutoAcclimatization,
+        AutoAcc = AutoAcclimatization,
 
         /// <summary>
         /// Tinnitus, Noise Generator, or Sprinkler feature functions as "Auto-Streaming"
@@ -711,5 +714,69 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         MECOFineTuning,
         AdvancedRealEarDisplay,
         TwoExpatsPerMemory,
+
+        /// <summary>
+        /// Features the Tatra instrument, its builders, serializers, copy-fitting exceptions and best fit check.
+        /// </summary>
+        ATC_Music_Availability,
+        AdaptiveDirectionality,
+        AdaptiveDirectionalityControl,
+        AdaptiveNoiseManagement,
+        AdvancedDirectAudioInputFeature,
+        AdvancedIndicators,
+        AutoAcc4Point0,
+        AutomaticVolumeControl,
+        BeepToneIndicatorAdjustmentsMedCore,
+        BestFitIndicatorAdjustments2021,
+        BinauralSync,
+        BrDevice,
+        Coburn,
+        CustomIndicatorSetting,
+        CustomReceiver_ForP9,
+        DedicatedSpecialMemories,
+        DigitalVolumeControlOn,
+        DspWidePriorityRegion,
+        DtmfRemoteProgrammingEnable,
+        DualCompressionCrossover,
+        DualCompressionThreshold,
+        E2E2HandInsertTattooControls,
+        E2EWirelessCommunicationAutotic,
+        Ecosystem,
+        EnhancedMemoryEnvironments,
+        EvanstonWNR,
+        FrequencyCompression,
+        HINTMigrationExperienceLevel,
+        IndicatorTone,
+        Limiting,
+        MUSIC_MODE,
+        MaxHardSaturation,
+        MaximumOutputMEMPO,
+        MemorySelfLearning,
+        MemoryWithAtrWillHaveDirectionalityOn,
+        MusicModeTarget,
+        NBESAudioUserProfileSerial,
+        NewCapacativeMclApi,
+        NonAcousticEnvironments,
+        NonAcousticOpaqueReceiver,
+        NonAcousticOutput,
+        NonAcousticTargetMatch,
+        NonAcoustic_Control,
+        OCLMaxThreshold,
+        OCL_For2_4,
+        OtosclerosisCompensation,
+        OutputMaximumAssist,
+        PED_AUDIO_MATURITY,
+        PremiumWreless,
+        RicwithCoburnElement,
+        SelfLearningAdaptation,
+        SetTattooViaE2E,
+        StaticDynamicDirectionality,
+        SurfWireless,
+        TonesMemoryChange,
+        TransactionToneLibraryImplemented,
+        VirtualSpatialHearingSHA,
+        WirelessBlueTooth,
+        iOSMemorySupport,
+        VirtualDeviceAttachment,
     }
 }

@@ -50,6 +50,17 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// <summary>
         /// The MAP has been adjusted to match CTE-2 measurements of sound pressure level in the output.
         /// </summary>
-        RealEarMeasurmentCalibrated = 64
+        RealEarMeasurmentCalibrated = 64,
+
+        /// <summary>
+        /// Calibrations the Tatra instrument reads from its calibration parameters (bits clear of those above).
+        /// </summary>
+        Engineering = 1048576,
+        Receiver = 2097152,
+        Transducer = 4194304,
+        RIC = 8388608,
+        Debug = 16777216,
+        PRISM = 33554432,
+        PinnaCompensation = 67108864,
     }
 }

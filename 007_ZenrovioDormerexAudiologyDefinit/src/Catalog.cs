@@ -179,5 +179,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         ZenrovioDenmark = 760,
 
+        /// <summary>
+        /// Catalog of data not released for production.
+        /// </summary>
+        NonProductionData = 1200,
     }
 }

@@ -114,5 +114,21 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         OnDeviceVolumeControl = 125,
         OneE2EVolumeControlSensor = 126,
         OneE2ETinnitusLevelControl = 127,
+
+        /// <summary>
+        /// Circuit features the Tatra instrument and its builder check.
+        /// </summary>
+        BTE103P = 12000,
+        BTE103S = 12001,
+        BTE103SP = 12002,
+        GestureCapacativeMjolnir = 12003,
+        GestureCapacativeMjolnir20 = 12004,
+        GestureCapacativeMjolnirClick = 12005,
+        Multifunction = 12006,
+        NoVCStepSizeWith8KCCOn = 12007,
+        OnboardMicDirectionality = 12008,
+        PushButtonPrimaryAndSecondaryParameters = 12009,
+        PushButtonSimple = 12010,
+        RockerSwitchAndRelatedAdjustments = 12011,
     }
 }

@@ -18,6 +18,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = HearingAidOnly,
         None = HearingAidOnly,
         Cros = Transmitter,
-        BiCros = Receiver
+        BiCros = Receiver,
+
+        /// <summary>
+        /// A CROS/BiCROS receiver that also fits the aided ear.
+        /// </summary>
+        CrosBiC = 1200,
     }
 }

@@ -42,5 +42,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Baldwin = 6,
         ES = 8,
         SpeechAnalyzer_2 = 9,
+
+        /// <summary>
+        /// Firmware platforms the Tatra best fit and model calculations name.
+        /// </summary>
+        Gadsden = 1200,
+        Joule = 1201,
+        Firmware100 = 1202,
     }
 }

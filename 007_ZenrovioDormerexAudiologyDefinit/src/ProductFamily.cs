@@ -625,6 +625,39 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         Maracas = 1030,
         Cobra = 1031,
+
+        /// <summary>
+        /// Families the Tatra builder excludes from long press.
+        /// </summary>
+        Gecko_890_HP_93_DA = 12000,
+        Gecko_891_HP_101_DA = 12001,
+        Gecko_892_HP_89_DA = 12002,
+        Gecko_893_HP_86_DA = 12003,
+        Gecko_894_HP_78_DA = 12004,
+        Gecko_895_93_MVDA = 12005,
+        Gecko_896_101_MVDA = 12006,
+        Gecko_897_89_MVDA = 12007,
+        Gecko_898_86_MVDA = 12008,
+        Gecko_899_78_MVDA = 12009,
+        Hawk_990_RIE_46 = 12010,
+        Hawk_991_RIE_44 = 12011,
+        Hawk_992_RIE_41 = 12012,
+        Hawk_993_RIE_38 = 12013,
+        Hawk_994_RIE_33 = 12014,
+        Ogre70_930_RIC_MVDA71 = 12015,
+        Ogre70_931_RIC_MVDA63 = 12016,
+        Ogre70_932_RIC_MVDA49 = 12017,
+        Ogre70_933_RIC_MVDA40 = 12018,
+        Ogre70_934_RIC_MVDA29 = 12019,
+        Ogre70_970_RIC_MVDA71 = 12020,
+        Ogre70_971_RIC_MVDA63 = 12021,
+        Ogre70_972_RIC_MVDA49 = 12022,
+        Ogre70_973_RIC_MVDA40 = 12023,
+        Ogre70_974_RIC_MVDA29 = 12024,
+        Ogre_778_RIC_MVDA44 = 12025,
+        Ogre_880_RIC_MVDA78 = 12026,
+        Ogre_881_RIC_MVDA71 = 12027,
+        Ogre_882_RIC_MVDA61 = 12028,
     }
 
     /// <summary>
@@ -666,5 +699,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Iros3 = 1008,
         TrueFit = 1009,
         Primary = 1010,
+
+        /// <summary>
+        /// Family groups the Tatra builder checks.
+        /// </summary>
+        Jupiter = 1200,
+        Zambezi = 1201,
     }
 }

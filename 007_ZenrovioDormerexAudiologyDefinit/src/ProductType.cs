@@ -10,5 +10,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         EarMold,
         BTE = Standard,
         Ric = 3,
+
+        /// <summary>
+        /// A hearing-aid product, as against an accessory.
+        /// </summary>
+        Hearing_Aid = 1200,
     }
 }

@@ -34,5 +34,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = StockReceiver,
         Telecoil = 5,
         Speaker = 6,
+
+        /// <summary>
+        /// Receiver types the Tatra acoustic options and model adaptor name; NOT_APPLICABLE is the option without a receiver.
+        /// </summary>
+        NOT_APPLICABLE = None,
+        STANDARD = RICRcvrStandard,
+        COX = 1200,
+        Small = 1201,
+        Large = 1202,
     }
 }

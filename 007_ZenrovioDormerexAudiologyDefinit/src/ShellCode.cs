@@ -39,5 +39,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PhoenixHa = 1017,
         Serenade = 1018,
         RIC3x = RIC,
+
+        /// <summary>
+        /// Shells the Tatra builder and acoustic options name.
+        /// </summary>
+        xTW = 12000,
+        xFT = 12001,
+        xRT = 12002,
+        HanleyAndroid = 12003,
+        Coburn = 12004,
     }
 }

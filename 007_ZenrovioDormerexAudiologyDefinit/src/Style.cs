@@ -85,5 +85,26 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FullCosmeticsBTE = 1041,
         ThinTube = 1042,
         MiniCanal = 1043,
+
+        /// <summary>
+        /// Styles the Tatra instrument names.
+        /// </summary>
+        Automobili = 12000,
+        BTE13S = 12001,
+        BTEEarSide = 12002,
+        BTELowProfile = 12003,
+        ELiteBAHA = 12004,
+        Edison = 12005,
+        Evok = 12006,
+        IT = 12007,
+        MedBoneMMT = 12008,
+        Milano = 12009,
+        Momentum = 12010,
+        Mondrian = 12011,
+        Pegasus = 12012,
+        RITE41 = 12013,
+        RITE42 = 12014,
+        SebastianObrecht1BTL = 12015,
+        TGen = 12016,
     }
 }

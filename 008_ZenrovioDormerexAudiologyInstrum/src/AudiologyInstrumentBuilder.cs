@@ -215,7 +215,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <param name="currentMatrixInAid">The matrix currently in the device.</param>
         /// <param name="currentRcvrTypeInAid">The receiver type currently in the device -- this is really useful for Special Purpose Manual units, which have "same as RIC" in their configuration.  A value of "Unknown" indicates "Use whatever is already there".</param>
         /// <returns></returns>
-        public static Dictionary<RICReceiverMatrix, bool> GetAvailableRICMatrices(ProductFamily productFamily, Style style, CircuitFeaturePackageID circuitFeaturePackage, int inspireCatalogID, Matrix currentMatrixInAid, RICReceiverTypeEnum currentRcvrTypeInAid, int instrumentCatalogID = -1)
+        public static Dictionary<RICReceiverMatrix, bool> GetAvailableRICMatrices(ProductFamily productFamily, Style style, CircuitFeaturePackageID circuitFeaturePackage, int inspireCatalogID, Matrix currentMatrixInAid, RICReceiverTypeEnum currentRcvrTypeInAid = RICReceiverTypeEnum.Unknown, int instrumentCatalogID = -1)
         {
             // For Spirit-group families, rows with a gain of exactly 71 are dropped from the list
             // below. Other gains and other groups are not filtered.

@@ -12,6 +12,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         LowFrequency,
         MidFrequency,
         HighFrequency,
-        UltraHighFrequency
+        UltraHighFrequency,
+
+        /// <summary>
+        /// Crossover band groups the Tatra builder sorts channels into (low, mid and high frequency).
+        /// </summary>
+        LowGroup = LowFrequency,
+        MidGroup = MidFrequency,
+        HighGroup = HighFrequency,
     }
 }

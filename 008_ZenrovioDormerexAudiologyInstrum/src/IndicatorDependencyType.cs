@@ -11,5 +11,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         /// <summary>Should only appear in this context</summary>
         AvailableState = 1,
+
+        /// <summary>
+        /// The dependent indicator is forced to the value of its parent.
+        /// </summary>
+        ForceValue = 2,
     }
 }

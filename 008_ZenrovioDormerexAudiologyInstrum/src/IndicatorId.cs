@@ -121,6 +121,20 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Memory6,
 
         /// <summary>IDJ "PowerOff" indicator</summary>
-        PowerOff
+        PowerOff,
+
+        /// <summary>
+        /// Indicators the Tatra builder wires up.
+        /// </summary>
+        AncsAlert,
+        NoiseControlMode,
+        Phone,
+        PhoneAlert,
+        SelfDiagFailAndReminder,
+        SelfDiagPass,
+        TruLinkStreamBoostMemoryChangeBeepTone,
+        Unknown,
+        VCMinus,
+        VCPlus,
     }
 }

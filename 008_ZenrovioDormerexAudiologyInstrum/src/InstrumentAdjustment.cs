@@ -30,5 +30,22 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         public const string VolumeControlAttenuationLimit = "VolumeControlAttenuationLimit";
         public const string VolumeControlIndicatorStyle = "VolumeControlIndicatorStyle";
         public const string VolumeControlStepSize = "VolumeControlStepSize";
+        public const string AudioStreamingEnabled = "AudioStreamingEnabled";
+        public const string CapSwitchVolumeControl = "CapSwitchVolumeControl";
+        public const string CellPhoneEntertainmentDeviceEnabled = "CellPhoneEntertainmentDeviceEnabled";
+        public const string DTMFVolumeControlEnabled = "DTMFVolumeControlEnabled";
+        public const string DigitalVCRange = "DigitalVCRange";
+        public const string DigitalVolumeControl = "DigitalVolumeControl";
+        public const string E2EDynamicDirectionalityEnabled = "E2EDynamicDirectionalityEnabled";
+        public const string E2EMachineNoiseEnabled = "E2EMachineNoiseEnabled";
+        public const string E2EMusicAdaptationEnabled = "E2EMusicAdaptationEnabled";
+        public const string E2ESelfCheckInitializationEnabled = "E2ESelfCheckInitializationEnabled";
+        public const string E2EWindNoiseManagementEnabled = "E2EWindNoiseManagementEnabled";
+        public const string ExperienceManagerLevel = "ExperienceManagerLevel";
+        public const string MiniMobileEnabled = "MiniMobileEnabled";
+        public const string PhysicalVolumeControl = "PhysicalVolumeControl";
+        public const string RemoteMicEnabled = "RemoteMicEnabled";
+        public const string VolumeControlBeepTonesEnabled = "VolumeControlBeepTonesEnabled";
+        public const string WidebandOCLPlusEnabled = "WidebandOCLPlusEnabled";
     }
 }

@@ -38,6 +38,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// The sixth memory block.
         /// </summary>
-        Memory6 = 6
+        Memory6 = 6,
+
+        /// <summary>
+        /// The block that holds the model data.
+        /// </summary>
+        Model = 1200,
     }
 }

@@ -13,6 +13,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         DataTracking,
 
         /// <summary>Serialization for cloud.</summary>
-        Cloud
+        Cloud,
+
+        /// <summary>
+        /// Serializations the Tatra instrument writes.
+        /// </summary>
+        XmlForModelTestGeneration = 1200,
+        Diagnostics = 1201,
+        BinaryForClone = 1202,
     }
 }

@@ -21,6 +21,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>The unweighted mean of the frequency points
         /// falling with the speach band region (500 Hz to 1000 Hz)
         /// are used to replace that region.</summary>
-        Replace500HzTo1000HzPoints
+        Replace500HzTo1000HzPoints,
+
+        /// <summary>
+        /// Smoothings the Tatra model calculations apply.
+        /// </summary>
+        Third_Octave_Smoothing = ThirdOctaveMovingAverage,
+        Low_Slope_Reverse_Smoothing = 1200,
+        Low_Pass_Filter = 1201,
     }
 }

@@ -12,6 +12,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         UserGain,
 
         /// <summary>Reference test gain</summary>
-        ReferenceTestGain
+        ReferenceTestGain,
+
+        /// <summary>
+        /// Test modes the Tatra instrument enters.
+        /// </summary>
+        Normal = 1200,
+        ManufacturingTestSeries = 1201,
+        Boot = 1202,
     }
 }

@@ -82,5 +82,29 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         AccessoryStream,
         Front,
+
+        /// <summary>
+        /// Functions the Tatra user controls and taper lookup name. Values stay contiguous: a taper position is the value.
+        /// </summary>
+        MotionSensorHighSensitivity,
+        MotionSensorLowSensitivity,
+        MotionSensorMediumSensitivity,
+        PushPhoneD4,
+        PushPhoneD5,
+        PushPhoneD6,
+        RockerSwitchMemoryChange,
+        RockerSwitchMemoryDecrementBoth,
+        RockerSwitchMemoryIncrementBoth,
+        RockerSwitchVolumeChange,
+        TapLeftPhoneD3,
+        TapPhoneCP900,
+        TapPhoneD3,
+        TapPhoneD4,
+        TapPhoneD5,
+        TapPhoneD6,
+        TinnitusFixedDecrement,
+        TinnitusFixedIncrement,
+        TinnitusSprinklerDecrement,
+        TinnitusSprinklerIncrement,
     }
 }

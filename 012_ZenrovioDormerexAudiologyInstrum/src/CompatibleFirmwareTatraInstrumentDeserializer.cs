@@ -90,7 +90,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         {
             // The identity is only returned, not applied here. The cast assumes the live
             // instrument was created by a TatraInstrumentBuilder and throws otherwise.
-            var identity = ((TatraInstrumentBuilder)m_tatraInstrument.InstrumentBuilder).DeserializeIdentityMDA(m_serializedData);
+            var identity = (IAudiologyIdentityMdaV1)((TatraInstrumentBuilder)m_tatraInstrument.InstrumentBuilder).DeserializeIdentityMDA(m_serializedData);
             return identity;
         }
 

@@ -2,8 +2,6 @@ using Engineering.Firmware.Data;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 {
-    using Firmware.Memory;
-    using Firmware.Memory.Enums;
     using Zenrovio.Dormerex.Audiology.BestFit;
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.Instrument.Services;

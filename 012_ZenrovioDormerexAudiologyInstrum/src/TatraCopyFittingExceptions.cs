@@ -10,11 +10,9 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using System.Linq;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using System.Collections.Generic;
-using Zenrovio.Dormerex.Engineering.Firmware.Interfaces.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 {
@@ -45,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             // GetAspectToMaintainRemoteControlAddress.
             var aspect = new CompositeCopyFittingAspect(instrument.FirmwareData.GetParameterCollection(Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.RemoteControl).ParameterDefinitionList
                         .Where(param => !param.ParameterName.StartsWith("WI_RemoteControl_Address"))
-                        .Select(param => new CommonMemoryAccessMemento(instrument, Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.RemoteControl, param.ParameterIdentifier, param.Channel)).ToArray());
+                        .Select(param => new CommonMemoryAccessMemento(instrument, Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.RemoteControl, param.ParameterIdentifier, (int)param.Channel)).ToArray());
 
             // The feature is checked again when the aspect runs. The cleanup refreshes the
             // remote-control adjustment so it reflects the restored parameters.
@@ -79,7 +77,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                         || param.ParameterName.StartsWith("Other_HA_ID")
                         || param.ParameterName.StartsWith("Memory5_Name")
                         || param.ParameterName.StartsWith("Memory6_Name"))
-                        .Select(param => new CommonMemoryAccessMemento(instrument, memoryTypeMapping, param.ParameterIdentifier, param.Channel)).ToArray());
+                        .Select(param => new CommonMemoryAccessMemento(instrument, memoryTypeMapping, param.ParameterIdentifier, (int)param.Channel)).ToArray());
 
             return aspect
                 .OnlyIf(() => instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.WirelessBlueTooth));
@@ -232,7 +230,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 {
                     (instrument.Adjustments["AADAvailable"] as HIAAdjustmentBase).SyncPositionWithParameters(false);
                 }
-            }).OnlyIf(() => instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.ATC_Music_Availability) && instrument.GetParamDefinition(Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.Memory1, ParamIdentifier.AAD_OP_Attack_Time) != null);
+            }).OnlyIf(() => instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.ATC_Music_Availability) && instrument.GetParamDefinition(Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.Memory1, ParamIdentifier.AAD_OP_Attack_Time, 0) != null);
         }
 
         private static double GetAutomaticAdaptiveDirectionalityAvailableValue(TatraInstrument destinationInstrument, IAudiologyInstrument sourceInstrument)
@@ -250,6 +248,46 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             }
 
             return destinationInstrument.GetParamValue(Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.Memory1, ParamIdentifier.AAD_OP_Attack_Time); //Retain originally selected value
+        }
+
+        /// <summary>
+        /// Keeps the destination's DTMF remote programming data (the tone detection and output
+        /// settings) through a copy fit: the DM block's settings where the firmware has them,
+        /// else those of the DTMF blocks.
+        /// </summary>
+        public static CopyFittingMementoAspect GetAspectToMaintainDTMFRemoteProgrammingData(TatraInstrument instrument)
+        {
+            var parameters = new List<KeyValuePair<MemoryTypeID, ParamIdentifier>>();
+            if (instrument.GetParamDefinition(MemoryTypeID.NVRAM_DM, ParamIdentifier.DM_DTMFRESONANTCIRCUITCENTERFREQUENCY, 0) != null)
+            {
+                foreach (ParamIdentifier param in new[]
+                {
+                    ParamIdentifier.DM_DTMFRESONANTCIRCUITCENTERFREQUENCY, ParamIdentifier.DM_DTMFRESONANTCIRCUITQGAIN,
+                    ParamIdentifier.DM_DTMFRESONANTCIRCUITPEAKGAIN, ParamIdentifier.DM_DTMFOUTPUT,
+                    ParamIdentifier.DM_DTMFAUTOREJECTTONETIME, ParamIdentifier.DM_DTMFMINIMUMBUTTONPRESSTIME
+                })
+                {
+                    parameters.Add(new KeyValuePair<MemoryTypeID, ParamIdentifier>(MemoryTypeID.NVRAM_DM, param));
+                }
+            }
+            else if (instrument.GetParamDefinition(MemoryTypeID.NVRAM_DTMF, ParamIdentifier.DTMF_DTMFOUTPUTLEVEL, 0) != null)
+            {
+                foreach (MemoryTypeID memory in new[] { MemoryTypeID.RAM_DTMF, MemoryTypeID.NVRAM_DTMF })
+                {
+                    foreach (ParamIdentifier param in new[]
+                    {
+                        ParamIdentifier.DTMF_DTMFOUTPUTLEVEL, ParamIdentifier.DTMF_DTMFPATTERNDURATION,
+                        ParamIdentifier.DTMF_DTMFPATTERNPAUSEDURATION
+                    })
+                    {
+                        parameters.Add(new KeyValuePair<MemoryTypeID, ParamIdentifier>(memory, param));
+                    }
+                }
+            }
+
+            return new CompositeCopyFittingAspect(parameters
+                .Select(p => new CommonMemoryAccessMemento(instrument, p.Key, p.Value, 0))
+                .ToArray());
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Completion;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Instrument;

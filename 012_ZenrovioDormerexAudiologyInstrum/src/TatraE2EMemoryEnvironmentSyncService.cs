@@ -6,8 +6,6 @@ using Zenrovio.Dormerex.Audiology.Instrument.InstrumentServices;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DiagnosticsSupport;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.FittingSupport;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;

@@ -1,4 +1,3 @@
-using Engineering.Firmware.Therapy.V1;
 using Zenrovio.Framework;
 using Zenrovio.Framework.IO;
 using Zenrovio.Dormerex.Audiology;
@@ -8,29 +7,23 @@ using Zenrovio.Dormerex.Audiology.Feature;
 using Zenrovio.Dormerex.Audiology.Feature.Diagnostics;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.FittingProtocolAspects;
 using Zenrovio.Dormerex.Audiology.Instrument.InstrumentServices;
 using Zenrovio.Dormerex.Audiology.Instrument.ProviderInterfaces;
 using Zenrovio.Dormerex.Audiology.Instrument.CopyFittingAspects;
-using Zenrovio.Dormerex.Audiology.Instrument.FittingProtocolAspects.AdjustmentSequence;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.CopyFittingAspects;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Feature;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.UserControl;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.CopyFittingAspects;
 using Zenrovio.Dormerex.Audiology.BestFit;
-using Zenrovio.Dormerex.Data.Audiology.Model;
 using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Dormerex.Engineering.Instrument.Interfaces;
-using Zenrovio.Dormerex.Engineering.Instrument.Adjustments;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -342,7 +335,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             serializer.SerializeFirmwareVersion();
             // Undo serialization marks the fitting MDA and the model for their undo-specific
             // formats.
-            serializer.SerializeFittingMda(serializingForUndo: serializationType == (SerializationType)1);
+            serializer.SerializeFittingMda(serializationType == (SerializationType)1);
             serializer.SerializeMicAndRecvrCalibExtensionData();
             if (Definition.SupportsAudiologyFeature(AudiologyFeature.SurfWireless))
             {
@@ -390,7 +383,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 //this forces datalog parameters to be serialized during Biamp generation
                 serializer.SerializeDataLogParameters();
             }
-            serializer.SerializeModel(useBinaryAdapter: serializationType == (SerializationType)1);
+            serializer.SerializeModel(serializationType == (SerializationType)1);
             if (this.Adjustments["ReminderDateInterval"] != null)
             {
                 serializer.SerializeReminderInterval();
@@ -628,7 +621,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             DeserializeDataWithNoMDAsInto(deserializer, skipAidIsKingData);
             // Adjustments are reflected from the freshly loaded parameters before linked memories
             // are restored, so linking works on current positions.
-            HIAInstrumentBuilder.ReflectInstrumentAndMemoryAdjustments(this, checkForInstrumentEventsAlso: true, allMemories: false);
+            HIAInstrumentBuilder.ReflectInstrumentAndMemoryAdjustments(this, true, false);
             deserializer.DeserializeLinkedMemories();
 
             //mark for adaption that will occur later.
@@ -1804,7 +1797,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             this.FireUndoTransactionRollBack();
         }
 
-        protected override void EndMemoryEnvironmentChange(int memoryIndex)
+        protected internal override void EndMemoryEnvironmentChange(int memoryIndex)
         {
             // Beep tones are synced before the base class ends the change, so its work sees the
             // updated beep parameters.

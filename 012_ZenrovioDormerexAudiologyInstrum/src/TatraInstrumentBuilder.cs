@@ -544,7 +544,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 		/// xTW shells use the occluded hook except for style IDs 13 and 17. xFT shells always use
 		/// it. xRT shells use it only in the Zambezi group. All other shells do not.
 		/// </summary>
-		protected override bool BuildWithOccludedThinTubeEarHook(AudiologyInstrumentConfig config)
+		protected internal override bool BuildWithOccludedThinTubeEarHook(AudiologyInstrumentConfig config)
 		{
 			switch (config.ShellCode)
 			{
@@ -912,7 +912,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
 		protected override HIADirectAudioInputAdvanced CreateDirectAudioInputAdvancedAdjustment(AudiologyInstrumentDefinition definition)
 		{
-			if (definition.SupportsAudiologyFeature(AudiologyFeature.DaiAdvanced))
+			if (definition.SupportsAudiologyFeature(AudiologyFeature.DAIAdvanced))
 			{
 				return new HIADirectAudioInputAdvanced();
 			}
@@ -922,7 +922,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 		protected override HIADynamicAdvantageForDAIAdvancedAdjustment 
 				CreateDynamicAdvantageForDAIAdvAdjustment(AudiologyInstrumentDefinition definition)
 		{
-			if (definition.SupportsAudiologyFeature(AudiologyFeature.DaiAdvanced))
+			if (definition.SupportsAudiologyFeature(AudiologyFeature.DAIAdvanced))
 			{
 				return new HIADynamicAdvantageForDAIAdvancedAdjustment();
 			}

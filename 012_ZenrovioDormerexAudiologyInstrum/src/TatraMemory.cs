@@ -4,7 +4,7 @@ using System.Linq;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Instrument.InstrumentCommands;
-using Zenrovio.Dormerex.Audiology.Instrument.MemoryBase;
+using static Zenrovio.Dormerex.Audiology.Instrument.MemoryBase;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.NonAcoustic;
@@ -13,7 +13,6 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Definition = Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.FeatureNotification.InstrumentSyncInterfaces;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 {
@@ -72,7 +71,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// Sets the values for DirectivityIndex for different types of instruments
         /// </summary>
         /// <param name="index"></param>
-        protected override void RecalculateDirectivityIndexes(int index)
+        protected internal override void RecalculateDirectivityIndexes(int index)
         {
             // The instrument's style picks which pair of tables is read.
             Definition.Style style = m_parentInstrument.Definition.AudiologyInstrumentConfig.Style;
@@ -256,7 +255,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// <summary>
         /// Syncronizes the telecoil and directional adjustments as well as the instrument parameters.
         /// </summary>
-        protected override void SyncTelecoilAndDirectionalAdjustmentsAndSetInputParameters(bool trusted)
+        protected internal override void SyncTelecoilAndDirectionalAdjustmentsAndSetInputParameters(bool trusted)
         {
             
             // First get all the parameters based on the state of the memory we are syncing
@@ -974,7 +973,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// Primary will always be microphone.
         /// </summary>
         /// <param name="turnCoilOn">Boolean indicating whether the coil is turned on or not.</param>
-        protected override void TurnCoilParametersOnOrOff(bool turnCoilOn)
+        protected internal override void TurnCoilParametersOnOrOff(bool turnCoilOn)
         {
             var hiaintrument = (HIAInstrument)this.ParentInstrument;
             var procMemType = CommonAdjustmentFunctions.GetFirmwareMemory(m_memoryIndex);
@@ -1072,7 +1071,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// the device will toggle back to acoustic memory.
         /// </summary>
         /// <param name="turnSwitchOn">Boolean indicating whether the switch is being turned on or off.</param>
-        protected override void TurnTelephoneSwitchParametersOnOrOff(bool turnSwitchOn)
+        protected internal override void TurnTelephoneSwitchParametersOnOrOff(bool turnSwitchOn)
         {
             // Custom and auto-streaming memories never change the phone switch.
             if (IsTelephoneNotSupported)
@@ -1097,7 +1096,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// Switches the ability to play the user to ready tone for Telecoil OFF
         /// </summary>
         /// <param name="turnSwitchOn"></param>
-        protected override void TurnTelephoneBeepToneParametersOnOrOff(bool turnSwitchOn)
+        protected internal override void TurnTelephoneBeepToneParametersOnOrOff(bool turnSwitchOn)
         {
             // Also skipped when the instrument implements the transaction tone library.
             if ((IsTelephoneNotSupported) || this.ParentInstrument.Has(AudiologyFeature.TransactionToneLibraryImplemented))
@@ -1106,7 +1105,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             var parentInstrument = (HIAInstrument)ParentInstrument;
             // Saved before the tone parameters are written and restored afterwards, so the phone
             // beep volume ends where it started.
-            var memoryBeepToneValue = parentInstrument.GetParamValue(MemoryTypeID.CircuitConfig, ParamIdentifierAcoustic._MDPTCADTPhoneVolume);
+            var memoryBeepToneValue = parentInstrument.GetParamValue(MemoryTypeID.CircuitConfig, ParamIdentifierAcoustic._MDPTCADTPhoneVolume, 0);
             
             if (turnSwitchOn)
             {

@@ -8,10 +8,6 @@ using System.Globalization;
 
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.SmoothResponses;
-using Zenrovio.Dormerex.Audiology.Instrument.ModelCalculations;
-using Zenrovio.Dormerex.Audiology.Instrument.ModelResult;
-using Zenrovio.Dormerex.Audiology.Instrument.Calculations;
 using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
@@ -19,9 +15,10 @@ using Zenrovio.Dormerex.Engineering.Firmware.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Instrument.ProviderInterfaces;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex;
+using DORMEREXInstrument = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.HIAInstrument;
+using DORMEREXModelAdapter = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.HIAModelAdapter;
 
-using Constants = Zenrovio.Dormerex.Engineering.Instrument.Tatra.Accelerated.Constants;
+using ShellCode = Zenrovio.Dormerex.Audiology.Definition.ShellCode;
 using Zenrovio.Dormerex.Engineering.Instrument.Tatra;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.ModelCalculations;
 using Zenrovio.Dormerex.Engineering.Instrument.FBC;
@@ -29,6 +26,7 @@ using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 {
+    using Constants = Zenrovio.Dormerex.Engineering.Instrument.Tatra.Accelerated.Constants;
     public class TatraModelAdaptor : DORMEREXModelAdapter
     {
         #region Public Methods and Constructors
@@ -37,6 +35,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         {
         }
         #endregion
+
+        /// <summary>
+        /// The instrument this adaptor models (the base class keeps it).
+        /// </summary>
+        private DORMEREXInstrument m_dormerexInstrument
+        {
+            get { return m_hiaInstrument; }
+        }
         
         #region " main routines to get data from engineering to send to the mda "
 
@@ -82,7 +88,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// </summary>
         public override IDictionary<InputLevel, Curve> GetAdvancedRealEarResponsesFromAREDataManager(bool useModelInputLevels, Dictionary<string, Curve> curveTracker)
         {
-            EngineeringInstrument engInstrument = m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInstrument = (EngineeringInstrument)m_dormerexInstrument;
             if (engInstrument == null)
             {
                 throw new System.NullReferenceException("Casting the audiology instrument to an engineering instrument failed.");
@@ -164,7 +170,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// </summary>
         public override Curve GetAdvancedRealEarModelErrorFromAREDataManager(Dictionary<string, Curve> curveTracker)
         {
-            EngineeringInstrument engInstrument = m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInstrument = (EngineeringInstrument)m_dormerexInstrument;
             if (engInstrument == null)
             {
                 throw new System.NullReferenceException("Casting the audiology instrument to an engineering instrument failed.");
@@ -202,7 +208,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// </summary>
         public override void ClearAdvancedRealEarDataFromAREDataManager()
         {
-            EngineeringInstrument engInstrument = m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInstrument = (EngineeringInstrument)m_dormerexInstrument;
             if (engInstrument == null)
             {
                 throw new System.NullReferenceException("Casting the audiology instrument to an engineering instrument failed.");
@@ -322,7 +328,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         {
             IAdvancedREMDataManager mgr = this.GetInitializedAREMDataManager();
 
-            EngineeringInstrument engInstrument = m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInstrument = (EngineeringInstrument)m_dormerexInstrument;
 
             var prms = engInstrument.FirmwareData.GetParameterCollection(MemoryTypeID.Mem87);
             mgr.UpdateAdvancedREMData(prms, MemoryTypeID.Mem87, engInstrument.ParamValues);
@@ -336,7 +342,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         {
             IAdvancedREMDataManager mgr = this.GetInitializedAREMDataManager();
 
-            EngineeringInstrument engInstrument = m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInstrument = (EngineeringInstrument)m_dormerexInstrument;
 
             var prms = engInstrument.FirmwareData.GetParameterCollection(MemoryTypeID.Mem87);
             mgr.InitFromCalData(prms, MemoryTypeID.Mem87, engInstrument.ParamValues);
@@ -346,7 +352,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
         private IAdvancedREMDataManager GetInitializedAREMDataManager()
         {
-            EngineeringInstrument ei = this.m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument ei = (EngineeringInstrument)this.m_dormerexInstrument;
             if (ei == null)
             {
                 throw new System.NullReferenceException("Casting the audiology instrument to an engineering instrument failed.");
@@ -439,7 +445,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
         private Curve GetInputSensitivity()
         {
-            EngineeringInstrument engInstrument = this.m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInstrument = (EngineeringInstrument)this.m_dormerexInstrument;
 
             IAdvancedREMDataManager AREMDataMgr = engInstrument.FirmwareData.AdvancedREMDataManager;
             if (AREMDataMgr == null)
@@ -494,7 +500,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         /// <param name="MSGCurves">Output buffer passed into the function.</param>        
         public override void GetMSGCurvesFromMemoryRegion(Curve[] MSGCurves)
         {
-            EngineeringInstrument engInstrument = m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInstrument = (EngineeringInstrument)m_dormerexInstrument;
 
             if (engInstrument == null)
             {
@@ -507,12 +513,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
             // Exactly six curves are filled, so the caller's array needs at least six slots and
             // the engineering layer must return at least six elements.
-            MSGCurves[0] = BuildMSGCurveFromModelElements(elements[0]);
-            MSGCurves[1] = BuildMSGCurveFromModelElements(elements[1]);
-            MSGCurves[2] = BuildMSGCurveFromModelElements(elements[2]);
-            MSGCurves[3] = BuildMSGCurveFromModelElements(elements[3]);
-            MSGCurves[4] = BuildMSGCurveFromModelElements(elements[4]);
-            MSGCurves[5] = BuildMSGCurveFromModelElements(elements[5]);
+            MSGCurves[0] = BuildMSGCurveFromModelElements(elements[0], null);
+            MSGCurves[1] = BuildMSGCurveFromModelElements(elements[1], null);
+            MSGCurves[2] = BuildMSGCurveFromModelElements(elements[2], null);
+            MSGCurves[3] = BuildMSGCurveFromModelElements(elements[3], null);
+            MSGCurves[4] = BuildMSGCurveFromModelElements(elements[4], null);
+            MSGCurves[5] = BuildMSGCurveFromModelElements(elements[5], null);
         }
 
         public override int[] MSGFrequencies
@@ -977,21 +983,21 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         private CurveCalculation GetRealEarRECDCurveCalculation(AudiologyMetadata metadata, ModelCalculation modelCalculation, bool noVentOutData, int[] frequencies)
         {
             CurveCalculation result;
-            var currentVent = metadata.VentCategory;
+            var currentVent = metadata.Vent;
             // Velradex products are modelled as plugged while the RECD is computed. The finally
             // block restores the caller's vent category even if the call throws.
             try
             {
                 if (metadata.ProductFamily.IsVelradexProductFamily())
                 {
-                    metadata.VentCategory = ModelingVent.Plugged;
+                    metadata.Vent = ModelingVent.Plugged;
                 }
 
                 result = this.TatraTransformationsInstance.GetRECD_HA_CurveCalculation(metadata, modelCalculation, noVentOutData, frequencies);
             }
             finally
             {
-                metadata.VentCategory = currentVent;
+                metadata.Vent = currentVent;
             }
 
             return result;
@@ -1061,19 +1067,19 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         protected Curve GetRECDCurve(AudiologyMetadata metadata)
         {
             Curve result;
-            var currentVent = metadata.VentCategory;
+            var currentVent = metadata.Vent;
             try
             {
                 if (metadata.ProductFamily.IsVelradexProductFamily())
                 {
-                    metadata.VentCategory = ModelingVent.Plugged;
+                    metadata.Vent = ModelingVent.Plugged;
                 }
 
                 result = this.TatraTransformationsInstance.CorrectAudilogyCurveUsingRECD(metadata);
             }
             finally
             {
-                metadata.VentCategory = currentVent;
+                metadata.Vent = currentVent;
             }
 
             return result;
@@ -1340,13 +1346,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
         public override string GetFBCDataTrackingData()
         {
-            EngineeringInstrument engInst = this.m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInst = (EngineeringInstrument)this.m_dormerexInstrument;
             return GetDataTrackingDataForFBC(engInst);
         }
 
         public override string GetSerializedDigitalGain()
         {
-            EngineeringInstrument engInst = this.m_dormerexInstrument as EngineeringInstrument;
+            EngineeringInstrument engInst = (EngineeringInstrument)this.m_dormerexInstrument;
             return GetSerializedDigitalGainPerMemory(engInst);
         }
 

@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
         {
             m_tatraInstrument = tatraInstrument;
             _serializationHelper = serializationHelper;
-            m_engineeringInstrument = tatraInstrument;
+            m_engineeringInstrument = (EngineeringInstrument)tatraInstrument;
             m_serializedData = serializedData;
             m_xmlDocument = new XmlDocument();
             // With no resolver, external entities and DTDs in the session XML are not fetched
@@ -69,7 +69,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
         public IAudiologyIdentityMdaV1 DeserializeIdentityMDA()
         {
-            return m_tatraInstrument.InstrumentBuilder.DeserializeIdentityMDA(m_serializedData);
+            return (IAudiologyIdentityMdaV1)m_tatraInstrument.InstrumentBuilder.DeserializeIdentityMDA(m_serializedData);
         }
 
         public void DeserializeFirmwareVersion()

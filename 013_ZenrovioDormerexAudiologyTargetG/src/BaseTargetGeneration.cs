@@ -251,6 +251,16 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         Gain = 0,
         Output = 1,
         None = 2,
+
+        /// <summary>
+        /// GainTarget and ResponseTarget name Gain and Output; the rest follow the view mode of the target.
+        /// </summary>
+        GainTarget = Gain,
+        ResponseTarget = Output,
+        Clinician = 1200,
+        Consumer = 1201,
+        Complex = 1202,
+        Trends = 1203,
     }
 
     /// <summary>

@@ -64,6 +64,13 @@ namespace Zenrovio.Dormerex.Engineering {
     public enum StimulisMode {
         Broadband = 0,
         Puretone = 1,
+
+        /// <summary>
+        /// Stimuli of the Tatra model calculations (speech in third-octave bands, broadband, and the output with gain at an 80 dB input).
+        /// </summary>
+        SpeechIn3rdOctave = 1200,
+        BroadBand = Broadband,
+        OutputWithGain80dBInputLevel = 1201,
     }
     
     /// <summary>
@@ -111,6 +118,12 @@ namespace Zenrovio.Dormerex.Engineering {
         ApproximatedOCLGain = 37,
         MaxGainFreqResponseOffset = 38,
         MaxPowerFreqResponseOffset = 39,
+
+        /// <summary>
+        /// The response at the ear, and the input a 9 cc coupler measurement expects.
+        /// </summary>
+        Ear = 1200,
+        ExpectedMeasured9ccInput = 1201,
     }
     
     /// <summary>

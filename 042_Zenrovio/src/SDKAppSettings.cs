@@ -77,5 +77,32 @@ namespace Zenrovio.Dormerex
 
             return null;
         }
+
+        /// <summary>
+        /// Whether model curves are smoothed for display: the "AudiologyApplyModelDisplaySmoothing"
+        /// application setting, true when it is not set.
+        /// </summary>
+        public static bool AudiologyApplyModelDisplaySmoothing
+        {
+            get { return GetAppSettingBool("AudiologyApplyModelDisplaySmoothing") ?? true; }
+        }
+
+        /// <summary>
+        /// Whether the model modifications a product defines are applied to model curves: the
+        /// "AudiologyApplyDefinedModelModifications" application setting, true when it is not set.
+        /// </summary>
+        public static bool AudiologyApplyDefinedModelModifications
+        {
+            get { return GetAppSettingBool("AudiologyApplyDefinedModelModifications") ?? true; }
+        }
+
+        /// <summary>
+        /// The folder holding the data units (firmware update and post-processing files): the
+        /// "DataUnits" folder under the engineering SDK's configuration folder.
+        /// </summary>
+        public static string GetProgramDataDataUnitsPath()
+        {
+            return System.IO.Path.Combine(EngineeringSDKConfigPath(), "DataUnits");
+        }
     }
 }

@@ -1,6 +1,7 @@
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology.BestFit;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Services
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.TargetMatching;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.BestFit;
@@ -198,7 +197,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
             // resynced afterwards or they would still show the old values.
             foreach (HIAChannel channel in memory.Channels)
             {
-                channel.SyncGainPositionsWithParameters();
+                channel.SyncGainPositionsWithParameters(true);
                 HIAAdjustmentBase maxOutAdjust = memory.Bands[channel.ChannelIndex].Adjustment as HIAAdjustmentBase;
                 if (maxOutAdjust != null)
                 {

@@ -18,7 +18,6 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.NonAcoustic;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
-using Zenrovio.Dormerex.Audiology.Translation;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
@@ -557,7 +556,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
             var memblock = InstrumentBase.Hia.Adjustments.CommonAdjustmentFunctions.GetFirmwareMemory(memoryIndex);
             foreach (var channel in memory.Channels)
             {
-                var currentUserGain = channel.MaxDigitalGain - currentVCGain;
+                var currentUserGain = ((HIAChannel)channel).MaxDigitalGain - currentVCGain;
 
                 foreach (HIAChannelFrequency hiaChannelFrequency in ((HIAChannel)channel).DSPChannels)
                 {
@@ -2144,7 +2143,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
             var newPositions = new List<int>();
             foreach (var channel in memory.Channels)
             {
-                var currentUserGain = channel.MaxDigitalGain - currentVCGain;
+                var currentUserGain = ((HIAChannel)channel).MaxDigitalGain - currentVCGain;
 
                 foreach (HIAChannelFrequency hiaChannelFrequency in ((HIAChannel)channel).DSPChannels)
                 {
@@ -2336,7 +2335,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
 
         private void InitializeBands(IAudiologyInstrument instrument, int memoryIndex)
         {
-            foreach (IBand band in instrument.GetMemory(memoryIndex).Bands)
+            foreach (Band band in instrument.GetMemory(memoryIndex).Bands)
             {
                 band.Adjustment.Position = INITIAL_BAND_CHANNEL_POSITION;
             }
@@ -2371,6 +2370,29 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
             if (adjustment != null)
             {
                 PerformAdjustment(adjustment, 0);
+            }
+        }
+
+        /// <summary>
+        /// The experience manager position a best fit leaves behind: a fixed or target-change fit
+        /// keeps the position the memory had; a technician's fit or a replaced level takes the
+        /// migration option for a wearer in transition and no experience management otherwise.
+        /// </summary>
+        private static int DesiredExperienceManagerPosition(IAudiologyInstrument ai, int previousExperienceManagerPosition, BestFitPreferences bfPrefs)
+        {
+            bool hasNewEarMigrationOption = ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HINTMigrationExperienceLevel);
+            switch (bfPrefs.ExperienceManagerLevelChangeType)
+            {
+                case ExperienceManagerChangeType.TechFit:
+                case ExperienceManagerChangeType.ReplaceExperienceManagerLevel:
+                    if (bfPrefs.ExperienceManagerLevel == BestFitExperienceLevel.Transition
+                        || bfPrefs.ExperienceManagerLevel == BestFitExperienceLevel.DisabledTransition)
+                    {
+                        return hasNewEarMigrationOption ? (int)ExperienceManager.Migration_Toledo : (int)ExperienceManager.Migration;
+                    }
+                    return hasNewEarMigrationOption ? (int)ExperienceManager.None_Toledo : (int)ExperienceManager.None;
+                default:
+                    return previousExperienceManagerPosition;
             }
         }
 
@@ -2427,7 +2449,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
                 IMemory fittingMemory = instrument.GetMemory(memoryIndex);
                 if (fittingMemory.Adjustments[MemoryAdjustment.AudioStreamingMicrophoneEnabledPerMemory] != null)
                 {
-                    CommonAdjustmentFunctions.SetAudioStreamingMicEnabledToDefault(fittingMemory);
+                    CommonAdjustmentFunctions.SetAudioStreamingMicEnabledToDefault(fittingMemory, null);
                 }
             }
         }

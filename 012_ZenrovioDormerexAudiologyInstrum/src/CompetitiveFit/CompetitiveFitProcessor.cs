@@ -4,6 +4,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.CompetitiveFit
 
     using Zenrovio.Framework.Logging;
     using Zenrovio.Dormerex.Audiology.BestFit;
+    using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.Instrument.Services;
     using Zenrovio.Dormerex.Audiology.TargetGeneration;

@@ -90,7 +90,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.ModelCalculations
         {
             // Channel parameters and model data are read only through the engineering instrument,
             // so any other instrument type is rejected here.
-            EngineeringInstrument engrInstrument = _mHiaInstrument as EngineeringInstrument;
+            EngineeringInstrument engrInstrument = (EngineeringInstrument)_mHiaInstrument;
             if (engrInstrument == null)
             {
                 throw new NullReferenceException(

@@ -192,7 +192,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.ModelCalculations
         public void CalculateToInstrumentOutput(CurveCalculation outputCalculation,
             ModelCalculation modelCalculation, AudiologyMetadata metadata)
         {
-            EngineeringInstrument engrInstrument = m_hiaInstrument as EngineeringInstrument;
+            EngineeringInstrument engrInstrument = (EngineeringInstrument)m_hiaInstrument;
             // SIC-3362 - setting GetAutoAccOffsets flag in Engineering instrument
             engrInstrument.GetAutoAccOffsets = modelCalculation.GetAutoAccOffsets;
             if (engrInstrument == null)

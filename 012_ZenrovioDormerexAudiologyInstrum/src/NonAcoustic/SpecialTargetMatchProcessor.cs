@@ -9,7 +9,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.NonAcoustic
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.Instrument.Services;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
-    using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.CommonAdjustmentFunctions;
+    using static Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.CommonAdjustmentFunctions;
     using Zenrovio.Dormerex.Audiology.TargetGeneration;
 
     /// <summary>

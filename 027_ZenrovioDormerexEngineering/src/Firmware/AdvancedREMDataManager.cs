@@ -23,29 +23,45 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
 
         private readonly Dictionary<string, double[]> _responses = new Dictionary<string, double[]>();
 
+        private bool? _softLevelAvailable;
+        private bool? _mediumLevelAvailable;
+        private bool? _loudLevelAvailable;
+
         public bool AdvancedREMResponseDataAvailable
         {
-            get { return HasValues(Frequencies) && (SoftLevelAvailableFlag || MediumLevelAvailableFlag || LoudLevelAvailableFlag); }
+            get { return HasValues(Get("Frequencies")) && (SoftLevelAvailableFlag || MediumLevelAvailableFlag || LoudLevelAvailableFlag); }
         }
 
+        /// <summary>
+        /// Whether the soft level response holds data: as set, else whether it holds values.
+        /// </summary>
         public bool SoftLevelAvailableFlag
         {
-            get { return HasValues(MeasuredResponse_SoftLevel); }
+            get { return _softLevelAvailable ?? HasValues(MeasuredResponse_SoftLevel); }
+            set { _softLevelAvailable = value; }
         }
 
+        /// <summary>
+        /// Whether the medium level response holds data: as set, else whether it holds values.
+        /// </summary>
         public bool MediumLevelAvailableFlag
         {
-            get { return HasValues(MeasuredResponse_MediumLevel); }
+            get { return _mediumLevelAvailable ?? HasValues(MeasuredResponse_MediumLevel); }
+            set { _mediumLevelAvailable = value; }
         }
 
+        /// <summary>
+        /// Whether the loud level response holds data: as set, else whether it holds values.
+        /// </summary>
         public bool LoudLevelAvailableFlag
         {
-            get { return HasValues(MeasuredResponse_LoudLevel); }
+            get { return _loudLevelAvailable ?? HasValues(MeasuredResponse_LoudLevel); }
+            set { _loudLevelAvailable = value; }
         }
 
-        public double[] Frequencies { get { return Get("Frequencies"); } set { Set("Frequencies", value); } }
+        public int[] Frequencies { get { return ToHertz(Get("Frequencies")); } set { Set("Frequencies", FromHertz(value)); } }
 
-        public double[] AidFrequencies { get { return Get("AidFrequencies"); } set { Set("AidFrequencies", value); } }
+        public int[] AidFrequencies { get { return ToHertz(Get("AidFrequencies")); } set { Set("AidFrequencies", FromHertz(value)); } }
 
         public double[] MeasuredResponse_SoftLevel { get { return Get("MeasuredResponse_SoftLevel"); } set { Set("MeasuredResponse_SoftLevel", value); } }
 
@@ -65,11 +81,14 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
 
         /// <summary>
         /// Reads every response the block defines; responses it does not define stay as they are.
+        /// The level flags follow the responses read.
         /// </summary>
         public void InitFromCalData(IParameterCollection calibrationParameters, MemoryTypeID memType, IParameterValues parameterValues)
         {
             if (calibrationParameters == null || parameterValues == null)
                 return;
+            // Read responses decide again which levels are available.
+            _softLevelAvailable = _mediumLevelAvailable = _loudLevelAvailable = null;
             foreach (string name in ResponseNames)
             {
                 List<IParamDefinition> channels = Channels(calibrationParameters, name);
@@ -106,6 +125,19 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         private static List<IParamDefinition> Channels(IParameterCollection parameters, string name)
         {
             return parameters.ParameterDefinitionList.Where(d => d.ParameterName == name).ToList();
+        }
+
+        /// <summary>
+        /// Frequencies are held like the responses, as parameter values; they are whole hertz.
+        /// </summary>
+        private static int[] ToHertz(double[] values)
+        {
+            return values == null ? null : values.Select(v => (int)Math.Round(v)).ToArray();
+        }
+
+        private static double[] FromHertz(int[] values)
+        {
+            return values == null ? null : values.Select(v => (double)v).ToArray();
         }
 
         private static bool HasValues(double[] values)

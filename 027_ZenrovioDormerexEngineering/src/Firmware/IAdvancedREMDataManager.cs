@@ -12,15 +12,15 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
     {
         bool AdvancedREMResponseDataAvailable { get; }
 
-        bool SoftLevelAvailableFlag { get; }
+        bool SoftLevelAvailableFlag { get; set; }
 
-        bool MediumLevelAvailableFlag { get; }
+        bool MediumLevelAvailableFlag { get; set; }
 
-        bool LoudLevelAvailableFlag { get; }
+        bool LoudLevelAvailableFlag { get; set; }
 
-        double[] Frequencies { get; set; }
+        int[] Frequencies { get; set; }
 
-        double[] AidFrequencies { get; set; }
+        int[] AidFrequencies { get; set; }
 
         double[] MeasuredResponse_SoftLevel { get; set; }
 

@@ -527,6 +527,38 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         /// "&lt;/Memory&gt;"); every occurrence is removed from its start to the first end after
         /// it, both included. A start with no end after it is left in place.
         /// </summary>
+        /// <summary>
+        /// The six digital MSG curves the feedback initialization keeps in the instrument's memory
+        /// (feedback canceller on and off, for the omni, directional and high-frequency
+        /// directional microphones, in that order), each at the given frequencies (Hz). A curve
+        /// the memory does not hold comes back without frequencies and values.
+        /// </summary>
+        public List<ModelElements> GetAcousticCurvesFromMemoryRegion(int[] frequencies)
+        {
+            MSGDataManager msgData = m_firmwareData == null ? null : m_firmwareData.MSGData;
+            double[][] curves = msgData == null
+                ? new double[6][]
+                : new[]
+                {
+                    msgData.OnOmniDigitalMSGCurve, msgData.OffOmniDigitalMSGCurve,
+                    msgData.OnDirectionalDigitalMSGCurve, msgData.OffDirectionalDigitalMSGCurve,
+                    msgData.OnHFDirectionalDigitalMSGCurve, msgData.OffHFDirectionalDigitalMSGCurve
+                };
+
+            var elements = new List<ModelElements>();
+            foreach (double[] curve in curves)
+            {
+                if (frequencies == null || curve == null || msgData.DigitalFrequency == null)
+                {
+                    elements.Add(new ModelElements(null, null));
+                    continue;
+                }
+                int[] curveFrequencies = Array.ConvertAll(msgData.DigitalFrequency, f => (int)Math.Round(f));
+                elements.Add(new ModelElements(frequencies, Zenrovio.Framework.SpectralConverter.ConvertFrequencySet(curveFrequencies, curve, frequencies)));
+            }
+            return elements;
+        }
+
         public string RemoveNodesFromParameterString(string serializedParameters, IDictionary<string, string> removalList)
         {
             if (string.IsNullOrEmpty(serializedParameters) || removalList == null)

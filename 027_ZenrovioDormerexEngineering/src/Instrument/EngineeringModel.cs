@@ -15,6 +15,7 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
     {
         private readonly ModelData m_modelData;
         private readonly int m_memoryCount;
+        private readonly ModelCurveCache m_modelCurveCache = new ModelCurveCache();
 
         public event EventHandler<ModelChangedEventArgs> ModelChanged;
 
@@ -54,6 +55,32 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
                 throw new ArgumentNullException("element");
             }
             return new ModelElement(element.Frequency, Calculate(calculationType, (int)Math.Round(element.Frequency)));
+        }
+
+        public ModelCurveCache ModelCurveCache
+        {
+            get { return m_modelCurveCache; }
+        }
+
+        /// <summary>
+        /// The calculation at every frequency of the input; the offsets of the output path hold
+        /// for any memory, stimulus and level. The curve goes into the model curve cache while it
+        /// runs.
+        /// </summary>
+        public SortedList<int, double> CalculateResponse(ModelCalculationType calculationType, StimulisMode stimulisMode, int memoryIndex,
+            SortedList<int, double> input, int inputLevel = 0, bool cacheResult = false)
+        {
+            if (input == null)
+            {
+                throw new ArgumentNullException("input");
+            }
+            var result = new SortedList<int, double>(input.Count);
+            foreach (int frequency in input.Keys)
+            {
+                result.Add(frequency, Calculate(calculationType, frequency));
+            }
+            m_modelCurveCache.Add(new CurveInformation(calculationType.ToString(), result, "dB", AnalysisBandwidth.Undefined));
+            return result;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
@@ -24,5 +25,17 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         /// by its index; the element passed in is left as it is.
         /// </summary>
         ModelElement CalculateResponsePoint(ModelCalculationType calculationType, int memoryIndex, ModelElement element);
+
+        /// <summary>
+        /// The model calculation at each frequency (Hz) of the input curve, for a memory by its
+        /// index, a stimulus and an input level (dB SPL).
+        /// </summary>
+        SortedList<int, double> CalculateResponse(ModelCalculationType calculationType, StimulisMode stimulisMode, int memoryIndex,
+            SortedList<int, double> input, int inputLevel = 0, bool cacheResult = false);
+
+        /// <summary>
+        /// Collects the curves of the calculations while it runs.
+        /// </summary>
+        ModelCurveCache ModelCurveCache { get; }
     }
 }

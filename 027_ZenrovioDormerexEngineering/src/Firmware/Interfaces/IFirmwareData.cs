@@ -35,7 +35,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Interfaces
 
         double GetParamValue(MemoryTypeID memType, ParamIdentifier paramId, int channel);
 
-        bool ParamExists(MemoryTypeID memType, ParamIdentifier paramId, int channel);
+        bool ParamExists(MemoryTypeID memType, ParamIdentifier paramId, int channel = 0);
 
         bool MemoryBlockExists(MemoryTypeID memType);
 
