@@ -74,33 +74,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Feature
             if (_container == null)
             {
                 var catalog = new AggregateCatalog();
+                // The SoundPoint and tinnitus implementations, the Tatra providers (SoundPoint,
+                // tinnitus, tinnitus reserve output) and the event bus are parts of this assembly.
                 catalog.Catalogs.Add(
-                    new AssemblyCatalog(
-                        Assembly.Load("Zenrovio.Hia.Audiology.Feature.SoundPoint.Implementation")));
-
-                catalog.Catalogs.Add(
-                    new AssemblyCatalog(
-                        Assembly.Load("Zenrovio.Hia.Audiology.Feature.Tinnitus.Implementation")));
-
-                catalog.Catalogs.Add(
-                    new AssemblyCatalog(
-                        Assembly.Load("Zenrovio.Hia.Audiology.Feature.Providers.Tatra")));
-
-                catalog.Catalogs.Add(
-                    new AssemblyCatalog(
-                        Assembly.Load("Zenrovio.Hia.Audiology.Feature.Providers.Tatra.SoundPoint")));
-
-                catalog.Catalogs.Add(
-                    new AssemblyCatalog(
-                        Assembly.Load("Zenrovio.Hia.Audiology.Feature.Providers.Tatra.TinnitusReserveOutput")));
-
-                catalog.Catalogs.Add(
-                    new AssemblyCatalog(
-                        Assembly.Load("Zenrovio.Hia.Audiology.Feature.EventBus")));
-
-                catalog.Catalogs.Add(
-                    new AssemblyCatalog(
-                        Assembly.Load("Zenrovio.Hia.Audiology.Feature.Providers.Tatra.Tinnitus")));
+                    new AssemblyCatalog(typeof(TatraInstrumentFeatureBuilder<>).Assembly));
 
                 // Adds "Zenrovio.Hia.Audiology.Feature.Providers." plus ProviderBase; for example
                 // "X" loads "Zenrovio.Hia.Audiology.Feature.Providers.X". A null or empty
