@@ -20,5 +20,10 @@ namespace Zenrovio.Dormerex.Audiology
 		Am = 4401,
 		Production = 4402,
 		Test = 4403,
+
+		/// <summary>
+		/// The state of an aid in use after fitting.
+		/// </summary>
+		ACTIVE = 1200,
 	}
 }

@@ -12,5 +12,12 @@ namespace Zenrovio.Dormerex.Audiology
 		InputStimulusControlled = 2,
 		GAIN = AcousticGain,
 		COUPLER_RESPONSE = AcousticOutput,
+
+		/// <summary>
+		/// Calculations the Tatra model adaptor and best fit ask for.
+		/// </summary>
+		Approximated = 1200,
+		CalculateEntireModel = 1201,
+		MaximumAcousticGainWithoutFeedbackSuppressionNotSoftened = 1202,
 	}
 }

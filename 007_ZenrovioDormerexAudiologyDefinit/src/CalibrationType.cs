@@ -56,5 +56,16 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         ArtifactCancellation = ArtifactCancelationCalibration,
         DualOmniCalibration = DualOmniMismatch,
         RealEarMeasurement = RealEarMeasurmentCalibrated,
+
+        /// <summary>
+        /// Calibrations the Tatra instrument reads from its calibration parameters (bits clear of those above).
+        /// </summary>
+        Engineering = 1048576,
+        Receiver = 2097152,
+        Transducer = 4194304,
+        RIC = 8388608,
+        Debug = 16777216,
+        PRISM = 33554432,
+        PinnaCompensation = 67108864,
     }
 }

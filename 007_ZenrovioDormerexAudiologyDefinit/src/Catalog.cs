@@ -182,5 +182,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         CA_C4_UNI = 5102,
         Florence = 1170,
 
+        /// <summary>
+        /// Catalog of data not released for production.
+        /// </summary>
+        NonProductionData = 1200,
     }
 }

@@ -37,5 +37,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         ReceiverInTheCanalCROS = 4402,
         StreamCROSTypeIIa = 4404,
         TelecoilStreaming = 4405,
+
+        /// <summary>
+        /// A CROS/BiCROS receiver that also fits the aided ear.
+        /// </summary>
+        CrosBiC = 1200,
     }
 }

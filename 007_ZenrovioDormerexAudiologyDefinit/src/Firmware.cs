@@ -73,5 +73,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Version9_0_100 = 1105,
         ZERO = Roxo,
         Crossbow = 4401,
+
+        /// <summary>
+        /// Firmware platforms the Tatra best fit and model calculations name.
+        /// </summary>
+        Gadsden = 1200,
+        Joule = 1201,
+        Firmware100 = 1202,
     }
 }

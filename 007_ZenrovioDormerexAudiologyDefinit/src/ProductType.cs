@@ -19,5 +19,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         None = 5103,
         niRIC = 5104,
         Smart = 1100,
+
+        /// <summary>
+        /// A hearing-aid product, as against an accessory.
+        /// </summary>
+        Hearing_Aid = 1200,
     }
 }

@@ -36,5 +36,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Speaker = 6,
         Remote = 5101,
         Native = 1100,
+
+        /// <summary>
+        /// Receiver types the Tatra acoustic options and model adaptor name; NOT_APPLICABLE is the option without a receiver.
+        /// </summary>
+        NOT_APPLICABLE = None,
+        STANDARD = RICRcvrStandard,
+        COX = 1200,
+        Small = 1201,
+        Large = 1202,
     }
 }

@@ -52,5 +52,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Flat11_MIC_CASLITE = 4402,
         Flat35 = 4403,
         Flexsion16 = 4404,
+
+        /// <summary>
+        /// Shells the Tatra builder and acoustic options name.
+        /// </summary>
+        xTW = 12000,
+        xFT = 12001,
+        xRT = 12002,
+        HanleyAndroid = 12003,
+        Coburn = 12004,
     }
 }

@@ -220,5 +220,18 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         VolumeControlIncrementIndicator = VCIncrease,
         VolumeControlMaxIndicator = VCMax,
         VolumeControlMinIndicator = VCMin,
+        /// <summary>
+        /// Indicators the Tatra builder wires up.
+        /// </summary>
+        AncsAlert,
+        NoiseControlMode,
+        Phone,
+        PhoneAlert,
+        SelfDiagFailAndReminder,
+        SelfDiagPass,
+        TruLinkStreamBoostMemoryChangeBeepTone,
+        Unknown,
+        VCMinus,
+        VCPlus,
     }
 }

@@ -15,5 +15,12 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>Serialization for cloud.</summary>
         Cloud,
         Standard = Normal,
+
+        /// <summary>
+        /// Serializations the Tatra instrument writes.
+        /// </summary>
+        XmlForModelTestGeneration = 1200,
+        Diagnostics = 1201,
+        BinaryForClone = 1202,
     }
 }

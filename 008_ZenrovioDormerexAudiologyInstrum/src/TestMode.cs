@@ -16,5 +16,12 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         ReadOnly = FullOnGain,
         UserTest = UserGain,
         Reference = ReferenceTestGain,
+
+        /// <summary>
+        /// Test modes the Tatra instrument enters.
+        /// </summary>
+        Normal = 1200,
+        ManufacturingTestSeries = 1201,
+        Boot = 1202,
     }
 }

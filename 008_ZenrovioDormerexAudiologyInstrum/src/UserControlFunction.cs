@@ -103,5 +103,29 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         TinnitusLevelControlUP = 1118,
         VolumeControlDOWN = 1119,
         VolumeControlUP = 1120,
+
+        /// <summary>
+        /// Functions the Tatra user controls and taper lookup name. Values stay contiguous: a taper position is the value.
+        /// </summary>
+        MotionSensorHighSensitivity,
+        MotionSensorLowSensitivity,
+        MotionSensorMediumSensitivity,
+        PushPhoneD4,
+        PushPhoneD5,
+        PushPhoneD6,
+        RockerSwitchMemoryChange,
+        RockerSwitchMemoryDecrementBoth,
+        RockerSwitchMemoryIncrementBoth,
+        RockerSwitchVolumeChange,
+        TapLeftPhoneD3,
+        TapPhoneCP900,
+        TapPhoneD3,
+        TapPhoneD4,
+        TapPhoneD5,
+        TapPhoneD6,
+        TinnitusFixedDecrement,
+        TinnitusFixedIncrement,
+        TinnitusSprinklerDecrement,
+        TinnitusSprinklerIncrement,
     }
 }

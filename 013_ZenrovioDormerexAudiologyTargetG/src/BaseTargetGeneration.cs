@@ -252,6 +252,16 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         Output = 1,
         None = 2,
         FullOnGain = 4401,
+
+        /// <summary>
+        /// GainTarget and ResponseTarget name Gain and Output; the rest follow the view mode of the target.
+        /// </summary>
+        GainTarget = Gain,
+        ResponseTarget = Output,
+        Clinician = 1200,
+        Consumer = 1201,
+        Complex = 1202,
+        Trends = 1203,
     }
 
     /// <summary>

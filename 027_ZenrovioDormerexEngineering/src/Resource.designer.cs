@@ -71,6 +71,13 @@ namespace Zenrovio.Dormerex.Engineering {
         Puretone = 1,
         Sequential = 1100,
         Undefined = 1101,
+
+        /// <summary>
+        /// Stimuli of the Tatra model calculations (speech in third-octave bands, broadband, and the output with gain at an 80 dB input).
+        /// </summary>
+        SpeechIn3rdOctave = 1200,
+        BroadBand = Broadband,
+        OutputWithGain80dBInputLevel = 1201,
     }
     
     /// <summary>
@@ -120,6 +127,12 @@ namespace Zenrovio.Dormerex.Engineering {
         MaxPowerFreqResponseOffset = 39,
         MECO = 1100,
         Transform = 1101,
+
+        /// <summary>
+        /// The response at the ear, and the input a 9 cc coupler measurement expects.
+        /// </summary>
+        Ear = 1200,
+        ExpectedMeasured9ccInput = 1201,
     }
     
     /// <summary>
