@@ -8,5 +8,10 @@ namespace Zenrovio.Dormerex.Audiology
 		Absolute = 0,
 		Relative = 1,
 		AbsoluteValueAdjustment = Absolute,
+		// Kinds the Tatra adjustments name (values kept apart from the other additions).
+		Primary = 1200,
+		Dynamic = 1201,
+		NonPositional = 1202,
+		UpDown = 1203,
 	}
 }

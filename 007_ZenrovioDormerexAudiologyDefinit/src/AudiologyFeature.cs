@@ -711,5 +711,29 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         MECOFineTuning,
         AdvancedRealEarDisplay,
         TwoExpatsPerMemory,
+
+        /// <summary>
+        /// Features the Tatra adjustments and datalog check (values kept apart from the other additions).
+        /// </summary>
+        Allegro = 12000,
+        E2E = 12001,
+        EnhancedFaceToFaceNoiseReductionSetting = 12002,
+        FeedbackCancellationSupport = 12003,
+        FourPosDirectionalitySupport = 12004,
+        GlobalMemoryRecall = 12005,
+        INSTRUMENT_DIAGNOSTICS = 12006,
+        Indicator_ReminderDateInterval = 12007,
+        MatchTraq2 = 12008,
+        MusicPerformanceModeSupport = 12009,
+        MuteFunction = 12010,
+        ProgramaticSineUniqueToneFlag = 12011,
+        StokesNCHLYS5 = 12012,
+        TBCBC_SINEWAVE = 12013,
+        TBCBC_UNIQUE = 12014,
+        TatraIndicatorLevelRevert = 12015,
+        TelephoneCoil = 12016,
+        TwoPosDirectionalitySupport = 12017,
+        WindNoiseControlAdjustment = 12018,
+        QuietGain = 12019,
     }
 }

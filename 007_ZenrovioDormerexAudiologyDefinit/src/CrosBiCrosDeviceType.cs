@@ -18,6 +18,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = HearingAidOnly,
         None = HearingAidOnly,
         Cros = Transmitter,
-        BiCros = Receiver
+        BiCros = Receiver,
+        // CROS device variants the Tatra beep tone adjustments name (values kept apart from the other additions).
+        Classic = 1200,
+        PowerCros = 1201,
+        Hybrid = 1202
     }
 }

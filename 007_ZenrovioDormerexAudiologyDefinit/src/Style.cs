@@ -85,5 +85,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FullCosmeticsBTE = 1041,
         ThinTube = 1042,
         MiniCanal = 1043,
+        // Styles the Tatra datalog names (values kept apart from the other additions).
+        Riv = 1200,
+        EseMosFet = 1201,
     }
 }

@@ -17,5 +17,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// Recomputes the enabled state from the current settings.
         /// </summary>
         void UpdateEnabledState();
+
+        /// <summary>
+        /// Sets the position from the owning gesture, writing the adjustment's own parameters.
+        /// </summary>
+        void SetPositionInternally(int newPosition);
     }
 }

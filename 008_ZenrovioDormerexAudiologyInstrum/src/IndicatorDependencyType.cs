@@ -11,5 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         /// <summary>Should only appear in this context</summary>
         AvailableState = 1,
+        // Dependency the Tatra adjustments name (value kept apart from the other additions).
+        NewIndicatorLevels = 1200,
     }
 }

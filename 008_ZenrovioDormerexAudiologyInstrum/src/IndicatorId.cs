@@ -121,6 +121,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Memory6,
 
         /// <summary>IDJ "PowerOff" indicator</summary>
-        PowerOff
+        PowerOff,
+        // Indicators the Tatra adjustments name (values kept apart from the other additions).
+        AverageCue = 1200
     }
 }

@@ -29,6 +29,22 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Memory5,
 
         /// <summary> The sixth memory. May or may not exist on all platforms. </summary>
-        Memory6
+        Memory6,
+
+        /// <summary> Not a memory: the share of time the data log does not place in any memory. </summary>
+        NA = 70,
+
+        /// <summary>
+        /// Datalog memories of the Tatra family (values kept apart from the other additions).
+        /// </summary>
+        Memory0 = 40,
+
+        TinnitusMemory = 41,
+
+        BackupMemory = 42,
+
+        CustomMemory_1 = 43,
+
+        CustomMemory_2 = 44
     }
 }

@@ -38,6 +38,16 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         UserVolume = 0x00020000,
 
         /// <summary>
+        /// Categories of the Tatra datalog recommendations (high bits, apart from the other additions).
+        /// </summary>
+        ClientComfort = 0x01000000,
+        FittingAdjustment = 0x02000000,
+        IoiSupport = 0x04000000,
+        SupportedByBestFit = 0x08000000,
+        SupportedByGuidedExamination = 0x10000000,
+        SupportedByQuick = 0x20000000,
+
+        /// <summary>
         /// Covers only memories 1 to 4 and the all-memories tab.
         /// </summary>
         AllMemories = Memory1 | Memory2 | Memory3 | Memory4 | MemoryAllTab,

@@ -23,6 +23,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// Display no text for the undo function.
         /// </summary>
-        NoActionText
+        NoActionText,
+        // Undo text kind the Tatra adjustments name (value kept apart from the other additions).
+        RemoteControl = 1200
     }
 }

@@ -82,5 +82,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         AccessoryStream,
         Front,
+        /// <summary>
+        /// Memory change to the previous memory (rocker switch).
+        /// </summary>
+        MemoryDecrease,
     }
 }

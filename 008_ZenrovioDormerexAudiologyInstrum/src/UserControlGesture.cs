@@ -67,6 +67,21 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <summary>
         /// Digital Rotary
         /// </summary>
-        DigitalRotate
+        DigitalRotate,
+
+        /// <summary>
+        /// Short press taking the memory push button parameters (values apart from the other additions)
+        /// </summary>
+        SP_With_MP_Parameters = 120,
+
+        /// <summary>
+        /// Short and long press taking the memory push button parameters
+        /// </summary>
+        SP_And_LP_With_MP_Parameters = 121,
+
+        /// <summary>
+        /// Capacitive switch hold
+        /// </summary>
+        CapacitiveHold = 122
     }
 }

@@ -109,7 +109,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 double mcEnableVc = hiaInstrument.GetParamValue(MemoryTypeID.MEMORY_CC_MEMORY, ParamIdentifier.VC_ENABLE_VC, 0); //Assume that is all CCPVC1/CCPVC2/CCPAHA have set to the same values.
                 if (vcEnableVc == 1 && tcTapFunction == 1 && mcEnableVc == 1)
                 {
-                    return UserControlFunction.VolumeControl;
+                    return UserControlFunction.Volume;
                 }
             }
             return UserControlFunction.Disabled;
@@ -139,7 +139,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     }
                     else if (tcTapFunction == 0 && tcTapFunction2 == 0)
                     {
-                        hiaGesture = UserControlFunction.MemoryChange;
+                        hiaGesture = UserControlFunction.MemoryIncrease;
                     }
                 }
                 else
@@ -148,7 +148,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     // is recognised.
                     if (vcEnableVc == 1 && tcTapFunction == 0 && tcTapFunction2 == 1 && mcEnableVc == 1)
                     {
-                        hiaGesture = UserControlFunction.MemoryChange;
+                        hiaGesture = UserControlFunction.MemoryIncrease;
                     }
                 }
 
@@ -180,11 +180,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     {
                         if (hiaInstrument.Side != Side.Left)
                         {
-                            return UserControlFunction.VolumeControlMinus;
+                            return UserControlFunction.VolumeLeftRaiseRightLower;
                         }
-                        return UserControlFunction.VolumeControlPlus;
+                        return UserControlFunction.VolumeRightRaiseLeftLower;
                     }
-                    return UserControlFunction.VolumeControlDecrease;
+                    return UserControlFunction.VolumeSprinklerDecrease;
                 }
                 if (vcTapDirection == 1)
                 {
@@ -192,18 +192,18 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     {
                         if (hiaInstrument.Side != Side.Left)
                         {
-                            return UserControlFunction.VolumeControlPlus;
+                            return UserControlFunction.VolumeRightRaiseLeftLower;
                         }
-                        return UserControlFunction.VolumeControlMinus;
+                        return UserControlFunction.VolumeLeftRaiseRightLower;
                     }
-                    return UserControlFunction.VolumeControlIncrease;
+                    return UserControlFunction.VolumeSprinklerIncrease;
                 }
                 // Only tap-direction values 0 and 1 are valid; any other value throws instead of
                 // guessing.
                 throw new NotSupportedException("VolumeControlDirection TapSelect value is not supported");
             }
             // When the firmware has no tap-direction parameter, the result defaults to Decrease.
-            return UserControlFunction.VolumeControlDecrease;
+            return UserControlFunction.VolumeSprinklerDecrease;
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 
         private static bool IsCapacativeGestureType(UserControlGesture gesture)
         {
-            return gesture == UserControlGesture.GestureCapacativeSweep || gesture == UserControlGesture.GestureShortPress;
+            return gesture == UserControlGesture.CapacativeSweep || gesture == UserControlGesture.CapacativeShortPress;
         }
 
         private static void EnableVcInAllMemories(bool enableVC, HIAInstrument hiaInstrument)
@@ -265,7 +265,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// </summary>
         private static void SetPushButtonConfigFlagIfAvailable(double paramValue, HIAInstrument hiaInstrument)
         {
-            if (hiaInstrument.FirmwareData.ParamExists(MemoryTypeID.MEMORY_GENERAL, ParamIdentifier.PB_BUTTON_CONFIG))
+            if (hiaInstrument.FirmwareData.ParamExists(MemoryTypeID.MEMORY_GENERAL, ParamIdentifier.PB_BUTTON_CONFIG, 0))
             {
                 //This setting is a work around for the Push-Button function. We need to overwrite this setting until the firmware is updated to not need it anymore.
                 hiaInstrument.SetParamValue(MemoryTypeID.MEMORY_GENERAL, ParamIdentifier.PB_BUTTON_CONFIG, 0, paramValue, false);

@@ -47,7 +47,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 parameterValue = 0;
             }
 
-            var newPosition = parameterValue > 0 ? (int)UserControlFunction.VolumeControl : (int)UserControlFunction.Disabled;
+            var newPosition = parameterValue > 0 ? (int)UserControlFunction.Volume : (int)UserControlFunction.Disabled;
 
             if (oldPosition == newPosition)
             {
@@ -115,7 +115,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             var enabledStates = new bool[Enum.GetValues(typeof(UserControlFunction)).Length];
             // Only Disabled and VolumeControl can be chosen. Every other function stays disabled.
             enabledStates[(int)UserControlFunction.Disabled] = true;
-            enabledStates[(int)UserControlFunction.VolumeControl] = true;
+            enabledStates[(int)UserControlFunction.Volume] = true;
 
             Taper.EnabledStates = enabledStates;
 

@@ -8,6 +8,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
     /// </summary>
     public class TatraGestureCapacativeExtendedPress : TatraGestureExtendedPress
     {
-        public override UserControlGesture GestureType { get { return UserControlGesture.CapacitiveExtendedHold; } }
+        public override UserControlGesture GestureType { get { return UserControlGesture.CapacativeExtendedPress; } }
     }
 }

@@ -51,7 +51,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         {
             var d = new Boolean[Enum.GetValues(typeof(UserControlFunction)).Length];
             d[(int)UserControlFunction.Disabled] = true;
-            d[(int)UserControlFunction.VolumeControl] = true;
+            d[(int)UserControlFunction.Volume] = true;
             Taper.EnabledStates = d;
         }
 

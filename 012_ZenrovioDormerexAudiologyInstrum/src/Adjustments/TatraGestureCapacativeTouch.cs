@@ -17,7 +17,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
     {
         public override UserControlGesture GestureType
         {
-            get { return UserControlGesture.GestureShortPress; }
+            get { return UserControlGesture.CapacativeShortPress; }
         }
 
         protected override void OnParentSet()
@@ -83,12 +83,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         {
             var d = new Boolean[Enum.GetValues(typeof(UserControlFunction)).Length];
             d[(int)UserControlFunction.Disabled] = true;
-            d[(int)UserControlFunction.MemoryChange] = true;
-            d[(int)UserControlFunction.VolumeControlDecrease] = true;
+            d[(int)UserControlFunction.MemoryIncrease] = true;
+            d[(int)UserControlFunction.VolumeSprinklerDecrease] = true;
             // Increase is offered only when the device definition supports the mute feature.
-            d[(int)UserControlFunction.VolumeControlIncrease] = ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.MuteFunction);
-            d[(int)UserControlFunction.VolumeControlMinus] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions;
-            d[(int)UserControlFunction.VolumeControlPlus] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions;
+            d[(int)UserControlFunction.VolumeSprinklerIncrease] = ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.MuteFunction);
+            d[(int)UserControlFunction.VolumeLeftRaiseRightLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions;
+            d[(int)UserControlFunction.VolumeRightRaiseLeftLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions;
             Taper.EnabledStates = d;
         }
 

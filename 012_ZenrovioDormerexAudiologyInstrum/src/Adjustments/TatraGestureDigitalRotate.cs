@@ -30,7 +30,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             var oldPosition = Position;
 
             var parameterValue = ParentHIAInstrument.GetParamValue(MemoryTypeID.ASIC_PARAM, (ParamIdentifier)126, 0);
-            var newPosition = parameterValue > 0 ? (int)UserControlFunction.VolumeControl : (int)UserControlFunction.Disabled;
+            var newPosition = parameterValue > 0 ? (int)UserControlFunction.Volume : (int)UserControlFunction.Disabled;
 
             if (oldPosition == newPosition)
             {

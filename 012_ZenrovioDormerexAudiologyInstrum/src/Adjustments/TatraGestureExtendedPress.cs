@@ -23,7 +23,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         {
             get
             {
-                return UserControlGesture.ExtendedPress;
+                return UserControlGesture.PushButtonExtendedPress;
             }
         }
 
@@ -94,23 +94,23 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     {
                         // With 0 stored, only a right-side DecreaseTLevelE2E is moved to
                         // IncreaseTLevelE2E.
-                        if (userControlFunction == UserControlFunction.DecreaseTLevelE2E && ParentInstrument.Side == Side.Right)
+                        if (userControlFunction == UserControlFunction.TinnitusLeftRaiseRightLower && ParentInstrument.Side == Side.Right)
                         {
-                            newPosition = (int)UserControlFunction.IncreaseTLevelE2E;
+                            newPosition = (int)UserControlFunction.TinnitusRightRaiseLeftLower;
                         }
                     }
                     else
                     {
                         // A nonzero 1590 remaps IncreaseTLevel to DecreaseTLevel, and a Side.Both
                         // DecreaseTLevelE2E to IncreaseTLevelE2E.
-                        if (userControlFunction == UserControlFunction.IncreaseTLevel)
+                        if (userControlFunction == UserControlFunction.TinnitusLevelSprinklerIncrease)
                         {
-                            newPosition = (int)UserControlFunction.DecreaseTLevel;
+                            newPosition = (int)UserControlFunction.TinnitusLevelSprinklerDecrease;
                         }
 
-                        if (userControlFunction == UserControlFunction.DecreaseTLevelE2E && ParentInstrument.Side == Side.Both)
+                        if (userControlFunction == UserControlFunction.TinnitusLeftRaiseRightLower && ParentInstrument.Side == Side.Both)
                         {
-                            newPosition = (int)UserControlFunction.IncreaseTLevelE2E;
+                            newPosition = (int)UserControlFunction.TinnitusRightRaiseLeftLower;
                         }
                     }
                 }
@@ -223,24 +223,24 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 {
                     switch (oldFunction2)
                     {
-                        case UserControlFunction.VolumeIncreaseRight: shortPress.SetPositionInternally((int)UserControlFunction.VolumeDecreaseRight); break;
-                        case UserControlFunction.VolumeDecreaseRight: shortPress.SetPositionInternally((int)UserControlFunction.VolumeIncreaseRight); break;
-                        case UserControlFunction.DecreaseTLevelE2E: shortPress.SetPositionInternally((int)UserControlFunction.IncreaseTLevelE2E); break;
-                        case UserControlFunction.IncreaseTLevelE2E: shortPress.SetPositionInternally((int)UserControlFunction.DecreaseTLevelE2E); break;
-                        case UserControlFunction.VolumeIncreaseBoth: shortPress.SetPositionInternally((int)UserControlFunction.VolumeDecreaseBoth); break;
-                        case UserControlFunction.IncreaseTLevel: shortPress.SetPositionInternally((int)UserControlFunction.DecreaseTLevel); break;
+                        case UserControlFunction.VolumeRightRaiseLeftLower: shortPress.SetPositionInternally((int)UserControlFunction.VolumeLeftRaiseRightLower); break;
+                        case UserControlFunction.VolumeLeftRaiseRightLower: shortPress.SetPositionInternally((int)UserControlFunction.VolumeRightRaiseLeftLower); break;
+                        case UserControlFunction.TinnitusLeftRaiseRightLower: shortPress.SetPositionInternally((int)UserControlFunction.TinnitusRightRaiseLeftLower); break;
+                        case UserControlFunction.TinnitusRightRaiseLeftLower: shortPress.SetPositionInternally((int)UserControlFunction.TinnitusLeftRaiseRightLower); break;
+                        case UserControlFunction.VolumeSprinklerIncrease: shortPress.SetPositionInternally((int)UserControlFunction.VolumeSprinklerDecrease); break;
+                        case UserControlFunction.TinnitusLevelSprinklerIncrease: shortPress.SetPositionInternally((int)UserControlFunction.TinnitusLevelSprinklerDecrease); break;
                     }
                 }
                 else if (!newContextIsIncrease)
                 {
                     switch (oldFunction2)
                     {
-                        case UserControlFunction.VolumeIncreaseRight: shortPress.SetPositionInternally((int)UserControlFunction.VolumeDecreaseRight); break;
-                        case UserControlFunction.VolumeDecreaseRight: shortPress.SetPositionInternally((int)UserControlFunction.VolumeIncreaseRight); break;
-                        case UserControlFunction.DecreaseTLevelE2E: shortPress.SetPositionInternally((int)UserControlFunction.IncreaseTLevelE2E); break;
-                        case UserControlFunction.IncreaseTLevelE2E: shortPress.SetPositionInternally((int)UserControlFunction.DecreaseTLevelE2E); break;
-                        case UserControlFunction.VolumeDecreaseBoth: shortPress.SetPositionInternally((int)UserControlFunction.VolumeIncreaseBoth); break;
-                        case UserControlFunction.DecreaseTLevel: shortPress.SetPositionInternally((int)UserControlFunction.IncreaseTLevel); break;
+                        case UserControlFunction.VolumeRightRaiseLeftLower: shortPress.SetPositionInternally((int)UserControlFunction.VolumeLeftRaiseRightLower); break;
+                        case UserControlFunction.VolumeLeftRaiseRightLower: shortPress.SetPositionInternally((int)UserControlFunction.VolumeRightRaiseLeftLower); break;
+                        case UserControlFunction.TinnitusLeftRaiseRightLower: shortPress.SetPositionInternally((int)UserControlFunction.TinnitusRightRaiseLeftLower); break;
+                        case UserControlFunction.TinnitusRightRaiseLeftLower: shortPress.SetPositionInternally((int)UserControlFunction.TinnitusLeftRaiseRightLower); break;
+                        case UserControlFunction.VolumeSprinklerDecrease: shortPress.SetPositionInternally((int)UserControlFunction.VolumeSprinklerIncrease); break;
+                        case UserControlFunction.TinnitusLevelSprinklerDecrease: shortPress.SetPositionInternally((int)UserControlFunction.TinnitusLevelSprinklerIncrease); break;
                     }
                 }
             }
@@ -265,12 +265,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // press gestures (+/- 5, 6, 12, 13, 3, 10 or 4, 11). If not, unassign the extended press gestures from functions 
             // that are incompatible with the short press gestures..
 
-            enabledStates[(int)UserControlFunction.IncreaseTLevel] = !shortPressFunction.IsTinnitusLevelControl();
-            enabledStates[(int)UserControlFunction.DecreaseTLevel] = !shortPressFunction.IsTinnitusLevelControl();
+            enabledStates[(int)UserControlFunction.TinnitusLevelSprinklerIncrease] = !shortPressFunction.IsTinnitusLevelControl();
+            enabledStates[(int)UserControlFunction.TinnitusLevelSprinklerDecrease] = !shortPressFunction.IsTinnitusLevelControl();
             // The ear-to-ear tinnitus functions also need firmware support and the composite
             // functions to be available.
-            enabledStates[(int)UserControlFunction.IncreaseTLevelE2E] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !shortPressFunction.IsTinnitusLevelControl();
-            enabledStates[(int)UserControlFunction.DecreaseTLevelE2E] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !shortPressFunction.IsTinnitusLevelControl();
+            enabledStates[(int)UserControlFunction.TinnitusRightRaiseLeftLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !shortPressFunction.IsTinnitusLevelControl();
+            enabledStates[(int)UserControlFunction.TinnitusLeftRaiseRightLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !shortPressFunction.IsTinnitusLevelControl();
 
             
             Taper.EnabledStates = enabledStates;
@@ -285,11 +285,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             if(!_e2eCompositeFunctionsAvailable)
             {
                 var x = PositionAsUserControlFunction;
-                if (x == UserControlFunction.IncreaseTLevelE2E || x == UserControlFunction.DecreaseTLevelE2E)
+                if (x == UserControlFunction.TinnitusRightRaiseLeftLower || x == UserControlFunction.TinnitusLeftRaiseRightLower)
                 {
                     // A position on an ear-to-ear function that has become unavailable falls back
                     // to IncreaseTLevel.
-                    Position = (int)UserControlFunction.IncreaseTLevel;
+                    Position = (int)UserControlFunction.TinnitusLevelSprinklerIncrease;
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
     {
         public override UserControlGesture GestureType
         {
-            get { return UserControlGesture.GestureCapTouchLongPress; }
+            get { return UserControlGesture.CapacativeLongPress; }
         }
 
         protected override void OnSyncPositionWithParameters(bool trusted)

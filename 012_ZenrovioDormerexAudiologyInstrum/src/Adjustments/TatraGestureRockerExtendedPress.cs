@@ -21,7 +21,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// Gets the type of the user control gesture for which this adjustment determines the function.
         /// </summary>
         /// <returns>Returns the gesture associated with the adjustment</returns>
-        public override UserControlGesture GestureType => UserControlGesture.ExtendedRockerPress;
+        public override UserControlGesture GestureType => UserControlGesture.RockerExtendedPress;
 
         /// <summary>
         /// On reading in of the parameters from firmware sync the position of this adjustment
@@ -95,7 +95,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // and MemoryChange are enabled.
             var enabledPositions = new bool[Enum.GetValues(typeof(UserControlFunction)).Length];
             enabledPositions[(int)UserControlFunction.Disabled] = true;
-            enabledPositions[(int)UserControlFunction.MemoryChange] = true;
+            enabledPositions[(int)UserControlFunction.MemoryIncrease] = true;
             Taper.EnabledStates = enabledPositions;
         }
         #endregion

@@ -15,7 +15,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 
         public override UserControlGesture GestureType
         {
-            get { return UserControlGesture.Rocker; }
+            get { return UserControlGesture.RockerShortPress; }
         }
 
         protected override void OnSyncPositionWithParameters(bool trusted)
@@ -77,7 +77,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 E2EAdjustment.SetPositionInternally(PositionAsUserControlFunction.IsDisabled() ? 0 : 1);
             }
 
-            Adjustment adjustment = ParentInstrument.Adjustments["GMRActiveE2E"];
+            IAdjustment adjustment = ParentInstrument.Adjustments["GMRActiveE2E"];
             var activeE2E = adjustment as HIAGMRActiveE2E;
             if (activeE2E != null)
             {

@@ -5,7 +5,6 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 
@@ -20,7 +19,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 
         public override UserControlGesture GestureType
         {
-            get { return UserControlGesture.ShortPush; }
+            get { return UserControlGesture.PushButtonShortPress; }
         }
 
         public override void SetEnabledStateOfEarToEarCompositeUserControlFunctions(bool enable)
@@ -78,9 +77,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     {
                         // With Decrease on the right side, composite increase is remapped to
                         // position 6 and tinnitus composite increase to 13.
-                        if (userControlFunction == UserControlFunction.E2ECompositeIncrease && ParentInstrument.Side == Side.Right)
+                        if (userControlFunction == UserControlFunction.VolumeRightRaiseLeftLower && ParentInstrument.Side == Side.Right)
                             newPosition = 6;
-                        else if (userControlFunction == UserControlFunction.TinnitusCompositeIncrease &&
+                        else if (userControlFunction == UserControlFunction.TinnitusRightRaiseLeftLower &&
                                  ParentInstrument.Side == Side.Right)
                             newPosition = 13;
                     }
@@ -88,13 +87,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     {
                         // With Increase, the decrease variants become positions 4 and 11. The left
                         // side gets the composite remaps 6 and 13.
-                        if (userControlFunction == UserControlFunction.VolumeDecrease)
+                        if (userControlFunction == UserControlFunction.VolumeSprinklerDecrease)
                             newPosition = 4;
-                        else if (userControlFunction == UserControlFunction.E2ECompositeIncrease && ParentInstrument.Side == Side.Left)
+                        else if (userControlFunction == UserControlFunction.VolumeRightRaiseLeftLower && ParentInstrument.Side == Side.Left)
                             newPosition = 6;
-                        else if (userControlFunction == UserControlFunction.TinnitusMaskerDecrease)
+                        else if (userControlFunction == UserControlFunction.TinnitusLevelSprinklerDecrease)
                             newPosition = 11;
-                        else if (userControlFunction == UserControlFunction.TinnitusCompositeIncrease && ParentInstrument.Side == Side.Left)
+                        else if (userControlFunction == UserControlFunction.TinnitusRightRaiseLeftLower && ParentInstrument.Side == Side.Left)
                             newPosition = 13;
                     }
                 }
@@ -228,14 +227,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                         // case swaps only toward the new direction.
                         switch (gestureExtendedPressPosition)
                         {
-                            case UserControlFunction.TinnitusCompositeIncrease:
-                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusCompositeDecrease);
+                            case UserControlFunction.TinnitusRightRaiseLeftLower:
+                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusLeftRaiseRightLower);
                                 break;
-                            case UserControlFunction.TinnitusCompositeDecrease:
-                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusCompositeIncrease);
+                            case UserControlFunction.TinnitusLeftRaiseRightLower:
+                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusRightRaiseLeftLower);
                                 break;
-                            case UserControlFunction.TinnitusMaskerDecrease:
-                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusMaskerIncrease);
+                            case UserControlFunction.TinnitusLevelSprinklerDecrease:
+                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusLevelSprinklerIncrease);
                                 break;
                         }
                     }
@@ -243,14 +242,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                     {
                         switch (gestureExtendedPressPosition)
                         {
-                            case UserControlFunction.TinnitusCompositeIncrease:
-                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusCompositeDecrease);
+                            case UserControlFunction.TinnitusRightRaiseLeftLower:
+                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusLeftRaiseRightLower);
                                 break;
-                            case UserControlFunction.TinnitusCompositeDecrease:
-                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusCompositeIncrease);
+                            case UserControlFunction.TinnitusLeftRaiseRightLower:
+                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusRightRaiseLeftLower);
                                 break;
-                            case UserControlFunction.TinnitusMaskerIncrease:
-                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusMaskerDecrease);
+                            case UserControlFunction.TinnitusLevelSprinklerIncrease:
+                                gestureExtendedPress.SetPositionInternally((int)UserControlFunction.TinnitusLevelSprinklerDecrease);
                                 break;
                         }
 
@@ -269,21 +268,21 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             bValues[(int) UserControlFunction.Disabled] = true; // Disable is element 0
             bValues[(int) UserControlFunction.MemoryIncrease] = true;
             // With the DRVC-like mode on, all volume and E2E composite functions are hidden.
-            bValues[(int)UserControlFunction.VolumeDecrease] = !this.drvcEnabled;
-            bValues[(int)UserControlFunction.VolumeIncrease] = !this.drvcEnabled;
+            bValues[(int)UserControlFunction.VolumeSprinklerDecrease] = !this.drvcEnabled;
+            bValues[(int)UserControlFunction.VolumeSprinklerIncrease] = !this.drvcEnabled;
             // Composite functions need RRLL firmware support and ear-to-ear availability.
-            bValues[(int)UserControlFunction.E2ECompositeIncrease] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !this.drvcEnabled;
-            bValues[(int)UserControlFunction.E2ECompositeDecrease] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !this.drvcEnabled;
+            bValues[(int)UserControlFunction.VolumeRightRaiseLeftLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !this.drvcEnabled;
+            bValues[(int)UserControlFunction.VolumeLeftRaiseRightLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && !this.drvcEnabled;
 
-            bValues[(int)UserControlFunction.TinnitusMaskerDecrease] = ParentHIAInstrument.Definition.
-                SupportsAudiologyFeature(AudiologyFeature.TINNITUS);
-            bValues[(int)UserControlFunction.TinnitusMaskerIncrease] = ParentHIAInstrument.Definition.
-                SupportsAudiologyFeature(AudiologyFeature.TINNITUS);
+            bValues[(int)UserControlFunction.TinnitusLevelSprinklerDecrease] = ParentHIAInstrument.Definition.
+                SupportsAudiologyFeature(AudiologyFeature.Tinnitus);
+            bValues[(int)UserControlFunction.TinnitusLevelSprinklerIncrease] = ParentHIAInstrument.Definition.
+                SupportsAudiologyFeature(AudiologyFeature.Tinnitus);
             // Tinnitus Level Control -- depends on E2E (RRLL Mode)
-            bValues[(int)UserControlFunction.TinnitusCompositeIncrease] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && ParentHIAInstrument.Definition.
-                SupportsAudiologyFeature(AudiologyFeature.TINNITUS);
-            bValues[(int)UserControlFunction.TinnitusCompositeDecrease] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && ParentHIAInstrument.Definition.
-                SupportsAudiologyFeature(AudiologyFeature.TINNITUS);
+            bValues[(int)UserControlFunction.TinnitusRightRaiseLeftLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && ParentHIAInstrument.Definition.
+                SupportsAudiologyFeature(AudiologyFeature.Tinnitus);
+            bValues[(int)UserControlFunction.TinnitusLeftRaiseRightLower] = RightRaiseLeftLowerSupportedInFirmwareFeatureVersions && _e2eCompositeFunctionsAvailable && ParentHIAInstrument.Definition.
+                SupportsAudiologyFeature(AudiologyFeature.Tinnitus);
 
             Taper.EnabledStates = bValues;
         }
@@ -297,13 +296,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 UserControlFunction currentF = PositionAsUserControlFunction;
                 switch (currentF)
                 {
-                    case UserControlFunction.E2ECompositeIncrease:
-                    case UserControlFunction.E2ECompositeDecrease:
-                        Position = (int)UserControlFunction.VolumeDecrease;
+                    case UserControlFunction.VolumeRightRaiseLeftLower:
+                    case UserControlFunction.VolumeLeftRaiseRightLower:
+                        Position = (int)UserControlFunction.VolumeSprinklerDecrease;
                         break;
-                    case UserControlFunction.TinnitusCompositeIncrease:
-                    case UserControlFunction.TinnitusCompositeDecrease:
-                        Position = (int)UserControlFunction.TinnitusMaskerDecrease;
+                    case UserControlFunction.TinnitusRightRaiseLeftLower:
+                    case UserControlFunction.TinnitusLeftRaiseRightLower:
+                        Position = (int)UserControlFunction.TinnitusLevelSprinklerDecrease;
                         break;
                 }
             }

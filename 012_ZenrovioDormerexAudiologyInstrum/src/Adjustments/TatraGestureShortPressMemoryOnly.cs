@@ -17,8 +17,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // Disabled and pinned to Memory right after the base setup, so the base cannot leave
             // another function selected.
             m_enabled = false;
-            m_position = (int)UserControlFunction.Memory;
-            CalculateAndSetPerformanceString((int)UserControlFunction.Memory);
+            m_position = (int)UserControlFunction.MemoryIncrease;
+            CalculateAndSetPerformanceString((int)UserControlFunction.MemoryIncrease);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // int value assumes the values run from zero without gaps.
             bool[] enabledStates = new bool[Enum.GetValues(typeof(UserControlFunction)).Length];
             // Memory is the only enabled state, so the taper can offer no other position.
-            enabledStates[(int)UserControlFunction.Memory] = true;
+            enabledStates[(int)UserControlFunction.MemoryIncrease] = true;
             Taper.EnabledStates = enabledStates;
         }
     }

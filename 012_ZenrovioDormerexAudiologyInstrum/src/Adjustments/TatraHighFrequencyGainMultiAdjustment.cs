@@ -8,8 +8,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 		/// Multi-channel gain adjustment registered under the key "HighFrequencyGain".
 		/// </summary>
 		public TatraHighFrequencyGainMultiAdjustment(IMemory parentMemory)
-		: base(parentMemory, "HighFrequencyGain", AudiologyTranslator.GetString(AudiologyStringKeys.HighFrequencyGainRangeDescription), 
-				 AudiologyTranslator.GetString(AudiologyStringKeys.HighFrequencyGainRangeToolTip))
+		: base(parentMemory, "HighFrequencyGain", AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Adjustments_TatraHighFrequencyGainMultiAdjustment_UndoText), 
+				 AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Adjustments_TatraHighFrequencyGainMultiAdjustment_ToolTip))
 		{
 		}
 	}

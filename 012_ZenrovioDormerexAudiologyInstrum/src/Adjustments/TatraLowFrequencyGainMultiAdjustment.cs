@@ -8,8 +8,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 		/// Multi-channel gain adjustment registered under the key "LowFrequencyGain".
 		/// </summary>
 		public TatraLowFrequencyGainMultiAdjustment(IMemory parentMemory)
-		: base(parentMemory, "LowFrequencyGain", AudiologyTranslator.GetString(AudiologyStringKeys.LowFrequencyGainAdjustmentDescription), 
-				 AudiologyTranslator.GetString(AudiologyStringKeys.LowFrequencyGainAdjustmentToolTip))
+		: base(parentMemory, "LowFrequencyGain", AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIALowFrequencyGainMultiAdjustment_UndoText), 
+				 AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIALowFrequencyGainMultiAdjustment_ToolTip))
 		{
 		}
 	}

@@ -243,6 +243,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         }
         #endregion
 
+        /// <summary>
+        /// The low threshold in dB at the current position, the value the performance string shows.
+        /// </summary>
+        protected override double GetPerformanceValue()
+        {
+            return Taper[m_position];
+        }
+
         public override int GetDefaultLTASSPosition()
         {
             return 6;

@@ -6,8 +6,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
     {
         public TatraMachineNoiseGainReductionAdjustment()
         {
-            m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.GP5MachineNoiseGainReductionUndoText);
-            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.GP5MachineNoiseGainReductionToolTipBase);
+            m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_TatraHIAMachineNoiseAdaptationGainReductionAdjustment_UndoText);
+            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_TatraHIAMachineNoiseAdaptationGainReductionAdjustment_ToolTip);
         }
     }
 }

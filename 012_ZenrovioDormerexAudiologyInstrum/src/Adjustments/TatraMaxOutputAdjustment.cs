@@ -5,8 +5,6 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments;
-using Zenrovio.Dormerex.Audiology.InternalProviders.DataLogging;
-using Zenrovio.Dormerex.Audiology.InternalProviders.DataLogging.Datagram;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using System;

@@ -21,9 +21,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             : base()
         {
             m_name = "MemoryChangeBeepTonesEnabled";
-            m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.MemoryChangeBeepTonesEnabled_UndoText);
-            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.MemoryChangeBeepTonesEnabled_ToolTip);
-            m_undoTextType = UndoTextType.AffectsOnState;
+            m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIAMemoryChangeBeepTonesEnabled_UndoText);
+            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIAMemoryChangeBeepTonesEnabled_ToolTip);
+            m_undoTextType = UndoTextType.EnableDisable;
         }
 
         /// <summary>

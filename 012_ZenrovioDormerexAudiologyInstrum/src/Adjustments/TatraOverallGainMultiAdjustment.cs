@@ -5,8 +5,6 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments;
-using Zenrovio.Dormerex.Audiology.InternalProviders.DataLogging;
-using Zenrovio.Dormerex.Audiology.InternalProviders.DataLogging.Datagram;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using System.Text;
@@ -23,7 +21,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// </summary>
         /// <param name="parentMemory"></param>
         public TatraOverallGainMultiAdjustment(IMemory parentMemory)
-            : base( parentMemory, "OverallGain", AudiologyTranslator.GetString(AudiologyStringKeys.OverallGain_UndoText), AudiologyTranslator.GetString(AudiologyStringKeys.OverallGain_ToolTip) ) {
+            : base( parentMemory, "OverallGain", AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIAOverallGainMultiAdjustment_UndoText), AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIAOverallGainMultiAdjustment_ToolTip) ) {
         }
     }
 }

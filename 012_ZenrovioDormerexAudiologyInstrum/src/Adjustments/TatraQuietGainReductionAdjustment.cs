@@ -65,26 +65,26 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             switch (m_taper.Count)
             {
                 case 2:
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_On));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_On));
                     break;
                 case 3:
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Mild));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_VeryStrong));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Mild));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_VeryStrong));
                     break;
                 case 4:
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Mild));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Moderate));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_VeryStrong));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Mild));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Moderate));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_VeryStrong));
                     break;
                 case 5:
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Mild));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Moderate));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Strong));
-                    messages.Add(Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_VeryStrong));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Off));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Mild));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Moderate));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_Strong));
+                    messages.Add(AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_QuietGainReductionAdaptation_VeryStrong));
                     break;
             }
 

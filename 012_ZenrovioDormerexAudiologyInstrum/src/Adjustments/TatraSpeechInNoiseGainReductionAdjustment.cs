@@ -30,7 +30,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         {
             get
             {
-                return Audiology.Translation.AudiologyTranslator.GetString(AudiologyStringKeys.SpeechInNoiseGainReductionAdjustment_ToolTipMessageBase);
+                return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIAOtherSpeechGainReductionAdjustment_ToolTip);
             }
         }
 
@@ -42,7 +42,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         {
             get
             {
-                return Audiology.Translation.AudiologyTranslator.GetString(AudiologyStringKeys.SpeechInNoiseGainReductionAdjustment_UndoTextBase);
+                return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIAOtherSpeechGainReduction_Undo);
             }
         }
 

@@ -25,9 +25,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         public TatraTelephoneBeepTonesEnabledAdjustment()
         {
             m_name = AdjustmentNameStrings.TelephoneBeepTonesEnabled;
-            m_undoText = Translation.AudiologyTranslator.GetString(AudiologyStringKeys.TelephoneBeepTonesEnabled);
-            m_ToolTipTextBase = Translation.AudiologyTranslator.GetString(AudiologyStringKeys.ToolTip_TelephoneBeepTonesEnabled);
-            m_undoTextType = UndoTextType.None;
+            m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.TelephoneBeepTonesEnabled);
+            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIATelephoneBeepTonesEnabledAdjustment_ToolTip);
+            m_undoTextType = UndoTextType.NoActionText;
             // The position starts at On before any sync; OnParentSet must still load the taper
             // before Taper is indexed.
             m_position = 1; // default to on
@@ -101,7 +101,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         {
             // The position comes only from the fitting MDA, not from firmware parameters. A value
             // outside the taper range throws when the taper is indexed.
-            TatraInstrument parentInstrument = m_parentMemory.ParentInstrument as TatraInstrument;
+            TatraInstrument parentInstrument = m_parentInstrument as TatraInstrument;
 
             double oldValue = Value;
             var oldPosition = Position;

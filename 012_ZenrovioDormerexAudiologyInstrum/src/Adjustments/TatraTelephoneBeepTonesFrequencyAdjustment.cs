@@ -115,7 +115,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         #region IIndicatorFrequency
         public IndicatorPresentationType CurrentPresentationType
         {
-            get { return IndicatorPresentationType.WarbleOnly; }
+            get { return IndicatorPresentationType.WarbleTone; }
         }
 
         public bool IsSpeechAvailable

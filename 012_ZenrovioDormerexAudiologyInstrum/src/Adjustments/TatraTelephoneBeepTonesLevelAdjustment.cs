@@ -1,4 +1,3 @@
-using Zenrovio.Dormerex.Audiology.Engineering.CommonFirmware;
 using Zenrovio.Dormerex.Audiology.Feature;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;

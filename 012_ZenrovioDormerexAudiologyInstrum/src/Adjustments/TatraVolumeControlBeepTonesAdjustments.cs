@@ -3,7 +3,6 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.Translation;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
@@ -47,7 +46,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 // The performance string is taken from index 0, so the list must not be empty.
                 m_taper = ( (HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name + "_WarbleOnly");
                 m_performanceStringList = ( (HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(Name + "_WarbleOnly",
-                    new string[] { AudiologyTranslator.GetString(AudiologyStringKeys.VC_WarbleDescription) }, Taper);
+                    new string[] { AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIABeepTonesFrequencyAdjustmentBase_WarbleTone) }, Taper);
                 m_performanceString = (string)m_performanceStringList.GetValue(0);
                 m_performanceListFilled = true;
                 // With a single position there is nothing to choose, so the adjustment is

@@ -111,14 +111,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // taken into account.
             if (ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.INSTRUMENT_DIAGNOSTICS))
             {
-                if (ParentInstrument.IndicatorMgr.Indicators.ContainsKey(IndicatorID.InstrumentFail))
+                if (ParentInstrument.IndicatorMgr.Indicators.ContainsKey(IndicatorID.SelfCheckFail))
                 {
-                    (ParentInstrument.IndicatorMgr.Indicators[IndicatorID.InstrumentFail] as IndicatorBase).CalculateAvailableStateAndEnabledPosition(
+                    (ParentInstrument.IndicatorMgr.Indicators[IndicatorID.SelfCheckFail] as IndicatorBase).CalculateAvailableStateAndEnabledPosition(
                         (ParentInstrument.FittingMDA as IFittingMdaV1).PediatricGroup);
                 }
-                if (ParentInstrument.IndicatorMgr.Indicators.ContainsKey(IndicatorID.InstrumentPass))
+                if (ParentInstrument.IndicatorMgr.Indicators.ContainsKey(IndicatorID.SelfCheckPass))
                 {
-                    (ParentInstrument.IndicatorMgr.Indicators[IndicatorID.InstrumentPass] as IndicatorBase).CalculateAvailableStateAndEnabledPosition(
+                    (ParentInstrument.IndicatorMgr.Indicators[IndicatorID.SelfCheckPass] as IndicatorBase).CalculateAvailableStateAndEnabledPosition(
                         (ParentInstrument.FittingMDA as IFittingMdaV1).PediatricGroup);
                 }
             }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.Translation;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
@@ -37,7 +36,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             m_taper = ( (HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
 
             m_performanceStringList = ( (HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(Name,
-                new string[] { AudiologyTranslator.GetString(AudiologyStringKeys.VC_WarbleDescription) }, Taper);
+                new string[] { AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIABeepTonesFrequencyAdjustmentBase_WarbleTone) }, Taper);
             // Index 0 is read, so the performance list must have at least one entry.
             m_performanceString = (string)m_performanceStringList.GetValue(0);
             m_performanceListFilled = true;

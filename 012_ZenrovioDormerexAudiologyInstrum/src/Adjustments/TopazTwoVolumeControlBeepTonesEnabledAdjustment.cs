@@ -39,7 +39,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// </summary>
         public IEnumerable<CrosBiCrosDeviceType> SupportedCrosDeviceTypes => new[]
         {
-            CrosBiCrosDeviceType.NoCrosBiCros,
+            CrosBiCrosDeviceType.NotCrosBiCros,
             CrosBiCrosDeviceType.BiCros
         };
 

@@ -36,7 +36,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 
                 // The OFF string is passed in as the label list, and position 0 gives the initial
                 // performance string.
-                m_performanceStringList = parentInstrument.TaperLookup.FillPerformanceStringList(base.Name + "_WarbleOnly", new[] { AudiologyTranslator.GetString(AudiologyStringKeys.OFF) }, Taper);
+                m_performanceStringList = parentInstrument.TaperLookup.FillPerformanceStringList(base.Name + "_WarbleOnly", new[] { AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_HIATaperLookup_OFF) }, Taper);
                 m_performanceString = (string)m_performanceStringList.GetValue(0);
                 m_performanceListFilled = true;
 

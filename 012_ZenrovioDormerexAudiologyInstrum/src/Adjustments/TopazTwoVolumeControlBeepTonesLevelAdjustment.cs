@@ -51,7 +51,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// </summary>
         public IEnumerable<CrosBiCrosDeviceType> SupportedCrosDeviceTypes => new[]
         {
-            CrosBiCrosDeviceType.NoCrosBiCros,
+            CrosBiCrosDeviceType.NotCrosBiCros,
             CrosBiCrosDeviceType.BiCros
         };
     }

@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Engineering.Firmware;
+using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 {
@@ -21,7 +23,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             base.ChangeThingsThatAffectMyself(e);
 
             // Does nothing if the instrument has no StreamBoost beep-tone indicator.
-            if (m_parentInstrument.IndicatorMgr.Indicators.TryGetValue(IndicatorID.StreamBoostBeepTone,
+            if (m_parentInstrument.IndicatorMgr.Indicators.TryGetValue(IndicatorID.TruLinkStreamBoostMemoryChange,
                     out var indicator))
             {
                 ((IndicatorBase)indicator).CalculateAvailableState(((IFittingMdaV1)m_parentInstrument.FittingMDA).PediatricGroup);
@@ -46,7 +48,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             m_frequencyAdjustmentName = "TruLinkStreamBoostMemoryChangeBeepToneFrequency";
             m_levelAdjustmentName = "TruLinkStreamBoostMemoryChangeBeepToneLevel";
             // Uses the general memory-change tooltip.
-            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.MemoryChangeBeepTonesEnabledToolTip);
+            m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_Adjustments_HIAMemoryChangeBeepTonesEnabled_ToolTip);
         }
     }
 
@@ -81,7 +83,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
 
             m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.
-                FillPerformanceStringList(Name, new[] { AudiologyTranslator.GetString(AudiologyStringKeys.OFF) }, Taper);
+                FillPerformanceStringList(Name, new[] { AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_HIATaperLookup_OFF) }, Taper);
             // Position 0 gives the initial performance string; the OFF label is passed in first.
             m_performanceString = (string)m_performanceStringList.GetValue(0);
             m_performanceListFilled = true;

@@ -213,7 +213,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             _feedbackDetectionHistogram = new double[channelsForFBC];
             _feedbackFalseAlarmHistogram = new double[channelsForFBC];
 
-            if (this.m_memoryType != MemoryType.None)
+            if (this.m_memoryType != MemoryType.NA)
             {
                 EngineeringInstrument instrument = (EngineeringInstrument)(HIAInstrument)ai;
 
@@ -251,8 +251,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             // 0.52 becomes Noise 0.67.
             if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.MatchTraq2))
             { 
-                m_environmentPercentage[EnvironmentType.Noise] = m_environmentPercentage[EnvironmentType.Noise] + m_environmentPercentage[EnvironmentType.SpeechInNoise];
-                m_environmentPercentage[EnvironmentType.SpeechInNoise] = 0;
+                m_environmentPercentage[EnvironmentType.NoiseOnly] = m_environmentPercentage[EnvironmentType.NoiseOnly] + m_environmentPercentage[EnvironmentType.NoiseManagement];
+                m_environmentPercentage[EnvironmentType.NoiseManagement] = 0;
 
                 // With MatchTraq2, the noise-only gain reduction shown is the FSMNR noise array
                 // itself, not a copy. Any later change to either one shows in both.
@@ -324,11 +324,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
             switch (envType)
             {
-                case EnvironmentType.Noise: hasValidData = _volumeControlNoiseOnlyCount > 0; break;
+                case EnvironmentType.NoiseOnly: hasValidData = _volumeControlNoiseOnlyCount > 0; break;
                 case EnvironmentType.MachineNoise: hasValidData = _volumeControlMachineNoiseCount > 0; break;
-                case EnvironmentType.SpeechInNoise: hasValidData = _volumeControlSpeechNoiseCount > 0; break;
+                case EnvironmentType.NoiseManagement: hasValidData = _volumeControlSpeechNoiseCount > 0; break;
                 case EnvironmentType.Quiet: hasValidData = _volumeControlQuietCount > 0; break;
-                case EnvironmentType.Speech: hasValidData = _volumeControlSpeechCount > 0; break;
+                case EnvironmentType.SpeechOnly: hasValidData = _volumeControlSpeechCount > 0; break;
                 case EnvironmentType.WindNoise: hasValidData = _volumeControlWindNoiseCount > 0; break;
             }
             hasValidData &= EnvironmentPercentage[envType] > 0;
@@ -360,7 +360,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
             // A coil memory logs only a single quiet count and its taper. The overall position
             // comes from that alone, and every per-environment average is set to -1.
-            if (this.m_memoryType != MemoryType.None && Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.CommonAdjustmentFunctions.IsCoilMemoryEnvironment(ai.GetMemory((int)m_memoryType).MemoryEnvironment))
+            if (this.m_memoryType != MemoryType.NA && Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.CommonAdjustmentFunctions.IsCoilMemoryEnvironment(ai.GetMemory((int)m_memoryType).MemoryEnvironment))
             {
                 _volumeControlQuietCount = instrument.GetParamValue(this.DataLogMemoryBlock, ParamIdentifier.TatraQuietCount);
                 if (_volumeControlQuietCount > 0)
@@ -391,9 +391,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             {
                 List<Tuple<ParamIdentifier, EnvironmentType>> environmentList = new List<Tuple<ParamIdentifier, EnvironmentType>>();
                 environmentList.Add(Tuple.Create(ParamIdentifier.TatraMachineNoiseCountAverageTaper, EnvironmentType.MachineNoise));
-                environmentList.Add(Tuple.Create(ParamIdentifier.TatraNoiseCountAverageTaper, EnvironmentType.Noise));
-                environmentList.Add(Tuple.Create(ParamIdentifier.TatraSpeechCountAverageTaper, EnvironmentType.Speech));
-                environmentList.Add(Tuple.Create(ParamIdentifier.TatraSpeechNoiseCountAverageTaper, EnvironmentType.SpeechInNoise));
+                environmentList.Add(Tuple.Create(ParamIdentifier.TatraNoiseCountAverageTaper, EnvironmentType.NoiseOnly));
+                environmentList.Add(Tuple.Create(ParamIdentifier.TatraSpeechCountAverageTaper, EnvironmentType.SpeechOnly));
+                environmentList.Add(Tuple.Create(ParamIdentifier.TatraSpeechNoiseCountAverageTaper, EnvironmentType.NoiseManagement));
                 environmentList.Add(Tuple.Create(ParamIdentifier.TatraWindNoiseCountAverageTaper, EnvironmentType.WindNoise));
                 environmentList.Add(Tuple.Create(ParamIdentifier.TatraQuietCountAverageTaper, EnvironmentType.Quiet));
 
@@ -585,7 +585,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
             switch (m_memoryType)
             {
-                case MemoryType.None:
+                case MemoryType.NA:
                     break;
                 case MemoryType.Memory1:
                     this._FSMNRMachineActivePercentage = .6;
@@ -609,8 +609,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             // LoadSampleData_VolumeControl, because the weighted average uses these shares.
             if (_instrument != null && _instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.MatchTraq2))
             {
-                m_environmentPercentage[EnvironmentType.Noise] = m_environmentPercentage[EnvironmentType.Noise] + m_environmentPercentage[EnvironmentType.SpeechInNoise];
-                m_environmentPercentage[EnvironmentType.SpeechInNoise] = 0;
+                m_environmentPercentage[EnvironmentType.NoiseOnly] = m_environmentPercentage[EnvironmentType.NoiseOnly] + m_environmentPercentage[EnvironmentType.NoiseManagement];
+                m_environmentPercentage[EnvironmentType.NoiseManagement] = 0;
             }
 
             LoadSampleData_VolumeControl();
@@ -640,7 +640,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 // each memory's usage share. It reads those memories' results, so it needs them to
                 // be loaded first. For example, positions 4 and 6 with shares 0.5 and 0.25 give
                 // 4.67, which rounds to 5.
-                case MemoryType.None:
+                case MemoryType.NA:
                     double numerator = 0.0;
                     double denominator = 0.0;
                     m_isVolumeControlPositionValid = false;
@@ -669,28 +669,28 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                     break;
                 case MemoryType.Memory1:
                     _averageVCPositionPerSoundClass[EnvironmentType.MachineNoise] = 4;
-                    _averageVCPositionPerSoundClass[EnvironmentType.SpeechInNoise] = 3;
-                    _averageVCPositionPerSoundClass[EnvironmentType.Noise] = 5;
+                    _averageVCPositionPerSoundClass[EnvironmentType.NoiseManagement] = 3;
+                    _averageVCPositionPerSoundClass[EnvironmentType.NoiseOnly] = 5;
                     _averageVCPositionPerSoundClass[EnvironmentType.Quiet] = 4;
-                    _averageVCPositionPerSoundClass[EnvironmentType.Speech] = 3;
+                    _averageVCPositionPerSoundClass[EnvironmentType.SpeechOnly] = 3;
                     _averageVCPositionPerSoundClass[EnvironmentType.WindNoise] = 4;
                     CalculateAvgOverallVolumeControl();
                     break;
                 case MemoryType.Memory2:
                     _averageVCPositionPerSoundClass[EnvironmentType.MachineNoise] = 3;
-                    _averageVCPositionPerSoundClass[EnvironmentType.SpeechInNoise] = 7;
-                    _averageVCPositionPerSoundClass[EnvironmentType.Noise] = 3;
+                    _averageVCPositionPerSoundClass[EnvironmentType.NoiseManagement] = 7;
+                    _averageVCPositionPerSoundClass[EnvironmentType.NoiseOnly] = 3;
                     _averageVCPositionPerSoundClass[EnvironmentType.Quiet] = 6;
-                    _averageVCPositionPerSoundClass[EnvironmentType.Speech] = 6;
+                    _averageVCPositionPerSoundClass[EnvironmentType.SpeechOnly] = 6;
                     _averageVCPositionPerSoundClass[EnvironmentType.WindNoise] = 8;
                     CalculateAvgOverallVolumeControl();
                     break;
                 case MemoryType.Memory3:
                     _averageVCPositionPerSoundClass[EnvironmentType.MachineNoise] = 4;
-                    _averageVCPositionPerSoundClass[EnvironmentType.SpeechInNoise] = 4;
-                    _averageVCPositionPerSoundClass[EnvironmentType.Noise] = 3;
+                    _averageVCPositionPerSoundClass[EnvironmentType.NoiseManagement] = 4;
+                    _averageVCPositionPerSoundClass[EnvironmentType.NoiseOnly] = 3;
                     _averageVCPositionPerSoundClass[EnvironmentType.Quiet] = 4;
-                    _averageVCPositionPerSoundClass[EnvironmentType.Speech] = 5;
+                    _averageVCPositionPerSoundClass[EnvironmentType.SpeechOnly] = 5;
                     _averageVCPositionPerSoundClass[EnvironmentType.WindNoise] = 4;
                     CalculateAvgOverallVolumeControl();
                     break;
@@ -909,7 +909,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         /// </summary>
         public double[] FSMNRNoiseInSpeechInNoiseGainReduction
         {
-            get { return GetPercentageArrayBasedOnDataAmountLogged(_FSMNRNoiseInSpeechInNoiseGainReduction, EnvironmentType.Noise); }
+            get { return GetPercentageArrayBasedOnDataAmountLogged(_FSMNRNoiseInSpeechInNoiseGainReduction, EnvironmentType.NoiseOnly); }
         }
 
         /// <summary>
@@ -918,7 +918,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         /// </summary>
         public double[] FSMNRSpeechInSpeechInNoiseGainReduction
         {
-            get { return GetPercentageArrayBasedOnDataAmountLogged(_FSMNRSpeechInSpeechInNoiseGainReduction, EnvironmentType.Noise); }
+            get { return GetPercentageArrayBasedOnDataAmountLogged(_FSMNRSpeechInSpeechInNoiseGainReduction, EnvironmentType.NoiseOnly); }
         }
         public double[] FeedbackDetectionHistogram => _feedbackDetectionHistogram;
         public double[] FeedbackFalseAlarmHistogram => _feedbackFalseAlarmHistogram;

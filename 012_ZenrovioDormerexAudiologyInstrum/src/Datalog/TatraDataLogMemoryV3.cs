@@ -142,7 +142,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 			base.LoadData(ai);
 
 			// Just the average
-			if(m_memoryType == MemoryType.Average)
+			if(m_memoryType == MemoryType.NA)
 			{
 				double weightedTFL = 0.0;
 				double tflMultiplier = 0.0;
@@ -259,7 +259,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 			{
 				// The Average level was already checked per memory when it was built, so it is
 				// returned as is.
-				if (m_memoryType == MemoryType.Average)
+				if (m_memoryType == MemoryType.NA)
 				{
 					return _averageTinnitusStimulusLevel;
 				}

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using Zenrovio.Framework.Collections;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.FittingSteps;
 using Zenrovio.Dormerex.Audiology.InternalProviders;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
 using System.Linq;
@@ -306,7 +305,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
                 writer.WriteStartElement("m_dataLogMemoryArray");
                 // Operator MemoryType BaseValue
-                ((TatraDataLogMemoryV1)GetDataLogMemory(MemoryType.BaseValue)).WriteToXml(writer);
+                ((TatraDataLogMemoryV1)GetDataLogMemory(MemoryType.NA)).WriteToXml(writer);
 
                 // Memories indexes for the Datalog
                 foreach(int mi in _baseMemoryIndexes)
@@ -429,7 +428,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                             // Operator dimension
                             TatraDataLogMemoryV1 dataLogMemory = new TatraDataLogMemoryV1(this);
                             dataLogMemory.ReadFromXml(reader, this);
-                            baseMemoryArray[MemoryType.BaseValue] = dataLogMemory;
+                            baseMemoryArray[MemoryType.NA] = dataLogMemory;
 
                             // The remaining children are matched to base indexes by position, so
                             // the index list must be read before this element.
@@ -488,7 +487,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             // BaseValue is returned only when it is present in the collection; without this check
             // the lookup would fall through to Memory1.
             if(_baseMemoryIndexes.Contains(memoryTypeAsIntMemory) ||
-                (memoryType == MemoryType.BaseValue &&
+                (memoryType == MemoryType.NA &&
                     m_dataLogMemoryArray.Contains(memoryType)))
             {
                 return m_dataLogMemoryArray[memoryType];
@@ -516,7 +515,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 m_dataLogMemoryArray[memoryType] = new TatraDataLogMemoryV1(ai, m_isDataSimulated, memoryType, this);
             }
             // BaseValue is created from the same instrument source as the base memories.
-            m_dataLogMemoryArray[MemoryType.BaseValue] = new TatraDataLogMemoryV1(ai, m_isDataSimulated, MemoryType.BaseValue, this);
+            m_dataLogMemoryArray[MemoryType.NA] = new TatraDataLogMemoryV1(ai, m_isDataSimulated, MemoryType.NA, this);
 
             foreach(int mi in _hiddenMemoryIndexes)
             {

@@ -107,7 +107,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 writer.WriteStartElement("m_dataLogMemoryArray");
 
                 // Global/Overlay
-                ((TatraDataLogMemoryV2)(GetDataLogMemory(MemoryType.Global))).SerializeMemoryDataV2(writer);
+                ((TatraDataLogMemoryV2)(GetDataLogMemory(MemoryType.NA))).SerializeMemoryDataV2(writer);
 
                 //write out an each memory that is in the base list or currently in the memory array
                 foreach (int myIndex in _baseMemoryIndexes)
@@ -248,9 +248,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                             // deserialization must therefore have filled m_dataLogMemoryArray
                             // before this point.
                             TatraDataLogMemoryV2 newGlobalMemory = new TatraDataLogMemoryV2(this);
-                            newGlobalMemory.CopyTatraDataLogMemoryV1((TatraDataLogMemoryV1)m_dataLogMemoryArray[MemoryType.Global]);
+                            newGlobalMemory.CopyTatraDataLogMemoryV1((TatraDataLogMemoryV1)m_dataLogMemoryArray[MemoryType.NA]);
                             newGlobalMemory.DeserializeMemoryDataV2(reader, this);
-                            dataLogMemoryArray[MemoryType.Global] = newGlobalMemory;
+                            dataLogMemoryArray[MemoryType.NA] = newGlobalMemory;
                             //loop exacty what we expect to see to populate into our list
                             foreach (int myIndex in _baseMemoryIndexes)
                             {
@@ -318,7 +318,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 MemoryType myType = (MemoryType)myIndex;
                 m_dataLogMemoryArray[myType] = new TatraDataLogMemoryV2(ai, m_isDataSimulated, myType, this);
             }
-			m_dataLogMemoryArray[MemoryType.Global] = new TatraDataLogMemoryV2(ai, m_isDataSimulated, MemoryType.Global, this);
+			m_dataLogMemoryArray[MemoryType.NA] = new TatraDataLogMemoryV2(ai, m_isDataSimulated, MemoryType.NA, this);
 
             HIAInstrument hiaInstrument = (HIAInstrument)ai;
             //just see which hidden memory indexes are available

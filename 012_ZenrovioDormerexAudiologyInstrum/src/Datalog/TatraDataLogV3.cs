@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 m_dataLogMemoryArray[memoryIndex] = new TatraDataLogMemoryV3(ai, m_isDataSimulated, memoryIndex, this);
             }
 
-            m_dataLogMemoryArray[MemoryType.Global] = new TatraDataLogMemoryV3(ai, m_isDataSimulated, MemoryType.Global, this);
+            m_dataLogMemoryArray[MemoryType.NA] = new TatraDataLogMemoryV3(ai, m_isDataSimulated, MemoryType.NA, this);
 
             HIAInstrument hiaInstrument = (HIAInstrument)ai;
             foreach (int index in _hiddenMemoryIndexes)
@@ -73,7 +73,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             if (!IsDataSimulated)
             {
                 writer.WriteStartElement("m_dataLogMemoryArray");
-                TatraDataLogMemoryV3 globalDataLogMemory = (TatraDataLogMemoryV3)GetDataLogMemory(MemoryType.Global);
+                TatraDataLogMemoryV3 globalDataLogMemory = (TatraDataLogMemoryV3)GetDataLogMemory(MemoryType.NA);
                 globalDataLogMemory.SerializeMemoryDataV3(writer);
                 foreach (int index in _baseMemoryIndexes)
                 {
@@ -123,9 +123,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                             TatraDataLogMemoryV3 dataLogMemory = new TatraDataLogMemoryV3(this);
                             // The global record is read first, matching the order used by
                             // SerializeGlobalData.
-                            dataLogMemory.CopyTatraDataLogMemoryV2((TatraDataLogMemoryV2)m_dataLogMemoryArray[MemoryType.Global]);
+                            dataLogMemory.CopyTatraDataLogMemoryV2((TatraDataLogMemoryV2)m_dataLogMemoryArray[MemoryType.NA]);
                             dataLogMemory.DeserializeMemoryDataV3(reader, this);
-                            local_dataLogMemoryArray[MemoryType.Global] = dataLogMemory;
+                            local_dataLogMemoryArray[MemoryType.NA] = dataLogMemory;
 
                             foreach (int index in _baseMemoryIndexes)
                             {

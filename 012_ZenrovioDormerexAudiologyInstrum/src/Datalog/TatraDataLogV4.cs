@@ -50,7 +50,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 m_dataLogMemoryArray[memoryIndex] = new TatraDataLogMemoryV2(ai, m_isDataSimulated, memoryIndex, this);
             }
 
-            m_dataLogMemoryArray[MemoryType.Global] = new TatraDataLogMemoryV2(ai, m_isDataSimulated, MemoryType.Global, this);
+            m_dataLogMemoryArray[MemoryType.NA] = new TatraDataLogMemoryV2(ai, m_isDataSimulated, MemoryType.NA, this);
 
             HIAInstrument hiaInstrument = (HIAInstrument)ai;
             foreach (int index in _hiddenMemoryIndexes)

@@ -5,6 +5,7 @@ using System.Xml;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
+using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
@@ -46,7 +47,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 var memory = (MemoryType)memoryIndex;
                 m_dataLogMemoryArray[memory] = new TatraDataLogMemoryV5(ai, m_isDataSimulated, memory, this);
             }
-            m_dataLogMemoryArray[MemoryType.None] = new TatraDataLogMemoryV5(ai, m_isDataSimulated, MemoryType.None, this);
+            m_dataLogMemoryArray[MemoryType.NA] = new TatraDataLogMemoryV5(ai, m_isDataSimulated, MemoryType.NA, this);
 
             var hiaInstrument = (HIAInstrument)ai;
             foreach (int memoryIndex in _hiddenMemoryIndexes)
@@ -75,7 +76,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             var eng = (EngineeringInstrument)ai;
 
             //AidStreamingTimeInHours
-            double fwAidStreamTime = hia.GetParamValue(DataLogMemoryBlock, ParameterIDs.AidStreamingTimeInHours, 0);
+            double fwAidStreamTime = hia.GetParamValue(DataLogMemoryBlock, ParamIdentifier.DataLogV4AidStreamTimeHours, 0);
             // The firmware parameter named in hours is divided by 3600 here, so the raw value is
             // treated as seconds; for example 648000 becomes 180 hours, with a half hour rounded
             // away from zero.
@@ -83,14 +84,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
             // Seconds are kept separately and added to the hours in AidStreamTime, so both fields
             // feed the daily average.
-            m_aidStreamTimeSeconds = (Int32)Math.Round(hia.GetParamValue(DataLogMemoryBlock, ParameterIDs.AidStreamingTimeInSeconds, 0), MidpointRounding.AwayFromZero);
+            m_aidStreamTimeSeconds = (Int32)Math.Round(hia.GetParamValue(DataLogMemoryBlock, ParamIdentifier.DataLogV4AidStreamTimeSeconds, 0), MidpointRounding.AwayFromZero);
 
             // Must run after both stream fields are loaded, because the daily average is derived
             // from AidStreamTime.
             ComputeStatistics();
 
             //RemoteProgrammingSessionCount
-            m_remoteProgrammingSessionCount = (Int32)hia.GetParamValue(DataLogMemoryBlock, ParameterIDs.RemoteProgrammingSessionCount, 0);
+            m_remoteProgrammingSessionCount = (Int32)hia.GetParamValue(DataLogMemoryBlock, ParamIdentifier.RemoteProgrammingSessionCount, 0);
 
         }
 
@@ -237,7 +238,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 // The generic memory is written first and then the base memories in index order;
                 // DeserializeGlobalData reads them back in the same order with no names, so the
                 // two orders must match.
-                TatraDataLogMemoryV5 dlmGeneric = (TatraDataLogMemoryV5) GetDataLogMemory(MemoryType.None);
+                TatraDataLogMemoryV5 dlmGeneric = (TatraDataLogMemoryV5) GetDataLogMemory(MemoryType.NA);
                 dlmGeneric.SerializeMemoryDataV5(writer);
                 foreach (int memoryIndex in _baseMemoryIndexes)
                 {
@@ -303,9 +304,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                         // Each memory starts as a copy of the current V3 memory data and then
                         // reads its V5 data over it, so data not held in the XML is kept.
                         var genericDlm = new TatraDataLogMemoryV5(this);
-                        genericDlm.CopyTatraDataLogMemoryV3((TatraDataLogMemoryV3)m_dataLogMemoryArray[MemoryType.None]);
+                        genericDlm.CopyTatraDataLogMemoryV3((TatraDataLogMemoryV3)m_dataLogMemoryArray[MemoryType.NA]);
                         genericDlm.DeserializeMemoryDataV5(reader, this);
-                        dlmaTemp[MemoryType.None] = genericDlm;
+                        dlmaTemp[MemoryType.NA] = genericDlm;
                         foreach (int memoryIndex in _baseMemoryIndexes)
                         {
                             var dlm = new TatraDataLogMemoryV5(this);

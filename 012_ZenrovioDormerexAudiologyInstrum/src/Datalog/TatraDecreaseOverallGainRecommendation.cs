@@ -15,8 +15,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraDecreaseOverallGainRecommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.DataLog_IncDecRecs_DecreaseGain), memoryIndex + 1);
-            this._undoText = AudiologyTranslator.GetString(AudiologyStringKeys.Undo_OverallGainDecrease);
+            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraDecreaseOverallGainRecommendation), memoryIndex + 1);
+            this._undoText = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Recommendations_DecreaseOverallGain);
         }
 
         public override void ApplyRecommendation()

@@ -15,8 +15,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraIncreaseOverallGainRecommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.DataLog_IncDecRecs_IncreaseGain), memoryIndex + 1);
-            this._undoText = AudiologyTranslator.GetString(AudiologyStringKeys.Undo_OverallGainIncrease);
+            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraIncreaseOverallGainRecommendation), memoryIndex + 1);
+            this._undoText = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Recommendations_IncreaseOverallGain);
         }
 
         public override void ApplyRecommendation()

@@ -44,7 +44,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
         protected override bool EnvPercentageConditionMet()
         {
-            return (this._dataLogMemory.EnvironmentPercentage[EnvironmentType.HighNoise] > 0.05
+            return (this._dataLogMemory.EnvironmentPercentage[EnvironmentType.MachineNoise] > 0.05
                 );
         }
 
@@ -52,7 +52,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {
             return ((this._adjustment.Position == 0)
                      &&
-                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.HighNoise) == false));
+                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.MachineNoise) == false));
         }
 
         protected override int GetPriority(object recommendationObject, Type type)

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraMachineNoiseToLevel2Recommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.MachineNoiseRec_Level2_Text), memoryIndex + 1);
+            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraMachineNoiseToLevel2Recommendation), memoryIndex + 1);
 
             this._newPositionForTheApply = 2;
         }
@@ -23,7 +23,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {
             return ((this._adjustment.Position == 1) 
                      &&
-                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.HighNoise) == false)); 
+                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.MachineNoise) == false)); 
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 geOneDecibelinOneChannel = (gainReductionValue <= -3 && gainReductionValue > -6);
             }
             return (geOneDecibelinOneChannel
-                && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.HighNoise));
+                && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.MachineNoise));
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraMachineNoiseToLevel3Recommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.MachineNoiseRec_Level3_Text), memoryIndex + 1);
+            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraMachineNoiseToLevel3Recommendation), memoryIndex + 1);
 
             this._newPositionForTheApply = 3; 
         }
@@ -30,7 +30,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             }
 
             return (lessThanEightbutGreaterThanOrEqualToElevenInOneChannel
-                && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.HighNoise));
+                && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.MachineNoise));
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {
             return ((this._adjustment.Position == 2)
                      &&
-                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.HighNoise) == false)); 
+                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.MachineNoise) == false)); 
         }
 
         protected override int GetPriority(object recommendationObject, Type type)

@@ -11,7 +11,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraMachineNoiseToLevel4Recommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.MachineNoiseRec_Level4_Text), memoryIndex + 1);
+            this._displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraMachineNoiseToLevel4Recommendation), memoryIndex + 1);
 
             this._newPositionForTheApply = 4;
         }
@@ -30,7 +30,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             }
 
             return (geElevenInOneChannel
-                && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.HighNoise));
+                && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.MachineNoise));
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {
             return ((this._adjustment.Position == 3)
                      &&
-                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.HighNoise) == false));
+                (this.WasAverageVcIncreasedInThisSoundClass(EnvironmentType.MachineNoise) == false));
         }
 
         protected override int GetPriority(object recommendationObject, Type type)

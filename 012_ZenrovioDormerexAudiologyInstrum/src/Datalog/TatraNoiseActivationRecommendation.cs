@@ -14,7 +14,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
             _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture,
-                AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraNoiseActivationRecommendation),
+                AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraNoiseActivationRecommendation),
                 memoryIndex + 1);
             // Match level 1 is the default; a taper with more than two positions makes level 2 the
             // target instead.
@@ -29,13 +29,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             double percentageSum = 0.0;
             // Sums the log's share of time in every input level from 69 dB-high up to 90 dB, which
             // relies on those enum values being consecutive in that order.
-            for (FirmwareInputLevel i = FirmwareInputLevel.Level69dBHigh; i <= FirmwareInputLevel.Level90dB; i++)
+            for (FirmwareInputLevel i = FirmwareInputLevel.Between65and70; i <= FirmwareInputLevel.Between85and90; i++)
             {
                 percentageSum += _dataLogMemory.FirmwareInputLevelPercentage[i];
             }
             // Either condition alone is enough: over 30% of time in those loud levels, or over 5%
             // of time classified as speech.
-            return percentageSum > 0.30 || _dataLogMemory.EnvironmentPercentage[EnvironmentType.Speech] > 0.05;
+            return percentageSum > 0.30 || _dataLogMemory.EnvironmentPercentage[EnvironmentType.SpeechOnly] > 0.05;
         }
         protected override bool AdjPositionConditionMet()
         {

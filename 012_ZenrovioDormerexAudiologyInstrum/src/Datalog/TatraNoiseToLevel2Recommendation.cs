@@ -13,7 +13,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraNoiseToLevel2Recommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraNoiseToLevel2Recommendation), memoryIndex + 1);
+            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraNoiseToLevel2Recommendation), memoryIndex + 1);
             _newPositionForTheApply = 2;
         }
         protected override bool GainReductionConditionMet()
@@ -28,7 +28,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             }
             // The cast assumes the memory log is always a TatraDataLogMemoryV1, so another log
             // type throws here.
-            return threeToSixcheck && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.Speech);
+            return threeToSixcheck && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.SpeechOnly);
         }
         protected override bool AdjPositionConditionMet()
         {

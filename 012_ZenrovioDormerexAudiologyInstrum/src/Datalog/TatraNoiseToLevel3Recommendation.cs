@@ -13,7 +13,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraNoiseToLevel3Recommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraNoiseToLevel3Recommendation), memoryIndex + 1);
+            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraNoiseToLevel3Recommendation), memoryIndex + 1);
             _newPositionForTheApply = 3;
         }
         protected override bool GainReductionConditionMet()
@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 // -10.9 dB matches and -11.0 dB does not.
                 numberOfSpeechDetector = _dataLogMemory.NoiseOnlyGainReductionPerChannel[gainReductionIndex] <= -8.0 && _dataLogMemory.NoiseOnlyGainReductionPerChannel[gainReductionIndex] > -11.0;
             }
-            return numberOfSpeechDetector && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.Speech);
+            return numberOfSpeechDetector && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.SpeechOnly);
         }
         protected override bool AdjPositionConditionMet()
         {

@@ -13,7 +13,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         public TatraNoiseToLevel4Recommendation(IAudiologyInstrument audiologyInstrument, IDataLogV1 dataLog, int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraNoiseToLevel4Recommendation), memoryIndex + 1);
+            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraNoiseToLevel4Recommendation), memoryIndex + 1);
             _newPositionForTheApply = 4;
         }
         protected override bool GainReductionConditionMet()
@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 // or more matches, e.g. -20 dB.
                 greaterThanOrEqualToThirteenCheck = _dataLogMemory.NoiseOnlyGainReductionPerChannel[gainReductionIndex] <= -13.0;
             }
-            return greaterThanOrEqualToThirteenCheck && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.Speech);
+            return greaterThanOrEqualToThirteenCheck && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.SpeechOnly);
         }
         protected override bool AdjPositionConditionMet()
         {

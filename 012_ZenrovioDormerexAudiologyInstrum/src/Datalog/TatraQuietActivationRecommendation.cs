@@ -1,3 +1,4 @@
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments;
@@ -15,7 +16,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             _Category = RecommendationBase.RecommendationCategoryForMemoryIndex(memoryIndex) | RecommendationCategory.ClientComfort | RecommendationCategory.SupportedByQuick;
 
             _adjustment = base.AudiologyInstrument.GetMemory(MemoryIndex).Adjustments["QuietGainReduction"];
-            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraQuietActivationRecommendation), memoryIndex + 1);
+            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraQuietActivationRecommendation), memoryIndex + 1);
             _newPositionForTheApply = 1; //match level 1 when data log redo
             // When the memory has no QuietGainReduction adjustment, the undo text falls back to
             // the generic string.

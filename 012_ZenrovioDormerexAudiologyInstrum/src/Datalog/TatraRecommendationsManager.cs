@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
 
@@ -55,7 +56,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             _recommendationsArray.Add(disableRecommendation);
             // Instruments with SMNR get one SMNR proposal in place of all eight speech-in-noise
             // and noise steps, so the two sets never appear together.
-            if (audiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.SMNR))
+            if (audiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.SingleMicNoiseReduction))
             {
                 _recommendationsArray.Add(new TatraSMNRActivationRecommendation(audiologyInstrument, (IDataLogV2)_dataLog, memoryIndex));
             }

@@ -19,7 +19,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 | RecommendationCategory.SupportedByGuidedExamination
                 | RecommendationCategory.SupportedByQuick;
             _Counseling = false;
-            _displayText = AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraResetDataLogRecommendation);
+            _displayText = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraResetDataLogRecommendation);
         }
 
         public override void ReevaluateRecommendation()

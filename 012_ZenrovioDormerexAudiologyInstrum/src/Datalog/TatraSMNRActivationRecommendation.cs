@@ -1,3 +1,4 @@
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
@@ -13,7 +14,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             _Category = RecommendationBase.RecommendationCategoryForMemoryIndex(memoryIndex) | RecommendationCategory.ClientComfort | RecommendationCategory.SupportedByQuick;
 
             _adjustment = base.AudiologyInstrument.GetMemory(MemoryIndex).Adjustments["SingleMicNoiseReduction"];
-            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraSMNRActivationRecommendation),
+            _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraSMNRActivationRecommendation),
                 audiologyInstrument.GetTranslatedSynonym(Synonyms.SMNR), memoryIndex + 1);
             _newPositionForTheApply = 1; //match level 1 when data log redo
             _undoText = _adjustment != null ? _adjustment.UndoText : AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaUndoText);
@@ -21,7 +22,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
         public override void ApplyRecommendation()
         {
-            if (AudiologyInstrument != null && AudiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.SMNR))
+            if (AudiologyInstrument != null && AudiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.SingleMicNoiseReduction))
             {
                 ((HIASingleMicNoiseReductionAdjustment)_adjustment).SetToBestFitSetting();
             }
@@ -36,14 +37,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             if (_adjustment != null && _adjustment.Taper.Count == 2)
             {
                 // Despite its name the flag is true when the average VC was not raised in noise.
-                averageVcIncreasedInNoise = !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.Noise);
-                sbTaperCheck = _dataLogMemory.EnvironmentPercentage[EnvironmentType.Noise] > 0.05;
+                averageVcIncreasedInNoise = !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.NoiseOnly);
+                sbTaperCheck = _dataLogMemory.EnvironmentPercentage[EnvironmentType.NoiseOnly] > 0.05;
             }
             else
             {
                 // With a wider taper the VC must not have been raised in either noise or speech.
-                averageVcIncreasedInNoise = !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.Noise) && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.Speech);
-                sbTaperCheck = _dataLogMemory.EnvironmentPercentage[EnvironmentType.Speech] > 0.05 || _dataLogMemory.EnvironmentPercentage[EnvironmentType.Noise] > 0.05;
+                averageVcIncreasedInNoise = !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.NoiseOnly) && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.SpeechOnly);
+                sbTaperCheck = _dataLogMemory.EnvironmentPercentage[EnvironmentType.SpeechOnly] > 0.05 || _dataLogMemory.EnvironmentPercentage[EnvironmentType.NoiseOnly] > 0.05;
             }
             // Nothing is proposed unless the volume control is enabled, because the VC history
             // would carry no meaning without it.

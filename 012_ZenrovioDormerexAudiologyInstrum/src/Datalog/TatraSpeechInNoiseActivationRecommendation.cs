@@ -10,7 +10,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
             _displayText = string.Format(System.Globalization.CultureInfo.CurrentCulture,
-                AudiologyTranslator.GetString(AudiologyStringKeys.EvIoaTextTatraSpeechInNoiseActivationRecommendation),
+                AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraSpeechInNoiseActivationRecommendation),
                 memoryIndex + 1);
             // Activation moves straight to match level 2, skipping level 1.
             _newPositionForTheApply = 2; //match level 2
@@ -18,8 +18,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         protected override bool EnvPercentageConditionMet()
         {
             //"or" condition
-            return _dataLogMemory.FirmwareInputLevelPercentage[FirmwareInputLevel.Level79dBHigh] +
-                _dataLogMemory.FirmwareInputLevelPercentage[FirmwareInputLevel.Level90dBHigh] > 0.30 || _dataLogMemory.EnvironmentPercentage[EnvironmentType.Noise] > 0.05;
+            return _dataLogMemory.FirmwareInputLevelPercentage[FirmwareInputLevel.Between75and80] +
+                _dataLogMemory.FirmwareInputLevelPercentage[FirmwareInputLevel.Above90] > 0.30 || _dataLogMemory.EnvironmentPercentage[EnvironmentType.NoiseOnly] > 0.05;
 
         }
 

@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 			: base(audiologyInstrument, dataLog, memoryIndex)
 		{
 			// The memory index is zero-based, so one is added to show it in the message.
-			_displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.SpeechInNoiseToLevel2RecommendationMessage), memoryIndex + 1);
+			_displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraSpeechInNoiseToLevel2Recommendation), memoryIndex + 1);
 			_newPositionForTheApply = 2;
 		}
         
@@ -50,7 +50,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                                 _dataLogMemory.NoiseManagementGainReductionPerChannel[i] > minGainReduction);
             }
             // The gain data only counts when the logged reduction count for other sounds is valid.
-            return conditionMet && ( (TatraDataLogMemoryV1) _dataLogMemory).HasValidAGRCount(EnvironmentType.OtherSounds);
+            return conditionMet && ( (TatraDataLogMemoryV1) _dataLogMemory).HasValidAGRCount(EnvironmentType.NoiseManagement);
         } // GainReductionConditionMet
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 											   int memoryIndex)
 			: base(audiologyInstrument, dataLog, memoryIndex)
 		{
-			_displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.SpeechInNoiseToLevel3RecommendationMessage), memoryIndex + 1);
+			_displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraSpeechInNoiseToLevel3Recommendation), memoryIndex + 1);
 			_newPositionForTheApply = 3;
 		}
         
@@ -123,7 +123,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 conditionMet = (_dataLogMemory.NoiseManagementGainReductionPerChannel[i] <= maxGainReduction && 
                                 _dataLogMemory.NoiseManagementGainReductionPerChannel[i] > minGainReduction);
             }
-            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.OtherSounds);
+            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.NoiseManagement);
         } // GainReductionConditionMet
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 											   int memoryIndex)
 			: base(audiologyInstrument, dataLog, memoryIndex)
 		{
-			_displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.SpeechInNoiseToLevel4RecommendationMessage), memoryIndex + 1);
+			_displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraSpeechInNoiseToLevel4Recommendation), memoryIndex + 1);
 			_newPositionForTheApply = 4;
 		}
         
@@ -191,7 +191,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 const double maxGainReduction = -13;
                 conditionMet = (_dataLogMemory.NoiseManagementGainReductionPerChannel[i] <= maxGainReduction);
             }
-            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.OtherSounds);
+            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.NoiseManagement);
         } // GainReductionConditionMet
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         protected override bool EnvPercentageConditionMet()
         {
             // Needs a wind share above 0.01, whatever scale EnvironmentPercentage uses.
-            return _dataLogMemory.EnvironmentPercentage[EnvironmentType.Wind] > 0.01;
+            return _dataLogMemory.EnvironmentPercentage[EnvironmentType.WindNoise] > 0.01;
         }
         
         /// <summary>
@@ -81,7 +81,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {   // if the position is 0, this condition is met
             // Applies only while the wind setting is off at position 0, and not when the average
             // volume control was raised in wind.
-            return _adjustment.Position == 0 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.Wind);
+            return _adjustment.Position == 0 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.WindNoise);
         }
   
         /// <summary>
@@ -122,7 +122,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
             _displayText = String.Format(CultureInfo.CurrentCulture,
-                                         AudiologyTranslator.GetString(AudiologyStringKeys.WindNoiseToLevel2RecommendationMessage),
+                                         AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraWindNoiseToLevel2Recommendation),
                                memoryIndex + 1);
             _newPositionForTheApply = 2;
         }
@@ -142,7 +142,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 conditionMet = _dataLogMemory.WindNoiseGainReductionPerChannel[i] <= -3 && 
                                _dataLogMemory.WindNoiseGainReductionPerChannel[i] > -6, i++)
             {}
-            return conditionMet && ((TatraDataLogMemoryV1) _dataLogMemory).HasValidAGRCount(EnvironmentType.Wind);
+            return conditionMet && ((TatraDataLogMemoryV1) _dataLogMemory).HasValidAGRCount(EnvironmentType.WindNoise);
         } // GainReductionConditionMet
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {   // if the position is not 1 continue
             // Applies only at position 1, and not when the average volume control was raised in
             // wind.
-            return _adjustment.Position == 1 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.Wind);
+            return _adjustment.Position == 1 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.WindNoise);
         }
   
         /// <summary>
@@ -191,7 +191,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
             _displayText = String.Format(CultureInfo.CurrentCulture,
-                                         AudiologyTranslator.GetString(AudiologyStringKeys.WindNoiseToLevel3RecommendationMessage),
+                                         AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraWindNoiseToLevel3Recommendation),
                                memoryIndex + 1);
             _newPositionForTheApply = 3;
         }
@@ -208,7 +208,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 conditionMet = _dataLogMemory.WindNoiseGainReductionPerChannel[i] <= -8 && 
                                _dataLogMemory.WindNoiseGainReductionPerChannel[i] > -11, i++)
             {}
-            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.Wind);
+            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.WindNoise);
         } // GainReductionConditionMet
 
         /// <summary>
@@ -218,7 +218,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         protected override bool AdjPositionConditionMet()
         {   // if the position is not 2 continue
             // Applies only at position 2, so the wind setting moves up one step at a time.
-            return _adjustment.Position == 2 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.Wind);
+            return _adjustment.Position == 2 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.WindNoise);
         }
   
         /// <summary>
@@ -256,7 +256,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 											   int memoryIndex)
             : base(audiologyInstrument, dataLog, memoryIndex)
         {
-            _displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.WindNoiseToLevel4RecommendationMessage),
+            _displayText = String.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_Datalog_TatraWindNoiseToLevel4Recommendation),
                                memoryIndex + 1);
             _newPositionForTheApply = 4;
         }
@@ -272,7 +272,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 (i < 3) && !conditionMet;
                 conditionMet = _dataLogMemory.WindNoiseGainReductionPerChannel[i] <= -13, i++)
             {}
-            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.Wind);
+            return conditionMet && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.WindNoise);
         } // GainReductionConditionMet
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         protected override bool AdjPositionConditionMet()
         {   // if the position is not 3 continue
             // Applies only at position 3, the step before the top level.
-            return _adjustment.Position == 3 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.Wind);
+            return _adjustment.Position == 3 && !WasAverageVcIncreasedInThisSoundClass(EnvironmentType.WindNoise);
         }
   
         /// <summary>

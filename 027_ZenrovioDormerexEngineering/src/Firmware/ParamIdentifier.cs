@@ -904,6 +904,13 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         ML_201_ContinuousCompensationOffset_SysPublic_201017 = 201017,
         ML_201_CompensationLimit_Overall_SysPublic_201029 = 201029,
         SYS_AutoPipeControlCwglDetectedTooHigh_SysPrivate_701014 = 701014,
-        SYS_AutoPipeControlCwglDetectedTooLow_SysPrivate_701015 = 701015
+        SYS_AutoPipeControlCwglDetectedTooLow_SysPrivate_701015 = 701015,
+
+        // Tatra datalog memory parameters (free values, kept apart from the other additions).
+        TatraInputLevelCount = 912001,
+        TatraSoundClassCount = 912002,
+        TatraAGRCount = 912003,
+        TatraDirectionalCount = 912004,
+        RemoteProgrammingSessionCount = 912005
     }
 }

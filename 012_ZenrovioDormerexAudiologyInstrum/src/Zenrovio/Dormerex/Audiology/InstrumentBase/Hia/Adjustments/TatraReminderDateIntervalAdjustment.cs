@@ -272,7 +272,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {   // DE223058 - Date reminder indicator shows green but should ignore pediatric setting.
                 // We are also getting this bug fixed in more ways then one to ensure we handle all 
                 // the places this can cause a problem.
-                (this.ParentInstrument.IndicatorMgr.Indicators[IndicatorID.ReminderDateInterval] as IndicatorBase).CalculateAvailableStateAndEnabledPosition(
+                (this.ParentInstrument.IndicatorMgr.Indicators[IndicatorID.Reminder] as IndicatorBase).CalculateAvailableStateAndEnabledPosition(
                     (this.ParentInstrument.FittingMDA as IFittingMdaV1).PediatricGroup);
             }
         }
