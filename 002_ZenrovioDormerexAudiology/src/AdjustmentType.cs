@@ -13,5 +13,6 @@ namespace Zenrovio.Dormerex.Audiology
 		Dynamic = 1201,
 		NonPositional = 1202,
 		UpDown = 1203,
+		Immediate = 1204,
 	}
 }

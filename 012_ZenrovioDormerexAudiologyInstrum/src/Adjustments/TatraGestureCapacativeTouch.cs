@@ -31,7 +31,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         protected override void OnSetPositionInternally(AdjustmentPositionChangeAttemptedEventArgs e)
         {
             // Re-applies the base parameter writes and then refreshes sleep mode.
-            base.ChangeThingsThatAffectMyself(e);
+            ChangeThingsThatAffectMyself(e);
             TatraCapacativeGestureHelper.UpdateCapSwitchSleepMode(ParentInstrument);
         }
 

@@ -26,10 +26,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // devices read different tapers under one adjustment name.
             sku += m_parentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ProductType == ProductType.Custom ? "CUSTOM" : "RIC";
             // Devices passing this check get a further suffix and so their own taper; the final
-            // key is e.g. "QuietGainReductionRIC_SolleNia".
-            if (CommonAdjustmentFunctions.IsSolleNiaDefeaturedZSeriesDevice(m_parentInstrument.Definition))
+            // key is e.g. "QuietGainReductionRIC_ProAkustik".
+            if (CommonAdjustmentFunctions.IsProAkustikDefeaturedZSeriesDevice(m_parentInstrument.Definition))
             {
-                sku += "_SolleNia";
+                sku += "_ProAkustik";
             }
             // The taper must be loaded before the tooltips, because the tooltip count is chosen
             // from the taper's position count.

@@ -2,11 +2,10 @@ using System;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Engineering.CommonFirmware;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.Feature;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Memories;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Instrument;
 

@@ -3,8 +3,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.BestFit;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Manipulators;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Memories;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using System.ComponentModel.Composition;
 

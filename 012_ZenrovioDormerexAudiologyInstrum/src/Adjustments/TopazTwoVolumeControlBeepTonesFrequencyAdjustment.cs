@@ -1,3 +1,4 @@
+using Zenrovio.Dormerex.Audiology.Definition;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
