@@ -735,5 +735,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         TwoPosDirectionalitySupport = 12017,
         WindNoiseControlAdjustment = 12018,
         QuietGain = 12019,
+        FrequencyTranspositionTopazTwo = 12020,
     }
 }

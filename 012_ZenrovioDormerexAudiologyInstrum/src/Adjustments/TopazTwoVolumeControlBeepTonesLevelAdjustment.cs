@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         protected override void ChangeThingsThatAffectMyself(AdjustmentPositionChangeAttemptedEventArgs e)
         {
             // Different parameters for Topaz Two
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(
                 ParentInstrument,
                 "VolumeControlBeepTonesLevel");
 
@@ -39,7 +39,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         protected override void OnSyncPositionWithParameters(bool trusted)
         {
             // Different parameters for Topaz Two
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(
                 ParentInstrument,
                 "VolumeControlBeepTonesLevel");
 

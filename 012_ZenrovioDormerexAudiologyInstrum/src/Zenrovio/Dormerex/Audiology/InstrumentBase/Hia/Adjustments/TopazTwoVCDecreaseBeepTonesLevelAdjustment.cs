@@ -33,13 +33,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // The parameter depends on the current VC index, so it must be set before the base
             // writes to it.
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCDecreaseBeepTonesLevel");
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCDecreaseBeepTonesLevel");
             base.ChangeThingsThatAffectMyself(e);
         }
 
         protected override void OnSyncPositionWithParameters(bool trusted)
         {
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCDecreaseBeepTonesLevel");
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCDecreaseBeepTonesLevel");
             base.OnSyncPositionWithParameters(trusted);
         }
         #endregion Methods

@@ -34,13 +34,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // The parameter depends on the VC index, so it is resolved before the base writes the
             // value.
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMaxBeepTonesLevel");
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMaxBeepTonesLevel");
             base.ChangeThingsThatAffectMyself(e);
         }
 
         protected override void OnSyncPositionWithParameters(bool trusted)
         {
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMaxBeepTonesLevel");
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMaxBeepTonesLevel");
             base.OnSyncPositionWithParameters(trusted);
         }
         public IEnumerable<CrosBiCrosDeviceType> SupportedCrosDeviceTypes

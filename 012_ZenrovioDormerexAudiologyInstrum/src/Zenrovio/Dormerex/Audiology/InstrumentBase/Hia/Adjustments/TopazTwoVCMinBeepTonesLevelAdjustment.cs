@@ -34,13 +34,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             // The parameter depends on the VC index, so it is resolved before the base writes the
             // value.
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMinBeepTonesLevel");
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMinBeepTonesLevel");
             base.ChangeThingsThatAffectMyself(e);
         }
 
         protected override void OnSyncPositionWithParameters(bool trusted)
         {
-            m_acousticLevelFirmwareParameter = CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMinBeepTonesLevel");
+            m_acousticLevelFirmwareParameter = (Zenrovio.Dormerex.Engineering.Instrument.ParamIdentifierAcoustic)CommonAdjustmentFunctions.GetFirmwareParameterBasedOnVCIndexAndAdj(ParentInstrument, "VCMinBeepTonesLevel");
             base.OnSyncPositionWithParameters(trusted);
         }
         public IEnumerable<CrosBiCrosDeviceType> SupportedCrosDeviceTypes
