@@ -40,11 +40,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         protected int _channelIndexToUse;
 
         /// <summary>
-        /// Number of bands the firmware logs the gain reductions in.
+        /// Number of bands the firmware logs the gain reductions in. Properties, not constants:
+        /// CopyTo copies every non-public field, and a constant field cannot be set.
         /// </summary>
-        private const int FirmwareBandCount = 16;
+        private static int FirmwareBandCount => 16;
 
-        private const string StartTagForXML = "TatraDataLogMemoryV1";
+        private static string StartTagForXML => "TatraDataLogMemoryV1";
 
         #endregion
 

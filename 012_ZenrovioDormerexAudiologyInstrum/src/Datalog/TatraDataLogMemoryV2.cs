@@ -19,7 +19,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         protected double[] _FSMNRSpeechInSpeechInNoiseGainReduction;
         protected double[] _feedbackDetectionHistogram;
         protected double[] _feedbackFalseAlarmHistogram;
-        private const int channelsForFBC = 12;
+        private static int channelsForFBC => 12;
         protected double _FSMNRMachineActivePercentage;
         protected double _nonFSMNRMachineActivePercentage;
         protected EnvironmentTypeDoubleCollection _averageVCPositionPerSoundClass = new EnvironmentTypeDoubleCollection();
