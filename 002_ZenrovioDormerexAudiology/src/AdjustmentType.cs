@@ -40,5 +40,11 @@ namespace Zenrovio.Dormerex.Audiology
 		SimpleIteration = 4415,
 		USERDEFINED = 4416,
 		Value = 4418,
+		// Kinds the Tatra adjustments name (values kept apart from the other additions).
+		Primary = 1200,
+		Dynamic = 1201,
+		NonPositional = 1202,
+		UpDown = 1203,
+		Immediate = 1204,
 	}
 }

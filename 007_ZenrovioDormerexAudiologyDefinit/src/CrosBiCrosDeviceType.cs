@@ -42,5 +42,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// A CROS/BiCROS receiver that also fits the aided ear.
         /// </summary>
         CrosBiC = 1200,
+        // CROS device variants the Tatra beep tone adjustments name (values kept apart from the other additions).
+        Classic = 1200,
+        PowerCros = 1201,
+        Hybrid = 1202
     }
 }

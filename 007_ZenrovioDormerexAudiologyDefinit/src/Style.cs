@@ -123,5 +123,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         RITE42 = 12014,
         SebastianObrecht1BTL = 12015,
         TGen = 12016,
+        // Styles the Tatra datalog names (values kept apart from the other additions).
+        Riv = 1200,
+        EseMosFet = 1201,
     }
 }

@@ -16,5 +16,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// The dependent indicator is forced to the value of its parent.
         /// </summary>
         ForceValue = 2,
+        // Dependency the Tatra adjustments name (value kept apart from the other additions).
+        NewIndicatorLevels = 1200,
     }
 }

@@ -233,5 +233,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Unknown,
         VCMinus,
         VCPlus,
+        // Indicators the Tatra adjustments name (values kept apart from the other additions).
+        AverageCue = 1200
     }
 }

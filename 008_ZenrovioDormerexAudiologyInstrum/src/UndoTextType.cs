@@ -55,5 +55,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         Position = 4414,
         UNDOCHANGE = 4415,
         UpdatingParameters = 4416,
+        // Undo text kind the Tatra adjustments name (value kept apart from the other additions).
+        RemoteControl = 1200
     }
 }

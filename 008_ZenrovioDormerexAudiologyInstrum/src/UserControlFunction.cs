@@ -127,5 +127,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         TinnitusFixedIncrement,
         TinnitusSprinklerDecrement,
         TinnitusSprinklerIncrement,
+        /// <summary>
+        /// Memory change to the previous memory (rocker switch).
+        /// </summary>
+        MemoryDecrease,
     }
 }

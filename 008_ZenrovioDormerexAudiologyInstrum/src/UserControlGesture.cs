@@ -71,5 +71,20 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         BeepTonesCapSwitch = 1100,
         GestureCapacativeSweep = CapacativeSweep,
         ShortPressBoth = 1101,
+
+        /// <summary>
+        /// Short press taking the memory push button parameters (values apart from the other additions)
+        /// </summary>
+        SP_With_MP_Parameters = 120,
+
+        /// <summary>
+        /// Short and long press taking the memory push button parameters
+        /// </summary>
+        SP_And_LP_With_MP_Parameters = 121,
+
+        /// <summary>
+        /// Capacitive switch hold
+        /// </summary>
+        CapacitiveHold = 122
     }
 }

@@ -1,3 +1,4 @@
+using Zenrovio.Dormerex.Audiology.Definition;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
@@ -36,7 +37,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 
                 // The OFF string is passed in as the label list, and position 0 gives the initial
                 // performance string.
-                m_performanceStringList = parentInstrument.TaperLookup.FillPerformanceStringList(base.Name + "_WarbleOnly", new[] { AudiologyTranslator.GetString(AudiologyStringKeys.OFF) }, Taper);
+                m_performanceStringList = parentInstrument.TaperLookup.FillPerformanceStringList(base.Name + "_WarbleOnly", new[] { AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Hia_HIATaperLookup_OFF) }, Taper);
                 m_performanceString = (string)m_performanceStringList.GetValue(0);
                 m_performanceListFilled = true;
 

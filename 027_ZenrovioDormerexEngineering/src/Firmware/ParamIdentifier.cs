@@ -969,5 +969,12 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         MusicSoftGainGTK = 4425,
         MusicThresholdCrossover = 4426,
         SoftGainGTK = 4427,
+
+        // Tatra datalog memory parameters (free values, kept apart from the other additions).
+        TatraInputLevelCount = 912001,
+        TatraSoundClassCount = 912002,
+        TatraAGRCount = 912003,
+        TatraDirectionalCount = 912004,
+        RemoteProgrammingSessionCount = 912005
     }
 }
