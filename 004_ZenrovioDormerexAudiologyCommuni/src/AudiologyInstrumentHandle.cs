@@ -6,7 +6,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
     /// Holds untyped references to a connected instrument; all three start null and stay null until
     /// a caller assigns them, so readers must check for null.
     /// </summary>
-    public class AudiologyInstrumentHandle
+    public class AudiologyInstrumentHandle : IAudiologyInstrumentHandle
     {
         private object m_InnerHandle = null;
         private object m_Identity = null;

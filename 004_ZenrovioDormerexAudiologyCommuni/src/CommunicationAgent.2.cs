@@ -4,17 +4,10 @@ using System.Xml.XPath;
 using Audiology.Instrument;
 using Engineering.Firmware.Data;
 using Engineering.Firmware.Memory;
-using Engineering.Hardware.Programmer.Utilities;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology.Communications.Tasks;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.ToneBurstInSitu;
-using Zenrovio.Dormerex.Data;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
-using Zenrovio.Dormerex.Instrument.Measure.ToneBurstInSitu;
-using Enumerations = Zenrovio.Dormerex.Data.Enumerations;
 
 namespace Zenrovio.Dormerex.Audiology.Communications
 {
@@ -1570,9 +1563,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 			TestPreconditions();
 
 			// Create a task.
-			Task task = new TaskPause(userCallback, stateObject, this, Side.LEFT, pauseMS);
+			Task task = new TaskPause(userCallback, stateObject, this, Side.Left, pauseMS);
 
-			// The pause task is always built for Side.LEFT, whatever the caller is working with.
+			// The pause task is always built for Side.Left, whatever the caller is working with.
 			// In single-threaded mode the pause runs inline here, so the caller is blocked for its
 			// full length.
 			if (IsMultiThreaded)

@@ -8,8 +8,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Communications
@@ -477,7 +475,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         {
                             // The cast assumes AudiologyInstrument is an HIAInstrument. If it is
                             // not, the resulting exception is swallowed by the empty catch below.
-                            if (!((instrument.AudiologyInstrument as HIAInstrument).FirmwareData.FirmwareConfig.IsSaSSI))
+                            if (!((instrument.AudiologyInstrument as HIAInstrument).EngineeringInstrument.FirmwareData.FirmwareConfig.IsSaSSI))
                             {
                                 UIenable = progService.GetLastUIEnableState(instrument.HiaAudiologyInstrumentHandle);
                             }

@@ -7,8 +7,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
-using Zenrovio.Dormerex.Engineering.Firmware.SubgroupStructures;
-using Zenrovio.Dormerex.Engineering.HardwareProgrammer;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Communications

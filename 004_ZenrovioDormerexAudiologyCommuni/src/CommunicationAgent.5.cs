@@ -7,10 +7,6 @@ using Zenrovio.Dormerex.Audiology.Communications.Tasks;
 using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using HardwareProgrammer;
-using TEF = Zenrovio.Dormerex.Engineering.TransferExceptionFormatter;
-using EntSchemaEnum = Zenrovio.Dormerex.Engineering.SchemaEnum;
-using HardwareProgrammer.MdaSchemaNamespaces;
-using ParameterID = Zenrovio.Dormerex.Engineering.FirmwareParameterId;
 using Zenrovio.Dormerex.Audiology.Definition;
 
 namespace Zenrovio.Dormerex.Audiology.Communications
@@ -1252,7 +1248,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             IFirmwareDefinitionSupport fws = this._instruments[transactionInstructions.Side].FirmwareDefinitionSupport;
             IInstrumentWriteTransaction writeTransaction = null;
             // The handle is read even when no capture follows.
-            IAudiologyInstrumentHandle aih = this._instruments[transactionInstructions.Side].DormerexAudiologyInstrumentHandle;
+            IAudiologyInstrumentHandle aih = this._instruments[transactionInstructions.Side].HiaAudiologyInstrumentHandle;
             try
             {
                 // With no definition support, nothing is captured and null is returned.

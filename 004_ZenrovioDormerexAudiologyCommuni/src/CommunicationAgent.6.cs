@@ -3,16 +3,11 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
-using Zenrovio.Dormerex.Engineering.Definition;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Framework.Logging;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
-using Zenrovio.Dormerex.Audiology.Communications.Report;
-using Zenrovio.Dormerex.Audiology.Communications.Retest;
 using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 using System.Globalization;
 using System.IO;
 using System;
@@ -109,7 +104,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             protected extern static int QueryPerformanceFrequency(ref UInt64 x);
 
             public Task(AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent)
-                : this(userCallback, stateObject, commAgent, Side.NONE)
+                : this(userCallback, stateObject, commAgent, Side.None)
             {
             }
 
@@ -414,13 +409,13 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             ///    Instrument rightInstrument = null;
             ///    Instrument leftInstrument = null;
             ///    // determine the correct instrument based on the side
-            ///    if (this.Side == Side.BOTH || this.Side == Side.RIGHT)
+            ///    if (this.Side == Side.Both || this.Side == Side.Right)
             ///    {
-            ///        rightInstrument = this.CommunicationAgent._instruments[Side.RIGHT];
+            ///        rightInstrument = this.CommunicationAgent._instruments[Side.Right];
             ///    }
-            ///    if (this.Side == Side.BOTH || this.Side == Side.LEFT)
+            ///    if (this.Side == Side.Both || this.Side == Side.Left)
             ///    {
-            ///        leftInstrument = this.CommunicationAgent._instruments[Side.LEFT];
+            ///        leftInstrument = this.CommunicationAgent._instruments[Side.Left];
             ///    }
 
             ///    // pass it down
@@ -435,13 +430,13 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 Instrument rightInstrument = null;
                 Instrument leftInstrument = null;
                 // determine the correct instrument based on the side
-                if (this.Side == Side.BOTH || this.Side == Side.RIGHT)
+                if (this.Side == Side.Both || this.Side == Side.Right)
                 {
-                    rightInstrument = this.CommunicationAgent._instruments[Side.RIGHT];
+                    rightInstrument = this.CommunicationAgent._instruments[Side.Right];
                 }
-                if (this.Side == Side.BOTH || this.Side == Side.LEFT)
+                if (this.Side == Side.Both || this.Side == Side.Left)
                 {
-                    leftInstrument = this.CommunicationAgent._instruments[Side.LEFT];
+                    leftInstrument = this.CommunicationAgent._instruments[Side.Left];
                 }
 
                 // pass it down
@@ -454,18 +449,18 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
             public virtual void ExecuteBodyOnCommThread()
             {
-                com.zenrovio.hiapi.programming.IAudiologyInstrumentHandle iHandleRight = null;
-                com.zenrovio.hiapi.programming.IAudiologyInstrumentHandle iHandleLeft = null;
+                IAudiologyInstrumentHandle iHandleRight = null;
+                IAudiologyInstrumentHandle iHandleLeft = null;
                 // determine the correct instrument based on the side
-                if (this.Side == Side.BOTH || this.Side == Side.RIGHT)
+                if (this.Side == Side.Both || this.Side == Side.Right)
                 {
                     // The right instrument's handle goes into iHandleLeft and the left into
                     // iHandleRight, and the pair is then passed in the order (right, left).
-                    iHandleLeft = this.CommunicationAgent._instruments[Side.RIGHT].HiaAudiologyInstrumentHandle;
+                    iHandleLeft = this.CommunicationAgent._instruments[Side.Right].HiaAudiologyInstrumentHandle;
                 }
-                if (this.Side == Side.BOTH || this.Side == Side.LEFT)
+                if (this.Side == Side.Both || this.Side == Side.Left)
                 {
-                    iHandleRight = this.CommunicationAgent._instruments[Side.LEFT].HiaAudiologyInstrumentHandle;
+                    iHandleRight = this.CommunicationAgent._instruments[Side.Left].HiaAudiologyInstrumentHandle;
                 }
 
                 // pass it down
@@ -476,9 +471,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             }
 
             protected virtual void ExecuteBodyOnCommThread(
-                com.zenrovio.hiapi.programming.IProgrammingService programmingService,
-                com.zenrovio.hiapi.programming.IAudiologyInstrumentHandle rightInstrumentHandle,
-                com.zenrovio.hiapi.programming.IAudiologyInstrumentHandle leftInstrumentHandle)
+                IProgrammingService programmingService,
+                IAudiologyInstrumentHandle rightInstrumentHandle,
+                IAudiologyInstrumentHandle leftInstrumentHandle)
             {
             }
 
@@ -487,13 +482,13 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 Instrument rightInstrument = null;
                 Instrument leftInstrument = null;
                 // determine the correct instrument based on the side
-                if (this.Side == Side.BOTH || this.Side == Side.RIGHT)
+                if (this.Side == Side.Both || this.Side == Side.Right)
                 {
-                    rightInstrument = this.CommunicationAgent._instruments[Side.RIGHT];
+                    rightInstrument = this.CommunicationAgent._instruments[Side.Right];
                 }
-                if (this.Side == Side.BOTH || this.Side == Side.LEFT)
+                if (this.Side == Side.Both || this.Side == Side.Left)
                 {
-                    leftInstrument = this.CommunicationAgent._instruments[Side.LEFT];
+                    leftInstrument = this.CommunicationAgent._instruments[Side.Left];
                 }
 
                 // pass it down
@@ -588,7 +583,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                             }
                         }
 
-                        com.zenrovio.hiapi.programming.IProgrammingService currentProgrammingService = null;
+                        IProgrammingService currentProgrammingService = null;
 
                         if (CommunicationAgent != null && CommunicationAgent.ShouldLogForWireless)
                         {
@@ -669,8 +664,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
                             CommunicationAgent.SetProgrammerStatusIfNecessary(ProgrammerStatus.Error, ex);
 
-                            Instrument rightInstrument = CommunicationAgent._instruments[Side.RIGHT];
-                            Instrument leftInstrument = CommunicationAgent._instruments[Side.LEFT];
+                            Instrument rightInstrument = CommunicationAgent._instruments[Side.Right];
+                            Instrument leftInstrument = CommunicationAgent._instruments[Side.Left];
                             if (rightInstrument != null)
                             {
                                 rightInstrument.ConnectionStatus = InstrumentConnectionStatus.NotConnected;
@@ -696,7 +691,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         if (ex is ProtocolException && !CommunicationAgent.ShouldTreatRecoveryAsConnected && CommunicationAgent.IsProgrammerWireless())
                         {
                             Side exSide = (ex as ProtocolException).Side;
-                            if (Side.RIGHT == exSide || Side.LEFT == exSide)
+                            if (Side.Right == exSide || Side.Left == exSide)
                             {
                                 CommunicationAgent._instruments[exSide].ForceDisconnectOnWirelessIfProtocolException = true;
                             }
@@ -838,7 +833,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
                 CreateTextElement(itemDoc, wirelessNode, "ApplicationUserEventKey", ApplicationUserEventKey.ToString());
 
-                com.zenrovio.hiapi.programming.IProgrammingService currentProgrammingService
+                IProgrammingService currentProgrammingService
                     = this.CommunicationAgent.GetInitializedProgrammingService();
 
                 // Without a connected instrument only the root and the event key are returned.
@@ -974,22 +969,22 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 // without querying the device.
                 if (CommunicationAgent.ShouldExecutePingTask(this.Side, _pollingInterval))
                 {
-                    Instrument rightInstrument = this.CommunicationAgent._instruments[Side.RIGHT];
-                    Instrument leftInstrument = this.CommunicationAgent._instruments[Side.LEFT];
+                    Instrument rightInstrument = this.CommunicationAgent._instruments[Side.Right];
+                    Instrument leftInstrument = this.CommunicationAgent._instruments[Side.Left];
 
                     // When the programmer is not connected, both instruments are marked
                     // disconnected whatever Side was requested, and both sides are added to the
                     // dictionary.
                     if (this.CommunicationAgent._lastProgrammerStatus == ProgrammerStatus.Connected)
                     {
-                        if (Side.LEFT == Side || Side.RIGHT == Side)
+                        if (Side.Left == Side || Side.Right == Side)
                         {
                             _statusDictionary.Add(Side, CommunicationAgent.TaskImplGetInstrumentConnection(Side, _appId));
                         }
                         else
                         {
-                            _statusDictionary.Add(Side.RIGHT, CommunicationAgent.TaskImplGetInstrumentConnection(Side.RIGHT, _appId));
-                            _statusDictionary.Add(Side.LEFT, CommunicationAgent.TaskImplGetInstrumentConnection(Side.LEFT, _appId));
+                            _statusDictionary.Add(Side.Right, CommunicationAgent.TaskImplGetInstrumentConnection(Side.Right, _appId));
+                            _statusDictionary.Add(Side.Left, CommunicationAgent.TaskImplGetInstrumentConnection(Side.Left, _appId));
                         }
                     }
                     else
@@ -997,22 +992,22 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         rightInstrument.ConnectionStatus = InstrumentConnectionStatus.NotConnected;
                         leftInstrument.ConnectionStatus = InstrumentConnectionStatus.NotConnected;
 
-                        _statusDictionary.Add(Side.LEFT, InstrumentConnectionStatus.NotConnected);
-                        _statusDictionary.Add(Side.RIGHT, InstrumentConnectionStatus.NotConnected);
+                        _statusDictionary.Add(Side.Left, InstrumentConnectionStatus.NotConnected);
+                        _statusDictionary.Add(Side.Right, InstrumentConnectionStatus.NotConnected);
                     }
                 }
                 else
                 {
                     CommunicationAgent.m_log.Info("TaskGetInstrumentConnectionStatus: skipping ping task due to polling interval");
                     
-                    if (Side.LEFT == Side || Side.RIGHT == Side)
+                    if (Side.Left == Side || Side.Right == Side)
                     {
                         _statusDictionary.Add(Side, InstrumentConnectionStatus.Connected);
                     }
                     else
                     {
-                        _statusDictionary.Add(Side.RIGHT, InstrumentConnectionStatus.Connected);
-                        _statusDictionary.Add(Side.LEFT, InstrumentConnectionStatus.Connected);
+                        _statusDictionary.Add(Side.Right, InstrumentConnectionStatus.Connected);
+                        _statusDictionary.Add(Side.Left, InstrumentConnectionStatus.Connected);
                     }
                 }
             }
@@ -1040,7 +1035,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         public void ProcessFailedTransaction(IInstrumentWriteTransaction writeTransaction)
         {
             // Nothing is restored when no initialized programming service exists.
-            com.zenrovio.hiapi.programming.IProgrammingService iProgrammingService = (com.zenrovio.hiapi.programming.IProgrammingService)GetInitializedProgrammingService();
+            IProgrammingService iProgrammingService = (IProgrammingService)GetInitializedProgrammingService();
 
             if (iProgrammingService != null)
             {
@@ -1148,7 +1143,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// <summary>
         /// Performs a Resistive ID operation on the specified instrument.
         /// </summary>
-        /// <param name="side">Determines Instrument to apply the operation: Side.LEFT, Side.RIGHT.</param>
+        /// <param name="side">Determines Instrument to apply the operation: Side.Left, Side.Right.</param>
         ///
         /// <returns>The resistive ID results.</returns>
         public Tasks.ResistiveIDResults GetResistiveIDResults(Side side, Tasks.ResistiveIDCatalog ridCatalog)
@@ -1193,7 +1188,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// <summary>
         /// Directs the hearing aid to start its process for measuring resistive ID resistance values
         /// </summary>
-        /// <param name="side">Determines Instrument to apply the operation: Side.LEFT, Side.RIGHT or Side.BOTH.</param>
+        /// <param name="side">Determines Instrument to apply the operation: Side.Left, Side.Right or Side.Both.</param>
         public void StartResistiveIDProcess(Side side)
         {
             TestPreconditions(IsMultiThreaded);

@@ -499,7 +499,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 					{
 						if (productFamilyId == (int)unsupportedId)
 						{
-							throw new UnrecognizedCircuitException("This is a ProductFamilyID that we no longer support.");
+							throw new Zenrovio.Dormerex.Audiology.Instrument.UnrecognizedCircuitException("This is a ProductFamilyID that we no longer support.");
 						}
 					}
 				}

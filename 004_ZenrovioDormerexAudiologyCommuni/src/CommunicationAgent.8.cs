@@ -38,20 +38,20 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     // orchestrator is created.
                     if (_remCancelRequest)
                     {
-                        throw new REMCancelException("REM process cancelled before starting execution.");
+                        throw new REMCancelException("REM process cancelled before starting execution.", null);
                     }
                     else
                     {                    
-                        if (Side == Side.BOTH || Side == Side.RIGHT)
+                        if (Side == Side.Both || Side == Side.Right)
                         {
-                            Instrument instrumentRight = _commAgent._instruments[Side.RIGHT];
+                            Instrument instrumentRight = _commAgent._instruments[Side.Right];
                             audiologyInstrumentRight = instrumentRight.AudiologyInstrument;
                             audiologyInstrumentHandleRight = instrumentRight.HiaAudiologyInstrumentHandle;
                         }
 
-                        if (Side == Side.BOTH || Side == Side.LEFT)
+                        if (Side == Side.Both || Side == Side.Left)
                         {
-                            Instrument instrumentLeft = _commAgent._instruments[Side.LEFT];
+                            Instrument instrumentLeft = _commAgent._instruments[Side.Left];
                             audiologyInstrumentLeft = instrumentLeft.AudiologyInstrument;
                             audiologyInstrumentHandleLeft = instrumentLeft.HiaAudiologyInstrumentHandle;
                         }
@@ -212,7 +212,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     // is honoured here before any work starts.
                     if (_ffuCancelRequest)
                     {
-                        throw new REMCancelException("FFU process cancelled before starting execution.");
+                        throw new REMCancelException("FFU process cancelled before starting execution.", null);
                     }
                     else
                     {
@@ -266,15 +266,15 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         progService2.WriteTransaction(aiHandle, writeTransaction);
 
                         CommunicationAgent.OtherInstrument otherInstrument = new OtherInstrument(
-                            _commAgent._instruments[Side.RIGHT].AudiologyInstrument,
-                            _commAgent._instruments[Side.LEFT].AudiologyInstrument);
+                            _commAgent._instruments[Side.Right].AudiologyInstrument,
+                            _commAgent._instruments[Side.Left].AudiologyInstrument);
                         // The tier-up works on a deserialized copy of the instrument so the
                         // pre-upgrade settings stay readable as the source while tierUpdateToAi
                         // becomes the target.
                         IAudiologyInstrument aiTransient = AudiologyInstrumentBuilder.Deserialize(ai.Serialize(), true);
-                        IAudiologyInstrument other = aiTransient.Side == Side.RIGHT
-                                                        ? _commAgent._instruments[Side.LEFT].AudiologyInstrument
-                                                        : _commAgent._instruments[Side.RIGHT].AudiologyInstrument;
+                        IAudiologyInstrument other = aiTransient.Side == Side.Right
+                                                        ? _commAgent._instruments[Side.Left].AudiologyInstrument
+                                                        : _commAgent._instruments[Side.Right].AudiologyInstrument;
                         // The partner provider is registered only when an opposite-side instrument
                         // exists; the same check guards unregistering below.
                         if (other != null)
@@ -338,7 +338,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                                 aiTransient.Model.AcousticOptionWithVent.EarpieceType,
                                 aiTransient.Model.AcousticOptionWithVent.EarbudType,
                                 aiTransient.Model.AcousticOptionWithVent.TubeSizeString,                             
-                                origReceiverType);              
+                                origReceiverType, null, 0);              
                             
                             EngineeringInstrument  instrumentEng = (EngineeringInstrument)(HIAInstrument)ai;
                             WriteTransactionInstructions writeTransInstructions2 =

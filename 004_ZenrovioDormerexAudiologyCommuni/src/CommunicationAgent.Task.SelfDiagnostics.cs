@@ -1,13 +1,11 @@
 using System;
 using System.Reflection;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.HIAEnums;
 using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using System.Threading;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.MDA;
 using Zenrovio.Framework;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 

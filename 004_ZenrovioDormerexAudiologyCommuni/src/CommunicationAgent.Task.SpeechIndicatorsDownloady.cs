@@ -7,7 +7,6 @@ namespace Zenrovio.Dormerex.Audiology.Communications
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-    using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.HIAEnums;
 
     public partial class CommunicationAgent : ICommunicationAgent
     {

@@ -6,8 +6,6 @@ namespace Zenrovio.Dormerex.Audiology.Communications
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
-    using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.MDA;
-    using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.ResponseMessages;
 
     public partial class CommunicationAgent : ICommunicationAgent
     {
@@ -125,7 +123,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                                   CommunicationAgent.FirmwareDefinitionTypeToUse);
                               if (identityMda != null)
                               {
-                                  int prodFamId = identityMda.ProductFamilyId;
+                                  int prodFamId = ((IAudiologyIdentityMdaV1)identityMda).ProductFamilyId;
                                   foreach (NoLongerSupportedProductFamilyIDs value in Enum.GetValues(typeof(NoLongerSupportedProductFamilyIDs)))
                                   {
                                       if (prodFamId == (int)value)
@@ -138,14 +136,14 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                               // It is assigned through the locked property, so other threads see a
                               // non-null Instrument as soon as it is created, even before the read
                               // below is applied.
-                              this.Instrument = this._audInstHandle.FirmwareDefinitionSupport.CreateInstrument(this._audInstHandle, identityMda);
+                              this.Instrument = ((IFirmwareDefinitionHandle)this._audInstHandle).FirmwareDefinitionSupport.CreateInstrument(this._audInstHandle, identityMda);
                               ReadTransactionInstructions readInstructions = new ReadTransactionInstructions(
                                   this._aidDiscoveryInfo.Side,
                                   this._commAgent.ProgrammerHandle,
                                   InstrumentContentTypes.GlobalParameters | InstrumentContentTypes.Wireless_Configuration, false);
                               IInstrumentReadTransaction readTransaction =
                                   programmingService.ReadAndCreateTransaction(this._audInstHandle, readInstructions);
-                              this._audInstHandle.FirmwareDefinitionSupport.ApplyReadTransaction(this._audInstHandle,
+                              ((IFirmwareDefinitionHandle)this._audInstHandle).FirmwareDefinitionSupport.ApplyReadTransaction(this._audInstHandle,
                                   this.Instrument,
                                   readTransaction,
                                   false);

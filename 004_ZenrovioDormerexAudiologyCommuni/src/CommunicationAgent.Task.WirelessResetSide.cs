@@ -6,8 +6,6 @@ namespace Zenrovio.Dormerex.Audiology.Communications
     using Zenrovio.Dormerex.Audiology.Definition;
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
-    using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.MDA;
-    using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.ResponseMessages;
 
     public partial class CommunicationAgent : ICommunicationAgent
     {
@@ -123,7 +121,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                             if (firstTimeThrough)
                             {
                                 // sets the frequency band if used
-                                if (FrequencyBands.None != this._aidDiscoveryInfo.RequiredFrequencyBand)
+                                if (FrequencyBand.DoNotCare != this._aidDiscoveryInfo.RequiredFrequencyBand)
                                 {
                                     programmerThread.SetTemporaryFrequencyBand((byte)this._aidDiscoveryInfo.RequiredFrequencyBand);
                                 }
@@ -149,7 +147,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                                   CommunicationAgent.FirmwareDefinitionTypeToUse);
                               if (identityMda != null)
                               {
-                                  int prodFamId = identityMda.ProductFamilyId;
+                                  int prodFamId = ((IAudiologyIdentityMdaV1)identityMda).ProductFamilyId;
                                   // The family ID is compared against every member of
                                   // NoLongerSupportedProductFamilyIDs. A match fails the task
                                   // through the catch below.
@@ -162,7 +160,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                                   }
                               }
                                
-                              _audiologyInstrument = _audInstHandle.FirmwareDefinitionSupport.CreateInstrument(this._audInstHandle, identityMda);
+                              _audiologyInstrument = ((IFirmwareDefinitionHandle)_audInstHandle).FirmwareDefinitionSupport.CreateInstrument(this._audInstHandle, identityMda);
 
                               InstrumentContentTypes contentTypes = InstrumentContentTypes.GlobalParameters;
                               // Families that are 2.4 GHz wireless also read both wireless
@@ -177,7 +175,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
                               IInstrumentReadTransaction readTransaction =
                                 programmerThread.ReadAndCreateTransaction(this._audInstHandle, readInstructions);
-                              _audInstHandle.FirmwareDefinitionSupport.ApplyReadTransaction(this._audInstHandle,
+                              ((IFirmwareDefinitionHandle)_audInstHandle).FirmwareDefinitionSupport.ApplyReadTransaction(this._audInstHandle,
                                   this._audiologyInstrument,
                                   readTransaction,
                                   false);

@@ -12,11 +12,7 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
-using Zenrovio.Dormerex.Engineering.Firmware.DataClient;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
-using Zenrovio.Dormerex.Engineering.HardwareProgrammer;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Audiology.Communications.Tasks;
 
@@ -254,14 +250,14 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         {
             switch (side)
             {
-                case Side.BINAURAL:
+                case Side.Both:
                     // Binaural is true only when both sides are in a session; any other side
                     // value, including NONE, returns false.
-                    return _instruments[Side.LEFT].InSharcSession && _instruments[Side.RIGHT].InSharcSession;
-                case Side.LEFT:
-                    return _instruments[Side.LEFT].InSharcSession;
-                case Side.RIGHT:
-                    return _instruments[Side.RIGHT].InSharcSession;
+                    return _instruments[Side.Left].InSharcSession && _instruments[Side.Right].InSharcSession;
+                case Side.Left:
+                    return _instruments[Side.Left].InSharcSession;
+                case Side.Right:
+                    return _instruments[Side.Right].InSharcSession;
                 default:
                     return false;
             }
@@ -428,7 +424,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         {
             // Binaural requests share the right-side agent, so at most one agent exists per key of
             // LEFT and RIGHT.
-            Side keySide = side == Side.BINAURAL ? Side.RIGHT : side;
+            Side keySide = side == Side.Both ? Side.Right : side;
 
             FeatureCommandAgent featureCommandAgent = (FeatureCommandAgent)_featureCommandAgents[keySide];
             // Created lazily on first request and cached; the Hashtable is not locked, so
@@ -865,9 +861,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         {
             // Right is checked before left, so when both are unconnected RIGHT is returned; NONE
             // means both sides report a status other than NotConnected.
-            return _instruments[Side.RIGHT].ConnectionStatus == InstrumentConnectionStatus.NotConnected ? Side.RIGHT :
-                _instruments[Side.LEFT].ConnectionStatus == InstrumentConnectionStatus.NotConnected ? Side.LEFT :
-                Side.NONE;
+            return _instruments[Side.Right].ConnectionStatus == InstrumentConnectionStatus.NotConnected ? Side.Right :
+                _instruments[Side.Left].ConnectionStatus == InstrumentConnectionStatus.NotConnected ? Side.Left :
+                Side.None;
         }
 
         /// <summary>

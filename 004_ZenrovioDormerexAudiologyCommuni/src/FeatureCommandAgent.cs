@@ -5,7 +5,6 @@ using Zenrovio.Framework.Logging;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Communications.Tasks;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 using Zenrovio.Dormerex.Audiology.Definition;
 
 namespace Zenrovio.Dormerex.Audiology.Communications
@@ -65,7 +64,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         {
             // Only a single side is accepted; BothInstruments is rejected here because every
             // per-side call below indexes _instruments with _side.
-            if (side != Side.RightInstrument && side != Side.LeftInstrument)
+            if (side != Side.Right && side != Side.Left)
             {
                 throw new ArgumentException("Invalid side specified.");
             }
@@ -2060,19 +2059,19 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         {
             _commAgent.TestPreconditions(calledExternally);
 
-            if (side == Side.RightInstrument || side == Side.BothInstruments)
+            if (side == Side.Right || side == Side.Both)
             {
-                if (this._commAgent._instruments[Side.RightInstrument].ConnectionStatus != InstrumentConnectionStatus.Connected)
+                if (this._commAgent._instruments[Side.Right].ConnectionStatus != InstrumentConnectionStatus.Connected)
                 {
-                    throw new InstrumentNotRespondingException(Side.RightInstrument);
+                    throw new InstrumentNotRespondingException(Side.Right);
                 }
             }
 
-            if (side == Side.LeftInstrument || side == Side.BothInstruments)
+            if (side == Side.Left || side == Side.Both)
             {
-                if (this._commAgent._instruments[Side.LeftInstrument].ConnectionStatus != InstrumentConnectionStatus.Connected)
+                if (this._commAgent._instruments[Side.Left].ConnectionStatus != InstrumentConnectionStatus.Connected)
                 {
-                    throw new InstrumentNotRespondingException(Side.LeftInstrument);
+                    throw new InstrumentNotRespondingException(Side.Left);
                 }
             }
 

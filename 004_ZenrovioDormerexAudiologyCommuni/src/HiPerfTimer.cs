@@ -3,7 +3,6 @@ using Zenrovio.Dormerex;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Engineering;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
 
 
 

@@ -72,20 +72,20 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// fittingMda and engineeringIdentityMda default to null, and MdasOnly defaults to false,
         /// so a plain call brands with only the audiology identity.
         /// </summary>
-        Instrument.IAudiologyInstrument Brand(Side sideProgrammer, IAudiologyInstrumentHandle audiologyHandle,
-            Instrument.IAudiologyIdentityMda audiologyIdentityMda, Instrument.IFittingMda fittingMda = null, bool MdasOnly = false, Engineering.Instrument.IEngineeringIdentityMda engineeringIdentityMda = null);
+        Audiology.Instrument.IAudiologyInstrument Brand(Side sideProgrammer, IAudiologyInstrumentHandle audiologyHandle,
+            Audiology.Instrument.IAudiologyIdentityMda audiologyIdentityMda, Audiology.Instrument.IFittingMda fittingMda = null, bool MdasOnly = false, Engineering.Instrument.IEngineeringIdentityMda engineeringIdentityMda = null);
 
         void AttachInstrument(Audiology.Instrument.IAudiologyInstrument instrument, IAudiologyInstrumentHandle instrumentHandle);
 
         bool IsInstrumentCompatible(Side side, Audiology.Instrument.IAudiologyInstrument audiologyInstrument,
-            IAudiologyInstrumentHandle audiologyInstrumentHandle, Instrument.IAudiologyIdentityMda audiologyInstrumentMda);
-        bool IsPlatformCompatbile(IAudiologyInstrumentHandle connectedAidHandle, Instrument.IAudiologyInstrument instrumentToTest);
+            IAudiologyInstrumentHandle audiologyInstrumentHandle, Audiology.Instrument.IAudiologyIdentityMda audiologyInstrumentMda);
+        bool IsPlatformCompatbile(IAudiologyInstrumentHandle connectedAidHandle, Audiology.Instrument.IAudiologyInstrument instrumentToTest);
 
         /// <summary>
         /// The fitting data and version come back through out parameters; firmwareDefinitionType
         /// defaults to NotApplicable when the caller does not know it.
         /// </summary>
-        Instrument.IAudiologyIdentityMda Identify(IAudiologyInstrumentHandle instrumentHandle, out Instrument.IFittingMda fittingMda, out Version versionInfo, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.NotApplicable);
+        Audiology.Instrument.IAudiologyIdentityMda Identify(IAudiologyInstrumentHandle instrumentHandle, out Audiology.Instrument.IFittingMda fittingMda, out Version versionInfo, FirmwareDefinitionType firmwareDefinitionType = FirmwareDefinitionType.NotApplicable);
 
         /// <summary>
         /// The handle is passed by ref, so the implementation may replace it and callers must use
@@ -112,7 +112,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
         bool HybridIdsMatch(IAudiologyInstrumentHandle instrumentHandle1, IAudiologyInstrumentHandle instrumentHandle2);
 
-        void Program(IAudiologyInstrumentHandle audiologyHandle, Instrument.IAudiologyIdentityMda audiologyIdentity, Instrument.IFittingMda fittingMDA);
+        void Program(IAudiologyInstrumentHandle audiologyHandle, Audiology.Instrument.IAudiologyIdentityMda audiologyIdentity, Audiology.Instrument.IFittingMda fittingMDA);
 
         void ProgramToEEPROM(IAudiologyInstrumentHandle audiologyHandle);
 
@@ -139,9 +139,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// These handlers are public so real-time data model change events for each side can be
         /// wired straight to the service.
         /// </summary>
-        void RealTimeData_rightModelChanged(object sender, Instrument.ModelChangedEventArgs e);
+        void RealTimeData_rightModelChanged(object sender, Audiology.Instrument.ModelChangedEventArgs e);
 
-        void RealTimeData_leftModelChanged(object sender, Instrument.ModelChangedEventArgs e);
+        void RealTimeData_leftModelChanged(object sender, Audiology.Instrument.ModelChangedEventArgs e);
 
         Zenrovio.Framework.IRealTimeData GetRealtimeData(IAudiologyInstrumentHandle audiologyHandle);
 

@@ -6,7 +6,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
     /// Setters are protected, so consumers of the event see read-only values and only subclasses
     /// may change them.
     /// </summary>
-    public class InitialReadProgressEventArgs : EventArgs
+    public partial class InitialReadProgressEventArgs : EventArgs
     {
         private int totalSteps;
         private string timeRemaining;

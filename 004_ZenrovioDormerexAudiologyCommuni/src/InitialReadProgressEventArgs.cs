@@ -2,7 +2,7 @@ using System;
 
 namespace Zenrovio.Dormerex.Audiology.Communications
 {
-    public class InitialReadProgressEventArgs : EventArgs
+    public partial class InitialReadProgressEventArgs : EventArgs
     {
         private IInstrumentReadTransaction  _readTransaction;
         private Side _side;

@@ -223,7 +223,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// <summary>
         /// Return a flag set to "Firmware Field Update"
         /// </summary>
-        public static InstrumentContentTypes FirmwareFieldUpdate { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.FirmwareFeildUpdate); } }
+        public static InstrumentContentTypes FirmwareFieldUpdate { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.FirmwareFieldUpdate); } }
 
         /// <summary>
         /// Return a flag set to "WirelessDiscoveryMda"
@@ -313,7 +313,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// </summary>
         public static InstrumentContentTypes OCLMaxThresholdParameters
         {
-            get { return new InstrumentContentTypes(InstrumentContentIdentifiers.OCLMaxThreshold); }
+            get { return new InstrumentContentTypes(InstrumentContentIdentifiers.OCLMaxThresholdParameters); }
         }
 
         /// <summary>
@@ -379,12 +379,12 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// <summary>
         /// Return a flag set to WirelessInformation1
         /// </summary>
-        public static InstrumentContentTypes WirelessInformation1 { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Wireless_Information1); } }
+        public static InstrumentContentTypes WirelessInformation1 { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.WirelessInformation1); } }
 
         /// <summary>
         /// Return a flag set to WirelessInformation2
         /// </summary>
-        public static InstrumentContentTypes WirelessInformation2 { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Wireless_Information2); } }
+        public static InstrumentContentTypes WirelessInformation2 { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.WirelessInformation2); } }
 
         /// <summary>
         /// Return a flag set to CM3_RAM
@@ -462,32 +462,32 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// <summary>
         /// Return a flag set to IndicatorBlocks
         /// </summary>
-        public static InstrumentContentTypes IndicatorBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Indicator_Notification); } }
+        public static InstrumentContentTypes IndicatorBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.IndicatorBlocks); } }
  
         /// <summary>
         /// Return a flag set to Rodeo Indicator Area - Tone Specification
         /// </summary>
-        public static InstrumentContentTypes ToneSpecifications { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Indicators_ToneSpec); } }
+        public static InstrumentContentTypes ToneSpecifications { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.ToneSpecifications); } }
 
         /// <summary>
         /// Return a flag set to Rodeo Indicator Area - Envelope Specification
         /// </summary>
-        public static InstrumentContentTypes EnvelopeSpecifications { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Indicators_EnvelopeSpec); } }
+        public static InstrumentContentTypes EnvelopeSpecifications { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.EnvelopeSpecifications); } }
 
         /// <summary>
         /// Return a flag set to Horizon Indicator Area - Notification Specification
         /// </summary>
-        public static InstrumentContentTypes MobileIndicatorBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Indicators_Notification); } }
+        public static InstrumentContentTypes MobileIndicatorBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.MobileIndicatorBlocks); } }
 
         /// <summary>
         /// Return a flag set to Indicators_VirtualMemoryRangeIndicatorBlocks
         /// </summary>
-        public static InstrumentContentTypes VirtualMemoryRangeIndicatorBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Indicators_VirtualMemoryRangeIndicatorBlocks); } }
+        public static InstrumentContentTypes VirtualMemoryRangeIndicatorBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.VirtualMemoryRangeIndicatorBlocks); } }
 
         /// <summary>
         /// Return a flag set to Indicators_IMUBlocks
         /// </summary>
-        public static InstrumentContentTypes IMUBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.Indicators_IMUBlocks); } }
+        public static InstrumentContentTypes IMUBlocks { get { return new InstrumentContentTypes(InstrumentContentIdentifiers.IMUBlocks); } }
 
         /// <summary>
         /// Return a flag set to NoiseReduction

@@ -29,7 +29,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     programmerType = ProgrammerType.CompactFlash2;
                     break;
 
-                case HardwareProgrammerType.Hipro:
+                case HardwareProgrammerType.HIPRO:
                     programmerType = ProgrammerType.HIPRO;
                     break;
 
@@ -50,11 +50,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     // wireless Noahlink. An unknown subtype gives Undefined.
                     switch (hardwareProgrammerHandleInfo.BLEProgrammerType)
                     {
-                        case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.BleProgrammer:
+                        case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.TruLink:
                             programmerType = ProgrammerType.BLEProgrammer;
                             break;
 
-                        case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.BleNoahlink:
+                        case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.NoahLinkWireless:
                             programmerType = ProgrammerType.NoahlinkWireless;
                             break;
 
@@ -111,13 +111,13 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             switch (info.ProgrammerType)
             {
                 case HardwareProgrammerType.CompactFlash2:
-                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_CF2);
+                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_PFSConnect);
                     break;
 
-                case HardwareProgrammerType.Hipro:
-                    customDisplayName = AudiologyTranslator.GetString(info.IsHiPro2 ? AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_HiPro2 : AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_HiPro);
+                case HardwareProgrammerType.HIPRO:
+                    customDisplayName = AudiologyTranslator.GetString(info.IsHiPro2 ? AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_Hipro2 : AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_Hipro);
 
-                    // When the HiPro 2 string is missing, the result is built as "Hipro 2", the
+                    // When the HiPro 2 string is missing, the result is built as "HIPRO 2", the
                     // enum name plus " 2", so it stays apart from a plain HiPro. A missing plain
                     // HiPro string falls through to the enum name at the end.
                     if ((customDisplayName == null) && info.IsHiPro2)
@@ -127,15 +127,15 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     break;
 
                 case HardwareProgrammerType.Noahlink:
-                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_Noahlink);
+                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_NOAHLink);
                     break;
 
                 case HardwareProgrammerType.SpeedPortProgrammer:
-                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_SpeedPort);
+                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_SpeedPort);
                     break;
 
                 case HardwareProgrammerType.USBWirelessProgrammer:
-                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_USBWireless);
+                    customDisplayName = AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_SurfLink);
                     break;
 
                 case HardwareProgrammerType.BLEProgrammer:
@@ -157,13 +157,13 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             switch (info.ProgrammerType)
             {
                 case HardwareProgrammerType.CompactFlash2:
-                    tooltip = useInvariantName ? info.InvariantName : AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_CF2);
+                    tooltip = useInvariantName ? info.InvariantName : AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_PFSConnect_Tooltip);
                     break;
 
-                case HardwareProgrammerType.Hipro:
+                case HardwareProgrammerType.HIPRO:
                     if (useInvariantName)
                     {
-                        // With no invariant name, the enum name stands in, e.g. "Hipro 2 {0}" for
+                        // With no invariant name, the enum name stands in, e.g. "HIPRO 2 {0}" for
                         // a HiPro 2.
                         toolTipformatString = info.IsHiPro2
                                               ? (info.InvariantName ?? info.ProgrammerType.ToString()) + " 2" + " {0}"
@@ -173,8 +173,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     {
                         toolTipformatString =
                             AudiologyTranslator.GetString(info.IsHiPro2
-                                                                              ? AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_HiPro2
-                                                                              : AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_HiPro);
+                                                                              ? AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_HiPro2_Tooltip
+                                                                              : AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_HiPro_Tooltip);
                     }
                     // The format takes one argument, the serial number. A localized string with
                     // more placeholders than that throws FormatException.
@@ -186,17 +186,17 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 case HardwareProgrammerType.Noahlink:
                     // Noahlink tooltips take two arguments: {0} is the custom name and {1} is the
                     // serial number.
-                    toolTipformatString = useInvariantName ? info.InvariantName + " {0} {1}" : AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_Noahlink);
+                    toolTipformatString = useInvariantName ? info.InvariantName + " {0} {1}" : AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_NOAHlink_Tooltip);
                     tooltip = string.Format(CultureInfo.CurrentCulture, toolTipformatString, info.CustomName, info.SerialNumber);
                     break;
 
                 case HardwareProgrammerType.SpeedPortProgrammer:
-                    toolTipformatString = useInvariantName ? info.InvariantName + " {0}" : AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_SpeedPortProgrammer);
+                    toolTipformatString = useInvariantName ? info.InvariantName + " {0}" : AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_SpeedPort_Tooltip);
                     tooltip = string.Format(CultureInfo.CurrentCulture, toolTipformatString, info.SerialNumber);
                     break;
 
                 case HardwareProgrammerType.USBWirelessProgrammer:
-                    toolTipformatString = useInvariantName ? info.InvariantName + " {0}" : AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_USBWireless);
+                    toolTipformatString = useInvariantName ? info.InvariantName + " {0}" : AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_SurfLink_Tooltip);
                     tooltip = string.Format(CultureInfo.CurrentCulture, toolTipformatString, info.SerialNumber);
                     break;
 
@@ -220,11 +220,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         {
             switch (info.BLEProgrammerType)
             {
-                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.BleProgrammer:
-                    return AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_BLESplitter);
+                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.TruLink:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_BLEProgrammer);
 
-                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.BleNoahlink:
-                    return AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_DisplayName_BLENoahlink);
+                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.NoahLinkWireless:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_NLWProgrammer);
             }
 
             return info.DisplayName;
@@ -234,11 +234,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         {
             switch (info.BLEProgrammerType)
             {
-                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.BleProgrammer:
-                    return AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_BLESplitter);
+                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.TruLink:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_BLEProgrammer_Tooltip);
 
-                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.BleNoahlink:
-                    return AudiologyTranslator.GetString(AudiologyStringKeys.Lang_HardwareProgrammer_ToolTip_BLENoahlink);
+                case Zenrovio.Dormerex.HardwareProgrammer.ProgramHandleInfoBLEProgrammerType.NoahLinkWireless:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_Communications_ProgrammerHandleParser_NLWProgrammer_Tooltip);
             }
 
             // The fallback still carries a {0} placeholder, because the caller always formats the

@@ -6,6 +6,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
     public enum RestoreFactorySettingsProcessType
     {
         ReceiverGainChange,
-        SetToShipSettings
+        SetToShipSettings,
+        Normal
     }  
 }

@@ -1148,11 +1148,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             private SortedList GetTaskList(TaskPriority priority)
             {
                 // Determine SortedList index value based on task priority.
-                if (priority == TaskPriority.Low)
+                if (priority == TaskPriority.Normal)
                 {
                     return _taskLists[NORMAL_TASK_INDEX];
                 }
-                if (priority == TaskPriority.Normal)
+                if (priority == TaskPriority.High)
                 {
                     return _taskLists[IMPORTANT_TASK_INDEX];
                 }

@@ -1,7 +1,7 @@
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex.Adjustments;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Engineering.Firmware.Data;
 using System;
 using System.Linq;
@@ -160,14 +160,14 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
             // The cast only happens after the support check, which admits only aids and remote
             // controls.
-            var dormerex = (DORMEREXInstrument)ai;
+            var dormerex = (HIAInstrument)ai;
 
             InstrumentContentTypes contentTypesToWriteInProduction = InstrumentContentTypes.FittingMda;
 
             IProgrammingService ips = CommunicationAgent.GetInitializedProgrammingService();
 
             bool isAid = ai.Definition.AudiologyInstrumentConfig.ProductType == ProductType.Aid;
-            IFactorySettings factorySettings = DORMEREXFactorySettingsProvider.Create(isAid ? ProductType.Aid : ProductType.RemoteControl);
+            IFactorySettings factorySettings = HIAFactorySettingsProvider.Create(isAid ? ProductType.Aid : ProductType.RemoteControl);
             
             if (isAid)
             {
@@ -183,12 +183,12 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     //We want to be able to read mandarin parameters if they exist, since they aren't normally visible, and restore back after setting to FS.
                     preservingMandarinParameters = true;
 
-                    dormerex.FirmwareData.EnablePrivateParameters();
+                    FirmwareDataBuilder.EnablePrivateParameters(dormerex.EngineeringInstrument.FirmwareData);
                     var instrumentReadInstructions = new ReadTransactionInstructions(Side, InstrumentContentTypes.SystemPrivateParameters, true);
 
                     IInstrumentReadTransaction instrumentReadTransaction =
-                        ips.ReadAndCreateTransaction(instrument.DormerexAudiologyInstrumentHandle, instrumentReadInstructions);
-                    instrument.FirmwareDefinitionSupport.ApplyReadTransaction(instrument.DormerexAudiologyInstrumentHandle, instrument.AudiologyInstrument, instrumentReadTransaction, false);
+                        ips.ReadAndCreateTransaction(instrument.HiaAudiologyInstrumentHandle, instrumentReadInstructions);
+                    instrument.FirmwareDefinitionSupport.ApplyReadTransaction(instrument.HiaAudiologyInstrumentHandle, instrument.AudiologyInstrument, instrumentReadTransaction, false);
                     instrument.BlocksRead |= InstrumentContentTypes.SystemPrivateParameters;
                 }
 
@@ -253,7 +253,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 // holds them.
                 factorySettings.SetGainsAfterRestoringFactorySettings(ai);
 
-                IAudiologyInstrumentHandle audiologyInstrumentHandle = instrument.DormerexAudiologyInstrumentHandle;
+                IAudiologyInstrumentHandle audiologyInstrumentHandle = instrument.HiaAudiologyInstrumentHandle;
                 var writeInstructions = new WriteTransactionInstructions(Side, allContentTypesToPreserveWhenRestoringFactorySettings,InstrumentWriteOptions.VolatileAndNonVolatile);
                 IInstrumentWriteTransaction writeTransaction = instrument.FirmwareDefinitionSupport
                     .CaptureInstrumentWriteTransaction(audiologyInstrumentHandle, writeInstructions);
@@ -338,7 +338,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             if (dormerex.Has(AudiologyFeature.ClearInstrumentDataLogOnSettingFactoryDefault) &&
                 _restoreFactorySettingsState.processType != RestoreFactorySettingsProcessType.ReceiverGainChange)
             {
-                ips.ClearDataLog(Side, instrument.DormerexAudiologyInstrumentHandle,instrument.AudiologyInstrument);
+                ips.ClearDataLog(Side, instrument.HiaAudiologyInstrumentHandle,instrument.AudiologyInstrument);
             }
 
             if (dormerex.Has(AudiologyFeature.MemoryBasedIndicator))
@@ -421,9 +421,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             WriteTransactionInstructions writeTim2Instructions =
                 new WriteTransactionInstructions(Side, contentTypesToWriteInProduction, InstrumentWriteOptions.VolatileAndNonVolatile);
             IInstrumentWriteTransaction writeTim2Transaction =
-                instrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(instrument.DormerexAudiologyInstrumentHandle, writeTim2Instructions);
+                instrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(instrument.HiaAudiologyInstrumentHandle, writeTim2Instructions);
 
-            ips.WriteTransaction(instrument.DormerexAudiologyInstrumentHandle, writeTim2Transaction);
+            ips.WriteTransaction(instrument.HiaAudiologyInstrumentHandle, writeTim2Transaction);
         }
         /// <summary>
         /// Copies the normal memory into the temporary iOS memory, names it and disables it. Its
@@ -431,7 +431,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// </summary>
         private void ConfigureNonVisibleMemories(IAudiologyInstrument audiologyInstrument, ref InstrumentContentTypes finalContentTypes)
         {
-            var dormerex = audiologyInstrument as DORMEREXInstrument;
+            var dormerex = audiologyInstrument as HIAInstrument;
             if (audiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.StreamingCapable) && dormerex != null)
             {
                 dormerex.CopyStarNormalToiOSTemporaryMemory();
@@ -449,7 +449,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// </summary>
         private void ConfigureAutoStreamMemories(IAudiologyInstrument audiologyInstrument, ref InstrumentContentTypes finalContentTypes)
         {
-            var dormerex = audiologyInstrument as DORMEREXInstrument;
+            var dormerex = audiologyInstrument as HIAInstrument;
             if (dormerex != null && audiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.StreamingCapable) &&
                 audiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAutoStreaming))
             {
@@ -483,7 +483,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         void ResetMandarinParametersForCustoms(IAudiologyInstrument ai)
         {
             var mda = ai.FittingMDA as IFittingMdaV2;
-            var dormerex = (DORMEREXInstrument) ai;
+            var dormerex = (HIAInstrument) ai;
 
             if (mda != null && mda.MandarinParameters)
             {
@@ -491,7 +491,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
                 foreach (var memory in ai.GetAllMemories())
                 {
-                    var singleMic = memory.Adjustments["SingleMicNoiseReduction"] as DORMEREXSingleMicNoiseReductionAdjustment;
+                    var singleMic = memory.Adjustments["SingleMicNoiseReduction"] as HIASingleMicNoiseReductionAdjustment;
                     if (singleMic != null)
                     {
                         singleMic.RefreshTapersAndToolTips(true);
@@ -520,7 +520,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// A parameter with no definition for this memory and channel is skipped, so devices
         /// without it do not fail.
         /// </summary>
-        private void TryToResetParameterToDefault(DORMEREXInstrument dormerex, Engineering.Firmware.Memory.MemoryTypeID memoryTypeID, Engineering.Firmware.ParamIdentifier paramIdentifier, int channel)
+        private void TryToResetParameterToDefault(HIAInstrument dormerex, Engineering.Firmware.Memory.MemoryTypeID memoryTypeID, Engineering.Firmware.ParamIdentifier paramIdentifier, int channel)
         {
             Engineering.Firmware.Interfaces.IParamDefinition paramDef = dormerex.GetParamDefinition(memoryTypeID, paramIdentifier, channel);
             if (paramDef != null)

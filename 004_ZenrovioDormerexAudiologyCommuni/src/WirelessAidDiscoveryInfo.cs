@@ -136,7 +136,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         /// </summary>
         public bool IsCompatibleWith(IAudiologyIdentityMda identityMda, IFirmwareConfiguration otherFirmwareConfig)
         {
-            IAudiologyInstrumentIdentity audioIdentity = AudiologyInstrumentBuilder.ConvertAudiologyInstrumentConfigToAudiologyInstrumentIdentity(AudiologyInstrumentConfig);
+            IAudiologyIdentityMda audioIdentity = AudiologyInstrumentBuilder.ConvertAudiologyInstrumentConfigToAudiologyInstrumentIdentity(AudiologyInstrumentConfig);
             return (audioIdentity.IsIdentityCompatible(identityMda) && FirmwareConfig.IsCompatibleWith(otherFirmwareConfig));
         }
 
@@ -598,7 +598,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 // A new configuration object is created on every access from the current property
                 // values. Setting properties afterwards does not change a configuration that was
                 // already obtained.
-                return new Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex.DormerexFirmwareConfiguration(
+                return new Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.HiaFirmwareConfiguration(
                        new Engineering.Firmware.FirmwareConfig
                        {
                            PlatformID = this.PlatformID,

@@ -711,5 +711,36 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         MECOFineTuning,
         AdvancedRealEarDisplay,
         TwoExpatsPerMemory,
+
+        /// <summary>
+        /// Features the communication agent and its tasks check.
+        /// </summary>
+        ValidateREM2ccData,
+        FBCInitializationPerMemory,
+        NoahLink,
+        RedesignSplitRelease_1_2_0,
+        ExtendedBandwidth,
+        FittingVoiceYoga,
+        SelfDiagnosticTest,
+        RtdSleepTime,
+        SupportsClearSettingsResetDevice,
+        ReadUserCalibration2Parameters,
+        WriteUserCalibration2Parameters,
+        RestoreDefaultWhenResetting,
+        AutoAcclimatizationLog,
+        ClearInstrumentDataLogOnSettingFactoryDefault,
+        MemoryBasedIndicator,
+        SupportsFittingRanges,
+        AutoFit,
+        ExperienceManager,
+        DualVoiceAssets,
+        StreamingCapable,
+        SupportsAutoStreaming,
+        InstrumentWirelessConfiguration,
+        ReadingTheComplexionOfSpeech,
+        TouchMemoryAndVolumeControlConfiguration,
+        FirstTargetMatch,
+        WirelessSwitchingDevice,
+        SummitAAR,
     }
 }

@@ -18,6 +18,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Normal = HearingAidOnly,
         None = HearingAidOnly,
         Cros = Transmitter,
-        BiCros = Receiver
+        BiCros = Receiver,
+        CrosToBi = 8,
+        WideningCros = 9
     }
 }

@@ -42,5 +42,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Baldwin = 6,
         ES = 8,
         SpeechAnalyzer_2 = 9,
+        v1 = 10,
+        Ha3 = 11,
+        Genesis = 12,
+        Titan = 13,
+        Agilis = 14,
+        AO = 15,
     }
 }

@@ -27,5 +27,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FuseII = 14,
         Plus = 15,
         Premium = 16,
+        Power = 17,
+        Balanced = 18,
+        Sophos = 19,
     }
 }

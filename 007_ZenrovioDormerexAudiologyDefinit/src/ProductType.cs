@@ -10,5 +10,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         EarMold,
         BTE = Standard,
         Ric = 3,
+        Aid = 4,
+        RemoteControl = 5,
     }
 }

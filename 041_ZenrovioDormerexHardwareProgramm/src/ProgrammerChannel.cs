@@ -69,6 +69,8 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
     VirtualProgrammer       = 15,
     PromiraProgrammer       = 16,
     AndroidBLEProgrammer    = 17,
+    DFP                     = 18,
+    Ezairo500_LE_CSR        = 19,
     #endregion
   }
 

@@ -63,6 +63,20 @@ namespace Zenrovio.Dormerex
         }
 
         /// <summary>
+        /// How often, in milliseconds, the communication agent polls the instruments: the
+        /// "AudiologyCommunicationsPollingIntervalInMs" application setting, one second when it is
+        /// not set.
+        /// </summary>
+        public static int AudiologyCommunicationsPollingIntervalInMs
+        {
+            get
+            {
+                int result;
+                return int.TryParse(GetAppSettingFromAnywhere("AudiologyCommunicationsPollingIntervalInMs"), out result) ? result : 1000;
+            }
+        }
+
+        /// <summary>
         /// The application setting of that name as a boolean; null when it is not set or is not
         /// true or false.
         /// </summary>

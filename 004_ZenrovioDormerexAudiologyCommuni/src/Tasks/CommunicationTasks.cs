@@ -3,14 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Hardware_Programmer;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Firmware;
-using Zenrovio.Dormerex.Engineering.Firmware.DataEnums;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
-using Zenrovio.Dormerex.Framework;
-using Zenrovio.Dormerex.Framework.TaskExecutive;
-using Zenrovio.Dormerex.Audiology.Applications.ApplicationCommonObjects;
 
 namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 {
@@ -165,7 +158,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                                                   CommunicationAgent commAgent,
                                                   TimeSpan taskRepeatInterval,
                                                   TimeSpan collectionDuration)
-            : base(userCallback, stateObject, commAgent, Side.Unspecified)
+            : base(userCallback, stateObject, commAgent, Side.None)
         {
 
             // A zero interval leaves the task as one-shot; any other value makes it repeat at that
@@ -173,7 +166,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             if (taskRepeatInterval != TimeSpan.Zero)
             {
                 UseAutoResetEvent = true;
-                _repeatDuration = TimeDiff.FromMilliseconds(taskRepeatInterval.TotalMilliseconds);
+                _repeatDuration = TaskExecutive.TimeDiff.FromMilliseconds(taskRepeatInterval.TotalMilliseconds);
             }
 
             _collectionDuration = collectionDuration;

@@ -159,16 +159,16 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                 // sends nothing to the instruments.
                 if (_remCancelRequest)
                 {
-                    throw new REMCancelException("Advanced REM process cancelled before starting execution.");
+                    throw new REMCancelException("Advanced REM process cancelled before starting execution.", null);
                 }
                 // Binaural fills both handles. Left or Right fills only the matching handle.
                 if (Side == Side.Right || Side == Side.Binaural)
                 {
-                    rightHandle = CommunicationAgent._instruments[Side.Right].DormerexAudiologyInstrumentHandle;
+                    rightHandle = CommunicationAgent._instruments[Side.Right].HiaAudiologyInstrumentHandle;
                 }
                 if (Side == Side.Left || Side == Side.Binaural)
                 {
-                    leftHandle = CommunicationAgent._instruments[Side.Left].DormerexAudiologyInstrumentHandle;
+                    leftHandle = CommunicationAgent._instruments[Side.Left].HiaAudiologyInstrumentHandle;
                 }
 
                 // Only one orchestrator is created even for a binaural run. The right handle is
@@ -222,11 +222,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             // in cases where the response quality is poor.
             if ((rightException == null) && (leftInstrument != null) && (!leftInstrument.FirmwareDefinitionSupport.TestAdvancedREMResponseQuality(_softLevelEnable, _averageLevelEnable, _loudLevelEnable)))
             {
-                rightException = new REMResponseQualityException(Side.Right);
+                rightException = new REMResponseQualityException(Side.Right, null);
             }
             if ((leftException == null) && (rightInstrument != null) && (!rightInstrument.FirmwareDefinitionSupport.TestAdvancedREMResponseQuality(_softLevelEnable, _averageLevelEnable, _loudLevelEnable)))
             {
-                leftException = new REMResponseQualityException(Side.Left);
+                leftException = new REMResponseQualityException(Side.Left, null);
             }
 
             // A single exception carries both sides, so the caller sees a one-sided failure and a

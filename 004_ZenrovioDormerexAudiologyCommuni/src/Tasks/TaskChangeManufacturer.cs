@@ -90,7 +90,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             WriteTransactionInstructions WriteTransactions = new WriteTransactionInstructions(Side, InstrumentContentTypes.AudiologyIdentityMda, InstrumentWriteOptions.VolatileAndNonVolatile);
             // Captured after the MDA change, so the transaction carries the new ProductLineId. It
             // is written to both volatile and non-volatile memory.
-            WriteTransactionAudiologyIdentityMda = theInstrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(theInstrument.DormerexAudiologyInstrumentHandle, WriteTransactions);
+            WriteTransactionAudiologyIdentityMda = theInstrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(theInstrument.HiaAudiologyInstrumentHandle, WriteTransactions);
 
             // Logged with the invariant culture so the number reads the same on every device
             // locale.
@@ -115,7 +115,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             // the instrument.
             if (WriteTransactionAudiologyIdentityMda != null)
             {
-                programmingService.WriteTransaction(theInstrument.DormerexAudiologyInstrumentHandle, WriteTransactionAudiologyIdentityMda);
+                programmingService.WriteTransaction(theInstrument.HiaAudiologyInstrumentHandle, WriteTransactionAudiologyIdentityMda);
             }
         }
 

@@ -34,7 +34,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
         /// Copied from the instrument on the main thread in PreProcessOnMainThread. The comm thread
         /// then reads this copy, not the instrument object.
         /// </summary>
-        Side _instrumentSide = Side.Unknown;
+        Side _instrumentSide = Side.None;
         /// <summary>
         /// The instrument on which to monitor long term wireless stats.
         /// </summary>

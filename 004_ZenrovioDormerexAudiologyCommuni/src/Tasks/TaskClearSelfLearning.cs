@@ -74,7 +74,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             // One transaction is captured for the whole Side, taken from whichever instrument is
             // present. The left instrument is preferred.
             Instrument instrument = leftInstrument ?? rightInstrument;
-            _writeTransaction = instrument.FirmwareDefinitionSupport.ClearSelfLearning(Side, instrument.DormerexAudiologyInstrumentHandle);
+            _writeTransaction = instrument.FirmwareDefinitionSupport.ClearSelfLearning(Side, instrument.HiaAudiologyInstrumentHandle);
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using System.Reflection;
 
@@ -69,7 +69,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             // The left instrument is preferred. Configuration is read from one instrument even for
             // a binaural Side.
             Instrument instrument = leftInstrument ?? rightInstrument;
-            DORMEREXInstrument dormerexInstrument = (DORMEREXInstrument)instrument.AudiologyInstrument;
+            HIAInstrument dormerexInstrument = (HIAInstrument)instrument.AudiologyInstrument;
             IFittingMdaV1 fittingMda = (IFittingMdaV1)instrument.AudiologyInstrument.FittingMDA;
 
             // Calibration FBC values are set only for the Fixed pediatric group or when firmware
@@ -134,7 +134,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                 WriteTransactionInstructions WriteTransactions = new WriteTransactionInstructions(Side, instrumentContentTypes, InstrumentWriteOptions.VolatileAndNonVolatile);
                 // Captured only after all the SetParamValue calls above, so it reflects the final
                 // values.
-                _writeTransactionUserCalibrationData = instrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(instrument.DormerexAudiologyInstrumentHandle, WriteTransactions);
+                _writeTransactionUserCalibrationData = instrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(instrument.HiaAudiologyInstrumentHandle, WriteTransactions);
 
                 // First reset the firmware FBC static filter parameters
                 if (fittingMda.PediatricGroup == PediatricGroup.Fixed || fittingMda.PediatricGroup == PediatricGroup.FixedHA2)
@@ -142,7 +142,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 
                     // The Fbc parameter collection may be absent. In that case the filter reset is
                     // skipped, but the write is still captured.
-                    if (dormerexInstrument.FirmwareData.GetParameterCollection(MemoryTypeID.Fbc) != null)
+                    if (dormerexInstrument.EngineeringInstrument.FirmwareData.GetParameterCollection(MemoryTypeID.Fbc) != null)
                     {
                         dormerexInstrument.ResetFBCStaticFilters();
 
@@ -157,7 +157,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                     WriteTransactions = new WriteTransactionInstructions(Side, InstrumentContentTypes.UserCalibrationParameters, InstrumentWriteOptions.Volatile | InstrumentWriteOptions.NonVolatile | InstrumentWriteOptions.ForceAll);
                     // ForceAll together with volatile and non-volatile options rewrites the user
                     // calibration parameters to both memories.
-                    _writeTransactionFBCFiltersData = instrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(instrument.DormerexAudiologyInstrumentHandle, WriteTransactions);
+                    _writeTransactionFBCFiltersData = instrument.FirmwareDefinitionSupport.CaptureInstrumentWriteTransaction(instrument.HiaAudiologyInstrumentHandle, WriteTransactions);
                 }
             }
         }

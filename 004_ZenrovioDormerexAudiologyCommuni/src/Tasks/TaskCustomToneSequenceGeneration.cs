@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Zenrovio.Dormerex.Be.Metis.Programming.Adaptor.Characteristics;
 using Zenrovio.Dormerex.Engineering.Firmware;
 
 namespace Zenrovio.Dormerex.Audiology.Communications.Tasks

@@ -8,7 +8,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
         private bool _dataLogOn;
         private IInstrumentWriteTransaction _writeTransaction;
 
-        public TaskEnableDataLogInEEPROM(System.AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent, Zenrovio.Dormerex.Audiology.Communications.Side side, bool dataLogOn)
+        public TaskEnableDataLogInEEPROM(System.AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent, Zenrovio.Dormerex.Audiology.Side side, bool dataLogOn)
             : base(userCallback, stateObject, commAgent, side)
         {
             _dataLogOn = dataLogOn;

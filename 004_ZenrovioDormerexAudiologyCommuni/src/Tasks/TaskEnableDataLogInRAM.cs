@@ -36,7 +36,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             Instrument instrument = (leftInstrument != null) ? leftInstrument : rightInstrument;
             // With undefined firmware no transaction is captured, and _writeTransaction stays null
             // for the comm-thread call.
-            if (instrument.AudiologyInstrument.Definition.AudiologyInstrumentConfig.Firmware != Definition.Firmware.Undefined)
+            if (instrument.AudiologyInstrument.Definition.AudiologyInstrumentConfig.Firmware != Definition.Firmware.None)
             {
                 // The flag becomes 1 for on and 0 for off, the numeric form the firmware
                 // definition expects.

@@ -10,6 +10,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
     [Obfuscation(Exclude = true)]
     public class TaskGetInstrumentConnectionStatusForWiredDiscovery : CommunicationAgent.Task
     {
+        private static IBasicLog Log { get; } = BasicLogManager.GetLogger(typeof(TaskGetInstrumentConnectionStatusForWiredDiscovery));
+
         /// <summary>
         /// Holds the status only after a successful check, and Error otherwise.
         /// </summary>

@@ -1,6 +1,5 @@
 using System.Reflection;
 using System.Xml;
-using HardwareProgrammer.FirmwareDefinitions;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;

@@ -1,8 +1,6 @@
 using System;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Engineering.Firmware;
-using Zenrovio.Dormerex.Engineering.FirmwareEnums;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 {
     [System.Reflection.Obfuscation(Exclude=true)]
@@ -45,13 +43,13 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                 // talks to the programmer between them.
                 using (CommunicationAgent.GetCurrentProgrammingService().CreateLock())
                 {
-                    IAudiologyIdentityMda identify = CommunicationAgent.GetInitializedProgrammingService().Identify(instrument.DormerexAudiologyInstrumentHandle,
+                    IAudiologyIdentityMda identify = CommunicationAgent.GetInitializedProgrammingService().Identify(instrument.HiaAudiologyInstrumentHandle,
                                                                                                    out fittingMda,
                                                                                                    out firmwareVersion,
                                                                                                    CommunicationAgent.FirmwareDefinitionTypeToUse);
                     instrument.AudiologyIdentity = identify;
 
-                    instrument.InitialMuteState = CommunicationAgent.GetInitializedProgrammingService().GetLastMuteState(instrument.DormerexAudiologyInstrumentHandle);
+                    instrument.InitialMuteState = CommunicationAgent.GetInitializedProgrammingService().GetLastMuteState(instrument.HiaAudiologyInstrumentHandle);
 
                     // Identity is stored before this check, so an instrument from a dropped
                     // product family keeps its identity even though the task throws.
@@ -98,7 +96,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             // Firmware configuration is fetched once per instrument and kept until something else
             // clears it.
             if (instrument.FirmwareConfig == null)
-                instrument.FirmwareConfig = CommunicationAgent.GetInitializedProgrammingService().GetFirmwareConfiguration(instrument.DormerexAudiologyInstrumentHandle);
+                instrument.FirmwareConfig = CommunicationAgent.GetInitializedProgrammingService().GetFirmwareConfiguration(instrument.HiaAudiologyInstrumentHandle);
 
             // The identity stored on the instrument is copied here for the MDA property, which
             // stays null until the task completes.

@@ -1,5 +1,5 @@
 using System;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 
 namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 {

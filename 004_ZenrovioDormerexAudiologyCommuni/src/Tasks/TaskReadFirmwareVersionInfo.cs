@@ -36,11 +36,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 
             // Needs a handle from an earlier identify; without one the read is refused before the
             // programmer is touched.
-            if(instrument.DormerexAudiologyInstrumentHandle == null)
+            if(instrument.HiaAudiologyInstrumentHandle == null)
                 throw new InstrumentNotReadException();
 
             IProgrammingService programmingService = CommunicationAgent.GetInitializedProgrammingService();
-            instrument.FirmwareVersionInfo = programmingService.GetInstrumentFirmwareVersion(instrument.DormerexAudiologyInstrumentHandle);
+            instrument.FirmwareVersionInfo = programmingService.GetInstrumentFirmwareVersion(instrument.HiaAudiologyInstrumentHandle);
         }
     }
 }

@@ -28,11 +28,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
         {
             Instrument instrument = CommunicationAgent._instruments[Side];
 
-            if(instrument.DormerexAudiologyInstrumentHandle == null)
+            if(instrument.HiaAudiologyInstrumentHandle == null)
                 throw new InstrumentNotReadException();
 
             IProgrammingService programmingService = CommunicationAgent.GetInitializedProgrammingService();
-            instrument.Hybrid = programmingService.GetInstrumentHybrid(instrument.DormerexAudiologyInstrumentHandle);
+            instrument.Hybrid = programmingService.GetInstrumentHybrid(instrument.HiaAudiologyInstrumentHandle);
         }
     }
 }

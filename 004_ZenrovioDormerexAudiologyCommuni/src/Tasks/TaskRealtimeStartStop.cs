@@ -10,7 +10,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
         Framework.RealTimeDataFlags _realTimeDataFlags;
 
         public TaskRealtimeStartStop(System.AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent, Side side, bool turnOn, Framework.RealTimeDataFlags realTimeDataFlags, InstrumentOperationInitiator initiator)
-            : base(userCallback, stateObject, commAgent, initiator, side, turnOn ? InstrumentOperation.RealtimeStart : InstrumentOperation.RealtimeStop)
+            : base(userCallback, stateObject, commAgent, initiator, side, turnOn ? InstrumentOperation.RealTimeDataStart : InstrumentOperation.RealTimeDataStop)
         {
             _turnOn = turnOn;
             _realTimeDataFlags = realTimeDataFlags;

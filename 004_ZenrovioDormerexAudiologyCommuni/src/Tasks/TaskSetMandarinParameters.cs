@@ -55,8 +55,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 
             // Private parameters have to be enabled before the read, so the read below can bring
             // in the SystemPrivate values that UpdateMandarinParameters copies.
-            FirmwareDataBuilder.EnablePrivateParameters(hia.FirmwareData);
-            ReadTransactionInstructions instructions = new ReadTransactionInstructions(Side, InstrumentContentTypes.SystemPrivateParameters | InstrumentContentTypes.ActiveMemory, rootMemoriesNeedValidation: true);
+            FirmwareDataBuilder.EnablePrivateParameters(hia.EngineeringInstrument.FirmwareData);
+            ReadTransactionInstructions instructions = new ReadTransactionInstructions(Side, InstrumentContentTypes.SystemPrivateParameters | InstrumentContentTypes.ActiveMemory, true);
             IInstrumentReadTransaction readTransaction = programmingService.ReadAndCreateTransaction(instrument.HiaAudiologyInstrumentHandle, instructions);
             instrument.FirmwareDefinitionSupport.ApplyReadTransaction(instrument.HiaAudiologyInstrumentHandle, instrument.AudiologyInstrument, readTransaction, false);
 

@@ -377,7 +377,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                 ((IFittingMdaV6)aiFittingMda).ShouldShowExperienceManagerDialog = dummyExperienceManagerDialogCheck;
             }
 
-            if (audiologyInstrument.Definition.AudiologyInstrumentConfig.ProductType == ProductType.ReceiverInTheCanal)
+            if (audiologyInstrument.Definition.AudiologyInstrumentConfig.ProductType == ProductType.Ric)
             {
                 ((IFittingMdaV1)aiFittingMda).ReceiverChangePromptOccurred = true;
                 ((IFittingMdaV1)aiFittingMda).ReceiverChangeInProgress = false;

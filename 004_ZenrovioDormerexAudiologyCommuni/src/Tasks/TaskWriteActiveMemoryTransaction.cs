@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
         /// <param name="writeTransaction">Data to write to the instrument.</param>
         public TaskWriteActiveMemoryTransaction(AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent, IInstrumentWriteTransaction writeTransaction, InstrumentOperationInitiator initiator) :
             base(userCallback, stateObject, commAgent, initiator, writeTransaction.Instructions.Side,
-                 (writeTransaction.Instructions.WriteOption == InstrumentWriteOptions.Volatile ? InstrumentOperation.WriteToVolatile : InstrumentOperation.WriteToVolatileAndNonVolatile))
+                 (writeTransaction.Instructions.WriteOption == InstrumentWriteOptions.Volatile ? InstrumentOperation.WriteToVolatileOnly : InstrumentOperation.WriteToVolatileAndNonVolatile))
         {
             _writeTransaction = writeTransaction;
         }

@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
         /// <param name="commAgent">reference to the communication agent</param>
         /// <param name="writeTransaction">Data to write to the instrument.</param>
         public TaskWriteTransaction(AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent, IInstrumentWriteTransaction writeTransaction, InstrumentOperationInitiator initiator) :
-            base(userCallback, stateObject, commAgent, initiator, writeTransaction.Instructions.Side,(writeTransaction.Instructions.WriteOption == InstrumentWriteOptions.Volatile ? InstrumentOperation.WriteToVolatile : InstrumentOperation.WriteToVolatileAndNonVolatile))
+            base(userCallback, stateObject, commAgent, initiator, writeTransaction.Instructions.Side,(writeTransaction.Instructions.WriteOption == InstrumentWriteOptions.Volatile ? InstrumentOperation.WriteToVolatileOnly : InstrumentOperation.WriteToVolatileAndNonVolatile))
         {
             _writeTransaction = writeTransaction;
             bMuteBeforeWrite = false;

@@ -7,6 +7,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
     [Obfuscation(Exclude = true)]
     public class TastGetInstrumentConnectionStatusForStatsUpdate : CommunicationAgent.Task
     {
+        private static IBasicLog Log { get; } = BasicLogManager.GetLogger(typeof(TastGetInstrumentConnectionStatusForStatsUpdate));
+
         public TastGetInstrumentConnectionStatusForStatsUpdate(System.AsyncCallback userCallback, object stateObject, CommunicationAgent commAgent, Side side)
             : base(userCallback, stateObject, commAgent, side)
         {
