@@ -12,6 +12,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 	public enum CommunicationsLibrary
 	{
 		Hia,
+		BLEProgrammerLib,
 	}
 	/// <summary>
 	/// Off is 0, so a default-initialized DiscoveryMode field means discovery is off.

@@ -12,6 +12,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         NonVolatile = 0x2,
         VolatileAndNonVolatile = Volatile | NonVolatile,
         ForceAll = 0x4,
-        NoMemoryToEEPROMRefresh = 0x8
+        NoMemoryToEEPROMRefresh = 0x8,
+        EEPROM = NonVolatile,
+        DeviceReset = 0x10,
+        SessionVolume = 0x20
     }
 }

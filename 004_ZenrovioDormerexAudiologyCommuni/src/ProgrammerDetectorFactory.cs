@@ -28,8 +28,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             // The assembly and type are resolved by name at run time, so renaming either breaks
             // only at run time, and this cast throws if the loaded object does not implement
             // IProgrammerDetector.
-            var assemblyName = "Zenrovio.Hia.Audiology.CommunicationsBase.Hia.dll";
-            var typeName = "Zenrovio.Hia.Audiology.CommunicationsBase.Hia.HIAProgrammerDetector";
+            var assemblyName = "Zenrovio.Dormerex";
+            var typeName = "Zenrovio.Dormerex.Audiology.CommunicationsBase.Hia.HIAProgrammerDetector";
             return (IProgrammerDetector)LateBoundConfigLoader.CreateObject(assemblyName, typeName);
         }
     }

@@ -10,8 +10,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications
     {
         public static IProgrammingService Create(string programmerHandle)
         {
-            string assemblyName = "Zenrovio.Hia.Audiology.CommunicationsBase.Hia.dll";
-            string typeName = "Zenrovio.Hia.Audiology.CommunicationsBase.Hia.HIAProgrammingService";
+            string assemblyName = "Zenrovio.Dormerex";
+            string typeName = "Zenrovio.Dormerex.Audiology.CommunicationsBase.Hia.HIAProgrammingService";
             Assembly assembly = Assembly.Load(assemblyName);
             // The match is case-insensitive, and the handle goes to the constructor. If the type
             // is not found, CreateInstance returns null, and that null is passed on to the caller.

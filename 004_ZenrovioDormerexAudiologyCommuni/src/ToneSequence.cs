@@ -115,5 +115,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         Memory6Event = 0xA4,
         Memory6VoiceIndicator = 0xA5,
         PowerOffIndicator = 0xA6,
+
+        // Alert tones the phone app plays for its own notifications
+        App_Repeat = 0xA7,
+        App_Repeat_Soft = 0xA8,
+        App_LowHigh_Repeat = 0xA9,
+        PhoneAlert = 0xAA,
     }
 }

@@ -732,7 +732,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         MemoryBasedIndicator,
         SupportsFittingRanges,
         AutoFit,
-        ExperienceManager,
         DualVoiceAssets,
         StreamingCapable,
         SupportsAutoStreaming,

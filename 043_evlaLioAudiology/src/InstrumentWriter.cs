@@ -67,7 +67,7 @@ namespace evlaLio.Audiology
 			_programmingService.Open();
 			// The agent shares the already opened programming service, so the Open call must come
 			// first.
-			_agent = new CommunicationAgent(CommunicationsLibrary.BLEProgrammerLib, handle[0].ToString(), CommunicationAgentThreadedState.NotThreaded, true, _programmingService, FirmwareDefinitionType.Hia);
+			_agent = new CommunicationAgent(CommunicationsLibrary.BLEProgrammerLib, handle[0].ToString(), CommunicationAgentThreadedState.SingleThreaded, true, _programmingService, FirmwareDefinitionType.Hia);
 		}
 
 		// Method called after 105 second timeout after entering Ludicrous Speed calls 
