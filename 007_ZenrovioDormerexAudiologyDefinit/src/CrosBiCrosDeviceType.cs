@@ -45,6 +45,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         // CROS device variants the Tatra beep tone adjustments name (values kept apart from the other additions).
         Classic = 1200,
         PowerCros = 1201,
-        Hybrid = 1202
+        Hybrid = 1202,
+        CrosToBi = 8,
+        WideningCros = 9
     }
 }

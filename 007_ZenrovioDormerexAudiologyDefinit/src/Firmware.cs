@@ -80,5 +80,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Gadsden = 1200,
         Joule = 1201,
         Firmware100 = 1202,
+        v1 = 10,
+        Ha3 = 11,
+        Genesis = 12,
+        Titan = 13,
+        Agilis = 14,
+        AO = 15,
     }
 }

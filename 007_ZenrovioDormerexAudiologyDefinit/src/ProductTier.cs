@@ -37,5 +37,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         GoodSetting = 4402,
         SimplySetting = 4403,
         White = 4404,
+        Power = 17,
+        Balanced = 18,
+        Sophos = 19,
     }
 }

@@ -24,5 +24,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// A hearing-aid product, as against an accessory.
         /// </summary>
         Hearing_Aid = 1200,
+        Aid = 4,
+        RemoteControl = 5,
     }
 }
