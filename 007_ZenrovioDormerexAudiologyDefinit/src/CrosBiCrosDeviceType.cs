@@ -41,7 +41,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// <summary>
         /// A CROS/BiCROS receiver that also fits the aided ear.
         /// </summary>
-        CrosBiC = 1200,
+        CrosBiC = 1210,
         // CROS device variants the Tatra beep tone adjustments name (values kept apart from the other additions).
         Classic = 1200,
         PowerCros = 1201,
