@@ -212,6 +212,9 @@ namespace Zenrovio.Dormerex.Audiology
             }
 
             return 10.0 * Math.Log10(power) - SoftSpeechBelowSpectrumLevel;
+        }
+
+        /// <summary>
         /// The serialized parameter nodes a parameter set loses on Evanston firmware or newer: the
         /// MECO memory (its dynamic domain), from its start tag to its end tag.
         /// </summary>
@@ -316,6 +319,40 @@ namespace Zenrovio.Dormerex.Audiology
             if (rules == null)
             {
                 return;
+            }
+
+            string styleText = style.ToString(CultureInfo.InvariantCulture);
+            foreach (XElement rule in rules.Descendants(elementName).Where(rule =>
+                ListsValue(rule, "Source", sourceProductFamily) && ListsValue(rule, "Destination", destinationProductFamily)
+                && (rule.Attribute("Version") == null || (string)rule.Attribute("Version") == version)))
+            {
+                elements.Add(rule.ToString(SaveOptions.DisableFormatting));
+                var products = rule.Descendants("Product").Where(product => !product.HasAttributes
+                    || ListsValue(product, "Style", styleText) || ListsValue(product, "Matrix", matrix));
+                foreach (XElement parameter in products.Descendants("Parameter").Where(parameter =>
+                    Convert.ToBoolean((string)parameter.Attribute("AidIsKing"), CultureInfo.InvariantCulture)))
+                {
+                    parameters.Add(new HIAParameterStateExtended(
+                        (string)parameter.Attribute("Block"),
+                        (ParamIdentifier)Enum.Parse(typeof(ParamIdentifier), (string)parameter.Attribute("Name")),
+                        Convert.ToInt32((string)parameter.Attribute("Chan"), CultureInfo.InvariantCulture),
+                        0.0));
+                }
+            }
+        }
+
+        private static XDocument LoadPostProcessingRules(string fileName)
+        {
+            return string.IsNullOrEmpty(fileName) || !File.Exists(fileName) ? null : XDocument.Load(fileName);
+        }
+
+        /// <summary>
+        /// True when the attribute (a comma-separated list) holds the value.
+        /// </summary>
+        private static bool ListsValue(XElement element, string attributeName, string value)
+        {
+            XAttribute attribute = element.Attribute(attributeName);
+            return attribute != null && attribute.Value.Split(',').Contains(value);
         }
     }
 }
