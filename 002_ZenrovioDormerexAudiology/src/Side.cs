@@ -14,8 +14,6 @@ namespace Zenrovio.Dormerex.Audiology
 		Right = 2,
 		Both = Left | Right,
 		Binaural = Both,
-		EitherSide = None,
-		LeftSide = Left,
-		RightSide = Right,
+		EitherSide = None
 	}
 }

@@ -32,13 +32,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     case UserControlFunction.IncreaseAndDecreaseVolumeBilateral:
                         // For bilateral functions, the right ear counts as increase and the left
                         // ear as decrease.
-                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.RightSide);
+                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Right);
 
                     case UserControlFunction.IncreaseAndDecreaseVolumeDevice2:
                     case UserControlFunction.IncreaseVolumeDevice1DecreaseVolumeDevice2:
                         // These split functions are the mirror case: the left ear increases and
                         // the right ear decreases.
-                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.LeftSide);
+                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Left);
 
                     case UserControlFunction.Bicros:
                         // For Bicros the direction follows the CROS device type rather than the
@@ -73,11 +73,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                     case UserControlFunction.IncreaseAndDecreaseVolumeDevice2:
                     case UserControlFunction.IncreaseVolumeDevice1DecreaseVolumeDevice2:
-                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.RightSide);
+                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Right);
 
                     case UserControlFunction.IncreaseVolumeBilateral:
                     case UserControlFunction.IncreaseAndDecreaseVolumeBilateral:
-                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.LeftSide);
+                        return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Left);
 
                     case UserControlFunction.Bicros2:
                         return (ParentInstrument.CrosBiCrosDeviceType == CrosBiCrosDeviceType.Left);

@@ -38,11 +38,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 					case UserControlFunction.IncreaseVolumeBilateral:
 					case UserControlFunction.IncreaseAndDecreaseVolumeBilateral:
 						// Bilateral functions: the right ear increases and the left ear decreases.
-						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.RightSide);
+						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Right);
 
 					case UserControlFunction.IncreaseAndDecreaseVolumeDevice2:
 					case UserControlFunction.IncreaseVolumeDevice1DecreaseVolumeDevice2:
-						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.LeftSide);
+						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Left);
 
 					// Bicros direction depends on the CROS device type, and Bicros2 is the mirror
 					// of it.
@@ -75,11 +75,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
 					case UserControlFunction.IncreaseAndDecreaseVolumeDevice2:
 					case UserControlFunction.IncreaseVolumeDevice1DecreaseVolumeDevice2:
-						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.RightSide);
+						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Right);
 
 					case UserControlFunction.IncreaseVolumeBilateral:
 					case UserControlFunction.IncreaseAndDecreaseVolumeBilateral:
-						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.LeftSide);
+						return (ParentInstrument.Side == Zenrovio.Dormerex.Audiology.Side.Left);
 
 					case UserControlFunction.Bicros2:
 						return (ParentInstrument.CrosBiCrosDeviceType == CrosBiCrosDeviceType.Left);
