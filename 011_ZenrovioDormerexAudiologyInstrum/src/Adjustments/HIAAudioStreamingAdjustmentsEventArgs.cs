@@ -1,6 +1,5 @@
 using System;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Adjustments;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware;
 

@@ -35,7 +35,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// this GLoud moved, because the ChangeThingsThatAffectMyself, has already set this just before.
         /// </summary>
         /// <param name="trusted">true if setting position internally and the position is trusted</param>
-        protected override void OnSyncPositionWithParametersForBothGSoftAndGLoud(bool trusted)
+        protected internal override void OnSyncPositionWithParametersForBothGSoftAndGLoud(bool trusted)
         {
             var channel = (HIAChannel)ParentChannel;
             var instrument = (HIAInstrument)channel.ParentMemory.ParentInstrument;

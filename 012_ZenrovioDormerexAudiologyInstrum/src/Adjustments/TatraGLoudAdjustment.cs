@@ -17,7 +17,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// </summary>
         protected override double MaxSpeechCompressionSlope => -0.6996996996996997;
 
-        protected override void OnSyncPositionWithParametersForBothGSoftAndGLoud(bool trusted)
+        protected internal override void OnSyncPositionWithParametersForBothGSoftAndGLoud(bool trusted)
         {
             // We need to do this in case there is one GLoud and 2 GSofts.
             var tempHIAChannel = (HIAChannel)ParentChannel;

@@ -975,6 +975,9 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         TatraSoundClassCount = 912002,
         TatraAGRCount = 912003,
         TatraDirectionalCount = 912004,
-        RemoteProgrammingSessionCount = 912005
+        RemoteProgrammingSessionCount = 912005,
+
+        // HIA directional low-frequency roll-off (free value, h011 block).
+        DirectionalLowFrequencyRollOff = 960000
     }
 }
