@@ -4,6 +4,7 @@ using System.Linq;
 using Xunit;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using TatraConstants = Zenrovio.Dormerex.Engineering.Instrument.Tatra.Accelerated.Constants;
@@ -92,6 +93,53 @@ namespace Tests
             Assert.Equal(-41, TatraConstants.VolumeControlTapers[0]);
             Assert.Equal(-2, TatraConstants.VolumeControlTapers[steps + steps - 2]);
             Assert.Equal(0, TatraConstants.VolumeControlTapers[2 * steps - 1]);
+        }
+
+        [Fact]
+        public void TatraGestureTapersGiveEachFunctionItsDeviceCodeAndReadTheFirstFunctionBack()
+        {
+            var lookup = new Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.TatraTaperLookup();
+            int functions = System.Enum.GetValues(typeof(UserControlFunction)).Length;
+
+            // Short press: volume codes 1/2 for the taps, tinnitus sprinkler 5 and fixed 6 for the
+            // CP900 tap and the motion sensor, 7 for disabled.
+            var shortPress = (UserControlTaper)lookup.GetAdjustmentTaper("GestureShortPress");
+            Assert.Equal(functions, shortPress.Count);
+            Assert.Equal(7, shortPress[UserControlFunction.Disabled]);
+            Assert.Equal(0, shortPress[UserControlFunction.RockerSwitchMemoryChange]);
+            Assert.Equal(1, shortPress[UserControlFunction.TapPhoneD4]);
+            Assert.Equal(2, shortPress[UserControlFunction.TapPhoneD5]);
+            Assert.Equal(5, shortPress[UserControlFunction.TapPhoneCP900]);
+            Assert.Equal(5, shortPress[UserControlFunction.MotionSensorLowSensitivity]);
+            Assert.Equal(6, shortPress[UserControlFunction.MotionSensorMediumSensitivity]);
+            Assert.Equal(7, shortPress[UserControlFunction.TinnitusFixedIncrement]);
+
+            // Extended press gives tinnitus codes (sprinkler 3, fixed 4) to the same four
+            // functions, 0 (disabled) to the rest; rocker short press only memory 3 / volume 4.
+            var extendedPress = (UserControlTaper)lookup.GetAdjustmentTaper("GestureExtendedPress");
+            Assert.Equal(0, extendedPress[UserControlFunction.Disabled]);
+            Assert.Equal(3, extendedPress[UserControlFunction.TapPhoneCP900]);
+            Assert.Equal(4, extendedPress[UserControlFunction.MotionSensorHighSensitivity]);
+            Assert.Equal(0, extendedPress[UserControlFunction.TapPhoneD5]);
+            var rocker = (UserControlTaper)lookup.GetAdjustmentTaper("GestureShortPressRocker");
+            Assert.Equal(3, rocker[UserControlFunction.RockerSwitchMemoryChange]);
+            Assert.Equal(4, rocker[UserControlFunction.RockerSwitchVolumeChange]);
+            Assert.Equal(7, rocker[UserControlFunction.TapPhoneD3]);
+
+            // A code read from the aid maps back to the first function carrying it; an unknown
+            // code to the default position.
+            Assert.Equal((int)UserControlFunction.TapPhoneD5, shortPress.FindPositionForValue(2));
+            Assert.Equal(0, shortPress.FindPositionForValue(9));
+
+            // The capacitive gestures write the function's own value, one position per function.
+            Assert.Equal(Enumerable.Range(0, functions).Select(i => (double)i), lookup.GetAdjustmentTaper("GestureCapacativeTouch"));
+
+            // Custom receiver tone levels: 110 down to 60 dB in 5 dB steps, a new taper on every
+            // call; names the Tatra table lacks fall through to the HIA tables.
+            Taper toneLevels = lookup.GetAdjustmentTaper("VCMaxBeepTonesLevelCustom");
+            Assert.Equal(new[] { 110.0, 105, 100, 95, 90, 85, 80, 75, 70, 65, 60 }, toneLevels);
+            Assert.NotSame(toneLevels, lookup.GetAdjustmentTaper("VCMaxBeepTonesLevelCustom"));
+            Assert.Equal(new HIATaperLookup().GetAdjustmentTaper("GSoft60"), lookup.GetAdjustmentTaper("GSoft60"));
         }
     }
 }

@@ -218,7 +218,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             PDIMultiMemory2WithATR = Directional + MultiMemory2WithATR,                   //  Lucia ATR
 
             MultiMemory2WithAUC = MultiMemory2 + AutomaticTelecoil,
-            PDIMultiMemory2WithAUC = Directional + MultiMemory2WithAUC
+            PDIMultiMemory2WithAUC = Directional + MultiMemory2WithAUC,
+
+            // The Tatra manufacturing offsets name these features (single bits after the ones above).
+            ReceiverOverheating = 0x0200,
+            LinearOnly = 0x0400,
+            NonKnowlesFeedbackRiskImmunity = 0x0800,
+            DirectionalHearingAssistance = 0x1000,
+            MicDegradationDecompEasyDirectionality = 0x2000,
+            WDRCandLimiting = 0x4000,
+            FullFeedbackRiskImmunity = 0x8000
         }
     }
 }

@@ -157,12 +157,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 ParentHIAInstrument.SetParamValue(firmwareMemory, ParamIdentifier.LIVE_VOLUME_ENABLE, isVolumeControl);
             }
 
-            // On firmware older than the version checked here, the masker is always switched off,
-            // and validation is skipped.
+            // On firmware older than the version checked here, the masker is always switched off.
             if (!HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigher(ParentInstrument))
             {
-                ParentHIAInstrument.SetParamValue(MemoryTypeID.ConfigurationMemory, ParamIdentifier.MASKER_ENABLE, 0,
-                    validate: false);
+                ParentHIAInstrument.SetParamValue(MemoryTypeID.ConfigurationMemory, ParamIdentifier.MASKER_ENABLE, 0);
             }
 
             CalculateAndSetPerformanceString(e.NewPosition);
