@@ -46,5 +46,10 @@ namespace Zenrovio.Dormerex.Audiology
 		NonPositional = 1202,
 		UpDown = 1203,
 		Immediate = 1204,
+		// Names the Opal (009) files use (h009 value block).
+		InstrumentAdjustmentType = 22000,
+		General = 22001,
+		InstrumentBased = 22002,
+		OnOffAdjustment = 22003
 	}
 }

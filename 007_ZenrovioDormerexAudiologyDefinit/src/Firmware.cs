@@ -86,5 +86,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Titan = 13,
         Agilis = 14,
         AO = 15,
+        // Names the Opal (009) files use (h009 value block).
+        Dclass = 22000,
     }
 }

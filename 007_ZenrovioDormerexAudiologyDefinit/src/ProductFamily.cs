@@ -720,6 +720,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Ogre_880_RIC_MVDA78 = 12026,
         Ogre_881_RIC_MVDA71 = 12027,
         Ogre_882_RIC_MVDA61 = 12028,
+        // Names the Opal (009) files use (h009 value block).
+        Tatra100 = 22000,
     }
 
     /// <summary>

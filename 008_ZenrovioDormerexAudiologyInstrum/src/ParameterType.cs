@@ -10,6 +10,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         System = 0,
 
         /// <summary>Parameter is memory specific</summary>
-        MemorySpecific
+        MemorySpecific,
+
+        /// <summary>Parameter is learned by the instrument while it is worn (trained)</summary>
+        Trained = 22000,
+        // Kinds the Opal (009) adjustments name (h009 value block).
+        ParameterDefinition = 22001,
+        Firmware = 22002,
+        Live = 22003
     }
 }

@@ -9,7 +9,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         None = 0,
         Tinnitus,
         TinnitusOnOff,
-        JumpToMemory,
+        JumpToMemory4,
         AccessoryPower,
         SelfCheck,
         EasyListen

@@ -56,6 +56,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         UNDOCHANGE = 4415,
         UpdatingParameters = 4416,
         // Undo text kind the Tatra adjustments name (value kept apart from the other additions).
-        RemoteControl = 1200
+        RemoteControl = 1200,
+        // Names the Opal (009) files use (h009 value block).
+        UseBaseText = 22000,
+        IndividualBased = 22001,
+        Success = 22002,
+        enableAction = 22003
     }
 }

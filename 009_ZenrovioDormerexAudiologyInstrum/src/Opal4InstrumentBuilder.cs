@@ -36,7 +36,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
         /// </summary>
         protected override HIAAudioStreamingOverrideEnabled CreateAudioStreamingOverrideEnabled(IAudiologyInstrument ai)
         {
-            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasAudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
+            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.AudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
             {
                 return new HIAAudioStreamingOverrideEnabled();
             }
@@ -45,7 +45,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
 
         protected override HIAAudioStreamingMicrophoneEnabledPerMemory CreateAudioStreamingMicrophoneEnabledPerMemory(IAudiologyInstrument ai)
         {
-            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasAudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
+            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.AudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
             {
                 return new HIAAudioStreamingMicrophoneEnabledPerMemory();
             }
@@ -144,7 +144,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
         {
             base.FillInstrumentSpecificInstrumentsWithAdjustmentsObjects(audiologyInstrumentConfig, audInst);
 
-            if (!audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.HasAudioStreaming))
+            if (!audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.AudioStreaming))
             {
                 return;
             }
@@ -157,7 +157,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
 
             // commands for tinnitus selfcheck rely on a callback from the E2E activity specific to this instrument.   Registering a channel object
             // that switches on Catalog will ensure the call back is included and is only included in this case
-            if (audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsTinnitusGenerator))
+            if (audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.TinnitusGenerator))
             {
                 HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(new OpalE2ESelfCheckInitializationEnabledAdjustment(),
                     audInst);

@@ -4,7 +4,6 @@ using Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments;
 using Zenrovio.Dormerex.Audiology.Instrument.Topaz;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.DefinitionBase.Hia;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Translation;
 
@@ -64,7 +63,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
         /// </summary>
         protected override HIAAudioStreamingOverrideEnabled CreateAudioStreamingOverrideEnabled(IAudiologyInstrument ai)
         {
-            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasAudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
+            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.AudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
             {
                 return new HIAAudioStreamingOverrideEnabled();
             }
@@ -73,7 +72,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
 
         protected override HIAAudioStreamingMicrophoneEnabledPerMemory CreateAudioStreamingMicrophoneEnabledPerMemory(IAudiologyInstrument ai)
         {
-            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasAudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
+            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.AudioStreaming) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) && !ai.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled))
             {
                 return new HIAAudioStreamingMicrophoneEnabledPerMemory();
             }
@@ -133,7 +132,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
         {
             base.FillInstrumentSpecificInstrumentsWithAdjustmentsObjects(audiologyInstrumentConfig, audInst);
 
-            if (!audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.HasAudioStreaming))
+            if (!audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.AudioStreaming))
             {
                 return;
             }
@@ -146,7 +145,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
 
             // commands for tinnitus selfcheck rely on a callback from the E2E activity specific to this instrument.   Registering a channel object
             // that switches on Catalog will ensure the call back is included and is only included in this case
-            if (audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsTinnitusGenerator))
+            if (audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.TinnitusGenerator))
             {
                 HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(new OpalE2ESelfCheckInitializationEnabledAdjustment(),
                     audInst);

@@ -65,7 +65,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
         /// </summary>
         protected override HIAEarToEarPhoneStreamingMode CreateE2EPhoneStreamingModeAdjustment(IAudiologyInstrument ai)
         {
-            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.EarToEarPhoneStreaming))
+            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.Ear2EarPhoneStreaming))
             {
                 return new HIAEarToEarPhoneStreamingMode();
             }
@@ -74,7 +74,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
 
         protected override HIAEarToEarPhoneStreamingMicGain CreateE2EPhoneStreamingMicGainAdjustment(IAudiologyInstrument ai)
         {
-            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.EarToEarPhoneStreaming))
+            if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.Ear2EarPhoneStreaming))
             {
                 return new HIAEarToEarPhoneStreamingMicGain();
             }

@@ -1,9 +1,9 @@
 using Zenrovio.Dormerex.Engineering.Firmware;
 
-using Translation = Zenrovio.Dormerex.Audiology.AudiologyTranslator;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 {
+    using Translation = Zenrovio.Dormerex.Audiology.AudiologyTranslator;
     /// <summary>
     /// Ear-to-ear music adaptation on/off, kept as a trained parameter.
     /// </summary>

@@ -5,6 +5,7 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
+using Zenrovio.Dormerex.Audiology.Definition;
 using Translation;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
@@ -252,7 +253,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
         {
             var autoStreamingEnabledAdjustment = hiaInstrument.Adjustments["AutoStreamingEnabled"] as HIAAutoStreamingEnabledAdjustment;
             if (autoStreamingEnabledAdjustment != null)
-                autoStreamingEnabledAdjustment.SyncAutoStreamerEnabled(hiaInstrument, HIAAutoStreamingEnabledAdjustment.AudioStreamers.CCEntAudioDevice, turnOn);
+                autoStreamingEnabledAdjustment.SyncAutoStreamerEnabled(hiaInstrument, HIAAutoStreamingEnabledAdjustment.AudioStreamers.CPED, turnOn);
         }
 
         protected void CalculateAndSetPerformanceString(int position)

@@ -1,11 +1,12 @@
 using System;
 using FirmwareEnums = Zenrovio.Dormerex.Engineering.FirmwareEnums;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex.Adjustments;
+using DORMEREXInstrument = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.HIAInstrument;
+using DORMEREXInstrumentAdjustmentBase = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.HIAInstrumentAdjustmentBase;
+using DORMEREXAdjustmentBase = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.HIAAdjustmentBase;
 using Params = Zenrovio.Dormerex.Engineering.Firmware;
 using Memory = Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Audiology;
-using Zenrovio.Dormerex.Audiology.IAdjustment;
+using Zenrovio.Dormerex.Audiology.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 {
@@ -84,10 +85,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             int newPosition, oldPosition;
             switch (ParameterType)
             {
-                case ParameterType.Global:
+                case ParameterType.System:
                     newPosition = GetAdjustmentPositionFromParameters();
                     break;
-                case ParameterType.PerMemoryParameter:
+                case ParameterType.MemorySpecific:
                     // Stays -1 if every memory is in the Telephone1 environment, and then the sync
                     // throws.
                     int indexOfFirstMemoryWithAuthorityToChangeMemories = -1;
@@ -207,7 +208,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             switch (ParameterType)
             {
 
-                case ParameterType.PerMemoryParameter:
+                case ParameterType.MemorySpecific:
                     foreach (IMemory memory in opal.GetAllMemories())
                     {
                         // Turning on writes taper[1] only to memories outside Telephone1.
@@ -224,7 +225,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                         opal.SetParamValue(_memorySpecificMemoryTypes[memory.MemoryIndex], ParamIdentifier, newValue);
                     }
                     break;
-                case ParameterType.Global:
+                case ParameterType.System:
                     SetParametersBasedOnPosition(e.NewPosition);
                     break;
                 default:

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using Zenrovio.Dormerex.Audiology;
 using FirmwareEnums = Zenrovio.Dormerex.Engineering.FirmwareEnums;
-using Adjustments = Zenrovio.Dormerex.Audiology.InstrumentBase.Dormerex.Adjustments;
+using Adjustments = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Params = Zenrovio.Dormerex.Engineering.Firmware;
 using Memory = Zenrovio.Dormerex.Engineering.Firmware.Memory;
 
@@ -20,7 +20,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             m_undoTextType = UndoTextType.Success;
             m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.E2EMachineNoiseEnabled);
             m_undoText = AudiologyTranslator.GetString(AudiologyStringKeys.AdjustingThe) + ": " + AudiologyTranslator.GetString(AudiologyStringKeys.E2EMachineNoise);
-            ParameterType = ParameterType.PerMemoryParameter;
+            ParameterType = ParameterType.MemorySpecific;
             ParamIdentifier = Params.ParamIdentifier.E2EMachineNoiseEnabled;
         }
     }

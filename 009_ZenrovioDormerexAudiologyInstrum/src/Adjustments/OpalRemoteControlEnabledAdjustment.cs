@@ -1,5 +1,6 @@
 using System;
 using Zenrovio.Dormerex.Audiology;
+using Zenrovio.Dormerex.Audiology.Definition;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 {
@@ -28,7 +29,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             double ret = Double.MaxValue;
 
             IFittingMdaV2 fittingMda = (IFittingMdaV2)ParentInstrument.FittingMDA;
-            if (InstrumentBase.Dormerex.DORMEREXInstrumentBuilder.IsEvanstonFirmwareVersionOrHigher(ParentInstrument))
+            if (InstrumentBase.Hia.HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigher(ParentInstrument))
             {
                 if (fittingMda.WirelessRemoteStyle == WirelessRemoteStyle.PairedWirelessRemote)
                 {

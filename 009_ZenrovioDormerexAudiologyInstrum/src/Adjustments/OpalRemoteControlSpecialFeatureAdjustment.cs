@@ -8,10 +8,10 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Translation = Zenrovio.Dormerex.Audiology.AudiologyTranslator;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 {
+    using Translation = Zenrovio.Dormerex.Audiology.AudiologyTranslator;
     /// <summary>
     /// Exposes the remote-button special feature; the taper's enabled states decide which features
     /// are offered, and they are recomputed whenever the device, tier, memory 4 environment or
@@ -96,7 +96,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             bool? selfCheckEnabled = true;
             if (ParentInstrument.Adjustments["SelfDiagEnable"] != null)
             {
-                selfCheckEnabled = ((HIAInstrumentAdjustmentBase)ParentInstrument.Adjustments["SelfDiagEnable"]).Position == (int)SelfDiagType.Enabled;
+                selfCheckEnabled = ((HIAInstrumentAdjustmentBase)ParentInstrument.Adjustments["SelfDiagEnable"]).Position == (int)HIAEnableAdjustment.Enabled;
             }
             else
             {
@@ -327,7 +327,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                 var enabledAdjustment = (IPositionAdjustment)memory.Adjustments["TinnitusEnabled"];
 
                 // Memories without a TinnitusEnabled adjustment count as not enabled.
-                if ((int?)enabledAdjustment?.Position == (int)MemoryYesNo.Yes)
+                if ((int?)enabledAdjustment?.Position == (int)HIAEnableAdjustment.Enabled)
                 {
                     return true;
                 }

@@ -3,10 +3,10 @@ using Zenrovio.Dormerex.Audiology.Definition;
 
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 
-using Translation = Zenrovio.Dormerex.Audiology.AudiologyTranslator;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 {
+    using Translation = Zenrovio.Dormerex.Audiology.AudiologyTranslator;
     /// <summary>
     /// Chooses the wireless remote type, stored in the fitting MDA rather than a parameter; any
     /// type other than None turns the special-feature adjustment off.
@@ -92,7 +92,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                         otherAdj.SetPositionToNoneAndDisable();
                     }
                 }
-                else if (((IPositionAdjustment)ParentInstrument.Adjustments["RemoteControlEnabled"]).Position == (int)RemoteControlEnabled.Enabled
+                else if (((IPositionAdjustment)ParentInstrument.Adjustments["RemoteControlEnabled"]).Position == (int)HIAEnableAdjustment.Enabled
                     && !otherAdj.Enabled)
                 {
                     otherAdj.Enable();
@@ -101,7 +101,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             }
 
             CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForIndicators(this.ParentInstrument);
-            CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForMuteIndicator(this.ParentInstrument, updateTapers: true);
+            CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForMuteIndicator(this.ParentInstrument, true);
         }
 
         protected override void CalculateAndSetPerformanceString(int position)

@@ -1,6 +1,7 @@
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology;
+using Zenrovio.Dormerex.Audiology.Definition;
 
 
 
@@ -200,7 +201,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             // Indicator availability is recalculated last, after all dependent adjustments have
             // settled.
             CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForIndicators(base.ParentInstrument);
-            CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForMuteIndicator(base.ParentInstrument, including_Manages_The_EnabledState_At_The_Same_Time: true);
+            CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForMuteIndicator(base.ParentInstrument, true);
         }
 
         protected void CalculateAndSetPerformanceString(int position)
