@@ -1,5 +1,6 @@
 // Stands in for Android.Bluetooth: the stand-in phone has a Bluetooth adapter
-// that is on, has no bonded devices and finds none (no radio: nothing leaves the process).
+// that is on, has no bonded devices but those the host pairs (Device.PairDevice) and finds none
+// (no radio: nothing leaves the process).
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -38,7 +39,7 @@ namespace Android.Bluetooth
 
 		public string Address { get; }
 		public string Name { get; }
-		public Bond BondState { get { return Bond.None; } }
+		public Bond BondState { get { return BluetoothAdapter.Instance.IsPaired(Address) ? Bond.Bonded : Bond.None; } }
 	}
 
 	public sealed class BluetoothAdapter : Java.Lang.Object
@@ -55,7 +56,27 @@ namespace Android.Bluetooth
 		public bool IsEnabled { get { return true; } }
 		public State State { get { return State.On; } }
 		public string Name { get { return "StandIn"; } }
-		public ICollection<BluetoothDevice> BondedDevices { get { return new List<BluetoothDevice>(); } }
+		readonly List<BluetoothDevice> _paired = new List<BluetoothDevice>();
+
+		public ICollection<BluetoothDevice> BondedDevices { get { lock (_paired) return new List<BluetoothDevice>(_paired); } }
+
+		/// <summary>Pairs a device with the phone (as in its Bluetooth settings); null unpairs all.</summary>
+		internal void Pair(string address, string name)
+		{
+			lock (_paired)
+			{
+				if (address == null)
+					_paired.Clear();
+				else if (!IsPaired(address))
+					_paired.Add(new BluetoothDevice(address, name));
+			}
+		}
+
+		internal bool IsPaired(string address)
+		{
+			lock (_paired)
+				return _paired.Exists(d => d.Address == address);
+		}
 		public bool IsDiscovering { get { return false; } }
 		public bool StartDiscovery() { return false; }
 		public bool CancelDiscovery() { return true; }

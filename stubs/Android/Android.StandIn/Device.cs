@@ -49,6 +49,13 @@ namespace Android.StandIn
 			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", ActivityThread.Folder("files"));
 		}
 
+		/// <summary>Pairs a device with the phone, as the user does in the Bluetooth settings (it is
+		/// then bonded, though out of range); a null address unpairs every device.</summary>
+		public static void PairDevice(string address, string name)
+		{
+			Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Pair(address, name);
+		}
+
 		/// <summary>Where the phone's log lines go.</summary>
 		public static System.IO.TextWriter LogWriter
 		{

@@ -1,0 +1,105 @@
+using System.IO;
+using System.Linq;
+using Zenrovio.Dormerex.Audiology.Data;
+using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Engineering.Firmware;
+using Zenrovio.Dormerex.Engineering.Firmware.Memory;
+using Zenrovio.Dormerex.Engineering.Instrument;
+using FirmwareDefinitionType = Zenrovio.Framework.FirmwareDefinitionType;
+using Xunit;
+
+namespace Tests
+{
+	// Demo mode's simulated aids: the data the app ships for them, copied to the app's data folder
+	// as on first start, and the SDK's own path from the product to the built instrument.
+	[Collection("App data folder")]
+	public class DemoModeTests
+	{
+		static void ShippedData()
+		{
+			var folder = Directory.GetCurrentDirectory();
+			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
+			{
+				folder = Path.GetDirectoryName(folder);
+			}
+			Android.StandIn.Device.Configure(typeof(AndroidApp.Resource), Path.Combine(folder, "001_AndroidApp", "Resources"), AppCommonTests.DataFolder, "androidapp");
+			var context = Android.App.Application.Context;
+			Assert.Equal(AssetCopier.CopyResult.Success, AssetCopier.CopyAssetsToPersonalFolder.LoadAssetsToPersonalFolder(context.Assets, context));
+		}
+
+		[Fact]
+		public void EachProductFamilyFindsItsBuilderInTheInstrumentConfigAndAnUnlistedOneIsRefused()
+		{
+			ShippedData();
+
+			var loader = new AudiologyInstrumentConfigLoader();
+			loader.Keys.Set(AudiologyInstrumentConfigLoader.CONFIG_KEY, ((int)ProductFamily.LionFlagship).ToString());
+			Assert.NotNull(loader.SelectConfigEntry());
+			Assert.Equal("Zenrovio.Dormerex", loader.SelectedAssemblyName);
+			Assert.Equal("Zenrovio.Dormerex.Audiology.Instrument.Lion.LionFlagshipInstrumentBuilder", loader.SelectedClassName);
+
+			// A family the config does not list has no builder, and a later selection of one
+			// clears the names of the earlier one.
+			loader.Keys.Set(AudiologyInstrumentConfigLoader.CONFIG_KEY, "1");
+			Assert.Null(loader.SelectConfigEntry());
+			Assert.Equal(string.Empty, loader.SelectedClassName);
+			var refused = Assert.Throws<UnrecognizedCircuitException>(() => AudiologyInstrumentBuilder.CreateInstrumentBuilder(1));
+			Assert.Contains("product family 1", refused.Message);
+		}
+
+		[Fact]
+		public void DemoProductLeadsThroughBothCatalogsToItsFirmwareAndItsMemories()
+		{
+			ShippedData();
+
+			// The audiology catalog maps the product (family, style, matrix, design group,
+			// circuit) to its engineering instrument; another matrix has none.
+			var adapter = (IAudiologyAdapterData)new AudiologyDataFactory().Create("IAudiologyAdapterData");
+			int engineeringId = adapter.AudiologyConfigToEngineeringInstrumentID(900, 36, 120, 60, null, 1971, 320);
+			Assert.Equal(90001, engineeringId);
+			Assert.Equal(-1, adapter.AudiologyConfigToEngineeringInstrumentID(900, 36, 120, 50, null, 1971, 320));
+
+			// Its production build runs the Tesla platform, whose configuration names the
+			// definition of the aid's memories.
+			var firmware = EngineeringInstrumentBuilder.GetFirmwareConfig(engineeringId, -1);
+			Assert.Equal(new[] { AllegroPlatform.TATRA4, 1, 1, 1, 1 },
+				new[] { firmware.PlatformID, firmware.PlatformVersion, firmware.FirmwareID, firmware.FittingBreakingVersion, firmware.FittingCompatibleVersion });
+			Assert.True(firmware.IsTeslaFWconfig());
+			var instrument = EngineeringInstrumentBuilder.Construct(ConsumerApplicationType.NONE,
+				new EngineeringInstrumentConfigManufacturableAcousticModel { EngineeringInstrumentId = engineeringId }, FirmwareDefinitionType.BTEOrDTE_FirmwareData);
+			Assert.Equal(firmware, instrument.FirmwareData.FirmwareConfig);
+			Assert.True(instrument.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryIHSDAC));
+			Assert.True(instrument.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryIVEEPROM));
+		}
+
+		[Fact(Skip = "Waits on 011 (HIA) and 012 (Tatra): the Lion builder derives from the Tatra builder.")]
+		public void DemoModeBuildsTheSimulatedLionFlagshipOnTheTeslaFirmware()
+		{
+			ShippedData();
+
+			// SimulatedFitting.CreateInstruments' product.
+			var config = new AudiologyInstrumentConfig
+			{
+				ProductFamilyID = 900,
+				DesignGroupID = 1971,
+				StyleID = 36,
+				FitDepthID = 0,
+				CircuitFeaturePackageID = 320,
+				Matrix = new Matrix(120, 60),
+				ProductLineIncludeID = 0x3F99
+			};
+			var left = AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(config);
+			var right = AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(config);
+
+			Assert.NotSame(left, right);
+			Assert.Equal(ProductFamily.LionFlagship, left.Definition.AudiologyInstrumentConfig.ProductFamily);
+			Assert.Equal(Firmware.Tesla, left.Definition.AudiologyInstrumentConfig.ProductFamily.ToFirmware());
+			// The flagship tier of the Tesla firmware: 24 channels on the 24 bands of the 10 kHz
+			// firmware, each channel's edges midway between the band centres.
+			Assert.Equal(24, left.Memories[0].Channels.Count);
+			Assert.Equal(new[] { 350, 650 }, new[] { left.Memories[0].Channels[0].HighFrequency, left.Memories[0].Channels[1].HighFrequency });
+			Assert.True(left.Memories.Count() > 1);
+		}
+	}
+}

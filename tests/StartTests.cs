@@ -1,0 +1,96 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Android.StandIn;
+using Xunit;
+
+namespace Tests
+{
+	// The app's start as the host (stubs/AndroidHost) plays it: GlobalApplication is made and
+	// created, the launcher activity starts, and the user taps what is on screen. One process is one
+	// phone, so the start's branches run in order on it: aids paired, then none and demo mode, then
+	// starting again in demo mode.
+	[Collection("App data folder")]
+	public class StartTests
+	{
+		const string WaitsOn = "Waits on GlobalApplication and the app libraries it starts (043, 048).";
+
+		static Type Launch()
+		{
+			var folder = Directory.GetCurrentDirectory();
+			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
+			{
+				folder = Path.GetDirectoryName(folder);
+			}
+			// The host's path: the app's assembly, its Resource class and its application class by name.
+			var app = typeof(AndroidApp.Resource).Assembly;
+			Device.Configure(app.GetType("AndroidApp.Resource"), Path.Combine(folder, "001_AndroidApp", "Resources"),
+				AppCommonTests.DataFolder, "androidapp");
+			var application = app.GetType("AndroidApp.GlobalApplication");
+			Assert.NotNull(application);
+			Device.Launch(application);
+			return application;
+		}
+
+		static bool Shown(string view)
+		{
+			return Device.Run(() => Device.FindView(view)) != null;
+		}
+
+		/// <summary>Waits (the app copies its data files and scans in the background) until the
+		/// screen holds the view, and returns the activity on screen.</summary>
+		static string WaitFor(string view)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!Shown(view))
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "'" + view + "' never came on screen:\n" + Device.Screen());
+				Thread.Sleep(50);
+			}
+			Assert.Empty(Device.TakeCrashes());
+			return Device.CurrentActivity.GetType().FullName;
+		}
+
+		[Fact(Skip = WaitsOn)]
+		public void WithNoAidsPairedSetupOffersDemoModeWhichReachesTheRemotePage()
+		{
+			Device.PairDevice(null, null);
+			Launch();
+
+			// No aid answers: setup's scan ends with the offer of demo mode.
+			Assert.Equal("AndroidApp.Activities.SetupActivity", WaitFor("Demo mode"));
+			Device.Tap("Demo mode");
+
+			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
+			Assert.True(Shown("rightVolumeSlider"));
+			Assert.True(Shown("mute_button"));
+		}
+
+		[Fact(Skip = WaitsOn)]
+		public void PairedAidsAreListedForConfirmationAndDemoModeStartsAgainOnTheRemotePage()
+		{
+			// Aids paired with the phone (out of range) are listed to choose from, demo mode is not
+			// offered.
+			Device.PairDevice("00:11:22:33:44:55", "Left aid");
+			Device.PairDevice("00:11:22:33:44:66", "Right aid");
+			Launch();
+			Assert.Equal("AndroidApp.Activities.SetupActivity", WaitFor("Left aid"));
+			Assert.True(Shown("Right aid"));
+			Assert.False(Shown("Demo mode"));
+			Device.Back();
+
+			// Unpaired, the next start offers demo mode; once chosen, starting again goes straight
+			// to the remote page.
+			Device.PairDevice(null, null);
+			Device.StartActivity(Device.LauncherActivity);
+			WaitFor("Demo mode");
+			Device.Tap("Demo mode");
+			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
+			Device.Back();
+			Device.StartActivity(Device.LauncherActivity);
+			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
+			Assert.False(Shown("Demo mode"));
+		}
+	}
+}
