@@ -46,5 +46,7 @@ namespace Zenrovio.Dormerex.Audiology
 		NonPositional = 1202,
 		UpDown = 1203,
 		Immediate = 1204,
+		// An adjustment the user switches on or off (h011 block).
+		UserEnable = 20000,
 	}
 }

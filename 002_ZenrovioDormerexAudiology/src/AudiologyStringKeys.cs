@@ -2522,5 +2522,11 @@ namespace Zenrovio.Dormerex.Audiology
         ToolTip_QuietGainReductionAdaptation_VeryStrong = 1342028,
         WindNoiseActivationRecommendationMessage = 1342029,
         hdlld = 1342030,
+        // Keys the HIA adjustments name (h011 block).
+        IDS_ToolTip_GP_OW_NoiseBlocker = 1500000,
+        IDS_UI_PERFORMANCE_SUPERFINE_ON_OFF = 1500001,
+        IDS_VC_INDICATOR_MODE = 1500002,
+        IDS_VC_INDICATOR_FREQUENCY = 1500003,
+        IDS_UI_VOLUME_LIMIT = 1500004,
     }
 }

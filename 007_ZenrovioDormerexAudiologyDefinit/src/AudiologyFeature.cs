@@ -1019,5 +1019,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FirstTargetMatch,
         WirelessSwitchingDevice,
         SummitAAR,
+        // Features the HIA adjustments check (h011 block).
+        HasSettableExtendedDynamicDirectionality = 20000,
+        SupportsOwigoPremiums = 20001,
     }
 }

@@ -248,7 +248,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         return new CrosBiCrosDeviceType[2]
         {
           CrosBiCrosDeviceType.None,
-          CrosBiCrosDeviceType.BiCROS
+          CrosBiCrosDeviceType.BiCros
         };
       }
     }
@@ -294,7 +294,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         return new CrosBiCrosDeviceType[2]
         {
           CrosBiCrosDeviceType.None,
-          CrosBiCrosDeviceType.BiCROS
+          CrosBiCrosDeviceType.BiCros
         };
       }
     }
@@ -322,7 +322,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         return new CrosBiCrosDeviceType[2]
         {
           CrosBiCrosDeviceType.None,
-          CrosBiCrosDeviceType.BiCROS
+          CrosBiCrosDeviceType.BiCros
         };
       }
     }
@@ -439,7 +439,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
     protected virtual void ChangeThingsThatAffectMyself(AdjustmentPositionChangeAttemptedEventArgs e)
     {
-      CommonAdjustmentFunctions.SetDigitalVCRangeFromPosition(this.ParentInstrument as HIAInstrument, (IInstrumentAdjustment) this, e);
+      CommonAdjustmentFunctions.SetDigitalVCRangeFromPosition(this.ParentInstrument as HIAInstrument, this, e);
       this.RefreshEnabledState();
       this.CalculateAndSetPerformanceString(e.NewPosition);
     }

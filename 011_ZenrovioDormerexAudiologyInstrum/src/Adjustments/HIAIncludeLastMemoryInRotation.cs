@@ -193,7 +193,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
             SetPerformanceString(m_performanceStringList[position]);
         }
 
-        private int MemoryCount { get { return Instrument.NumberOfMemories(); } }
+        private int MemoryCount { get { return Instrument.NumberOfMemories(false); } }
         private HIAInstrument Instrument { get { return (HIAInstrument)ParentInstrument; } }
         private IFittingMdaV1 FittingMda { get { return (IFittingMdaV1) ParentInstrument.FittingMDA; } }
     }
