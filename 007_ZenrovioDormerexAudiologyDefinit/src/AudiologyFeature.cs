@@ -1022,5 +1022,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         // Features the HIA adjustments check (h011 block).
         HasSettableExtendedDynamicDirectionality = 20000,
         SupportsOwigoPremiums = 20001,
+        /// <summary>
+        /// Coil and loop memories take their own MECO gain parameters.
+        /// </summary>
+        UniqueMECOGainParametersForTelecoilMemory = 20002,
     }
 }

@@ -629,6 +629,33 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         }
 
         /// <summary>
+        /// Clears what the instrument has learned: each memory's self-learned volume level and
+        /// its applied flag go to 0 in the parameters, and the memories' self-learning states
+        /// follow them.
+        /// </summary>
+        public virtual void ClearSelfLearning()
+        {
+            if (!Definition.SupportsAudiologyFeature(AudiologyFeature.VCSelfLearning))
+            {
+                return;
+            }
+
+            foreach (IMemory memory in Memories)
+            {
+                var memType = CommonAdjustmentFunctions.GetFirmwareMemory(memory.MemoryIndex);
+                if (GetParamDefinition(memType, ParamIdentifier.SelfLearnedVCLevel, 0) != null)
+                {
+                    SetParamValue(memType, ParamIdentifier.SelfLearnedVCLevel, 0, 0);
+                }
+                if (GetParamDefinition(memType, ParamIdentifier.SelfLearningApplied, 0) != null)
+                {
+                    SetParamValue(memType, ParamIdentifier.SelfLearningApplied, 0, 0);
+                }
+                SyncSelfLearningWithInstrument(memory.MemoryIndex);
+            }
+        }
+
+        /// <summary>
         /// Synchronize the value from trusted parameters into untrusted adjustments.
         /// This is for the situation where an Engineering write of trusted parameters has
         /// failed.  In order to retain as much of the consumer's data as possible, we use

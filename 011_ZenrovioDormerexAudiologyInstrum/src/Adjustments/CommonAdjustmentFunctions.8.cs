@@ -678,6 +678,15 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         }
 
         /// <summary>
+        /// True when the product gives its coil and loop memories their own MECO gain
+        /// parameters.
+        /// </summary>
+        public static bool ShouldUseUniqueMECOGainParametersForTelecoilMemory(IAudiologyInstrument instrument)
+        {
+            return instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.UniqueMECOGainParametersForTelecoilMemory);
+        }
+
+        /// <summary>
         /// Is Telecoil or TV memory environment
         /// </summary>
         /// <param name="memoryEnvironment"></param>
