@@ -6,7 +6,6 @@ using DORMEREXAdjustmentBase = Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Ad
 using Params = Zenrovio.Dormerex.Engineering.Firmware;
 using Memory = Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Audiology;
-using Zenrovio.Dormerex.Audiology.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 {
