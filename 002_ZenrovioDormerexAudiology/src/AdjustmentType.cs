@@ -50,6 +50,8 @@ namespace Zenrovio.Dormerex.Audiology
 		InstrumentAdjustmentType = 22000,
 		General = 22001,
 		InstrumentBased = 22002,
-		OnOffAdjustment = 22003
+		OnOffAdjustment = 22003,
+		// An adjustment the user switches on or off (h011 block).
+		UserEnable = 20000,
 	}
 }

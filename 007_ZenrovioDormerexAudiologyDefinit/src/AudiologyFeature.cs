@@ -1042,5 +1042,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         WirelessCPED = 22019,
         WirelessE2ESelfCheck = 22020,
         WirelessTECPED = 22021,
+        // Features the HIA adjustments check (h011 block).
+        HasSettableExtendedDynamicDirectionality = 20000,
+        SupportsOwigoPremiums = 20001,
     }
 }
