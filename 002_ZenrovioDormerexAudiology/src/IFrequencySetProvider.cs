@@ -35,5 +35,7 @@ namespace Zenrovio.Dormerex.Audiology
         double FrequencyTranslationThreshold { get; }
 
         double SpatialHearingThreshold { get; }
+
+        System.Collections.Generic.IEnumerable<TinnitusBandDefinition> TinnitusBands { get; }
     }
 }

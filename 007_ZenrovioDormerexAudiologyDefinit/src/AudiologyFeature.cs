@@ -1019,5 +1019,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FirstTargetMatch,
         WirelessSwitchingDevice,
         SummitAAR,
+        // Names the Topaz (010) files use (h010 value block).
+        DynamicDirectionalSwitchingUsingCIC = 23000,
+        NALNL2 = 23001,
+        NoiseGainReductionOnDownloads = 23002,
+        NumberOfSingleMicNoiseReductionProfiles = 23003,
+        PAC = 23004,
+        TopazSelfLearning = 23005,
+        VcPccReminderBeeper = 23006,
     }
 }

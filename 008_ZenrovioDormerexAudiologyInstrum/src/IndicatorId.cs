@@ -234,6 +234,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         VCMinus,
         VCPlus,
         // Indicators the Tatra adjustments name (values kept apart from the other additions).
-        AverageCue = 1200
+        AverageCue = 1200,
+        // Names the Topaz (010) files use (h010 value block).
+        Feedback = 23000,
+        HearingAid1 = 23001,
+        HearingAid2 = 23002,
+        HearingAid3 = 23003,
+        HearingAid4 = 23004,
+        SwitchType = 23005,
     }
 }

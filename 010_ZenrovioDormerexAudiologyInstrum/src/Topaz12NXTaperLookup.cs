@@ -37,7 +37,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz
         case AudiologyAdjustment.WindNoiseGainReduction:
         case AudiologyAdjustment.SingleMicNoiseReduction_ProAkustik:
         case AudiologyAdjustment.SingleMicNoiseReduction:
-          retStringList[0] = AudiologyTranslator.GetString(AudiologyStringKeys.OFF);
+          retStringList[0] = AudiologyTranslator.GetString(AudiologyStringKeys.Off);
           retStringList[1] = AudiologyTranslator.GetString(AudiologyStringKeys.QUARTER);
           retStringList[2] = AudiologyTranslator.GetString(AudiologyStringKeys.HALF);
           // Returning here keeps the base class from overwriting the three labels.

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Text;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
-using Zenrovio.Dormerex.Audiology.Fitting.Ecg.Eaid;
 
 #endregion
 

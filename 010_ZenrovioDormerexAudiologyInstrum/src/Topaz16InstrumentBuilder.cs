@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using Zenrovio.Dormerex.Audiology.Definition;
-using Zenrovio.Dormerex.Audiology.Fitting.Ecg.Eaid;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using Zenrovio.Dormerex.Audiology.Fitting.Ecg.Eaid;
 using Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz 

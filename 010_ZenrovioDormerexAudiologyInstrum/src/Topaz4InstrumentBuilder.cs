@@ -6,8 +6,6 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments;
-using Zenrovio.Dormerex.Engineering.Data.Hooked;
-using Zenrovio.Dormerex.Engineering.Firmware.MemoryEnums;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz
 {

@@ -36,10 +36,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz
                 // GetAdjustmentTaper below gives these adjustments two-step tapers, for example
                 // Expansion is {1.0, 0.77}.
                 retStringList[0] = Zenrovio.Dormerex.Audiology.AudiologyTranslator.GetString(
-                    Zenrovio.Dormerex.Audiology.AudiologyStringKeys.OFF);
+                    Zenrovio.Dormerex.Audiology.AudiologyStringKeys.Off);
 
                 retStringList[1] = Zenrovio.Dormerex.Audiology.AudiologyTranslator.GetString(
-                    Zenrovio.Dormerex.Audiology.AudiologyStringKeys.ON);
+                    Zenrovio.Dormerex.Audiology.AudiologyStringKeys.On);
                 // Return early so the base class never replaces the on/off labels.
                 return retStringList;
             }

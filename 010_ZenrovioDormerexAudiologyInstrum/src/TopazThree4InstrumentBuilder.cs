@@ -148,7 +148,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz
         {
             // The Dlux720 catalog gets no wind noise adjustment; every other catalog gets the
             // Topaz4 version.
-            if(ai.Definition.Catalog != Audiologycatalog.Dlux720)
+            if(ai.Definition.Catalog != Catalog.Dlux720)
                 return new Topaz4WindNoiseGainReductionAdjustment();
             
             return null;

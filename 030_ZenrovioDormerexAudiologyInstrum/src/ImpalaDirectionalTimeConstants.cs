@@ -13,17 +13,17 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Impala.Adjustments
     {
         protected override double GetMainParameterValue()
         {
-            return ParentInstrument.GetParamValue(MemoryTypeID.EG_RUNTIME_WORKING, ParamIdentifier.MMI_ADAPT_TC_DOWN, 0);
+            return ParentHIAInstrument.GetParamValue(MemoryTypeID.EG_RUNTIME_WORKING, ParamIdentifier.MMI_ADAPT_TC_DOWN, 0);
         }
         protected override void SetMainParameterValues(int newPosition)
         {
-            ParentInstrument.SetParamValue(
+            ParentHIAInstrument.SetParamValue(
                 MemoryTypeID.EG_RUNTIME_WORKING, 
                 ParamIdentifier.MMI_ADAPT_TC_DOWN, 
                 0, Taper[newPosition],false);
             // Channel 1 receives the same taper value as channel 0, so both channels always adapt
             // at the same rate.
-            ParentInstrument.SetParamValue(
+            ParentHIAInstrument.SetParamValue(
                 MemoryTypeID.EG_RUNTIME_WORKING,
                 ParamIdentifier.MMI_ADAPT_TC_DOWN, 
                 1, Taper[newPosition],false);

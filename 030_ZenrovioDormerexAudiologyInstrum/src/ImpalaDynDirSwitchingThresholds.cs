@@ -10,7 +10,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Impala.Adjustments
         protected override double GetMainParameterValue()
         {
             // Only channel 0 is read back, so the position reflects the unoffset value.
-            return ParentInstrument.GetParamValue(MemoryTypeID.EG_RUNTIME_WORKING, ParamIdentifier.MMI_DIRECTIONAL_SPEECH_DETECT_LVL, 0);
+            return ParentHIAInstrument.GetParamValue(MemoryTypeID.EG_RUNTIME_WORKING, ParamIdentifier.MMI_DIRECTIONAL_SPEECH_DETECT_LVL, 0);
         }
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Impala.Adjustments
         /// </summary>
         protected override void SetMainParameterValues(int newPosition)
         {
-            ParentInstrument.SetParamValue(
+            ParentHIAInstrument.SetParamValue(
                     MemoryTypeID.EG_RUNTIME_WORKING,
                     ParamIdentifier.MMI_DIRECTIONAL_SPEECH_DETECT_LVL,
                     0,
@@ -28,7 +28,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Impala.Adjustments
             
             // Channel 1 is always set 6 below channel 0, so a taper value of 60 writes 60 to
             // channel 0 and 54 to channel 1.
-            ParentInstrument.SetParamValue(
+            ParentHIAInstrument.SetParamValue(
                     MemoryTypeID.EG_RUNTIME_WORKING,
                     ParamIdentifier.MMI_DIRECTIONAL_SPEECH_DETECT_LVL,
                     1,

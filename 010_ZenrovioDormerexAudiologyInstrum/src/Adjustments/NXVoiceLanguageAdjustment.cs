@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Engineering.Data;
-using Zenrovio.Dormerex.Engineering.Data.InstrumentLog;
 using Zenrovio.Dormerex.Audiology.Definition;
 using System.Data;
 

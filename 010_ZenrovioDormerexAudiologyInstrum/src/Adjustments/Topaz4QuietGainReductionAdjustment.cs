@@ -1,13 +1,9 @@
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Instrument;
-using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Presentations;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments;
-using Zenrovio.Dormerex.Audiology.Tatra100;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
-using Zenrovio.Dormerex.Hardware.Products;
 
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments

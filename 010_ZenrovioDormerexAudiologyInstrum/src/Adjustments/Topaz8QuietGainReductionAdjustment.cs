@@ -77,7 +77,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments
                                                     0.70
                                                 };
             }
-            else if ((this.ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == ShellCode.BTE13 && this.ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.Matrix.Gain <= 50) || ((this.ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC3 && this.ParentMemory.ParentInstrument.Model.OpenEar) == true))
+            else if ((this.ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == ShellCode.BTE13 && this.ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.Matrix.Gain <= 50) || ((this.ParentMemory.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC3x && this.ParentMemory.ParentInstrument.Model.OpenEar) == true))
             {
                 // no expansion is happening with quiet adjustment
                 // so setting values to 1
