@@ -1049,5 +1049,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Coil and loop memories take their own MECO gain parameters.
         /// </summary>
         UniqueMECOGainParametersForTelecoilMemory = 20002,
+        // Names the Topaz (010) files use (h010 value block).
+        DynamicDirectionalSwitchingUsingCIC = 23000,
+        NALNL2 = 23001,
+        NoiseGainReductionOnDownloads = 23002,
+        NumberOfSingleMicNoiseReductionProfiles = 23003,
+        PAC = 23004,
+        TopazSelfLearning = 23005,
+        VcPccReminderBeeper = 23006,
     }
 }
