@@ -2522,5 +2522,7 @@ namespace Zenrovio.Dormerex.Audiology
         ToolTip_QuietGainReductionAdaptation_VeryStrong = 1342028,
         WindNoiseActivationRecommendationMessage = 1342029,
         hdlld = 1342030,
+        TwoDecibels = 1540000,
+        FourDecibels = 1540001,
     }
 }

@@ -1019,5 +1019,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FirstTargetMatch,
         WirelessSwitchingDevice,
         SummitAAR,
+        /// <summary>
+        /// Coil and loop memories take their own MECO gain values instead of the ones of the
+        /// other memories.
+        /// </summary>
+        UniqueMECOGainForTelecoilMemory = 24000,
     }
 }

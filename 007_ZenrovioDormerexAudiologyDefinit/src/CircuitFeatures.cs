@@ -218,5 +218,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PushButtonPrimaryAndSecondaryParameters = 12009,
         PushButtonSimple = 12010,
         RockerSwitchAndRelatedAdjustments = 12011,
+        /// <summary>
+        /// The tinnitus level control step size is fixed by the device (digital rotary).
+        /// </summary>
+        TakeCtlPlcBlkStpSizTaperFromCapp = 24000,
     }
 }
