@@ -1019,6 +1019,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FirstTargetMatch,
         WirelessSwitchingDevice,
         SummitAAR,
+        // Features the HIA adjustments check (h011 block).
+        HasSettableExtendedDynamicDirectionality = 20000,
+        SupportsOwigoPremiums = 20001,
         /// <summary>
         /// Coil and loop memories take their own MECO gain values instead of the ones of the
         /// other memories.
