@@ -2569,5 +2569,7 @@ namespace Zenrovio.Dormerex.Audiology
         ToolTipBelowExpandGain = 1530016,
         ToolTipMax = 1530017,
         ToolTipRegular = 1530018,
+        TwoDecibels = 1540000,
+        FourDecibels = 1540001,
     }
 }

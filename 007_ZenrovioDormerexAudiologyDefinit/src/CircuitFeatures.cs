@@ -222,5 +222,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         CommonCircuit = 22000,
         DynamicDirectionalityOnClassic = 22001,
         E2EWireless = 22002,
+        /// <summary>
+        /// The tinnitus level control step size is fixed by the device (digital rotary).
+        /// </summary>
+        TakeCtlPlcBlkStpSizTaperFromCapp = 24000,
     }
 }
