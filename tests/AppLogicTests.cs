@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using evlaLio.Bluetooth;
 using evlaLio.Common;
+using evlaLio.Data;
 using evlaLio.Logic;
 using Xunit;
 
@@ -156,6 +157,69 @@ namespace Tests
 			public Dispenser(Link link) : base(link, link) { }
 			protected override void UpdateModelObjectsWithActiveMemory(Side side, int memoryIndex) { }
 			public override Task<bool> WriteActiveStreamingMemoryToAllPeripherals(int memoryID, FittingSide side, bool raiseChangeEvents = true, CancellationToken externalCancellationToken = default(CancellationToken)) => Task.FromResult(false);
+		}
+
+		class Memories : IMemoryProvider
+		{
+			public IGeoMemory Active = new GeoMemory { MemoryIndex = 0 };
+			public IGeoMemory ActiveProfessionalMemory => Active;
+			public IGeoMemory ActiveCustomMemory => null;
+			public IGeoMemory CustomOnAid => null;
+			public IGeoMemory GetMemory(int memoryIndex) => null;
+			public IGeoMemory ActiveMemory => Active;
+			public List<IGeoMemory> ProfessionalMemories => new List<IGeoMemory>();
+			public List<IGeoMemory> CustomMemories => new List<IGeoMemory>();
+			public IMemoryStore GetMemoryStore() => null;
+			public bool AreAllMemoryNamesLoaded => true;
+			public int AllMemoriesCount => 0;
+			public List<IGeoMemory> GetAllMemories() => new List<IGeoMemory>();
+			public void RefreshActiveCustomMemoryIfNeeded() { }
+			public void RefreshProfessionalMemoryNoiseEnvInModel(IGeoMemory memory) { }
+			public void SetCustomMemoryOnHearingAid(int memoryIndex) { }
+		}
+
+		class GeoDispenser : Dispenser
+		{
+			public readonly Memories Memories = new Memories();
+			public GeoDispenser(Link link) : base(link) { }
+			public override IMemoryProvider GetMemoryProvider() => Memories;
+			public override bool AreMemoriesLoadedForConnectedAids => true;
+		}
+
+		[Fact]
+		public void GeofenceAndBeaconRegionsChooseTheirMemoryAndHandBackOnLeaving()
+		{
+			FreshAppData();
+			AutomaticMemoryChangeProcessor.ClearAutomaticMemoryChanges();
+			var link = new Link();
+			var dispenser = new GeoDispenser(link);
+			link.Connect(Side.Left, "L3", "R3");
+			link.Connect(Side.Right, "R3", "L3");
+
+			// Entering a region switches to the memory named by its id, unless that one is on.
+			var geofence = new MemoryFencingStrategy(dispenser);
+			geofence.RegionEntered("0");
+			Assert.Empty(link.Writes);
+			geofence.RegionLeft("0");
+			geofence.RegionEntered("2");
+			Assert.Equal(new[] { "memory 2" }, link.Writes);
+			dispenser.Memories.Active = new GeoMemory { MemoryIndex = 2 };
+
+			// A beacon outranks the geofence; leaving it hands back to the geofence's memory
+			// without writing the normal memory in between.
+			var beacon = new MemoryFencingForBeaconStrategy(dispenser, i => { });
+			beacon.RegionEntered("3");
+			Assert.False(geofence.IsActive);
+			dispenser.Memories.Active = new GeoMemory { MemoryIndex = 3 };
+			beacon.RegionLeft("3");
+			Assert.True(geofence.IsActive);
+			Assert.Equal(new[] { "memory 2", "memory 3", "memory 2" }, link.Writes);
+
+			// Leaving the last region goes back to the normal memory.
+			dispenser.Memories.Active = new GeoMemory { MemoryIndex = 2 };
+			geofence.RegionLeft("2");
+			Assert.Equal("memory 0", link.Writes[link.Writes.Count - 1]);
+			Assert.Equal(4, link.Writes.Count);
 		}
 
 		[Fact]

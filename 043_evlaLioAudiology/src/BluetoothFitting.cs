@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Programming.Communication;
 using evlaLio.Common;
 
@@ -42,8 +43,8 @@ namespace evlaLio.Audiology
         private void EnableStreamParametersPerSide(bool enable)
         {
             double streamEnable = enable ? 1.0 : 0.0;
-            EnableStreamParameters(FittingSide.RightSide, streamEnable);
-            EnableStreamParameters(FittingSide.LeftSide, streamEnable);
+            EnableStreamParameters(FittingSide.Right, streamEnable);
+            EnableStreamParameters(FittingSide.Left, streamEnable);
         }
 
         /// <summary>
@@ -96,11 +97,11 @@ namespace evlaLio.Audiology
                 // Right side checks "LeftPowerOnGain" and reads "LeftHearingAidStyle", and the
                 // Left side does the reverse. The key names here have to match the writes further
                 // down.
-                if (side == evlaLio.Common.FittingSide.RightSide && PersistentApplicationDefaults.KeyExist("LeftPowerOnGain"))
+                if (side == evlaLio.Common.FittingSide.Right && PersistentApplicationDefaults.KeyExist("LeftPowerOnGain"))
                 {
                     style = PersistentApplicationDefaults.GetStringForKey("LeftHearingAidStyle");
                 }
-                else if (side == evlaLio.Common.FittingSide.LeftSide && PersistentApplicationDefaults.KeyExist("RightPowerOnGain"))
+                else if (side == evlaLio.Common.FittingSide.Left && PersistentApplicationDefaults.KeyExist("RightPowerOnGain"))
                 {
                     style = PersistentApplicationDefaults.GetStringForKey("RightHearingAidStyle");
                 }
@@ -111,11 +112,11 @@ namespace evlaLio.Audiology
 
             // Caches the style under the same crossed key names that the fallback branch above
             // reads from.
-            if (side == evlaLio.Common.FittingSide.RightSide)
+            if (side == evlaLio.Common.FittingSide.Right)
             {
                 PersistentApplicationDefaults.SetStringForKey(style, "LeftHearingAidStyle");
             }
-            else if (side == evlaLio.Common.FittingSide.LeftSide)
+            else if (side == evlaLio.Common.FittingSide.Left)
             {
                 PersistentApplicationDefaults.SetStringForKey(style, "RightHearingAidStyle");
             }
@@ -193,7 +194,7 @@ namespace evlaLio.Audiology
                 // reconnects, so existing state is kept.
                 if (_fittingAids[side] == null)
                 {
-                    progress.Report(ProgressStatusEnum.Started);
+                    progress.Report(ProgressStatusEnum.Running);
                     // Fast mode covers only the initial read. It is not switched off again if that
                     // read throws.
                     p.EnableLudicrousSpeed();
@@ -204,7 +205,7 @@ namespace evlaLio.Audiology
                     _tinnitusSpeedControlProvider[side] = new TinnitusSpeedControlProvider(_fittingAids[side]);
                     _noiseManagementFeatureProvider[side] = new NoiseManagementFeatureProvider(_fittingAids[side]);
 
-                    progress.Report(ProgressStatusEnum.Complete);
+                    progress.Report(ProgressStatusEnum.Success);
                 }
                 else
                 {

@@ -1,13 +1,9 @@
 using System;
 using System.Threading;
 using Zenrovio.Dormerex.Audiology.Instrument;
-using Zenrovio.Dormerex.Audiology.Instrument.Hydra;
 using Zenrovio.Dormerex.Audiology.Data.SQLite;
 using Zenrovio.Dormerex.Engineering.Data.SQLite;
-using Zenrovio.Dormerex.Audiology.Instrument.Jaguar;
-using Zenrovio.Dormerex.Audiology.Instrument.Koala;
 using Zenrovio.Dormerex.Audiology.Instrument.Lion;
-using Zenrovio.Dormerex.Audiology.Instrument.NightHawk;
 using Zenrovio.Dormerex.Audiology.Instrument.Opal;
 using Zenrovio.Dormerex.Audiology.Instrument.Topaz;
 using Zenrovio.Dormerex.Engineering.Firmware;
@@ -15,10 +11,6 @@ using Zenrovio.Dormerex.Engineering.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
-using Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra3;
-using Zenrovio.Dormerex.Engineering.Firmware.Tatra2;
-using Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra4;
-using Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra5;
 using Zenrovio.Dormerex;
 using Zenrovio.Dormerex.Audiology;
 using evlaLio.Common;
@@ -63,18 +55,11 @@ namespace evlaLio.Audiology
                 nonsense = typeof(Tatra3GainControlMemory).FullName;
                 nonsense = typeof(SQLiteAudiologyAdapterData).FullName;
                 nonsense = typeof(SQLiteEngineeringBuilderData).FullName;
-                nonsense = typeof(Tatra3AdvancedREM).FullName;
-                nonsense = typeof(TatraAdvancedREMDataManager).FullName;
-                nonsense = typeof(Tatra5WirelessFirmwareProtocol).FullName;
-                nonsense = typeof(Tatra4WirelessFirmwareProtocol).FullName;
+                nonsense = typeof(AdvancedREMDataManager).FullName;
                 nonsense = typeof(Opal12InstrumentBuilder).FullName;
                 nonsense = typeof(Topaz12InstrumentBuilder).FullName;
-                nonsense = typeof(HydraFlagshipInstrumentBuilder).FullName;
-                nonsense = typeof(JaguarFlagshipInstrumentBuilder).FullName;
                 nonsense = typeof(Zenrovio.Dormerex.Audiology.Feature.SoundPoint.Implementation.DummyClass).FullName;
-                nonsense = typeof(Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint.InterpolationGenerator).FullName;
                 nonsense = typeof(Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.DummyClass).FullName;
-                nonsense = typeof(KoalaFlagshipInstrumentBuilder).FullName;
                 nonsense = typeof(LionFlagshipInstrumentBuilder).FullName;
                 nonsense = typeof(Zenrovio.Dormerex.Audiology.Feature.TinnitusUserControl.Implementation.MyClass).FullName;
                 nonsense = typeof(Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.TinnitusReserveOutput.MyClass).FullName;
@@ -84,8 +69,6 @@ namespace evlaLio.Audiology
                 nonsense = typeof(Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.Tinnitus.MyClass).FullName;
                 nonsense = typeof(Zenrovio.Dormerex.Audiology.FeatureNotification.MyClass).FullName;
                 nonsense = typeof(Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.DummyClass).FullName;
-                nonsense = typeof(NightHawkFlagshipInstrumentBuilder).FullName;
-                nonsense = typeof(Tatra5_1WirelessFirmwareProtocol).FullName;
         }
 
         public bool Created
@@ -191,7 +174,7 @@ namespace evlaLio.Audiology
         /// </summary>
         public void SetTinnitusSelectedSpeed(FittingSide side, int memoryIndex, int speed)
         {
-            if (side == FittingSide.BinauralSide)
+            if (side == FittingSide.Both)
             {
                 this._tinnitusSpeedControlProvider.ForEach(s => s.SetSelectedSpeed(memoryIndex, speed));
             }
@@ -203,7 +186,7 @@ namespace evlaLio.Audiology
 
         public void SetTinnitusEnabledForCustomMemoryWrite(FittingSide side, bool enable)
         {
-            if (side == FittingSide.BinauralSide)
+            if (side == FittingSide.Both)
             {
                 this._tinnitusSpeedControlProvider.ForEach(s => s.SetTinnitusStimulusEnabledForCustomMemory(enable));
             }
@@ -232,24 +215,24 @@ namespace evlaLio.Audiology
         public virtual bool IsANCSNotificationsEnabled()
         {
             bool isEnabled = false;
-            FirmwareMemoryParameterProvider provider = _firmwareMemoryParameterProvider[FittingSide.RightSide];
+            FirmwareMemoryParameterProvider provider = _firmwareMemoryParameterProvider[FittingSide.Right];
 
             //Check right side
             if(provider != null)
             {
-                isEnabled = provider.IsANCSNotificationsEnabled(_fittingAids[FittingSide.RightSide]);
+                isEnabled = provider.IsANCSNotificationsEnabled(_fittingAids[FittingSide.Right]);
                 if(isEnabled == false)
                 {
                     return isEnabled;
                 }
             }
 
-            provider = _firmwareMemoryParameterProvider[FittingSide.LeftSide];
+            provider = _firmwareMemoryParameterProvider[FittingSide.Left];
 
             //Check left side
             if(provider != null)
             {
-                isEnabled = provider.IsANCSNotificationsEnabled(_fittingAids[FittingSide.LeftSide]);
+                isEnabled = provider.IsANCSNotificationsEnabled(_fittingAids[FittingSide.Left]);
             }
 
             return isEnabled;
@@ -261,7 +244,7 @@ namespace evlaLio.Audiology
         /// </summary>
         public virtual void SetNoiseManagementAdjustment(FittingSide side, NoiseManagementType type, int memoryIndex, int position)
         {
-            if (side == FittingSide.BinauralSide)
+            if (side == FittingSide.Both)
             {
                 this._noiseManagementFeatureProvider.ForEach((s, fittingside) => s.SetNoiseManagementAdjustment(type, memoryIndex, position));
             }
@@ -281,23 +264,23 @@ namespace evlaLio.Audiology
         /// </summary>
         public virtual int GetNoiseManagementAdjustment(FittingSide side, NoiseManagementType type, int memoryIndex)
         {
-            if (FittingSide.BinauralSide == side)
+            if (FittingSide.Both == side)
             {
-                if (_noiseManagementFeatureProvider[FittingSide.RightSide] != null && _noiseManagementFeatureProvider[FittingSide.LeftSide] != null)
+                if (_noiseManagementFeatureProvider[FittingSide.Right] != null && _noiseManagementFeatureProvider[FittingSide.Left] != null)
                 {
-                    int rightVal = _noiseManagementFeatureProvider[FittingSide.RightSide].GetNoiseManagementAdjustment(type, memoryIndex);
-                    int leftVal = _noiseManagementFeatureProvider[FittingSide.LeftSide].GetNoiseManagementAdjustment(type, memoryIndex);
+                    int rightVal = _noiseManagementFeatureProvider[FittingSide.Right].GetNoiseManagementAdjustment(type, memoryIndex);
+                    int leftVal = _noiseManagementFeatureProvider[FittingSide.Left].GetNoiseManagementAdjustment(type, memoryIndex);
 
                     //Display the greater value of left and right.
                     return (rightVal > leftVal) ? rightVal : leftVal;
                 }
-                else if (_noiseManagementFeatureProvider[FittingSide.RightSide] != null)
+                else if (_noiseManagementFeatureProvider[FittingSide.Right] != null)
                 {
-                    return _noiseManagementFeatureProvider[FittingSide.RightSide].GetNoiseManagementAdjustment(type, memoryIndex);
+                    return _noiseManagementFeatureProvider[FittingSide.Right].GetNoiseManagementAdjustment(type, memoryIndex);
                 }
-                else if (_noiseManagementFeatureProvider[FittingSide.LeftSide] != null)
+                else if (_noiseManagementFeatureProvider[FittingSide.Left] != null)
                 {
-                    return _noiseManagementFeatureProvider[FittingSide.LeftSide].GetNoiseManagementAdjustment(type, memoryIndex);
+                    return _noiseManagementFeatureProvider[FittingSide.Left].GetNoiseManagementAdjustment(type, memoryIndex);
                 }
                 else
                 {
@@ -316,15 +299,15 @@ namespace evlaLio.Audiology
         /// </summary>
         public virtual int GetNoiseManagementAdjustmentMaxPosition(FittingSide side, NoiseManagementType type, int memoryIndex)
         {
-            if (FittingSide.BinauralSide == side)
+            if (FittingSide.Both == side)
             {
-                if (_noiseManagementFeatureProvider[FittingSide.RightSide] != null)
+                if (_noiseManagementFeatureProvider[FittingSide.Right] != null)
                 {
-                    return _noiseManagementFeatureProvider[FittingSide.RightSide].GetNoiseManagementAdjustmentMaxPosition(type, memoryIndex);
+                    return _noiseManagementFeatureProvider[FittingSide.Right].GetNoiseManagementAdjustmentMaxPosition(type, memoryIndex);
                 }
-                else if (_noiseManagementFeatureProvider[FittingSide.LeftSide] != null)
+                else if (_noiseManagementFeatureProvider[FittingSide.Left] != null)
                 {
-                    return _noiseManagementFeatureProvider[FittingSide.LeftSide].GetNoiseManagementAdjustmentMaxPosition(type, memoryIndex);
+                    return _noiseManagementFeatureProvider[FittingSide.Left].GetNoiseManagementAdjustmentMaxPosition(type, memoryIndex);
                 }
                 else
                 {

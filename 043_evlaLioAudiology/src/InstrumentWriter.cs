@@ -11,6 +11,9 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.HardwareProgrammer;
 using Zenrovio.Programming.Communication;
 using evlaLio.Common;
+using Constants = evlaLio.Common.Constants;
+using Side = Zenrovio.Dormerex.Audiology.Side;
+using ProgrammerException = Zenrovio.Dormerex.HardwareProgrammer.ProgrammerException;
 using AudiologyFeature = Zenrovio.Dormerex.Audiology.Definition.AudiologyFeature;
 using Timer = System.Timers.Timer;
 
@@ -85,7 +88,7 @@ namespace evlaLio.Audiology
 			// Identify and CreateInstrument only run once the programmer reports a successful
 			// connection on this side; otherwise InstrumentNotRespondingException is thrown.
 			_agent.GetCurrentProgrammerStatus();
-			if (_agent.GetCurrentInstrumentConnectionStatus(audSide) != InstrumentConnectionStatus.Success)
+			if (_agent.GetCurrentInstrumentConnectionStatus(audSide) != InstrumentConnectionStatus.Connected)
 			{
 				throw new InstrumentNotRespondingException("Programmer exception: Not able to get handle to instrument");
 			}

@@ -116,6 +116,31 @@ namespace evlaLio.Audiology
         }
 
         /// <summary>
+        /// Writes the custom streaming memory of one side only; exceptions reach the caller.
+        /// </summary>
+        public void CustomStreamingMemoryWrite(FittingSide side, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            if (cancellationToken != default(CancellationToken) && cancellationToken.IsCancellationRequested)
+            {
+                return;
+            }
+            _instrumentWriterPair[side].CustomStreamingMemoryWrite(cancellationToken);
+        }
+
+        /// <summary>
+        /// Writes the auto stream enable flag to every connected side.
+        /// </summary>
+        public void WriteAutoStreamEnableFlag()
+        {
+            _instrumentWriterPair.ForEach((w) => w.WriteAutoStreamEnableFlag());
+        }
+
+        public void ReadForAutoStreamState(FittingSide side)
+        {
+            _instrumentWriterPair[side].ReadForAutoStreamState();
+        }
+
+        /// <summary>
         /// Returns false instead of throwing, and posts the shutdown event on failure.
         /// </summary>
         public bool ReadForSoundpoint(int memoryIndex)

@@ -6,6 +6,7 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Tesla100;
 using Zenrovio.Dormerex;
 using Zenrovio.Dormerex.Audiology;
 using evlaLio.Common;
+using Constants = evlaLio.Common.Constants;
 
 namespace evlaLio.Audiology
 {
@@ -35,7 +36,7 @@ namespace evlaLio.Audiology
             _fittingAids[side] = AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(aidConfig);
             // The simulated instrument needs its side set explicitly. Any value other than
             // LeftSide is treated as Right.
-            _fittingAids[side].Side = (side == FittingSide.LeftSide) ? Zenrovio.Dormerex.Audiology.Side.Left : Zenrovio.Dormerex.Audiology.Side.Right;
+            _fittingAids[side].Side = (side == FittingSide.Left) ? Zenrovio.Dormerex.Audiology.Side.Left : Zenrovio.Dormerex.Audiology.Side.Right;
             _firmwareMemoryParameterProvider[side] = new FirmwareMemoryParameterProvider(_fittingAids[side]);
             _tinnitusSpeedControlProvider[side] = new TinnitusSpeedControlProvider(_fittingAids[side]);
             _noiseManagementFeatureProvider[side] = new NoiseManagementFeatureProvider(_fittingAids[side]);

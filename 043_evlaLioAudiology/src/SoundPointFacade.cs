@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using evlaLio.Audiology;
 using evlaLio.Common;
+using Constants = evlaLio.Common.Constants;
 using evlaLio.Data;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.ExternalProviders;

@@ -4,6 +4,7 @@ using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.ExternalProviders;
 using evlaLio.Audiology;
 using evlaLio.Common;
 using Zenrovio.Dormerex.Audiology;
+using Side = Zenrovio.Dormerex.Audiology.Side;
 
 namespace evlaLio.Audiology
 {

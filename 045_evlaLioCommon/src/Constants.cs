@@ -60,6 +60,11 @@ namespace evlaLio.Common
 		public static int MaxVolume { get { return 255; } }
 		public static int MinVolume { get { return 0; } }
         public static int TeslaFirmware { get { return 8; } }
+        /// <summary>
+        /// The memory that takes direct register writes on Tesla aids (index of the memory types,
+        /// not of the memory slots above).
+        /// </summary>
+        public static Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID RegisterMemoryIndex { get { return Zenrovio.Dormerex.Engineering.Firmware.Memory.MemoryTypeID.REGISTER_MEMORY; } }
 
         public static string AutoMuteKey { get { return "auto_mute"; } }
 

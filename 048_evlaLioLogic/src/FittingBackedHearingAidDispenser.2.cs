@@ -274,13 +274,13 @@ namespace evlaLio.Logic
 					currentMemory.Directionality = level;
 				}
 				break;
-			case NoiseManagementType.NoiseAndSpeech:
+			case NoiseManagementType.SpeechAndNoise:
 				if (currentMemory.SpeechAndNoiseLevel != level) {
 					isChanged = true;
 					currentMemory.SpeechAndNoiseLevel = level;
 				}
 				break;
-			case NoiseManagementType.Machine:
+			case NoiseManagementType.MachineNoise:
 				if (currentMemory.MachineNoiseLevel != level) {
 					isChanged = true;
 					currentMemory.MachineNoiseLevel = level;
@@ -496,7 +496,7 @@ namespace evlaLio.Logic
 				await Task.Run (() => _fitting.PushCustomStreamingMemory (cancellationToken, potentialMemorySide));
 
 				WriteMemoryFootprintToFitting (potentialMemory, potentialMemorySide,
-					(evlaLio, idx, side) => _fitting.WriteCSMCustomMemory (evlaLio, idx, side)
+					(evlaLio, idx, side) => _fitting.WriteCustomStreamingMemory (evlaLio, idx, side)
 				);
 				return true;
 			}
@@ -581,8 +581,8 @@ namespace evlaLio.Logic
 				(newMemory as BinauralGeoMemory).SetTinnitusSpeed (tinnitusLeft, tinnitusRight);
 				if (SupportsNoiseManagement ()) {
 					(newMemory as BinauralGeoMemory).WindNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.Wind, origParentMemoryIndex);
-					(newMemory as BinauralGeoMemory).SpeechAndNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.NoiseAndSpeech, origParentMemoryIndex);
-					(newMemory as BinauralGeoMemory).MachineNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.Machine, origParentMemoryIndex);
+					(newMemory as BinauralGeoMemory).SpeechAndNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.SpeechAndNoise, origParentMemoryIndex);
+					(newMemory as BinauralGeoMemory).MachineNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.MachineNoise, origParentMemoryIndex);
 					(newMemory as BinauralGeoMemory).Directionality = GetNoiseManagementLevel (NoiseManagementType.Directionality, origParentMemoryIndex);
 				}
 			} else {
@@ -593,8 +593,8 @@ namespace evlaLio.Logic
 				newMemory.TinnitusSpeed = GetTinnitusSelectedSpeed (ActiveSide, origParentMemoryIndex);
 				if (SupportsNoiseManagement ()) {
 					newMemory.WindNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.Wind, origParentMemoryIndex);
-					newMemory.SpeechAndNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.NoiseAndSpeech, origParentMemoryIndex);
-					newMemory.MachineNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.Machine, origParentMemoryIndex);
+					newMemory.SpeechAndNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.SpeechAndNoise, origParentMemoryIndex);
+					newMemory.MachineNoiseLevel = GetNoiseManagementLevel (NoiseManagementType.MachineNoise, origParentMemoryIndex);
 					newMemory.Directionality = GetNoiseManagementLevel (NoiseManagementType.Directionality, origParentMemoryIndex);
 				}
 			}
@@ -955,8 +955,8 @@ namespace evlaLio.Logic
 			//if not a memory 6 and up.
 
 			_fitting.SetNoiseManagementAdjustment (potentialMemorySide, NoiseManagementType.Wind, Constants.CustomMemoryIndex, customMemory.WindNoiseLevel);
-			_fitting.SetNoiseManagementAdjustment (potentialMemorySide, NoiseManagementType.NoiseAndSpeech, Constants.CustomMemoryIndex, customMemory.SpeechAndNoiseLevel);
-			_fitting.SetNoiseManagementAdjustment (potentialMemorySide, NoiseManagementType.Machine, Constants.CustomMemoryIndex, customMemory.MachineNoiseLevel);
+			_fitting.SetNoiseManagementAdjustment (potentialMemorySide, NoiseManagementType.SpeechAndNoise, Constants.CustomMemoryIndex, customMemory.SpeechAndNoiseLevel);
+			_fitting.SetNoiseManagementAdjustment (potentialMemorySide, NoiseManagementType.MachineNoise, Constants.CustomMemoryIndex, customMemory.MachineNoiseLevel);
 			_fitting.SetNoiseManagementAdjustment (potentialMemorySide, NoiseManagementType.Directionality, Constants.CustomMemoryIndex, customMemory.Directionality);
 		}
 

@@ -1,0 +1,13 @@
+namespace Zenrovio.Dormerex.Audiology.FeatureNotification
+{
+	/// <summary>
+	/// Marker of this namespace, named by the app so the linker keeps it; holds no state, like
+	/// Providers.Tesla.Tinnitus.MyClass.
+	/// </summary>
+	public class MyClass
+	{
+		public MyClass()
+		{
+		}
+	}
+}
