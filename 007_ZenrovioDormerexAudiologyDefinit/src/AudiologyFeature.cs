@@ -1057,9 +1057,5 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PAC = 23004,
         TopazSelfLearning = 23005,
         VcPccReminderBeeper = 23006,
-        /// Coil and loop memories take their own MECO gain values instead of the ones of the
-        /// other memories.
-        /// </summary>
-        UniqueMECOGainForTelecoilMemory = 24000,
     }
 }
