@@ -73,7 +73,7 @@ namespace Tests
 			Assert.True(instrument.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryIVEEPROM));
 		}
 
-		[Fact(Skip = "Waits on 011 (HIA) and 012 (Tatra): the Lion builder derives from the Tatra builder.")]
+		[Fact(Skip = "Waits on 011's SynonymLookup: no handler gives a Tesla instrument's FeedbackCancellation synonym (nor the other feature synonyms) its HIA adjustments ask for.")]
 		public void DemoModeBuildsTheSimulatedLionFlagshipOnTheTeslaFirmware()
 		{
 			ShippedData();

@@ -446,5 +446,11 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         VCIncrementIndicator = 4404,
         VCMaxIndicator = 4405,
         VCMinIndicator = 4406,
+        /// <summary>
+        /// The blocks a Tatra-class instrument keeps its identity and fitting MDAs in, where its
+        /// firmware defines them (TatraInstrument falls back to 24 and 25 otherwise).
+        /// </summary>
+        TatraIdentityMda = 523,
+        TatraFittingMda = 524,
     }
 }

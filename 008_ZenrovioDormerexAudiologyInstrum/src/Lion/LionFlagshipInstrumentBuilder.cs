@@ -66,6 +66,15 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
             return new Band(index, high, low, centres[index], innerBandAdjustment, parentMemory);
         }
 
+        /// <summary>
+        /// Lion has no dual-compression crossover, so each channel is a plain Tatra channel on its
+        /// Tesla band.
+        /// </summary>
+        protected override HIAChannel CreateChannel(IAudiologyInstrument ai)
+        {
+            return new LionFlagshipChannel(ai.Definition);
+        }
+
         public override HIATaperLookup GetTaperLookup()
         {
             return new TatraTaperLookup();

@@ -65,7 +65,7 @@ namespace Zenrovio.Translation
                         }
                         // If loading throws, nothing is cached, so the next call for the same
                         // triple tries again.
-                        _Resources = new ResourceManager(context, Assembly.Load(context + ".dll"));
+                        _Resources = new ResourceManager(context, Assembly.Load(context));
 
                         _resourceManagerCache.Add(key, _Resources);
                     }
