@@ -1019,6 +1019,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FirstTargetMatch,
         WirelessSwitchingDevice,
         SummitAAR,
+        // Features the HIA adjustments check (h011 block).
+        HasSettableExtendedDynamicDirectionality = 20000,
+        SupportsOwigoPremiums = 20001,
+        /// <summary>
+        /// Coil and loop memories take their own MECO gain parameters.
+        /// </summary>
+        UniqueMECOGainParametersForTelecoilMemory = 20002,
         // Names the Opal (009) files use (h009 value block).
         AudioDeviceStreamingOverrideCommonCircuit = 22000,
         AudioDeviceStreamingOverrideCpedCircuit = 22001,
