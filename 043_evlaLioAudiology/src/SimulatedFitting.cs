@@ -35,7 +35,7 @@ namespace evlaLio.Audiology
 
             _fittingAids[side] = AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(aidConfig);
             // The simulated instrument needs its side set explicitly. Any value other than
-            // LeftSide is treated as Right.
+            // Left is treated as Right.
             _fittingAids[side].Side = (side == FittingSide.Left) ? Zenrovio.Dormerex.Audiology.Side.Left : Zenrovio.Dormerex.Audiology.Side.Right;
             _firmwareMemoryParameterProvider[side] = new FirmwareMemoryParameterProvider(_fittingAids[side]);
             _tinnitusSpeedControlProvider[side] = new TinnitusSpeedControlProvider(_fittingAids[side]);
