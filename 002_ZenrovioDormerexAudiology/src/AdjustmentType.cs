@@ -53,7 +53,5 @@ namespace Zenrovio.Dormerex.Audiology
 		General = 22001,
 		InstrumentBased = 22002,
 		OnOffAdjustment = 22003,
-		// An adjustment the user switches on or off (h011 block).
-		UserEnable = 20000,
 	}
 }

@@ -2549,12 +2549,6 @@ namespace Zenrovio.Dormerex.Audiology
         ts_directionality_syncBothOn_tooltip = 1520017,
         ts_dynaDirc_syncBothTurnOn_tooltip = 1520018,
         ts_wirelessEnabled = 1520019,
-        // Keys the HIA adjustments name (h011 block).
-        IDS_ToolTip_GP_OW_NoiseBlocker = 1500000,
-        IDS_UI_PERFORMANCE_SUPERFINE_ON_OFF = 1500001,
-        IDS_VC_INDICATOR_MODE = 1500002,
-        IDS_VC_INDICATOR_FREQUENCY = 1500003,
-        IDS_UI_VOLUME_LIMIT = 1500004,
         // Names the Topaz (010) files use (h010 value block).
         AGC_Performance_Less = 1530000,
         AGC_Performance_Medium = 1530001,

@@ -1049,13 +1049,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         WirelessCPED = 22019,
         WirelessE2ESelfCheck = 22020,
         WirelessTECPED = 22021,
-        // Features the HIA adjustments check (h011 block).
-        HasSettableExtendedDynamicDirectionality = 20000,
-        SupportsOwigoPremiums = 20001,
-        /// <summary>
-        /// Coil and loop memories take their own MECO gain parameters.
-        /// </summary>
-        UniqueMECOGainParametersForTelecoilMemory = 20002,
         // Names the Topaz (010) files use (h010 value block).
         DynamicDirectionalSwitchingUsingCIC = 23000,
         NALNL2 = 23001,
