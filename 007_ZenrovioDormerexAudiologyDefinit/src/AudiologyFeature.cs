@@ -1027,5 +1027,28 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// other memories.
         /// </summary>
         UniqueMECOGainForTelecoilMemory = 24000,
+        // Names the Opal (009) files use (h009 value block).
+        AudioDeviceStreamingOverrideCommonCircuit = 22000,
+        AudioDeviceStreamingOverrideCpedCircuit = 22001,
+        DirectionalityOne = 22002,
+        DirectionalityPlus = 22003,
+        DynamicDirectionality = 22004,
+        E2ECircuitSelfCheck = 22005,
+        EarToEarCircuit = 22006,
+        EarToEarCircuitCommon = 22007,
+        EmbeddedAudioStreaming = 22008,
+        HardwiredProductShouldIgnoreThisFeature = 22009,
+        HasProcessOutWirelessVolume = 22010,
+        MR = 22011,
+        NearFieldCommunication = 22012,
+        OpalWftEnabled = 22013,
+        SelfCheckInit = 22014,
+        SupportsAudioStreamMicrophoneEnabled = 22015,
+        SuppressPhoneAlert = 22016,
+        TinnitusGenerator = 22017,
+        TitanWFT = 22018,
+        WirelessCPED = 22019,
+        WirelessE2ESelfCheck = 22020,
+        WirelessTECPED = 22021,
     }
 }

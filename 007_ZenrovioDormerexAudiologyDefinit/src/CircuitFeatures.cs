@@ -222,5 +222,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// The tinnitus level control step size is fixed by the device (digital rotary).
         /// </summary>
         TakeCtlPlcBlkStpSizTaperFromCapp = 24000,
+        // Names the Opal (009) files use (h009 value block).
+        CommonCircuit = 22000,
+        DynamicDirectionalityOnClassic = 22001,
+        E2EWireless = 22002,
     }
 }
