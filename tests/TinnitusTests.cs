@@ -20,7 +20,7 @@ namespace Tests
     // The tinnitus level user control: its step size (2 or 4 dB, fixed to 2 where the device
     // decides it), and the level table around the use output that the step size, the reserve
     // output and the attenuation limit write into the aid.
-    public class TinnitusTests
+    public class TinnitusTests : IDisposable
     {
         // A firmware configuration that offers no firmware feature.
         public class NoFirmwareFeatures : DispatchProxy
@@ -78,6 +78,11 @@ namespace Tests
         {
             // No string tables ship: a label reads as its key number.
             TranslationManager.TranslationOverride = (key, audience, locale) => key;
+        }
+
+        public void Dispose()
+        {
+            TranslationManager.TranslationOverride = null;
         }
 
         private static (Aid, TeslaTinnitusLevelControlStepSize, TeslaTinnitusLevelControlReserveOutput) Build(int reserve, int limit, params CircuitFeatures[] circuit)
