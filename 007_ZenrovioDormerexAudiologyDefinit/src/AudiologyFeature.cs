@@ -1045,6 +1045,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         // Features the HIA adjustments check (h011 block).
         HasSettableExtendedDynamicDirectionality = 20000,
         SupportsOwigoPremiums = 20001,
+        /// <summary>
+        /// Coil and loop memories take their own MECO gain parameters.
+        /// </summary>
+        UniqueMECOGainParametersForTelecoilMemory = 20002,
         // Names the Topaz (010) files use (h010 value block).
         DynamicDirectionalSwitchingUsingCIC = 23000,
         NALNL2 = 23001,
