@@ -433,6 +433,9 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         ZENROVIO_HA_MEM_TYPE_USER_CONTROLS = 423,
         ArrayBackCompatability501 = 501,
         t503_GlobalBestFitParams = 503,
+        // The blocks the Tatra instrument keeps its identity and fitting manufacturing data areas in.
+        TatraManufacturingDataAreaIdentity = 523,
+        TatraManufacturingDataAreaFitting = 524,
         VolumeControl551 = 551,
         MEMORY555 = 555,
         Class_2280 = 2280,
@@ -446,11 +449,5 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         VCIncrementIndicator = 4404,
         VCMaxIndicator = 4405,
         VCMinIndicator = 4406,
-        /// <summary>
-        /// The blocks a Tatra-class instrument keeps its identity and fitting MDAs in, where its
-        /// firmware defines them (TatraInstrument falls back to 24 and 25 otherwise).
-        /// </summary>
-        TatraIdentityMda = 523,
-        TatraFittingMda = 524,
     }
 }
