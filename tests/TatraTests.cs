@@ -1,10 +1,15 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml;
 using Xunit;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using TatraConstants = Zenrovio.Dormerex.Engineering.Instrument.Tatra.Accelerated.Constants;
@@ -12,7 +17,8 @@ using TatraConstants = Zenrovio.Dormerex.Engineering.Instrument.Tatra.Accelerate
 namespace Tests
 {
     // Rules the Tatra instrument rests on: the smoothing of its model curves, the firmware update
-    // and product upgrade post-processing rules of a copy fit, and its volume control tapers.
+    // and product upgrade post-processing rules of a copy fit, its volume control and gesture
+    // tapers, and the noise recommendations of its data log.
     public class TatraTests
     {
         [Fact]
@@ -140,6 +146,114 @@ namespace Tests
             Assert.Equal(new[] { 110.0, 105, 100, 95, 90, 85, 80, 75, 70, 65, 60 }, toneLevels);
             Assert.NotSame(toneLevels, lookup.GetAdjustmentTaper("VCMaxBeepTonesLevelCustom"));
             Assert.Equal(new HIATaperLookup().GetAdjustmentTaper("GSoft60"), lookup.GetAdjustmentTaper("GSoft60"));
+        }
+
+        [Fact]
+        public void NoiseRecommendationsClimbOneLevelAtATimeByTheLoggedNoiseGainReduction()
+        {
+            // The recommendation texts come from the translator; here each key stands for itself.
+            var translation = Zenrovio.Translation.TranslationManager.TranslationOverride;
+            Zenrovio.Translation.TranslationManager.TranslationOverride = (key, audience, locale) => key;
+            try
+            {
+                // Level 2 wants position 1 and a channel reducing by 3 up to (not) 6 dB, level 3
+                // position 2 and 8 up to 11 dB, level 4 position 3, 13 dB or more and other speech on;
+                // each needs a logged gain reduction count.
+                Assert.True(NoiseRecommendation<TatraNoiseToLevel2Recommendation>(new[] { -1, -4.5, -1 }, position: 1).ConditionMet);
+                Assert.False(NoiseRecommendation<TatraNoiseToLevel2Recommendation>(new[] { -1, -6.0, -1 }, position: 1).ConditionMet);
+                Assert.False(NoiseRecommendation<TatraNoiseToLevel2Recommendation>(new[] { -1, -4.5, -1 }, position: 2).ConditionMet);
+                Assert.False(NoiseRecommendation<TatraNoiseToLevel2Recommendation>(new[] { -1, -4.5, -1 }, position: 1, reductionCount: 0).ConditionMet);
+                Assert.True(NoiseRecommendation<TatraNoiseToLevel3Recommendation>(new[] { -9.0, 0, 0 }, position: 2).ConditionMet);
+                Assert.False(NoiseRecommendation<TatraNoiseToLevel3Recommendation>(new[] { -4.5, 0, 0 }, position: 2).ConditionMet);
+                Assert.True(NoiseRecommendation<TatraNoiseToLevel4Recommendation>(new[] { 0, 0, -13.0 }, position: 3).ConditionMet);
+                Assert.False(NoiseRecommendation<TatraNoiseToLevel4Recommendation>(new[] { 0, 0, -13.0 }, position: 3, otherSpeech: 0).ConditionMet);
+
+                // Activation from off, on speech time: applied, it goes straight to level 2 where the
+                // taper has it.
+                var activation = NoiseRecommendation<TatraNoiseActivationRecommendation>(new[] { 0.0, 0, 0 }, position: 0);
+                Assert.True(activation.ConditionMet);
+                activation.ApplyRecommendation();
+                Assert.Equal(2, s_noiseAdjustment.Position);
+            }
+            finally
+            {
+                Zenrovio.Translation.TranslationManager.TranslationOverride = translation;
+            }
+        }
+
+        static IMemoryAdjustment s_noiseAdjustment;
+
+        // A recommendation for memory 1 of an instrument with one channel per logged value, on a
+        // sample Tatra data log whose memory 1 logged these noise gain reductions.
+        static T NoiseRecommendation<T>(double[] reduction, int position, int otherSpeech = 1, double reductionCount = 5) where T : RecommendationBase
+        {
+            var log = new LoggedDataLog(reduction, reductionCount);
+            s_noiseAdjustment = Fake<IMemoryAdjustment>.With(("get_Position", position), ("get_Enabled", true), ("get_Taper", new Taper(new double[] { 0, 1, 2, 3, 4 })), ("get_UndoText", ""));
+            var adjustments = new MemoryAdjustments
+            {
+                { "NoiseOnlyGainReduction", s_noiseAdjustment },
+                { "OtherSpeechGainReduction", Fake<IMemoryAdjustment>.With(("get_Position", otherSpeech)) },
+            };
+            var channels = new Channels();
+            foreach (var _ in reduction)
+            {
+                channels.Add(Fake<IChannel>.With());
+            }
+            IMemory memory = Fake<IMemory>.With(("get_Channels", channels), ("get_Adjustments", adjustments), ("get_Enabled", true), ("get_MemoryEnvironment", MemoryEnvironment.Quiet));
+            var instrument = Fake<IAudiologyInstrument>.With(("GetMemory", (Func<object[], object>)(a => memory)));
+            var recommendation = (T)Activator.CreateInstance(typeof(T), instrument, log, 0);
+            recommendation.ReevaluateRecommendation();
+            return recommendation;
+        }
+
+        sealed class LoggedDataLog : TatraDataLogV1
+        {
+            public LoggedDataLog(double[] noiseOnlyReduction, double noiseOnlyCount)
+            {
+                ReadXml(XmlReader.Create(new StringReader("<TatraDataLogV1><m_numberOfMemories>1</m_numberOfMemories><m_isDataSimulated>true</m_isDataSimulated></TatraDataLogV1>")));
+                m_dataLogMemoryArray = new MemoryTypeInstrumentDataLogMemoryCollection();
+                m_dataLogMemoryArray[MemoryType.Memory1] = new LoggedMemory(this, noiseOnlyReduction, noiseOnlyCount);
+            }
+        }
+
+        sealed class LoggedMemory : TatraDataLogMemoryV1
+        {
+            public LoggedMemory(TatraDataLogV1 log, double[] noiseOnlyReduction, double noiseOnlyCount) : base(log)
+            {
+                m_memoryType = MemoryType.Memory1;
+                m_noiseOnlyGainReduction = noiseOnlyReduction;
+                m_noiseOnlyAGRCount = noiseOnlyCount;
+                m_environmentPercentage[EnvironmentType.NoiseOnly] = 0.3;
+                m_environmentPercentage[EnvironmentType.SpeechOnly] = 0.1;
+            }
+        }
+
+        // An interface whose listed members return the given values (a Func takes the call's
+        // arguments); a setter stores the value for its getter; anything else gives the default.
+        public class Fake<TInterface> : DispatchProxy
+        {
+            Dictionary<string, object> _members;
+
+            public static TInterface With(params (string Name, object Value)[] members)
+            {
+                object proxy = Create<TInterface, Fake<TInterface>>();
+                ((Fake<TInterface>)proxy)._members = members.ToDictionary(m => m.Name, m => m.Value);
+                return (TInterface)proxy;
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name.StartsWith("set_"))
+                {
+                    _members["get_" + method.Name.Substring(4)] = args[0];
+                    return null;
+                }
+                if (_members.TryGetValue(method.Name, out object value))
+                {
+                    return value is Func<object[], object> call ? call(args) : value;
+                }
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            }
         }
     }
 }

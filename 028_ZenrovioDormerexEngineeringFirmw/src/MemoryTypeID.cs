@@ -433,6 +433,9 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         ZENROVIO_HA_MEM_TYPE_USER_CONTROLS = 423,
         ArrayBackCompatability501 = 501,
         t503_GlobalBestFitParams = 503,
+        // The blocks the Tatra instrument keeps its identity and fitting manufacturing data areas in.
+        TatraManufacturingDataAreaIdentity = 523,
+        TatraManufacturingDataAreaFitting = 524,
         VolumeControl551 = 551,
         MEMORY555 = 555,
         Class_2280 = 2280,
