@@ -14,7 +14,8 @@ using Xunit;
 namespace Tests
 {
 	// The tinnitus feature that a Tatra-family instrument's feature builder composes and hands
-	// out: per memory, the stimulus switch and the fluctuation speed, on the memory's adjustments.
+	// out (per memory, the stimulus switch and the fluctuation speed, on the memory's adjustments),
+	// as the app's tinnitus speed control uses it.
 	[Collection("App data folder")]
 	public class TinnitusFeatureTests
 	{
@@ -84,20 +85,21 @@ namespace Tests
 				var feature = ((IAudiologyInstrument)instrument).GetFeature<ITinnitusFeature>();
 				Assert.NotNull(feature);
 				Assert.Null(feature.GetMemoryController(7));
+				Assert.Equal(new[] { 0, 1, 2, 3 }, feature.GetFluctuationController(0).FluctuationOptions.Select(o => o.Position).ToArray());
 
-				// The custom memory (4): the stimulus goes on and a speed is chosen.
+				// The app's job on the custom memory (4): no speed while the stimulus is off; on,
+				// a chosen speed reaches the memory's adjustments, and a speed no option has is
+				// ignored.
 				var enabled = (IPositionAdjustment)instrument.GetMemory(4).Adjustments["TinnitusEnabled"];
 				var rate = (IPositionAdjustment)instrument.GetMemory(4).Adjustments["TinnitusModulationRate"];
-				var memoryController = feature.GetMemoryController(4);
-				Assert.False(memoryController.StimulusEnabled);
-				memoryController.StimulusEnabled = true;
+				var speedControl = new evlaLio.Audiology.TinnitusSpeedControlProvider(instrument);
+				Assert.Equal(-1, speedControl.GetSelectedSpeed(4));
+				speedControl.SetTinnitusStimulusEnabledForCustomMemory(true);
 				Assert.Equal(1, enabled.Position);
-				Assert.True(memoryController.StimulusEnabled);
-
-				var fluctuation = feature.GetFluctuationController(4);
-				Assert.Equal(new[] { 0, 1, 2, 3 }, fluctuation.FluctuationOptions.Select(o => o.Position).ToArray());
-				fluctuation.SelectedFluctuationOption = fluctuation.FluctuationOptions.Last();
-				Assert.Equal(3, rate.Position);
+				speedControl.SetSelectedSpeed(4, 2);
+				Assert.Equal(2, rate.Position);
+				speedControl.SetSelectedSpeed(4, 9);
+				Assert.Equal(2, speedControl.GetSelectedSpeed(4));
 				Assert.Equal(0, ((IPositionAdjustment)instrument.GetMemory(0).Adjustments["TinnitusModulationRate"]).Position);
 			}
 			finally
