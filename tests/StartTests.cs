@@ -9,14 +9,11 @@ namespace Tests
 {
 	// The app's start as the host (stubs/AndroidHost) plays it: GlobalApplication is made and
 	// created, the launcher activity starts, and the user taps what is on screen. One process is one
-	// phone, so the start's branches run in order on it: aids paired, then none and demo mode, then
-	// starting again in demo mode.
+	// phone, so the start's branches run in order on it.
 	[Collection("App data folder")]
 	public class StartTests
 	{
-		const string WaitsOn = "Waits on GlobalApplication and the app libraries it starts (043, 048).";
-
-		static Type Launch()
+		static void Launch()
 		{
 			var folder = Directory.GetCurrentDirectory();
 			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
@@ -30,7 +27,6 @@ namespace Tests
 			var application = app.GetType("AndroidApp.GlobalApplication");
 			Assert.NotNull(application);
 			Device.Launch(application);
-			return application;
 		}
 
 		static bool Shown(string view)
@@ -45,52 +41,49 @@ namespace Tests
 			var clock = Stopwatch.StartNew();
 			while (!Shown(view))
 			{
-				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "'" + view + "' never came on screen:\n" + Device.Screen());
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "'" + view + "' never came on screen:\n" + Device.Screen() + string.Join("\n", Array.ConvertAll(Device.TakeCrashes(), e => e.ToString())));
 				Thread.Sleep(50);
 			}
 			Assert.Empty(Device.TakeCrashes());
 			return Device.CurrentActivity.GetType().FullName;
 		}
 
-		[Fact(Skip = WaitsOn)]
-		public void WithNoAidsPairedSetupOffersDemoModeWhichReachesTheRemotePage()
+		[Fact]
+		public void SetupListsPairedAidsToConfirmAndOffersDemoModeWhenNoneArePaired()
 		{
-			Device.PairDevice(null, null);
-			Launch();
-
-			// No aid answers: setup's scan ends with the offer of demo mode.
-			Assert.Equal("AndroidApp.Activities.SetupActivity", WaitFor("Demo mode"));
-			Device.Tap("Demo mode");
-
-			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
-			Assert.True(Shown("rightVolumeSlider"));
-			Assert.True(Shown("mute_button"));
-		}
-
-		[Fact(Skip = WaitsOn)]
-		public void PairedAidsAreListedForConfirmationAndDemoModeStartsAgainOnTheRemotePage()
-		{
-			// Aids paired with the phone (out of range) are listed to choose from, demo mode is not
-			// offered.
+			// Aids paired with the phone (out of range) are listed to choose from, not reported
+			// missing.
 			Device.PairDevice("00:11:22:33:44:55", "Left aid");
 			Device.PairDevice("00:11:22:33:44:66", "Right aid");
 			Launch();
 			Assert.Equal("AndroidApp.Activities.SetupActivity", WaitFor("Left aid"));
 			Assert.True(Shown("Right aid"));
-			Assert.False(Shown("Demo mode"));
+			Assert.False(Shown("No hearing aids found"));
 			Device.Back();
 
-			// Unpaired, the next start offers demo mode; once chosen, starting again goes straight
-			// to the remote page.
+			// With none paired, the next start's scan ends with the offer of demo mode.
 			Device.PairDevice(null, null);
 			Device.StartActivity(Device.LauncherActivity);
+			Assert.Equal("AndroidApp.Activities.SetupActivity", WaitFor("No hearing aids found"));
+			Assert.True(Shown("Demo mode"));
+			Assert.False(Shown("Left aid"));
+		}
+
+		[Fact(Skip = "Waits on demo mode's simulated aids: their build stops in 011's SynonymLookup (see DemoModeTests), and the failure ends the process.")]
+		public void DemoModeReachesTheRemotePageAndTheNextStartGoesStraightThere()
+		{
+			Device.PairDevice(null, null);
+			Launch();
 			WaitFor("Demo mode");
 			Device.Tap("Demo mode");
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
+			Assert.True(Shown("rightVolumeSlider"));
+			Assert.True(Shown("mute_button"));
+
 			Device.Back();
 			Device.StartActivity(Device.LauncherActivity);
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
-			Assert.False(Shown("Demo mode"));
+			Assert.False(Shown("No hearing aids found"));
 		}
 	}
 }

@@ -7,6 +7,10 @@ namespace Zenrovio.Dormerex.Audiology
 	/// </summary>
 	public enum Coupler
 	{
+		/// <summary>
+		/// The default: a model's coupler until one is chosen.
+		/// </summary>
+		SK2ccDefault,
 		Coupling,
 		Standard,
 		IEC711,
@@ -17,7 +21,6 @@ namespace Zenrovio.Dormerex.Audiology
 		REUM,
 		ReferenceEquivalentEar,
 		ANSIRealEar,
-		SK2ccDefault,
 		Audioscan2CC,
 		CoreLink2cc,
 		TwoCCMill,

@@ -280,10 +280,24 @@ namespace Android.App
 		{
 			if (!immediate)
 			{
-				ActivityThread.Post(() => PopBackStack(name, flags, true));
+				// As on Android, the pop runs in order with the transactions committed around it:
+				// those committed before it first, those committed after it later.
+				var before = _pending.ToList();
+				ActivityThread.Post(() =>
+				{
+					foreach (var t in before)
+						if (_pending.Remove(t))
+							Run(t);
+					PopNow(name, flags);
+				});
 				return true;
 			}
 			ExecutePending();
+			return PopNow(name, flags);
+		}
+
+		bool PopNow(string name, int flags)
+		{
 			bool inclusive = (flags & 1) != 0;
 			int target;
 			if (name == null && !inclusive)
