@@ -5,6 +5,8 @@ using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.Interfaces;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Public;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Feature;
 using Xunit;
 
 namespace Tests
@@ -13,7 +15,7 @@ namespace Tests
 	[Collection("App data folder")]
 	public class SoundPointTests
 	{
-		[Fact(Skip = "Waits on the demo instrument build (hstart): HIAInstrumentBuilder.SetConfigAndMDA stops in TatraInstrument.WriteMDABuffer on main.")]
+		[Fact(Skip = "Waits on the demo instrument build (hstart): HIAInstrumentBuilder.CheckParameters stops on the demo definition's NoiseGeneratorLevel on main.")]
 		public void TheBuiltAidHandsOutItsSoundMapWhichMovesTheChannelGainsAndRestoresThemFromSavedMatrices()
 		{
 			var folder = Directory.GetCurrentDirectory();
@@ -59,6 +61,35 @@ namespace Tests
 			again.InitializeInterpolator(feature.SavedMatrices);
 			again.DoInterpolation(0.5, 1.0);
 			Assert.Equal(louder, again.TrackedParameters.Select(p => p.ParamValue).ToArray(), new ToleranceComparer(1e-9));
+		}
+
+		sealed class SupportDefinition : AudiologyInstrumentDefinition
+		{
+			readonly AudiologyFeature[] _features;
+			public SupportDefinition(params AudiologyFeature[] features)
+				: base(new AudiologyInstrumentConfig(ProductFamily.LionFlagship, Style.RIC13, new Matrix(120, 60), 1971, 320, FitDepth.Aperture, 0x3F99), null, new CircuitDefinition(new CircuitFeatures[0]), Catalog.ZenrovioOpenMarket)
+			{
+				_features = features;
+			}
+			public override bool SupportsAudiologyFeature(AudiologyFeature feature) => _features.Contains(feature);
+		}
+
+		sealed class MapAid : TatraInstrument
+		{
+			public MapAid(AudiologyInstrumentDefinition definition) : base(definition) { }
+		}
+
+		[Fact]
+		public void TheTatraFeatureBuilderFindsTheSoundMapOnlyWhereTheDefinitionSupportsSubjectiveSpace()
+		{
+			// The builder composes the SDK's own parts by MEF; the map's discoverer is one of them.
+			var supported = new TatraInstrumentFeatureBuilder<TatraInstrument>(new MapAid(new SupportDefinition(AudiologyFeature.SubjectiveSpace)), string.Empty);
+			Assert.True(supported.IsFeatureSupported<ISoundPointMobileFeature>());
+			var unsupported = new TatraInstrumentFeatureBuilder<TatraInstrument>(new MapAid(new SupportDefinition()), string.Empty);
+			Assert.False(unsupported.IsFeatureSupported<ISoundPointMobileFeature>());
+			Assert.Null(unsupported.GetFeature<ISoundPointMobileFeature>());
+			// An aid without the memory to map gives no feature, though it supports one.
+			Assert.Null(supported.GetFeature<ISoundPointMobileFeature>());
 		}
 
 		class ToleranceComparer : System.Collections.Generic.IEqualityComparer<double>
