@@ -19,7 +19,7 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
     /// that its soft, average and loud offsets give from the fitted setting; a thin plate spline
     /// through the targets then gives those parameters at any map point.
     /// </summary>
-    public class TatraSoundPointFeature : ISoundPointMobileFeature
+    public class TatraSoundPointFeature : ISoundPointMobileFeature, ISoundPointParameterTracker, ISoundPointGainTargetProvider
     {
         private const double AverageInputLevel = 65.0;
         private const double LoudInputLevel = 90.0;
