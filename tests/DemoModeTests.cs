@@ -73,7 +73,7 @@ namespace Tests
 			Assert.True(instrument.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryIVEEPROM));
 		}
 
-		[Fact(Skip = "Waits on 011's SynonymLookup: no handler gives a Tesla instrument's FeedbackCancellation synonym (nor the other feature synonyms) its HIA adjustments ask for.")]
+		[Fact(Skip = "Waits on the demo product's data: the Tesla definition lacks parameters the build reads (ParamDefNotFoundException, first MemorySpecialHSDAC.ANST_FL_MPO), then the catalog's parameter sets.")]
 		public void DemoModeBuildsTheSimulatedLionFlagshipOnTheTeslaFirmware()
 		{
 			ShippedData();

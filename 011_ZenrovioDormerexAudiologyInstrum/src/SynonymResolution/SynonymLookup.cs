@@ -158,6 +158,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SynonymResolution
                     return AudiologyTranslator.GetString(AudiologyStringKeys.btwScannerDeviceOpal);
                 case Synonyms.ConnectionManualStreamQueryOptionF:
                     return AudiologyTranslator.GetString(AudiologyStringKeys.btwQueryDeviceOpal);
+                case Synonyms.NoiseManagement:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tesla100_TeslaInstrument_NoiseSystemNameBase);
                 default:
                     return null;
             }
@@ -275,6 +277,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SynonymResolution
                 case Synonyms.ConnectionManualStreamQueryOptionG:
                     synonymString = AudiologyTranslator.GetString(AudiologyStringKeys.btwStreamAudio);
                     break;
+                case Synonyms.QuietSynonym:
+                    synonymString = AudiologyTranslator.GetString(AudiologyStringKeys.Quiet);
+                    break;
             }
 
             return synonymString;
@@ -315,6 +320,17 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SynonymResolution
                     // StyleText resolves to an empty string, not null, so Hia instruments show no
                     // style text and the lookup does not fall through to the exception.
                     return string.Empty;
+                case Synonyms.FeedbackCancellation:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Roxo100_RoxoInstrument_FeedbackCancellerName);
+                case Synonyms.DIR:
+                case Synonyms.DirectionalMicrophone:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Roxo100_RoxoInstrument_DirectionalSystemName);
+                case Synonyms.NoiseManagement:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Roxo100_RoxoInstrument_NoiseSystemNameBase);
+                case Synonyms.MachineNoiseSynonym:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Roxo100_RoxoInstrument_MechanicalSounds);
+                case Synonyms.PushAndHold:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Roxo100_RoxoInstrument_EnableMediumDurationPushAndHoldLabel);
                 default:
                     return null;
             }
@@ -369,6 +385,20 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SynonymResolution
                     // text. That text is computed by calling this handler directly, so higher
                     // handlers such as Topaz3 do not affect it.
                     return string.Format(CultureInfo.InvariantCulture, AudiologyTranslator.GetString(AudiologyStringKeys.titanText), TatraBaseHandler(Synonyms.SpeechIntelligibilityMarketingText, definition));
+                case Synonyms.FeedbackCancellation:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_FeedbackCancellerName);
+                case Synonyms.DIR:
+                case Synonyms.DirectionalMicrophone:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_DirectionalSystemName);
+                case Synonyms.NoiseManagement:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_NoiseSystemNameBase);
+                case Synonyms.MachineNoiseSynonym:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_MechanicalSounds);
+                case Synonyms.PushAndHold:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_EnableMediumDurationPushAndHoldLabel);
+                case Synonyms.SMNR:
+                case Synonyms.SingleMicNoiseReductionSynonym:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_VoiceIQ2);
                 default:
                     return null;
             }
@@ -451,6 +481,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.SynonymResolution
                                       || definition.AudiologyInstrumentConfig.ProductFamily.Tier() == ProductTier.Tier1 ||
                                       definition.AudiologyInstrumentConfig.ProductFamily.Tier() == ProductTier.Tier2;
                 return isTierSixOrOne ? AudiologyTranslator.GetString(AudiologyStringKeys.speechFocusText) : null;
+            }
+
+            // The third generation's names for the noise reduction and the feedback canceller.
+            switch (synonym)
+            {
+                case Synonyms.SMNR:
+                case Synonyms.SingleMicNoiseReductionSynonym:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_VoiceIQ3);
+                case Synonyms.FeedbackCancellation:
+                    return AudiologyTranslator.GetString(AudiologyStringKeys.Audiology_InstrumentBase_Tatra100_TatraInstrument_FeedbackCancellerName_3);
             }
 
             return null;
