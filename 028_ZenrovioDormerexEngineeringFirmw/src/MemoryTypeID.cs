@@ -449,5 +449,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         VCIncrementIndicator = 4404,
         VCMaxIndicator = 4405,
         VCMinIndicator = 4406,
+        // The block the Tatra instrument reads its firmware version from (TatraInstrument.GetFirmwareVersion).
+        MEMORY560 = 560,
     }
 }

@@ -75,6 +75,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
             return new LionFlagshipChannel(ai.Definition);
         }
 
+        /// <summary>
+        /// Lion's memories work on the 24 Tesla channels.
+        /// </summary>
+        protected override HIAMemory CreateMemory(IAudiologyInstrument ai)
+        {
+            return new LionFlagshipMemory();
+        }
+
         public override HIATaperLookup GetTaperLookup()
         {
             return new TatraTaperLookup();

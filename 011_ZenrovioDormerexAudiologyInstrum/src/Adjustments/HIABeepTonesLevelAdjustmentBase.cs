@@ -447,7 +447,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // defines it in this block; otherwise it is marked not set.
                 if (m_speechLevelFirmwareParameter == InvalidParameter || instrument.GetParamDefinition(m_memoryTypeID, m_speechLevelFirmwareParameter, 0) == null)
                 {
-                    speechLevelParameter = InvalidAcousticParameter;
+                    speechLevelParameter = ParamIdentifierAcoustic.DUMMY_PARAM;
                 }
 
                 ProductType productType = ParentInstrument.Definition.AudiologyInstrumentConfig.ProductType;

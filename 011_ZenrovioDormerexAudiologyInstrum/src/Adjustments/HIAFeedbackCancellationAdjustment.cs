@@ -49,7 +49,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         /// </summary>
         public void RefreshTaperEnabledStates()
         {
-            EngineeringInstrument ehiaInstrument = (EngineeringInstrument)ParentMemory.ParentInstrument;
+            EngineeringInstrument ehiaInstrument = (EngineeringInstrument)(HIAInstrument)ParentMemory.ParentInstrument;
             var hiaInstrument = (HIAInstrument)ParentMemory.ParentInstrument;
 
             // Basic feedback support needs firmware definition version 1016 or newer and parameter

@@ -39,12 +39,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         protected override void OnParentSet()
         {
             // ROXO Audiologue15M C_MATRIX_X06_40000004 and above support the Shut Down Frequency
-            double backCompatibilityVersion = ((EngineeringInstrument)m_parentInstrument).GetParamValue(MemoryTypeID.Memory2, ParamIdentifier.CMinorVersion, 0);
+            double backCompatibilityVersion = ((EngineeringInstrument)(HIAInstrument)m_parentInstrument).GetParamValue(MemoryTypeID.Memory2, ParamIdentifier.CMinorVersion, 0);
             // Only this firmware family picks between frequency parameters; every other family
             // keeps the default and reports no shutdown frequency support.
             if (m_parentInstrument.Definition.AudiologyInstrumentConfig.Firmware == Definition.Firmware.Crossbow)
             {
-                if (((EngineeringInstrument)m_parentInstrument).FirmwareData.FirmwareConfig.FirmwareID == 1)
+                if (((EngineeringInstrument)(HIAInstrument)m_parentInstrument).FirmwareData.FirmwareConfig.FirmwareID == 1)
                 {
                     // A version of 0 is treated like a new enough one, so an instrument that
                     // reports no version still gets the indexed parameter.

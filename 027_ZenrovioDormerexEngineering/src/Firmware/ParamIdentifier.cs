@@ -978,6 +978,13 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         RemoteProgrammingSessionCount = 912005,
 
         // HIA directional low-frequency roll-off (free value, h011 block).
-        DirectionalLowFrequencyRollOff = 960000
+        DirectionalLowFrequencyRollOff = 960000,
+
+        // The firmware version's parts, one a channel, that TatraInstrument.GetFirmwareVersion reads.
+        eParamID_2 = 2,
+
+        // The aggressive feedback cancellation flag of the common intermediate memory
+        // (HIAFeedbackCancellationAdjustment.RefreshTaperEnabledStates).
+        eParamID_329 = 329
     }
 }

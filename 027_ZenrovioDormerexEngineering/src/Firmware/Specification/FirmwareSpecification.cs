@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory.Interfaces;
+using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
 {
@@ -23,7 +24,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
     ///              ReadOnly="false" Dependents="" Channel="0" Channels="1" AddressStep="1" /&gt;
     /// &lt;/FirmwareDefinition&gt;
     /// </code>
-    /// Names map to MemoryTypeID and ParamIdentifier members; other names get ids of their own.
+    /// Names map to MemoryTypeID and ParamIdentifier members (and ParamIdentifierAcoustic members,
+    /// whose ids the acoustic parameters are held under); other names get ids of their own.
     /// Channels repeats a parameter for that many channels from Channel on, AddressStep words
     /// apart. Eeprom names the block a RAM block is stored in. Every block and parameter
     /// remembers the key of its file, so that firmware data can hide files it has not switched on.
@@ -169,7 +171,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
         {
             string name = RequiredAttribute(element, "Name");
             string memory = RequiredAttribute(element, "Memory");
-            ParamIdentifier paramId = (ParamIdentifier)ParamDefinition.GetParameterIdForName(name);
+            ParamIdentifier paramId = (ParamIdentifier)ParameterIdForName(name);
             MemoryTypeID memType = (MemoryTypeID)MemoryTypeIDStrings.Instance.AddStringIfNeeded(memory);
             uint firstChannel = ReadUInt(element, "Channel", 0);
             uint channels = ReadUInt(element, "Channels", 1);
@@ -202,6 +204,17 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
                 definition.SourceKey = key;
                 yield return definition;
             }
+        }
+
+        // An acoustic parameter is held in the firmware parameter of the same id (see
+        // AcousticParameterTranslator), so a name of ParamIdentifierAcoustic that ParamIdentifier
+        // lacks stands for that id.
+        private static int ParameterIdForName(string name)
+        {
+            ParamIdentifierAcoustic acoustic;
+            if (!Enum.IsDefined(typeof(ParamIdentifier), name) && Enum.TryParse(name, false, out acoustic) && Enum.IsDefined(typeof(ParamIdentifierAcoustic), acoustic))
+                return (int)acoustic;
+            return ParamDefinition.GetParameterIdForName(name);
         }
 
         // A block defined again by a later file replaces the earlier definition.
