@@ -73,7 +73,7 @@ namespace Tests
 			Assert.True(instrument.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryIVEEPROM));
 		}
 
-		[Fact(Skip = "Waits on the demo product's data: the Tesla definition lacks parameters the build reads (ParamDefNotFoundException, first MemorySpecialHSDAC.ANST_FL_MPO), then the catalog's parameter sets.")]
+		[Fact(Skip = "Waits on two code stops in the Lion build: the fitting MDA of a Koala-or-newer family is V6, which binds no ReminderDateInterval (NullReferenceException in TatraReminderDateIntervalAdjustment's sync); the streaming memory (index 4) gets no environments, as the Lion features hold no streaming feature, and EnsureMemoryIsSetValid then sets BAHAMAUSBTecR (CopyMoveMemoryException). With both passed over, the build and this test pass.")]
 		public void DemoModeBuildsTheSimulatedLionFlagshipOnTheTeslaFirmware()
 		{
 			ShippedData();
