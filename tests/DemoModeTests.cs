@@ -73,7 +73,7 @@ namespace Tests
 			Assert.True(instrument.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryIVEEPROM));
 		}
 
-		[Fact(Skip = "Waits on the demo product's data: the Tesla definition lacks parameters the build reads (ParamDefNotFoundException, first MemorySpecialHSDAC.ANST_FL_MPO), then the catalog's parameter sets.")]
+		[Fact(Skip = "Waits on the Lion build: EnsureMemoryIsSetValid finds a memory without any supported environment (HIAInstrumentBuilder.3.cs:90).")]
 		public void DemoModeBuildsTheSimulatedLionFlagshipOnTheTeslaFirmware()
 		{
 			ShippedData();

@@ -544,6 +544,31 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             }
         }
 
+        /// <summary>
+        /// The CROS/BiCROS role the fitting record holds (the V6 layout has the field); an aid
+        /// whose fitting record has none is a plain hearing aid.
+        /// </summary>
+        public override CrosBiCrosDeviceType CrosBiCrosDeviceType
+        {
+            get
+            {
+                IFittingMdaV6 fittingMda = FittingMDA as IFittingMdaV6;
+                return fittingMda != null ? fittingMda.CrosBiCrosDeviceType : CrosBiCrosDeviceType.None;
+            }
+            set
+            {
+                IFittingMdaV6 fittingMda = FittingMDA as IFittingMdaV6;
+                if (fittingMda != null)
+                {
+                    fittingMda.CrosBiCrosDeviceType = value;
+                }
+                else if (value != CrosBiCrosDeviceType.None)
+                {
+                    base.CrosBiCrosDeviceType = value;
+                }
+            }
+        }
+
         protected virtual string GetInstrumentAddress(MemoryTypeID memoryBlock)
         {
             if (m_engineeringInstrument.FirmwareData.MemoryBlockExists(memoryBlock))

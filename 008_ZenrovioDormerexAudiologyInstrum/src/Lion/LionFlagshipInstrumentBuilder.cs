@@ -97,6 +97,15 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
             return null;
         }
 
+        /// <summary>
+        /// Lion's fitting record (the V6 layout of the Koala and newer families) holds no reminder
+        /// interval, so Lion has no reminder adjustment, as the other families' builders without one.
+        /// </summary>
+        protected override HIAReminderDateIntervalAdjustment CreateReminderDateIntervalAdjustment()
+        {
+            return null;
+        }
+
         private static void BandEdges(int[] centres, int index, out int lowFrequency, out int highFrequency)
         {
             lowFrequency = index > 0
