@@ -73,7 +73,7 @@ namespace Tests
 			Assert.True(instrument.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryIVEEPROM));
 		}
 
-		[Fact(Skip = "Waits on the Lion build: its private memory 4 (AutoStreaming) has no supported environment (circuit 320 is neither monaural nor binaural, and the flagship has no ear-to-ear streaming feature), so EnsureMemoryIsSetValid stops.")]
+		[Fact]
 		public void DemoModeBuildsTheSimulatedLionFlagshipOnTheTeslaFirmware()
 		{
 			ShippedData();

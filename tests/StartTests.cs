@@ -69,7 +69,7 @@ namespace Tests
 			Assert.False(Shown("Left aid"));
 		}
 
-		[Fact(Skip = "Waits on demo mode's simulated aids: their build stops where DemoModeTests says, and the failure ends the process.")]
+		[Fact]
 		public void DemoModeReachesTheRemotePageAndTheNextStartGoesStraightThere()
 		{
 			Device.PairDevice(null, null);

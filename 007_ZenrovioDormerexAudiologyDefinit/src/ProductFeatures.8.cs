@@ -70,6 +70,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 // SDB-3426 Diamond / Everest products now support true External Ear2Ear Binaural Feature
                 { AudiologyFeature.BinauralProcessing, true },
 
+                // The private memory past the four visible ones (AutoStreaming) is the ear-to-ear streamer's
+                { AudiologyFeature.EarToEarStreaming, true },
+
                 // SDB-3212 Bluetooth streaming allows streaming of audio from BT source devices like 
                 // cellphones, tablets, and computers
                 { AudiologyFeature.BluetoothStreaming, true },

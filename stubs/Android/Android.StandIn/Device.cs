@@ -168,8 +168,16 @@ namespace Android.StandIn
 				yield return activity.Window.DecorView;
 			foreach (var v in WindowManagerImpl.Instance.Views)
 				yield return v;
-			foreach (var d in Dialog.Showing)
+			foreach (var d in ShownDialogs())
 				yield return d.Window.DecorView;
+		}
+
+		/// <summary>The dialogs on screen: a dialog of an activity that is not on top stays in that
+		/// activity's window, out of sight until it comes back.</summary>
+		static IEnumerable<Dialog> ShownDialogs()
+		{
+			var activity = ActivityThread.TopActivity;
+			return Dialog.Showing.Where(d => !(d.Context is Activity owner) || owner == activity);
 		}
 
 		static bool Shown(View v)
@@ -349,7 +357,7 @@ namespace Android.StandIn
 		{
 			Run(() =>
 			{
-				var dialog = Dialog.Showing.LastOrDefault();
+				var dialog = ShownDialogs().LastOrDefault();
 				if (dialog != null)
 				{
 					dialog.OnBackPressed();
