@@ -2,7 +2,10 @@ using System.IO;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
@@ -100,6 +103,43 @@ namespace Tests
 			Assert.Equal(24, left.Memories[0].Channels.Count);
 			Assert.Equal(new[] { 350, 650 }, new[] { left.Memories[0].Channels[0].HighFrequency, left.Memories[0].Channels[1].HighFrequency });
 			Assert.True(left.Memories.Count() > 1);
+		}
+
+		[Fact]
+		public void TheDemoInstrumentsMemoryChangeAndVolumeIndicatorsFollowTheirAdjustments()
+		{
+			ShippedData();
+			var ai = (TatraInstrument)AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(new AudiologyInstrumentConfig
+			{
+				ProductFamilyID = 900, DesignGroupID = 1971, StyleID = 36, FitDepthID = 0,
+				CircuitFeaturePackageID = 320, Matrix = new Matrix(120, 60), ProductLineIncludeID = 0x3F99
+			});
+
+			// The private memory past the four visible ones holds no program, and the fitting
+			// record keeps that in its environment field; a visible memory changed to another
+			// environment is written there too.
+			var fitting = (IFittingMdaV1)ai.FittingMDA;
+			Assert.Equal(MemoryEnvironment.Unused, ai.GetAllMemories().Single(m => m.MemoryIndex == 4).MemoryEnvironment);
+			Assert.Equal(MemoryEnvironment.Unused, fitting.GetMemoryEnvironment(4));
+			ai.Memories[1].MemoryEnvironment = MemoryEnvironment.Music;
+			Assert.Equal(MemoryEnvironment.Music, fitting.GetMemoryEnvironment(1));
+
+			// Memory change beeps: every memory's start-up beep switch follows the adjustment.
+			var memoryBeeps = (IPositionAdjustment)ai.Adjustments["MemoryChangeBeepTonesEnabled"];
+			foreach (var position in new[] { 0, 1 })
+			{
+				memoryBeeps.Position = position;
+				Assert.All(ai.BaseMemories, m => Assert.Equal(((IAdjustment)memoryBeeps).Value,
+					ai.GetParamValue((MemoryTypeID)503, ParamIdentifier.CM3DisableBeepTonesAtStartup, m.MemoryIndex)));
+			}
+
+			// Volume beeps: without a physical volume control the click follows the adjustment's position.
+			var volumeBeeps = (IPositionAdjustment)ai.Adjustments["VolumeControlBeepTonesEnabled"];
+			foreach (var position in new[] { 1, 0 })
+			{
+				volumeBeeps.Position = position;
+				Assert.Equal(position, ai.GetParamValue(MemoryTypeID.Single, ParamIdentifier.VolumeControlClickEnabled));
+			}
 		}
 	}
 }
