@@ -60,8 +60,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             m_AIFromSerializedData = AudiologyInstrumentBuilder.Deserialize(serializedData, true);
             // This is a second, detached instrument built from the saved data. It is only read
             // from, to produce per-block parameter strings. The cast throws if the builder returns
-            // something other than an EngineeringInstrument.
-            m_EIFromSerializedData = (EngineeringInstrument)m_AIFromSerializedData;
+            // something other than an HIA instrument.
+            m_EIFromSerializedData = (EngineeringInstrument)(HIAInstrument)m_AIFromSerializedData;
         }
         #endregion Constructor
 

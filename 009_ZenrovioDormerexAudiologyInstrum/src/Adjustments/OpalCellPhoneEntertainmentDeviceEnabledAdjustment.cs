@@ -55,7 +55,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             // Always overwritten below; the instrument is reported on (1) only when the remote
             // style is EntertainmentDevice and the platform and firmware support CPED.
             double parameterValue = double.MinValue;
-            var platformId = ((EngineeringInstrument) ParentInstrument).FirmwareData.FirmwareConfig.PlatformID;
+            var platformId = ((EngineeringInstrument)(HIAInstrument) ParentInstrument).FirmwareData.FirmwareConfig.PlatformID;
             var fittingMda = (IFittingMdaV2)((HIAInstrument) ParentInstrument).FittingMDA;
             var bIsCpedSupported = AudienceLocaleSupportedFeature.CPEDSupported(platformId, ParentInstrument.GetFirmwareVersion());
             if ((fittingMda.WirelessRemoteStyle == WirelessRemoteStyle.EntertainmentDevice) && bIsCpedSupported)

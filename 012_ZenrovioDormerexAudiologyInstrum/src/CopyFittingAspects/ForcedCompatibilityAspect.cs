@@ -88,7 +88,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.CopyFittingAspects
 
             // The source is cast to EngineeringInstrument, so the null source accepted by
             // IsForcedCompatibilitySituation must not reach this method.
-            var sourceConfig = ((EngineeringInstrument)sourceInstrument).FirmwareData.FirmwareConfig;
+            var sourceConfig = ((EngineeringInstrument)(HIAInstrument)sourceInstrument).FirmwareData.FirmwareConfig;
             var sourceId =
                 string.Format(
                     CultureInfo.InvariantCulture, 

@@ -73,7 +73,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             base.LoadData(ai);
 
             var hia = (HIAInstrument)ai;
-            var eng = (EngineeringInstrument)ai;
+            var eng = (EngineeringInstrument)hia;
 
             //AidStreamingTimeInHours
             double fwAidStreamTime = hia.GetParamValue(DataLogMemoryBlock, ParamIdentifier.DataLogV4AidStreamTimeHours, 0);
