@@ -491,10 +491,6 @@ namespace evlaLio.Bluetooth
             0x00,
             0x00,
 
-            0x00,
-            0x00,
-            0x00,
-
             0x31,
             0x36,
             0x30,
