@@ -231,10 +231,9 @@ namespace evlaLio.Location.Android
 
 			Logger.Debug("Starting to listen for location updates");
 
-			_listening = true;
-
 			if (_locationClient != null && _locationClient.IsConnected)
 			{
+				_listening = true;
 				_locationRequest = new LocationRequest();
 				// Balanced power accuracy, with updates every 15 seconds at most and at least.
 				_locationRequest.SetPriority(LocationRequest.PriorityBalancedPowerAccuracy);
