@@ -191,12 +191,7 @@ namespace AndroidApp
                 bluetoothDataManager.Start();
             }
 
-            // Created only on the first call, so it keeps the dispenser passed at that time. Later
-            // calls only re-assign it.
-            if (_notificationBuilder == null)
-            {
-                _notificationBuilder = new NotificationBuilder(ConnectionState.Instance.AidDispenser);
-            }
+            _notificationBuilder = new NotificationBuilder(ConnectionState.Instance.AidDispenser);
             ConnectionState.Instance.NotificationBuilder = _notificationBuilder;
 
             RefreshAidDispensers();

@@ -49,6 +49,8 @@ namespace AndroidApp
         private void HandleNewAidDiscovered(object sender, SideEventArgs e)
         {
             Log.Debug(TAG, "HandleNewAidDiscovered");
+            CoreServiceNotificationMessanger.StartCoreServiceNotification(BuildNotification());
+            CoreServiceNotificationMessanger.StartWearService();
         }
 
         public Notification BuildNotification()
