@@ -397,7 +397,7 @@ namespace AndroidApp.Activities
 		{
 			var intent = new Intent(Android.Provider.Settings.ActionBluetoothSettings);
 			StartActivity(intent);
-			_factory.Create(BluetoothSettingsCoachmarks.GetInitialSetupCoachmarks(_layout), CoachmarksHelpers.GetPagingOptions());
+			_factory.Create(BluetoothSettingsCoachmarks.GetInitialSetupCoachmarks(_layout), CoachmarksHelpers.GetPagingOptions(), ActionSetupCoachmarksDismissed);
 		}
 
 		private ScanBroadcastReceiver mScanUpdateReceiver;

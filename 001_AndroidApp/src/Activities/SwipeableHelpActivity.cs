@@ -141,7 +141,7 @@ namespace AndroidApp.Activities
 		private void StartSettingsCoachmarks()
 		{
 			// Created 500 after the app settings launch, giving that screen time to open.
-			_factory.Create (ForceStopCoachmarks.GetForceStopCoachmarks (_viewPager), CoachmarksHelpers.GetPagingOptions (), null, 500);
+			_factory.Create (ForceStopCoachmarks.GetForceStopCoachmarks (_viewPager), CoachmarksHelpers.GetPagingOptions (), ACTION_SETTINGS_COACHMARKS_DISMISSED, 500);
 		}
 
 		void HandleMessagedReceived (object sender, StringEventArgs e)
