@@ -205,6 +205,24 @@ namespace evlaLio.Location.Android
             FenceTripped(id, true);
         }
 
+        /// <summary>
+        /// A fence the phone entered or left, as its geofence transition tells; a crossing already
+        /// seen in the position updates is not handled again.
+        /// </summary>
+        public void GeofenceTransition(IGeofence geofence, bool entered)
+        {
+            var id = AndroidGeofenceHelpers.GetIdFromKey(geofence.RequestId);
+            bool crossed;
+            lock (_regions)
+            {
+                crossed = entered ? _regionsInside.Add(id) : _regionsInside.Remove(id);
+            }
+            if (crossed)
+            {
+                FenceTripped(id, entered);
+            }
+        }
+
         private void HandlePositionUpdated(CLocation location)
         {
             if (location == null)

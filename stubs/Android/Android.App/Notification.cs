@@ -44,13 +44,17 @@ namespace Android.App
 		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(Kind.Broadcast, context, requestCode, intent); }
 
 		/// <summary>Does what the intent was made for, as the system does when the user taps it.</summary>
-		public void Send()
+		public void Send() { Send(null, 0, null); }
+
+		/// <summary>As Send, with the extras of the fill-in intent added to the intent's own.</summary>
+		public void Send(Context context, int code, Intent fillIn)
 		{
+			var intent = fillIn == null ? Intent : new Intent(Intent).PutExtras(fillIn);
 			switch (_kind)
 			{
-				case Kind.Activity: ActivityThread.StartActivity(_context, Intent, -1, null); break;
-				case Kind.Service: ActivityThread.StartService(_context, Intent); break;
-				default: ActivityThread.SendBroadcast(_context, Intent); break;
+				case Kind.Activity: ActivityThread.StartActivity(_context, intent, -1, null); break;
+				case Kind.Service: ActivityThread.StartService(_context, intent); break;
+				default: ActivityThread.SendBroadcast(_context, intent); break;
 			}
 		}
 

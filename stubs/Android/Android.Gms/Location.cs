@@ -1,6 +1,7 @@
 // Stands in for Google Play services' Android.Gms.Location: the fused location API (no position ever
-// comes: the stand-in phone has no location), geofences (kept, never entered) and activity recognition
-// (no activity is detected).
+// comes: the stand-in phone has no location), geofences (kept; a fence the phone's position enters or
+// leaves is sent to the pending intent it was added with, as a GeofencingEvent) and activity
+// recognition (no activity is detected).
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -65,17 +66,45 @@ namespace Android.Gms.Location
 			public PendingResult RemoveLocationUpdates(GoogleApiClient client, ILocationListener listener) { return new PendingResult(Statuses.ResultSuccess); }
 		}
 
-		/// <summary>Keeps the registered geofences by request id.</summary>
+		/// <summary>The phone at a new position: each fence it entered or left is reported.</summary>
+		internal static void Moved(Android.Locations.Location here) { ((Geofencing)GeofencingApi).Moved(here); }
+
+		/// <summary>Keeps the registered geofences by request id, with their pending intents and
+		/// whether the phone is inside.</summary>
 		sealed class Geofencing : Java.Lang.Object, IGeofencingApi
 		{
 			readonly Dictionary<string, IGeofence> _fences = new Dictionary<string, IGeofence>();
+			readonly Dictionary<string, PendingIntent> _intents = new Dictionary<string, PendingIntent>();
+			readonly HashSet<string> _inside = new HashSet<string>();
 
 			public PendingResult AddGeofences(GoogleApiClient client, GeofencingRequest request, PendingIntent pendingIntent)
 			{
 				lock (_fences)
 					foreach (var f in request.Geofences)
+					{
 						_fences[f.RequestId] = f;
+						_intents[f.RequestId] = pendingIntent;
+					}
 				return new PendingResult(Statuses.ResultSuccess);
+			}
+
+			internal void Moved(Android.Locations.Location here)
+			{
+				var crossed = new List<KeyValuePair<string, bool>>();
+				lock (_fences)
+					foreach (GeofenceBuilder.Fence f in _fences.Values)
+					{
+						var inside = here.DistanceTo(new Android.Locations.Location("fence") { Latitude = f.Latitude, Longitude = f.Longitude }) <= f.Radius;
+						if (inside ? _inside.Add(f.RequestId) : _inside.Remove(f.RequestId))
+							crossed.Add(new KeyValuePair<string, bool>(f.RequestId, inside));
+					}
+				foreach (var c in crossed)
+				{
+					var fillIn = new Intent()
+						.PutExtra(GeofencingEvent.ExtraTransition, c.Value ? Geofence.GeofenceTransitionEnter : Geofence.GeofenceTransitionExit)
+						.PutExtra(GeofencingEvent.ExtraFences, new[] { c.Key });
+					_intents[c.Key].Send(null, 0, fillIn);
+				}
 			}
 
 			public PendingResult RemoveGeofences(GoogleApiClient client, IList<string> ids)
@@ -157,6 +186,28 @@ namespace Android.Gms.Location
 		public const long NeverExpire = -1;
 	}
 
+	/// <summary>A geofence transition carried in the intent sent to the fences' pending intent.</summary>
+	public sealed class GeofencingEvent : Java.Lang.Object
+	{
+		internal const string ExtraTransition = "com.google.android.location.intent.extra.transition";
+		internal const string ExtraFences = "com.google.android.location.intent.extra.geofence_list";
+
+		public bool HasError { get; private set; }
+		public int GeofenceTransition { get; private set; }
+		public IList<IGeofence> TriggeringGeofences { get; private set; }
+
+		public static GeofencingEvent FromIntent(Intent intent)
+		{
+			var ids = intent.GetStringArrayExtra(ExtraFences);
+			return new GeofencingEvent
+			{
+				HasError = ids == null,
+				GeofenceTransition = intent.GetIntExtra(ExtraTransition, -1),
+				TriggeringGeofences = Array.ConvertAll(ids ?? new string[0], id => new GeofenceBuilder().SetRequestId(id).Build())
+			};
+		}
+	}
+
 	public sealed class GeofenceBuilder : Java.Lang.Object
 	{
 		string _id;
@@ -177,7 +228,7 @@ namespace Android.Gms.Location
 			return new Fence { RequestId = _id, Latitude = _latitude, Longitude = _longitude, Radius = _radius };
 		}
 
-		sealed class Fence : Java.Lang.Object, IGeofence
+		internal sealed class Fence : Java.Lang.Object, IGeofence
 		{
 			public string RequestId { get; set; }
 			public double Latitude;
