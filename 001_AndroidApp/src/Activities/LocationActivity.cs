@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using AltBeaconOrg.BoundBeacon;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -12,12 +14,13 @@ using evlaLio.Location.Android;
 namespace AndroidApp.Activities
 {
 	/// <summary>
-	/// The place of a memory on the map, for automatic memory changes there. The map fragment
-	/// proposes a location or its removal; Save applies them to the memory, stores it and
-	/// registers the geofences again; both Save and Back return to the memory hub.
+	/// The place of a memory on the map, or its beacon, for automatic memory changes there. The map
+	/// fragment proposes a location or its removal, the beacon list (offered with the beacon
+	/// option) a beacon in range or its removal; Save applies them to the memory, stores it and
+	/// registers the geofences and the beacon again; both Save and Back return to the memory hub.
 	/// </summary>
 	[Activity(ParentActivity = typeof(XFMemoryHubActivity))]
-	public class LocationActivity : BaseActivity, IMapParent
+	public class LocationActivity : BaseActivity, IMapParent, IBeaconParent, IDialogInterfaceOnDismissListener
 	{
 		private long _startState;
 		private Button _saveButton;
@@ -31,6 +34,10 @@ namespace AndroidApp.Activities
 		public bool DeleteGeoLocation { get; set; }
 
 		public bool RemoveBeaconRequested { get; set; }
+
+		public IEnumerable<Beacon> BeaconList { get; private set; } = new List<Beacon>();
+
+		public IBeaconRegion PotentialBeaconRegion { get; set; }
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
@@ -54,21 +61,49 @@ namespace AndroidApp.Activities
 			_saveButton.Click += HandleSaveClick;
 			SetSaveButtonState();
 
+			var locationTypes = FindViewById<ViewGroup>(Resource.Id.select_location_type);
+			locationTypes.Visibility = ConnectionState.Instance.ShowBeacons ? ViewStates.Visible : ViewStates.Gone;
+			locationTypes.GetChildAt(0).Click += (sender, e) => ShowLocationType(XFMapFragment.NewInstance());
+			locationTypes.GetChildAt(1).Click += (sender, e) => ShowLocationType(BeaconListFragment.NewInstance());
+
 			// The map fragment restores its own pin after recreation.
 			if (savedInstanceState == null)
 			{
-				SupportFragmentManager.BeginTransaction().Replace(Resource.Id.Frag_SoundspaceMap_MapContainer, XFMapFragment.NewInstance()).Commit();
+				ShowLocationType(XFMapFragment.NewInstance());
 			}
 		}
 
+		private void ShowLocationType(Android.Support.V4.App.Fragment fragment)
+		{
+			SupportFragmentManager.BeginTransaction().Replace(Resource.Id.Frag_SoundspaceMap_MapContainer, fragment).Commit();
+		}
+
 		/// <summary>
-		/// Save is usable once there is something to save: a new place, or a removal.
+		/// Ranges the beacons in range and hands them to the beacon list.
+		/// </summary>
+		public async void StartScanForBeacons()
+		{
+			var beacons = await BeaconLocationCoordinator.Instance.FindNearByBeacons();
+			BeaconList = beacons;
+			(SupportFragmentManager.FindFragmentById(Resource.Id.Frag_SoundspaceMap_MapContainer) as BeaconListFragment)?.FinishedScanning(beacons);
+		}
+
+		/// <summary>
+		/// The beacon list's prompt to drop the memory's location is gone.
+		/// </summary>
+		public void OnDismiss(IDialogInterface dialog)
+		{
+			(SupportFragmentManager.FindFragmentById(Resource.Id.Frag_SoundspaceMap_MapContainer) as BeaconListFragment)?.HandlePromptDismissed();
+		}
+
+		/// <summary>
+		/// Save is usable once there is something to save: a new place or beacon, or a removal.
 		/// </summary>
 		public void SetSaveButtonState()
 		{
 			if (_saveButton != null)
 			{
-				_saveButton.SetButtonState(PotentialLocation != null || DeleteGeoLocation || RemoveBeaconRequested);
+				_saveButton.SetButtonState(PotentialLocation != null || DeleteGeoLocation || RemoveBeaconRequested || PotentialBeaconRegion != null);
 			}
 		}
 
@@ -91,6 +126,12 @@ namespace AndroidApp.Activities
 			if (RemoveBeaconRequested)
 			{
 				memory.BeaconRegion = null;
+				BeaconLocationCoordinator.Instance.RemoveLocation(memory.MemoryIndex.ToString());
+			}
+			if (PotentialBeaconRegion != null)
+			{
+				memory.BeaconRegion = PotentialBeaconRegion;
+				BeaconLocationCoordinator.Instance.RegisterLocation(PotentialBeaconRegion, memory.MemoryIndex);
 			}
 
 			ConnectionState.Instance.AidDispenser.GetMemoryProvider().GetMemoryStore().SaveMemory(memory);
