@@ -223,6 +223,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DemoAidsInfoDecodesUpToBothAddresses()
+		{
+			FreshAppData();
+			var demo = new AndroidMockBluetoothDataManager();
+			var info = new List<HaInfoEventArgs>();
+			demo.HaInfoChanged += (s, e) => info.Add(e);
+			demo.Start();
+			Drain();
+
+			// Each aid's own and its partner's wireless address follow the patient name.
+			var fields = new VendorDataFieldDecoder().DecodeVendorData(info[0].Bytes);
+			Assert.Equal(900u, fields["Product Family ID"]);
+			Assert.Equal("160016042", fields["Wireless Address"]);
+			Assert.Equal((ulong?)160016046, fields["Paired Aid Address"]);
+		}
+
+		[Fact]
 		public void DispenserTracksAidsAsTheyConnectAndDisconnect()
 		{
 			FreshAppData();
