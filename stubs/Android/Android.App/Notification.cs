@@ -44,12 +44,15 @@ namespace Android.App
 		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(Kind.Broadcast, context, requestCode, intent); }
 
 		/// <summary>Does what the intent was made for, as the system does when the user taps it.</summary>
-		public void Send() { Send(null, 0, null); }
+		public void Send() { Send(null); }
 
-		/// <summary>As Send, with the extras of the fill-in intent added to the intent's own.</summary>
-		public void Send(Context context, int code, Intent fillIn)
+		/// <summary>Sends the intent with the extras of another added, as the system does for a result
+		/// it delivers to a pending intent.</summary>
+		internal void Send(Intent fillIn)
 		{
-			var intent = fillIn == null ? Intent : new Intent(Intent).PutExtras(fillIn);
+			var intent = Intent;
+			if (fillIn != null && fillIn.Extras != null)
+				intent = new Intent(Intent).PutExtras(fillIn.Extras);
 			switch (_kind)
 			{
 				case Kind.Activity: ActivityThread.StartActivity(_context, intent, -1, null); break;

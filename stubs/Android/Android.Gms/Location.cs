@@ -103,7 +103,7 @@ namespace Android.Gms.Location
 					var fillIn = new Intent()
 						.PutExtra(GeofencingEvent.ExtraTransition, c.Value ? Geofence.GeofenceTransitionEnter : Geofence.GeofenceTransitionExit)
 						.PutExtra(GeofencingEvent.ExtraFences, new[] { c.Key });
-					_intents[c.Key].Send(null, 0, fillIn);
+					_intents[c.Key].Send(fillIn);
 				}
 			}
 
