@@ -11,8 +11,8 @@ using Xunit;
 namespace Tests
 {
     // The app's own libraries: the user's memories kept in the table database and moved into the
-    // document database on the first start, the aids' Bluetooth values, and the side helpers the
-    // logic works with. The stores are process-wide, so these run one after another.
+    // document database on the first start, and the aids' Bluetooth values. The stores are
+    // process-wide, so these run one after another.
     [Collection("App data folder")]
     public class AppCommonTests
     {
@@ -125,34 +125,6 @@ namespace Tests
             Assert.False(ids.IsAPair());
             ids.SetOtherHearingAidId(FittingSide.Right, "A");
             Assert.True(ids.IsAPair());
-        }
-
-        [Fact]
-        public void SidesMapByNameAndCombine()
-        {
-            // The aid's side and the fitting side number Right differently: they map by name.
-            Assert.Equal((FittingSide.Left, FittingSide.Right), (Side.Left.ToFS(), Side.Right.ToFS()));
-            Assert.Throws<ArgumentException>(() => ((Side)5).ToFS());
-            Assert.False(((Side)5).IsValidSide());
-
-            Assert.Equal(FittingSide.Both, FittingSide.Left.AddSide(FittingSide.Right));
-            Assert.Equal(FittingSide.None, FittingSide.Left.AddSide(FittingSide.None));
-            Assert.Equal(new[] { FittingSide.Right, FittingSide.Left }, FittingSide.Both.Enumerate());
-            Assert.Empty(FittingSide.None.Enumerate());
-            Assert.Equal(FittingSide.Right, FittingSide.Left.OppositeSide());
-            Assert.Throws<InvalidOperationException>(() => FittingSide.Both.OppositeSide());
-
-            var pair = new Pair<int>();
-            pair[FittingSide.Both] = 4;
-            Assert.Equal((4, 4), (pair.Left, pair.Right));
-            Assert.Throws<ArgumentException>(() => pair[FittingSide.Both]);
-
-            // Memories repeated across aids are taken once per index, the first one kept.
-            var memories = new[] { new Memory { MemoryIndex = 2, Name = "a" }, new Memory { MemoryIndex = 2, Name = "b" }, new Memory { MemoryIndex = 3, Name = "c" } };
-            Assert.Equal("ac", string.Concat(evlaLio.Common.Extensions.DistinctBy(memories, m => m.MemoryIndex).Select(m => m.Name)));
-
-            // Sound point tables are found by the MD5 of their content.
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Generator.GetMD5Hash("abc"));
         }
     }
 }

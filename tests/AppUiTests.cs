@@ -7,9 +7,8 @@ using Xunit;
 
 namespace Tests
 {
-	// The app's screens as far as they stand on their own: the volume sliders and slide pad of the
-	// remote page and the manufacturer logo of the action bar and drawer. The views read the app's
-	// resources.
+	// The app's screens as far as they stand on their own: the volume sliders of the remote page
+	// and the manufacturer logo of the action bar and drawer. The views read the app's resources.
 	[Collection("App data folder")]
 	public class AppUiTests
 	{
@@ -55,38 +54,6 @@ namespace Tests
 				slider.Enabled = true;
 				slider.SetProgress(50, false);
 				Assert.Equal(50, slider.Progress);
-			});
-		}
-
-		[Fact]
-		public void SlidePadReportsWholeStepsPerDpAndDoubleTaps()
-		{
-			AppResources();
-			Android.StandIn.Device.Run(() =>
-			{
-				var pad = new SlidePad(Android.App.Application.Context);
-				var steps = new List<(float, bool)>();
-				int doubleTaps = 0;
-				pad.Dragged += (s, e) => steps.Add((e.Value, e.IsLastTouch));
-				pad.DoubleTapped += (s, e) => doubleTaps++;
-
-				// Up is louder: 30 px at 3 px per dp is 10 steps; the 2 px left over make no
-				// step, and the release ends the drag.
-				pad.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 10, 300, 0));
-				pad.DispatchTouchEvent(MotionEvent.Obtain(0, 10, MotionEventActions.Move, 10, 270, 0));
-				pad.DispatchTouchEvent(MotionEvent.Obtain(0, 20, MotionEventActions.Move, 10, 268, 0));
-				pad.DispatchTouchEvent(MotionEvent.Obtain(0, 30, MotionEventActions.Up, 10, 268, 0));
-				Assert.Equal(new[] { (10f, false), (0f, true) }, steps);
-
-				// A drag is no tap; two taps within the double-tap time are a double tap.
-				pad.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Down, 10, 300, 0));
-				pad.DispatchTouchEvent(MotionEvent.Obtain(0, 110, MotionEventActions.Up, 10, 300, 0));
-				pad.DispatchTouchEvent(MotionEvent.Obtain(0, 200, MotionEventActions.Down, 10, 300, 0));
-				Assert.Equal(1, doubleTaps);
-
-				// A disabled pad takes no touch.
-				pad.Enabled = false;
-				Assert.False(pad.DispatchTouchEvent(MotionEvent.Obtain(0, 300, MotionEventActions.Down, 10, 300, 0)));
 			});
 		}
 

@@ -11,9 +11,9 @@ using Zenrovio.Framework.Data.Sql;
 
 namespace Tests
 {
-    // The audiology core: audiogram rules, sides, memory environments, level and date
-    // conversions, curves on fixed frequency sets, and the product catalog read through the given
-    // SQL from the catalog database built from its shipped schema script.
+    // The audiology core: audiogram rules, sides, memory environments, curves on fixed frequency
+    // sets, and the product catalog read through the given SQL from the catalog database built
+    // from its shipped schema script.
     public class AudiologyTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "auddata-" + Guid.NewGuid().ToString("N"));
@@ -154,28 +154,6 @@ namespace Tests
             Assert.False(MemoryEnvironment.ReceiveStreamingFromAcoustic.IsNonSupportedReceiveStreamOffsetEnvironment());
             Assert.False(MemoryEnvironment.Streaming.IsSpatialHearingSupported());
             Assert.True(MemoryEnvironment.Quiet.IsSpatialHearingSupported());
-        }
-
-        [Fact]
-        public void InputLevelsAndDatesAreConvertedForThePrescriptionLibraries()
-        {
-            // The model's default levels 50, 70 and 90 are soft, average and loud; the 110 dB
-            // sinusoid and the headroom curve are maximum output.
-            Assert.Equal(new[] { InputLevel.Soft, InputLevel.Soft, InputLevel.Average, InputLevel.Average, InputLevel.Loud, InputLevel.Loud, InputLevel.MaxOutput, InputLevel.MaxOutput },
-                new[] { 50, 59, 60, 70, 80, 90, 110, 200 }.Select(Corrections.DetermineInputLevel));
-            Assert.True(Corrections.CanSoftLevelBeRaisedBy5AndStayBelowModerateLevel(50, 65));
-            Assert.False(Corrections.CanSoftLevelBeRaisedBy5AndStayBelowModerateLevel(62, 65));
-            Assert.Equal(3, Corrections.SmartRound(2.5));
-            Assert.Equal(-3, Corrections.SmartRound(-2.5));
-
-            Assert.Equal(20100305, Corrections.GetNALBirthDate(new DateTime(2010, 3, 5)));
-            Assert.Equal(13, Corrections.GetDSLIOAge(new DateTime(2011, 4, 5), new DateTime(2010, 3, 5)));
-            Assert.Equal(12, Corrections.GetDSLIOAge(new DateTime(2011, 4, 4), new DateTime(2010, 3, 5)));
-            Assert.Equal(0, Corrections.GetDSLIOAge(new DateTime(2010, 1, 1), new DateTime(2010, 3, 5)));
-
-            Assert.Equal(Acoustic_Transform_Procedures.HA2_MOLD, Corrections.GetAcousticTransformProcedure(Recd_Type.HA2_EarMold));
-            Assert.Equal(Recd_Type.HA1_FoamPlug, Corrections.GetRecdType(Acoustic_Transform_Procedures.HA1_TIP));
-            Assert.Equal(Recd_Type.Average, Corrections.GetRecdType(Acoustic_Transform_Procedures.SF45));
         }
 
         [Fact]

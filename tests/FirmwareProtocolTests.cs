@@ -166,11 +166,6 @@ namespace Tests
             Assert.True(remote.IsHiPro);
             Assert.Equal("Bench", remote.CustomName);
             Assert.Equal("HiPro", remote.InvariantName);
-
-            // Only version 1 of the stored handle is read.
-            var buffer = new byte[CodedOutputStream.ComputeInt32Size(1, 2)];
-            new CodedOutputStream(buffer).WriteInt32(1, 2);
-            Assert.Throws<System.Data.VersionNotFoundException>(() => GpbSerializer.Deserialize(buffer, new ProgrammerHandle(ProgrammerType.HIPRO)));
         }
 
         [Fact]

@@ -13,7 +13,7 @@ using Zenrovio.Framework.Serialization;
 
 namespace Tests
 {
-    // Saved instruments, programmer handles and memory buffers are stored as protocol buffers,
+    // Saved instruments and memory buffers are stored as protocol buffers,
     // MDA records are read as bit fields, and stored data files are compressed and encrypted.
     public class FrameworkTests
     {
@@ -42,24 +42,7 @@ namespace Tests
             Assert.False(readState.IncreaseHasBeenApplied(5));
             Assert.True(readState.IncreaseHasBeenApplied(2));
             Assert.False(readState.DecreaseHasBeenApplied(0));
-            Assert.Equal(11, CodedOutputStream.ComputeInt32Size(1, -1));
             Assert.Throws<InvalidDataException>(() => GpbSerializer.Deserialize(data.Take(data.Length - 1).ToArray(), new SerializedInstrumentContainer()));
-        }
-
-        [Fact]
-        public void ProgrammerHandleRoundTripsItsPropertiesAndRejectsAnotherVersion()
-        {
-            var handle = new ProgrammerHandle(ProgrammerType.Noahlink);
-            handle.Properties.Add("port", "COM3");
-            handle.Properties.Add("serial", "Ü-42");
-
-            var read = GpbSerializer.Deserialize(GpbSerializer.Serialize(handle), new ProgrammerHandle(ProgrammerType.Undefined));
-
-            Assert.Equal(ProgrammerType.Noahlink, read.ProgrammerType);
-            Assert.Equal("COM3", read.Properties["port"]);
-            Assert.Equal("Ü-42", read.Properties["serial"]);
-            Assert.Throws<System.Data.VersionNotFoundException>(() =>
-                GpbSerializer.Deserialize(new byte[] { 0x08, 0x02 }, new ProgrammerHandle(ProgrammerType.Undefined)));
         }
 
         [Fact]

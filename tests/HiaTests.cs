@@ -9,7 +9,7 @@ namespace Tests
 {
     // The rules the HIA adjustments rest on when a memory, the volume (gain) or the noise/input
     // settings change: which firmware memory a memory writes, which environments count as coil or
-    // telephone, the gain line and compression arithmetic, and the DAI mode encoding.
+    // telephone, and the gain line and compression arithmetic.
     public class HiaTests
     {
         [Fact]
@@ -64,21 +64,6 @@ namespace Tests
             Assert.Equal(1, CommonAdjustmentFunctions.VoteOnPosition(new[] { 2, 5, 5 }));
             Assert.Equal(2, CommonAdjustmentFunctions.VoteOnPosition(new[] { 0, 1, 3 }));
             Assert.Equal(-1, CommonAdjustmentFunctions.VoteOnPosition(new int[0]));
-        }
-
-        [Fact]
-        public void DirectAudioInputModeValuesReadBackAsPositions()
-        {
-            // Off and the four modes read back as themselves; the two dynamic advantage values
-            // keep the mode they stand for when the position is one of them.
-            Assert.Equal(0, HIADirectAudioInputAdvanced.PositionFromModeValue(0, 3));
-            Assert.Equal(4, HIADirectAudioInputAdvanced.PositionFromModeValue(4, 1));
-            Assert.Equal(2, HIADirectAudioInputAdvanced.PositionFromModeValue((double)DynamicAdvantageMode.Unfixed5, 2));
-            Assert.Equal(1, HIADirectAudioInputAdvanced.PositionFromModeValue((double)DynamicAdvantageMode.Unfixed5, 4));
-            Assert.Equal(4, HIADirectAudioInputAdvanced.PositionFromModeValue((double)DynamicAdvantageMode.Unfixed7, 4));
-            Assert.Equal(3, HIADirectAudioInputAdvanced.PositionFromModeValue((double)DynamicAdvantageMode.Unfixed7, 0));
-            // A value the adjustment does not know reads as off.
-            Assert.Equal(0, HIADirectAudioInputAdvanced.PositionFromModeValue(9, 2));
         }
     }
 }

@@ -8,7 +8,7 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 namespace Tests
 {
     // The instrument model's rules: the matrix a wearer's thresholds rank for (the RIC matrix
-    // recommendation) and the smoothing of model curves.
+    // recommendation).
     public class InstrumentModelTests
     {
         private static AudiogramCurve Points(params (int Frequency, double Level, AudiogramPointType Type)[] points)
@@ -51,27 +51,6 @@ namespace Tests
             Assert.True(appropriate);
 
             Assert.Throws<ArgumentOutOfRangeException>(() => MatrixRank.Rank(null, new string[0], Style.BTE, out index, out appropriate));
-        }
-
-        [Fact]
-        public void CurveSmootherRunsItsMethodsInOrder()
-        {
-            var curve = new Curve(new[] { 100, 200, 300, 500, 750, 1000, 1250 }, new double[] { 0, 0, 20, 99, 14, 50, 20 });
-            CurveSmoother.SmoothCurve(curve, new List<SmoothingMethod> { SmoothingMethod.Speech200HzSlope, SmoothingMethod.ReplaceBandCenters });
-
-            // 200 Hz is 2 dB under 300 Hz and 100 Hz 4 dB under that.
-            Assert.Equal(18, curve[200]);
-            Assert.Equal(14, curve[100]);
-            // Band centres at multiples of 500 Hz take their neighbours' mean.
-            Assert.Equal(17, curve[500]);
-            Assert.Equal(17, curve[1000]);
-            Assert.Equal(14, curve[750]);
-
-            // An unknown method throws after the earlier ones have changed the curve.
-            var other = new Curve(new[] { 100, 200, 300 }, new double[] { 0, 0, 10 });
-            Assert.Throws<NotImplementedException>(() =>
-                CurveSmoother.SmoothCurve(other, new List<SmoothingMethod> { SmoothingMethod.Speech200HzSlope, (SmoothingMethod)99 }));
-            Assert.Equal(8, other[200]);
         }
     }
 }

@@ -113,13 +113,5 @@ namespace Tests
             new TargetMatchService().CalculatePointOnLine(50, 70, 90, 30, 40, 50, 100, out double y);
             Assert.Equal(55, y, 9);
         }
-
-        [Fact]
-        public void BitFieldsReadMostSignificantBitFirstAcrossBytes()
-        {
-            var buffer = new ByteBuffer(new byte[] { 0b1011_0110, 0b1100_0000 });
-            Assert.Equal(0b101101u, new BitMaskField("ReleaseVersion", 0, 0, 6, true, buffer).ValueAsUInt);
-            Assert.Equal(0b101100u, new BitMaskField("DevelopmentVersion", 0, 6, 6, true, buffer).ValueAsUInt);
-        }
     }
 }

@@ -16,34 +16,11 @@ using TatraConstants = Zenrovio.Dormerex.Engineering.Instrument.Tatra.Accelerate
 
 namespace Tests
 {
-    // Rules the Tatra instrument rests on: the smoothing of its model curves, the firmware update
-    // and product upgrade post-processing rules of a copy fit, its volume control and gesture
-    // tapers, and the noise recommendations of its data log.
+    // Rules the Tatra instrument rests on: the firmware update and product upgrade post-processing
+    // rules of a copy fit, its volume control and gesture tapers, and the noise recommendations of
+    // its data log.
     public class TatraTests
     {
-        [Fact]
-        public void TatraModelSmoothingFlattensTheLowReverseSlopeAndFiltersRipple()
-        {
-            // Speech: below 500 Hz the response may not rise toward the low frequencies.
-            var speech = new Curve(new[] { 200, 300, 500, 1000 }, new[] { 12.0, 15.0, 10.0, 20.0 });
-            CurveSmoother.SmoothCurve(speech, new List<SmoothingMethod> { SmoothingMethod.Low_Slope_Reverse_Smoothing });
-            Assert.Equal(new[] { 10.0, 10.0, 10.0, 20.0 }, speech.Values.ToArray());
-
-            // A falling low end is left as it is.
-            var falling = new Curve(new[] { 200, 300, 500 }, new[] { 4.0, 6.0, 10.0 });
-            CurveSmoother.SmoothCurve(falling, new List<SmoothingMethod> { SmoothingMethod.Low_Slope_Reverse_Smoothing });
-            Assert.Equal(new[] { 4.0, 6.0, 10.0 }, falling.Values.ToArray());
-
-            // Broadband: then the three-point low pass filter, which keeps the end points and reads
-            // the values from before the filter.
-            var broadband = new Curve(new[] { 500, 1000, 1500, 2000 }, new[] { 10.0, 20.0, 10.0, 30.0 });
-            CurveSmoother.SmoothCurve(broadband, new List<SmoothingMethod> { SmoothingMethod.Low_Slope_Reverse_Smoothing, SmoothingMethod.Low_Pass_Filter });
-            Assert.Equal(new[] { 10.0, 15.0, 17.5, 30.0 }, broadband.Values.ToArray());
-
-            // The Tatra name of the third-octave smoothing is the moving average.
-            Assert.Equal(SmoothingMethod.ThirdOctaveMovingAverage, SmoothingMethod.Third_Octave_Smoothing);
-        }
-
         [Fact]
         public void CopyFitPostProcessingRulesAreFoundByFirmwarePairAndProductFamilies()
         {

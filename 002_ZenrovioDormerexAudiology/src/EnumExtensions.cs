@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using MicMode = Zenrovio.Dormerex.Audiology.Instrument.MicMode;
 
 
 
@@ -581,7 +582,7 @@ namespace Zenrovio.Dormerex.Audiology
 			}
 		}
 
-		public static Boolean IsMuted(this Zenrovio.Dormerex.Audiology.MicMode micMode)
+		public static Boolean IsMuted(this Zenrovio.Dormerex.Audiology.Instrument.MicMode micMode)
 		{
 			return micMode == MicMode.TinnitusMicMuted || micMode == MicMode.TelecoilMicMuted;
 		}

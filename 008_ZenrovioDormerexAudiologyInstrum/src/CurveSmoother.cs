@@ -34,51 +34,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                         //!@theory replace the frequency point between 500Hz ~ 1000Hz with linear interpolation.
                         Replace500HzTo1000HzPoints(curveToSmooth);
                         break;
-                    case SmoothingMethod.Low_Slope_Reverse_Smoothing:
-                        RemoveLowFrequencyReverseSlope(curveToSmooth);
-                        break;
-                    case SmoothingMethod.Low_Pass_Filter:
-                        LowPassFilter(curveToSmooth);
-                        break;
                     default:
                         throw new NotImplementedException();
                 }
-            }
-        }
-
-        /// <summary>
-        /// Below 500 Hz a response may not rise toward the lower frequencies: going down from the
-        /// first point at or above 500 Hz, each point is held at most at the value of the point
-        /// above it. Example: 12, 15, 10 dB at 200, 300, 500 Hz become 10, 10, 10.
-        /// </summary>
-        private static void RemoveLowFrequencyReverseSlope(Curve curveToSmooth)
-        {
-            const int lowFrequencyLimit = 500;
-
-            int start = 0;
-            while (start < curveToSmooth.Count && curveToSmooth.Keys[start] < lowFrequencyLimit)
-            {
-                start++;
-            }
-
-            for (int i = start - 1; i >= 0 && i + 1 < curveToSmooth.Count; i--)
-            {
-                int freq = curveToSmooth.Keys[i];
-                curveToSmooth[freq] = Math.Min(curveToSmooth.Values[i], curveToSmooth.Values[i + 1]);
-            }
-        }
-
-        /// <summary>
-        /// Smooths the curve across frequency with the three-point filter 1/4, 1/2, 1/4; the first
-        /// and last points are kept. The filter reads the values from before the smoothing.
-        /// Example: 10, 20, 10 dB become 10, 15, 10.
-        /// </summary>
-        private static void LowPassFilter(Curve curveToSmooth)
-        {
-            double[] values = curveToSmooth.Values.ToArray();
-            for (int i = 1; i < values.Length - 1; i++)
-            {
-                curveToSmooth[curveToSmooth.Keys[i]] = 0.25 * values[i - 1] + 0.5 * values[i] + 0.25 * values[i + 1];
             }
         }
 

@@ -5,6 +5,29 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
     /// <summary>
+    /// Microphone mode of a memory; Unknown is the first and default value.
+    /// </summary>
+    public enum MicMode
+    {
+        Unknown,
+        Omni,
+        Directional,
+        Binaural,
+        // The modes the HIA memories and adjustments read and set; Undefined is Unknown.
+        Normal,
+        Monomic,
+        Telecoil,
+        TelecoilMicMuted,
+        TinnitusMicMuted,
+        ConsolidatedPhoneStreaming,
+        DAIOnly,
+        StaticMicMute,
+        StaticMicUnmute,
+        WIDZ,
+        Undefined = Unknown
+    }
+
+    /// <summary>
     /// A maximum output adjustment interface
     /// </summary>
     public interface IMaxOutputAdjustment : IChannelAdjustment, IAdjustment, IMinMaxMeasurableAdjustment, IPositionAdjustment, IUpDownAdjustment, IToolTipAdjustment

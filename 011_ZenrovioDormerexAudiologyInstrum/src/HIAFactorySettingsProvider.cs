@@ -195,6 +195,19 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			return newAi;
 		}
 
+		/// <summary>
+		/// Create the simulated instrument that holds a device's defaults, on the device's firmware
+		/// configuration; its acoustic options (plumbing and vent) are chosen as for a new fitting,
+		/// which is what includeAccessoryOptions asks.
+		/// </summary>
+		/// <param name="configureAsDefault">True to give it the device's factory default fitting
+		/// formula; false, the formula the device's fitting calls for.</param>
+		/// <param name="bestFitDeviceBinaurally">True to best fit it to binaural fitting ranges.</param>
+		public static IAudiologyInstrument CreateSimulatedInstrument(IAudiologyInstrument ai, bool includeAccessoryOptions, bool configureAsDefault, bool bestFitDeviceBinaurally)
+		{
+			return CreateSimulatedInstrument(ai, true, false, bestFitDeviceBinaurally, configureAsDefault);
+		}
+
 		private static IAcousticOption SelectAcousticOption(IEnumerable<IAcousticOption> masterOptions, ModelingVent vent, Connector connector, string tubeSize)
 		{
 			List<IAcousticOption> vents = masterOptions.ToList();

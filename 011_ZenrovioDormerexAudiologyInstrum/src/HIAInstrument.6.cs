@@ -90,6 +90,31 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         }
 
         /// <summary>
+        /// Sets a parameter on channel 0 and returns the value it now holds. With validate false
+        /// the value is not checked against the parameter's range: one outside it is clipped to
+        /// the range instead of rejected.
+        /// </summary>
+        public double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, double value, bool validate)
+        {
+            return m_engineeringInstrument.SetParamValue(GetMemoryType(memoryTypeID, paramID), GetParamID(paramID), 0, value, !validate);
+        }
+
+        public double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex, double value)
+        {
+            return SetParamValue(memoryTypeID, paramID, channelIndex, value, false);
+        }
+
+        /// <summary>
+        /// Sets a parameter in the instrument and returns the value it now holds. The instrument
+        /// sends no single value to the aid: the fitting writes its memories to the aids. So with
+        /// autoWrite (or dspupdate, the aid's DSP following at once) false, nothing is sent.
+        /// </summary>
+        public double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex, double value, bool autoWrite = false, bool dspupdate = false)
+        {
+            return SetParamValue(memoryTypeID, paramID, channelIndex, value, false);
+        }
+
+        /// <summary>
         /// Sets a parameter and returns the value it now holds (quantized by the firmware).
         /// </summary>
         /// <param name="clipIfValueOutOfBounds">True to clip a value outside the parameter's range

@@ -266,7 +266,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 AddInstrumentAdjustmentToInstrument(CreateVCIncreaseBeepToneFrequencyAdjustment(hiaInstrument), hiaInstrument);
                 AddInstrumentAdjustmentToInstrument(CreateVCDecreaseBeepToneFrequencyAdjustment(hiaInstrument), hiaInstrument);
                 // Here the level group uses the cap-switch variant. In it, only the main level
-                // adjustment passes adjustVolumeControl.
+                // adjustment is added as an indicator tone level adjustment.
                 AddCapSwitchVCBeepToneLevel(hiaInstrument);
                 AddInstrumentAdjustmentToInstrument(CreateVCIncreaseBeepToneLevelAdjustment(hiaInstrument), hiaInstrument);
                 AddInstrumentAdjustmentToInstrument(CreateVCDecreaseBeepToneLevelAdjustment(hiaInstrument), hiaInstrument);
@@ -304,8 +304,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
         private void AddCapSwitchVCBeepToneLevel(HIAInstrument hiaInstrument)
         {
-            // Only the main beep-tone level is added with adjustVolumeControl here. The max and
-            // min levels use the default, which is where this differs from AddVCBeepToneLevel.
+            // Only the main beep-tone level is added as an indicator tone level adjustment here.
+            // The max and min levels are not, which is where this differs from AddVCBeepToneLevel.
             AddInstrumentAdjustmentToInstrument(CreateVCBeepToneLevelAdjustment(hiaInstrument), hiaInstrument, indicatorToneLevelAdjustment: true);
             AddInstrumentAdjustmentToInstrument(CreateVCMaxBeepToneLevelAdjustment(hiaInstrument), hiaInstrument);
             AddInstrumentAdjustmentToInstrument(CreateVCMinBeepToneLevelAdjustment(hiaInstrument), hiaInstrument);

@@ -382,6 +382,37 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             }
         }
 
+        /// <summary>
+        /// Reflects the adjustments from parameters just loaded into the instrument, which are
+        /// trusted (nothing is written back): the instrument's own adjustments too when
+        /// checkForInstrumentEventsAlso is set, and the adjustments of every memory, or of the
+        /// fitted memories only when allMemories is false.
+        /// </summary>
+        public static void ReflectInstrumentAndMemoryAdjustments(IAudiologyInstrument instrument, bool checkForInstrumentEventsAlso, bool allMemories)
+        {
+            var hiaInstrument = (HIAInstrument)instrument;
+            using (hiaInstrument.BeginSuppressUpdatesToStreamBoostMemoryTransaction())
+            {
+                if (checkForInstrumentEventsAlso)
+                {
+                    ReflectInstrumentAdjustments(hiaInstrument, true);
+                }
+                if (allMemories)
+                {
+                    ReflectAllMemoryAdjustments(hiaInstrument, true);
+                }
+                else
+                {
+                    foreach (var memory in hiaInstrument.Memories)
+                    {
+                        ReflectMemoryAdjustments(memory, true);
+                    }
+                }
+                hiaInstrument.VolumeControlManager.RefreshIsAnyVolumeControlEnabled();
+                CommonAdjustmentFunctions.CalculateAvailableIndicatorAndAlertState(hiaInstrument, false, new List<IndicatorID>() { IndicatorID.NONE });
+            }
+        }
+
         internal static void ReflectInstrumentAdjustments(HIAInstrument hiaInstrument, bool trusted)
         {
             // Reserve gain handling of volume control changes is held off while positions are

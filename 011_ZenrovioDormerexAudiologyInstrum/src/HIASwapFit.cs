@@ -203,7 +203,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             aiDestination.Model.Gender = aiSource.Model.Gender;
 
             //Create the default instrument
-            var aiDefaults = HIAFactorySettingsProvider.CreateSimulatedInstrument(aiDestination, bestFitBinaurally: bestFitDeviceBinaurally);
+            var aiDefaults = HIAFactorySettingsProvider.CreateSimulatedInstrument(aiDestination, includeAccessoryOptions: true, configureAsDefault: true, bestFitDeviceBinaurally: bestFitDeviceBinaurally);
 
             if (aiDefaults.Definition.SupportsAudiologyFeature(AudiologyFeature.AcousticOptionsForWithNonVent))
             {

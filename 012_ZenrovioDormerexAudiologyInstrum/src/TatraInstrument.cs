@@ -621,7 +621,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             DeserializeDataWithNoMDAsInto(deserializer, skipAidIsKingData);
             // Adjustments are reflected from the freshly loaded parameters before linked memories
             // are restored, so linking works on current positions.
-            HIAInstrumentBuilder.ReflectInstrumentAndMemoryAdjustments(this, true, false);
+            HIAInstrumentBuilder.ReflectInstrumentAndMemoryAdjustments(this, checkForInstrumentEventsAlso: true, allMemories: false);
             deserializer.DeserializeLinkedMemories();
 
             //mark for adaption that will occur later.

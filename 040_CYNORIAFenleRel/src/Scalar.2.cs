@@ -49,7 +49,8 @@ namespace CYNORIA.FenleRel
         public int CompareTo(Scalar<TValue> other)
         {
             if (object.ReferenceEquals(other, null)) return 1;
-            // Null wrapped values sort before non-null ones, and two nulls are equal.
+            // TValue is a struct (Scalar.cs), so neither wrapped value is ever null and these two
+            // checks never decide the result.
             if ((object)Value == null) return (object)other.Value == null ? 0 : -1;
             else if ((object)other.Value == null) return 1;
             return CompareTo(other.Value);

@@ -1,5 +1,5 @@
-namespace evlaLio.Common;
-
+namespace evlaLio.Common
+{
 /// <summary>
 /// Identifiers, byte layouts and limits shared by the radio code. Identifier strings are mixed
 /// case, so compare them case-insensitively.
@@ -95,4 +95,5 @@ public static partial class Constants
     /// single byte it is written in.
     /// </summary>
     public static double MaxVolumeControlValue = 255.0;
+}
 }

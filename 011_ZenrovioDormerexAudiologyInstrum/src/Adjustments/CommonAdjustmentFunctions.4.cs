@@ -614,9 +614,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             for (int channelCount = 0; channelCount < dspChannelsPerVoicedChannel; ++channelCount)
             {
                 double storedParam = audInst.GetParamValue(memType, paramIdentifier, channelCount);
-                audInst.SetParamValue(memType, paramIdentifier, channelCount, channelValues[channelCount], false);
+                audInst.SetParamValue(memType, paramIdentifier, channelCount, channelValues[channelCount], autoWrite: false);
                 channelValues[channelCount] = audInst.GetParamValue(memType, paramIdentifier, channelCount);
-                audInst.SetParamValue(memType, paramIdentifier, channelCount, storedParam, false);
+                audInst.SetParamValue(memType, paramIdentifier, channelCount, storedParam, autoWrite: false);
             }
         }
 
@@ -637,8 +637,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             for (int i = 0; i < pcValues.Length; i++)
             {
                 double storedParam = audInst.GetParamValue(MemoryTypeID.WIDE_Memory1, paramIdentifier, i);
-                quantizedValues[i] = audInst.SetParamValue(MemoryTypeID.WIDE_Memory1, paramIdentifier, i, pcValues[i], false);
-                audInst.SetParamValue(MemoryTypeID.WIDE_Memory1, paramIdentifier, i, storedParam, false);
+                quantizedValues[i] = audInst.SetParamValue(MemoryTypeID.WIDE_Memory1, paramIdentifier, i, pcValues[i], autoWrite: false);
+                audInst.SetParamValue(MemoryTypeID.WIDE_Memory1, paramIdentifier, i, storedParam, autoWrite: false);
             }
 
             return quantizedValues;

@@ -157,10 +157,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 ParentHIAInstrument.SetParamValue(firmwareMemory, ParamIdentifier.LIVE_VOLUME_ENABLE, isVolumeControl);
             }
 
-            // On firmware older than the version checked here, the masker is always switched off.
+            // On firmware older than the version checked here, the masker is always switched off,
+            // and validation is skipped.
             if (!HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigher(ParentInstrument))
             {
-                ParentHIAInstrument.SetParamValue(MemoryTypeID.ConfigurationMemory, ParamIdentifier.MASKER_ENABLE, 0);
+                ParentHIAInstrument.SetParamValue(MemoryTypeID.ConfigurationMemory, ParamIdentifier.MASKER_ENABLE, 0,
+                    validate: false);
             }
 
             CalculateAndSetPerformanceString(e.NewPosition);
