@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Android.StandIn;
+using AndroidApp;
+using evlaLio.Common;
+using evlaLio.Data;
+using evlaLio.Location.Android;
+using Xunit;
+
+namespace Tests
+{
+	// Jobs of the app in demo mode, started as the host starts it: finding a lost hearing aid, and a
+	// custom memory written to the aids.
+	[Collection("App data folder")]
+	public class AppJobTests
+	{
+		static void DemoMode()
+		{
+			Device.PairDevice(null, null);
+			StartTests.Launch();
+			var clock = Stopwatch.StartNew();
+			// A first start offers demo mode once its scan finds no aids; a later one goes straight
+			// to the remote page.
+			while (!StartTests.Shown("leftVolumeSlider"))
+			{
+				if (StartTests.Shown("No hearing aids found"))
+				{
+					Device.Tap("Demo mode");
+				}
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), Device.Screen());
+				Thread.Sleep(50);
+			}
+		}
+
+		[Fact]
+		public void FindMyHearingAidShowsEachAidsSignalAndKeepsWhereItWasLost()
+		{
+			DemoMode();
+
+			// The signal page (the settings' entry opens it) waits for each aid; the aids' signal
+			// readings mark both bars connected.
+			Device.StartActivity(typeof(AndroidApp.Activities.FindHearingAidActivity));
+			StartTests.WaitFor("fragmentTopInclude");
+			Assert.Equal(2, Count("connection_indicator_pb"));
+			var clock = Stopwatch.StartNew();
+			while (Count("connection_indicator_image") < 2)
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(15), Device.Screen());
+				Thread.Sleep(100);
+			}
+			Assert.Equal(0, Count("connection_indicator_pb"));
+
+			// Past the map's notice that its locations need the internet, back to the remote page.
+			Device.Tap("OK");
+			Device.Back();
+			Assert.Equal("AndroidApp.Activities.MainActivity", StartTests.WaitFor("leftVolumeSlider"));
+
+			// The aids drop out where the phone was last fixed: that place is kept for each side.
+			GeoLocationCoordinator.Instance.MostRecentLocation = new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider) { Latitude = 47.375, Longitude = 8.5 };
+			ConnectionState.Instance.Bluetooth.DisconnectFromAllPeripherals();
+			Device.WaitIdle();
+			foreach (var side in new[] { Side.Left, Side.Right })
+			{
+				var lost = HALocationDataAccess.RetreieveHALocation(side);
+				Assert.Equal(("47.375", "8.5", LocationKey.Last), (lost.Latitude, lost.Longitude, lost.KeyLocation));
+			}
+			Assert.Empty(Device.TakeCrashes());
+		}
+
+		[Fact(Skip = "The demo aids' Tesla definition holds none of the preset memory parameters a memory's footprint is read from (Preset2_Default.SpecialGain1Knee, ...); the SoundSpace work on that definition brings them")]
+		public void ACustomMemoryMadeFromAnotherIsWrittenToTheAidsAndBecomesTheirMemory()
+		{
+			DemoMode();
+			var aids = ConnectionState.Instance.AidDispenser;
+			// The simulated aids' instruments are built in the background after they connect.
+			var clock = Stopwatch.StartNew();
+			while (!aids.CustomMemoriesReadyToWrite)
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30));
+				Thread.Sleep(50);
+			}
+
+			// As the naming prompt does: a copy of the aids' memory 1, with its settings read from
+			// the aids, under the user's name.
+			aids.CreateNewCustomMemoryFromAnotherMemory(1, "Cafe");
+			var cafe = aids.GetMemoryProvider().CustomMemories.Single(m => m.Name == "Cafe");
+			Assert.True(cafe.IsUserCreated);
+			Assert.NotEmpty(cafe.Footprint);
+
+			// Choosing it writes its settings into the aids' custom memory and switches them to it.
+			Assert.True(aids.WriteActiveMemoryToAllPeripherals(cafe.MemoryIndex, true, CancellationToken.None).Result);
+			Device.WaitIdle();
+			Assert.Empty(Device.TakeCrashes());
+		}
+
+		static int Count(string view)
+		{
+			return Device.Screen().Split('\n').Count(line => line.Contains("#" + view));
+		}
+	}
+}
