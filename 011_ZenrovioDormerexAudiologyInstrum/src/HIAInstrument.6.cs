@@ -128,9 +128,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         /// Sets an acoustic parameter from an acoustic value and returns the acoustic value it now
         /// holds.
         /// </summary>
-        public virtual double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifierAcoustic acousticParamID, int channelIndex, double value)
+        public virtual double SetParamValue(MemoryTypeID memoryTypeId, ParamIdentifierAcoustic paramID, int paramIndex, double paramValue)
         {
-            return m_engineeringInstrument.SetParamValue(memoryTypeID, acousticParamID, channelIndex, value);
+            return m_engineeringInstrument.SetParamValue(memoryTypeId, paramID, paramIndex, paramValue);
         }
 
         public virtual double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifierAcoustic acousticParamID, int channelIndex, double value, bool clipIfValueOutOfBounds)

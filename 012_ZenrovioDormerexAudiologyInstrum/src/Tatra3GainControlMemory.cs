@@ -197,8 +197,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                         compThreshold = compThreshold - fitDepthCurve.GetByIndex(ch.ChannelIndex);
                         expThreshold = expThreshold - fitDepthCurve.GetByIndex(ch.ChannelIndex);
 
-                        hia.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, compThreshold);
-                        hia.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, expThreshold);
+                        // dspupdate is false here, matching the widening branch in
+                        // CorrectThresholds.
+                        hia.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, compThreshold, dspupdate: false);
+                        hia.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, expThreshold, dspupdate: false);
                     }
                 }
             }
@@ -244,11 +246,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                             // The value returned by SetParamValue is used rather than the
                             // requested value. That keeps the local copy equal to what the
                             // parameter actually holds after any rounding or clamping.
-                            highChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, highChannelThreshold + highStep);
+                            highChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, highChannelThreshold + highStep, dspupdate: false);
                             // Comp is re-checked after exp moves, so it is not stepped once the
                             // gap is already within tolerance.
                             if (Math.Abs(lowChannelThreshold - highChannelThreshold - 15) > .1)
-                                lowChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, lowChannelThreshold - lowStep);
+                                lowChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, lowChannelThreshold - lowStep, dspupdate: false);
                         }
                         else
                         {
@@ -260,8 +262,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                             var lowStep = eng.FirmwareSpecification.GetParameterStepSize(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex);
                             var highStep = eng.FirmwareSpecification.GetParameterStepSize(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex);
 
-                            // This branch writes through the engineering instrument, unlike the
-                            // widening branch above.
+                            // This branch writes through the engineering instrument without
+                            // dspupdate: false, unlike the widening branch above.
                             highChannelThreshold = eng.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, highChannelThreshold - highStep);
                             if (Math.Abs(lowChannelThreshold - highChannelThreshold - 15) > .1)
                                 lowChannelThreshold = eng.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, lowChannelThreshold + lowStep);

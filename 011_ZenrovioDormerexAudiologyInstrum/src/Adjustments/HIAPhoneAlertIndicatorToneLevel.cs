@@ -58,11 +58,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			if (ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.HasAlertBeepProfiles) &&
 				(hia.Adjustments["StandbyBeepTonesLevel"] == null))
 			{
-				hia.SetParamValue(m_memoryTypeID, ParamIdentifierAcoustic.AlertBeepLevel,
-					0, hia.IndicatorMgr.GlobalTones.CurrentAverageLevel());
+				hia.SetParamValue(memoryTypeId: m_memoryTypeID, paramID: ParamIdentifierAcoustic.AlertBeepLevel,
+					paramIndex: 0, paramValue: hia.IndicatorMgr.GlobalTones.CurrentAverageLevel());
 
-				hia.SetParamValue(m_memoryTypeID, ParamIdentifierAcoustic.AlertSpeechLevel,
-					0, hia.IndicatorMgr.GlobalSpeech.CurrentAverageLevel());
+				hia.SetParamValue(memoryTypeId: m_memoryTypeID, paramID: ParamIdentifierAcoustic.AlertSpeechLevel,
+					paramIndex: 0, paramValue: hia.IndicatorMgr.GlobalSpeech.CurrentAverageLevel());
 			}
 		}
 
