@@ -70,7 +70,7 @@ namespace Tests
 		}
 
 		[Fact(Skip = "The demo aids' Tesla definition holds none of the preset memory parameters a memory's footprint is read from (Preset2_Default.SpecialGain1Knee, ...); the SoundSpace work on that definition brings them")]
-		public void ACustomMemoryMadeFromAnotherIsWrittenToTheAidsAndBecomesTheirMemory()
+		public void ACustomMemoryMadeFromAnotherIsWrittenToTheAids()
 		{
 			DemoMode();
 			var aids = ConnectionState.Instance.AidDispenser;
@@ -85,12 +85,16 @@ namespace Tests
 			// As the naming prompt does: a copy of the aids' memory 1, with its settings read from
 			// the aids, under the user's name.
 			aids.CreateNewCustomMemoryFromAnotherMemory(1, "Cafe");
-			var cafe = aids.GetMemoryProvider().CustomMemories.Single(m => m.Name == "Cafe");
+			// The demo's two aids keep a footprint each.
+			var cafe = (evlaLio.Logic.BinauralGeoMemory)aids.GetMemoryProvider().CustomMemories.Single(m => m.Name == "Cafe");
 			Assert.True(cafe.IsUserCreated);
-			Assert.NotEmpty(cafe.Footprint);
+			Assert.Equal((1, 1), (cafe.Left.ParentIndex, cafe.Right.ParentIndex));
+			Assert.NotEmpty(cafe.Left.Footprint);
+			Assert.NotEmpty(cafe.Right.Footprint);
 
-			// Choosing it writes its settings into the aids' custom memory and switches them to it.
-			Assert.True(aids.WriteActiveMemoryToAllPeripherals(cafe.MemoryIndex, true, CancellationToken.None).Result);
+			// Choosing it in the drawer writes its settings into the aids' custom memory and switches
+			// the aids to that memory.
+			Assert.True(aids.WriteActiveMemoryToAllPeripherals(cafe.MemoryIndex, true).Result);
 			Device.WaitIdle();
 			Assert.Empty(Device.TakeCrashes());
 		}
