@@ -48,6 +48,11 @@ namespace Tests
 			return Device.CurrentActivity.GetType().FullName;
 		}
 
+		static int Volume(string slider)
+		{
+			return Device.Run(() => ((AndroidApp.Views.CustomVolumeSlider)Device.FindView(slider)).Progress);
+		}
+
 		[Fact]
 		public void SetupListsPairedAidsToConfirmAndOffersDemoModeWhenNoneArePaired()
 		{
@@ -70,7 +75,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DemoModeReachesTheRemotePageAndTheNextStartGoesStraightThere()
+		public void DemoModeReachesTheRemotePageWithItsHintsAndPadAndTheNextStartGoesStraightThere()
 		{
 			Device.PairDevice(null, null);
 			Launch();
@@ -79,6 +84,25 @@ namespace Tests
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
 			Assert.True(Shown("rightVolumeSlider"));
 			Assert.True(Shown("mute_button"));
+
+			// The first start's What's new, once tapped away, leads to the remote page's hints, a tap
+			// each, and back to the page.
+			WaitFor("whats_new_layout");
+			Device.Tap("whats_new_layout");
+			for (int hint = 0; hint < 3; hint++)
+			{
+				Assert.Equal("Coachmarks.Android.CoachmarkActivity", WaitFor("pager"));
+				Device.Tap("pager");
+			}
+			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("stereoPad"));
+
+			// A drag up the pad raises both sides a step per dp.
+			int left = Volume("leftVolumeSlider"), right = Volume("rightVolumeSlider");
+			Device.Drag("stereoPad", 0, -20 * Android.App.Application.Context.Resources.DisplayMetrics.Density);
+			var clock = Stopwatch.StartNew();
+			while ((Volume("leftVolumeSlider") != left + 20 || Volume("rightVolumeSlider") != right + 20) && clock.Elapsed < TimeSpan.FromSeconds(10))
+				Thread.Sleep(50);
+			Assert.Equal(new[] { left + 20, right + 20 }, new[] { Volume("leftVolumeSlider"), Volume("rightVolumeSlider") });
 
 			Device.Back();
 			Device.StartActivity(Device.LauncherActivity);

@@ -19,6 +19,7 @@ namespace Android.App
 		readonly Context _context;
 		Window _window;
 		bool _created;
+		bool _hidden;
 		bool _cancelable = true;
 		IDialogInterfaceOnDismissListener _dismissListener;
 		IDialogInterfaceOnCancelListener _cancelListener;
@@ -99,6 +100,7 @@ namespace Android.App
 				if (!IsShowing)
 					return;
 				Remove();
+				_hidden = true;
 			});
 		}
 
@@ -115,12 +117,13 @@ namespace Android.App
 		{
 			ActivityThread.RunOnMain(() =>
 			{
-				bool wasShowing = IsShowing;
-				if (wasShowing)
+				// A hidden dialog is still shown to Android: dismissing it tells the listeners, once.
+				bool wasShowing = IsShowing || _hidden;
+				if (IsShowing)
 					Remove();
-				if (wasShowing || _created)
+				_hidden = false;
+				if (wasShowing)
 				{
-					_created = wasShowing && _created;
 					_dismissListener?.OnDismiss(this);
 					DismissEvent?.Invoke(this, EventArgs.Empty);
 				}

@@ -1,6 +1,7 @@
 // Stands in for Android.OS Looper, Handler, HandlerThread and Message: a message queue per looper
 // thread; work posted to a handler runs in order (by due time) on its looper's thread. The main looper
-// runs on one host thread, started the first time it is asked for.
+// runs on one host thread, started the first time it is asked for; as on Xamarin.Android, that thread's
+// SynchronizationContext posts to it.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -44,6 +45,7 @@ namespace Android.OS
 						var thread = new System.Threading.Thread(() =>
 						{
 							PrepareMainLooper();
+							SynchronizationContext.SetSynchronizationContext(new LooperContext(new Handler(_main)));
 							ready.Set();
 							Loop();
 						}) { Name = "main", IsBackground = true };
@@ -205,6 +207,16 @@ namespace Android.OS
 		{
 			Quit();
 		}
+	}
+
+	/// <summary>The main thread's SynchronizationContext: posted work runs on the looper.</summary>
+	sealed class LooperContext : SynchronizationContext
+	{
+		readonly Handler _handler;
+
+		public LooperContext(Handler handler) { _handler = handler; }
+
+		public override void Post(SendOrPostCallback d, object state) { _handler.Post(() => d(state)); }
 	}
 
 	public sealed class Message : Java.Lang.Object

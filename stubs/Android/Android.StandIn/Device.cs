@@ -1,6 +1,6 @@
 // The stand-in's own entry point (no Android counterpart): what the phone does around the app. The host
 // configures it (the app's Resource class, its Resources folder, a data folder), launches the app's
-// Application and launcher activity, and acts as the user: tap, type, move a seek bar, press back,
+// Application and launcher activity, and acts as the user: tap, type, move a seek bar, drag, press back,
 // choose a menu item, read the screen. Everything runs on the main looper; each action waits until
 // the work it posted has run.
 using System;
@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
@@ -47,6 +48,29 @@ namespace Android.StandIn
 			System.Environment.SetEnvironmentVariable("HOME", ActivityThread.Folder("files"));
 			// .NET on Linux takes Personal from XDG_DOCUMENTS_DIR (else HOME/Documents, "" when missing).
 			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", ActivityThread.Folder("files"));
+			// The application's label as the manifest beside the Resources folder names it.
+			var manifest = resourceDirectory == null ? null : System.IO.Path.Combine(resourceDirectory, "..", "Properties", "AndroidManifest.xml");
+			if (manifest != null && System.IO.File.Exists(manifest))
+				ActivityThread.LabelRes = ResourceTable.ParseReference((string)XDocument.Load(manifest).Root.Element("application")?.Attribute(XName.Get("label", "http://schemas.android.com/apk/res/android")));
+			// As in a debug build on the phone, debug output and failed asserts go to the log and the app
+			// goes on (installed once: threads that trace share the listeners).
+			var listeners = System.Diagnostics.Trace.Listeners;
+			if (!listeners.OfType<LogTraceListener>().Any())
+			{
+				foreach (var d in listeners.OfType<System.Diagnostics.DefaultTraceListener>())
+					d.AssertUiEnabled = false;
+				listeners.Add(new LogTraceListener());
+			}
+		}
+
+		sealed class LogTraceListener : System.Diagnostics.TraceListener
+		{
+			public override void Write(string message) { WriteLine(message); }
+			public override void WriteLine(string message) { Android.Util.Log.Debug("mono", message); }
+			public override void Fail(string message, string detailMessage)
+			{
+				Android.Util.Log.Error("mono", "Assertion failed: " + message + (string.IsNullOrEmpty(detailMessage) ? "" : " " + detailMessage) + "\n" + System.Environment.StackTrace);
+			}
 		}
 
 		/// <summary>Pairs a device with the phone, as the user does in the Bluetooth settings (it is
@@ -319,6 +343,47 @@ namespace Android.StandIn
 					}
 				}
 				throw new InvalidOperationException("Nothing takes a tap on '" + name + "'");
+			});
+		}
+
+		/// <summary>A finger put down at the view's centre, moved in steps by (dx, dy) and lifted. The
+		/// view, else the first parent that takes the down, gets the moves and the up, unless a parent
+		/// intercepts them (a pager takes a sideways drag): the view then gets a cancel.</summary>
+		public static void Drag(string name, float dx, float dy)
+		{
+			Run(() =>
+			{
+				var view = Require(name);
+				var groups = new List<ViewGroup>();
+				for (var p = view.Parent as ViewGroup; p != null; p = p.Parent as ViewGroup)
+					groups.Insert(0, p);
+				float x = view.Width / 2f, y = view.Height / 2f;
+				var start = SystemClock.UptimeMillis();
+				var down = MotionEvent.Obtain(start, start, MotionEventActions.Down, x, y, MetaKeyStates.None);
+				down.Under = view;
+				View target = groups.FirstOrDefault(g => g.OnInterceptTouchEvent(down));
+				for (var v = view; target == null && v != null; v = v.Parent as View)
+					if (v.DispatchTouchEvent(down))
+						target = v;
+				if (target == null)
+					throw new InvalidOperationException("Nothing takes a drag on '" + name + "'");
+				const int steps = 10;
+				for (int i = 1; i <= steps + 1; i++)
+				{
+					int at = Math.Min(i, steps);
+					var e = MotionEvent.Obtain(start, start + i * 16, i > steps ? MotionEventActions.Up : MotionEventActions.Move, x + dx * at / steps, y + dy * at / steps, MetaKeyStates.None);
+					e.Under = view;
+					var parent = groups.TakeWhile(g => g != target).FirstOrDefault(g => g.OnInterceptTouchEvent(e));
+					if (parent != null)
+					{
+						var cancel = MotionEvent.Obtain(e);
+						cancel.SetAction(MotionEventActions.Cancel);
+						target.DispatchTouchEvent(cancel);
+						target = parent;
+					}
+					else
+						target.DispatchTouchEvent(e);
+				}
 			});
 		}
 

@@ -1,6 +1,6 @@
 // Stands in for the support library's Android.Support.V4.Content (ContextCompat, FileProvider),
-// Android.Support.V4.View (ViewPager, PagerAdapter, GestureDetectorCompat), Android.Support.V4.Widget
-// (DrawerLayout, SwipeRefreshLayout).
+// Android.Support.V4.View (ViewPager, paged by SetCurrentItem or a sideways drag; PagerAdapter,
+// GestureDetectorCompat), Android.Support.V4.Widget (DrawerLayout, SwipeRefreshLayout).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -263,6 +263,93 @@ namespace Android.Support.V4.View
 			if (current != null)
 				_adapter.SetPrimaryItem(this, _current, current.Object);
 			_adapter.FinishUpdate(this);
+		}
+
+		// ---- touch: a sideways drag past the touch slop moves to the next page (dragged left) or the
+		// previous one (dragged right) when it was fast (a fling) or went past 60% of the pager's width.
+
+		const int ScrollStateIdle = 0;
+		const int ScrollStateDragging = 1;
+		float _downX, _downY;
+		long _downTime;
+		bool _dragging;
+
+		void Down(MotionEvent e)
+		{
+			_downX = e.GetX();
+			_downY = e.GetY();
+			_downTime = e.EventTime;
+			_dragging = false;
+		}
+
+		/// <summary>Starts a drag when the touch went further sideways than the slop, and more sideways than up or down.</summary>
+		bool StartDrag(MotionEvent e)
+		{
+			float dx = Math.Abs(e.GetX() - _downX);
+			if (!_dragging && dx > 8 * Resources.DisplayMetrics.Density && dx > Math.Abs(e.GetY() - _downY))
+			{
+				_dragging = true;
+				DispatchScrollState(ScrollStateDragging);
+			}
+			return _dragging;
+		}
+
+		void DispatchScrollState(int state)
+		{
+			_singleListener?.OnPageScrollStateChanged(state);
+			foreach (var l in _listeners.ToArray())
+				l.OnPageScrollStateChanged(state);
+		}
+
+		/// <summary>A sideways drag is the pager's unless a pager under the finger can page that way.</summary>
+		public override bool OnInterceptTouchEvent(MotionEvent ev)
+		{
+			if (ev.Action == MotionEventActions.Down)
+				Down(ev);
+			else if (ev.Action == MotionEventActions.Move)
+			{
+				for (var v = ev.Under; v != null && v != this; v = v.Parent as View)
+					if (v is ViewPager inner && inner.CanPage(ev.GetX() - _downX))
+						return false;
+				return StartDrag(ev);
+			}
+			return false;
+		}
+
+		bool CanPage(float dx)
+		{
+			return _adapter != null && (dx < 0 ? _current < _adapter.Count - 1 : dx > 0 && _current > 0);
+		}
+
+		public override bool OnTouchEvent(MotionEvent e)
+		{
+			if (_adapter == null || _adapter.Count == 0)
+				return false;
+			switch (e.Action)
+			{
+				case MotionEventActions.Down:
+					Down(e);
+					break;
+				case MotionEventActions.Move:
+					StartDrag(e);
+					break;
+				case MotionEventActions.Up:
+				case MotionEventActions.Cancel:
+					if (!_dragging)
+						break;
+					_dragging = false;
+					if (e.Action == MotionEventActions.Up)
+					{
+						float dx = e.GetX() - _downX, density = Resources.DisplayMetrics.Density;
+						long time = Math.Max(1, e.EventTime - _downTime);
+						bool fling = Math.Abs(dx) > 25 * density && Math.Abs(dx) * 1000 / time > 400 * density;
+						int pages = fling ? 1 : (int)(Math.Abs(dx) / Math.Max(1, Width) + 0.4f);
+						SetCurrentItem(_current - Math.Sign(dx) * pages, true);
+					}
+					DispatchScrollState(ScrollStateIdle);
+					break;
+			}
+			return true;
 		}
 
 		/// <summary>Only the current page shows.</summary>

@@ -83,7 +83,8 @@ namespace Android.Support.V7.Widget
 		public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) { return new Android.Support.V7.App.ActionBar.LayoutParams(Context, attrs); }
 	}
 
-	/// <summary>A list whose rows the adapter makes as view holders; filled in the layout pass.</summary>
+	/// <summary>A list whose rows the adapter makes as view holders; filled in the layout pass, where a
+	/// data change binds the kept holders again.</summary>
 	public class RecyclerView : ViewGroup
 	{
 		Adapter _adapter;
@@ -100,6 +101,8 @@ namespace Android.Support.V7.Widget
 		public void SetAdapter(Adapter adapter)
 		{
 			_adapter?.Detach(this);
+			RemoveAllViews();
+			_holders.Clear();
 			_adapter = adapter;
 			_adapter?.Attach(this);
 			MarkDirty();
@@ -132,18 +135,35 @@ namespace Android.Support.V7.Widget
 			if (!_dirty)
 				return;
 			_dirty = false;
-			RemoveAllViews();
-			_holders.Clear();
-			if (_adapter == null || _layout == null)
-				return;
-			for (int i = 0; i < _adapter.ItemCount; i++)
+			int count = _adapter == null || _layout == null ? 0 : _adapter.ItemCount;
+			// Each position keeps its holder while the view type stays and is bound again; only
+			// new positions (or another view type) create one.
+			for (int i = 0; i < count; i++)
 			{
-				var holder = _adapter.OnCreateViewHolder(this, _adapter.GetItemViewType(i));
+				var type = _adapter.GetItemViewType(i);
+				var holder = i < _holders.Count ? _holders[i] : null;
+				if (holder != null && holder.ItemViewType == type)
+				{
+					holder.Position = i;
+					_adapter.OnBindViewHolder(holder, i);
+					continue;
+				}
+				if (holder != null)
+					RemoveView(holder.ItemView);
+				holder = _adapter.OnCreateViewHolder(this, type);
 				holder.Position = i;
-				holder.ItemViewType = _adapter.GetItemViewType(i);
+				holder.ItemViewType = type;
 				_adapter.OnBindViewHolder(holder, i);
-				_holders.Add(holder);
-				AddView(holder.ItemView);
+				if (i < _holders.Count)
+					_holders[i] = holder;
+				else
+					_holders.Add(holder);
+				AddView(holder.ItemView, i);
+			}
+			while (_holders.Count > count)
+			{
+				RemoveView(_holders[count].ItemView);
+				_holders.RemoveAt(count);
 			}
 		}
 

@@ -71,7 +71,10 @@ namespace Android.Views
 			return new MotionEvent(action, x, y, downTime, eventTime);
 		}
 
-		public static MotionEvent Obtain(MotionEvent other) { return new MotionEvent(other.Action, other._x, other._y, other.DownTime, other.EventTime) { RawX = other.RawX, RawY = other.RawY }; }
+		public static MotionEvent Obtain(MotionEvent other) { return new MotionEvent(other.Action, other._x, other._y, other.DownTime, other.EventTime) { RawX = other.RawX, RawY = other.RawY, Under = other.Under }; }
+
+		/// <summary>The innermost view under the finger (the stand-in places no views, so it finds none by position).</summary>
+		internal View Under;
 
 		public MotionEventActions Action { get; private set; }
 		public MotionEventActions ActionMasked { get { return Action & MotionEventActions.Mask; } }

@@ -520,15 +520,15 @@ namespace Android.Views
 		}
 
 		/// <summary>Sizes the view from its layout parameters within the given space (a plain stand-in
-		/// for measure and layout), lets it fill itself, then its children; the root raises
-		/// GlobalLayout.</summary>
-		internal void PerformLayoutPass(int availableWidth, int availableHeight, bool isRoot)
+		/// for measure and layout; exact: the parent sized it), lets it fill itself, then its children;
+		/// the root raises GlobalLayout.</summary>
+		internal void PerformLayoutPass(int availableWidth, int availableHeight, bool isRoot, bool exact = false)
 		{
 			if (Visibility == ViewStates.Gone)
 				return;
 			var lp = _layoutParams;
-			int w = lp != null && lp.Width >= 0 ? lp.Width : availableWidth;
-			int h = lp != null && lp.Height >= 0 ? lp.Height : availableHeight;
+			int w = !exact && lp != null && lp.Width >= 0 ? lp.Width : availableWidth;
+			int h = !exact && lp != null && lp.Height >= 0 ? lp.Height : availableHeight;
 			OnLayoutPass();
 			SetFrame(_left, _top, w, h);
 			LayoutChildren(w - PaddingLeft - PaddingRight, h - PaddingTop - PaddingBottom);

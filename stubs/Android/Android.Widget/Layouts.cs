@@ -1,8 +1,10 @@
 // Stands in for the layout widgets of Android.Widget: LinearLayout, RelativeLayout, FrameLayout,
 // ScrollView/HorizontalScrollView, ViewAnimator/ViewSwitcher/ViewFlipper and their layout parameters.
-// They hold children; positions are not computed by the stand-in.
+// They hold children; positions are not computed by the stand-in, sizes only from the layout parameters
+// (and a LinearLayout's weights).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -37,6 +39,34 @@ namespace Android.Widget
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() { return new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent); }
 		protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) { return p is LayoutParams; }
 		protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) { return new LayoutParams(p); }
+
+		/// <summary>Children with a weight share, by weight, the length the set sizes of the others leave
+		/// along the orientation, on top of their own set size (content is not measured: a wrap_content
+		/// child leaves no length to subtract).</summary>
+		internal override void LayoutChildren(int width, int height)
+		{
+			bool vertical = Orientation == Orientation.Vertical;
+			int left = vertical ? height : width;
+			float weights = 0;
+			foreach (var c in Children)
+			{
+				if (c.Visibility != ViewStates.Gone && c.LayoutParameters is LayoutParams lp)
+				{
+					left -= Math.Max(0, vertical ? lp.Height : lp.Width);
+					weights += lp.Weight;
+				}
+			}
+			foreach (var c in Children.ToArray())
+			{
+				if (!(c.LayoutParameters is LayoutParams lp) || lp.Weight <= 0)
+				{
+					c.PerformLayoutPass(width, height, false);
+					continue;
+				}
+				int share = Math.Max(0, vertical ? lp.Height : lp.Width) + (int)(Math.Max(0, left) * lp.Weight / weights);
+				c.PerformLayoutPass(vertical ? (lp.Width >= 0 ? lp.Width : width) : share, vertical ? share : (lp.Height >= 0 ? lp.Height : height), false, true);
+			}
+		}
 
 		public new class LayoutParams : MarginLayoutParams
 		{
