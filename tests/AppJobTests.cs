@@ -99,6 +99,43 @@ namespace Tests
 			Assert.Empty(Device.TakeCrashes());
 		}
 
+		[Fact]
+		public void DemoAidsPostTheOngoingNotification()
+		{
+			DemoMode();
+			var clock = Stopwatch.StartNew();
+			while (!Device.Screen().Contains("notification 997"))
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(15), Device.Screen());
+				Thread.Sleep(100);
+			}
+			Assert.Empty(Device.TakeCrashes());
+		}
+
+		[Fact]
+		public void TheOverlayLeadsBackToSetupAfterTheBluetoothCoachmarks()
+		{
+			DemoMode();
+			// Out of demo mode, setup scans again.
+			Device.Run(() => ((GlobalApplication)Android.App.Application.Context).SetDemoModeState(false));
+			Device.StartActivity(typeof(AndroidApp.Activities.SetupActivity));
+			StartTests.WaitFor("No hearing aids found");
+			Device.Tap("Continue");
+			StartTests.WaitFor("Open the Bluetooth settings");
+			Device.Tap("Open the Bluetooth settings");
+			StartTests.WaitFor("Open the phone Bluetooth settings.");
+			// The three pages, the last one's tap dismisses them.
+			for (int i = 0; i < 3; i++)
+			{
+				Device.Tap("pager");
+			}
+			StartTests.WaitFor("Back to Hearing Aid Remote");
+			Device.Tap("Back to Hearing Aid Remote");
+			Device.WaitIdle();
+			Assert.False(StartTests.Shown("Back to Hearing Aid Remote"));
+			Assert.Equal("AndroidApp.Activities.SetupActivity", Device.CurrentActivity.GetType().FullName);
+		}
+
 		static int Count(string view)
 		{
 			return Device.Screen().Split('\n').Count(line => line.Contains("#" + view));
