@@ -174,6 +174,19 @@ namespace Android.App
 			get { lock (_lock) return _activities.ToArray(); }
 		}
 
+		static readonly List<Intent> _sentOut = new List<Intent>();
+
+		/// <summary>The intents sent to activities outside the app since the last call.</summary>
+		internal static Intent[] TakeSentOut()
+		{
+			lock (_lock)
+			{
+				var r = _sentOut.ToArray();
+				_sentOut.Clear();
+				return r;
+			}
+		}
+
 		internal static void StartActivity(Context from, Intent intent, int requestCode, Activity caller)
 		{
 			intent = new Intent(intent);
@@ -186,6 +199,8 @@ namespace Android.App
 			if (type == null)
 			{
 				Log.Info("ActivityManager", "No activity of the app takes " + intent + "; it would open outside the app");
+				lock (_lock)
+					_sentOut.Add(intent);
 				if (requestCode >= 0 && caller != null)
 					caller.DeliverResult(requestCode, Result.Canceled, null);
 				return;
@@ -337,6 +352,17 @@ namespace Android.App
 				service.OnCreate();
 			}
 			return service;
+		}
+
+		/// <summary>Runs work on the app's service that takes an intent (created when not running), on
+		/// the main looper, as the system does for a service it calls; false when no service takes it.</summary>
+		internal static bool WithService(Intent intent, Action<Service> work)
+		{
+			var type = Resolve(intent, typeof(Service));
+			if (type == null)
+				return false;
+			Post(() => work(GetService(type, true)));
+			return true;
 		}
 
 		internal static bool StopService(Intent intent)

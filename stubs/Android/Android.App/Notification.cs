@@ -44,15 +44,32 @@ namespace Android.App
 		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(Kind.Broadcast, context, requestCode, intent); }
 
 		/// <summary>Does what the intent was made for, as the system does when the user taps it.</summary>
-		public void Send()
+		public void Send() { Send(null); }
+
+		/// <summary>Sends the intent with the extras of another added, as the system does for a result
+		/// it delivers to a pending intent.</summary>
+		internal void Send(Intent fillIn)
 		{
+			var intent = Intent;
+			if (fillIn != null && fillIn.Extras != null)
+				intent = new Intent(Intent).PutExtras(fillIn.Extras);
 			switch (_kind)
 			{
-				case Kind.Activity: ActivityThread.StartActivity(_context, Intent, -1, null); break;
-				case Kind.Service: ActivityThread.StartService(_context, Intent); break;
-				default: ActivityThread.SendBroadcast(_context, Intent); break;
+				case Kind.Activity: ActivityThread.StartActivity(_context, intent, -1, null); break;
+				case Kind.Service: ActivityThread.StartService(_context, intent); break;
+				default: ActivityThread.SendBroadcast(_context, intent); break;
 			}
 		}
+
+		/// <summary>Two pending intents are the same when they are of one kind and request code, and
+		/// their intents name the same action, data and component.</summary>
+		public override bool Equals(object obj)
+		{
+			return obj is PendingIntent p && p._kind == _kind && p.RequestCode == RequestCode && p.Intent.Action == Intent.Action
+				&& Equals(p.Intent.Data?.ToString(), Intent.Data?.ToString()) && Equals(p.Intent.Component, Intent.Component);
+		}
+
+		public override int GetHashCode() { return RequestCode ^ (Intent.Component?.GetHashCode() ?? 0) ^ (Intent.Action?.GetHashCode() ?? 0); }
 
 		public void Cancel() { }
 

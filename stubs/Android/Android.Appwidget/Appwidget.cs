@@ -1,7 +1,9 @@
-// Stands in for Android.Appwidget: no home screen holds the app's widget, so updates are kept (by
-// provider) and nothing is drawn; an update broadcast reaches the provider's OnUpdate.
+// Stands in for Android.Appwidget: the widget's views are kept (by provider) and not drawn; an update
+// broadcast reaches the provider's OnUpdate, and pressing a button of the widget sends the pending intent
+// the app set on that view.
 using System;
 using System.Collections.Generic;
+using Android.App;
 using Android.Content;
 using Android.Widget;
 
@@ -20,6 +22,20 @@ namespace Android.Appwidget
 		public void UpdateAppWidget(ComponentName provider, RemoteViews views) { lock (_views) _views[provider.FlattenToString()] = views; }
 		public void UpdateAppWidget(int[] appWidgetIds, RemoteViews views) { }
 		public void UpdateAppWidget(int appWidgetId, RemoteViews views) { }
+
+		/// <summary>The user presses a view of the app's widget: the pending intent set on it is sent
+		/// (false when no view of that id has one).</summary>
+		internal static bool Press(int viewId)
+		{
+			PendingIntent click = null;
+			lock (_instance._views)
+				foreach (var v in _instance._views.Values)
+					click = click ?? v.ClickOn(viewId);
+			if (click == null)
+				return false;
+			click.Send();
+			return true;
+		}
 
 		/// <summary>No widget of the app is placed on the stand-in.</summary>
 		public int[] GetAppWidgetIds(ComponentName provider) { return new int[0]; }

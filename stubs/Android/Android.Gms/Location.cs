@@ -1,8 +1,10 @@
-// Stands in for Google Play services' Android.Gms.Location: the fused location API (no position ever
-// comes: the stand-in phone has no location), geofences (kept, never entered) and activity recognition
-// (no activity is detected).
+// Stands in for Google Play services' Android.Gms.Location: the fused location API (the phone's position,
+// Android.Locations.LocationManager's: the last one, and each new one to the listeners that asked for
+// updates), geofences (kept, never entered) and activity recognition (the activity the host says the
+// phone detects goes to each pending intent that asked for updates).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Gms.Common.Apis;
@@ -58,11 +60,57 @@ namespace Android.Gms.Location
 		public static readonly IFusedLocationProviderApi FusedLocationApi = new FusedLocation();
 		public static readonly IGeofencingApi GeofencingApi = new Geofencing();
 
+		/// <summary>The phone moved (on the main looper): each listener that asked for updates hears of it.</summary>
+		internal static void Move()
+		{
+			((FusedLocation)FusedLocationApi).Deliver();
+		}
+
+		/// <summary>Answers from the phone's position; a listener that asks for updates gets the
+		/// current position first, then each new one.</summary>
 		sealed class FusedLocation : Java.Lang.Object, IFusedLocationProviderApi
 		{
-			public Android.Locations.Location GetLastLocation(GoogleApiClient client) { return null; }
-			public PendingResult RequestLocationUpdates(GoogleApiClient client, LocationRequest request, ILocationListener listener) { return new PendingResult(Statuses.ResultSuccess); }
-			public PendingResult RemoveLocationUpdates(GoogleApiClient client, ILocationListener listener) { return new PendingResult(Statuses.ResultSuccess); }
+			readonly List<ILocationListener> _listeners = new List<ILocationListener>();
+
+			static Android.Locations.Location Position
+			{
+				get { var p = Android.Locations.LocationManager.Position; return p == null ? null : new Android.Locations.Location(p) { Provider = "fused" }; }
+			}
+
+			public Android.Locations.Location GetLastLocation(GoogleApiClient client) { return Position; }
+
+			public PendingResult RequestLocationUpdates(GoogleApiClient client, LocationRequest request, ILocationListener listener)
+			{
+				lock (_listeners)
+					if (!_listeners.Contains(listener))
+						_listeners.Add(listener);
+				ActivityThread.Post(() =>
+				{
+					var p = Position;
+					bool still;
+					lock (_listeners)
+						still = _listeners.Contains(listener);
+					if (p != null && still)
+						listener.OnLocationChanged(p);
+				});
+				return new PendingResult(Statuses.ResultSuccess);
+			}
+
+			public PendingResult RemoveLocationUpdates(GoogleApiClient client, ILocationListener listener)
+			{
+				lock (_listeners)
+					_listeners.Remove(listener);
+				return new PendingResult(Statuses.ResultSuccess);
+			}
+
+			internal void Deliver()
+			{
+				ILocationListener[] listeners;
+				lock (_listeners)
+					listeners = _listeners.ToArray();
+				foreach (var l in listeners)
+					l.OnLocationChanged(Position);
+			}
 		}
 
 		/// <summary>Keeps the registered geofences by request id.</summary>
@@ -100,10 +148,40 @@ namespace Android.Gms.Location
 		public static readonly Api API = new Api("ActivityRecognition.API");
 		public static readonly IActivityRecognitionApi ActivityRecognitionApi = new Recognition();
 
+		/// <summary>The phone detects an activity: the result goes to each pending intent that asked
+		/// for updates, in the extras ActivityRecognitionResult reads; false when none asked.</summary>
+		internal static bool Detect(int activityType)
+		{
+			PendingIntent[] callbacks;
+			var recognition = (Recognition)ActivityRecognitionApi;
+			lock (recognition.Callbacks)
+				callbacks = recognition.Callbacks.ToArray();
+			var result = new Intent();
+			result.PutExtra(ActivityRecognitionResult.ExtraType, activityType);
+			result.PutExtra(ActivityRecognitionResult.ExtraConfidence, 100);
+			foreach (var c in callbacks)
+				c.Send(result);
+			return callbacks.Length > 0;
+		}
+
 		sealed class Recognition : Java.Lang.Object, IActivityRecognitionApi
 		{
-			public PendingResult RequestActivityUpdates(GoogleApiClient client, long detectionIntervalMillis, PendingIntent callbackIntent) { return new PendingResult(Statuses.ResultSuccess); }
-			public PendingResult RemoveActivityUpdates(GoogleApiClient client, PendingIntent callbackIntent) { return new PendingResult(Statuses.ResultSuccess); }
+			internal readonly List<PendingIntent> Callbacks = new List<PendingIntent>();
+
+			public PendingResult RequestActivityUpdates(GoogleApiClient client, long detectionIntervalMillis, PendingIntent callbackIntent)
+			{
+				lock (Callbacks)
+					if (!Callbacks.Contains(callbackIntent))
+						Callbacks.Add(callbackIntent);
+				return new PendingResult(Statuses.ResultSuccess);
+			}
+
+			public PendingResult RemoveActivityUpdates(GoogleApiClient client, PendingIntent callbackIntent)
+			{
+				lock (Callbacks)
+					Callbacks.Remove(callbackIntent);
+				return new PendingResult(Statuses.ResultSuccess);
+			}
 		}
 	}
 
@@ -127,8 +205,8 @@ namespace Android.Gms.Location
 	/// <summary>A recognition result carried in the intent sent to the requester's pending intent.</summary>
 	public sealed class ActivityRecognitionResult : Java.Lang.Object
 	{
-		const string ExtraType = "com.google.android.location.internal.EXTRA_ACTIVITY_TYPE";
-		const string ExtraConfidence = "com.google.android.location.internal.EXTRA_ACTIVITY_CONFIDENCE";
+		internal const string ExtraType = "com.google.android.location.internal.EXTRA_ACTIVITY_TYPE";
+		internal const string ExtraConfidence = "com.google.android.location.internal.EXTRA_ACTIVITY_CONFIDENCE";
 
 		public ActivityRecognitionResult(DetectedActivity mostProbableActivity) { MostProbableActivity = mostProbableActivity; }
 

@@ -153,6 +153,7 @@ namespace Android.Gms.Maps
 		public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { _map = new GoogleMap(null); }
 
 		public void GetMapAsync(IOnMapReadyCallback callback) { Android.App.ActivityThread.Post(() => callback.OnMapReady(_map)); }
+		internal GoogleMap Map { get { return _map; } }
 		public void OnCreate(Bundle savedInstanceState) { }
 		public void OnResume() { }
 		public void OnPause() { }

@@ -1,6 +1,7 @@
 // Stands in for Google Play services' Android.Gms.Wearable (the watch data layer) and Android.Gms.Analytics:
-// no watch is connected (no nodes); data items are kept by the in-process data layer; messages go
-// nowhere. Analytics hits are counted, not sent.
+// no watch is connected (no nodes); data items are kept by the in-process data layer; messages to the watch
+// go nowhere, and a message from the watch (the host's) goes to the app's WearableListenerService.
+// Analytics hits are counted, not sent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,6 +67,7 @@ namespace Android.Gms.Wearable
 		public int GetInt(string key) { object v; return _values.TryGetValue(key, out v) ? Convert.ToInt32(v) : 0; }
 		public bool GetBoolean(string key) { object v; return _values.TryGetValue(key, out v) && v is bool b && b; }
 		public bool ContainsKey(string key) { return _values.ContainsKey(key); }
+		internal void Put(string key, object value) { _values[key] = value; }
 
 		public byte[] ToByteArray() { return JsonSerializer.SerializeToUtf8Bytes(_values); }
 
@@ -180,9 +182,33 @@ namespace Android.Gms.Wearable
 		}
 	}
 
-	/// <summary>A service the data layer would call with watch events; no watch sends any.</summary>
+	sealed class MessageEvent : Java.Lang.Object, IMessageEvent
+	{
+		readonly byte[] _data;
+
+		public MessageEvent(string path, byte[] data) { Path = path; _data = data; }
+
+		public string Path { get; }
+		public string SourceNodeId { get { return "watch"; } }
+		public byte[] GetData() { return _data; }
+	}
+
+	/// <summary>The service the data layer calls with the watch's events.</summary>
 	public abstract class WearableListenerService : Service
 	{
+		const string MessageReceived = "com.google.android.gms.wearable.MESSAGE_RECEIVED";
+
+		/// <summary>A message from the paired watch: a DataMap of the values reaches the app's listener
+		/// service (started when it is not running) on the main looper.</summary>
+		internal static bool Receive(string path, IDictionary<string, object> values)
+		{
+			var map = new DataMap();
+			foreach (var kv in values)
+				map.Put(kv.Key, kv.Value);
+			var message = new MessageEvent(path, map.ToByteArray());
+			return ActivityThread.WithService(new Intent(MessageReceived), s => ((WearableListenerService)s).OnMessageReceived(message));
+		}
+
 		public override IBinder OnBind(Intent intent) { return null; }
 		public virtual void OnDataChanged(DataEventBuffer dataEvents) { }
 		public virtual void OnMessageReceived(IMessageEvent messageEvent) { }

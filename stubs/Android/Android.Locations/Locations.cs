@@ -1,5 +1,7 @@
-// Stands in for Android.Locations: Location values, and a Geocoder that cannot look addresses up (that
-// needs the network, which the stand-in never reaches): it fails as Android's does without a network.
+// Stands in for Android.Locations: Location values, the phone's position (none until the host gives one;
+// then the GPS and network providers are on, and the listeners the app registered hear of each new
+// position), and a Geocoder that cannot look addresses up (that needs the network, which the stand-in
+// never reaches): it fails as Android's does without a network.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -86,7 +88,7 @@ namespace Android.Locations
 		}
 	}
 
-	/// <summary>No location provider is enabled on the stand-in phone.</summary>
+	/// <summary>The phone's position: no provider is enabled until the host sets one.</summary>
 	public class LocationManager : Java.Lang.Object
 	{
 		public const string GpsProvider = "gps";
@@ -94,9 +96,45 @@ namespace Android.Locations
 		public const string PassiveProvider = "passive";
 		public const string ProvidersChangedAction = "android.location.PROVIDERS_CHANGED";
 
-		public bool IsProviderEnabled(string provider) { return false; }
-		public Location GetLastKnownLocation(string provider) { return null; }
-		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener) { }
-		public void RemoveUpdates(ILocationListener listener) { }
+		static readonly List<KeyValuePair<string, ILocationListener>> _listeners = new List<KeyValuePair<string, ILocationListener>>();
+
+		/// <summary>The phone's last position, or null while it has none.</summary>
+		internal static Location Position { get; private set; }
+
+		/// <summary>The phone finds itself at a place (on the main looper): the providers turn on when
+		/// this is the first position, and each listener hears of it.</summary>
+		internal static void Move(double latitude, double longitude)
+		{
+			bool first = Position == null;
+			Position = new Location(GpsProvider) { Latitude = latitude, Longitude = longitude, Accuracy = 10, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+			KeyValuePair<string, ILocationListener>[] listeners;
+			lock (_listeners)
+				listeners = _listeners.ToArray();
+			foreach (var l in listeners)
+			{
+				if (first)
+					l.Value.OnProviderEnabled(l.Key);
+				l.Value.OnLocationChanged(At(l.Key));
+			}
+			if (first)
+				Android.App.ActivityThread.SendBroadcast(Android.App.ActivityThread.AppContext, new Intent(ProvidersChangedAction));
+		}
+
+		static Location At(string provider) { return new Location(Position) { Provider = provider }; }
+
+		public bool IsProviderEnabled(string provider) { return Position != null; }
+		public Location GetLastKnownLocation(string provider) { return Position == null ? null : At(provider); }
+
+		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
+		{
+			lock (_listeners)
+				_listeners.Add(new KeyValuePair<string, ILocationListener>(provider, listener));
+		}
+
+		public void RemoveUpdates(ILocationListener listener)
+		{
+			lock (_listeners)
+				_listeners.RemoveAll(l => l.Value == listener);
+		}
 	}
 }

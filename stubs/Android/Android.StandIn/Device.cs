@@ -1,8 +1,10 @@
 // The stand-in's own entry point (no Android counterpart): what the phone does around the app. The host
 // configures it (the app's Resource class, its Resources folder, a data folder), launches the app's
 // Application and launcher activity, and acts as the user: tap, type, move a seek bar, press back,
-// choose a menu item, read the screen. Everything runs on the main looper; each action waits until
-// the work it posted has run.
+// choose a menu item, read the screen (with a map's markers), follow a link, press a button of the
+// app's widget; and as the phone: its position, detected activity, beacons in range, system broadcasts,
+// messages from the watch. It reports the intents the app sends out of the app. Everything runs on the
+// main looper; each action waits until the work it posted has run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -218,19 +220,33 @@ namespace Android.StandIn
 		}
 
 		/// <summary>The shown view the user means by a name: an id name (the app's, then the platform's),
-		/// else a tag, else a text; the topmost window first.</summary>
+		/// else a tag, else a text; the topmost window first. "name#n" is the n-th (from 1) of the views
+		/// the name fits.</summary>
 		public static View FindView(string name)
 		{
 			var shown = Windows().Reverse().SelectMany(w => Descendants(w)).Where(Shown).ToList();
+			var found = Named(shown, name).FirstOrDefault();
+			int hash = name.LastIndexOf('#'), n;
+			if (found == null && hash > 0 && int.TryParse(name.Substring(hash + 1), out n) && n >= 1)
+				found = Named(shown, name.Substring(0, hash)).Skip(n - 1).FirstOrDefault();
+			return found;
+		}
+
+		static List<View> Named(List<View> shown, string name)
+		{
 			bool IdIs(View v, StringComparison c)
 			{
 				var id = IdName(v);
 				return id != null && (string.Equals(id, name, c) || string.Equals(id, "android:" + name, c));
 			}
-			return shown.FirstOrDefault(v => IdIs(v, StringComparison.Ordinal))
-				?? shown.FirstOrDefault(v => IdIs(v, StringComparison.OrdinalIgnoreCase))
-				?? shown.FirstOrDefault(v => v.Tag != null && v.Tag.ToString() == name)
-				?? shown.FirstOrDefault(v => Text(v) == name);
+			var fits = new Func<View, bool>[]
+			{
+				v => IdIs(v, StringComparison.Ordinal),
+				v => IdIs(v, StringComparison.OrdinalIgnoreCase),
+				v => v.Tag != null && v.Tag.ToString() == name,
+				v => Text(v) == name
+			};
+			return fits.Select(f => shown.Where(f).ToList()).FirstOrDefault(m => m.Count > 0) ?? new List<View>();
 		}
 
 		static View Require(string name)
@@ -283,6 +299,9 @@ namespace Android.StandIn
 				line.Append(" [disabled]");
 			if (v.Tag != null && !(v.Tag is Java.Lang.JavaObjectWrapper))
 				line.Append(" tag=").Append(v.Tag);
+			if (v is Android.Gms.Maps.MapView map)
+				foreach (var m in map.Map.Markers.Where(m => m.Visible))
+					line.Append(" marker ").Append(m.Position.Latitude).Append(',').Append(m.Position.Longitude).Append(m.Title != null ? " \"" + m.Title + "\"" : "");
 			sb.AppendLine(line.ToString());
 			if (v is ViewGroup g)
 				foreach (var child in g.Children.ToArray())
@@ -292,16 +311,24 @@ namespace Android.StandIn
 
 		// ---- the user's actions
 
-		/// <summary>A finger on the view: down and up go to the view, else to the first parent that takes
-		/// the touch; a row of an adapter view is an item click.</summary>
-		public static void Tap(string name)
+		/// <summary>A finger on the view (at its centre, or at a point in it): down and up go to the view,
+		/// else to the first parent that takes the touch (at that point in the parent); a row of an
+		/// adapter view is an item click.</summary>
+		public static void Tap(string name) { Tap(name, float.NaN, float.NaN); }
+
+		public static void Tap(string name, float x, float y)
 		{
 			Run(() =>
 			{
 				var view = Require(name);
+				if (float.IsNaN(x))
+				{
+					x = view.Width / 2f;
+					y = view.Height / 2f;
+				}
+				else if (x < 0 || y < 0 || x > view.Width || y > view.Height)
+					throw new ArgumentException("(" + x + ", " + y + ") is outside '" + name + "' (" + view.Width + " x " + view.Height + ")");
 				var now = SystemClock.UptimeMillis();
-				var down = MotionEvent.Obtain(now, now, MotionEventActions.Down, view.Width / 2f, view.Height / 2f, MetaKeyStates.None);
-				var up = MotionEvent.Obtain(now, now + 50, MotionEventActions.Up, view.Width / 2f, view.Height / 2f, MetaKeyStates.None);
 				View child = null;
 				for (var v = view; v != null; child = v, v = v.Parent as View)
 				{
@@ -312,11 +339,15 @@ namespace Android.StandIn
 							list.PerformItemClick(child, position, list.GetItemIdAtPosition(position));
 						return;
 					}
+					var down = MotionEvent.Obtain(now, now, MotionEventActions.Down, x, y, MetaKeyStates.None);
+					var up = MotionEvent.Obtain(now, now + 50, MotionEventActions.Up, x, y, MetaKeyStates.None);
 					if (v.DispatchTouchEvent(down))
 					{
 						v.DispatchTouchEvent(up);
 						return;
 					}
+					x += v.GetX();
+					y += v.GetY();
 				}
 				throw new InvalidOperationException("Nothing takes a tap on '" + name + "'");
 			});
@@ -378,13 +409,130 @@ namespace Android.StandIn
 				var activity = ActivityThread.TopActivity;
 				if (activity == null)
 					throw new InvalidOperationException("No activity");
-				var id = ResourceTable.GetId("id", name, false);
+				var id = name == "home" ? Android.Resource.Id.Home : ResourceTable.GetId("id", name, false);
 				if (id == 0)
 					id = ResourceTable.GetId("id", name, true);
 				if (id == 0)
 					throw new ArgumentException("No id '" + name + "'");
 				return activity.PerformOptionsItem(id);
 			});
+		}
+
+		/// <summary>Follows a link in the web view on screen, as a tap on it does: the app's web view
+		/// client may take it, else the view loads it.</summary>
+		public static void Link(string url)
+		{
+			Run(() =>
+			{
+				var web = Windows().Reverse().SelectMany(w => Descendants(w)).Where(Shown).OfType<Android.Webkit.WebView>().FirstOrDefault();
+				if (web == null)
+					throw new InvalidOperationException("No web view on screen");
+				web.Follow(url);
+			});
+		}
+
+		/// <summary>Presses a button (by id name) of the app's home-screen widget.</summary>
+		public static void Widget(string name)
+		{
+			Run(() =>
+			{
+				if (!Android.Appwidget.AppWidgetManager.Press(ResourceTable.GetId("id", name, false)))
+					throw new InvalidOperationException("The app's widget has no button '" + name + "' (the widget is drawn after an app widget update broadcast)");
+			});
+		}
+
+		// ---- the phone
+
+		/// <summary>The phone's position (degrees): the last location, and the updates the app asked for.</summary>
+		public static void Locate(double latitude, double longitude)
+		{
+			Run(() =>
+			{
+				Android.Locations.LocationManager.Move(latitude, longitude);
+				Android.Gms.Location.LocationServices.Move();
+			});
+		}
+
+		/// <summary>The activity the phone detects (a DetectedActivity name such as InVehicle, or its
+		/// number), delivered to the app's activity recognition requests.</summary>
+		public static void DetectActivity(string type)
+		{
+			int code;
+			if (!int.TryParse(type, out code))
+			{
+				var field = typeof(Android.Gms.Location.DetectedActivity).GetFields(BindingFlags.Public | BindingFlags.Static)
+					.FirstOrDefault(f => f.IsLiteral && string.Equals(f.Name, type.Replace("_", ""), StringComparison.OrdinalIgnoreCase));
+				if (field == null)
+					throw new ArgumentException("No activity '" + type + "'");
+				code = (int)field.GetValue(null);
+			}
+			Run(() =>
+			{
+				if (!Android.Gms.Location.ActivityRecognition.Detect(code))
+					throw new InvalidOperationException("The app asked for no activity updates");
+			});
+		}
+
+		/// <summary>A beacon in range of the beacon scanner, at a distance in metres.</summary>
+		public static void Beacon(string uuid, int major, int minor, double meters)
+		{
+			AltBeaconOrg.BoundBeacon.BeaconManager.Place(uuid, major, minor, meters);
+		}
+
+		/// <summary>A system broadcast with extras, to the app's registered and declared receivers.</summary>
+		public static void Broadcast(string action, IDictionary<string, object> extras)
+		{
+			Run(() =>
+			{
+				var intent = new Intent(action);
+				var bundle = new Bundle();
+				foreach (var kv in extras)
+					bundle.PutValue(kv.Key, kv.Value);
+				intent.PutExtras(bundle);
+				ActivityThread.SendBroadcast(ActivityThread.AppContext, intent);
+			});
+		}
+
+		/// <summary>A message from the paired watch: a path and a data map of values.</summary>
+		public static void Watch(string path, IDictionary<string, object> values)
+		{
+			Run(() =>
+			{
+				if (!Android.Gms.Wearable.WearableListenerService.Receive(path, values))
+					throw new InvalidOperationException("No service of the app takes the watch's messages");
+			});
+		}
+
+		/// <summary>The intents the app sent out of the app (to activities not its own) since the last
+		/// call: action, data, type and extras.</summary>
+		public static string[] TakeSentOut()
+		{
+			return ActivityThread.TakeSentOut().Select(Describe).ToArray();
+		}
+
+		static string Describe(Intent intent)
+		{
+			var sb = new StringBuilder(intent.Action ?? "(no action)");
+			if (intent.Data != null)
+				sb.Append(" data=").Append(intent.Data);
+			if (intent.Type != null)
+				sb.Append(" type=").Append(intent.Type);
+			var extras = intent.Extras;
+			if (extras != null)
+				foreach (var key in extras.KeySet())
+					sb.Append(' ').Append(key).Append('=').Append(Describe(extras.GetValue(key)));
+			return sb.ToString();
+		}
+
+		static string Describe(object value)
+		{
+			switch (value)
+			{
+				case Intent i: return "{" + Describe(i) + "}";
+				case string s: return "\"" + s.Replace("\n", "\\n") + "\"";
+				case System.Collections.IEnumerable e: return "[" + string.Join(", ", e.Cast<object>().Select(Describe)) + "]";
+				default: return value?.ToString() ?? "null";
+			}
 		}
 	}
 }

@@ -103,6 +103,13 @@ namespace Android.Webkit
 			});
 		}
 
+		/// <summary>A tapped link: the client may take it, else the view loads it.</summary>
+		internal void Follow(string url)
+		{
+			if (!_client.ShouldOverrideUrlLoading(this, url))
+				LoadUrl(url);
+		}
+
 		static string ReadLocal(string url)
 		{
 			const string asset = "file:///android_asset/";

@@ -69,6 +69,7 @@ namespace Android.Widget
 		public void SetTextViewText(int viewId, Java.Lang.ICharSequence text) { _texts[viewId] = text?.ToString(); }
 		public void SetImageViewResource(int viewId, int srcId) { _images[viewId] = srcId; }
 		public void SetOnClickPendingIntent(int viewId, PendingIntent pendingIntent) { _clicks[viewId] = pendingIntent; }
+		internal PendingIntent ClickOn(int viewId) { PendingIntent p; return _clicks.TryGetValue(viewId, out p) ? p : null; }
 		public void SetInt(int viewId, string methodName, int value) { }
 		public void SetBoolean(int viewId, string methodName, bool value) { }
 		public void SetViewVisibility(int viewId, Android.Views.ViewStates visibility) { }
