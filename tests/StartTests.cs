@@ -13,7 +13,7 @@ namespace Tests
 	[Collection("App data folder")]
 	public class StartTests
 	{
-		static void Launch()
+		internal static void Launch()
 		{
 			var folder = Directory.GetCurrentDirectory();
 			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
@@ -29,14 +29,14 @@ namespace Tests
 			Device.Launch(application);
 		}
 
-		static bool Shown(string view)
+		internal static bool Shown(string view)
 		{
 			return Device.Run(() => Device.FindView(view)) != null;
 		}
 
 		/// <summary>Waits (the app copies its data files and scans in the background) until the
 		/// screen holds the view, and returns the activity on screen.</summary>
-		static string WaitFor(string view)
+		internal static string WaitFor(string view)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!Shown(view))
