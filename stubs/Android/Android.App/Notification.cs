@@ -61,6 +61,16 @@ namespace Android.App
 			}
 		}
 
+		/// <summary>Two pending intents are the same when they are of one kind and request code, and
+		/// their intents name the same action, data and component.</summary>
+		public override bool Equals(object obj)
+		{
+			return obj is PendingIntent p && p._kind == _kind && p.RequestCode == RequestCode && p.Intent.Action == Intent.Action
+				&& Equals(p.Intent.Data?.ToString(), Intent.Data?.ToString()) && Equals(p.Intent.Component, Intent.Component);
+		}
+
+		public override int GetHashCode() { return RequestCode ^ (Intent.Component?.GetHashCode() ?? 0) ^ (Intent.Action?.GetHashCode() ?? 0); }
+
 		public void Cancel() { }
 
 		public class CanceledException : Exception { }
