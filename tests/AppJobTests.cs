@@ -16,7 +16,7 @@ namespace Tests
 	[Collection("App data folder")]
 	public class AppJobTests
 	{
-		static void DemoMode()
+		internal static void DemoMode()
 		{
 			Device.PairDevice(null, null);
 			StartTests.Launch();

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Android.StandIn;
 using AndroidApp;
+using evlaLio.Location.Android;
+using evlaLio.Logic;
 using Xunit;
 
 namespace Tests
@@ -50,6 +53,65 @@ namespace Tests
 			var memory = ConnectionState.Instance.AidDispenser.GetMemoryProvider().GetAllMemories().Single(m => m.MemoryIndex == 1);
 			Assert.Equal(47.3769, memory.Location.Latitude, 4);
 			Assert.Equal(8.5417, memory.Location.Longitude, 4);
+		}
+
+		[Fact]
+		public void AMemoryTakesTheBeaconChosenFromThoseInRange()
+		{
+			AppJobTests.DemoMode();
+			Device.Locate(47.3769, 8.5417);
+			// The beacon option of the settings.
+			ConnectionState.Instance.ShowBeacons = true;
+			Device.Beacon(BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, 1, 2, 1.5);
+
+			Device.Tap("drawer_handler_button");
+			StartTests.WaitFor("memoryListEditButton#3");
+			Device.Tap("memoryListEditButton#3");
+			StartTests.WaitFor("Location");
+			var clock = Stopwatch.StartNew();
+			while (!(Device.CurrentActivity is AndroidApp.Activities.LocationActivity))
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "the location screen never opened:\n" + Device.Screen());
+				Device.Tap("Location");
+				Thread.Sleep(200);
+			}
+
+			// The beacon list ranges what is in range; the one tapped is the memory's once saved.
+			Device.Tap("Beacon");
+			StartTests.WaitFor("beaconId");
+			Device.Tap("beaconId");
+			Device.Tap("topbar_save");
+			Assert.Equal("AndroidApp.Activities.XFMemoryHubActivity", StartTests.WaitFor("Beacon set"));
+			var beacon = ConnectionState.Instance.AidDispenser.GetMemoryProvider().GetAllMemories().Single(m => m.MemoryIndex == 2).BeaconRegion;
+			Assert.Equal((BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, 1, 2), (beacon.ProximityUUID, (int)beacon.Major, (int)beacon.Minor));
+		}
+
+		class Regions : ICommonLocationStrategy
+		{
+			public readonly List<string> Crossed = new List<string>();
+			public void RegionEntered(string regionID) { Crossed.Add("entered " + regionID); }
+			public void RegionLeft(string regionID) { Crossed.Add("left " + regionID); }
+			public void RegionMonitoringFailed() { }
+			public void Dispose() { }
+		}
+
+		[Fact]
+		public void AMemorysPlaceIsEnteredAndLeftOnceAsThePhoneMoves()
+		{
+			StartTests.Launch();
+			var regions = new Regions();
+			GeoLocationCoordinator.Instance.InjectStrategy(regions);
+			Device.Locate(47.0, 8.0);
+			GeoLocationCoordinator.Instance.RegisterLocation(new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider) { Latitude = 47.3769, Longitude = 8.5417 }, 7, false);
+
+			// The position updates the app asked for and the place's geofence both tell of each
+			// crossing; it is handled once.
+			Device.Locate(47.3769, 8.5418);
+			Device.Locate(47.3770, 8.5418);
+			Assert.Equal(47.3770, GeoLocationCoordinator.Instance.MostRecentLocation.Latitude, 4);
+			Device.Locate(47.4, 8.6);
+			Device.WaitIdle();
+			Assert.Equal(new[] { "entered 7", "left 7" }, regions.Crossed);
 		}
 	}
 }
