@@ -136,6 +136,36 @@ namespace Tests
 			Assert.Equal("AndroidApp.Activities.SetupActivity", Device.CurrentActivity.GetType().FullName);
 		}
 
+		[Fact]
+		public void ConnectionHelpOpensTheAppAndBluetoothSettingsAndTheOverlayLeadsBack()
+		{
+			DemoMode();
+			Device.StartActivity(typeof(AndroidApp.Activities.SwipeableHelpActivity));
+			StartTests.WaitFor("Open the app settings");
+			Device.TakeSentOut();
+			Device.Tap("Open the app settings");
+			Assert.Equal(new[] { "android.settings.APPLICATION_DETAILS_SETTINGS data=package:androidapp" }, Device.TakeSentOut());
+
+			// The force-stop hints over the app settings; once they are dismissed the overlay leads
+			// back to the help.
+			StartTests.WaitFor("pager");
+			while (!StartTests.Shown("Back to Hearing Aid Remote"))
+			{
+				Device.Tap("pager");
+				Device.WaitIdle();
+			}
+			Device.Tap("Back to Hearing Aid Remote");
+			StartTests.WaitFor("Open the app settings");
+			Assert.Equal("AndroidApp.Activities.SwipeableHelpActivity", Device.CurrentActivity.GetType().FullName);
+
+			// Two pages on, the Bluetooth settings.
+			Device.Tap("next");
+			Device.Tap("next");
+			StartTests.WaitFor("Open the Bluetooth settings");
+			Device.Tap("Open the Bluetooth settings");
+			Assert.Equal(new[] { "android.settings.BLUETOOTH_SETTINGS" }, Device.TakeSentOut());
+		}
+
 		static int Count(string view)
 		{
 			return Device.Screen().Split('\n').Count(line => line.Contains("#" + view));
