@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Android.StandIn;
+using evlaLio.Common;
 using Xunit;
 
 namespace Tests
@@ -15,18 +16,23 @@ namespace Tests
 	{
 		static void Launch()
 		{
+			Configure();
+			// The host's path: the app's assembly, its Resource class and its application class by name.
+			var application = typeof(AndroidApp.Resource).Assembly.GetType("AndroidApp.GlobalApplication");
+			Assert.NotNull(application);
+			Device.Launch(application);
+		}
+
+		static void Configure()
+		{
 			var folder = Directory.GetCurrentDirectory();
 			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
 			{
 				folder = Path.GetDirectoryName(folder);
 			}
-			// The host's path: the app's assembly, its Resource class and its application class by name.
 			var app = typeof(AndroidApp.Resource).Assembly;
 			Device.Configure(app.GetType("AndroidApp.Resource"), Path.Combine(folder, "001_AndroidApp", "Resources"),
 				AppCommonTests.DataFolder, "androidapp");
-			var application = app.GetType("AndroidApp.GlobalApplication");
-			Assert.NotNull(application);
-			Device.Launch(application);
 		}
 
 		static bool Shown(string view)
@@ -53,8 +59,11 @@ namespace Tests
 		{
 			// Aids paired with the phone (out of range) are listed to choose from, not reported
 			// missing.
+			Device.PairDevice(null, null);
 			Device.PairDevice("00:11:22:33:44:55", "Left aid");
 			Device.PairDevice("00:11:22:33:44:66", "Right aid");
+			Device.TakeAway("00:11:22:33:44:55");
+			Device.TakeAway("00:11:22:33:44:66");
 			Launch();
 			Assert.Equal("AndroidApp.Activities.SetupActivity", WaitFor("Left aid"));
 			Assert.True(Shown("Right aid"));
@@ -84,6 +93,91 @@ namespace Tests
 			Device.StartActivity(Device.LauncherActivity);
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
 			Assert.False(Shown("No hearing aids found"));
+		}
+	
+		/// <summary>A fresh real-mode start (no saved addresses, no demo mode) with the given aids paired:
+		/// a pair in twos (the first of two is a left aid, the second its right partner), then those
+		/// taken out of range.</summary>
+		static void StartWithAids(string[] paired, params string[] away)
+		{
+			Configure();
+			PersistentApplicationDefaults.Clear();
+			Device.PairDevice(null, null);
+			foreach (var address in paired)
+				Device.PairDevice(address, "Aid " + address.Substring(15));
+			foreach (var address in away)
+				Device.TakeAway(address);
+			Launch();
+		}
+
+		/// <summary>A value an aid holds, read through the app's own link to it.</summary>
+		static byte[] AidValue(Side side, string characteristic)
+		{
+			var link = (evlaLio.Bluetooth.IPeripheralProvider)AndroidApp.ConnectionState.Instance.Bluetooth;
+			return link.GetPeripheral(side).ReadCharacteristic(characteristic);
+		}
+
+		static void WaitUntil(Func<bool> done, string what)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), what);
+				Thread.Sleep(50);
+			}
+		}
+
+		[Fact]
+		public void PairedAidsConnectShowTheirMemoryAndVolumeTakeTheUsersChangesAndReconnectOnTheNextStart()
+		{
+			// Setup's scan finds the two bonded aids and connects them; the remote shows the memory
+			// and volume they hold.
+			StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
+			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("Normal"));
+			Assert.Equal(104, Device.Run(() => ((AndroidApp.Views.CustomVolumeSlider)Device.FindView("rightVolumeSlider")).Progress));
+
+			// The left slider's volume and a memory chosen in the drawer are written to the aids.
+			Device.Seek("leftVolumeSlider", 150);
+			WaitUntil(() => AidValue(Side.Left, Constants.AudioConfiguration)[1] == 150, "the left aid never took the volume");
+			Assert.Equal(104, AidValue(Side.Right, Constants.AudioConfiguration)[1]);
+			Device.Tap("memoryName");
+			Device.Tap("Music");
+			WaitFor("Music");
+			Assert.Equal(new byte[] { 2 }, AidValue(Side.Left, Constants.MemorySelection));
+			Assert.Equal(new byte[] { 2 }, AidValue(Side.Right, Constants.MemorySelection));
+
+			// The connected pair is kept: the next start connects it at once, though a third aid is
+			// in range (a scan would list the three to choose from).
+			Device.PairDevice("00:11:22:33:44:03", "Spare aid");
+			Launch();
+			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("Music"));
+			PersistentApplicationDefaults.Clear();
+			Device.PairDevice(null, null);
+		}
+
+		[Fact]
+		public void AidsTakenAwayFailToConnectWithOnePopupAndAidsOfTwoPairsAreNotAPair()
+		{
+			// Both aids are out of range: setup lists them (bonded) to choose from, and their two
+			// connection failures show one popup.
+			StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" }, "00:11:22:33:44:01", "00:11:22:33:44:02");
+			WaitFor("Aid 01");
+			Device.Tap("Aid 01");
+			Device.Tap("Aid 02");
+			Device.Tap("Connect");
+			Assert.Equal("AndroidApp.Activities.ConnectionFailurePopupActivity", WaitFor("Could not connect"));
+			Device.Back();
+			Assert.False(Shown("Could not connect"));
+
+			// The left aid of one pair and the right aid of another do not belong together.
+			StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02", "00:11:22:33:44:03", "00:11:22:33:44:04" });
+			WaitFor("Aid 04");
+			Device.Tap("Aid 01");
+			Device.Tap("Aid 04");
+			Device.Tap("Connect");
+			Assert.Equal("AndroidApp.HearingAidsNotPairActivity", WaitFor("Hearing aids are not a pair"));
+			PersistentApplicationDefaults.Clear();
+			Device.PairDevice(null, null);
 		}
 	}
 }

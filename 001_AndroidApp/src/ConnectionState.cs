@@ -110,7 +110,8 @@ namespace AndroidApp
         }
 
         /// <summary>
-        /// Hands the pending addresses to the link once and clears the request.
+        /// Hands the pending addresses to the link once and clears the request; the aids' addresses
+        /// are kept as the trusted ones (setup connects them again on the next start).
         /// </summary>
         public void ConnectToPendingDevices()
         {
@@ -129,6 +130,10 @@ namespace AndroidApp
                 }
             }
 
+            if (addresses.Count > 0)
+            {
+                PersistentApplicationDefaults.SaveTrustedAddresses(addresses);
+            }
             Logger.Debug("ConnectionState connecting to " + addresses.Count + " pending devices");
             Bluetooth.ConnectToRetrievedPeripherals(addresses);
         }

@@ -2,8 +2,9 @@
 // is not among the project's parts: 004 loads it by name (ProgrammingServiceFactory,
 // ProgrammerDetectorFactory, ManufacturerUpdateServiceFactory) and the app's InstrumentWriter
 // creates it. It opens and closes the programmer it is given (the BLE programmer of 032) and
-// hands it out; the instrument protocol it would run over that programmer is absent, so it
-// detects no instrument, reads and writes nothing and reports defaults.
+// hands it out, and tells whether an aid is connected on a side from that programmer's channels; the
+// instrument protocol it would run over that programmer is absent, so it detects no instrument, reads
+// and writes nothing and reports defaults.
 using System;
 using System.Collections.Generic;
 using Zenrovio.Dormerex.Audiology.Communications;
@@ -134,14 +135,18 @@ namespace Zenrovio.Dormerex.Audiology.CommunicationsBase.Hia
             return default(bool);
         }
 
+        /// <summary>Whether the programmer holds an aid on the side's channel (the BLE programmer's
+        /// channel map, filled when the app connects its aids to it: InstrumentWriter.ConnectWithAids
+        /// puts a right aid on the first channel and a left aid on the second).</summary>
         public bool IsInstrumentConnected(Side side)
         {
-            return default(bool);
+            return (side == Side.Left || side == Side.Right) && _programmer.IsProgrammerConnected()
+                && _programmer.IsInstrumentConnected((ulong)(side == Side.Right ? ProgrammerChannel.Channel_1 : ProgrammerChannel.Channel_2));
         }
 
         public bool IsInstrumentConnected(Side side, IAudiologyInstrumentHandle audiologyHandle)
         {
-            return default(bool);
+            return IsInstrumentConnected(side);
         }
 
         public bool IsProgrammerConnected()

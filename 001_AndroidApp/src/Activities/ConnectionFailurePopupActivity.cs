@@ -10,7 +10,7 @@ using AndroidApp.Helpers;
 
 namespace AndroidApp.Activities
 {
-	[Activity(Theme = "@style/ActivityDialogWithCorners")]
+	[Activity(Theme = "@style/ActivityDialogWithCorners", LaunchMode = Android.Content.PM.LaunchMode.SingleTop)]
 	public class ConnectionFailurePopupActivity : PopupActivity 
 	{
 		const string EXTRA_DEVICEADDRESS = "com.zenrovio.xf.android.connectionfailure.deviceaddr";

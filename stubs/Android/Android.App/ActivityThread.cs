@@ -235,8 +235,9 @@ namespace Android.App
 		static void Create(Type type, Intent intent, int requestCode, Activity caller, Activity previous, Activity[] replaced)
 		{
 			var shown = replaced.Length > 0 ? replaced.Last() : previous;
-			if (shown != null && shown.Resumed)
-				shown.PerformPause();
+			// The activity in front pauses first, also one that is finishing (it started this one).
+			foreach (var resumed in Activities.Where(a => a.Resumed))
+				resumed.PerformPause();
 			var activity = Create<Activity>(type);
 			activity.AttachActivity(Application ?? (Application)AppContext, intent, caller, requestCode);
 			lock (_lock)

@@ -1,5 +1,6 @@
 // Stands in for Android.Bluetooth: the stand-in phone has a Bluetooth adapter
-// that is on, has no bonded devices but those the host pairs (Device.PairDevice) and finds none
+// that is on, has no bonded devices but those the host pairs (Device.PairDevice: stand-in aids, which the
+// BLE binding reaches) and finds none itself
 // (no radio: nothing leaves the process).
 using System;
 using System.Collections.Generic;

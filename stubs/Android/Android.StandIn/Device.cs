@@ -49,11 +49,27 @@ namespace Android.StandIn
 			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", ActivityThread.Folder("files"));
 		}
 
-		/// <summary>Pairs a device with the phone, as the user does in the Bluetooth settings (it is
-		/// then bonded, though out of range); a null address unpairs every device.</summary>
+		/// <summary>Pairs a hearing aid with the phone, as the user does in the Bluetooth settings, and
+		/// switches it on in range (a stand-in aid: the first of two paired is a left aid, the second its
+		/// right partner); a null address unpairs every device.</summary>
 		public static void PairDevice(string address, string name)
 		{
+			var aid = address == null ? null : Com.Zenrovio.Bledevice.StandInAid.PutInRange(address, name);
 			Android.Bluetooth.BluetoothAdapter.DefaultAdapter.Pair(address, name);
+			if (aid != null)
+				Com.Zenrovio.Bledevice.Scan.BLEScanService.Report(aid);
+			else
+				foreach (var connected in Com.Zenrovio.Bledevice.StandInAid.RemoveAll())
+					Com.Zenrovio.Bledevice.BluetoothLeService.Broadcast(Com.Zenrovio.Bledevice.BluetoothLeService.ActionGattDisconnected, connected);
+			WaitIdle();
+		}
+
+		/// <summary>Takes a paired aid out of range (switched off): a connection to it drops.</summary>
+		public static void TakeAway(string address)
+		{
+			if (Com.Zenrovio.Bledevice.StandInAid.TakeAway(address))
+				Com.Zenrovio.Bledevice.BluetoothLeService.Broadcast(Com.Zenrovio.Bledevice.BluetoothLeService.ActionGattDisconnected, address);
+			WaitIdle();
 		}
 
 		/// <summary>Where the phone's log lines go.</summary>

@@ -1,6 +1,9 @@
 // Stands in for the maker's BLE device binding (Com.Zenrovio.Bledevice, Com.Zenrovio.Bledevice.Scan):
-// the hearing-aid link is a device, so this is a plain stand-in with no aids in range. Scans finish
-// without finding any; a connect attempt fails (its broadcast says so); no characteristic exists.
+// the hearing-aid link is a device, so this is a plain stand-in over the stand-in aids (StandInAid.cs)
+// that the host pairs. A scan reports the aids in range (and those that come in range while it runs);
+// a connect reaches an aid in range, else fails after a while; reads, writes and notifications go to the connected
+// aid's characteristics, each answered by the broadcast the binding sends. The aids speak no SSI (the
+// instrument protocol is absent) and offer no long SSI characteristics.
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -10,16 +13,16 @@ using Android.OS;
 
 namespace Com.Zenrovio.Bledevice
 {
-	/// <summary>The GATT names of the aids' service and characteristics (stand-in identifiers: no aid
-	/// answers to them).</summary>
+	/// <summary>The GATT names of the aids' service and characteristics: the app's (044 constants.cs);
+	/// the app names no long SSI characteristics, which no stand-in aid offers.</summary>
 	public static class SHIPGattAttributes
 	{
-		public const string ShipService = "5a000000-0000-4000-8000-00000000f000";
-		public const string SSINext = "5a000000-0000-4000-8000-00000000f001";
-		public const string SSILast = "5a000000-0000-4000-8000-00000000f002";
+		public const string ShipService = "896C9518-D4EA-11E1-AF45-58B035FEA743";
+		public const string SSINext = "896c97b6-d4ea-11e1-af4b-58b035fea743";
+		public const string SSILast = "896c97de-d4ea-11e1-af4c-58b035fea743";
 		public const string SSINextLong = "5a000000-0000-4000-8000-00000000f003";
 		public const string SSILastLong = "5a000000-0000-4000-8000-00000000f004";
-		public const string VersionNumbers = "5a000000-0000-4000-8000-00000000f005";
+		public const string VersionNumbers = "896C96EE-D4EA-11E1-AF46-58B035FEA743";
 		public const int BleTransferSize = 20;
 	}
 
@@ -56,38 +59,133 @@ namespace Com.Zenrovio.Bledevice
 
 		public override IBinder OnBind(Intent intent) { return new LocalBinder(this); }
 
-		void Broadcast(string action, string address, string characteristic = null)
+		internal static void Broadcast(string action, string address, string characteristic = null, byte[] data = null)
 		{
 			var intent = new Intent(action);
 			intent.PutExtra(Address, address);
 			if (characteristic != null)
-				intent.PutExtra(ExtraStringCharacteristic, characteristic);
-			SendBroadcast(intent);
+				intent.PutExtra(ExtraStringCharacteristic, characteristic.ToLowerInvariant());
+			if (data != null)
+				intent.PutExtra(ExtraByteData, data);
+			Application.Context.SendBroadcast(intent);
 		}
 
-		public bool IsConnected(string address) { return false; }
+		/// <summary>The connected aid at an address, else null.</summary>
+		static StandInAid Aid(string address)
+		{
+			var aid = StandInAid.Find(address);
+			return aid != null && aid.Connected ? aid : null;
+		}
 
-		/// <summary>No aid answers: the attempt fails (reported by broadcast).</summary>
+		public bool IsConnected(string address) { return Aid(address) != null; }
+
+		/// <summary>How long an attempt to connect waits for an aid out of range.</summary>
+		const int ConnectTimeoutMillis = 3000;
+
+		/// <summary>An aid in range connects (reported by broadcast); else the attempt waits for it and
+		/// fails when it does not come in range.</summary>
 		public bool Connect(string address)
 		{
-			Broadcast(ActionActionGattConnectFailed, address);
-			return false;
+			if (!Reach(address))
+				new Handler(Looper.MainLooper).PostDelayed(() =>
+				{
+					if (!Reach(address))
+						Broadcast(ActionActionGattConnectFailed, address);
+				}, ConnectTimeoutMillis);
+			return true;
 		}
 
-		public void Disconnect(string address) { }
-		public IList<string> GetSupportedGattServices(string address) { return new List<string>(); }
-		public BluetoothGattCharacteristic GetGattCharacteristic(string address, string serviceUuid, string characteristicUuid) { return null; }
-		public void ReadCharacteristic(string address, string serviceUuid, string characteristicUuid) { Broadcast(ActionActionGattReadError, address, characteristicUuid); }
-		public void WriteCharacteristic(string address, string serviceUuid, string characteristicUuid, byte[] data) { Broadcast(ActionActionGattWriteError, address, characteristicUuid); }
-		public void SetCharacteristicNotification(string address, string serviceUuid, string characteristicUuid, bool enabled) { Broadcast(ActionActionGattSetNotifyError, address, characteristicUuid); }
-		public void ReadRSSI(string address) { }
+		static bool Reach(string address)
+		{
+			var aid = StandInAid.Find(address);
+			if (aid == null || !aid.InRange)
+				return false;
+			aid.Connected = true;
+			Broadcast(ActionGattConnected, address);
+			return true;
+		}
+
+		public void Disconnect(string address)
+		{
+			var aid = Aid(address);
+			if (aid == null)
+				return;
+			aid.Connected = false;
+			Broadcast(ActionGattDisconnected, address);
+		}
+
+		public IList<string> GetSupportedGattServices(string address)
+		{
+			return Aid(address) != null ? new List<string> { SHIPGattAttributes.ShipService, StandInAid.DeviceInformationService } : new List<string>();
+		}
+
+		public BluetoothGattCharacteristic GetGattCharacteristic(string address, string serviceUuid, string characteristicUuid)
+		{
+			var aid = Aid(address);
+			return aid != null && aid.Has(serviceUuid, characteristicUuid) ? new BluetoothGattCharacteristic(Java.Util.UUID.FromString(characteristicUuid), 0, 0) : null;
+		}
+
+		public void ReadCharacteristic(string address, string serviceUuid, string characteristicUuid)
+		{
+			var aid = Aid(address);
+			if (aid != null && aid.Has(serviceUuid, characteristicUuid))
+				Broadcast(ActionDataAvailable, address, characteristicUuid, aid.Read(characteristicUuid));
+			else
+				Broadcast(ActionActionGattReadError, address, characteristicUuid);
+		}
+
+		public void WriteCharacteristic(string address, string serviceUuid, string characteristicUuid, byte[] data)
+		{
+			var aid = Aid(address);
+			if (aid == null || !aid.Has(serviceUuid, characteristicUuid))
+			{
+				Broadcast(ActionActionGattWriteError, address, characteristicUuid);
+				return;
+			}
+			var answer = aid.Write(characteristicUuid, data);
+			Broadcast(ActionCharacteristicWrote, address, characteristicUuid);
+			foreach (var piece in answer)
+				Broadcast(ActionCharUpdated, address, characteristicUuid, piece);
+		}
+
+		public void SetCharacteristicNotification(string address, string serviceUuid, string characteristicUuid, bool enabled)
+		{
+			var aid = Aid(address);
+			if (aid == null || !aid.Has(serviceUuid, characteristicUuid))
+			{
+				Broadcast(ActionActionGattSetNotifyError, address, characteristicUuid);
+				return;
+			}
+			aid.SetNotifying(characteristicUuid, enabled);
+			Broadcast(ActionDescriptorWrote, address, characteristicUuid);
+		}
+
+		public void ReadRSSI(string address)
+		{
+			var aid = Aid(address);
+			if (aid == null)
+				return;
+			var intent = new Intent(ActionReadRemoteRssi);
+			intent.PutExtra(Address, address);
+			intent.PutExtra(ExtraRssi, aid.Rssi);
+			Application.Context.SendBroadcast(intent);
+		}
+
 		public void TransmitSSI(string address, byte[] data, string serviceUuid, string nextCharacteristic, string lastCharacteristic) { Broadcast(ActionGattSsiError, address); }
 		public void ExchangeHearingAidData(string address, byte[] data, string serviceUuid, string nextCharacteristic, string lastCharacteristic) { Broadcast(ActionGattSsiError, address); }
-		public void RequestLongSSICharacteristics(string address) { Broadcast(ActionGattSsiError, address); }
-		public bool RequestConnectionPriorityChange(string address, int priority) { return false; }
+
+		/// <summary>Answers whether the aid offers the long SSI characteristics: none does.</summary>
+		public void RequestLongSSICharacteristics(string address)
+		{
+			var intent = new Intent(ActionLongSsiCharacteristicRequestCompleted);
+			intent.PutExtra(Address, address);
+			intent.PutExtra(ExtraBoolData, false);
+			Application.Context.SendBroadcast(intent);
+		}
+
+		public bool RequestConnectionPriorityChange(string address, int priority) { return IsConnected(address); }
 	}
 }
-
 namespace Com.Zenrovio.Bledevice.Scan
 {
 	public class BLEScanService : Service
@@ -110,12 +208,41 @@ namespace Com.Zenrovio.Bledevice.Scan
 
 		public ICollection<BluetoothDevice> BondedDevices { get { return BluetoothAdapter.DefaultAdapter.BondedDevices; } }
 
-		/// <summary>Scans for aids: none are in range, so the scan completes at once.</summary>
+		/// <summary>How long a scan runs.</summary>
+		const int ScanMillis = 5000;
+		static BLEScanService _scanning;
+
+		/// <summary>Scans for aids: reports those in range and those that come in range while the scan
+		/// runs (each with its bond state), then completes.</summary>
 		public void GetZenrovioAids()
 		{
-			SendBroadcast(new Intent(ActionScanComplete));
+			_scanning = this;
+			foreach (var aid in StandInAid.AllInRange)
+				Found(aid);
+			new Handler(Looper.MainLooper).PostDelayed(() =>
+			{
+				if (_scanning != this)
+					return;
+				_scanning = null;
+				SendBroadcast(new Intent(ActionScanComplete));
+			}, ScanMillis);
 		}
 
-		public void StopScan() { }
+		/// <summary>An aid came in range: a running scan reports it.</summary>
+		internal static void Report(StandInAid aid)
+		{
+			_scanning?.Found(aid);
+		}
+
+		void Found(StandInAid aid)
+		{
+			var intent = new Intent(ActionNewDeviceFound);
+			intent.PutExtra(ExtraAddress, aid.Address);
+			intent.PutExtra(ExtraName, aid.Name);
+			intent.PutExtra(ExtraBonded, BluetoothAdapter.DefaultAdapter.IsPaired(aid.Address));
+			SendBroadcast(intent);
+		}
+
+		public void StopScan() { _scanning = null; }
 	}
 }
