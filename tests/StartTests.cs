@@ -14,7 +14,7 @@ namespace Tests
 	[Collection("App data folder")]
 	public class StartTests
 	{
-		static void Launch()
+		internal static void Launch()
 		{
 			Configure();
 			// The host's path: the app's assembly, its Resource class and its application class by name.
@@ -35,14 +35,14 @@ namespace Tests
 				AppCommonTests.DataFolder, "androidapp");
 		}
 
-		static bool Shown(string view)
+		internal static bool Shown(string view)
 		{
 			return Device.Run(() => Device.FindView(view)) != null;
 		}
 
 		/// <summary>Waits (the app copies its data files and scans in the background) until the
 		/// screen holds the view, and returns the activity on screen.</summary>
-		static string WaitFor(string view)
+		internal static string WaitFor(string view)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!Shown(view))
@@ -52,6 +52,11 @@ namespace Tests
 			}
 			Assert.Empty(Device.TakeCrashes());
 			return Device.CurrentActivity.GetType().FullName;
+		}
+
+		static int Volume(string slider)
+		{
+			return Device.Run(() => ((AndroidApp.Views.CustomVolumeSlider)Device.FindView(slider)).Progress);
 		}
 
 		[Fact]
@@ -79,7 +84,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DemoModeReachesTheRemotePageAndTheNextStartGoesStraightThere()
+		public void DemoModeReachesTheRemotePageWithItsHintsAndPadAndTheNextStartGoesStraightThere()
 		{
 			Device.PairDevice(null, null);
 			Launch();
@@ -88,6 +93,25 @@ namespace Tests
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
 			Assert.True(Shown("rightVolumeSlider"));
 			Assert.True(Shown("mute_button"));
+
+			// The first start's What's new, once tapped away, leads to the remote page's hints, a tap
+			// each, and back to the page.
+			WaitFor("whats_new_layout");
+			Device.Tap("whats_new_layout");
+			for (int hint = 0; hint < 3; hint++)
+			{
+				Assert.Equal("Coachmarks.Android.CoachmarkActivity", WaitFor("pager"));
+				Device.Tap("pager");
+			}
+			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("stereoPad"));
+
+			// A drag up the pad raises both sides a step per dp.
+			int left = Volume("leftVolumeSlider"), right = Volume("rightVolumeSlider");
+			Device.Drag("stereoPad", 0, -20 * Android.App.Application.Context.Resources.DisplayMetrics.Density);
+			var clock = Stopwatch.StartNew();
+			while ((Volume("leftVolumeSlider") != left + 20 || Volume("rightVolumeSlider") != right + 20) && clock.Elapsed < TimeSpan.FromSeconds(10))
+				Thread.Sleep(50);
+			Assert.Equal(new[] { left + 20, right + 20 }, new[] { Volume("leftVolumeSlider"), Volume("rightVolumeSlider") });
 
 			Device.Back();
 			Device.StartActivity(Device.LauncherActivity);
