@@ -118,14 +118,15 @@ namespace Tests
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("leftVolumeSlider"));
 			Assert.False(Shown("No hearing aids found"));
 		}
-	
-		/// <summary>A fresh real-mode start (no saved addresses, no demo mode) with the given aids paired:
-		/// a pair in twos (the first of two is a left aid, the second its right partner), then those
-		/// taken out of range.</summary>
+
+		/// <summary>A fresh real-mode start (no saved addresses, no demo mode, no connection asked for by
+		/// an earlier start in this process) with the given aids paired: a pair in twos (the first of two
+		/// is a left aid, the second its right partner), then those taken out of range.</summary>
 		static void StartWithAids(string[] paired, params string[] away)
 		{
 			Configure();
 			PersistentApplicationDefaults.Clear();
+			AndroidApp.ConnectionState.Instance.PendingConnections = null;
 			Device.PairDevice(null, null);
 			foreach (var address in paired)
 				Device.PairDevice(address, "Aid " + address.Substring(15));
@@ -158,7 +159,7 @@ namespace Tests
 			// and volume they hold.
 			StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("Normal"));
-			Assert.Equal(104, Device.Run(() => ((AndroidApp.Views.CustomVolumeSlider)Device.FindView("rightVolumeSlider")).Progress));
+			Assert.Equal(104, Volume("rightVolumeSlider"));
 
 			// The left slider's volume and a memory chosen in the drawer are written to the aids.
 			Device.Seek("leftVolumeSlider", 150);
