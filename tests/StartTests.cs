@@ -125,14 +125,23 @@ namespace Tests
 		static void StartWithAids(string[] paired, params string[] away)
 		{
 			Configure();
-			PersistentApplicationDefaults.Clear();
-			AndroidApp.ConnectionState.Instance.PendingConnections = null;
-			Device.PairDevice(null, null);
+			ForgetAids();
 			foreach (var address in paired)
 				Device.PairDevice(address, "Aid " + address.Substring(15));
 			foreach (var address in away)
 				Device.TakeAway(address);
 			Launch();
+		}
+
+		/// <summary>Unpairs every aid and clears the app's settings (saved aids, demo mode), but for the
+		/// store its memories are in.</summary>
+		static void ForgetAids()
+		{
+			bool documentStore = PersistentApplicationDefaults.GetBoolForKey(Constants.UseCouchbaseOptions);
+			PersistentApplicationDefaults.Clear();
+			PersistentApplicationDefaults.SetBoolForKey(documentStore, Constants.UseCouchbaseOptions);
+			AndroidApp.ConnectionState.Instance.PendingConnections = null;
+			Device.PairDevice(null, null);
 		}
 
 		/// <summary>A value an aid holds, read through the app's own link to it.</summary>
@@ -176,8 +185,7 @@ namespace Tests
 			Device.PairDevice("00:11:22:33:44:03", "Spare aid");
 			Launch();
 			Assert.Equal("AndroidApp.Activities.MainActivity", WaitFor("Music"));
-			PersistentApplicationDefaults.Clear();
-			Device.PairDevice(null, null);
+			ForgetAids();
 		}
 
 		[Fact]
@@ -201,8 +209,7 @@ namespace Tests
 			Device.Tap("Aid 04");
 			Device.Tap("Connect");
 			Assert.Equal("AndroidApp.HearingAidsNotPairActivity", WaitFor("Hearing aids are not a pair"));
-			PersistentApplicationDefaults.Clear();
-			Device.PairDevice(null, null);
+			ForgetAids();
 		}
 	}
 }
