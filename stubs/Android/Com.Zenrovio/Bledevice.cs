@@ -1,9 +1,9 @@
 // Stands in for the maker's BLE device binding (Com.Zenrovio.Bledevice, Com.Zenrovio.Bledevice.Scan):
 // the hearing-aid link is a device, so this is a plain stand-in over the stand-in aids (StandInAid.cs)
 // that the host pairs. A scan reports the aids in range (and those that come in range while it runs);
-// a connect reaches an aid in range, else fails after a while; reads, writes and notifications go to the connected
-// aid's characteristics, each answered by the broadcast the binding sends. The aids speak no SSI (the
-// instrument protocol is absent) and offer no long SSI characteristics.
+// a connect reaches an aid in range, else fails after a while; reads, writes and notifications go to
+// the connected aid's characteristics, each answered by the broadcast the binding sends. The aids speak
+// no SSI (the instrument protocol is absent) and offer no long SSI characteristics.
 using System;
 using System.Collections.Generic;
 using Android.App;
