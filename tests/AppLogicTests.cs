@@ -155,6 +155,7 @@ namespace Tests
 		class Dispenser : HearingAidDispenser
 		{
 			public Dispenser(Link link) : base(link, link) { }
+			public Dispenser(AndroidMockBluetoothDataManager demo) : base(demo, demo) { }
 			protected override void UpdateModelObjectsWithActiveMemory(Side side, int memoryIndex) { }
 			public override Task<bool> WriteActiveStreamingMemoryToAllPeripherals(int memoryID, FittingSide side, bool raiseChangeEvents = true, CancellationToken externalCancellationToken = default(CancellationToken)) => Task.FromResult(false);
 		}
@@ -267,6 +268,20 @@ namespace Tests
 			Assert.Equal(FittingSide.None, dispenser.ActiveSide);
 			AutomaticMemoryChangeProcessor.ApplyMemoryChangeEventually(new Change("geo", AutomaticMemoryChangePriority.GeofencePriority, log));
 			Assert.Equal(new[] { "apply beacon", "apply geo" }, log);
+		}
+
+		[Fact]
+		public void DemoAidsReportNoiseControlSoTheMainScreensToggleIsWritten()
+		{
+			FreshAppData();
+			var demo = new AndroidMockBluetoothDataManager();
+			var dispenser = new Dispenser(demo);
+			demo.Start();
+			Drain();
+			Assert.Equal(FeatureState.Off, dispenser.LeftAid.NoiseControl);
+
+			dispenser.SetNoiseControl(true);
+			Assert.Equal(new[] { FeatureState.On, FeatureState.On }, new[] { dispenser.LeftAid.NoiseControl, dispenser.RightAid.NoiseControl });
 		}
 
 		[Fact]

@@ -5,11 +5,13 @@ using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
 using FirmwareDefinitionType = Zenrovio.Framework.FirmwareDefinitionType;
+using evlaLio.Audiology;
 using Xunit;
 
 namespace Tests
@@ -117,12 +119,21 @@ namespace Tests
 
 			// The private memory past the four visible ones holds no program, and the fitting
 			// record keeps that in its environment field; a visible memory changed to another
-			// environment is written there too.
+			// environment is written there too, and each environment the visible memories offer
+			// fits the record's field.
 			var fitting = (IFittingMdaV1)ai.FittingMDA;
 			Assert.Equal(MemoryEnvironment.Unused, ai.GetAllMemories().Single(m => m.MemoryIndex == 4).MemoryEnvironment);
 			Assert.Equal(MemoryEnvironment.Unused, fitting.GetMemoryEnvironment(4));
 			ai.Memories[1].MemoryEnvironment = MemoryEnvironment.Music;
 			Assert.Equal(MemoryEnvironment.Music, fitting.GetMemoryEnvironment(1));
+			foreach (var memory in ai.Memories.Where(m => m.MemoryIndex < 4))
+			{
+				foreach (var environment in memory.GetEnvironmentList().Select(e => e.MemoryEnvironment))
+				{
+					fitting.SetMemoryEnvironment(memory.MemoryIndex, environment);
+					Assert.Equal(environment, fitting.GetMemoryEnvironment(memory.MemoryIndex));
+				}
+			}
 
 			// Memory change beeps: every memory's start-up beep switch follows the adjustment.
 			var memoryBeeps = (IPositionAdjustment)ai.Adjustments["MemoryChangeBeepTonesEnabled"];
@@ -139,6 +150,39 @@ namespace Tests
 			{
 				volumeBeeps.Position = position;
 				Assert.Equal(position, ai.GetParamValue(MemoryTypeID.Single, ParamIdentifier.VolumeControlClickEnabled));
+			}
+		}
+
+		static TatraInstrument DemoInstrument()
+		{
+			return (TatraInstrument)AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(new AudiologyInstrumentConfig
+			{
+				ProductFamilyID = 900, DesignGroupID = 1971, StyleID = 36, FitDepthID = 0,
+				CircuitFeaturePackageID = 320, Matrix = new Matrix(120, 60), ProductLineIncludeID = 0x3F99
+			});
+		}
+
+		[Fact]
+		public void NoiseManagementOnTheDemoCustomMemoryOffersThePagesLevelsAndIsReadBackFromTheAid()
+		{
+			ShippedData();
+			var ai = DemoInstrument();
+			var noise = new NoiseManagementFeatureProvider(ai);
+			var custom = ai.GetAllMemories().Single(m => m.MemoryIndex == 4);
+
+			// The page lays out off and four levels for the noise reductions, and cycles the
+			// directional modes.
+			Assert.Equal(new[] { 4, 4, 4 }, new[] { NoiseManagementType.MachineNoise, NoiseManagementType.Wind, NoiseManagementType.SpeechInNoise }
+				.Select(t => noise.GetNoiseManagementAdjustmentMaxPosition(t, 4)));
+			Assert.Equal(2, noise.GetNoiseManagementAdjustmentMaxPosition(NoiseManagementType.Directionality, 4));
+
+			// A level set on the aid comes back from its parameters.
+			foreach (var (type, adjustment) in new[] { (NoiseManagementType.Directionality, "Directionality"),
+				(NoiseManagementType.SpeechInNoise, "SingleMicNoiseReduction"), (NoiseManagementType.MachineNoise, "MachineNoiseGainReduction") })
+			{
+				noise.SetNoiseManagementAdjustment(type, 4, 2);
+				((HIAAdjustmentBase)custom.Adjustments[adjustment]).SyncPositionWithParameters(true);
+				Assert.Equal(2, noise.GetNoiseManagementAdjustment(type, 4));
 			}
 		}
 	}

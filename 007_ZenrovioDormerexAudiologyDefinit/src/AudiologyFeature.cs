@@ -184,6 +184,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         SingleMicNoiseReduction,
 
         /// <summary>
+        /// The Tatra builder's name for single mic noise reduction.
+        /// </summary>
+        AdaptiveNoiseManagement = SingleMicNoiseReduction,
+
+        /// <summary>
         /// Inidcates minigraphs from the NatalieCollectionTest class should be stored on the hearing in noise.
         /// </summary>
         StoreMSGCurves,
@@ -912,7 +917,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         ATC_Music_Availability,
         AdaptiveDirectionality,
         AdaptiveDirectionalityControl,
-        AdaptiveNoiseManagement,
         AdvancedDirectAudioInputFeature,
         AdvancedIndicators,
         AutoAcc4Point0,

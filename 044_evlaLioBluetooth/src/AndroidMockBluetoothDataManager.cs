@@ -78,6 +78,9 @@ namespace evlaLio.Bluetooth
 			VolumeChanged.SafeInvoke(this, new IntCharacteristicEventArgs(Side.Left, 104));
 			VolumeChanged.SafeInvoke(this, new IntCharacteristicEventArgs(Side.Right, 104));
 
+			NoiseControlChanged.SafeInvoke(this, new BoolCharacteristicEventArgs(Side.Left, false));
+			NoiseControlChanged.SafeInvoke(this, new BoolCharacteristicEventArgs(Side.Right, false));
+
 			TinnitusLevelChanged.SafeInvoke(this, new TinnitusLevelEventArgs(Side.Left, 104, 0));
 			TinnitusLevelChanged.SafeInvoke(this, new TinnitusLevelEventArgs(Side.Right, 104, 0));
 

@@ -8,6 +8,7 @@ using AndroidApp.Activities;
 using AndroidApp.Adapters;
 using evlaLio.Audiology;
 using evlaLio.Common;
+using evlaLio.Data;
 using evlaLio.Logic;
 
 namespace AndroidApp.Fragments
@@ -160,8 +161,8 @@ namespace AndroidApp.Fragments
 				page.MemoryIndex = _noiseManagementData.memoryIndex;
 				if (ready)
 				{
-					page.NumPositions = aids.GetNoiseManagementMaxLevel(page.Type, page.MemoryIndex);
-					page.CurrentPosition = aids.GetNoiseManagementLevel(page.Type, page.MemoryIndex);
+					page.NumPositions = aids.GetNoiseManagementMaxLevel(page.Type, AidMemoryIndex(activeMemory));
+					page.CurrentPosition = aids.GetNoiseManagementLevel(page.Type, AidMemoryIndex(activeMemory));
 				}
 			}
 		}
@@ -228,7 +229,17 @@ namespace AndroidApp.Fragments
 				fragmentManager.BeginTransaction().Add(worker, BackgroundWorkTag).Commit();
 			}
 
-			worker.StartBackgroundWork(() => aids.SetNoiseManagementLevel(e.Type, e.Index, e.Level));
+			var memory = aids.GetMemoryProvider() == null ? null : aids.GetMemoryProvider().GetMemory(e.Index);
+			var index = memory == null ? e.Index : AidMemoryIndex(memory);
+			worker.StartBackgroundWork(() => aids.SetNoiseManagementLevel(e.Type, index, e.Level));
+		}
+
+		/// <summary>
+		/// A memory the user made plays from the aid's custom memory, as in SoundSpace.
+		/// </summary>
+		private static int AidMemoryIndex(IGeoMemory memory)
+		{
+			return memory.IsUserCreated ? Constants.CustomMemoryIndex : memory.MemoryIndex;
 		}
 	}
 }

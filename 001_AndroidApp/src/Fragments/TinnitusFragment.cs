@@ -807,7 +807,7 @@ namespace AndroidApp.Fragments
 			if (level > 0)
 			{
 				// Store in return level
-				hearingAid.ReturnLevel = level;
+				hearingAid.TinnitusReturnLevel = level;
 				if (hearingAid.TinnitusMuteState == 0)
 				{
 					var eventName = "TinnitusEvent";
@@ -819,7 +819,7 @@ namespace AndroidApp.Fragments
 			else
 			{
 				// Restore whatever volume it was at before
-				hearingAid.ReturnLevel = _lastTinnitusValue[side];
+				hearingAid.TinnitusReturnLevel = _lastTinnitusValue[side];
 				if (hearingAid.TinnitusMuteState == 1)
 				{
 					var eventName = "TinnitusEvent";

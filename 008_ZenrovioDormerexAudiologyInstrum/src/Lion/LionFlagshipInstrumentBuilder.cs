@@ -83,9 +83,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
             return new LionFlagshipMemory();
         }
 
+        /// <summary>
+        /// The Tatra flagship tier's lookup (as the Topaz16 builder's): noise, wind and machine
+        /// noise reduction off and four levels, the levels the app's noise management page lays out.
+        /// </summary>
         public override HIATaperLookup GetTaperLookup()
         {
-            return new TatraTaperLookup();
+            return new Topaz.Topaz16NXTaperLookup();
         }
 
         /// <summary>
