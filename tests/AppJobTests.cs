@@ -57,8 +57,8 @@ namespace Tests
 			Device.Back();
 			Assert.Equal("AndroidApp.Activities.MainActivity", StartTests.WaitFor("leftVolumeSlider"));
 
-			// The aids drop out where the phone was last fixed: that place is kept for each side.
-			GeoLocationCoordinator.Instance.MostRecentLocation = new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider) { Latitude = 47.375, Longitude = 8.5 };
+			// The aids drop out where the phone is: that place is kept for each side.
+			Device.Locate(47.375, 8.5);
 			ConnectionState.Instance.Bluetooth.DisconnectFromAllPeripherals();
 			Device.WaitIdle();
 			foreach (var side in new[] { Side.Left, Side.Right })
