@@ -121,8 +121,8 @@ namespace Tests
 			Device.StartActivity(typeof(AndroidApp.Activities.SetupActivity));
 			StartTests.WaitFor("No hearing aids found");
 			Device.Tap("Continue");
-			StartTests.WaitFor("Open the Bluetooth settings");
-			Device.Tap("Open the Bluetooth settings");
+			StartTests.WaitFor("Bluetooth settings");
+			Device.Tap("Bluetooth settings");
 			StartTests.WaitFor("Open the phone Bluetooth settings.");
 			// The three pages, the last one's tap dismisses them.
 			for (int i = 0; i < 3; i++)
@@ -161,8 +161,8 @@ namespace Tests
 			// Two pages on, the Bluetooth settings.
 			Device.Tap("next");
 			Device.Tap("next");
-			StartTests.WaitFor("Open the Bluetooth settings");
-			Device.Tap("Open the Bluetooth settings");
+			StartTests.WaitFor("Bluetooth settings");
+			Device.Tap("Bluetooth settings");
 			Assert.Equal(new[] { "android.settings.BLUETOOTH_SETTINGS" }, Device.TakeSentOut());
 		}
 
