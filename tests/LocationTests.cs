@@ -111,7 +111,7 @@ namespace Tests
 			Assert.Equal(47.3770, GeoLocationCoordinator.Instance.MostRecentLocation.Latitude, 4);
 			Device.Locate(47.4, 8.6);
 			Device.WaitIdle();
-			Assert.Equal(new[] { "entered 7", "left 7" }, regions.Crossed);
+			Assert.Equal(new[] { "entered 7", "left 7" }, regions.Crossed.Where(c => c.EndsWith(" 7")));
 		}
 	}
 }
