@@ -115,13 +115,22 @@ namespace Android.App
 		public virtual void OnTaskRemoved(Intent rootIntent) { }
 		public virtual void OnLowMemory() { }
 
+		int _foregroundId;
+
 		/// <summary>A foreground service shows its notification in the stand-in's notification list.</summary>
 		public void StartForeground(int id, Notification notification)
 		{
+			_foregroundId = id;
 			NotificationManager.Shared.Notify(id, notification);
 		}
 
-		public void StopForeground(bool removeNotification) { }
+		/// <summary>Out of the foreground; its notification is taken down when asked.</summary>
+		public void StopForeground(bool removeNotification)
+		{
+			if (removeNotification)
+				NotificationManager.Shared.Cancel(_foregroundId);
+		}
+
 		public void StopForeground(StopForegroundFlags flags) { }
 
 		public void StopSelf() { ActivityThread.Post(() => ActivityThread.StopService(this)); }
