@@ -1,9 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using evlaLio.Audiology;
+using evlaLio.Common;
+using evlaLio.Data;
+using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.ExternalProviders;
 using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.Interfaces;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
@@ -14,32 +19,41 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Interfaces;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
-using Zenrovio.Translation;
 using Xunit;
+using Side = Zenrovio.Dormerex.Audiology.Side;
 
 namespace Tests
 {
-	// The SoundSpace map that a Tatra-family instrument's feature builder composes and hands out,
-	// as the app's SoundPointFacade fetches and drives it.
+	// SoundSpace on demo mode's aid: the app's SoundPointFacade drives the sound map that the
+	// simulated Lion's Tatra feature builder composes and hands out.
 	[Collection("App data folder")]
 	public class SoundPointTests
 	{
-		// The Lion build stops before its memories on main, so the instrument of the demo product
-		// is put together here: its definition from the catalogs, and memories 0-4 of four
-		// channels whose parameters are a plain table.
-		class MapInstrument : TatraInstrument
+		class Memory : ISoundpointMemoryProvider
 		{
-			public readonly Dictionary<(int, int), double> Values = new Dictionary<(int, int), double>();
+			public string GetFootprint(FittingSide side) => null;
+			public int MemoryIndex { get; set; }
+			public int ParentIndex => -1;
+			public bool IsUserCreated => false;
+		}
 
-			public MapInstrument(AudiologyInstrumentDefinition definition) : base(definition)
+		class Host : ISoundPointTargetVariableProvider
+		{
+			public Side SupportedSide => Side.Right;
+			public double AirBoneGapPercent => 0;
+			public int BinauralCorrection => 4;
+			public Client_Type ClientType => Client_Type.Pediatric;
+			public NalLimiting NalLimiting => NalLimiting.Multi_Channel;
+			public int DefaultDigitalVCRange => 18;
+			public int ExperienceManagerLevel => 0;
+			public int StarNormalMemoryIndex => 0;
+		}
+
+		class PlainInstrument : TatraInstrument
+		{
+			public PlainInstrument(AudiologyInstrumentDefinition definition) : base(definition)
 			{
 			}
-
-			public override double GetParamValue(MemoryTypeID m, ParamIdentifier p, int channel) => Values.TryGetValue(((int)p, channel), out var v) ? v : 0;
-			public override double GetParamValue(MemoryTypeID m, ParamIdentifierAcoustic p, int channel) => Values.TryGetValue(((int)p, channel), out var v) ? v : 0;
-			public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, int channel, double value, bool clip = false) => Values[((int)p, channel)] = value;
-			public override IParamDefinition GetParamDefinition(MemoryTypeID m, ParamIdentifier p, int channel) =>
-				Values.ContainsKey(((int)p, channel)) ? DispatchProxy.Create<IParamDefinition, TinnitusTests.NoFirmwareFeatures>() : null;
 		}
 
 		class NoMapDefinition : AudiologyInstrumentDefinition
@@ -51,28 +65,8 @@ namespace Tests
 			public override bool SupportsAudiologyFeature(AudiologyFeature feature) => feature != AudiologyFeature.SubjectiveSpace && base.SupportsAudiologyFeature(feature);
 		}
 
-		class MapMemory : TatraMemory
-		{
-			public MapMemory(IAudiologyInstrument instrument, int memoryIndex)
-			{
-				m_parentInstrument = instrument;
-				m_memoryIndex = memoryIndex;
-			}
-		}
-
-		class MapChannel : TatraChannel
-		{
-			public MapChannel(AudiologyInstrumentDefinition definition, IMemory memory, int index, int low, int high) : base(definition)
-			{
-				m_channelIndex = index;
-				SetParentMemory(memory);
-				SetFrequencies(low, high);
-				DSPChannels = new[] { new HIAChannelFrequency(low, high, index) };
-			}
-		}
-
 		[Fact]
-		public void TheTatraAidHandsOutItsSoundMapWhichMovesTheChannelGainsAndComesBackFromSavedMatrices()
+		public void TheDemoAidsSoundMapMovesTheCustomMemorysKneeGainsWhichSaveAsFootprintsAndGoBackToTheAid()
 		{
 			var folder = Directory.GetCurrentDirectory();
 			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
@@ -82,85 +76,63 @@ namespace Tests
 			Android.StandIn.Device.Configure(typeof(AndroidApp.Resource), Path.Combine(folder, "001_AndroidApp", "Resources"), AppCommonTests.DataFolder, "androidapp");
 			var context = Android.App.Application.Context;
 			Assert.Equal(AssetCopier.CopyResult.Success, AssetCopier.CopyAssetsToPersonalFolder.LoadAssetsToPersonalFolder(context.Assets, context));
-			var config = new AudiologyInstrumentConfig
-			{
-				ProductFamilyID = 900,
-				DesignGroupID = 1971,
-				StyleID = 36,
-				FitDepthID = 0,
-				CircuitFeaturePackageID = 320,
-				Matrix = new Matrix(120, 60),
-				ProductLineIncludeID = 0x3F99
-			};
-			var definition = new AudiologyInstrumentDefinition(config, new HiaFirmwareConfiguration(EngineeringInstrumentBuilder.GetFirmwareConfig(90001, -1)), new CircuitDefinition(new CircuitFeatures[0]), Catalog.Unknown);
-			Assert.True(definition.SupportsAudiologyFeature(AudiologyFeature.SubjectiveSpace));
 
-			TranslationManager.TranslationOverride = (key, audience, locale) => key;
-			try
-			{
-				var instrument = new MapInstrument(definition);
-				int[] edges = { 100, 1000, 2000, 4000, 8000 };
-				for (int memoryIndex = 0; memoryIndex < 5; memoryIndex++)
-				{
-					var memory = new MapMemory(instrument, memoryIndex);
-					for (int c = 0; c < 4; c++)
-					{
-						memory.Channels.Add(new MapChannel(definition, memory, c, edges[c], edges[c + 1]));
-						instrument.Values[((int)ParamIdentifier.HardwareGainAtKneepoint, c)] = 20 + c;
-						instrument.Values[((int)ParamIdentifier.HardwareGainCompressionRatio, c)] = 2.0;
-						instrument.Values[((int)ParamIdentifierAcoustic.CompressionThreshold60, c)] = 50;
-					}
-					instrument.Memories.Add(memory);
-				}
-				instrument.FeatureBuilder = new TatraInstrumentFeatureBuilder<TatraInstrument>(instrument, string.Empty);
+			var fitting = new SimulatedFitting();
+			fitting.CreateInstruments(FittingSide.Left);
+			var aid = (HIAInstrument)fitting.Instrument(FittingSide.Left);
+			var soundPoint = fitting.SoundPoint;
+			var memory = new Memory { MemoryIndex = 0 };
+			soundPoint.InitializeSoundPointIsAvailable(FittingSide.Left, false);
+			Assert.True(soundPoint.SoundpointIsAllowed(FittingSide.Left, memory));
 
-				var feature = ((IAudiologyInstrument)instrument).GetFeature<ISoundPointMobileFeature>();
-				Assert.NotNull(feature);
-				Assert.True(feature.IsMemoryAllowedForSoundPoint(4));
-				Assert.Equal(8, feature.TrackedParameters.Count);
+			// The custom memory takes memory 0's setting, which is the centre of the map: the top
+			// raises the knee gain of every channel, the right edge the high channels' more than
+			// the low ones'. What the map sets is the custom memory's preset.
+			var write = new CancellationTokenSource();
+			soundPoint.Initialize(FittingSide.Left, memory, default);
+			var map = soundPoint.SubjectiveSpaceService(FittingSide.Left);
+			Assert.Equal(48, map.TrackedParameters.Count);
+			soundPoint.DoInterpolation(0f, 0f, write);
+			Assert.All(map.TrackedParameters, p => Assert.Equal(p.DefaultParamValue, p.ParamValue, 6));
+			soundPoint.DoInterpolation(0f, 1f, write);
+			Assert.All(map.TrackedParameters.Where((p, i) => i % 2 == 0), p => Assert.True(p.ParamValue > p.DefaultParamValue));
+			Assert.Equal(map.TrackedParameters[46].ParamValue, aid.GetParamValue(MemoryTypeID.PresetZZ_Default, ParamIdentifier.HardwareGainAtKneepoint, 23));
+			var louderGains = map.TrackedParameters.Select(p => p.ParamValue).ToArray();
+			var louder = soundPoint.CommitSoundpoint().GetSerializedMemory(FittingSide.Left);
 
-				// The centre of the map is the fitted setting; the louder edge raises every gain
-				// and makes the channels more linear, and the crisper edge raises the high
-				// channels more than the low ones.
-				var progress = new List<int>();
-				feature.InitializeInterpolator(default, new Progress(progress.Add));
-				Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, progress);
-				feature.DoInterpolation(0.5, 0.5);
-				Assert.All(feature.TrackedParameters, p => Assert.Equal(p.DefaultParamValue, p.ParamValue, 6));
-				feature.DoInterpolation(0.5, 1.0);
-				Assert.All(feature.TrackedParameters.Where((p, i) => i % 2 == 0), p => Assert.True(p.ParamValue > p.DefaultParamValue));
-				Assert.All(feature.TrackedParameters.Where((p, i) => i % 2 == 1), p => Assert.True(p.ParamValue < 2.0));
-				Assert.Equal(feature.TrackedParameters[0].ParamValue, instrument.Values[((int)ParamIdentifier.HardwareGainAtKneepoint, 0)]);
-				var louder = feature.TrackedParameters.Select(p => p.ParamValue).ToArray();
-				feature.DoInterpolation(1.0, 0.5);
-				Assert.True(feature.TrackedParameters[6].ParamValue - 23 > feature.TrackedParameters[0].ParamValue - 20);
+			// A second session from the same memory builds its map from the saved matrices.
+			soundPoint.Initialize(FittingSide.Left, memory, default);
+			map = soundPoint.SubjectiveSpaceService(FittingSide.Left);
+			soundPoint.DoInterpolation(0f, 1f, write);
+			Assert.Equal(louderGains, map.TrackedParameters.Select(p => p.ParamValue).ToArray());
+			soundPoint.DoInterpolation(1f, 0f, write);
+			Assert.True(map.TrackedParameters[46].ParamValue - map.TrackedParameters[46].DefaultParamValue > map.TrackedParameters[0].ParamValue - map.TrackedParameters[0].DefaultParamValue);
+			var crisper = soundPoint.CommitSoundpoint().GetSerializedMemory(FittingSide.Left);
 
-				// A second feature set up from the saved matrices lands on the same values.
-				feature.DoInterpolation(0.5, 0.5);
-				var again = ((IAudiologyInstrument)instrument).GetFeature<ISoundPointMobileFeature>();
-				again.InitializeInterpolator(feature.SavedMatrices);
-				again.DoInterpolation(0.5, 1.0);
-				Assert.Equal(louder, again.TrackedParameters.Select(p => p.ParamValue).ToArray());
+			// Each saved memory holds the knee gains its place gave; written to the aid, the custom
+			// memory is memory 0 with those gains, as the aid's own memory 4 reads them.
+			Assert.NotEqual(JsonUtils.Deserialize(louder)["HardwareGainAtKneepoint"], JsonUtils.Deserialize(crisper)["HardwareGainAtKneepoint"]);
+			fitting.WriteCustomMemory(crisper, 0, FittingSide.Left);
+			Assert.Equal(JsonUtils.Deserialize(crisper)["HardwareGainAtKneepoint"].Select(double.Parse),
+				Enumerable.Range(0, 24).Select(c => aid.GetParamValue(MemoryTypeID.MemorySpecialHSDAC, ParamIdentifier.HardwareGainAtKneepoint, c)));
 
-				// Without SubjectiveSpace in the definition there is no map.
-				var plain = new MapInstrument(new NoMapDefinition(new AudiologyInstrumentConfig(ProductFamily.LionFlagship, Style.RIC13, new Matrix(120, 60), 1971, 320, FitDepth.Aperture, 0x3F99), DispatchProxy.Create<IFirmwareConfiguration, TinnitusTests.NoFirmwareFeatures>(), new CircuitDefinition(new CircuitFeatures[0]), Catalog.ZenrovioOpenMarket));
-				plain.Memories.Add(new MapMemory(plain, 0));
-				var plainBuilder = new TatraInstrumentFeatureBuilder<TatraInstrument>(plain, string.Empty);
-				plain.FeatureBuilder = plainBuilder;
-				Assert.False(plainBuilder.IsFeatureSupported<ISoundPointMobileFeature>());
-				Assert.Null(((IAudiologyInstrument)plain).GetFeature<ISoundPointMobileFeature>());
-			}
-			finally
-			{
-				TranslationManager.TranslationOverride = null;
-			}
-		}
+			// The host's target variables set the targets (dB at 1 kHz): half the volume control
+			// range either way, the louder one less the binaural correction, no loud gain added
+			// under multichannel limiting and no soft gain taken from a child.
+			fitting.CreateInstruments(FittingSide.Right);
+			var right = fitting.Instrument(FittingSide.Right);
+			right.AddExternalProviderToFeatureComposition<ISoundPointTargetVariableProvider>(new Host());
+			var targets = right.GetFeature<ISoundPointMobileFeature>().GainTargets.ToDictionary(t => t.Title);
+			Func<ISoundPointGainTargetView, double[]> offsets = t => new[] { t.SoftTargetGainOffsets[1000], t.AverageTargetGainOffsets[1000], t.LoudTargetGainOffsets[1000] };
+			Assert.Equal(new[] { 2.0, 5.0, 0.0 }, offsets(targets["Louder"]));
+			Assert.Equal(new[] { 0.0, -9.0, -12.0 }, offsets(targets["Softer"]));
 
-		class Progress : IProgress<int>
-		{
-			readonly Action<int> _report;
-			public Progress(Action<int> report) { _report = report; }
-			public void Report(int value) { _report(value); }
+			// Without SubjectiveSpace in the definition there is no map.
+			var plain = new PlainInstrument(new NoMapDefinition(new AudiologyInstrumentConfig(ProductFamily.LionFlagship, Style.RIC13, new Matrix(120, 60), 1971, 320, FitDepth.Aperture, 0x3F99), DispatchProxy.Create<IFirmwareConfiguration, TinnitusTests.NoFirmwareFeatures>(), new CircuitDefinition(new CircuitFeatures[0]), Catalog.ZenrovioOpenMarket));
+			var plainBuilder = new TatraInstrumentFeatureBuilder<TatraInstrument>(plain, string.Empty);
+			plain.FeatureBuilder = plainBuilder;
+			Assert.False(plainBuilder.IsFeatureSupported<ISoundPointMobileFeature>());
+			Assert.Null(((IAudiologyInstrument)plain).GetFeature<ISoundPointMobileFeature>());
 		}
 	}
 }

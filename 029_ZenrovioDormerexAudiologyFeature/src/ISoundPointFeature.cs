@@ -12,7 +12,7 @@ namespace Zenrovio.Dormerex.Audiology.Feature.SoundPoint.Interfaces
         void DoSoundPointFeatureChanges();
         void UndoSoundPointFeatureChanges();
         /// <summary>
-        /// Map positions are expected on the same 0.0 to 1.0 scale as the gain target coordinates.
+        /// Map positions run from -1.0 to 1.0 either way, as the host's field gives them (centre 0).
         /// </summary>
         void DoInterpolation(double xMapPosition, double yMapPosition);
         ObservableCollection<ISoundPointParameterView> TrackedParameters { get; }

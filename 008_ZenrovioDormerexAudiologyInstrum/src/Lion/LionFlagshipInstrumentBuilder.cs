@@ -3,7 +3,9 @@ using System.Globalization;
 using System.Reflection;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Tesla100;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
 {
@@ -18,6 +20,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
     public class LionFlagshipInstrumentBuilder : TatraInstrumentBuilder
     {
         private static readonly IFrequencySetProvider FrequencySet = new TenkHzBandwidthFrequencySetProvider();
+
+        /// <summary>
+        /// Lion runs the Tesla firmware, so its instrument is the Tesla one.
+        /// </summary>
+        protected override HIAInstrument CreateInstrumentObject(AudiologyInstrumentDefinition definition)
+        {
+            return new TeslaInstrument(definition);
+        }
 
         protected override IFrequencySetProvider CreateFrequencySetProvider()
         {

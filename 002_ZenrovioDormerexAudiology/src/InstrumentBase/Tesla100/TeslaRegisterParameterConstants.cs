@@ -7,7 +7,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tesla100
     /// <summary>
     /// Register parameters of the Tesla firmware that a footprint loads for direct register writes:
     /// the first compression knee (gain, output and compression ratio) that the auto stream slopes
-    /// are calculated from. Same register memory and channel count as the Tatra layout.
+    /// are calculated from. Same register memory as the Tatra layout, on the 24 DSP channels of the
+    /// Tesla firmware.
     /// </summary>
     public static class TeslaRegisterParameterConstants
     {
@@ -32,7 +33,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tesla100
 
         public static int MaxChannels
         {
-            get { return 16; }
+            get { return 24; }
         }
     }
 }

@@ -4,24 +4,23 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
     using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.Interfaces;
 
     /// <summary>
-    /// One gain target on the sound map. Its offsets are a level change, a tilt in dB per octave
-    /// around 1 kHz and a compression change that adds gain for soft input and takes the same
-    /// away for loud input (negative: the other way round).
+    /// One gain target on the sound map: its soft, average and loud gain offsets (dB at 1 kHz),
+    /// each tilted by the same dB per octave around 1 kHz.
     /// </summary>
     public class SoundPointGainTargetView : ISoundPointGainTargetView
     {
         private static readonly int[] OffsetFrequencies = { 250, 500, 750, 1000, 1500, 2000, 3000, 4000, 6000, 8000 };
 
-        public SoundPointGainTargetView(string title, double relativePointX, double relativePointY, double levelOffset, double tiltPerOctave, double compressionOffset)
+        public SoundPointGainTargetView(string title, double relativePointX, double relativePointY, double softOffset, double averageOffset, double loudOffset, double tiltPerOctave)
         {
             Title = title;
             RelativePointX = relativePointX;
             RelativePointY = relativePointY;
             // Only a target that raises the gain draws on the reserve gain.
-            IsReserveGainUsedToGenerate = levelOffset > 0.0;
-            SoftTargetGainOffsets = OffsetCurve(levelOffset + compressionOffset, tiltPerOctave);
-            AverageTargetGainOffsets = OffsetCurve(levelOffset, tiltPerOctave);
-            LoudTargetGainOffsets = OffsetCurve(levelOffset - compressionOffset, tiltPerOctave);
+            IsReserveGainUsedToGenerate = averageOffset > 0.0;
+            SoftTargetGainOffsets = OffsetCurve(softOffset, tiltPerOctave);
+            AverageTargetGainOffsets = OffsetCurve(averageOffset, tiltPerOctave);
+            LoudTargetGainOffsets = OffsetCurve(loudOffset, tiltPerOctave);
         }
 
         public double RelativePointX { get; private set; }

@@ -5,6 +5,7 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Threading;
+    using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.ExternalProviders;
     using Zenrovio.Dormerex.Audiology.Feature.SoundPoint.Interfaces;
     using Zenrovio.Dormerex.Audiology.Instrument;
     using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
@@ -34,12 +35,12 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
         private SoundPointInterpolator m_interpolator;
         private IDisposable m_constraintSuppression;
 
-        public TatraSoundPointFeature(HIAInstrument instrument, int memoryIndex)
+        public TatraSoundPointFeature(HIAInstrument instrument, int memoryIndex, ISoundPointTargetVariableProvider targetVariables)
         {
             m_instrument = instrument;
             m_memoryIndex = memoryIndex;
             m_memoryType = CommonAdjustmentFunctions.GetFirmwareMemory(memoryIndex);
-            GainTargets = new ObservableCollection<ISoundPointGainTargetView>(CreateGainTargets());
+            GainTargets = new ObservableCollection<ISoundPointGainTargetView>(CreateGainTargets(targetVariables));
             TrackedParameters = new ObservableCollection<ISoundPointParameterView>(CreateTrackedParameters());
         }
 
@@ -58,15 +59,24 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
         /// <summary>
         /// The fitted setting sits in the middle of the map; the x axis tilts the response from
         /// fuller (more low-frequency gain) to crisper, the y axis goes from softer and more
-        /// compressed to louder and more linear.
+        /// compressed to louder and more linear. The host's target variables set how far: the
+        /// level moves by half the default digital volume control range either way (6 dB without
+        /// one) and the compression by a third of that; a binaural fitting's louder target is
+        /// lower by the binaural correction; with multichannel limiting no target raises the gain
+        /// for loud input, and for a child none lowers the gain for soft input.
         /// </summary>
-        private static IEnumerable<ISoundPointGainTargetView> CreateGainTargets()
+        private static IEnumerable<ISoundPointGainTargetView> CreateGainTargets(ISoundPointTargetVariableProvider targetVariables)
         {
-            yield return new SoundPointGainTargetView("Fitted", 0.5, 0.5, 0.0, 0.0, 0.0);
-            yield return new SoundPointGainTargetView("Fuller", 0.0, 0.5, 0.0, -2.0, 0.0);
-            yield return new SoundPointGainTargetView("Crisper", 1.0, 0.5, 0.0, 2.0, 0.0);
-            yield return new SoundPointGainTargetView("Softer", 0.5, 0.0, -6.0, 0.0, 2.0);
-            yield return new SoundPointGainTargetView("Louder", 0.5, 1.0, 6.0, 0.0, -2.0);
+            double level = targetVariables != null && targetVariables.DefaultDigitalVCRange > 0 ? targetVariables.DefaultDigitalVCRange / 2.0 : 6.0;
+            double compression = level / 3.0;
+            double louder = level - (targetVariables != null ? targetVariables.BinauralCorrection : 0);
+            double loudCeiling = targetVariables != null && targetVariables.NalLimiting == NalLimiting.Multi_Channel ? 0.0 : double.MaxValue;
+            double softFloor = targetVariables != null && targetVariables.ClientType == Client_Type.Pediatric ? 0.0 : double.MinValue;
+            yield return new SoundPointGainTargetView("Fitted", 0.5, 0.5, 0.0, 0.0, 0.0, 0.0);
+            yield return new SoundPointGainTargetView("Fuller", 0.0, 0.5, 0.0, 0.0, 0.0, -2.0);
+            yield return new SoundPointGainTargetView("Crisper", 1.0, 0.5, 0.0, 0.0, 0.0, 2.0);
+            yield return new SoundPointGainTargetView("Softer", 0.5, 0.0, Math.Max(softFloor, compression - level), -level, Math.Min(loudCeiling, -level - compression), 0.0);
+            yield return new SoundPointGainTargetView("Louder", 0.5, 1.0, Math.Max(softFloor, louder - compression), louder, Math.Min(loudCeiling, louder + compression), 0.0);
         }
 
         private IEnumerable<ISoundPointParameterView> CreateTrackedParameters()
@@ -221,8 +231,10 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
         }
 
         /// <summary>
-        /// Sets every tracked parameter to its value at the map point (each coordinate 0.0 to
-        /// 1.0; points off the map are taken at its edge).
+        /// Sets every tracked parameter to its value at the map point. The host gives the point
+        /// as its field does, each coordinate -1.0 to 1.0 with the centre at 0 (SoundPointFacade
+        /// passes the sound space field's relative position), where the targets lie on 0.0 to
+        /// 1.0; points off the map are taken at its edge.
         /// </summary>
         public void DoInterpolation(double xMapPosition, double yMapPosition)
         {
@@ -230,7 +242,7 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
             {
                 throw new InvalidOperationException("The sound map interpolator has not been set up.");
             }
-            double[] values = m_interpolator.Interpolate(Math.Max(0.0, Math.Min(1.0, xMapPosition)), Math.Max(0.0, Math.Min(1.0, yMapPosition)));
+            double[] values = m_interpolator.Interpolate(Math.Max(0.0, Math.Min(1.0, (xMapPosition + 1.0) / 2.0)), Math.Max(0.0, Math.Min(1.0, (yMapPosition + 1.0) / 2.0)));
             for (int p = 0; p < values.Length; p++)
             {
                 TrackedParameters[p].ParamValue = values[p];

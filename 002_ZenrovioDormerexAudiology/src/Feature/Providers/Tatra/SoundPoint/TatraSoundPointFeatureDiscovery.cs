@@ -27,6 +27,9 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
         [Import(AllowDefault = true, AllowRecomposition = true)]
         private ISoundPointCurrentFittingVariableProvider CurrentFitting { get; set; }
 
+        [Import(AllowDefault = true, AllowRecomposition = true)]
+        private ISoundPointTargetVariableProvider TargetVariables { get; set; }
+
         public bool IsFeatureSupported
         {
             get { return Instrument != null && SupportToken != null; }
@@ -48,7 +51,8 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.SoundPoint
             {
                 TatraInstrument instrument = Instrument;
                 int memoryIndex = MemoryIndex;
-                return new Lazy<ISoundPointMobileFeature>(() => new TatraSoundPointFeature(instrument, memoryIndex));
+                ISoundPointTargetVariableProvider targetVariables = TargetVariables;
+                return new Lazy<ISoundPointMobileFeature>(() => new TatraSoundPointFeature(instrument, memoryIndex, targetVariables));
             }
         }
 
