@@ -69,7 +69,7 @@ namespace Tests
 			Assert.Empty(Device.TakeCrashes());
 		}
 
-		[Fact(Skip = "The demo aids' Tesla definition holds none of the preset memory parameters a memory's footprint is read from (Preset2_Default.SpecialGain1Knee, ...); the SoundSpace work on that definition brings them")]
+		[Fact]
 		public void ACustomMemoryMadeFromAnotherIsWrittenToTheAids()
 		{
 			DemoMode();
