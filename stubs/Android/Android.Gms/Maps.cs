@@ -100,10 +100,12 @@ namespace Android.Gms.Maps
 		internal IOnMarkerDragListener MarkerDragListener { get; private set; }
 		internal IOnInfoWindowClickListener InfoWindowClickListener { get; private set; }
 		internal IReadOnlyList<Marker> Markers { get { return _markers; } }
+		int _markerCount;
 
 		public Marker AddMarker(MarkerOptions options)
 		{
-			var m = new Marker(this, "m" + _markers.Count, options);
+			// Ids are never given twice on one map, also after a marker is removed or the map cleared.
+			var m = new Marker(this, "m" + _markerCount++, options);
 			_markers.Add(m);
 			return m;
 		}
