@@ -166,6 +166,42 @@ namespace Tests
 			Assert.Equal(new[] { "android.settings.BLUETOOTH_SETTINGS" }, Device.TakeSentOut());
 		}
 
+		[Fact]
+		public void ACustomMemoryIsKeptByCancelAndDeletedByDelete()
+		{
+			DemoMode();
+			var aids = ConnectionState.Instance.AidDispenser;
+			var provider = aids.GetMemoryProvider();
+			// The memory hub deletes once the aids' instruments are read.
+			var clock = Stopwatch.StartNew();
+			while (!aids.CanSoundpoint())
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30));
+				Thread.Sleep(50);
+			}
+			// As SoundSpace saves its settings as a new memory and opens it in the memory hub.
+			var memory = Device.Run(() => GeoMemoryUtilities.CreateNewUserMemory(provider.GetMemoryStore()));
+			Device.Run(() =>
+			{
+				var hub = new Android.Content.Intent(Device.CurrentActivity, typeof(AndroidApp.Activities.XFMemoryHubActivity));
+				hub.PutExtra(AndroidApp.Activities.XFMemoryHubActivity.EXTRA_STARTSTATE, (long)AndroidApp.Activities.MemoryHubStartState.EditCustom);
+				hub.PutExtra(AndroidApp.Activities.XFMemoryHubActivity.EXTRA_MEMORYINDEX, (long)memory.MemoryIndex);
+				Device.CurrentActivity.StartActivity(hub);
+			});
+			StartTests.WaitFor("Delete");
+			Device.Tap("Delete");
+			StartTests.WaitFor("Delete this memory for good?");
+			Device.Tap("Cancel");
+			Device.WaitIdle();
+			Assert.Contains(provider.CustomMemories, m => m.MemoryIndex == memory.MemoryIndex);
+
+			Device.Tap("Delete");
+			StartTests.WaitFor("Delete this memory for good?");
+			Device.Tap("android:button1");
+			StartTests.WaitFor("leftVolumeSlider");
+			Assert.DoesNotContain(provider.CustomMemories, m => m.MemoryIndex == memory.MemoryIndex);
+		}
+
 		static int Count(string view)
 		{
 			return Device.Screen().Split('\n').Count(line => line.Contains("#" + view));

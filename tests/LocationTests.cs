@@ -77,8 +77,20 @@ namespace Tests
 			}
 
 			// The beacon list ranges what is in range; the one tapped is the memory's once saved.
+			// The app's own search at the aids' start may cut the list's search short: the user
+			// looks again.
 			Device.Tap("Beacon");
-			StartTests.WaitFor("beaconId");
+			clock.Restart();
+			while (!StartTests.Shown("beaconId"))
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "no beacon was listed:\n" + Device.Screen());
+				if (StartTests.Shown("No beacons were found nearby."))
+				{
+					Device.Tap("android:button1");
+					Device.Tap("Beacon");
+				}
+				Thread.Sleep(100);
+			}
 			Device.Tap("beaconId");
 			Device.Tap("topbar_save");
 			Assert.Equal("AndroidApp.Activities.XFMemoryHubActivity", StartTests.WaitFor("Beacon set"));

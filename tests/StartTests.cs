@@ -20,6 +20,8 @@ namespace Tests
 			// The host's path: the app's assembly, its Resource class and its application class by name.
 			var application = typeof(AndroidApp.Resource).Assembly.GetType("AndroidApp.GlobalApplication");
 			Assert.NotNull(application);
+			// The app started before ends with its process: its alerts no longer hear the aids.
+			(Android.App.Application.Context as AndroidApp.GlobalApplication)?.AppAlertHandler?.UnhookEvents();
 			Device.Launch(application);
 		}
 
