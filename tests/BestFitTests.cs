@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
 using Xunit;
+using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.BestFit;
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.Instrument.Lion;
+using Zenrovio.Dormerex.Audiology.TargetGeneration;
 using Fake = Tests.EngineeringInstrumentTests;
 
 namespace Tests
 {
-    // The best fit's rule for which memories it may fit.
+    // The best fit's rule for which memories it may fit; the best fit of demo mode's aid.
     public class BestFitTests
     {
         private static IMemory Memory(int index, bool enabled, bool indicatorPlayback = false)
@@ -51,6 +55,46 @@ namespace Tests
             // A memory outside the visible ones counts only when the instrument keeps it as non-visible
             Assert.True(BestFitService.IsValidBestFitMemory(instrument, 4));
             Assert.False(BestFitService.IsValidBestFitMemory(instrument, 5));
+        }
+
+        [Fact]
+        public void TheDemoAidIsBestFitToItsTargetWithMoreGainForMoreLoss()
+        {
+            // The family's best fit service comes from BestFit.config; a family it does not list
+            // has none.
+            DemoModeTests.ShippedData();
+            Assert.IsType<LionFlagshipBestFitService>(BestFitServiceFactory.Create(900));
+            Assert.Contains("was not found", Assert.Throws<AudiologyException>(() => BestFitServiceFactory.Create(1)).Message);
+
+            Curve mild = FittedGain(30), severe = FittedGain(70);
+            foreach (int frequency in new[] { 500, 1000, 2000 })
+            {
+                Assert.True(severe[frequency] > mild[frequency]);
+            }
+        }
+
+        // The model's gain for average input after memory 1 is best fit to the NAL-NL2 target of a
+        // flat loss.
+        private static Curve FittedGain(double loss)
+        {
+            IAudiologyInstrument ai = DemoModeTests.DemoAid();
+            ai.Side = Side.Left;
+            var thresholds = new AudiogramCurve();
+            foreach (int frequency in new[] { 250, 500, 1000, 2000, 4000, 8000 })
+            {
+                thresholds.Add(frequency, new AudiogramPoint(loss));
+            }
+            var audiogram = new Audiogram();
+            audiogram.SetATLCurve(Side.Left, thresholds);
+            var manager = new TargetManager(false) { Audiogram = audiogram, BinauralCorrection = 0, BirthDate = DateTime.Now.AddYears(-70) };
+            manager.SetFittingFormula(Side.Left, FittingFormula.NAL_NL2);
+            AudiologyInstrumentConfig config = ai.Definition.AudiologyInstrumentConfig;
+            Target target = manager.GetTarget(Side.Left, false, ai.Memories[0].Channels.Count, config.Style, config.FitDepth, config.ProductFamily,
+                null, Transducer_Type.TT_NA, ai.Model.FrequencySetProvider, ai.Model.AcousticOptionWithVent, MemoryEnvironment.Default, "");
+
+            new BestFitService().BestFitMemory(ai, target, 0, new BestFitPreferences { TargetFit = true, PediatricGroup = PediatricGroup.Adult });
+            return new ModelCalculation(ai.Model, AudiologyModelCalculationType.GAIN, ModelConsumerType.GENERAL, 0, ai.Model.AverageInputLevel)
+                .CalculateSingleResult().GetResult();
         }
     }
 }

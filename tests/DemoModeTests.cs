@@ -19,7 +19,7 @@ namespace Tests
 	[Collection("App data folder")]
 	public class DemoModeTests
 	{
-		static void ShippedData()
+		internal static void ShippedData()
 		{
 			var folder = Directory.GetCurrentDirectory();
 			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
@@ -140,6 +140,39 @@ namespace Tests
 				volumeBeeps.Position = position;
 				Assert.Equal(position, ai.GetParamValue(MemoryTypeID.Single, ParamIdentifier.VolumeControlClickEnabled));
 			}
+		}
+
+		/// <summary>
+		/// Demo mode's simulated aid (SimulatedFitting.CreateInstruments' product) on the shipped data.
+		/// </summary>
+		internal static IAudiologyInstrument DemoAid()
+		{
+			ShippedData();
+			return AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(new AudiologyInstrumentConfig
+			{
+				ProductFamilyID = 900, DesignGroupID = 1971, StyleID = 36, FitDepthID = 0,
+				CircuitFeaturePackageID = 320, Matrix = new Matrix(120, 60), ProductLineIncludeID = 0x3F99
+			});
+		}
+
+		[Fact]
+		public void TheDemoAidsDataLogIsReadFromItsMemoryAndRecommendsOnlyOnceEnoughIsLogged()
+		{
+			IAudiologyInstrument ai = DemoAid();
+			RecommendationCategory all = (RecommendationCategory.Comfort - 1) | RecommendationCategory.Comfort;
+
+			// The aid's own log: the Koala-and-newer V5 log, read from the log blocks of the
+			// definition; the demo aid has logged no use, so nothing is recommended yet.
+			var log = (IDataLogV1)ai.ConstructDataLog(false);
+			Assert.IsType<Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog.TatraDataLogV5>(log);
+			Assert.False(log.SufficientDataLogged());
+			Assert.Empty(ai.ConstructRecommendationsManager(log).GetRecommendations(all));
+
+			// The sample log of a simulated aid has enough use; every recommendation given holds
+			// for it.
+			var sample = (IDataLogV1)ai.ConstructDataLog(true);
+			Assert.True(sample.SufficientDataLogged());
+			Assert.All(ai.ConstructRecommendationsManager(sample).GetRecommendations(all).Cast<IRecommendation>(), r => Assert.True(r.ConditionMet));
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Tests
             return Points((250, level), (500, level), (1000, level), (2000, level), (4000, level), (8000, level));
         }
 
-        private static Target GetTarget(FittingFormula formula, AudiogramCurve air, AudiogramCurve bone = null)
+        private static Target GetTarget(FittingFormula formula, AudiogramCurve air, AudiogramCurve bone = null, int channels = 8)
         {
             var audiogram = new Audiogram();
             audiogram.SetATLCurve(Side.Left, air);
@@ -47,7 +47,7 @@ namespace Tests
             manager.Audiogram = audiogram;
             manager.Mode = TargetMode.Gain;
             manager.Coupler = Coupler.RealEar;
-            return manager.GetTarget(Side.Left, false, 8, Style.RIC312, FitDepth.Aperture, ProductFamily.LionFlagship, null,
+            return manager.GetTarget(Side.Left, false, channels, Style.RIC312, FitDepth.Aperture, ProductFamily.LionFlagship, null,
                 Transducer_Type.Insert_Earphone, new EightkHzBandwidthFrequencySetProvider());
         }
 
@@ -67,6 +67,39 @@ namespace Tests
             // Only one ear at a time gets a target.
             var manager = new TargetManager { Audiogram = new Audiogram() };
             Assert.Throws<AudiologyException>(() => manager.GetTarget(new TargetCreationParameters { Side = Side.Both }));
+        }
+
+        [Fact]
+        public void NalTargetsOfAnAidWithMoreChannelsThanTheEnginesSplitAreThoseOfEighteen()
+        {
+            // The demo product has 24 channels; the NAL engines split the 19 third octaves into 18
+            // channels at most.
+            var sloping = Points((250, 30), (500, 40), (1000, 50), (2000, 60), (4000, 70), (8000, 75));
+            foreach (FittingFormula formula in new[] { FittingFormula.NAL_NL1, FittingFormula.NAL_NL2 })
+            {
+                Target eighteen = GetTarget(formula, sloping, channels: 18);
+                Target twentyFour = GetTarget(formula, sloping, channels: 24);
+                Assert.Equal(eighteen.AverageTargetCurve.Values, twentyFour.AverageTargetCurve.Values);
+                Assert.True(twentyFour.AverageTargetCurve[2000] > twentyFour.AverageTargetCurve[500]);
+            }
+        }
+
+        [Fact]
+        public void DslIoTargetsStandOnTheShippedCurveTablesAndGrowWithTheLoss()
+        {
+            // DSL[i/o] turns the engine's ear canal target into insertion gain with the REUG table
+            // the app ships (the NAL-NL1 engine's adult REUG).
+            DemoModeTests.ShippedData();
+            Curve reug = new CurveData().GetREUGCurve(new AudiologyMetadata { FittingFormula = FittingFormula.DSLio }, new[] { 2500 });
+            Assert.Equal(16.2, reug[2500], 6);
+
+            Target moderate = GetTarget(FittingFormula.DSLIO, Flat(40));
+            Target severe = GetTarget(FittingFormula.DSLIO, Flat(70));
+            foreach (int frequency in new[] { 1000, 2000 })
+            {
+                Assert.True(severe.AverageTargetCurve[frequency] > moderate.AverageTargetCurve[frequency]);
+                Assert.True(severe.SoftTargetCurve[frequency] > severe.LoudTargetCurve[frequency]);
+            }
         }
 
         [Fact]

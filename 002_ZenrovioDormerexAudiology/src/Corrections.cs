@@ -109,11 +109,22 @@ namespace Zenrovio.Dormerex.Audiology
         private const int LOUD_LEVEL_LIMIT = 100;
 
         /// <summary>
+        /// The input level (dB SPL) of the speech response that limits a model calculation's other
+        /// responses (InputLevel.SPEECH): above the loud inputs, below the maximum output inputs
+        /// (the 110 dB sinusoid, the headroom curve).
+        /// </summary>
+        public const int SPEECH_LIMIT_INPUT_LEVEL = 105;
+
+        /// <summary>
         /// The class of an input level: soft below 60 dB SPL, average below 80, loud up to 100 and
         /// maximum output above. The default model levels 50, 70 and 90 are soft, average and loud.
         /// </summary>
         public static InputLevel DetermineInputLevel(int inputLevel)
         {
+            if (inputLevel == SPEECH_LIMIT_INPUT_LEVEL)
+            {
+                return InputLevel.SPEECH;
+            }
             if (inputLevel < SOFT_LEVEL_LIMIT)
             {
                 return InputLevel.Soft;

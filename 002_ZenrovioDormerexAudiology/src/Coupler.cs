@@ -3,7 +3,8 @@ namespace Zenrovio.Dormerex.Audiology
 	/// <summary>
 	/// The acoustic reference a response or target is given for: a coupler, the real ear or an
 	/// ear simulator. Real_Ear and Zc (the historical name for the RECD measured at the occluded
-	/// eardrum) are other names of RealEar.
+	/// eardrum) are other names of RealEar; Audioscan2CC, the 2cc coupler the best fit matches
+	/// targets on, is another name of the default 2cc coupler.
 	/// </summary>
 	public enum Coupler
 	{
@@ -21,7 +22,6 @@ namespace Zenrovio.Dormerex.Audiology
 		REUM,
 		ReferenceEquivalentEar,
 		ANSIRealEar,
-		Audioscan2CC,
 		CoreLink2cc,
 		TwoCCMill,
 		DTKEMC,
@@ -31,6 +31,7 @@ namespace Zenrovio.Dormerex.Audiology
 		SourceReference,
 		Real_Ear = RealEar,
 		Zc = RealEar,
+		Audioscan2CC = SK2ccDefault,
 		NoEarMold = 19,
 	}
 }

@@ -17,6 +17,16 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
+        /// The response calculation of an input level (CurveCalculation.CreateResponseCalculation)
+        /// on a fixed frequency set, so a cached model response can be refreshed in place.
+        /// </summary>
+        public static new CurveCalculation CreateResponseCalculation(int inputLevel, InputStimulus inputStimulus)
+        {
+            CurveCalculation calculation = CurveCalculation.CreateResponseCalculation(inputLevel, inputStimulus);
+            return new FixedFrequencySetCurveCalculation(calculation.GetResult(), calculation.StaticDescription, calculation.DynamicMetadata);
+        }
+
+        /// <summary>
         /// Copies into the result the values the curve holds at the result's frequencies.
         /// </summary>
         public override void CopyValuesFrom(Curve curve)

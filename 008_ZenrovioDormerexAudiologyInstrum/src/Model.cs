@@ -500,6 +500,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     return isMusicMemory ? Constants.LOUD_INPUT_LEVEL_MUSIC : this.m_loudInputLevel;
                 case InputLevel.Headroom:
                     return Model.HEADROOM_CURVE_INPUT;
+                case InputLevel.SPEECH:
+                    return Corrections.SPEECH_LIMIT_INPUT_LEVEL;
             }
 
             throw new AudiologyException(

@@ -25,6 +25,12 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         private const int NAL_MAX_REASONABLE_TARGET = 200;
 
         /// <summary>
+        /// The NAL engines split the 19 third octaves into at most 18 channels; an aid with more
+        /// channels is prescribed for 18.
+        /// </summary>
+        private const int NAL_MAX_CHANNELS = NAL_THIRD_OCTAVE_FREQ_COUNT - 1;
+
+        /// <summary>
         /// The NL2 engine decides adult or child from the birth date.
         /// </summary>
         private const int NL2_ADULT_CHILD_FROM_AGE = 2;
@@ -92,7 +98,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             double[] air = ToNalThresholds(inputs.Audiogram).Select(value => (double)value).ToArray();
             double[] bone = ToNalThresholds(BoneOrAir(inputs)).Select(value => (double)value).ToArray();
             double[] otherAir = ToNalThresholds(inputs.OtherSideAudiogram ?? inputs.Audiogram).Select(value => (double)value).ToArray();
-            int channels = Math.Max(1, inputs.Channels);
+            int channels = Math.Min(NAL_MAX_CHANNELS, Math.Max(1, inputs.Channels));
 
             var crossOvers = new double[NAL_THIRD_OCTAVE_FREQ_COUNT];
             var frequencyInChannel = new int[NAL_THIRD_OCTAVE_FREQ_COUNT];
@@ -497,7 +503,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             int[] air = ToNalThresholds(inputs.Audiogram);
             int[] bone = ToNalThresholds(BoneOrAir(inputs));
             int[] otherAir = ToNalThresholds(inputs.OtherSideAudiogram ?? inputs.Audiogram);
-            int channels = Math.Max(1, inputs.Channels);
+            int channels = Math.Min(NAL_MAX_CHANNELS, Math.Max(1, inputs.Channels));
 
             var frequencyInChannel = new int[NAL_THIRD_OCTAVE_FREQ_COUNT];
             double[] crossOvers = NalNonLinear.GetCrossOverFrequencies(channels, air, bone, frequencyInChannel);

@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
 using System.Reflection;
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
+using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
 {
@@ -81,6 +83,26 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
         protected override HIAMemory CreateMemory(IAudiologyInstrument ai)
         {
             return new LionFlagshipMemory();
+        }
+
+        public override HIAModelAdapter GetModelAdaptor(HIAInstrument ai)
+        {
+            return new LionFlagshipModelAdaptor(ai);
+        }
+
+        /// <summary>
+        /// The engineering model's Ear calculation takes the gain of a memory's signal path from
+        /// the Lion's model.
+        /// </summary>
+        protected override IAudiologyInstrument CommonCreateInstrumentFillAndReflect(HIAInstrument hiaInstrument, AudiologyInstrumentConfig audiologyInstrumentConfig)
+        {
+            var model = hiaInstrument.EngineeringInstrument.Model as EngineeringModel;
+            var adaptor = hiaInstrument.Model.ModelAdapter as LionFlagshipModelAdaptor;
+            if (model != null && adaptor != null)
+            {
+                model.PathGain = adaptor.PathGain;
+            }
+            return base.CommonCreateInstrumentFillAndReflect(hiaInstrument, audiologyInstrumentConfig);
         }
 
         public override HIATaperLookup GetTaperLookup()

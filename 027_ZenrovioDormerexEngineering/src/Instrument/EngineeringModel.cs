@@ -63,9 +63,18 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
         }
 
         /// <summary>
-        /// The calculation at every frequency of the input; the offsets of the output path hold
-        /// for any memory, stimulus and level. The curve goes into the model curve cache while it
-        /// runs.
+        /// The gain (dB) a memory's signal path (by memory index) sets at each band of an input
+        /// spectrum (dB SPL), relative to maximum gain, which the instrument's audiology model
+        /// hands in (the engineering model knows no channel layout).
+        /// </summary>
+        public Func<int, SortedList<int, double>, SortedList<int, double>> PathGain { get; set; }
+
+        /// <summary>
+        /// The Ear calculation: the level in the ear at every band of the input, the input plus the
+        /// output path's response at maximum gain plus the gain the memory's signal path sets. The
+        /// other calculations: the calculation at every frequency of the input; the offsets of the
+        /// output path hold for any memory, stimulus and level. The curve goes into the model curve
+        /// cache while it runs.
         /// </summary>
         public SortedList<int, double> CalculateResponse(ModelCalculationType calculationType, StimulisMode stimulisMode, int memoryIndex,
             SortedList<int, double> input, int inputLevel = 0, bool cacheResult = false)
@@ -75,9 +84,24 @@ namespace Zenrovio.Dormerex.Engineering.Instrument
                 throw new ArgumentNullException("input");
             }
             var result = new SortedList<int, double>(input.Count);
-            foreach (int frequency in input.Keys)
+            if (calculationType == ModelCalculationType.Ear)
             {
-                result.Add(frequency, Calculate(calculationType, frequency));
+                if (PathGain == null)
+                {
+                    throw new EngineeringException("EngineeringModel: no Ear calculation.");
+                }
+                SortedList<int, double> gain = PathGain(memoryIndex, input);
+                foreach (KeyValuePair<int, double> point in input)
+                {
+                    result.Add(point.Key, point.Value + Calculate(ModelCalculationType.MaxGainFreqResponseOffset, point.Key) + gain[point.Key]);
+                }
+            }
+            else
+            {
+                foreach (int frequency in input.Keys)
+                {
+                    result.Add(frequency, Calculate(calculationType, frequency));
+                }
             }
             m_modelCurveCache.Add(new CurveInformation(calculationType.ToString(), result, "dB", AnalysisBandwidth.Undefined));
             return result;

@@ -1,3 +1,5 @@
+// Stand-in for the DSL[i/o] library's DSL v5 engine (DSLIOWrapper.DslioMain), third-party code that
+// is not among the parts; 013's DSL v5 rule, 002's Corrections and CurveData and 008's Model call it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -624,7 +626,6 @@ namespace DSLIOWrapper
             {
                 case Coupler.Standard:
                 case Coupler.SK2ccDefault:
-                case Coupler.Audioscan2CC:
                 case Coupler.CoreLink2cc:
                 case Coupler.TwoCCMill:
                     return true;

@@ -1,3 +1,6 @@
+// Stand-in for the DSL[i/o] library's v4.1 engine (DSLIOWrapper.DslioAPI), third-party code that is
+// not among the parts; 013's DSL[i/o] rule (DSLIORule) calls it. It works the DSL input/output rule
+// of DslioData on the record set it is given.
 using System;
 using System.Linq;
 using Zenrovio.Dormerex.Audiology;
