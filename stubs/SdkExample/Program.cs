@@ -105,7 +105,7 @@ namespace SdkExample
 
 		static string Level(double level)
 		{
-			return Math.Round(level).ToString("0", CultureInfo.InvariantCulture);
+			return ((int)Math.Round(level)).ToString(CultureInfo.InvariantCulture);
 		}
 
 		static string FindAssets()
