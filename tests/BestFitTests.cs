@@ -77,7 +77,8 @@ namespace Tests
         // flat loss.
         private static Curve FittedGain(double loss)
         {
-            IAudiologyInstrument ai = DemoModeTests.DemoAid();
+            DemoModeTests.ShippedData();
+            IAudiologyInstrument ai = DemoModeTests.DemoInstrument();
             ai.Side = Side.Left;
             var thresholds = new AudiogramCurve();
             foreach (int frequency in new[] { 250, 500, 1000, 2000, 4000, 8000 })

@@ -1,10 +1,11 @@
 using System;
 using System.Globalization;
 using System.Reflection;
-using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Tesla100;
 using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
@@ -20,6 +21,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
     public class LionFlagshipInstrumentBuilder : TatraInstrumentBuilder
     {
         private static readonly IFrequencySetProvider FrequencySet = new TenkHzBandwidthFrequencySetProvider();
+
+        /// <summary>
+        /// Lion runs the Tesla firmware, so its instrument is the Tesla one.
+        /// </summary>
+        protected override HIAInstrument CreateInstrumentObject(AudiologyInstrumentDefinition definition)
+        {
+            return new TeslaInstrument(definition);
+        }
 
         protected override IFrequencySetProvider CreateFrequencySetProvider()
         {
@@ -105,9 +114,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
             return base.CommonCreateInstrumentFillAndReflect(hiaInstrument, audiologyInstrumentConfig);
         }
 
+        /// <summary>
+        /// The Tatra flagship tier's lookup (as the Topaz16 builder's): noise, wind and machine
+        /// noise reduction off and four levels, the levels the app's noise management page lays out.
+        /// </summary>
         public override HIATaperLookup GetTaperLookup()
         {
-            return new TatraTaperLookup();
+            return new Topaz.Topaz16NXTaperLookup();
         }
 
         /// <summary>
