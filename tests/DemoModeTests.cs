@@ -200,11 +200,16 @@ namespace Tests
 			Assert.False(log.SufficientDataLogged());
 			Assert.Empty(ai.ConstructRecommendationsManager(log).GetRecommendations(all));
 
-			// The sample log of a simulated aid has enough use; every recommendation given holds
-			// for it.
+			// The sample log of a simulated aid has enough use. Speech and noise fill more than 5%
+			// of memories 1-3's time (memory 4 logs no sound class) while their single-mic noise
+			// reduction is off and the phone app gives the aid a volume control: that reduction is
+			// recommended for those three, and nothing else (machine noise and wind take no more
+			// than 1-2%, the aid is worn 14 hours a day).
 			var sample = (IDataLogV1)ai.ConstructDataLog(true);
 			Assert.True(sample.SufficientDataLogged());
-			Assert.All(ai.ConstructRecommendationsManager(sample).GetRecommendations(all).Cast<IRecommendation>(), r => Assert.True(r.ConditionMet));
+			Assert.Equal(new[] { "TatraSMNRActivationRecommendation 1", "TatraSMNRActivationRecommendation 2", "TatraSMNRActivationRecommendation 3" },
+				ai.ConstructRecommendationsManager(sample).GetRecommendations(all).Cast<object>()
+					.Select(r => r.GetType().Name + (r is Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog.MemoryRecommendationBase m ? " " + (m.MemoryIndex + 1) : "")));
 		}
 	}
 }

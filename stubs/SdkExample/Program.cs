@@ -15,6 +15,7 @@ using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.BestFit;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
 using Zenrovio.Dormerex.Audiology.TargetGeneration;
 
 namespace SdkExample
@@ -92,7 +93,8 @@ namespace SdkExample
 					log.SufficientDataLogged() ? "" : ", too little logged", recommendations.Count == 0 ? "none" : "");
 				foreach (IRecommendation recommendation in recommendations)
 				{
-					Console.WriteLine("  " + recommendation.DisplayText);
+					var memoryRecommendation = recommendation as MemoryRecommendationBase;
+					Console.WriteLine("  " + (memoryRecommendation != null ? "memory " + (memoryRecommendation.MemoryIndex + 1) + ": " : "") + recommendation.DisplayText);
 				}
 			}
 			return 0;

@@ -141,6 +141,15 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
             return null;
         }
 
+        /// <summary>
+        /// The Lion flagship is worked from the phone app, which sets its volume and memory: the
+        /// app's user controls give the aid its volume control.
+        /// </summary>
+        protected override HIATruLinkEnabled CreateHIATruLinkEnabled(IAudiologyInstrument ai)
+        {
+            return new HIATruLinkEnabled();
+        }
+
         private static void BandEdges(int[] centres, int index, out int lowFrequency, out int highFrequency)
         {
             lowFrequency = index > 0
