@@ -21,7 +21,7 @@ namespace Tests
 	[Collection("App data folder")]
 	public class DemoModeTests
 	{
-		static void ShippedData()
+		internal static void ShippedData()
 		{
 			var folder = Directory.GetCurrentDirectory();
 			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
@@ -153,7 +153,7 @@ namespace Tests
 			}
 		}
 
-		static TatraInstrument DemoInstrument()
+		internal static TatraInstrument DemoInstrument()
 		{
 			return (TatraInstrument)AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(new AudiologyInstrumentConfig
 			{
@@ -184,6 +184,32 @@ namespace Tests
 				((HIAAdjustmentBase)custom.Adjustments[adjustment]).SyncPositionWithParameters(true);
 				Assert.Equal(2, noise.GetNoiseManagementAdjustment(type, 4));
 			}
+		}
+
+		[Fact]
+		public void TheDemoAidsDataLogIsReadFromItsMemoryAndRecommendsOnlyOnceEnoughIsLogged()
+		{
+			ShippedData();
+			IAudiologyInstrument ai = DemoInstrument();
+			RecommendationCategory all = (RecommendationCategory.Comfort - 1) | RecommendationCategory.Comfort;
+
+			// The aid's own log: the Koala-and-newer V5 log, read from the log blocks of the
+			// definition; the demo aid has logged no use, so nothing is recommended yet.
+			var log = (IDataLogV1)ai.ConstructDataLog(false);
+			Assert.IsType<Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog.TatraDataLogV5>(log);
+			Assert.False(log.SufficientDataLogged());
+			Assert.Empty(ai.ConstructRecommendationsManager(log).GetRecommendations(all));
+
+			// The sample log of a simulated aid has enough use. Speech and noise fill more than 5%
+			// of memories 1-3's time (memory 4 logs no sound class) while their single-mic noise
+			// reduction is off and the phone app gives the aid a volume control: that reduction is
+			// recommended for those three, and nothing else (machine noise and wind take no more
+			// than 1-2%, the aid is worn 14 hours a day).
+			var sample = (IDataLogV1)ai.ConstructDataLog(true);
+			Assert.True(sample.SufficientDataLogged());
+			Assert.Equal(new[] { "TatraSMNRActivationRecommendation 1", "TatraSMNRActivationRecommendation 2", "TatraSMNRActivationRecommendation 3" },
+				ai.ConstructRecommendationsManager(sample).GetRecommendations(all).Cast<object>()
+					.Select(r => r.GetType().Name + (r is Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog.MemoryRecommendationBase m ? " " + (m.MemoryIndex + 1) : "")));
 		}
 	}
 }

@@ -6,6 +6,7 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tesla100;
+using Zenrovio.Dormerex.Engineering.Instrument;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
 {
@@ -93,6 +94,26 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
             return new LionFlagshipMemory();
         }
 
+        public override HIAModelAdapter GetModelAdaptor(HIAInstrument ai)
+        {
+            return new LionFlagshipModelAdaptor(ai);
+        }
+
+        /// <summary>
+        /// The engineering model's Ear calculation takes the gain of a memory's signal path from
+        /// the Lion's model.
+        /// </summary>
+        protected override IAudiologyInstrument CommonCreateInstrumentFillAndReflect(HIAInstrument hiaInstrument, AudiologyInstrumentConfig audiologyInstrumentConfig)
+        {
+            var model = hiaInstrument.EngineeringInstrument.Model as EngineeringModel;
+            var adaptor = hiaInstrument.Model.ModelAdapter as LionFlagshipModelAdaptor;
+            if (model != null && adaptor != null)
+            {
+                model.PathGain = adaptor.PathGain;
+            }
+            return base.CommonCreateInstrumentFillAndReflect(hiaInstrument, audiologyInstrumentConfig);
+        }
+
         /// <summary>
         /// The Tatra flagship tier's lookup (as the Topaz16 builder's): noise, wind and machine
         /// noise reduction off and four levels, the levels the app's noise management page lays out.
@@ -118,6 +139,15 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
         protected override HIAReminderDateIntervalAdjustment CreateReminderDateIntervalAdjustment()
         {
             return null;
+        }
+
+        /// <summary>
+        /// The Lion flagship is worked from the phone app, which sets its volume and memory: the
+        /// app's user controls give the aid its volume control.
+        /// </summary>
+        protected override HIATruLinkEnabled CreateHIATruLinkEnabled(IAudiologyInstrument ai)
+        {
+            return new HIATruLinkEnabled();
         }
 
         private static void BandEdges(int[] centres, int index, out int lowFrequency, out int highFrequency)
