@@ -11,8 +11,8 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs of the app in demo mode, started as the host starts it: finding a lost hearing aid, and a
-	// custom memory written to the aids.
+	// Jobs of the app in demo mode, started as the host starts it: finding a lost hearing aid, a
+	// custom memory written to the aids, and SoundSpace's new memories.
 	[Collection("App data folder")]
 	public class AppJobTests
 	{
@@ -32,6 +32,15 @@ namespace Tests
 				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), Device.Screen());
 				Thread.Sleep(50);
 			}
+			// The demo aids' start ends with their memories, the active one and last their tinnitus
+			// memories: after it, only the app changes memories.
+			var aids = ConnectionState.Instance.AidDispenser;
+			while (aids.LeftAid?.TinnitusEnabledMemories == null || aids.RightAid?.TinnitusEnabledMemories == null)
+			{
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30));
+				Thread.Sleep(50);
+			}
+			Device.WaitIdle();
 		}
 
 		[Fact]
@@ -93,10 +102,74 @@ namespace Tests
 			Assert.NotEmpty(cafe.Right.Footprint);
 
 			// Choosing it in the drawer writes its settings into the aids' custom memory and switches
-			// the aids to that memory.
+			// the aids to that memory, which the remote page then names (not the aids' memory 4).
 			Assert.True(aids.WriteActiveMemoryToAllPeripherals(cafe.MemoryIndex, true).Result);
 			Device.WaitIdle();
+			Assert.Equal(cafe.MemoryIndex, aids.GetMemoryProvider().ActiveMemory.MemoryIndex);
+			Assert.Equal("Cafe", Device.Run(() => ((Android.Widget.TextView)Device.FindView("memoryName")).Text));
 			Assert.Empty(Device.TakeCrashes());
+		}
+
+		[Fact]
+		public void SoundSpaceSavesANewMemoryFromEachAidMemoryWhichKeepsItsParent()
+		{
+			DemoMode();
+			var aids = ConnectionState.Instance.AidDispenser;
+			foreach (var parent in aids.GetMemoryProvider().ProfessionalMemories.Where(m => m.MemoryIndex != Constants.CustomMemoryIndex).Select(m => m.MemoryIndex).ToList())
+			{
+				// As the drawer does, then Personalize's SoundSpace card.
+				Assert.True(aids.WriteActiveMemoryToAllPeripherals(parent, true).Result);
+				Device.WaitIdle();
+				Until(() => StartTests.Shown("Personalize"));
+				Device.Tap("Personalize");
+				Until(() => Enabled("soundspaceStartButton"));
+				Device.Tap("soundspaceStartButton");
+				Until(() => Enabled("doneButton"));
+				// The first session's hints come on once the map is ready.
+				Device.WaitIdle();
+				Until(() => Enabled("doneButton"));
+
+				// A place on the map, saved as a new memory under a name of the user's.
+				Device.Tap("soundSpaceContainer", 200, 150);
+				Device.WaitIdle();
+				Device.Tap("doneButton");
+				Until(() => StartTests.Shown("Create new"));
+				Device.Tap("Create new");
+				Until(() => StartTests.Shown("map_name_box"));
+				Device.Type("map_name_box", "From " + parent);
+				Device.Tap("back_button");
+				Until(() => StartTests.Shown("leftVolumeSlider"));
+				Device.WaitIdle();
+
+				// It is on the aids, made from its parent, whose environment decides SoundSpace for it.
+				var saved = (evlaLio.Logic.BinauralGeoMemory)aids.GetMemoryProvider().ActiveMemory;
+				Assert.Equal("From " + parent, saved.Name);
+				Assert.Equal((parent, parent), (saved.Left.ParentIndex, saved.Right.ParentIndex));
+				Assert.NotEqual("{}", saved.Left.Footprint);
+				Assert.True(aids.IsSoundspaceFeatureAvailable());
+			}
+			Assert.Empty(Device.TakeCrashes());
+		}
+
+		/// <summary>Waits for what the user waits for, tapping away a first start's What's new and
+		/// hints on the way.</summary>
+		static void Until(Func<bool> shown)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!shown())
+			{
+				if (StartTests.Shown("whats_new_layout"))
+					Device.Tap("whats_new_layout");
+				else if (StartTests.Shown("pager"))
+					Device.Tap("pager");
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), Device.Screen());
+				Thread.Sleep(50);
+			}
+		}
+
+		static bool Enabled(string view)
+		{
+			return Device.Run(() => Device.FindView(view)?.Enabled ?? false);
 		}
 
 		static int Count(string view)

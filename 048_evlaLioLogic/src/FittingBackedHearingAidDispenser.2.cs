@@ -486,6 +486,7 @@ namespace evlaLio.Logic
 			);
 
 			//Set the active memory to the one we're customizing
+			GetMemoryProvider ().SetCustomMemoryOnHearingAid (potentialMemory.MemoryIndex);
 			return await Task.Run (() => _aidCharacteristicSource.WriteActiveMemoryToAllPeripherals (Constants.CustomMemoryIndex, raiseChangeEvents));
 		}
 

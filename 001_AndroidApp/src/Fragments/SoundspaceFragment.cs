@@ -724,8 +724,8 @@ namespace AndroidApp.Fragments
 					string.Format(Resources.GetString(Resource.String.Edit_custom_changes_message),
 								  _memoryForEdit.Name),
 					Resources.GetString(Resource.String.Close_button),
-					Resources.GetString(Resource.String.SoundSpace_Create_new_button),
 					Resources.GetString(Resource.String.No),
+					Resources.GetString(Resource.String.SoundSpace_Create_new_button),
 					null,
 					() => 
 		            {
