@@ -115,40 +115,76 @@ namespace Tests
 		{
 			DemoMode();
 			var aids = ConnectionState.Instance.AidDispenser;
+			evlaLio.Logic.BinauralGeoMemory saved = null;
 			foreach (var parent in aids.GetMemoryProvider().ProfessionalMemories.Where(m => m.MemoryIndex != Constants.CustomMemoryIndex).Select(m => m.MemoryIndex).ToList())
 			{
-				// As the drawer does, then Personalize's SoundSpace card.
+				// As the drawer does, then Personalize's SoundSpace card: a fitted memory is first
+				// copied into a new memory under a name of the user's, which SoundSpace changes.
 				Assert.True(aids.WriteActiveMemoryToAllPeripherals(parent, true).Result);
 				Device.WaitIdle();
-				Until(() => StartTests.Shown("Personalize"));
-				Device.Tap("Personalize");
-				Until(() => Enabled("soundspaceStartButton"));
-				Device.Tap("soundspaceStartButton");
-				Until(() => Enabled("doneButton"));
-				// The first session's hints come on once the map is ready.
-				Device.WaitIdle();
-				Until(() => Enabled("doneButton"));
+				StartSoundSpace();
+				Until(() => StartTests.Shown("EditText"));
+				Device.Type("EditText", "From " + parent);
+				Device.Tap("Continue");
 
-				// A place on the map, saved as a new memory under a name of the user's.
-				Device.Tap("soundSpaceContainer", 200, 150);
-				Device.WaitIdle();
-				Device.Tap("doneButton");
-				Until(() => StartTests.Shown("Create new"));
-				Device.Tap("Create new");
-				Until(() => StartTests.Shown("map_name_box"));
-				Device.Type("map_name_box", "From " + parent);
+				// A place on the map; the first save goes into that new memory.
+				SaveSoundSpace(200, 150, "Yes");
 				Device.Tap("back_button");
 				Until(() => StartTests.Shown("leftVolumeSlider"));
 				Device.WaitIdle();
 
 				// It is on the aids, made from its parent, whose environment decides SoundSpace for it.
-				var saved = (evlaLio.Logic.BinauralGeoMemory)aids.GetMemoryProvider().ActiveMemory;
+				saved = (evlaLio.Logic.BinauralGeoMemory)aids.GetMemoryProvider().ActiveMemory;
 				Assert.Equal("From " + parent, saved.Name);
 				Assert.Equal((parent, parent), (saved.Left.ParentIndex, saved.Right.ParentIndex));
 				Assert.NotEqual("{}", saved.Left.Footprint);
 				Assert.True(aids.IsSoundspaceFeatureAvailable());
 			}
+
+			// SoundSpace on a custom memory: No changes it, Create new saves a new memory.
+			var (customs, footprint) = (aids.GetMemoryProvider().CustomMemories.Count, saved.Left.Footprint);
+			StartSoundSpace();
+			var changed = SaveSoundSpace(400, 300, "No");
+			Assert.Equal((saved.MemoryIndex, saved.Name), (changed.MemoryIndex, changed.Name));
+			Assert.NotEqual(footprint, changed.Left.Footprint);
+			Device.Tap("back_button");
+			Until(() => StartTests.Shown("leftVolumeSlider"));
+			Assert.Equal(customs, aids.GetMemoryProvider().CustomMemories.Count);
+			StartSoundSpace();
+			SaveSoundSpace(100, 100, "Create new");
+			Device.Type("map_name_box", "Copy");
+			Device.Tap("back_button");
+			Until(() => StartTests.Shown("leftVolumeSlider"));
+			Device.WaitIdle();
+			var copy = (evlaLio.Logic.BinauralGeoMemory)aids.GetMemoryProvider().ActiveMemory;
+			Assert.Equal(("Copy", customs + 1), (copy.Name, aids.GetMemoryProvider().CustomMemories.Count));
+			Assert.Equal((saved.Left.ParentIndex, saved.Right.ParentIndex), (copy.Left.ParentIndex, copy.Right.ParentIndex));
 			Assert.Empty(Device.TakeCrashes());
+		}
+
+		static void StartSoundSpace()
+		{
+			Until(() => StartTests.Shown("Personalize"));
+			Device.Tap("Personalize");
+			Until(() => Enabled("soundspaceStartButton"));
+			Device.Tap("soundspaceStartButton");
+		}
+
+		/// <summary>Touches the ready map at a point, saves by the prompt's button and returns the
+		/// memory the memory hub then shows.</summary>
+		static evlaLio.Logic.BinauralGeoMemory SaveSoundSpace(int x, int y, string button)
+		{
+			Until(() => Enabled("doneButton"));
+			// The first session's hints come on once the map is ready.
+			Device.WaitIdle();
+			Until(() => Enabled("doneButton"));
+			Device.Tap("soundSpaceContainer", x, y);
+			Device.WaitIdle();
+			Device.Tap("doneButton");
+			Until(() => StartTests.Shown(button));
+			Device.Tap(button);
+			Until(() => StartTests.Shown("map_name_box"));
+			return (evlaLio.Logic.BinauralGeoMemory)Device.Run(() => ((AndroidApp.Activities.XFMemoryHubActivity)Device.CurrentActivity).Memory);
 		}
 
 		/// <summary>Waits for what the user waits for, tapping away a first start's What's new and

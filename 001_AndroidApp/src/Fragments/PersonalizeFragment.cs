@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.OS;
 using Android.Support.V7.Widget;
@@ -142,7 +143,8 @@ namespace AndroidApp.Fragments
 
 		/// <summary>
 		/// Reads the active memory's SoundSpace and noise management state from the aids. Demo
-		/// mode needs no connected aids for SoundSpace.
+		/// mode needs no connected aids for SoundSpace, only the aids' fittings made, from which
+		/// its start copies a fitted memory.
 		/// </summary>
 		private void UpdateData()
 		{
@@ -151,7 +153,7 @@ namespace AndroidApp.Fragments
 			var activeMemory = memoryProvider == null ? null : memoryProvider.ActiveMemory;
 			bool ready = activeMemory != null && aids.ActiveSide != FittingSide.None;
 
-			_soundspaceData.CanSoundspace = ready && (PersistentApplicationDefaults.GetBoolForKey(Constants.DemoModeKey) || aids.CanSoundpoint());
+			_soundspaceData.CanSoundspace = ready && aids.CustomMemoriesReadyToWrite && (PersistentApplicationDefaults.GetBoolForKey(Constants.DemoModeKey) || aids.CanSoundpoint());
 
 			_noiseManagementData.CanModify = ready;
 			_noiseManagementData.memoryIndex = ready ? activeMemory.MemoryIndex : -1;
@@ -188,8 +190,10 @@ namespace AndroidApp.Fragments
 		}
 
 		/// <summary>
-		/// SoundSpace tunes the active memory; it starts from here with no hub start state, and
-		/// comes back to this page.
+		/// SoundSpace tunes the active memory when it is a custom one (its saves go into the active
+		/// custom memory); a fitted memory is first copied into a new custom memory the user names,
+		/// which is made active and which the first save overwrites. It starts from here with no hub
+		/// start state, and comes back to this page.
 		/// </summary>
 		private void HandleSoundspaceStartPressed(object sender, EventArgs e)
 		{
@@ -207,8 +211,26 @@ namespace AndroidApp.Fragments
 				return;
 			}
 
+			var memory = aids.GetMemoryProvider().ActiveMemory;
+			if (memory.IsUserCreated)
+			{
+				StartSoundSpace(memory.MemoryIndex);
+				return;
+			}
+			var customs = aids.GetMemoryProvider().CustomMemories.Select(m => m.MemoryIndex).ToList();
+			CustomMemoryHelper.PromptUserToNameTheNewCustomMemory(Activity, memory, "create_new_message", async () =>
+			{
+				var index = aids.GetMemoryProvider().CustomMemories.First(m => !customs.Contains(m.MemoryIndex)).MemoryIndex;
+				CustomMemoryHelper.NewCustomMemoryCreated(index);
+				await aids.WriteActiveMemoryToAllPeripherals(index, true);
+				StartSoundSpace(index);
+			});
+		}
+
+		private void StartSoundSpace(int memoryIndex)
+		{
 			var intent = new Intent(Activity, typeof(SoundSpaceActivity));
-			intent.PutExtra("com.zenrovio.xf.android.memoryactivity.memoryindex", (long)aids.GetMemoryProvider().ActiveMemory.MemoryIndex);
+			intent.PutExtra("com.zenrovio.xf.android.memoryactivity.memoryindex", (long)memoryIndex);
 			intent.PutExtra(MainActivity.EXTRA_STARTTAB, ((MainActivity)Activity).CurrentTab);
 			StartActivity(intent);
 		}
