@@ -81,6 +81,9 @@ namespace evlaLio.Logic
 								// save this action before forward
 								// save it irrespective of whether it is null or not
 								saveLastActionAttempted = e.VolumeWriteAction;
+							} else {
+								// The write just queued is newer than one saved before it.
+								saveLastActionAttempted = new System.Action (() => { });
 							}
 						}
 					};
