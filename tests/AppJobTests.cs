@@ -107,6 +107,11 @@ namespace Tests
 			Device.WaitIdle();
 			Assert.Equal(cafe.MemoryIndex, aids.GetMemoryProvider().ActiveMemory.MemoryIndex);
 			Assert.Equal("Cafe", Device.Run(() => ((Android.Widget.TextView)Device.FindView("memoryName")).Text));
+
+			// As a streaming memory it is loaded into one side's RAM-active memory; with no side
+			// nothing is written.
+			Assert.True(aids.WriteActiveStreamingMemoryToAllPeripherals(cafe.MemoryIndex, FittingSide.Left).Result);
+			Assert.False(aids.WriteActiveStreamingMemoryToAllPeripherals(cafe.MemoryIndex, FittingSide.None).Result);
 			Assert.Empty(Device.TakeCrashes());
 		}
 
