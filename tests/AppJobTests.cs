@@ -292,6 +292,37 @@ namespace Tests
 			Assert.DoesNotContain(provider.CustomMemories, m => m.MemoryIndex == memory.MemoryIndex);
 		}
 
+		[Fact]
+		public void TinnitusControlFollowsAMemoryChosenInTheDrawerAndItsPadLeavesTheVolumeToComeBack()
+		{
+			DemoMode();
+			// The drawer's memory change ends with the tinnitus page on the chosen memory: memory 0
+			// of the demo aids has tinnitus control, Car not (the first change's hints out of the way).
+			Until(() => StartTests.Shown("stereoPad"));
+			foreach (var (memory, enabled) in new[] { ("Car", false), ("Normal", true), ("Car", false), ("Normal", true) })
+			{
+				Device.Tap("memoryName");
+				Device.Tap(memory);
+				Until(() => Device.Run(() => (Device.CurrentActivity as AndroidApp.Activities.MainActivity)?.MemoryWriteInProgress == false && (Device.FindView("memoryName") as Android.Widget.TextView)?.Text == memory));
+				Device.WaitIdle();
+				Device.Tap("Tinnitus");
+				Assert.True(enabled == Enabled("tinnitus_slider"), Device.Screen());
+				Device.Tap("Remote");
+			}
+
+			// Left volume 150, muted; the tinnitus pad's double tap sets the tinnitus level, so
+			// unmuting brings the volume back to 150.
+			Device.Seek("leftVolumeSlider", 150);
+			Device.Tap("mute_button");
+			Device.Tap("Tinnitus");
+			Device.Tap("tinnitus_slider");
+			Device.Tap("tinnitus_slider");
+			Device.Tap("Remote");
+			Device.Tap("mute_button");
+			Device.WaitIdle();
+			Assert.Equal(150, Device.Run(() => ((AndroidApp.Views.CustomVolumeSlider)Device.FindView("leftVolumeSlider")).Progress));
+		}
+
 		static void Until(Func<bool> shown)
 		{
 			var clock = Stopwatch.StartNew();

@@ -349,10 +349,6 @@ namespace AndroidApp.Activities
 				MemoryWriteInProgress = false;
 			}
 
-			if (tinnitus != null && tinnitus.IsAdded)
-			{
-				tinnitus.HandleMemoryChangedUI();
-			}
 			UpdateDrawer();
 			ConnectionState.Instance.RemoteControlManager.Update();
 		}
