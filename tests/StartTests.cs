@@ -213,5 +213,31 @@ namespace Tests
 			Assert.Equal("AndroidApp.HearingAidsNotPairActivity", WaitFor("Hearing aids are not a pair"));
 			ForgetAids();
 		}
+
+		[Fact]
+		public void ConnectedAidsPostTheNotificationAndWhenBothGoItAndTheWatchsAreTakenOff()
+		{
+			StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
+			WaitFor("Normal");
+			WaitUntil(() => Device.Screen().Contains("notification 997"), "the aids' notification was never posted");
+
+			// With no aid left, the watch is sent the aids' state (no memory list) and told to stop.
+			var log = new StringWriter();
+			var phoneLog = Device.LogWriter;
+			Device.LogWriter = TextWriter.Synchronized(log);
+			try
+			{
+				Device.TakeAway("00:11:22:33:44:01");
+				Device.TakeAway("00:11:22:33:44:02");
+				WaitUntil(() => log.ToString().Contains("Sending remove notification msg to wearable."), "the watch was never told to stop");
+			}
+			finally
+			{
+				Device.LogWriter = phoneLog;
+			}
+			Assert.DoesNotContain("E/WearService", log.ToString());
+			Assert.DoesNotContain("notification 997", Device.Screen());
+			ForgetAids();
+		}
 	}
 }

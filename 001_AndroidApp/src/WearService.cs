@@ -160,12 +160,6 @@ namespace AndroidApp
 		{
 			var putDataMapRequest = PutDataMapRequest.Create (WearableConstants.MEM_PATH);
 			var dataMap = putDataMapRequest.DataMap;
-			var memories = ConnectionState.Instance.AidDispenser.GetMemoryProvider ().ProfessionalMemories.ToArray ();
-
-			string[] professionalNameArray = new string[memories.Length];
-			long[] professionalIndexArray = new long[memories.Length];
-			int currentMemoryIndex = 0;
-
 			// The left aid is preferred; the right side is used only when no left aid exists.
 			var fittingSide = (ConnectionState.Instance.AidDispenser.LeftAid != null) ? FittingSide.Left : FittingSide.Right;
 			if (ConnectionState.Instance.AidDispenser.GetAid (fittingSide) == null)
@@ -173,6 +167,12 @@ namespace AndroidApp
 				Logger.Debug ("WearService:MemoryListToPutDataRequest: No aids detected");
 				return null;
 			}
+
+			var memories = ConnectionState.Instance.AidDispenser.GetMemoryProvider ().ProfessionalMemories.ToArray ();
+
+			string[] professionalNameArray = new string[memories.Length];
+			long[] professionalIndexArray = new long[memories.Length];
+			int currentMemoryIndex = 0;
 
 			var tmpName = ConnectionState.Instance.AidDispenser.GetAid (fittingSide).ActiveMemory.Name;
 			Logger.Debug ("WearService: Updating memory list with name " + tmpName);
