@@ -221,14 +221,14 @@ namespace Tests
 			WaitFor("Normal");
 			WaitUntil(() => Device.Screen().Contains("notification 997"), "the aids' notification was never posted");
 
-			// With no aid left, the watch is sent the aids' state (no memory list) and told to stop.
+			// With no aid left (both unpaired, so no help popup is timed for a later test), the watch
+			// is sent the aids' state (no memory list) and told to stop.
 			var log = new StringWriter();
 			var phoneLog = Device.LogWriter;
 			Device.LogWriter = TextWriter.Synchronized(log);
 			try
 			{
-				Device.TakeAway("00:11:22:33:44:01");
-				Device.TakeAway("00:11:22:33:44:02");
+				ForgetAids();
 				WaitUntil(() => log.ToString().Contains("Sending remove notification msg to wearable."), "the watch was never told to stop");
 			}
 			finally
@@ -237,7 +237,6 @@ namespace Tests
 			}
 			Assert.DoesNotContain("E/WearService", log.ToString());
 			Assert.DoesNotContain("notification 997", Device.Screen());
-			ForgetAids();
 		}
 	}
 }
