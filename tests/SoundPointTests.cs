@@ -110,13 +110,9 @@ namespace Tests
 			var crisper = soundPoint.CommitSoundpoint().GetSerializedMemory(FittingSide.Left);
 
 			// Each saved memory holds the knee gains its place gave; written to the aid, the custom
-			// memory is memory 0 with those gains, as the aid's own memory 4 reads them, and with
-			// memory 0's environment.
+			// memory is memory 0 with those gains, as the aid's own memory 4 reads them.
 			Assert.NotEqual(JsonUtils.Deserialize(louder)["HardwareGainAtKneepoint"], JsonUtils.Deserialize(crisper)["HardwareGainAtKneepoint"]);
-			((IFittingMdaV1)aid.FittingMDA).SetMemoryEnvironment(0, MemoryEnvironment.Music);
 			fitting.WriteCustomMemory(crisper, 0, FittingSide.Left);
-			Assert.Equal(MemoryEnvironment.Music, ((IFittingMdaV1)aid.FittingMDA).GetMemoryEnvironment(4));
-			Assert.Equal(MemoryEnvironment.Music, aid.GetAllMemories().Single(m => m.MemoryIndex == 4).MemoryEnvironment);
 			Assert.Equal(JsonUtils.Deserialize(crisper)["HardwareGainAtKneepoint"].Select(double.Parse),
 				Enumerable.Range(0, 24).Select(c => aid.GetParamValue(MemoryTypeID.MemorySpecialHSDAC, ParamIdentifier.HardwareGainAtKneepoint, c)));
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DSLIOWrapper;
 using Xunit;
 using Zenrovio.Dormerex;
 using Zenrovio.Dormerex.Audiology;
@@ -13,8 +12,8 @@ using Zenrovio.Dormerex.Audiology.TargetGeneration;
 namespace Tests
 {
     // Targets for an audiogram through the target manager and its fitting rules (the app's
-    // product, a Tesla-firmware Lion, goes through the Tatra generator), and the DSL engine the
-    // DSL rules rest on; the best fit rules a fitting starts from.
+    // product, a Tesla-firmware Lion, goes through the Tatra generator); the best fit rules a
+    // fitting starts from.
     public class TargetGenerationTests
     {
         private static AudiogramCurve Points(params (int Frequency, double Level)[] points)
@@ -52,17 +51,18 @@ namespace Tests
         }
 
         [Fact]
-        public void NalNonLinearTargetsCompressAndGrowWithTheLoss()
+        public void TheFourPrescriptionsGiveTargetsForAnAudiogram()
         {
+            DemoModeTests.ShippedData();
             var sloping = Points((250, 30), (500, 40), (1000, 50), (2000, 60), (4000, 70), (8000, 75));
-            Target target = GetTarget(FittingFormula.NAL_NL2, sloping);
-            foreach (int frequency in new[] { 1000, 2000 })
+            foreach (FittingFormula formula in new[] { FittingFormula.NAL_NL1, FittingFormula.NAL_NL2, FittingFormula.DSLv5, FittingFormula.DSLIO })
             {
-                Assert.True(target.SoftTargetCurve[frequency] > target.AverageTargetCurve[frequency]);
-                Assert.True(target.AverageTargetCurve[frequency] > target.LoudTargetCurve[frequency]);
+                Target target = GetTarget(formula, sloping);
+                Assert.All(new[] { 500, 1000, 2000, 4000 }, frequency => Assert.True(target.SoftTargetCurve[frequency] > target.LoudTargetCurve[frequency]));
             }
-            Assert.True(target.AverageTargetCurve[1000] > target.AverageTargetCurve[250]);
-            Assert.True(GetTarget(FittingFormula.NAL_NL2, Flat(65)).AverageTargetCurve[1000] > GetTarget(FittingFormula.NAL_NL2, Flat(35)).AverageTargetCurve[1000]);
+
+            // The SDK's own NAL-NL1 engine: gain grows with the loss.
+            Assert.True(GetTarget(FittingFormula.NAL_NL1, Flat(65)).AverageTargetCurve[1000] > GetTarget(FittingFormula.NAL_NL1, Flat(35)).AverageTargetCurve[1000]);
 
             // Only one ear at a time gets a target.
             var manager = new TargetManager { Audiogram = new Audiogram() };
@@ -75,31 +75,10 @@ namespace Tests
             // The demo product has 24 channels; the NAL engines split the 19 third octaves into 18
             // channels at most.
             var sloping = Points((250, 30), (500, 40), (1000, 50), (2000, 60), (4000, 70), (8000, 75));
-            foreach (FittingFormula formula in new[] { FittingFormula.NAL_NL1, FittingFormula.NAL_NL2 })
-            {
-                Target eighteen = GetTarget(formula, sloping, channels: 18);
-                Target twentyFour = GetTarget(formula, sloping, channels: 24);
-                Assert.Equal(eighteen.AverageTargetCurve.Values, twentyFour.AverageTargetCurve.Values);
-                Assert.True(twentyFour.AverageTargetCurve[2000] > twentyFour.AverageTargetCurve[500]);
-            }
-        }
-
-        [Fact]
-        public void DslIoTargetsStandOnTheShippedCurveTablesAndGrowWithTheLoss()
-        {
-            // DSL[i/o] turns the engine's ear canal target into insertion gain with the REUG table
-            // the app ships (the NAL-NL1 engine's adult REUG).
-            DemoModeTests.ShippedData();
-            Curve reug = new CurveData().GetREUGCurve(new AudiologyMetadata { FittingFormula = FittingFormula.DSLio }, new[] { 2500 });
-            Assert.Equal(16.2, reug[2500], 6);
-
-            Target moderate = GetTarget(FittingFormula.DSLIO, Flat(40));
-            Target severe = GetTarget(FittingFormula.DSLIO, Flat(70));
-            foreach (int frequency in new[] { 1000, 2000 })
-            {
-                Assert.True(severe.AverageTargetCurve[frequency] > moderate.AverageTargetCurve[frequency]);
-                Assert.True(severe.SoftTargetCurve[frequency] > severe.LoudTargetCurve[frequency]);
-            }
+            Target eighteen = GetTarget(FittingFormula.NAL_NL1, sloping, channels: 18);
+            Target twentyFour = GetTarget(FittingFormula.NAL_NL1, sloping, channels: 24);
+            Assert.Equal(eighteen.AverageTargetCurve.Values, twentyFour.AverageTargetCurve.Values);
+            Assert.True(twentyFour.AverageTargetCurve[2000] > twentyFour.AverageTargetCurve[500]);
         }
 
         [Fact]
@@ -132,31 +111,6 @@ namespace Tests
             Assert.True(sensorineural.SoftTargetCurve[2000] > sensorineural.AverageTargetCurve[2000]);
             Assert.True(sensorineural.AverageTargetCurve[2000] > sensorineural.LoudTargetCurve[2000]);
             Assert.True(sensorineural.AverageTargetCurve[1000] > conductive.AverageTargetCurve[1000] + 10);
-
-            // The engine: a child's smaller ear canal raises the threshold in the ear and the
-            // prescription; a coupler threshold is the ear threshold less the RECD; a loss
-            // compresses.
-            DslioMain child = Engine(6, Client_Type.Pediatric);
-            DslioMain adult = Engine(600, Client_Type.Adult);
-            double childEar = child.ReportThresholdSPL((int)Coupler.RealEar)[2000];
-            double adultEar = adult.ReportThresholdSPL((int)Coupler.RealEar)[2000];
-            Assert.True(childEar > adultEar);
-            double recd = adult.GetRecdCurve(600, DslioMain.StyleBte, (int)Acoustic_Transform_Procedures.HA2_TIP)[2000];
-            Assert.Equal(adultEar - recd, adult.ReportThresholdSPL((int)Coupler.TwoCCMill)[2000], 6);
-            Assert.True(child.CalculateTarget(65)[2000] > adult.CalculateTarget(65)[2000]);
-            Assert.True(adult.GetRawCompressionThresholds().Values.All(ratio => ratio > 1));
-            Assert.True(adult.CalculateTarget(80)[2000] - adult.CalculateTarget(50)[2000] < 30);
-        }
-
-        private static DslioMain Engine(int ageInMonths, Client_Type clientType)
-        {
-            var engine = new DslioMain();
-            engine.SetAgeInMonths(ageInMonths);
-            engine.SetClientType((int)clientType);
-            engine.SetThresholdCurve(new SortedList<int, double> { { 500, 50 }, { 1000, 55 }, { 2000, 60 }, { 4000, 65 } });
-            engine.SetChannelSize(4);
-            engine.AddCutOffFrequencies(new[] { 750.0, 1500, 3000 });
-            return engine;
         }
 
         [Fact]

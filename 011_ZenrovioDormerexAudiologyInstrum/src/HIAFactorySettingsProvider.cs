@@ -197,9 +197,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
 		/// <summary>
 		/// Create the simulated instrument that holds a device's defaults, on the device's firmware
-		/// configuration; its acoustic options (plumbing and vent) are chosen as for a new fitting,
-		/// which is what includeAccessoryOptions asks.
+		/// configuration, with no serialization round trip.
 		/// </summary>
+		/// <param name="includeAccessoryOptions">Not read: the acoustic options are chosen as for any
+		/// simulated instrument.</param>
 		/// <param name="configureAsDefault">True to give it the device's factory default fitting
 		/// formula; false, the formula the device's fitting calls for.</param>
 		/// <param name="bestFitDeviceBinaurally">True to best fit it to binaural fitting ranges.</param>

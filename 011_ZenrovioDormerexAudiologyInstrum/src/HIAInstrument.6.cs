@@ -96,7 +96,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         /// </summary>
         public double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, double value, bool validate)
         {
-            return m_engineeringInstrument.SetParamValue(GetMemoryType(memoryTypeID, paramID), GetParamID(paramID), 0, value, !validate);
+            return SetParamValue(memoryTypeID, paramID, 0, value, !validate);
         }
 
         public double SetParamValue(MemoryTypeID memoryTypeID, ParamIdentifier paramID, int channelIndex, double value)

@@ -76,14 +76,6 @@ namespace evlaLio.Audiology
                 _cachedParentStrings[parentMemoryType] = SerializeMemoryAndConvertToCustom(parentMemoryType);
             }
             parentMemorySerialization = _cachedParentStrings[parentMemoryType];
-            // The parent's environment goes with its values into the fitting record, as a memory
-            // copy takes it; it is synced before the parameters so no environment rule runs over them.
-            if (parentMemoryType != MemoryTypeID.NotDefined)
-            {
-                var fittingMda = (IFittingMdaV1)_audInst.FittingMDA;
-                fittingMda.SetMemoryEnvironment(CustomMemoryIndex, fittingMda.GetMemoryEnvironment(parentIndex));
-                ((Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.HIAMemory)_audInst.Memories[0]).SyncAllMemoryEnvironmentsAtOnce();
-            }
             // This must run before the footprint load; reversing the order would overwrite the
             // footprint with the parent.
             instrument.DeserializeParameters(parentMemorySerialization);

@@ -41,7 +41,6 @@ namespace Android.Gms.Wearable
 	public interface IMessageEvent : IJavaObject
 	{
 		string Path { get; }
-		string SourceNodeId { get; }
 		byte[] GetData();
 	}
 
@@ -189,7 +188,6 @@ namespace Android.Gms.Wearable
 		public MessageEvent(string path, byte[] data) { Path = path; _data = data; }
 
 		public string Path { get; }
-		public string SourceNodeId { get { return "watch"; } }
 		public byte[] GetData() { return _data; }
 	}
 

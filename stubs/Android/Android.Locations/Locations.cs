@@ -123,7 +123,6 @@ namespace Android.Locations
 		static Location At(string provider) { return new Location(Position) { Provider = provider }; }
 
 		public bool IsProviderEnabled(string provider) { return Position != null; }
-		public Location GetLastKnownLocation(string provider) { return Position == null ? null : At(provider); }
 
 		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
 		{

@@ -243,6 +243,5 @@ namespace Com.Zenrovio.Bledevice.Scan
 			SendBroadcast(intent);
 		}
 
-		public void StopScan() { _scanning = null; }
 	}
 }
