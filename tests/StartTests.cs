@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Android.StandIn;
 using evlaLio.Common;
@@ -211,6 +212,54 @@ namespace Tests
 			Device.Tap("Aid 04");
 			Device.Tap("Connect");
 			Assert.Equal("AndroidApp.HearingAidsNotPairActivity", WaitFor("Hearing aids are not a pair"));
+			ForgetAids();
+		}
+
+		[Fact]
+		public void MuteAnswersAtOnceTheNotificationsButtonsAndTheWatchFollowTheAidsAndTheirBatteryShows()
+		{
+			StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
+			WaitFor("Normal");
+			WaitUntil(() => Device.Screen().Contains("notification 997"), "the aids' notification was never posted");
+
+			// Mute and unmute write both aids while the screen answers (a write's reply that waited
+			// for the main thread took 10 s a side).
+			foreach (byte muted in new byte[] { 1, 0 })
+			{
+				var clock = Stopwatch.StartNew();
+				Device.Tap("mute_button");
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(3), "mute took " + clock.Elapsed);
+				Assert.Equal(new byte[] { muted, muted }, new[] { AidValue(Side.Left, Constants.AudioConfiguration)[0], AidValue(Side.Right, Constants.AudioConfiguration)[0] });
+			}
+
+			// The notification's buttons, its mute button rebuilt after each change, and the watch
+			// sent the aids' state after each.
+			var log = new StringWriter();
+			var phoneLog = Device.LogWriter;
+			Device.LogWriter = TextWriter.Synchronized(log);
+			try
+			{
+				foreach (var (button, volume) in new[] { ("volume_up", 129), ("volume_up", 154), ("volume_down", 129), ("bottom_left", 0), ("bottom_left", 129) })
+				{
+					log.GetStringBuilder().Clear();
+					Device.Notification("notification_" + button);
+					var watch = $"\"volValueLeft\":{volume},\"volValueRight\":{volume},\"volValueAvg\":{volume},\"mute\":{(volume == 0 ? "true" : "false")}";
+					WaitUntil(() => log.ToString().Contains(watch), "the watch was never sent " + watch);
+					var held = new[] { AidValue(Side.Left, Constants.AudioConfiguration), AidValue(Side.Right, Constants.AudioConfiguration) };
+					Assert.All(held, value => Assert.Equal(volume == 0 ? new byte[] { 1, 129 } : new byte[] { 0, (byte)volume }, value.Take(2)));
+				}
+			}
+			finally
+			{
+				Device.LogWriter = phoneLog;
+			}
+
+			// The left aid's battery level reaches its indicator.
+			foreach (var level in new[] { 1, 2 })
+			{
+				Device.Battery("00:11:22:33:44:01", level);
+				WaitUntil(() => Device.Run(() => Device.FindView("left_connection_status").ContentDescription) == "Left battery " + level * 10 + " percent", "the left indicator never showed " + level);
+			}
 			ForgetAids();
 		}
 

@@ -138,9 +138,18 @@ namespace AndroidApp
             Bluetooth.ConnectToRetrievedPeripherals(addresses);
         }
 
-        private static void UpdateWidget()
+        /// <summary>
+        /// Brings what shows the aids' state outside the app up to date: the widget and, while an aid
+        /// is there, the ongoing notification (its mute button) and the watch.
+        /// </summary>
+        private void UpdateWidget()
         {
             Application.Context.StartService(WidgetService.GetUpdateIntent(Application.Context));
+            if (NotificationBuilder != null && (AidDispenser?.LeftAid != null || AidDispenser?.RightAid != null))
+            {
+                CoreServiceNotificationMessanger.StartCoreServiceNotification(NotificationBuilder.BuildNotification());
+                CoreServiceNotificationMessanger.StartWearService();
+            }
         }
     }
 }

@@ -472,11 +472,30 @@ namespace Android.App
 			}
 		}
 
-		/// <summary>Delivers on the main looper to the receivers registered for the action and to the
-		/// app's receiver classes whose [IntentFilter] takes it (or the one class the intent names).</summary>
+		/// <summary>Delivers to the receivers registered for the action and to the app's receiver classes
+		/// whose [IntentFilter] takes it (or the one class the intent names), on the main looper; a
+		/// receiver registered with a handler of its own gets it on that handler's looper, matched when
+		/// sent, so broadcasts reach it in the order sent also while the main thread is busy.</summary>
 		internal static void SendBroadcast(Context context, Intent intent)
 		{
 			intent = new Intent(intent);
+			if (intent.Component == null)
+			{
+				Registration[] scheduled;
+				lock (_lock)
+					scheduled = _receivers.Where(r => r.Scheduler != null && r.Filter != null && r.Filter.Matches(intent)).ToArray();
+				foreach (var r in scheduled)
+				{
+					var reg = r;
+					r.Scheduler.Post(() =>
+					{
+						lock (_lock)
+							if (!_receivers.Contains(reg))
+								return;
+						reg.Receiver.OnReceive(reg.Context, intent);
+					});
+				}
+			}
 			Post(() =>
 			{
 				if (intent.Component != null)
@@ -488,21 +507,9 @@ namespace Android.App
 				}
 				Registration[] targets;
 				lock (_lock)
-					targets = _receivers.Where(r => r.Filter != null && r.Filter.Matches(intent)).ToArray();
+					targets = _receivers.Where(r => r.Scheduler == null && r.Filter != null && r.Filter.Matches(intent)).ToArray();
 				foreach (var r in targets)
 				{
-					if (r.Scheduler != null)
-					{
-						var reg = r;
-						r.Scheduler.Post(() =>
-						{
-							lock (_lock)
-								if (!_receivers.Contains(reg))
-									return;
-							reg.Receiver.OnReceive(reg.Context, intent);
-						});
-						continue;
-					}
 					lock (_lock)
 						if (!_receivers.Contains(r))
 							continue;

@@ -1,6 +1,7 @@
 // Stands in for Android.App PendingIntent, Notification (with its Builder), NotificationManager and
 // AlarmManager: notifications are kept in the stand-in's list of posted notifications (nothing leaves the
-// process); a pending intent, when sent, starts the app's activity or service or sends the broadcast.
+// process), and pressing a button of one sends the pending intent the app set on it; a pending intent,
+// when sent, starts the app's activity or service or sends the broadcast.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -167,6 +168,19 @@ namespace Android.App
 		public void Notify(int id, Notification notification) { lock (_posted) _posted[id] = notification; }
 		public void Notify(string tag, int id, Notification notification) { Notify(id, notification); }
 		public void Cancel(int id) { lock (_posted) _posted.Remove(id); }
+
+		/// <summary>The user presses a view of a posted notification: the pending intent set on it is
+		/// sent (false when no view of that id has one).</summary>
+		internal static bool Press(int viewId)
+		{
+			PendingIntent click = null;
+			foreach (var n in Shared.Posted)
+				click = click ?? n.Value.ContentView?.ClickOn(viewId) ?? n.Value.BigContentView?.ClickOn(viewId);
+			if (click == null)
+				return false;
+			click.Send();
+			return true;
+		}
 		public void Cancel(string tag, int id) { Cancel(id); }
 		public void CancelAll() { lock (_posted) _posted.Clear(); }
 	}

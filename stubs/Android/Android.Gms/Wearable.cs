@@ -1,6 +1,6 @@
 // Stands in for Google Play services' Android.Gms.Wearable (the watch data layer) and Android.Gms.Analytics:
-// no watch is connected (no nodes); data items are kept by the in-process data layer; messages to the watch
-// go nowhere, and a message from the watch (the host's) goes to the app's WearableListenerService.
+// no watch is connected (no nodes); data items are kept (and logged) by the in-process data layer; messages
+// to the watch go nowhere, and a message from the watch (the host's) goes to the app's WearableListenerService.
 // Analytics hits are counted, not sent.
 using System;
 using System.Collections.Generic;
@@ -158,6 +158,7 @@ namespace Android.Gms.Wearable
 			{
 				lock (_items)
 					_items[request.Uri.ToString()] = request.Data;
+				Android.Util.Log.Debug("Wearable", "Data item " + request.Uri + " " + System.Text.Encoding.UTF8.GetString(request.Data));
 				return new PendingResult(Statuses.ResultSuccess);
 			}
 		}

@@ -1,9 +1,9 @@
 // The stand-in's own entry point (no Android counterpart): what the phone does around the app. The host
 // configures it (the app's Resource class, its Resources folder, a data folder), launches the app's
 // Application and launcher activity, and acts as the user: tap, type, move a seek bar, drag, press back,
-// choose a menu item, read the screen (with a map's markers), follow a link, press a button of the
-// app's widget; and as the phone: its position, detected activity, beacons in range, system broadcasts,
-// messages from the watch. It reports the intents the app sends out of the app. Everything runs on the
+// choose a menu item, read the screen (with a map's markers and the views' content descriptions), follow
+// a link, press a button of the app's widget or notification; and as the phone: its position, detected
+// activity, beacons in range, system broadcasts, messages from the watch, an aid's battery level. It reports the intents the app sends out of the app. Everything runs on the
 // main looper; each action waits until the work it posted has run.
 using System;
 using System.Collections.Generic;
@@ -95,6 +95,20 @@ namespace Android.StandIn
 		{
 			if (Com.Zenrovio.Bledevice.StandInAid.TakeAway(address))
 				Com.Zenrovio.Bledevice.BluetoothLeService.Broadcast(Com.Zenrovio.Bledevice.BluetoothLeService.ActionGattDisconnected, address);
+			WaitIdle();
+		}
+
+		/// <summary>A paired aid's battery level (of 10) changes: an app that listens to it is told.</summary>
+		public static void Battery(string address, int level)
+		{
+			var aid = Com.Zenrovio.Bledevice.StandInAid.Find(address);
+			if (aid == null)
+				throw new ArgumentException("No aid at " + address + " was paired");
+			if (level < 0 || level > 255)
+				throw new ArgumentException("A battery level is a byte (0-255)");
+			var notify = aid.SetBatteryLevel((byte)level);
+			if (notify != null)
+				Com.Zenrovio.Bledevice.BluetoothLeService.Broadcast(Com.Zenrovio.Bledevice.BluetoothLeService.ActionCharUpdated, address, Com.Zenrovio.Bledevice.StandInAid.BatteryLevel, notify);
 			WaitIdle();
 		}
 
@@ -329,6 +343,8 @@ namespace Android.StandIn
 			var text = Text(v);
 			if (!string.IsNullOrEmpty(text))
 				line.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+			if (!string.IsNullOrEmpty(v.ContentDescription) && v.ContentDescription != text)
+				line.Append(" desc=\"").Append(v.ContentDescription).Append('"');
 			if (v is TextView tv && string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(tv.Hint))
 				line.Append(" hint=\"").Append(tv.Hint).Append('"');
 			if (v is ICheckable c)
@@ -519,6 +535,16 @@ namespace Android.StandIn
 			{
 				if (!Android.Appwidget.AppWidgetManager.Press(ResourceTable.GetId("id", name, false)))
 					throw new InvalidOperationException("The app's widget has no button '" + name + "' (the widget is drawn after an app widget update broadcast)");
+			});
+		}
+
+		/// <summary>Presses a button (by id name) of a notification the app posted.</summary>
+		public static void Notification(string name)
+		{
+			Run(() =>
+			{
+				if (!NotificationManager.Press(ResourceTable.GetId("id", name, false)))
+					throw new InvalidOperationException("No notification of the app has a button '" + name + "'");
 			});
 		}
 

@@ -1,7 +1,8 @@
 // Stands in for the hearing aids themselves (a device, reached through the BLE binding in Bledevice.cs):
 // each aid the host pairs is bonded with the phone and in range until taken away, and holds the values
 // of its GATT characteristics under the app's identifiers (044 constants.cs), in the byte formats the
-// app's readers take. A write changes the value held, a read returns it. Aids pair in twos: the first
+// app's readers take. A write changes the value held, a read returns it; the host changes the battery
+// level, which the aid notifies when the app listens to it. Aids pair in twos: the first
 // of two is a left aid, the second its right partner, and each holds its own id (its Bluetooth address
 // as a number) and its partner's. Every write is logged (tag StandInAid).
 using System;
@@ -27,7 +28,7 @@ namespace Com.Zenrovio.Bledevice
 		const string AvailableProgramsBitmask = "896C9978-D4EA-11E1-AF57-58B035FEA743";
 		const string SelectedProgramID = "896C9874-D4EA-11E1-AF50-58B035FEA743";
 		const string SelectedProgramName = "896C9770-D4EA-11E1-AF49-58B035FEA743";
-		const string BatteryLevel = "896C9720-D4EA-11E1-AF47-58B035FEA743";
+		internal const string BatteryLevel = "896C9720-D4EA-11E1-AF47-58B035FEA743";
 		const string HaInfo = "896C98BA-d4EA-11E1-AF52-58B035FEA743";
 		/// <summary>The product family of the aids (demo mode's Lion flagship).</summary>
 		const int ProductFamily = 900;
@@ -199,6 +200,18 @@ namespace Com.Zenrovio.Bledevice
 				else
 					_values[uuid] = (byte[])value.Clone();
 				return answer;
+			}
+		}
+
+		/// <summary>The aid's battery level changes; returns the notification the aid sends (its new
+		/// value) when the app listens to it, else null.</summary>
+		internal byte[] SetBatteryLevel(byte level)
+		{
+			lock (this)
+			{
+				Log.Info("StandInAid", Address + " (" + (Right ? "right" : "left") + ") BatteryLevel = " + level);
+				_values[BatteryLevel] = new[] { level };
+				return Connected && _notifying.Contains(BatteryLevel) ? new[] { level } : null;
 			}
 		}
 
