@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.BestFit;
@@ -66,16 +67,18 @@ namespace Tests
             Assert.IsType<LionFlagshipBestFitService>(BestFitServiceFactory.Create(900));
             Assert.Contains("was not found", Assert.Throws<AudiologyException>(() => BestFitServiceFactory.Create(1)).Message);
 
-            Curve mild = FittedGain(30), severe = FittedGain(70);
-            foreach (int frequency in new[] { 500, 1000, 2000 })
+            Dictionary<int, Curve> mild = FitNearItsTarget(30), severe = FitNearItsTarget(70);
+            foreach (int frequency in new[] { 500, 1000, 2000, 4000 })
             {
-                Assert.True(severe[frequency] > mild[frequency]);
+                Assert.True(severe[65][frequency] > mild[65][frequency]);
             }
         }
 
-        // The model's gain for average input after memory 1 is best fit to the NAL-NL2 target of a
-        // flat loss.
-        private static Curve FittedGain(double loss)
+        // Memory 1 best fit to the NAL-NL2 target of a flat loss. In the terms the best fit matches
+        // them in (the 2cc coupler's output for soft, average and loud speech), the fit comes
+        // within 5 dB of the target wherever the band is not at an end of its range. Returns the
+        // fitted output by input level.
+        private static Dictionary<int, Curve> FitNearItsTarget(double loss)
         {
             DemoModeTests.ShippedData();
             IAudiologyInstrument ai = DemoModeTests.DemoInstrument();
@@ -94,8 +97,28 @@ namespace Tests
                 null, Transducer_Type.TT_NA, ai.Model.FrequencySetProvider, ai.Model.AcousticOptionWithVent, MemoryEnvironment.Default, "");
 
             new BestFitService().BestFitMemory(ai, target, 0, new BestFitPreferences { TargetFit = true, PediatricGroup = PediatricGroup.Adult });
-            return new ModelCalculation(ai.Model, AudiologyModelCalculationType.GAIN, ModelConsumerType.GENERAL, 0, ai.Model.AverageInputLevel)
-                .CalculateSingleResult().GetResult();
+            int[] levels = { 50, 65, 80 };
+            target.Mode = TargetMode.ResponseTarget;
+            target.Coupler = Coupler.Audioscan2CC;
+            target.InputStimulus = InputStimulus.Speech;
+            target.SetInputLevels(levels);
+            target.Refresh();
+            Dictionary<int, Curve> output = new ModelCalculation(ai.Model, AudiologyModelCalculationType.COUPLER_RESPONSE, ModelConsumerType.GENERAL, 0, levels)
+                { Coupler = Coupler.Audioscan2CC, InputStimulus = InputStimulus.Speech }.Calculate().ToDictionary(result => result.Key, result => result.Value.GetResult());
+            Curve[] targets = { target.SoftTargetCurve, target.AverageTargetCurve, target.LoudTargetCurve };
+            foreach (int frequency in new[] { 500, 1000, 2000, 4000 })
+            {
+                IAdjustment band = ai.Memories[0].Bands.First(b => b.LowFrequency <= frequency && frequency < b.HighFrequency).Adjustment;
+                if (band.Position == 0 || band.Position == band.MaxPosition)
+                {
+                    continue;
+                }
+                for (int index = 0; index < levels.Length; index++)
+                {
+                    Assert.InRange(output[levels[index]][frequency] - targets[index][frequency], -5, 5);
+                }
+            }
+            return output;
         }
     }
 }

@@ -27,11 +27,15 @@ namespace Zenrovio.Dormerex.Audiology
         }
 
         /// <summary>
-        /// Copies into the result the values the curve holds at the result's frequencies.
+        /// Copies into the result the values the curve holds at the result's frequencies. With
+        /// output frequencies set, GetResult hands out a new curve on them, so the refreshed curve
+        /// is kept as the result.
         /// </summary>
         public override void CopyValuesFrom(Curve curve)
         {
-            base.GetResult().CopyValuesFrom(curve);
+            Curve result = base.GetResult();
+            result.CopyValuesFrom(curve);
+            SetResult(new CurveCalculation(result, StaticDescription, DynamicMetadata));
         }
     }
 }

@@ -32,7 +32,16 @@ namespace SdkExample
 			foreach (string point in args.Where((arg, index) => index != dataOption && index != dataOption + 1))
 			{
 				string[] parts = point.Split('=');
-				thresholds.Add(int.Parse(parts[0], CultureInfo.InvariantCulture), new AudiogramPoint(double.Parse(parts[1], CultureInfo.InvariantCulture)));
+				int frequency;
+				double threshold;
+				if (parts.Length != 2 || !int.TryParse(parts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out frequency)
+					|| !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out threshold))
+				{
+					Console.WriteLine("not a point of the audiogram: " + point);
+					thresholds.Clear();
+					break;
+				}
+				thresholds.Add(frequency, new AudiogramPoint(threshold));
 			}
 			if (thresholds.Count == 0)
 			{
@@ -70,6 +79,12 @@ namespace SdkExample
 				manager.SetFittingFormula(ai.Side, formula);
 				Target target = manager.GetTarget(ai.Side, false, ai.Memories[0].Channels.Count, config.Style, config.FitDepth, config.ProductFamily,
 					null, Transducer_Type.TT_NA, ai.Model.FrequencySetProvider, ai.Model.AcousticOptionWithVent, MemoryEnvironment.Default, "");
+				if (target == null)
+				{
+					// The SDK gives no target for an audiogram without the rule's frequencies.
+					Console.WriteLine("  {0,-8} no target: the audiogram lacks frequencies the rule needs", names[Array.IndexOf(rules, formula)]);
+					continue;
+				}
 				Console.WriteLine("  {0,-8} {1}", names[Array.IndexOf(rules, formula)],
 					string.Join("  ", Frequencies.Select(f => Level(target.SoftTargetCurve, f) + "/" + Level(target.AverageTargetCurve, f) + "/" + Level(target.LoudTargetCurve, f))));
 				if (formula == FittingFormula.NAL_NL2)
@@ -78,11 +93,30 @@ namespace SdkExample
 				}
 			}
 
-			new BestFitService().BestFitMemory(ai, nl2, 0, new BestFitPreferences { TargetFit = true, PediatricGroup = PediatricGroup.Adult });
-			Curve gain = new ModelCalculation(ai.Model, AudiologyModelCalculationType.GAIN, ModelConsumerType.GENERAL, 0, ai.Model.AverageInputLevel)
-				.CalculateSingleResult().GetResult();
-			Console.WriteLine("Best fit of memory 1 to NAL-NL2: band gains (dB) " + string.Join(" ", ai.Memories[0].Bands.Select(b => Level(b.Adjustment.Value))));
-			Console.WriteLine("  its gain (dB) for average input: " + string.Join("  ", Frequencies.Where(gain.ContainsKey).Select(f => f + "=" + Level(gain[f]))));
+			if (nl2 == null)
+			{
+				Console.WriteLine("No best fit: there is no NAL-NL2 target");
+			}
+			else
+			{
+				new BestFitService().BestFitMemory(ai, nl2, 0, new BestFitPreferences { TargetFit = true, PediatricGroup = PediatricGroup.Adult });
+				Console.WriteLine("Best fit of memory 1 to NAL-NL2: band gains (dB) " + string.Join(" ", ai.Memories[0].Bands.Select(b => Level(b.Adjustment.Value))));
+				// Target and fit in the terms the best fit matches them in: the output (dB SPL) in
+				// the 2cc coupler for soft, average and loud speech.
+				int[] levels = { 50, 65, 80 };
+				InputStimulus speech = TatraCorrections.TargetMatchInputStimulusForFittingFormula(nl2.FittingRule);
+				nl2.Mode = TargetMode.ResponseTarget;
+				nl2.Coupler = Coupler.Audioscan2CC;
+				nl2.InputStimulus = speech;
+				nl2.SetInputLevels(levels);
+				nl2.Refresh();
+				var output = new ModelCalculation(ai.Model, AudiologyModelCalculationType.COUPLER_RESPONSE, ModelConsumerType.GENERAL, 0, levels)
+					{ Coupler = Coupler.Audioscan2CC, InputStimulus = speech }.Calculate()
+					.ToDictionary(result => result.Key, result => Curve.SpectralConvert(result.Value.GetResult(), Frequencies));
+				Console.WriteLine("  2cc output (dB SPL) for speech at {0} dB SPL at {1} Hz:", string.Join("/", levels), string.Join(", ", Frequencies));
+				Console.WriteLine("    target  " + string.Join("  ", Frequencies.Select(f => Level(nl2.SoftTargetCurve, f) + "/" + Level(nl2.AverageTargetCurve, f) + "/" + Level(nl2.LoudTargetCurve, f))));
+				Console.WriteLine("    fitted  " + string.Join("  ", Frequencies.Select(f => string.Join("/", levels.Select(level => Level(output[level], f))))));
+			}
 
 			// The aid's own log, and the SDK's sample log of a simulated aid (the demo aid logs no use).
 			foreach (bool sample in new[] { false, true })
@@ -112,12 +146,18 @@ namespace SdkExample
 
 		static string FindAssets()
 		{
-			string folder = AppContext.BaseDirectory;
-			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Assets")))
+			// Beside the build, or (with the build elsewhere, --artifacts-path) the current folder.
+			foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 			{
-				folder = Path.GetDirectoryName(folder);
+				for (string folder = start; folder != null; folder = Path.GetDirectoryName(folder))
+				{
+					if (Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Assets")))
+					{
+						return Path.Combine(folder, "001_AndroidApp", "Assets");
+					}
+				}
 			}
-			return Path.Combine(folder, "001_AndroidApp", "Assets");
+			throw new DirectoryNotFoundException("001_AndroidApp/Assets: run the example from the project's folder");
 		}
 	}
 }

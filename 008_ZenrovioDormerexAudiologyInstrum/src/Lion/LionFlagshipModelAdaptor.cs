@@ -36,7 +36,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
         /// that channel's parameters in the memory: up to the compression threshold the gain at the
         /// kneepoint plus the band gain; above it, the gain changes by 1 / ratio - 1 dB a dB of the
         /// channel's input level (the power sum of its bands). A parameter the memory lacks counts 0
-        /// (a ratio of 0 as 1: linear).
+        /// (a ratio of 0 as 1: linear). The instrument's reserve gain, the gain its volume controls
+        /// hold back from full on, comes off every band.
         /// </summary>
         public SortedList<int, double> PathGain(int memoryIndex, SortedList<int, double> input)
         {
@@ -51,7 +52,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Lion
                 double power = input.Where(band => channelOf(band.Key).ChannelIndex == channel.ChannelIndex).Sum(band => Math.Pow(10, band.Value / 10));
                 double level = power > 0 ? 10 * Math.Log10(power) : double.NegativeInfinity;
                 double gain = Parameter(memory, ParamIdentifier.HardwareGainAtKneepoint, channel.ChannelIndex)
-                    + Parameter(memory, ParamIdentifier.DSP_BANDGAIN, channel.ChannelIndex);
+                    + Parameter(memory, ParamIdentifier.DSP_BANDGAIN, channel.ChannelIndex) - m_hiaInstrument.InstrumentReserveGain;
                 double threshold = Parameter(memory, (ParamIdentifier)ParamIdentifierAcoustic.CompressionThreshold60, channel.ChannelIndex);
                 double ratio = Parameter(memory, ParamIdentifier.HardwareGainCompressionRatio, channel.ChannelIndex);
                 if (level > threshold && ratio > 0)
