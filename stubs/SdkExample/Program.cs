@@ -146,18 +146,12 @@ namespace SdkExample
 
 		static string FindAssets()
 		{
-			// Beside the build, or (with the build elsewhere, --artifacts-path) the current folder.
-			foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			string folder = AppContext.BaseDirectory;
+			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Assets")))
 			{
-				for (string folder = start; folder != null; folder = Path.GetDirectoryName(folder))
-				{
-					if (Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Assets")))
-					{
-						return Path.Combine(folder, "001_AndroidApp", "Assets");
-					}
-				}
+				folder = Path.GetDirectoryName(folder);
 			}
-			throw new DirectoryNotFoundException("001_AndroidApp/Assets: run the example from the project's folder");
+			return Path.Combine(folder, "001_AndroidApp", "Assets");
 		}
 	}
 }
