@@ -239,7 +239,7 @@ namespace Tests
 			StartTests.WaitFor("Open the app settings");
 			Device.TakeSentOut();
 			Device.Tap("Open the app settings");
-			Assert.Equal(new[] { "android.settings.APPLICATION_DETAILS_SETTINGS data=package:androidapp" }, Device.TakeSentOut());
+			Assert.Equal(new[] { "android.settings.APPLICATION_DETAILS_SETTINGS data=package:com.zenrovio.xf.android" }, Device.TakeSentOut());
 
 			// The force-stop hints over the app settings; once they are dismissed the overlay leads
 			// back to the help.

@@ -5,14 +5,16 @@ using System.Linq;
 using System.Threading;
 using Android.StandIn;
 using AndroidApp;
+using evlaLio.Common;
+using evlaLio.Data;
 using evlaLio.Location.Android;
 using evlaLio.Logic;
 using Xunit;
 
 namespace Tests
 {
-	// Jobs that rest on the phone's position, played as the host does: the position is the host's,
-	// the rest is the user's taps on the demo aids' app.
+	// Jobs that rest on the phone's position, played as the host does: the position and beacons are
+	// the host's, the rest is the user's taps on the demo aids' app (on real aids where they are paired).
 	[Collection("App data folder")]
 	public class LocationTests
 	{
@@ -96,6 +98,47 @@ namespace Tests
 			Assert.Equal("AndroidApp.Activities.XFMemoryHubActivity", StartTests.WaitFor("Beacon set"));
 			var beacon = ConnectionState.Instance.AidDispenser.GetMemoryProvider().GetAllMemories().Single(m => m.MemoryIndex == 2).BeaconRegion;
 			Assert.Equal((BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, 1, 2), (beacon.ProximityUUID, (int)beacon.Major, (int)beacon.Minor));
+		}
+
+		[Fact]
+		public void AnAidLostApartFromTheOtherIsMarkedBesideItOnTheMap()
+		{
+			// Real aids: the left one goes at one place, the phone moves on with the right one.
+			StartTests.StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
+			StartTests.WaitFor("Normal");
+			Device.Locate(47.375, 8.5);
+			Device.TakeAway("00:11:22:33:44:01");
+			StartTests.WaitUntil(() => HALocationDataAccess.RetreieveHALocation(Side.Left)?.Latitude == "47.375", "the left aid's place was never kept");
+			Device.Locate(47.39, 8.55);
+
+			// Find my hearing aid's Map page (past its notice) marks both.
+			Device.StartActivity(typeof(AndroidApp.Activities.FindHearingAidActivity));
+			StartTests.WaitFor("OK");
+			Device.Tap("OK");
+			Device.Tap("Map");
+			StartTests.WaitUntil(() => Device.Screen().Contains("marker 47.375,8.5 marker 47.39,8.55"), "the map never marked both aids");
+			StartTests.ForgetAids();
+		}
+
+		[Fact]
+		public void ABeaconsMemoryIsTakenInItsRangeAndLeftWhenTheBeaconGoes()
+		{
+			StartTests.StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
+			StartTests.WaitFor("Normal");
+			// As the location screen saves a beacon chosen for Music (memory 2), near it.
+			var memories = ConnectionState.Instance.AidDispenser.GetMemoryProvider();
+			var music = memories.GetMemory(2);
+			music.BeaconRegion = new BeaconRegion { ProximityUUID = BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, Major = 3, Minor = 4, ProximityChoice = (int)BeaconProximityType.Near, Identifier = "2", MemoryId = 2 };
+			BeaconLocationCoordinator.Instance.RegisterLocation(music.BeaconRegion, 2);
+			memories.GetMemoryStore().SaveMemory(music);
+
+			Func<string, bool> shown = name => Device.Run(() => ((Android.Widget.TextView)Device.FindView("memoryName")).Text == name);
+			Device.Beacon(BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, 3, 4, 1.5);
+			StartTests.WaitUntil(() => shown("Music"), "the beacon's memory was never taken");
+			// Out of range, its region is left: the aids go back to their first memory.
+			Device.Beacon(BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, 3, 4, null);
+			StartTests.WaitUntil(() => shown("Normal"), "the beacon's memory was never left");
+			StartTests.ForgetAids();
 		}
 
 		class Regions : ICommonLocationStrategy

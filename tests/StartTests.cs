@@ -124,7 +124,7 @@ namespace Tests
 		/// <summary>A fresh real-mode start (no saved addresses, no demo mode, no connection asked for by
 		/// an earlier start in this process) with the given aids paired: a pair in twos (the first of two
 		/// is a left aid, the second its right partner), then those taken out of range.</summary>
-		static void StartWithAids(string[] paired, params string[] away)
+		internal static void StartWithAids(string[] paired, params string[] away)
 		{
 			Configure();
 			ForgetAids();
@@ -137,7 +137,7 @@ namespace Tests
 
 		/// <summary>Unpairs every aid and clears the app's settings (saved aids, demo mode), but for the
 		/// store its memories are in.</summary>
-		static void ForgetAids()
+		internal static void ForgetAids()
 		{
 			bool documentStore = PersistentApplicationDefaults.GetBoolForKey(Constants.UseCouchbaseOptions);
 			PersistentApplicationDefaults.Clear();
@@ -153,7 +153,7 @@ namespace Tests
 			return link.GetPeripheral(side).ReadCharacteristic(characteristic);
 		}
 
-		static void WaitUntil(Func<bool> done, string what)
+		internal static void WaitUntil(Func<bool> done, string what)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!done())

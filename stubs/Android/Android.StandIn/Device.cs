@@ -38,7 +38,8 @@ namespace Android.StandIn
 		}
 
 		/// <summary>Sets the app's Resource designer class, its Resources folder, the folder the app's
-		/// data (preferences, files, databases) is kept in, and its package name.</summary>
+		/// data (preferences, files, databases) is kept in, and its package name (the manifest's, when
+		/// one is beside the Resources folder).</summary>
 		public static void Configure(Type resourceClass, string resourceDirectory, string dataDirectory, string packageName)
 		{
 			if (packageName != null)
@@ -46,14 +47,18 @@ namespace Android.StandIn
 			ResourceTable.Configure(resourceClass, resourceDirectory);
 			if (dataDirectory != null)
 				ActivityThread.DataDirectory = dataDirectory;
+			// The package and the application's label as the manifest beside the Resources folder names them.
+			var manifest = resourceDirectory == null ? null : System.IO.Path.Combine(resourceDirectory, "..", "Properties", "AndroidManifest.xml");
+			if (manifest != null && System.IO.File.Exists(manifest))
+			{
+				var root = XDocument.Load(manifest).Root;
+				ActivityThread.PackageName = (string)root.Attribute("package") ?? ActivityThread.PackageName;
+				ActivityThread.LabelRes = ResourceTable.ParseReference((string)root.Element("application")?.Attribute(XName.Get("label", "http://schemas.android.com/apk/res/android")));
+			}
 			// Xamarin's Personal folder is the app's files folder.
 			System.Environment.SetEnvironmentVariable("HOME", ActivityThread.Folder("files"));
 			// .NET on Linux takes Personal from XDG_DOCUMENTS_DIR (else HOME/Documents, "" when missing).
 			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", ActivityThread.Folder("files"));
-			// The application's label as the manifest beside the Resources folder names it.
-			var manifest = resourceDirectory == null ? null : System.IO.Path.Combine(resourceDirectory, "..", "Properties", "AndroidManifest.xml");
-			if (manifest != null && System.IO.File.Exists(manifest))
-				ActivityThread.LabelRes = ResourceTable.ParseReference((string)XDocument.Load(manifest).Root.Element("application")?.Attribute(XName.Get("label", "http://schemas.android.com/apk/res/android")));
 			// As in a debug build on the phone, debug output and failed asserts go to the log and the app
 			// goes on (installed once: threads that trace share the listeners).
 			var listeners = System.Diagnostics.Trace.Listeners;
@@ -554,8 +559,8 @@ namespace Android.StandIn
 			});
 		}
 
-		/// <summary>A beacon in range of the beacon scanner, at a distance in metres.</summary>
-		public static void Beacon(string uuid, int major, int minor, double meters)
+		/// <summary>A beacon in range of the beacon scanner, at a distance in metres (null: out of range).</summary>
+		public static void Beacon(string uuid, int major, int minor, double? meters)
 		{
 			AltBeaconOrg.BoundBeacon.BeaconManager.Place(uuid, major, minor, meters);
 		}

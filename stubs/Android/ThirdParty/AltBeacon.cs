@@ -1,8 +1,8 @@
 // Stands in for the AltBeacon binding (AltBeaconOrg.BoundBeacon): a beacon manager that binds at once
 // and keeps the regions it is asked to monitor and range. There is no Bluetooth radio: the beacons in
-// range are those the host places. Each scan cycle (on the beacon service's own thread) a monitored
-// region that a beacon in range matches is entered, and each ranged region hears of the beacons in
-// range that match it.
+// range are those the host places (and takes away). Each scan cycle (on the beacon service's own
+// thread) a monitored region that a beacon in range matches is entered, one that none matches any more
+// is left, and each ranged region hears of the beacons in range that match it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -133,16 +133,17 @@ namespace AltBeaconOrg.BoundBeacon
 			return _instance ?? (_instance = new BeaconManager());
 		}
 
-		/// <summary>A beacon comes into range (or, with the same identifiers, moves): the next scan
-		/// cycle sees it.</summary>
-		internal static void Place(string uuid, int major, int minor, double meters)
+		/// <summary>A beacon comes into range (or, with the same identifiers, moves; with no distance,
+		/// goes out of range): the next scan cycle sees it.</summary>
+		internal static void Place(string uuid, int major, int minor, double? meters)
 		{
-			var beacon = new Beacon(uuid, major, minor, meters);
+			var beacon = new Beacon(uuid, major, minor, meters ?? 0);
 			var manager = GetInstanceForApplication(null);
 			lock (manager._inRange)
 			{
 				manager._inRange.RemoveAll(b => b.Id1.Equals(beacon.Id1) && b.Id2.Equals(beacon.Id2) && b.Id3.Equals(beacon.Id3));
-				manager._inRange.Add(beacon);
+				if (meters != null)
+					manager._inRange.Add(beacon);
 			}
 		}
 
@@ -192,8 +193,8 @@ namespace AltBeaconOrg.BoundBeacon
 				}
 		}
 
-		/// <summary>One scan cycle: regions entered, then ranging results (every ranged region hears,
-		/// with no beacon too).</summary>
+		/// <summary>One scan cycle: regions entered or left, then ranging results (every ranged region
+		/// hears, with no beacon too).</summary>
 		void Scan()
 		{
 			_scanner.PostDelayed(Scan, _cycle);
@@ -215,6 +216,8 @@ namespace AltBeaconOrg.BoundBeacon
 				}
 				if (monitor != null && inside)
 					monitor.DidEnterRegion(region);
+				else if (monitor != null)
+					monitor.DidExitRegion(region);
 				if (monitor != null)
 					monitor.DidDetermineStateForRegion(inside ? 1 : 0, region);
 			}

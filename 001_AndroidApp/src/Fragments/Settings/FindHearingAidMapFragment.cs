@@ -240,6 +240,8 @@ namespace AndroidApp.Fragments.Settings
 		/// <returns>The annotations.</returns>
 		private async Task CreateAnnotations()
 		{
+			// The map is cleared once, before this refresh's markers are made.
+			RunOnUiSafe(() => _map?.Clear());
 			ILocation haLocation = new HearingAidLocation();
 
 			// With one aid, only the fitted side is looked up. An unset disconnect time means no
@@ -307,8 +309,6 @@ namespace AndroidApp.Fragments.Settings
 						var addressString = await GeocodeLocation(leftHAlocation.Latitude, leftHAlocation.Longitude);
 						_leftAnnotation = new CustomFMHAAnnotation(Activity, leftHAlocation, ConnectionState.Instance.AidDispenser.GetAid(FittingSide.Left) != null, addressString ?? Resources.GetString(Resource.String.DeviceLocated));
 						CreateSingleAnnotation(leftHAlocation, FittingSide.Left, _leftAnnotation);
-						// Each single marker clears the map first, so in the separate state the
-						// right marker replaces the left one when both exist.
 						SetInitialZoom();
 					}
 					if (rightHAlocation != null)
@@ -358,9 +358,6 @@ namespace AndroidApp.Fragments.Settings
 				{
 					return;
 				}
-
-				// Only one marker is ever kept on the map.
-				_map.Clear();
 
 				var lat = Double.Parse(location.Latitude);
 				var lon = Double.Parse(location.Longitude);
