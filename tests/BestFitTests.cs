@@ -67,26 +67,27 @@ namespace Tests
             Assert.IsType<LionFlagshipBestFitService>(BestFitServiceFactory.Create(900));
             Assert.Contains("was not found", Assert.Throws<AudiologyException>(() => BestFitServiceFactory.Create(1)).Message);
 
-            Dictionary<int, Curve> mild = FitNearItsTarget(30), severe = FitNearItsTarget(70);
+            Dictionary<int, Curve> mild = FitNearItsTarget(20, 20, 25, 30, 30, 30), moderate = FitNearItsTarget(30, 40, 50, 60, 70, 75);
             foreach (int frequency in new[] { 500, 1000, 2000, 4000 })
             {
-                Assert.True(severe[65][frequency] > mild[65][frequency]);
+                Assert.True(moderate[65][frequency] > mild[65][frequency]);
             }
         }
 
-        // Memory 1 best fit to the NAL-NL2 target of a flat loss. In the terms the best fit matches
+        // Memory 1 best fit to the NAL-NL2 target of a loss at 250-8000 Hz. In the terms the best fit matches
         // them in (the 2cc coupler's output for soft, average and loud speech), the fit comes
         // within 5 dB of the target wherever the band is not at an end of its range. Returns the
         // fitted output by input level.
-        private static Dictionary<int, Curve> FitNearItsTarget(double loss)
+        private static Dictionary<int, Curve> FitNearItsTarget(params double[] loss)
         {
             DemoModeTests.ShippedData();
             IAudiologyInstrument ai = DemoModeTests.DemoInstrument();
             ai.Side = Side.Left;
             var thresholds = new AudiogramCurve();
-            foreach (int frequency in new[] { 250, 500, 1000, 2000, 4000, 8000 })
+            int[] frequencies = { 250, 500, 1000, 2000, 4000, 8000 };
+            for (int point = 0; point < frequencies.Length; point++)
             {
-                thresholds.Add(frequency, new AudiogramPoint(loss));
+                thresholds.Add(frequencies[point], new AudiogramPoint(loss[point]));
             }
             var audiogram = new Audiogram();
             audiogram.SetATLCurve(Side.Left, thresholds);
