@@ -236,15 +236,18 @@ namespace Tests
 			// sent the aids' state after each.
 			var log = new StringWriter();
 			var phoneLog = Device.LogWriter;
-			Device.LogWriter = TextWriter.Synchronized(log);
+			var synchronizedLog = TextWriter.Synchronized(log);
+			Device.LogWriter = synchronizedLog;
+			// The app writes from its own threads under the writer's lock; read and clear under it too.
+			string Logged() { lock (synchronizedLog) return log.ToString(); }
 			try
 			{
 				foreach (var (button, volume) in new[] { ("volume_up", 129), ("volume_up", 154), ("volume_down", 129), ("bottom_left", 0), ("bottom_left", 129) })
 				{
-					log.GetStringBuilder().Clear();
+					lock (synchronizedLog) log.GetStringBuilder().Clear();
 					Device.Notification("notification_" + button);
 					var watch = $"\"volValueLeft\":{volume},\"volValueRight\":{volume},\"volValueAvg\":{volume},\"mute\":{(volume == 0 ? "true" : "false")}";
-					WaitUntil(() => log.ToString().Contains(watch), "the watch was never sent " + watch);
+					WaitUntil(() => Logged().Contains(watch), "the watch was never sent " + watch);
 					var held = new[] { AidValue(Side.Left, Constants.AudioConfiguration), AidValue(Side.Right, Constants.AudioConfiguration) };
 					Assert.All(held, value => Assert.Equal(volume == 0 ? new byte[] { 1, 129 } : new byte[] { 0, (byte)volume }, value.Take(2)));
 				}
@@ -274,17 +277,19 @@ namespace Tests
 			// is sent the aids' state (no memory list) and told to stop.
 			var log = new StringWriter();
 			var phoneLog = Device.LogWriter;
-			Device.LogWriter = TextWriter.Synchronized(log);
+			var synchronizedLog = TextWriter.Synchronized(log);
+			Device.LogWriter = synchronizedLog;
+			string Logged() { lock (synchronizedLog) return log.ToString(); }
 			try
 			{
 				ForgetAids();
-				WaitUntil(() => log.ToString().Contains("Sending remove notification msg to wearable."), "the watch was never told to stop");
+				WaitUntil(() => Logged().Contains("Sending remove notification msg to wearable."), "the watch was never told to stop");
 			}
 			finally
 			{
 				Device.LogWriter = phoneLog;
 			}
-			Assert.DoesNotContain("E/WearService", log.ToString());
+			Assert.DoesNotContain("E/WearService", Logged());
 			Assert.DoesNotContain("notification 997", Device.Screen());
 		}
 	}
