@@ -154,6 +154,25 @@ namespace Tests
 			return link.GetPeripheral(side).ReadCharacteristic(characteristic);
 		}
 
+		/// <summary>The phone's log while it is caught. The app's threads write it under the
+		/// synchronized writer's lock, so it is read and cleared under that lock too.</summary>
+		sealed class CaughtLog : IDisposable
+		{
+			readonly StringWriter _log = new StringWriter();
+			readonly TextWriter _synchronized;
+			readonly TextWriter _phoneLog = Device.LogWriter;
+
+			public CaughtLog()
+			{
+				_synchronized = TextWriter.Synchronized(_log);
+				Device.LogWriter = _synchronized;
+			}
+
+			public override string ToString() { lock (_synchronized) return _log.ToString(); }
+			public void Clear() { lock (_synchronized) _log.GetStringBuilder().Clear(); }
+			public void Dispose() { Device.LogWriter = _phoneLog; }
+		}
+
 		internal static void WaitUntil(Func<bool> done, string what)
 		{
 			var clock = Stopwatch.StartNew();
@@ -234,27 +253,17 @@ namespace Tests
 
 			// The notification's buttons, its mute button rebuilt after each change, and the watch
 			// sent the aids' state after each.
-			var log = new StringWriter();
-			var phoneLog = Device.LogWriter;
-			var synchronizedLog = TextWriter.Synchronized(log);
-			Device.LogWriter = synchronizedLog;
-			// The app writes from its own threads under the writer's lock; read and clear under it too.
-			string Logged() { lock (synchronizedLog) return log.ToString(); }
-			try
+			using (var log = new CaughtLog())
 			{
 				foreach (var (button, volume) in new[] { ("volume_up", 129), ("volume_up", 154), ("volume_down", 129), ("bottom_left", 0), ("bottom_left", 129) })
 				{
-					lock (synchronizedLog) log.GetStringBuilder().Clear();
+					log.Clear();
 					Device.Notification("notification_" + button);
 					var watch = $"\"volValueLeft\":{volume},\"volValueRight\":{volume},\"volValueAvg\":{volume},\"mute\":{(volume == 0 ? "true" : "false")}";
-					WaitUntil(() => Logged().Contains(watch), "the watch was never sent " + watch);
+					WaitUntil(() => log.ToString().Contains(watch), "the watch was never sent " + watch);
 					var held = new[] { AidValue(Side.Left, Constants.AudioConfiguration), AidValue(Side.Right, Constants.AudioConfiguration) };
 					Assert.All(held, value => Assert.Equal(volume == 0 ? new byte[] { 1, 129 } : new byte[] { 0, (byte)volume }, value.Take(2)));
 				}
-			}
-			finally
-			{
-				Device.LogWriter = phoneLog;
 			}
 
 			// The left aid's battery level reaches its indicator.
@@ -275,21 +284,13 @@ namespace Tests
 
 			// With no aid left (both unpaired, so no help popup is timed for a later test), the watch
 			// is sent the aids' state (no memory list) and told to stop.
-			var log = new StringWriter();
-			var phoneLog = Device.LogWriter;
-			var synchronizedLog = TextWriter.Synchronized(log);
-			Device.LogWriter = synchronizedLog;
-			string Logged() { lock (synchronizedLog) return log.ToString(); }
-			try
+			var log = new CaughtLog();
+			using (log)
 			{
 				ForgetAids();
-				WaitUntil(() => Logged().Contains("Sending remove notification msg to wearable."), "the watch was never told to stop");
+				WaitUntil(() => log.ToString().Contains("Sending remove notification msg to wearable."), "the watch was never told to stop");
 			}
-			finally
-			{
-				Device.LogWriter = phoneLog;
-			}
-			Assert.DoesNotContain("E/WearService", Logged());
+			Assert.DoesNotContain("E/WearService", log.ToString());
 			Assert.DoesNotContain("notification 997", Device.Screen());
 		}
 	}
