@@ -84,12 +84,7 @@ namespace Tests
 			DemoMode();
 			var aids = ConnectionState.Instance.AidDispenser;
 			// The simulated aids' instruments are built in the background after they connect.
-			var clock = Stopwatch.StartNew();
-			while (!aids.CustomMemoriesReadyToWrite)
-			{
-				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30));
-				Thread.Sleep(50);
-			}
+			Until(() => aids.CustomMemoriesReadyToWrite);
 
 			// As the naming prompt does: a copy of the aids' memory 1, with its settings read from
 			// the aids, under the user's name.
@@ -268,12 +263,7 @@ namespace Tests
 			var aids = ConnectionState.Instance.AidDispenser;
 			var provider = aids.GetMemoryProvider();
 			// The memory hub deletes once the aids' instruments are read.
-			var clock = Stopwatch.StartNew();
-			while (!aids.CanSoundpoint())
-			{
-				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30));
-				Thread.Sleep(50);
-			}
+			Until(() => aids.CanSoundpoint());
 			// As SoundSpace saves its settings as a new memory and opens it in the memory hub.
 			var memory = Device.Run(() => GeoMemoryUtilities.CreateNewUserMemory(provider.GetMemoryStore()));
 			Device.Run(() =>
@@ -316,7 +306,9 @@ namespace Tests
 			}
 
 			// Left volume 150, muted; the tinnitus pad's double tap sets the tinnitus level, so
-			// unmuting brings the volume back to 150.
+			// unmuting brings the volume back to 150. The remote takes them once both aids are back
+			// from the last memory change.
+			Until(() => Enabled("mute_button") && Enabled("leftVolumeSlider") && Enabled("rightVolumeSlider"));
 			Device.Seek("leftVolumeSlider", 150);
 			Device.Tap("mute_button");
 			Device.Tap("Tinnitus");
@@ -337,7 +329,7 @@ namespace Tests
 					Device.Tap("whats_new_layout");
 				else if (StartTests.Shown("pager"))
 					Device.Tap("pager");
-				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), Device.Screen());
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), Device.Screen() + string.Join("\n", Device.TakeCrashes().Select(e => e.ToString())));
 				Thread.Sleep(50);
 			}
 		}

@@ -126,7 +126,9 @@ namespace Tests
 			StartTests.StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
 			StartTests.WaitFor("Normal");
 			// As the location screen saves a beacon chosen for Music (memory 2), near it.
+			// Each aid's memories are read in turn: the name is shown once the first side's are.
 			var memories = ConnectionState.Instance.AidDispenser.GetMemoryProvider();
+			StartTests.WaitUntil(() => memories.GetMemory(2) is BinauralGeoMemory both && both.Left != null && both.Right != null, "the right aid's memories were never read");
 			var music = memories.GetMemory(2);
 			music.BeaconRegion = new BeaconRegion { ProximityUUID = BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, Major = 3, Minor = 4, ProximityChoice = (int)BeaconProximityType.Near, Identifier = "2", MemoryId = 2 };
 			BeaconLocationCoordinator.Instance.RegisterLocation(music.BeaconRegion, 2);
