@@ -33,9 +33,10 @@ namespace Tests
 				Thread.Sleep(50);
 			}
 			// The demo aids' start ends with their memories, the active one and last their tinnitus
-			// memories: after it, only the app changes memories.
+			// memories: after it, only the app changes memories. Their instruments are built in the
+			// background, from the catalog.
 			var aids = ConnectionState.Instance.AidDispenser;
-			while (aids.LeftAid?.TinnitusEnabledMemories == null || aids.RightAid?.TinnitusEnabledMemories == null)
+			while (aids.LeftAid?.TinnitusEnabledMemories == null || aids.RightAid?.TinnitusEnabledMemories == null || !aids.CustomMemoriesReadyToWrite)
 			{
 				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30));
 				Thread.Sleep(50);
@@ -83,8 +84,6 @@ namespace Tests
 		{
 			DemoMode();
 			var aids = ConnectionState.Instance.AidDispenser;
-			// The simulated aids' instruments are built in the background after they connect.
-			Until(() => aids.CustomMemoriesReadyToWrite);
 
 			// As the naming prompt does: a copy of the aids' memory 1, with its settings read from
 			// the aids, under the user's name.

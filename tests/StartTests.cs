@@ -21,8 +21,12 @@ namespace Tests
 			// The host's path: the app's assembly, its Resource class and its application class by name.
 			var application = typeof(AndroidApp.Resource).Assembly.GetType("AndroidApp.GlobalApplication");
 			Assert.NotNull(application);
-			// The app started before ends with its process: its alerts no longer hear the aids.
+			// The app started before ends with its process: its alerts no longer hear the aids. Its
+			// process would also end its threads; the new app's start shuts SQLite down and up again,
+			// which must not happen while the demo aids' instruments are still read from the catalog.
 			(Android.App.Application.Context as AndroidApp.GlobalApplication)?.AppAlertHandler?.UnhookEvents();
+			if (AndroidApp.ConnectionState.Instance.AidDispenser is evlaLio.Logic.FittingBackedHearingAidDispenser<evlaLio.Audiology.SimulatedFitting> demo && demo.ActiveSide != FittingSide.None)
+				WaitUntil(() => demo.CustomMemoriesReadyToWrite, "the demo aids' instruments were never built");
 			Device.Launch(application);
 		}
 
