@@ -256,6 +256,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BackClosesTheSettingsFeedbackQuestionAndOnceItIsAnsweredTheSettings()
+		{
+			DemoMode();
+			Device.StartActivity(typeof(AndroidApp.Activities.SettingsActivity));
+			// Back closes the feedback question over the settings, not the settings.
+			StartTests.WaitFor("Feedback");
+			Device.Tap("Feedback");
+			StartTests.WaitFor("Do you like Hearing Aid Remote?");
+			Device.Back();
+			Assert.Equal("AndroidApp.Activities.SettingsActivity", StartTests.WaitFor("Feedback"));
+			Assert.False(StartTests.Shown("Do you like Hearing Aid Remote?"));
+
+			// Answered (the store opens), the question is gone and back leaves the settings.
+			Device.Tap("Feedback");
+			StartTests.WaitFor("Yes");
+			Device.Tap("Yes");
+			Device.Back();
+			Assert.Equal("AndroidApp.Activities.MainActivity", StartTests.WaitFor("leftVolumeSlider"));
+		}
+
+		[Fact]
 		public void ACustomMemoryIsKeptByCancelAndDeletedByDelete()
 		{
 			DemoMode();

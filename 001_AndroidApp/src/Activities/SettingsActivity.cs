@@ -66,9 +66,9 @@ namespace AndroidApp.Activities
 
 		public override void OnBackPressed ()
 		{
-			// With more than one back-stack entry, pop a fragment; otherwise leave through GoBack
+			// With any support back-stack entry, pop a fragment; otherwise leave through GoBack
 			// so the demo state and the forced activity are still applied.
-			if (FragmentManager.BackStackEntryCount > 1) 
+			if (SupportFragmentManager.BackStackEntryCount > 0) 
 			{
 				base.OnBackPressed ();
 			} 
@@ -213,6 +213,7 @@ namespace AndroidApp.Activities
 			Android.Support.V4.App.FragmentTransaction trans = SupportFragmentManager.BeginTransaction();
 			trans.Remove(SupportFragmentManager.FindFragmentById(Resource.Id.fullscreen_container_bl));
 			trans.Commit();
+			SupportFragmentManager.PopBackStack();
 
 			Intent intent = AndroidLogUtils.GetFeedbackEmailIntent (this, Resources.Configuration.Locale.Language, ConnectionState.Instance.AidDispenser, ConnectionState.Instance.AidDispenser);
 			StartActivity(intent);
@@ -227,6 +228,7 @@ namespace AndroidApp.Activities
 			Android.Support.V4.App.FragmentTransaction trans = SupportFragmentManager.BeginTransaction();
 			trans.Remove(SupportFragmentManager.FindFragmentById(Resource.Id.fullscreen_container_bl));
 			trans.Commit();
+			SupportFragmentManager.PopBackStack();
 
 			string packageName = Application.Context.PackageName;
 
