@@ -341,11 +341,32 @@ namespace AndroidApp.Activities
 		/// </summary>
 		public void ScanForBondedHearingAids ()
 		{
+			this.ReleaseScan ();
 			this.mServiceConnection = new ScanServiceConnection (this);
 			this.mScanUpdateReceiver = new ScanBroadcastReceiver (this);
 			Android.App.Application.Context.RegisterReceiver (mScanUpdateReceiver, makeScanUpdateIntentFilter ());
 			Intent bindItent = new Intent (Android.App.Application.Context, typeof(Com.Zenrovio.Bledevice.Scan.BLEScanService));
 			Android.App.Application.Context.BindService (bindItent, mServiceConnection, Bind.AutoCreate);
+		}
+
+		private void ReleaseScan ()
+		{
+			if (mScanUpdateReceiver != null)
+			{
+				Android.App.Application.Context.UnregisterReceiver (mScanUpdateReceiver);
+				mScanUpdateReceiver = null;
+			}
+			if (mServiceConnection != null)
+			{
+				Android.App.Application.Context.UnbindService (mServiceConnection);
+				mServiceConnection = null;
+			}
+		}
+
+		protected override void OnDestroy ()
+		{
+			this.ReleaseScan ();
+			base.OnDestroy ();
 		}
 
 		/// <summary>
@@ -354,9 +375,10 @@ namespace AndroidApp.Activities
 		/// </summary>
 		private void HandleDoneScan()
 		{
+			if (mScanUpdateReceiver == null)
+				return;
 			this.StopShowingActivityIndicator();
-			Android.App.Application.Context.UnregisterReceiver(mScanUpdateReceiver);
-			Android.App.Application.Context.UnbindService(mServiceConnection);
+			this.ReleaseScan();
 
 			if (_bondedDevicesFound != null && _bondedDevicesFound.Count == 2)
 			{
