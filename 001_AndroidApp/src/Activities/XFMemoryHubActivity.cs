@@ -531,6 +531,7 @@ namespace AndroidApp.Activities
 				// they do not stay on a memory that may be half written.
 				_bluetoothManager.WriteActiveMemoryToAllPeripherals(0, true);
 				cancellationTokenSource.Dispose();
+				RunOnUiThread(() => Close(true));
 				}, 
 					CancellationToken.None, 
 					TaskContinuationOptions.NotOnRanToCompletion, 
