@@ -69,14 +69,24 @@ namespace AndroidApp.Adapters
             _inForeground = inForeground;
 
             // The last page viewed is restored from storage, and the default is the first page.
-            _viewPager.CurrentItem = evlaLio.Common.PersistentApplicationDefaults.GetIntForKey("com.zenrovio.xF.NoiseManagementPageKey", 0);
+            int savedPage = evlaLio.Common.PersistentApplicationDefaults.GetIntForKey("com.zenrovio.xF.NoiseManagementPageKey", 0);
+
+            if (savedPage >= Count)
+            {
+                savedPage = Count - 1;
+            }
+
+            _viewPager.CurrentItem = savedPage;
 
             _viewPager.SetOnPageChangeListener(this);
 
             // Called by hand because setting CurrentItem does not fire the listener, which is only
-            // attached just before this call. This also writes the same page number back to
+            // attached just before this call. This also writes the page number back to
             // storage.
-            OnPageSelected(evlaLio.Common.PersistentApplicationDefaults.GetIntForKey("com.zenrovio.xF.NoiseManagementPageKey", 0));
+            if (savedPage >= 0)
+            {
+                OnPageSelected(savedPage);
+            }
 
             // This is assigned after OnPageSelected and before any page is created, so pages get
             // the callback for turning scrolling on and off.
