@@ -76,7 +76,7 @@ namespace AndroidApp
             var lp = (RelativeLayout.LayoutParams)layout.LayoutParameters;
             if (clear)
             {
-                lp.GetRules().Cast<LayoutRules>().ToList().ForEach(remove => lp.RemoveRule(remove));
+                Enumerable.Range(0, lp.GetRules().Length).ToList().ForEach(remove => lp.RemoveRule((LayoutRules)remove));
             }
             lp.AddRule(rule);
             layout.LayoutParameters = lp;
