@@ -251,7 +251,7 @@ namespace AndroidApp
 
         static string GetStyleForSide(Side side, IFittingDispenser dispenser)
         {
-            return dispenser.GetHearingAidStyle(side == Side.Left ? FittingSide.Right : FittingSide.Left);
+            return dispenser.GetHearingAidStyle(side == Side.Left ? FittingSide.Left : FittingSide.Right);
         }
 
         /// <summary>
