@@ -78,9 +78,9 @@ namespace AndroidApp
 
 		public Android.Gms.Maps.Model.LatLng Coordinates 
 		{
-			// Latitude and longitude are stored as strings; parsing uses the current culture and
+			// Latitude and longitude are stored as strings; parsing uses the invariant culture and
 			// throws on text that is not a number.
-			get { return new LatLng(double.Parse(_location.Latitude), double.Parse(_location.Longitude)); }
+			get { return new LatLng(double.Parse(_location.Latitude, System.Globalization.CultureInfo.InvariantCulture), double.Parse(_location.Longitude, System.Globalization.CultureInfo.InvariantCulture)); }
 		}
 	}
 

@@ -95,7 +95,7 @@ namespace AndroidApp
 		public Android.Gms.Maps.Model.LatLng Coordinates {
 			// The marker is placed only by the left aid's coordinates; the right location is used
 			// only for its status text.
-			get {return new LatLng(double.Parse(_leftLocation.Latitude), double.Parse(_leftLocation.Longitude)); }
+			get {return new LatLng(double.Parse(_leftLocation.Latitude, System.Globalization.CultureInfo.InvariantCulture), double.Parse(_leftLocation.Longitude, System.Globalization.CultureInfo.InvariantCulture)); }
 		}
 	}
 }

@@ -352,15 +352,15 @@ namespace AndroidApp.Fragments.Settings
 			// Bind annotation to map, marker & tag to annotation
 			RunOnUiSafe(() =>
 			{
-				// Latitude and Longitude are strings; this is parsed here with the current
-				// culture, so a comma decimal separator may fail to parse.
+				// Latitude and Longitude are strings; this is parsed here with the invariant
+				// culture they are stored in.
 				if (_map == null || location == null || location.Latitude == null || location.Longitude == null)
 				{
 					return;
 				}
 
-				var lat = Double.Parse(location.Latitude);
-				var lon = Double.Parse(location.Longitude);
+				var lat = Double.Parse(location.Latitude, System.Globalization.CultureInfo.InvariantCulture);
+				var lon = Double.Parse(location.Longitude, System.Globalization.CultureInfo.InvariantCulture);
 
 				var latLng = new GoogleLatLng(lat, lon);
 
@@ -394,8 +394,8 @@ namespace AndroidApp.Fragments.Settings
 
 		        _map.Clear();
 
-		        var lat = Double.Parse(location.Latitude);
-		        var lon = Double.Parse(location.Longitude);
+		        var lat = Double.Parse(location.Latitude, System.Globalization.CultureInfo.InvariantCulture);
+		        var lon = Double.Parse(location.Longitude, System.Globalization.CultureInfo.InvariantCulture);
 
 		        var latLng = new GoogleLatLng(lat, lon);
 
@@ -429,12 +429,12 @@ namespace AndroidApp.Fragments.Settings
 				if (!retVal)
 				{
 					var locCoor1 = new Android.Locations.Location(String.Empty);
-					locCoor1.Latitude = Convert.ToDouble(rightHAlocation.Latitude);
-					locCoor1.Longitude = Convert.ToDouble(rightHAlocation.Longitude);
+					locCoor1.Latitude = Convert.ToDouble(rightHAlocation.Latitude, System.Globalization.CultureInfo.InvariantCulture);
+					locCoor1.Longitude = Convert.ToDouble(rightHAlocation.Longitude, System.Globalization.CultureInfo.InvariantCulture);
 					var locCoor2 = new Android.Locations.Location(String.Empty)
 					{
-						Latitude = Convert.ToDouble(leftHAlocation.Latitude),
-						Longitude = Convert.ToDouble(leftHAlocation.Longitude)
+						Latitude = Convert.ToDouble(leftHAlocation.Latitude, System.Globalization.CultureInfo.InvariantCulture),
+						Longitude = Convert.ToDouble(leftHAlocation.Longitude, System.Globalization.CultureInfo.InvariantCulture)
 					};
 
 					var isMatchingCoordinate = locCoor1.DistanceTo(locCoor2);
@@ -465,7 +465,7 @@ namespace AndroidApp.Fragments.Settings
 					var geo = new Geocoder(Android.App.Application.Context);
 					// Asks for one result only; address lines 0 and 1 are joined below the "last
 					// known location" title.
-					var addresses = await geo.GetFromLocationAsync(Double.Parse(lat), Double.Parse(lon), 1);
+					var addresses = await geo.GetFromLocationAsync(Double.Parse(lat, System.Globalization.CultureInfo.InvariantCulture), Double.Parse(lon, System.Globalization.CultureInfo.InvariantCulture), 1);
 
 					var locAddress = addresses.FirstOrDefault();
 					if (locAddress != null)
