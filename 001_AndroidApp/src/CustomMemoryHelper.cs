@@ -225,7 +225,7 @@ namespace AndroidApp
 		public static bool ActiveMemoryIsCurrentlyTruLink()
 		{
 			var memoryProv = ConnectionState.Instance.AidDispenser.GetMemoryProvider();
-			if (memoryProv == null)
+			if (memoryProv == null || memoryProv.ActiveProfessionalMemory == null)
 			{
 				return false;
 			}
