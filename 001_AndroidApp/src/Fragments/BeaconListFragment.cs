@@ -99,10 +99,13 @@ namespace AndroidApp.Fragments
 			_beaconList = ((IBeaconParent)this.Activity).BeaconList.ToArray();
 
 			if(!_beaconList.IsListNullOrEmpty()){
-				// After a rotation the saved row position is reapplied against the parent's
-				// current list; it assumes that list still holds at least that many beacons.
+				// After a rotation the saved row position is reapplied against the rows rebuilt
+				// from the parent's current list, when that list still yields that many rows.
 				if(selectedBeaconIndex != -1){
-					this.AssignBeaconToMemory(GetBeaconRegionFromBeacon(_beaconList[selectedBeaconIndex]));
+					this.DisplayBeacons();
+					if(selectedBeaconIndex < _beaconsAvailable.Count) {
+						this.AssignBeaconToMemory(_beaconsAvailable[selectedBeaconIndex].Beacon);
+					}
 				} else {
 					this.DisplayBeacons();
 				}
