@@ -58,7 +58,11 @@ namespace AndroidApp.Fragments
             {
                 //First pull out what we need from the intent.
                 var typeString = intent.GetStringExtra(ExtraNoiseManagementType);
-                NoiseManagementType type = (NoiseManagementType)Enum.Parse(typeof(NoiseManagementType), typeString);
+                NoiseManagementType type;
+                if (!Enum.TryParse<NoiseManagementType>(typeString, out type))
+                {
+                    return;
+                }
                 int index = intent.GetIntExtra(ExtraNoiseManagementIndex, -1);
                 int level = intent.GetIntExtra(ExtraNoiseManagementLevel, -1);
 
