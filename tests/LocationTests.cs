@@ -137,9 +137,15 @@ namespace Tests
 			Func<string, bool> shown = name => Device.Run(() => ((Android.Widget.TextView)Device.FindView("memoryName")).Text == name);
 			Device.Beacon(BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, 3, 4, 1.5);
 			StartTests.WaitUntil(() => shown("Music"), "the beacon's memory was never taken");
-			// Out of range, its region is left: the aids go back to their first memory.
+			// Out of range, its region is left: the aids go back to their first memory, which the
+			// remote page names once it is back from the settings that covered it meanwhile.
+			Device.StartActivity(typeof(AndroidApp.Activities.SettingsActivity));
+			StartTests.WaitFor("Feedback");
 			Device.Beacon(BeaconLocationCoordinator.ZENROVIO_PROXIMITY_UUID, 3, 4, null);
-			StartTests.WaitUntil(() => shown("Normal"), "the beacon's memory was never left");
+			StartTests.WaitUntil(() => ConnectionState.Instance.AidDispenser.LeftAid.ActiveMemory.Name == "Normal", "the beacon's memory was never left");
+			Device.Back();
+			StartTests.WaitFor("leftVolumeSlider");
+			Assert.True(shown("Normal"), Device.Screen());
 			StartTests.ForgetAids();
 		}
 

@@ -289,6 +289,7 @@ namespace AndroidApp.Fragments
 
 		private void InitManager()
 		{
+			UnhookManager();
 			_manager.MuteButtonStateChanged		 += HandleMuteButtonStateChanged;
 			_manager.SlidepadStateChanged	     += HandleSlidepadStateChanged;    
 			_manager.VolumeChanged               += HandleVolumeChanged;
@@ -481,9 +482,11 @@ namespace AndroidApp.Fragments
 		{
 			base.OnResume();
             // Update is called after hooking, so the fresh state it reports reaches these
-            // handlers.
+            // handlers. Update does not report the memory name, which may have changed while
+            // paused, so that is read again too.
             InitManager();
 			_manager.Update();
+			SetMemoryNameFromDispenser();
 		}
 
 		public override void OnPause()
