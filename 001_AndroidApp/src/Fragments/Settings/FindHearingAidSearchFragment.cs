@@ -124,6 +124,9 @@ namespace AndroidApp.Fragments.Settings
 			timer.Start();
 			timer.Elapsed +=  (sender, e) =>
 	       {
+				MainThreadProvider.InvokeOnMainThread(() =>
+				{
+				if (_disposed) return;
 				if(_top.IsAccessibilityFocused)
 				{
 					if((_top.Side == Side.Right && rightConnected) || (_top.Side == Side.Left && leftConnected))
@@ -140,6 +143,7 @@ namespace AndroidApp.Fragments.Settings
 						_bottom.AnnounceForAccessibility(_bottom.hearingAidIsCloser());
 					}
 				}
+				});
 	       };
 		}
 
@@ -150,8 +154,7 @@ namespace AndroidApp.Fragments.Settings
 			base.OnStop();
 
 			StopWatchingForHA();
-			// The timer is started only in Init, so after OnStop it stays stopped until the view
-			// is created again.
+			// The timer is stopped here and started again in OnStart.
 			timer.Stop();
 		}
 
@@ -160,6 +163,7 @@ namespace AndroidApp.Fragments.Settings
 			base.OnStart();
 
 			StartWatchingForHA();
+			timer.Start();
 		}
 		#endregion
 
@@ -203,12 +207,12 @@ namespace AndroidApp.Fragments.Settings
 			if (e.Side == Side.Left)
 			{
 				leftConnected = false;
-				_top.AnnounceForAccessibility(Resources.GetString(Resource.String.left_hearing_aid_disconnected));
+				MainThreadProvider.InvokeOnMainThread(() => _top.AnnounceForAccessibility(Resources.GetString(Resource.String.left_hearing_aid_disconnected)));
 			}
 			else
 			{
 				rightConnected = false;
-				_top.AnnounceForAccessibility(Resources.GetString(Resource.String.right_hearing_aid_disconnected));
+				MainThreadProvider.InvokeOnMainThread(() => _top.AnnounceForAccessibility(Resources.GetString(Resource.String.right_hearing_aid_disconnected)));
 			}
 		}
 
@@ -249,7 +253,13 @@ namespace AndroidApp.Fragments.Settings
 				// disconnected.
 				if (!leftConnected && _top != null)
 				{
-					_top.AnnounceForAccessibility(Resources.GetString(Resource.String.left_hearing_aid_connected));
+					MainThreadProvider.InvokeOnMainThread(() =>
+						{
+							if (_top != null)
+							{
+								_top.AnnounceForAccessibility(Resources.GetString(Resource.String.left_hearing_aid_connected));
+							}
+						});
 					leftConnected = true;
 				}
 			}
@@ -257,7 +267,13 @@ namespace AndroidApp.Fragments.Settings
 			{
 				if (!rightConnected && _top != null)
 				{
-					_top.AnnounceForAccessibility(Resources.GetString(Resource.String.right_hearing_aid_connected));
+					MainThreadProvider.InvokeOnMainThread(() =>
+						{
+							if (_top != null)
+							{
+								_top.AnnounceForAccessibility(Resources.GetString(Resource.String.right_hearing_aid_connected));
+							}
+						});
 					rightConnected = true;
 				}
 			}
