@@ -88,6 +88,7 @@ namespace AndroidApp.Fragments.Settings
 			if (!string.IsNullOrEmpty(_url))
 			{
 				_parent.StartShowingActivityIndicator(Resources.GetString(Resource.String.loading_title));
+				_client = new TrulinkWebClient(_url);
 				_client.PageFinished += (object sender, BoolEventArgs e) =>
 				{
 					_parent.StopShowingActivityIndicator();
