@@ -217,11 +217,11 @@ namespace AndroidApp.Fragments
 		{
 			if (e.Side == Side.Left)
 			{
-				_leftVolumeSlider.SetPowerOnGainPercentage(e.Value, Side.Left);
+				_leftVolumeSlider.SetPowerOnGainPercentage((e.Value / 255f), Side.Left);
 			}
 			else if (e.Side == Side.Right)
 			{
-				_rightVolumeSlider.SetPowerOnGainPercentage(e.Value, Side.Right);
+				_rightVolumeSlider.SetPowerOnGainPercentage((e.Value / 255f), Side.Right);
 			}
 		}
 
