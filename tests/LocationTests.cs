@@ -46,11 +46,22 @@ namespace Tests
 				Thread.Sleep(200);
 			}
 
+			// Without a network the map says so and stays off once ready: no pin can be dropped.
+			StartTests.WaitFor("No internet");
+			Device.WaitIdle();
+			Assert.False(StartTests.Shown("moveToLocationButton"), Device.Screen());
+			Device.Tap("OK");
+			Device.Back();
+			Device.Network(true);
+			Assert.Equal("AndroidApp.Activities.XFMemoryHubActivity", StartTests.WaitFor("Location"));
+			Device.Tap("Location");
+
 			// The map follows the phone; the pin goes where the map is centred, and Save keeps it.
 			StartTests.WaitFor("moveToLocationButton");
 			Device.Tap("moveToLocationButton");
 			Device.Tap("layersImageButton");
 			Device.Tap("topbar_save");
+			Device.Network(false);
 			Assert.Equal("AndroidApp.Activities.XFMemoryHubActivity", StartTests.WaitFor("Location set"));
 			var memory = ConnectionState.Instance.AidDispenser.GetMemoryProvider().GetAllMemories().Single(m => m.MemoryIndex == 1);
 			Assert.Equal(47.3769, memory.Location.Latitude, 4);

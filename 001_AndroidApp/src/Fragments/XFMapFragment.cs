@@ -315,6 +315,10 @@ namespace AndroidApp.Fragments
                 return;
             }
             GeoLocationCoordinator.Instance.MostRecentLocation = coordinate;
+            if (_map != null)
+            {
+                SetMapToInitialZoom();
+            }
         }
 
         public class OnGenericMapLongClickListener : IOnGenericMapLongClickListener
@@ -407,6 +411,7 @@ namespace AndroidApp.Fragments
             UpdateMapUi();
             SetLocationButtonsImage(_hasLocation);
             SetMapToInitialZoom();
+            SetMapEnabledness(LocationHelpers.IsGeofencingAvailable() && AndroidUtils.IsNetworkAvailable());
         }
 
         private void InitMapTypeButton()
@@ -527,9 +532,9 @@ namespace AndroidApp.Fragments
         /// </summary>
         private void SetMapToInitialZoom()
         {
-            // When neither a saved location nor a user fix exists, it returns without panning. A
+            // When no pan target exists, it returns without panning. A
             // later call can still pan once one arrives.
-            if (_alreadyPannedToLocation || (_savedMemoryLocation == null && GeoLocationCoordinator.Instance.MostRecentLocation == null))
+            if (_alreadyPannedToLocation || (_parent.PotentialLocation == null && (_savedMemoryLocation == null || _parent.DeleteGeoLocation) && GeoLocationCoordinator.Instance.MostRecentLocation == null))
             {
                 return;
             }
@@ -549,7 +554,7 @@ namespace AndroidApp.Fragments
 
             _moveToLocationButton.Selected = true;
             _alreadyPannedToLocation = true;
-            SetLocationButtonsEnabled(true);
+            SetLocationButtonsEnabled(_isMapEnabled);
             // Other memories' circles are first drawn here, so they stay hidden until the initial
             // pan happens.
             DisplayOtherMemoryRegionsOnMap();

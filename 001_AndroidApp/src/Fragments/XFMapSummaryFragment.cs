@@ -354,6 +354,7 @@ namespace AndroidApp.Fragments
             UpdateMapMarkers();
             SetMapToInitialZoom();
             InitMapTypeButton();
+            SetMapEnabledness(LocationHelpers.IsGeofencingAvailable() && AndroidUtils.IsNetworkAvailable());
         }
 
         public override void OnResume()

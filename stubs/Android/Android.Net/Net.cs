@@ -68,14 +68,16 @@ namespace Android.Net
 
 	public class NetworkInfo : Java.Lang.Object
 	{
-		public bool IsConnected { get { return false; } }
-		public bool IsConnectedOrConnecting { get { return false; } }
+		public bool IsConnected { get { return true; } }
+		public bool IsConnectedOrConnecting { get { return true; } }
 	}
 
-	/// <summary>The stand-in phone has no network: there is no active network.</summary>
+	/// <summary>The stand-in phone has a network only while the host says so (nothing leaves the
+	/// process); else there is no active network.</summary>
 	public class ConnectivityManager : Java.Lang.Object
 	{
+		internal static volatile bool Online;
 		public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
-		public NetworkInfo ActiveNetworkInfo { get { return null; } }
+		public NetworkInfo ActiveNetworkInfo { get { return Online ? new NetworkInfo() : null; } }
 	}
 }

@@ -565,6 +565,12 @@ namespace Android.StandIn
 			});
 		}
 
+		/// <summary>Whether the phone has a network (it has none until the host gives it one).</summary>
+		public static void Network(bool online)
+		{
+			Android.Net.ConnectivityManager.Online = online;
+		}
+
 		/// <summary>The activity the phone detects (a DetectedActivity name such as InVehicle, or its
 		/// number), delivered to the app's activity recognition requests.</summary>
 		public static void DetectActivity(string type)
