@@ -66,6 +66,24 @@ namespace Tests
 			var memory = ConnectionState.Instance.AidDispenser.GetMemoryProvider().GetAllMemories().Single(m => m.MemoryIndex == 1);
 			Assert.Equal(47.3769, memory.Location.Latitude, 4);
 			Assert.Equal(8.5417, memory.Location.Longitude, 4);
+
+			// The memory summary's map shows its pin, and once only when the user comes back to it
+			// from the settings.
+			Device.Network(true);
+			Device.Back();
+			StartTests.WaitFor("drawer_handler_button");
+			Device.Tap("drawer_handler_button");
+			Device.Tap("appdrawer_memory_summary");
+			StartTests.WaitFor("Map");
+			Device.Tap("Map");
+			Func<int> pins = () => { Device.WaitIdle(); return Device.Screen().Split("marker 47.3769,8.5417").Length - 1; };
+			Assert.Equal(1, pins());
+			Device.StartActivity(typeof(AndroidApp.Activities.SettingsActivity));
+			StartTests.WaitFor("Feedback");
+			Device.Back();
+			Assert.Equal("AndroidApp.Activities.MemorySummaryActivity", StartTests.WaitFor("Map"));
+			Assert.Equal(1, pins());
+			Device.Network(false);
 		}
 
 		[Fact]

@@ -166,9 +166,9 @@ namespace AndroidApp.Fragments
                 {
                     var latLng = memory.Location.ToLatLng();
                     IGenericMarker marker = _map.AddMarker(new GoogleLatLng(latLng));
-                    // Two memories tagged at exactly the same coordinates would make Add throw
-                    // ArgumentException, since keys compare by value.
-                    _markerToMemoryMap.Add(marker.Position, memory.MemoryIndex);
+                    // Two memories tagged at exactly the same coordinates share one key, since
+                    // keys compare by value; the later memory wins.
+                    _markerToMemoryMap[marker.Position] = memory.MemoryIndex;
                     _markerList.Add(marker);
                     // Each pin gets a circle of Radius (300) around it, with a translucent dark
                     // red fill (alpha 100 of 255) and a 2-pixel dark red outline.
@@ -240,7 +240,7 @@ namespace AndroidApp.Fragments
         private void SetMapToInitialZoom()
         {
             // With no pins the camera keeps its current position.
-            if (_markerList.Count == 0)
+            if (_markerList == null || _markerList.Count == 0)
             {
                 return;
             }
@@ -351,6 +351,7 @@ namespace AndroidApp.Fragments
             _map.SetOnMarkerClickListener(new OnGenericMarkerClickListener(this));
             // Markers need _map, so they are built only once the map is ready and not in
             // OnCreateView.
+            _map.Clear();
             UpdateMapMarkers();
             SetMapToInitialZoom();
             InitMapTypeButton();
