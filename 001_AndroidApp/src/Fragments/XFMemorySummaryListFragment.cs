@@ -57,8 +57,9 @@ namespace AndroidApp.Fragments
             base.OnResume();
             DoLocationAvailabilityChecks();
 
-            // Subscribed on every resume but removed only in OnDestroyView, so repeated resumes
-            // add the handler more than once.
+            // Removed before subscribing, so repeated resumes keep a single handler; also
+            // removed in OnDestroyView.
+            aids.AidDisconnected -= HandleAidDisconnected;
             aids.AidDisconnected += HandleAidDisconnected;
         }
 
