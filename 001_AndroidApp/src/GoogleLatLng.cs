@@ -12,7 +12,7 @@ namespace AndroidApp
 	/// </summary>
 	public class GoogleLatLng : Java.Lang.Object, IGenericLatLng
 	{
-		private readonly LatLng _latLng;
+		private LatLng _latLng;
 
 		public GoogleLatLng (LatLng point)
 		{
@@ -27,14 +27,14 @@ namespace AndroidApp
 		public double Latitude
 		{
 			get { return _latLng.Latitude; }
-			// The setters write straight through to the wrapped LatLng.
-			set { _latLng.Latitude = value; }
+			// The setters replace the wrapped LatLng with a new one.
+			set { _latLng = new LatLng (value, _latLng.Longitude); }
 		}
 
 		public double Longitude
 		{
 			get { return _latLng.Longitude; }
-			set { _latLng.Longitude = value; }
+			set { _latLng = new LatLng (_latLng.Latitude, value); }
 		}
 	}
 }
