@@ -224,7 +224,7 @@ namespace AndroidApp.Maps.GoogleImpl
 				return new GoogleLatLng(_googleMap.CameraPosition.Target);
 			}
 			set {
-				_googleMap.CameraPosition.Target = new LatLng (value.Latitude, value.Longitude);
+				_googleMap.MoveCamera (CameraUpdateFactory.NewLatLng (new LatLng (value.Latitude, value.Longitude)));
 			}
 		}
 
@@ -280,7 +280,7 @@ namespace AndroidApp.Maps.GoogleImpl
 		/// Does nothing if SetOnMyLocationChangeListener was never called.
 		/// </summary>
 		protected void stopLocationUpdates() {
-			if (_googleApiClient != null) {
+			if (_googleApiClient != null && _googleApiClient.IsConnected) {
 				LocationServices.FusedLocationApi.RemoveLocationUpdates (_googleApiClient, this);
 			}
 		}
@@ -354,8 +354,8 @@ namespace AndroidApp.Maps.GoogleImpl
 
 		protected override void Dispose (bool disposing )
 		{
-			base.Dispose ( disposing );
 			this.stopLocationUpdates ();
+			base.Dispose ( disposing );
 			_googleMap.Dispose ();
 		}
 	}
