@@ -66,8 +66,8 @@ namespace AndroidApp.Maps.GoogleImpl
 
 		public View View {
 			get {
-				// Returns the root of the hierarchy the MapView sits in, not the MapView itself.
-				return mapView.RootView;
+				// Returns the MapView itself.
+				return mapView;
 			}
 		}
 		IOnGenericMapClickListener _onGenericMapClickListener;
