@@ -150,6 +150,8 @@ namespace AndroidApp
 
 			_name = FindViewById<TextView>(Resource.Id.memoryListItemName);
 			FindViewById<ImageView> (Resource.Id.memoryListCheckbox).SetInvisibleRemove ();
+			_leftText = FindViewById<TextView> (Resource.Id.memoryListLeftTV);
+			_rightText = FindViewById<TextView> (Resource.Id.memoryListRightTV);
 			_leftText.SetInvisibleRemove ();
 			_rightText.SetInvisibleRemove ();
 			FindViewById<ProgressBar> (Resource.Id.memoryListProgressSpinner).SetInvisibleRemove ();
