@@ -48,7 +48,8 @@ namespace AndroidApp.Services
 		{
 			// Kept for HandleClick, which picks the screen to open by comparing it with
 			// EXTRA_SETUP or EXTRA_CONNECTIONHELP.
-			_incomingAction = intent.GetStringExtra (EXTRA_KEY);
+			if (intent != null)
+				_incomingAction = intent.GetStringExtra (EXTRA_KEY);
 
 			return base.OnStartCommand (intent, flags, startId);
 		}
@@ -99,6 +100,10 @@ namespace AndroidApp.Services
 				launchIntent = new Intent (Application.Context, typeof (SwipeableHelpActivity));	
 			} else if (_incomingAction == EXTRA_SETUP) {
 				launchIntent = new Intent (Application.Context, typeof (SetupActivity));
+			} else {
+				// A restart with no intent names no screen: the button only goes away.
+				StopSelf ();
+				return;
 			}
 			
 			launchIntent.SetFlags (ActivityFlags.NewTask |
