@@ -5,6 +5,7 @@ using evlaLio.Logic;
 using System;
 using evlaLio.Common.Android;
 using evlaLio.Common;
+using System.Threading;
 
 namespace AndroidApp
 {
@@ -24,6 +25,12 @@ namespace AndroidApp
 		public const string ACTION_MUTE = "com.zenrovio.xf.android.external.mute";
 		private const string EXTRA_MUTE_STATE = "com.zenrovio.xf.android.external.ismuted";
 		private const string  ACTION_HOME_SETTINGS = "com.zenrovio.xf.android.external.homesettings";
+		private static int lastRequestCode;
+
+		private static int NextRequestCode()
+		{
+			return Interlocked.Increment(ref lastRequestCode);
+		}
 
 		public static PendingIntent GetHomeSettingsIntent()
 		{
@@ -43,7 +50,7 @@ namespace AndroidApp
 			var intent = new Intent(context, typeof(TrulinkExternalService));
 			intent.SetAction(ACTION_CHANGE_MEMORY);
 			intent.PutExtra(EXTRA_MEMORY_INDEX, memoryIndex);
-			var requestCode = (int)SystemClock.CurrentThreadTimeMillis();
+			var requestCode = NextRequestCode();
 			return PendingIntent.GetService(context, requestCode, intent, PendingIntentFlags.CancelCurrent);
 		}
 
@@ -52,7 +59,7 @@ namespace AndroidApp
 			var context = Android.App.Application.Context;
 			var intent = new Intent(context, typeof(TrulinkExternalService));
 			intent.SetAction(isUp ? ACTION_VOLUME_UP : ACTION_VOLUME_DOWN);
-			var requestCode = (int)SystemClock.CurrentThreadTimeMillis();
+			var requestCode = NextRequestCode();
 			return PendingIntent.GetService(context, requestCode, intent, PendingIntentFlags.CancelCurrent);
 		}
 
@@ -66,7 +73,7 @@ namespace AndroidApp
             intent.SetAction(isUp ? ACTION_VOLUME_UP : ACTION_VOLUME_DOWN);
 
 			intent.PutExtra(WearableConstants.VOL_SIDE, side);
-			var requestCode = (int)SystemClock.CurrentThreadTimeMillis();
+			var requestCode = NextRequestCode();
 			return PendingIntent.GetService(context, requestCode, intent, PendingIntentFlags.CancelCurrent);
 		}
 
@@ -78,7 +85,7 @@ namespace AndroidApp
             intent.SetAction(ACTION_MUTE);
             intent.PutExtra(EXTRA_MUTE_STATE, isMuted);
 
-			var requestCode = (int)SystemClock.CurrentThreadTimeMillis();
+			var requestCode = NextRequestCode();
 			return PendingIntent.GetService(context, requestCode, intent, PendingIntentFlags.CancelCurrent);
         }
 
@@ -139,15 +146,23 @@ namespace AndroidApp
             }
         }
 
-        // async void: OnHandleIntent returns before the write completes, and an exception here
-        // escapes the try block around the caller.
+        // async void: OnHandleIntent returns before the write completes, so exceptions are
+        // handled here rather than by the try block around the caller.
         private async void ChangeMemory(int index)
         {
-            Logger.Debug("TrulinkExternalService: Changing to memory " + index);
-            var result = await ConnectionState.Instance.AidDispenser.WriteActiveMemoryToAllPeripherals(index, true);
+            try
+            {
+                Logger.Debug("TrulinkExternalService: Changing to memory " + index);
+                var result = await ConnectionState.Instance.AidDispenser.WriteActiveMemoryToAllPeripherals(index, true);
 
-            Logger.Debug("TrulinkExternalService: Finish WriteActiveMemory");
-            ConnectionState.Instance.RemoteControlManager.Update();
+                Logger.Debug("TrulinkExternalService: Finish WriteActiveMemory");
+                ConnectionState.Instance.RemoteControlManager.Update();
+            }
+            catch (Exception e)
+            {
+                Logger.Debug("ChangeMemory " + e.Message + e.StackTrace);
+                SendTruLinkUnavailableMessage();
+            }
         }
 
         private void SendTruLinkUnavailableMessage()
