@@ -32,6 +32,8 @@ namespace AndroidApp.Views
 
 		private MemoriesList _memoriesList;
 
+		private bool _listensForManufacturer;
+
 		public event EventHandler<MemoryClickedEventArgs> MemorySelected;
 		public event EventHandler<MemoryClickedEventArgs> MemoryEdit;
 		public event EventHandler SettingsSelected;
@@ -81,9 +83,27 @@ namespace AndroidApp.Views
 
 			// The logo is refreshed whenever the hearing aid reports a manufacturer name, but only
 			// if Bluetooth exists when the drawer is built.
-			if(ConnectionState.Instance.Bluetooth != null)
+			if(ConnectionState.Instance.Bluetooth != null) {
 				ConnectionState.Instance.Bluetooth.ManufacturerChanged += HandleManufacturerChanged;
+				_listensForManufacturer = true;
+			}
 			SetLogo ();
+		}
+
+		protected override void OnAttachedToWindow ()
+		{
+			base.OnAttachedToWindow ();
+			if (_listensForManufacturer && ConnectionState.Instance.Bluetooth != null) {
+				ConnectionState.Instance.Bluetooth.ManufacturerChanged -= HandleManufacturerChanged;
+				ConnectionState.Instance.Bluetooth.ManufacturerChanged += HandleManufacturerChanged;
+			}
+		}
+
+		protected override void OnDetachedFromWindow ()
+		{
+			if (ConnectionState.Instance.Bluetooth != null)
+				ConnectionState.Instance.Bluetooth.ManufacturerChanged -= HandleManufacturerChanged;
+			base.OnDetachedFromWindow ();
 		}
 
 		void HandleManufacturerChanged (object sender, StringCharacteristicEventArgs e)
