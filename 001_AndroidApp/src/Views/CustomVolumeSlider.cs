@@ -157,7 +157,7 @@ namespace AndroidApp.Views
 
 		private void AnimateToValue(int value)
 		{
-			ValueAnimator animator = ValueAnimator.OfInt (value);
+			ValueAnimator animator = ValueAnimator.OfInt (_seekbar.Progress, value);
 			// Each frame writes the value directly. That is not a user move, so no ProgressChanged
 			// is raised.
 			animator.SetDuration (300);
