@@ -125,7 +125,7 @@ namespace AndroidApp.Views
         {
             // Every call stores the current width as the previous one, so each result compares
             // only against the last call.
-            if (currentDistance > previousDistance)
+            if (currentDistance < previousDistance)
             {
                 previousDistance = currentDistance;
                 return Resources.GetString(Resource.String.closer);
