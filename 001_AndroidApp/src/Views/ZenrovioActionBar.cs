@@ -134,6 +134,8 @@ public class ZenrovioActionBar : RelativeLayout
 
 	void HandleBatteryLevelChanged (object sender, IntCharacteristicEventArgs e)
 	{
+		if (ConnectionState.Instance.AidDispenser == null)
+			return;
 		if (ConnectionState.Instance.AidDispenser.ActiveSide.IsSideIncluded (FittingSide.Right)) {
 			SetBatteryLevel (Side.Right, ConnectionState.Instance.AidDispenser.RightAid.SafeGetBatteryLevel ());
 			// The level is multiplied by 10 for the spoken description, so a level of 7 is read as
@@ -262,7 +264,8 @@ public class ZenrovioActionBar : RelativeLayout
 			if (_logo != null)
 				_logo.SetInvisibleRemove ();
 
-			_demoModeTextview.SetVisible ();
+			if (_demoModeTextview != null)
+				_demoModeTextview.SetVisible ();
 			
 			//Remove connection icons because we don't want them in demo mode.
 			_leftStatus.SetInvisibleRemove ();
