@@ -94,7 +94,7 @@ namespace AndroidApp
 		{
 			Log.Debug (TAG, "Task is being removed.");
 
-			StopNotificationOnWearable ();
+			System.Threading.Tasks.Task.Run (() => StopNotificationOnWearable ());
 
 			base.OnTaskRemoved (rootIntent);
 		}
