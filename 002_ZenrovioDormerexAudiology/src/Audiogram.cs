@@ -862,6 +862,9 @@ namespace Zenrovio.Dormerex.Audiology
             Audiogram audiogramACopy = a?.CopyAudiogram();
             Audiogram audiogramBCopy = b?.CopyAudiogram();
 
+            if (audiogramACopy is null || audiogramBCopy is null)
+                return audiogramACopy is null && audiogramBCopy is null;
+
             // Only the copies are changed. UCL NoResponse points become Normal, so with skipping
             // on they are still compared by value while other curves skip matching NoResponse
             // pairs.
