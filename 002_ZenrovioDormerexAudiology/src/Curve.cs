@@ -179,9 +179,9 @@ namespace Zenrovio.Dormerex.Audiology
                 {
                     // We need to find the first non-negative value index from the frequency
                     int freqIndex = IndexOfKey(frequency);
-                    // If frequency is the first key this reads index -1 and throws. The same
-                    // happens at the last key for the search upward.
-                    int prevFreq = GetKey(freqIndex-1);
+                    // At the first key the index is clamped to 0. The same clamping applies at
+                    // the last key for the search upward.
+                    int prevFreq = GetKey(Math.Max(freqIndex-1, 0));
                     // Walks down until a valid level is found or index 0 is reached. If none is
                     // valid, prevFreq may still point at missing data, and InteroperateLevelByFreq
                     // then uses whichever side is valid.
@@ -193,7 +193,7 @@ namespace Zenrovio.Dormerex.Audiology
                     
                     // We need to find the next non-negative value index from the frequency
                     freqIndex = IndexOfKey(frequency);
-                    int nextFreq = GetKey(freqIndex+1);
+                    int nextFreq = GetKey(Math.Min(freqIndex+1, Count-1));
                     while (this[nextFreq] == Constants.UNUSED_DATA && freqIndex<Count-1)
                     {
                         ++freqIndex;
@@ -389,7 +389,7 @@ namespace Zenrovio.Dormerex.Audiology
             // if there are no current keys in this range then return 0
             if (lowIndex<0)
                 return 0;
-            if (highIndex<0)
+            if (highIndex<0 || lowIndex>highIndex)
                 return 0;
 
             // The indexes are inclusive at both ends and are already resolved to existing keys.
@@ -440,7 +440,7 @@ namespace Zenrovio.Dormerex.Audiology
             // if there are no current keys in this range then return 0
             if (lowIndex<0)
                 return 0;
-            if (highIndex<0)
+            if (highIndex<0 || lowIndex>highIndex)
                 return 0;
 
             for (int index=highIndex;index>=lowIndex;--index)
