@@ -231,7 +231,7 @@ namespace Zenrovio.Dormerex.Audiology
                 CloneCurrentResult();
                 // The tracker's snapshot is GetResult() taken before the operation is applied,
                 // because callers apply the operation only after this returns.
-                CurveCalculation operationTracker = new CurveCalculation(GetResult(),
+                CurveCalculation operationTracker = new CurveCalculation(GetResult().CloneCurve(),
                                                                          string.Format(CultureInfo.InvariantCulture,
                                                                                        "{0} {1}",
                                                                                        operation,
