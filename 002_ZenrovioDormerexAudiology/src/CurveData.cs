@@ -1651,15 +1651,37 @@ namespace Zenrovio.Dormerex.Audiology
                         // elsewhere.
                         if (metadata.EarHook == null || !metadata.EarHook.IsThinTube)
                         {
-                            // The correction is computed at the output keys. When those keys are
-                            // null it is built at null keys before being added.
-                            curveToApply = GetTube(metadata, outputCurveKeys);
+                            // The correction is computed at the file frequencies, because it is
+                            // added before resampling to the output keys.
+                            curveToApply = GetTube(metadata, GetFileFrequencies(frequenciesElementValues));
                         }
                     }
                 }
             }
 
             return BuildOutputCurve(firmware, outputCurveKeys, dataElementValues, frequenciesElementValues, curveToApply);
+        }
+
+        /// <summary>
+        /// Gets the frequencies a file curve is keyed at: the Freqs values, or third-octave
+        /// frequencies when there is no Freqs element.
+        /// </summary>
+        private static int[] GetFileFrequencies(string frequenciesElementValues)
+        {
+            if (frequenciesElementValues == null)
+            {
+                return Constants.THIRDOCTAVE_FREQUENCIES;
+            }
+            List<int> frequencies = new List<int>();
+            foreach (var value in frequenciesElementValues.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int frequency;
+                if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out frequency))
+                {
+                    frequencies.Add(frequency);
+                }
+            }
+            return frequencies.ToArray();
         }
 
         /// <summary>
