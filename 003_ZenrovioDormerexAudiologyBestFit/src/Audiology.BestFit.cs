@@ -567,7 +567,7 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
 
             // only bother running RAO, and reapplying its environments and target match if there
             // are at least 2 unique types of best fit groups.
-            if (bestFitGroups.Any(g => !g.Equals(starNormalBestFitGroup)))
+            if (target != null && bestFitGroups.Any(g => !g.Equals(starNormalBestFitGroup)))
             {
                 BestFitStarNormalAndApplyEnvironmentsInternal(instrument, target, bestFitPref, false, otherSideACAudiogram);
             }
