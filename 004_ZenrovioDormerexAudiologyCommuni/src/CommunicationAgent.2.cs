@@ -709,7 +709,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 			TestPreconditions();
 
 			// Create a task.
-			TaskGetHearingAidResponseWaitTime task = new TaskGetHearingAidResponseWaitTime(new AsyncCallback(GetWirelessAidLevelsAsyncCallback), null, this);
+			TaskGetHearingAidResponseWaitTime task = new TaskGetHearingAidResponseWaitTime(null, null, this);
 			// Always queued, regardless of IsMultiThreaded.
 			TaskExecutive.Instance.AddTask(task);
 			return task;
