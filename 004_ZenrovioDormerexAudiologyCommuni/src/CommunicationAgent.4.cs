@@ -1522,6 +1522,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
          // read.
          if (service != null &&
              instrument != null &&
+             instrument.AudiologyInstrument != null &&
              instrument.AudiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.ValidateREM2ccData))
          {
                // Validation is done only for definitions that declare the ValidateREM2ccData
