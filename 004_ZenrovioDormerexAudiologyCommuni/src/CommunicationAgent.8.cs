@@ -283,10 +283,16 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         // We are going to create the instrument and copy adjustments from the read and then fit for tier update
                         bool skipLoadingCreationParameters = HIAInstrumentBuilder.SkipLoadingCreationParametersDuringInstrumentCreation;
                         HIAInstrumentBuilder.SkipLoadingCreationParametersDuringInstrumentCreation = true;
-                        tierUpdateToAi = AudiologyInstrumentBuilder.CreateInstrumentFromRead(_postFirmwareUpgradeAidInfo.AudiologyInstrument.Definition.AudiologyInstrumentConfig, (EngineeringInstrument)(HIAInstrument)ai);
-                        // This restore does not run if CreateInstrumentFromRead throws, so the
-                        // static flag would stay true for later instrument creation.
-                        HIAInstrumentBuilder.SkipLoadingCreationParametersDuringInstrumentCreation = skipLoadingCreationParameters;
+                        try
+                        {
+                            tierUpdateToAi = AudiologyInstrumentBuilder.CreateInstrumentFromRead(_postFirmwareUpgradeAidInfo.AudiologyInstrument.Definition.AudiologyInstrumentConfig, (EngineeringInstrument)(HIAInstrument)ai);
+                        }
+                        finally
+                        {
+                            // This restore runs even if CreateInstrumentFromRead throws, so the
+                            // static flag does not stay true for later instrument creation.
+                            HIAInstrumentBuilder.SkipLoadingCreationParametersDuringInstrumentCreation = skipLoadingCreationParameters;
+                        }
 
                         // The memory environment fix must run before parameter fixes and the swap
                         // fit, so the streaming memory has an environment that exists on the
