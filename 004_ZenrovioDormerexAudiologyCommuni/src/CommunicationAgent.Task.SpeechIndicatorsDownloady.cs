@@ -87,7 +87,12 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 }
                 // vst stays null when the feature is absent, so the restore below only runs if a
                 // token was captured and the state was cleared above.
+                try
+                {
                 programmingService.DownloadSpeechIndicators(this.Side, audiologyInstrumentHandle, audiologyInstrument, _VoiceSetID, false);
+                }
+                finally
+                {
                 if (audiologyInstrument.Has(AudiologyFeature.FittingVoiceYoga) && vst != null)
                 {
                     RestoreStateFromToken((HIAInstrument)audiologyInstrument, vst);
@@ -97,6 +102,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                             InstrumentWriteOptions.VolatileAndNonVolatile);
                     IInstrumentWriteTransaction writeTxn = this.CommunicationAgent.CaptureInstrumentWriteTransaction(writeInstructs);
                     programmingService.WriteTransaction(audiologyInstrumentHandle, writeTxn);
+                }
                 }
             }
 
