@@ -330,6 +330,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications {
 
 		
 		private bool _isRunning;
+		protected readonly CommunicationAgent _communicationAgent;
 
 
 
@@ -339,6 +340,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications {
 				}
 
 				DiscoveryManager = discoveryManager;
+				_communicationAgent = discoveryManager.CommunicationAgent;
                 IsRunning = false;
                 AsyncResult = null;
             }
@@ -366,12 +368,12 @@ namespace Zenrovio.Dormerex.Audiology.Communications {
             }
 
             internal void SetWirelessDiscoveryModeCallback(IAsyncResult iar) {
-                DiscoveryManager.CommunicationAgent.EndSetWirelessDiscoveryMode(iar);
+                _communicationAgent.EndSetWirelessDiscoveryMode(iar);
                 HandleDiscoveryModeChangeComplete();
             }
 
 			internal void EnableDiscoveryAgeOutCallback(IAsyncResult iar) {
-				DiscoveryManager.CommunicationAgent.EndEnableDiscoveryAgeOut(iar);
+				_communicationAgent.EndEnableDiscoveryAgeOut(iar);
 				HandleEnableDiscoveryAgeOutComplete();
 			}
 
@@ -527,7 +529,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications {
 					DiscoveryManager.DiscoveryMode = DiscoveryMode.CallForAllAidsPeriodic;
 				else {
 					if (AsyncResult != null) {
-						DiscoveryManager.CommunicationAgent.EndCollectDiscoveryResults(AsyncResult);
+						_communicationAgent.EndCollectDiscoveryResults(AsyncResult);
 						AsyncResult = null;
 					}
 				}
@@ -679,9 +681,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications {
         private void HandleWirelessAidsDiscoveredStatusChanged(object sender, WirelessAidsDiscoveredEventArgs e) {
 			LogDebugEntry("Entering DiscoveryManager.HandleWirelessAidsDiscoveredStatusChanged().");
 			try {
-				// This locks the instance, not _stateLock, so it does not serialize with
-				// DiscoveryMethod, IsRunning or ChangeState.
-				lock (this) {
+				// This locks _stateLock, so it serializes with DiscoveryMethod, IsRunning and
+				// ChangeState.
+				lock (_stateLock) {
 					// The reported nodes may contain null entries next to valid ones.
 					var validNodes = new List<WirelessAidDiscoveryInfo>(e.Nodes).FindAll(node =>
 						{
