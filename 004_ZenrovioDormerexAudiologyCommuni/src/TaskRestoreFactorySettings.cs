@@ -332,6 +332,10 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         contentTypesToWriteInProduction |= InstrumentContentTypes.AutoAcclimatizationLog;
                     }
                 }
+                else if (_restoreFactorySettingsState.processType == RestoreFactorySettingsProcessType.ReceiverGainChange)
+                {
+                    ReceiverGainChangeSetAcousticOption(aiTemp, (IFittingMdaV1)ai.FittingMDA, (IFittingMdaV1)aiTemp.FittingMDA);
+                }
             }
 
             //Clear the data log for all products in scenarios that are defined in features
