@@ -68,9 +68,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             {
                 byte pctScore = channelQualityScore[channel];
                 // Quadratic mapping. pct 0 gives 5.353, rounded to 5. pct 20 gives 90. pct 60
-                // gives 2.53, rounded to 3. The peak is about 100 near pct 30. Values below -128,
-                // from pct 76 up, make ToSByte throw OverflowException.
-                sbyte s = Convert.ToSByte(Math.Round(5.353 + (6.373 * pctScore) - (0.107 * pctScore * pctScore), 0, MidpointRounding.AwayFromZero));
+                // gives 2.53, rounded to 3. The peak is about 100 near pct 30. Negative values
+                // are raised to 0 before ToSByte.
+                sbyte s = Convert.ToSByte(Math.Max(0.0, Math.Round(5.353 + (6.373 * pctScore) - (0.107 * pctScore * pctScore), 0, MidpointRounding.AwayFromZero)));
                 // Negative results clamp to 0. For example, pct 70 gives about -73, which becomes
                 // 0.
                 byte value = (s < 0) ? (byte)0 : (byte)s;
