@@ -104,9 +104,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             {
                 byte pctScore = channelQualityScore[channel];
                 // pct 0 maps to 5.353, rounded to 5. pct 20 maps to 90. pct 60 maps to 2.53,
-                // rounded to 3. The curve peaks near 100 around pct 30. From pct 76 up the result
-                // is below -128, and ToSByte throws OverflowException.
-                sbyte s = Convert.ToSByte(Math.Round(5.353 + (6.373 * pctScore) - (0.107 * pctScore * pctScore), 0, MidpointRounding.AwayFromZero));
+                // rounded to 3. The curve peaks near 100 around pct 30. From pct 77 up the result
+                // is below -128, so it is held at -128 before ToSByte.
+                sbyte s = Convert.ToSByte(Math.Max(-128.0, Math.Round(5.353 + (6.373 * pctScore) - (0.107 * pctScore * pctScore), 0, MidpointRounding.AwayFromZero)));
                 // Negative results clamp to 0. For example, pct 70 gives about -73, which becomes
                 // 0.
                 byte value = (s < 0) ? (byte)0 : (byte)s;
