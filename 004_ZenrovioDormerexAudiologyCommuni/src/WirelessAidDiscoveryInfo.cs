@@ -161,7 +161,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             // independent snapshots of the current IDs and versions.
             IFirmwareConfiguration inst2Config = otherInfo.FirmwareConfig;
                 
-                if (inst1Config.IsCompatibleForFittingTogether(inst2Config))
+                if (!inst1Config.IsCompatibleForFittingTogether(inst2Config))
                 {
                     // An instrument needs an upgrade when its configuration compares lower than
                     // the other's. If the two compare equal, neither flag is set; at most one flag
