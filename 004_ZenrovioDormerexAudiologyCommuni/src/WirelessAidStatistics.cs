@@ -359,6 +359,15 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 			clone.SnapShotTime = this.SnapShotTime;
 			clone.TxAborted = this.TxAborted;
 			clone.UnsupportedMsg = this.UnsupportedMsg;
+			clone.PacketsTxed = this.PacketsTxed;
+			clone.PacketsRxed = this.PacketsRxed;
+			clone.PacketsRetried = this.PacketsRetried;
+			clone.IntermixedAckTxed = this.IntermixedAckTxed;
+			clone.ImpliedStop = this.ImpliedStop;
+			clone.CurrentAntennaTrim = this.CurrentAntennaTrim;
+			clone.SwitchToAlternate = this.SwitchToAlternate;
+			clone.SwitchToDiscovery = this.SwitchToDiscovery;
+			clone.Address = this.Address;
 
 			return clone;
 		}
