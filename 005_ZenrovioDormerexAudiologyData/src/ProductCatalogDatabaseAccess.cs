@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.Data
 
         private const string ConfigFilename = "HiaDataAccess.config";
 
-        private static ProductCatalogDatabaseAccess _instance = null;
+        private static volatile ProductCatalogDatabaseAccess _instance = null;
 
         private static object _lockObject = new object();
 
@@ -45,6 +45,10 @@ namespace Zenrovio.Dormerex.Audiology.Data
                 {
                     lock (_lockObject)
                     {
+                        if (_instance != null)
+                        {
+                            return _instance;
+                        }
                         try
                         {
                             string value = String.Empty;
@@ -82,11 +86,12 @@ namespace Zenrovio.Dormerex.Audiology.Data
 
                             // Populated only after the resolver has been obtained, so any earlier
                             // failure leaves _instance null and the next access tries again.
-                            _instance = new ProductCatalogDatabaseAccess();
-                            _instance.ConfigValue = value;
-                            _instance.DataAccessAssembly = loadedDataAssembly;
-                            _instance.ClassNameResolver = resolver;
-							_instance.AdditionalData = configData.AdditionalData;
+                            ProductCatalogDatabaseAccess newInstance = new ProductCatalogDatabaseAccess();
+                            newInstance.ConfigValue = value;
+                            newInstance.DataAccessAssembly = loadedDataAssembly;
+                            newInstance.ClassNameResolver = resolver;
+							newInstance.AdditionalData = configData.AdditionalData;
+                            _instance = newInstance;
                         }
 						catch (Exception e)
                         {
