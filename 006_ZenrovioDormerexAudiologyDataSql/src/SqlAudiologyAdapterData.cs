@@ -78,14 +78,16 @@ namespace Zenrovio.Dormerex.Audiology.Data.Sql
                     {
                         // The first row whose ISDEFAULT is 1 wins at once, and later rows are not
                         // looked at.
-                        if (!(dr["ISDEFAULT"] == DBNull.Value) && (Convert.ToInt32(dr["ISDEFAULT"].ToString(), CultureInfo.InvariantCulture) == 1))
+                        int rowID = Convert.ToInt32(dr["ID"], CultureInfo.InvariantCulture);
+                        object isDefault = dr["ISDEFAULT"];
+                        if (!(isDefault == DBNull.Value) && (Convert.ToInt32(isDefault.ToString(), CultureInfo.InvariantCulture) == 1))
                         {
-                            engineeringInstrumentID = Convert.ToInt32(dr["ID"], CultureInfo.InvariantCulture);
+                            engineeringInstrumentID = rowID;
                             break;
                         }
-                        else if (((engineeringInstrumentID < 0) || (engineeringInstrumentID < Convert.ToInt32(dr["ID"], CultureInfo.InvariantCulture))))
+                        else if (((engineeringInstrumentID < 0) || (engineeringInstrumentID < rowID)))
                         {
-                            engineeringInstrumentID = Convert.ToInt32(dr["ID"], CultureInfo.InvariantCulture);
+                            engineeringInstrumentID = rowID;
                         }
                     }
                 }
@@ -149,8 +151,8 @@ namespace Zenrovio.Dormerex.Audiology.Data.Sql
                         drPlatform = this.CreateDataReader(query, CommandBehavior.SequentialAccess);
                         if (drPlatform.Read())
                         {
-                            drFields["PLATFORMID"] = Convert.ToInt32(drPlatform["PLATFORMID"], CultureInfo.InvariantCulture);
                             drFields["PLATFORMREVISION"] = Convert.ToInt32(drPlatform["PLATFORMREVISIONID"], CultureInfo.InvariantCulture);
+                            drFields["PLATFORMID"] = Convert.ToInt32(drPlatform["PLATFORMID"], CultureInfo.InvariantCulture);
                         }
                     }
                     finally
