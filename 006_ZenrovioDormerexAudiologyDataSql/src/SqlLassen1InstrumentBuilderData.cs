@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.Data.Sql
         /// </summary>
         private const string HEARING_INSTRUMENT = "SELECT AUDIOLOGYINSTRUMENT.DESIGN, HEARINGINSTRUMENT.PRODUCTFAMILY, HEARINGINSTRUMENT.STYLE, HEARINGINSTRUMENT.PEAKOUTPUT, HEARINGINSTRUMENT.GAIN, HEARINGINSTRUMENT.SLOPE, AUDIOLOGYINSTRUMENT.CIRCUITFEATUREPACKAGE FROM HEARINGINSTRUMENT INNER JOIN (DESIGN INNER JOIN AUDIOLOGYINSTRUMENT ON DESIGN.ID = AUDIOLOGYINSTRUMENT.DESIGN) ON HEARINGINSTRUMENT.ID = DESIGN.HEARINGINSTRUMENT WHERE (((DESIGN.DESIGNGROUP)={0}) AND ((HEARINGINSTRUMENT.PRODUCTFAMILY)={1}) AND ((HEARINGINSTRUMENT.STYLE)={2}) AND ((HEARINGINSTRUMENT.PEAKOUTPUT)={3}) AND ((HEARINGINSTRUMENT.GAIN)={4}) AND ((HEARINGINSTRUMENT.SLOPE)=\"{5}\") AND ((AUDIOLOGYINSTRUMENT.CIRCUITFEATUREPACKAGE)={6}))";
         
-		private const   string  CIRCUIT_FEATURE_BY_PRODUCT  = "SELECT AUDIOLOGYINSTRUMENT.CIRCUITFEATUREPACKAGE FROM DESIGN INNER JOIN AUDIOLOGYINSTRUMENT ON DESIGN.ID = AUDIOLOGYINSTRUMENT.DESIGN WHERE (((AUDIOLOGYINSTRUMENT.CIRCUITFEATUREPACKAGE)={0}))";
+		private const   string  CIRCUIT_FEATURE_BY_PRODUCT  = "SELECT AUDIOLOGYINSTRUMENT.CIRCUITFEATUREPACKAGE, DESIGN.DESIGNGROUP FROM DESIGN INNER JOIN AUDIOLOGYINSTRUMENT ON DESIGN.ID = AUDIOLOGYINSTRUMENT.DESIGN WHERE (((AUDIOLOGYINSTRUMENT.CIRCUITFEATUREPACKAGE)={0}))";
         /// <summary>
         /// Virtual for the same dialect reason as other query properties; the single placeholder is
         /// the package ID.
@@ -85,7 +85,12 @@ namespace Zenrovio.Dormerex.Audiology.Data.Sql
 				// query.
 				reader2 = CreateDataReader(queryCF, CommandBehavior.CloseConnection);
 
-				if(!reader2.Read())
+				// The package counts only where one of its designs is in the selected design group.
+				bool inDesignGroup = false;
+				while(!inDesignGroup && reader2.Read())
+					inDesignGroup = System.Convert.ToInt32(reader2[1], CultureInfo.InvariantCulture) == audiologyInstrumentConfig.DesignGroupID;
+
+				if(!inDesignGroup)
 				{
 					return "The CircuitFeatureID was not part of this design group: " + audiologyInstrumentConfig.CircuitFeaturePackageID;
 				}
