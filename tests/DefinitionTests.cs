@@ -54,6 +54,7 @@ namespace Tests
             Assert.Equal(8, ProductFeatures.BandCountFor(topaz));
             var humpback = Aid(ProductFamily.HumpbackMidLevel, Style.RIC13, Catalog.ZenrovioOpenMarket).AudiologyInstrumentConfig;
             Assert.Equal(10, ProductFeatures.BandCountFor(humpback));
+            Assert.Equal(ProductTier.EntryLevel, ProductFamily.TopazOneEntryLevelPDIInstrument.Tier());
             Assert.Throws<Exception>(() => ((ProductFamily)1).Tier());
         }
 

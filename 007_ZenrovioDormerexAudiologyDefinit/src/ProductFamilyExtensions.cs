@@ -1059,8 +1059,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         {
             // The case lists mirror the IsTopazBasedN lists, with one tier per channel count: 16
             // is Flagship, 12 is High, 8 is Mid, 6 is Low and 4 is EntryLevel. The tier lists also
-            // contain older families, Humpback and IndustrialHearingProtection, which appear in
-            // none of the Topaz-based sets. When a family is added, keep both sets of lists in
+            // contain families that appear in none of the Topaz-based sets: Humpback,
+            // IndustrialHearingProtection, Topaz One and Topaz Two. When a family is added, keep both sets of lists in
             // step.
             switch (family)
             {
@@ -1106,6 +1106,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 case ProductFamily.KuduFlagship:
                 case ProductFamily.KoalaFlagship:
                 case ProductFamily.HumpbackFlagship:
+                case ProductFamily.TopazOneFlagshipInstrument:
+                case ProductFamily.TopazOneFlagshipPDIInstrument:
+                case ProductFamily.TopazTwoFlagshipInstrument:
+                case ProductFamily.TopazTwoFlagshipPDIInstrument:
                     return ProductTier.Flagship;
 
                 // High tier. LeechHighEnd is here because Leech has only a HighEnd member.
@@ -1147,6 +1151,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 case ProductFamily.KuduHighEnd:
                 case ProductFamily.KoalaHighEnd:
                 case ProductFamily.HumpbackHighEnd:
+                case ProductFamily.TopazOneHighEndInstrument:
+                case ProductFamily.TopazOneHighEndPDIInstrument:
+                case ProductFamily.TopazTwoHighEndInstrument:
                     return ProductTier.High;
 
                 // Mid tier, including the MagnumEar2 Platinum, Gold and Silver members, which all
@@ -1193,6 +1200,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 case ProductFamily.KuduMidLevel:
                 case ProductFamily.KoalaMidLevel:
                 case ProductFamily.HumpbackMidLevel:
+                case ProductFamily.TopazOneMidLevelInstrument:
+                case ProductFamily.TopazOneMidLevelPDIInstrument:
+                case ProductFamily.TopazTwoMidLevelInstrument:
                     return ProductTier.Mid;
 
                 // Low tier. There is no Hydra member here because Hydra defines only Flagship,
@@ -1233,6 +1243,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 case ProductFamily.KuduLowEnd:
                 case ProductFamily.KoalaLowEnd:
                 case ProductFamily.HumpbackLowEnd:
+                case ProductFamily.TopazOneLowEndInstrument:
+                case ProductFamily.TopazOneLowEndPDIInstrument:
+                case ProductFamily.TopazTwoLowEndInstrument:
                     return ProductTier.Low;
 
                 // EntryLevel tier. D200EconomyInstrument returns EntryLevel, not Economy, despite
@@ -1272,6 +1285,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 case ProductFamily.KuduEntryLevel:
                 case ProductFamily.KoalaEntryLevel:
                 case ProductFamily.HumpbackEntryLevel:
+                case ProductFamily.TopazOneEntryLevelInstrument:
+                case ProductFamily.TopazOneEntryLevelPDIInstrument:
+                case ProductFamily.TopazTwoEntryLevelInstrument:
                     return ProductTier.EntryLevel;
 
                 // TopazFour4EcoPDIInstrument is the only member mapped to Economy. It is absent
