@@ -100,9 +100,9 @@ namespace Tests
             Assert.Equal(CalibrationType.InputStage | CalibrationType.ManualCalibration | CalibrationType.DirectionalCompensation, lion.CalibrationsSupported);
 
             var reno = Aid(ProductFamily.RenoRIC400PDIInstrument, Style.RIC13, Catalog.ZenrovioOpenMarket, CircuitFeatures.Directional);
-            Assert.Equal(CalibrationType.InputStage | CalibrationType.ArtifactCancelationCalibration | CalibrationType.ManualCalibration
+            Assert.Equal(CalibrationType.InputStage | CalibrationType.OutputStage | CalibrationType.ArtifactCancelationCalibration | CalibrationType.ManualCalibration
                          | CalibrationType.DualOmniMismatch | CalibrationType.RealEarMeasurmentCalibrated, reno.CalibrationsSupported);
-            Assert.Equal(CalibrationType.InputStage | CalibrationType.ArtifactCancelationCalibration | CalibrationType.ManualCalibration,
+            Assert.Equal(CalibrationType.InputStage | CalibrationType.OutputStage | CalibrationType.ArtifactCancelationCalibration | CalibrationType.ManualCalibration,
                          Aid(ProductFamily.Destiny200Instrument, Style.BTE13, Catalog.ZenrovioOpenMarket).CalibrationsSupported);
 
             var lionChannels = ProductFeatures.VerifyComfortFrequencyChannelRelationshipsFor(lion);

@@ -204,11 +204,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                                      CalibrationType.ArtifactCancelationCalibration |
                                      CalibrationType.ManualCalibration;
 
-            // Despite its name, this helper removes OutputStage when it is present. The flag check
-            // keeps the XOR from setting OutputStage back on when it is already clear.
+            // This helper adds OutputStage when it is absent. The flag check keeps the XOR from
+            // clearing OutputStage when it is already set.
             void EnableOutputStage()
             {
-                if (result.HasFlag(CalibrationType.OutputStage))
+                if (!result.HasFlag(CalibrationType.OutputStage))
                 {
                     result ^= CalibrationType.OutputStage;
                 }
@@ -272,8 +272,8 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     result |= CalibrationType.DirectionalCompensation;
                 }
 
-                // Only entry-level and economy tiers run the OutputStage step. Since the rebuilt
-                // set never contains OutputStage, that step leaves it unchanged.
+                // Only entry-level and economy tiers run the OutputStage step, which adds
+                // OutputStage to the rebuilt set.
                 if (definition.AudiologyInstrumentConfig.ProductFamily.Tier() == ProductTier.EntryLevel ||
                     definition.AudiologyInstrumentConfig.ProductFamily.Tier() == ProductTier.Economy)
                 {
