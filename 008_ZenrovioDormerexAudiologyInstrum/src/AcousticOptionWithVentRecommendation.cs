@@ -16,7 +16,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// false, so consumers can read Value and IsRecommended without null checks on the item
         /// itself.
         /// </summary>
-        private const RICReceiverTypeEnum receiverEmptyType = RICReceiverTypeEnum.None;
+        private const RICReceiverTypeEnum receiverEmptyType = RICReceiverTypeEnum.Unknown;
         private const Connector connectorEmptyType = Connector.None;
         /// <summary>
         /// The only empty default that is null, so Matrix.Value is null whenever the option does
@@ -82,7 +82,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         /// connectorType, tubeSizeString, earpieceType, vent (options for Connector.OrdinaryDomeTube, FlextipTube, TipTube, PowerDomeTube or
         /// tube).
-        /// receiverType is set to None because it is not applicable for this option.
+        /// receiverType is set to Unknown because it is not applicable for this option.
         /// matrix is set to null because it is not applicable for this option.
         /// earbudType is set to Unknown because it is not applicable for this option.
         public AcousticOptionWithVentRecommendation( AcousticOptionRecommendationItem< Connector > connectorType,
@@ -102,7 +102,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         }
 
         /// connectorType, tubeSizeString, earpieceType, earbudType (options for Connector.Earbud and ManualEarbud).
-        /// receiverType is set to None because it is not applicable for this option.
+        /// receiverType is set to Unknown because it is not applicable for this option.
         /// matrix is set to null because it is not applicable for this option.
         /// vent is set to Undefined because it is not applicable for this option.
         public AcousticOptionWithVentRecommendation( AcousticOptionRecommendationItem< Connector > connectorType,
@@ -121,7 +121,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         }
 
         /// vent (option for Connector.ReceiverFitAccessory)
-        /// receiverType is None because it is not applicable for this option.
+        /// receiverType is Unknown because it is not applicable for this option.
         /// matrix is null because it is not applicable for this option.
         /// connectorType is None because it is not applicable for this option.
         /// tubeSizeString is "" because it is not applicable for this option.
