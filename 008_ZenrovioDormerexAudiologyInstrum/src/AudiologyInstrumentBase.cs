@@ -110,6 +110,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 // actually changed during the whole sequence.
                 OnAdjustmentPositionChangeSequenceFinished(this, new AdjustmentPositionChangeSequenceFinishedEventArgs(m_anyAdjustmentActuallyChangedThisSequence, SuppressBinauralSyncOnAdjustmentPositionChangeSequenceFinished));
                 m_anyAdjustmentActuallyChangedThisSequence = false;
+                SuppressBinauralSyncOnAdjustmentPositionChangeSequenceFinished = false;
             }
         }
 
