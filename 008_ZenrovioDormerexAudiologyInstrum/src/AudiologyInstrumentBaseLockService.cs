@@ -57,7 +57,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
       {
         fittingMda.SubscriptionEnabled = val;
         if (SubscriptionEnabledChanged != null)
-          SubscriptionEnabledChanged(this, new AdjustmentPositionChangeAttemptedEventArgs(Convert.ToInt32(fittingMda.SubscriptionEnabled), Convert.ToInt32(val), Convert.ToInt32(val)));
+          SubscriptionEnabledChanged(this, new AdjustmentPositionChangeAttemptedEventArgs(Convert.ToInt32(!val), Convert.ToInt32(val), Convert.ToInt32(val)));
       }
     }
 
