@@ -155,7 +155,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equals ignores keys found only in obj, so no key-based hash would stay consistent
+            // with it; a constant hash leaves grouping to Equals.
+            return 0;
         }
     }
 }
