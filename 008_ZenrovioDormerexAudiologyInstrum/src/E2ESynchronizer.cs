@@ -1271,14 +1271,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         public static bool ShouldKeepReserveGainInSync(IAudiologyInstrument ai1, IAudiologyInstrument ai2)
         {
-            return (ai1.Definition.SupportsAudiologyFeature(AudiologyFeature.VolumeControlRangeControl)
+            return ai1.Definition.SupportsAudiologyFeature(AudiologyFeature.VolumeControlRangeControl)
                     && ai2.Definition.SupportsAudiologyFeature(AudiologyFeature.VolumeControlRangeControl)
                     && (ai1.VolumeControlManager.IsE2EVolumeControlEnabled 
                         || ai1.VolumeControlManager.IsRemoteControlVolumeControlEnabled
-                        || ai1.VolumeControlManager.IsCPEDEnabled)) 
-                || (ai2.VolumeControlManager.IsE2EVolumeControlEnabled
-                    || ai2.VolumeControlManager.IsRemoteControlVolumeControlEnabled
-                    || ai2.VolumeControlManager.IsCPEDEnabled);
+                        || ai1.VolumeControlManager.IsCPEDEnabled
+                        || ai2.VolumeControlManager.IsE2EVolumeControlEnabled
+                        || ai2.VolumeControlManager.IsRemoteControlVolumeControlEnabled
+                        || ai2.VolumeControlManager.IsCPEDEnabled);
         }
 
         private static void RestoreMasterFromOriginalSlave(IAudiologyInstrument master, IAudiologyInstrument slave,
