@@ -360,7 +360,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             this.UseMeasuredRECD = mdaElement.ConvertChildText("UseMeasuredRECD", Convert.ToBoolean);
             this.AutoFitHasRun = mdaElement.ConvertChildText("AutoFitHasRun", Convert.ToBoolean);
             this.ReminderDateInterval = mdaElement.ConvertChildText("ReminderDateInterval", XmlConvert.ToInt32);
-            this.UserTestMode = mdaElement.ConvertChildText("UserTestMode", Convert.ToBoolean);
+            this.UserTestMode = mdaElement.ConvertChildText("UserTestMode", Convert.ToBoolean, this.UserTestMode);
             this.HAFirmwareUpgradeStatus = mdaElement.ConvertChildTextToEnum("HAFirmwareUpgradeStatus", HAFirmwareUpgradeState.HAFirmwareUpgradeSuccess);
             // A missing element defaults to true, unlike the other flags in this group.
             this.ProcessedAutoPathCondition = mdaElement.ConvertChildText("ProcessedAutoPathCondition", Convert.ToBoolean, true);
@@ -379,7 +379,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // values 60, 65, 70 and 75.
             this.AverageAREInputLevel = mdaElement.ConvertChildText("AREAverageInputLevel", XmlConvert.ToInt32, 65);
             this.TatraTelephoneBeepTonesEnabledPosition = mdaElement.ConvertChildText("TatraTelephoneBeepTonesEnabled", XmlConvert.ToInt32);
-            this.PreEvanstonTatraTelephoneBeepTonesLevelPosition = mdaElement.ConvertChildText("TatraTelephoneBeepTonesLevel", XmlConvert.ToInt32);
+            this.PreEvanstonTatraTelephoneBeepTonesLevelPosition = mdaElement.ConvertChildText("TatraTelephoneBeepTonesLevel", XmlConvert.ToInt32, this.PreEvanstonTatraTelephoneBeepTonesLevelPosition);
             // The XML element keeps the name CapacitanceSwitchConfigurationPromptOccurred.
             // Renaming it would break existing files.
             this.TouchMemoryAndVolumeControlConfigurationPromptOccurred = mdaElement.ConvertChildText("CapacitanceSwitchConfigurationPromptOccurred", XmlConvert.ToBoolean, false);
@@ -609,6 +609,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 writer.WriteElementString("ARESoftInputLevel", XmlConvert.ToString(SoftAREInputLevel));
                 writer.WriteElementString("AREAverageInputLevel", XmlConvert.ToString(AverageAREInputLevel));
                 writer.WriteElementString("TatraTelephoneBeepTonesEnabled", XmlConvert.ToString(TatraTelephoneBeepTonesEnabledPosition));
+                writer.WriteElementString("TatraTelephoneBeepTonesLevel", XmlConvert.ToString(PreEvanstonTatraTelephoneBeepTonesLevelPosition));
                 writer.WriteElementString("TatraTelephoneBeepTonesLevelOffsetFrom60dB", XmlConvert.ToString(TatraTelephoneBeepTonesLevelOffsetFrom60dB));
                 writer.WriteElementString("CapacitanceSwitchConfigurationPromptOccurred", XmlConvert.ToString(TouchMemoryAndVolumeControlConfigurationPromptOccurred));
                 writer.WriteElementString("PediatricGroup", XmlConvert.ToString((int)PediatricGroup));
