@@ -403,7 +403,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 			{
 				// Only indicators with Enable at position One count, so the group is at max only
 				// when every enabled one is.
-				if (((IndicatorBase)m_indicatorMgr.Indicators[i]).Enable.Position == (int)Switch.StandardPositions.One && !((IndicatorBase)m_indicatorMgr.Indicators[i]).Level.IsMax)
+				if (((IndicatorBase)m_indicatorMgr.Indicators[i]).Enable?.Position == (int)Switch.StandardPositions.One && !((IndicatorBase)m_indicatorMgr.Indicators[i]).Level.IsMax)
 				{
 					IsMax = false;
 					break;
@@ -414,7 +414,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
 			foreach (IndicatorID i in IndicatorList)
 			{
-				if (((IndicatorBase)m_indicatorMgr.Indicators[i]).Enable.Position == (int)Switch.StandardPositions.One && !((IndicatorBase)m_indicatorMgr.Indicators[i]).Level.IsMin)
+				if (((IndicatorBase)m_indicatorMgr.Indicators[i]).Enable?.Position == (int)Switch.StandardPositions.One && !((IndicatorBase)m_indicatorMgr.Indicators[i]).Level.IsMin)
 				{
 					IsMin = false;
 					break;
