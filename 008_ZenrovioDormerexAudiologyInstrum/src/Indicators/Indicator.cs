@@ -199,11 +199,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
         }
 
         /// <summary>
-        /// The languageId argument is not stored, so the reload still uses the LanguageId from
-        /// construction.
+        /// Stores the languageId argument and reloads the sounds in that language.
         /// </summary>
         internal virtual void RefreshSounds(int languageId)
         {
+            LanguageId = languageId;
             SelectedSound = null;
             Sounds.Clear();
 
