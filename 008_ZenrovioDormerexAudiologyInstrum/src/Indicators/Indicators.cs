@@ -207,9 +207,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
             {
                 if ( indicatorENUM == VoiceIndicator.Cue )
                 {
-                    // In this variant the cue indicator has no SelectedSoundChanged subscription,
-                    // so changing its sound does not recalculate memory.
+                    // The cue indicator is subscribed too, so changing its sound recalculates memory.
                     CueIndicator = new Indicator( indicatorENUM, LanguageId );
+                    CueIndicator.SelectedSoundChanged += indicator_SelectedSoundChanged;
                 }
                 else
                 {
