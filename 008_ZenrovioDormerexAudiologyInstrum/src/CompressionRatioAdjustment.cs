@@ -80,7 +80,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 instrument.FireUndoTransactionBegin(undoText);
             }
 
-            // The undo transaction is ended in finally even when no begin was fired.
+            // The undo transaction is ended in finally only when its begin was fired.
             try
             {
                 using (instrument.BeginAdjustmentChangeTransaction())
@@ -94,7 +94,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
             finally
             {
-                instrument.FireUndoTransactionEnd();
+                if (userInitiated)
+                    instrument.FireUndoTransactionEnd();
             }
         }
 
@@ -128,7 +129,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
             finally
             {
-                instrument.FireUndoTransactionEnd();
+                if (userInitiated)
+                    instrument.FireUndoTransactionEnd();
             }
         }
 

@@ -64,8 +64,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             AudiologyInstrumentBase instrument = (AudiologyInstrumentBase)this.m_parentChannel.ParentMemory.ParentInstrument;
 
             // If the adjustment suppresses its change event, no undo transaction is begun here,
-            // but the finally block still ends one.
-            if (!(adjustment as AdjustmentBase).m_suppressPositionChangeAttemptedEvent)
+            // and the finally block ends none.
+            bool fireUndo = !(adjustment as AdjustmentBase).m_suppressPositionChangeAttemptedEvent;
+            if (fireUndo)
             {
                 bool isLowering = (initialPosition > newPosition);
                 string undoText = AdjustmentBase.FormatUndoText(UndoText, UndoTextType.IncreaseDecreaseWithColon, isLowering);
@@ -98,7 +99,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
             finally
             {
-                instrument.FireUndoTransactionEnd();
+                if (fireUndo)
+                    instrument.FireUndoTransactionEnd();
             }
         }
 
