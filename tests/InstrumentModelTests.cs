@@ -49,6 +49,10 @@ namespace Tests
             MatrixRank.Rank(null, new[] { "119/60", "110/30" }, Style.RIC13, out index, out appropriate);
             Assert.Equal(1, index);
             Assert.True(appropriate);
+            // With 119/60 the only one offered, no matrix is a candidate: none is appropriate.
+            MatrixRank.Rank(null, new[] { "119/60" }, Style.RIC13, out index, out appropriate);
+            Assert.Equal(-1, index);
+            Assert.False(appropriate);
 
             Assert.Throws<ArgumentOutOfRangeException>(() => MatrixRank.Rank(null, new string[0], Style.BTE, out index, out appropriate));
         }

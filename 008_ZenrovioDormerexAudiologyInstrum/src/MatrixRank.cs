@@ -79,11 +79,17 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             var possibleMatrices = matrices.Select(m => new Matrix(m)).ToList();
             // Matrices with output 119 and gain 60 are never candidates.
             possibleMatrices.RemoveAll((Matrix m) => m.Output == 119 && m.Gain == 60);
+            if (possibleMatrices.Count == 0)
+            {
+                matrixIndex = -1;
+                isAppropriate = false;
+                return;
+            }
 
             Matrix closestMatrixMatch;
             
-            // The test uses the input length, not the filtered list. A lone matrix that was
-            // removed makes First() throw, and a lone one is chosen without a gain comparison.
+            // The test uses the input length, not the filtered list. A lone matrix is chosen
+            // without a gain comparison.
             if (matrices.Length == 1)
             {
                 matrixIndex = 0;
