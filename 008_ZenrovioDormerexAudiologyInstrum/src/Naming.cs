@@ -804,7 +804,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                                      AudiologyStringKeys.
                                          Audiology_Instrument_ProductLineInclude_Style_CircuitFeaturePackage),
                                  GetMasterProductLineName(masterProductLineIncludeID, fwConfig, styleID),
-                                 GetStyleNameForProductLineAndCircuitFeaturePackage(styleID, 0,
+                                 GetStyleNameForMasterProductLineAndCircuitFeaturePackage(styleID, masterProductLineIncludeID,
                                      circuitFeaturePackageID),
                                  GetCircuitFeaturePackageDescription( circuitFeaturePackageID)).TrimEnd();
         }
@@ -843,6 +843,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         public static string GetTextMemory(int circuitFeaturePackageID)
         {
             var key = circuitFeaturePackageID.ToString(CultureInfo.InvariantCulture);
+            lock (m_circuitFeaturePackageDescriptions_Lock)
             lock (m_memoryFullTextStrings_Lock)
             {
                 if (!m_memoryFullTextStrings.ContainsKey(key))
@@ -856,7 +857,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         public static string GetTextDirectional(int circuitFeaturePackageID)
         {
             var key = circuitFeaturePackageID.ToString(CultureInfo.InvariantCulture);
-            lock (m_directionalFullText)
+            lock (m_circuitFeaturePackageDescriptions_Lock)
+            lock (m_directionalFullText_Lock)
             {
                 if (!m_directionalFullText.ContainsKey(key))
                 {
@@ -869,6 +871,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         public static string GetTextTelephoneOrCoil(int circuitFeaturePackageID)
         {
             var key = circuitFeaturePackageID.ToString(CultureInfo.InvariantCulture);
+            lock (m_circuitFeaturePackageDescriptions_Lock)
             lock (m_coilFullText_Lock)
             {
                 if (!m_coilFullText.ContainsKey(key))
@@ -882,6 +885,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         public static string GetTextVolumeControl(int circuitFeaturePackageID)
         {
             var key = circuitFeaturePackageID.ToString(CultureInfo.InvariantCulture);
+            lock (m_circuitFeaturePackageDescriptions_Lock)
             lock (m_VCFullText_Lock)
             {
                 if (!m_VCFullText.ContainsKey(key))
@@ -1094,19 +1098,19 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     abbreviation1, abbreviation2, abbreviation3, abbreviation4);
                 returnValue = returnValue.TrimEnd();
             }
-            // Each cache is written under its own lock. The calling getter already holds one of
-            // these locks while this runs.
+            // Each cache is written under its own lock. The calling getter already holds the
+            // description lock, and its own lock, while this runs.
             lock (m_circuitFeaturePackageDescriptions_Lock)
             {
                 m_circuitFeaturePackageDescriptions.Add(key, returnValue);
             }
             lock (m_memoryFullTextStrings_Lock)
             {
-                m_memoryFullTextStrings.Add(key, abbreviationFull1);
+                m_memoryFullTextStrings.Add(key, abbreviationFull2);
             }
             lock (m_directionalFullText_Lock)
             {
-                m_directionalFullText.Add(key, abbreviationFull2);
+                m_directionalFullText.Add(key, abbreviationFull1);
             }
             lock (m_coilFullText_Lock)
             {
@@ -1159,9 +1163,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         public static string GetProductFamilyName(int productFamilyID)
         {
-            var key = productFamilyID.ToString(CultureInfo.InvariantCulture);
-            // Uses the same shared cache and key form as GetDesignGroupName; a missing row caches
-            // an empty string.
+            var key = "ProductFamily_" + productFamilyID.ToString(CultureInfo.InvariantCulture);
+            // Uses the same shared cache as GetDesignGroupName, with a prefixed key; a missing row
+            // caches an empty string.
             lock (m_productLineIncludeName_Lock)
             {
                 if (!m_productLineIncludeName.ContainsKey(key))
