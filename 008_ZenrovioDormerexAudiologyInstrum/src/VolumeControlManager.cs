@@ -290,13 +290,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 if (AttenuationLimitAdjustment != null)
                 {
                     int rangeModifier = _Instrument.Adjustments["DynamicVolumeControl"]?.Position ?? 0; //half taper trinity always has range = 0 (9dB) therefore we must add the DVC before calculationg usable steps
-                    // StepSize / 2 uses integer division, so a step size of 1 gives a divisor of 0
-                    // and throws.
-                    return (GainAdjustment.Position + rangeModifier) / (StepSize / 2); //gain decrease
+                    // StepSize / 2 uses integer division, so the divisor is kept at 1 or more
+                    // when the step size is 1.
+                    return (GainAdjustment.Position + rangeModifier) / Math.Max(1, StepSize / 2); //gain decrease
                 }
                 else
                 {
-                    int numberOfSteps = GainAdjustment.Position / (StepSize / 2); //gain decrease
+                    int numberOfSteps = GainAdjustment.Position / Math.Max(1, StepSize / 2); //gain decrease
                     // Capped at half of the steps beyond the centre. For example, 7 steps allow at
                     // most 3 upward.
                     return Math.Min((NumberOfVCSteps - 1) / 2, numberOfSteps); //HR will hit the max if more steps exist than necessary due to the attenuation loss
@@ -324,7 +324,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     return AttenuationLimitAdjustment.Position + 1;
                 else
                 {
-                    int numberOfSteps = (GainAdjustment.MaxPosition - GainAdjustment.Position) / (StepSize / 2); //gain increase
+                    int numberOfSteps = (GainAdjustment.MaxPosition - GainAdjustment.Position) / Math.Max(1, StepSize / 2); //gain increase
                     return Math.Min((NumberOfVCSteps - 1) / 2, numberOfSteps); //HR will hit the max if more steps exist than necessary due to the attenuation loss
                 }
             }
