@@ -231,17 +231,24 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             this.FirmwareVersionMajor = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareVersionMajor"));
             this.FirmwareVersionMinor = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareVersionMinor"));
             this.FirmwareVersionBuild = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareVersionBuild"));
-            this.FirmwareVersionRevision = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareVersionRevision"));
+            // Members supported from MDA V3 are read only from development version 3 onward.
+            if (this.DevelopmentVersion >= 3)
+            {
+                this.FirmwareVersionRevision = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareVersionRevision"));
+            }
             this.CustomerName = GetElementText(mdaElement, "CustomerName");
             this.PairStarcomAddress = GetElementText(mdaElement, "PairStarcomAddress");
-            // XmlConvert.ToBoolean accepts "true", "false", "1" and "0".
-            this.FFUInProgress = XmlConvert.ToBoolean(GetElementText(mdaElement, "FFUStatus"));
-            this.FirmwareID = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareID"));
-            this.FittingBreakingVersion = XmlConvert.ToInt32(GetElementText(mdaElement, "FittingBreakingVersion"));
-            this.FittingCompatibleVersion = XmlConvert.ToInt32(GetElementText(mdaElement, "FittingCompatibleVersion"));
-            this.PlatformID = XmlConvert.ToInt32(GetElementText(mdaElement, "PlatformID"));
-            this.PlatformVersion = XmlConvert.ToInt32(GetElementText(mdaElement, "PlatformVersion"));
-            this.AllowedToBeReadByAnyZenrovioInspire = XmlConvert.ToBoolean(GetElementText(mdaElement, "AllowedToBeReadByAnyZenrovioInspire"));
+            if (this.DevelopmentVersion >= 3)
+            {
+                // XmlConvert.ToBoolean accepts "true", "false", "1" and "0".
+                this.FFUInProgress = XmlConvert.ToBoolean(GetElementText(mdaElement, "FFUStatus"));
+                this.FirmwareID = XmlConvert.ToInt32(GetElementText(mdaElement, "FirmwareID"));
+                this.FittingBreakingVersion = XmlConvert.ToInt32(GetElementText(mdaElement, "FittingBreakingVersion"));
+                this.FittingCompatibleVersion = XmlConvert.ToInt32(GetElementText(mdaElement, "FittingCompatibleVersion"));
+                this.PlatformID = XmlConvert.ToInt32(GetElementText(mdaElement, "PlatformID"));
+                this.PlatformVersion = XmlConvert.ToInt32(GetElementText(mdaElement, "PlatformVersion"));
+                this.AllowedToBeReadByAnyZenrovioInspire = XmlConvert.ToBoolean(GetElementText(mdaElement, "AllowedToBeReadByAnyZenrovioInspire"));
+            }
         }
 
         /// <summary>
@@ -278,16 +285,23 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 writer.WriteElementString("FirmwareVersionMajor", XmlConvert.ToString(this.FirmwareVersionMajor));
                 writer.WriteElementString("FirmwareVersionMinor", XmlConvert.ToString(this.FirmwareVersionMinor));
                 writer.WriteElementString("FirmwareVersionBuild", XmlConvert.ToString(this.FirmwareVersionBuild));
-                writer.WriteElementString("FirmwareVersionRevision", XmlConvert.ToString(this.FirmwareVersionRevision));
+                // Members supported from MDA V3 are written only from development version 3 onward.
+                if (this.DevelopmentVersion >= 3)
+                {
+                    writer.WriteElementString("FirmwareVersionRevision", XmlConvert.ToString(this.FirmwareVersionRevision));
+                }
                 writer.WriteElementString("CustomerName", this.CustomerName);
                 writer.WriteElementString("PairStarcomAddress", this.PairStarcomAddress);
-                writer.WriteElementString("FFUStatus", XmlConvert.ToString(this.FFUInProgress));
-                writer.WriteElementString("FirmwareID", XmlConvert.ToString(this.FirmwareID));
-                writer.WriteElementString("FittingBreakingVersion", XmlConvert.ToString(this.FittingBreakingVersion));
-                writer.WriteElementString("FittingCompatibleVersion", XmlConvert.ToString(this.FittingCompatibleVersion));
-                writer.WriteElementString("PlatformID", XmlConvert.ToString(this.PlatformID));
-                writer.WriteElementString("PlatformVersion", XmlConvert.ToString(this.PlatformVersion));
-                writer.WriteElementString("AllowedToBeReadByAnyZenrovioInspire", XmlConvert.ToString(this.AllowedToBeReadByAnyZenrovioInspire));
+                if (this.DevelopmentVersion >= 3)
+                {
+                    writer.WriteElementString("FFUStatus", XmlConvert.ToString(this.FFUInProgress));
+                    writer.WriteElementString("FirmwareID", XmlConvert.ToString(this.FirmwareID));
+                    writer.WriteElementString("FittingBreakingVersion", XmlConvert.ToString(this.FittingBreakingVersion));
+                    writer.WriteElementString("FittingCompatibleVersion", XmlConvert.ToString(this.FittingCompatibleVersion));
+                    writer.WriteElementString("PlatformID", XmlConvert.ToString(this.PlatformID));
+                    writer.WriteElementString("PlatformVersion", XmlConvert.ToString(this.PlatformVersion));
+                    writer.WriteElementString("AllowedToBeReadByAnyZenrovioInspire", XmlConvert.ToString(this.AllowedToBeReadByAnyZenrovioInspire));
+                }
                 writer.WriteEndElement();    // WirelessDiscoveryMda
             }
             catch (Exception e)
@@ -807,7 +821,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
             set
             {
-                UInt32 newvalue = Convert.ToUInt32(value, CultureInfo.InvariantCulture);
+                UInt32 newvalue = Convert.ToUInt32(value, 16);
                 if (this._pairStarcomAddress.ValueAsUInt != newvalue)
                 {
                     this._pairStarcomAddress.ValueAsUInt = newvalue;
