@@ -63,7 +63,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     {
       switch (developmentVersion)
       {
-        case 5: return 106;
+        case 5: return 115;
         default:
           {
             string error = string.Format(CultureInfo.InvariantCulture, "WirelessDiscoveryMda [WirelessDiscoveryMdaV5] has Invalid Development Version: {0}", developmentVersion);
