@@ -184,9 +184,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             }
             else
             {
-                // Only when the remote control is also off; this branch uses the special-feature
-                // adjustment without checking it for null.
-                if (cpcReportedByGen != null && cpcReportedByGen.Position == 0)
+                // Only when the remote control is also off and the special-feature
+                // adjustment is present.
+                if (cpcReportedByGen != null && cpcReportedByGen.Position == 0 && cpcSpecialFeature != null)
                 {
                     cpcSpecialFeature.SetPositionToNoneAndDisable();
                 }
