@@ -277,11 +277,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments
                                     //Text-to-speech, check for translated text
                                     if (AudiologyTranslator.Locale() == "zh-TW")
                                     {
-                                        // A missing key leaves newPhrase null; the quotes added
-                                        // next still make it non-empty (two quote characters), so
-                                        // the untranslated fallback below is skipped.
-                                        ChineseTraditionalTextVoicePhraseMasterMappings.TryGetValue((int)newRow["VOICEPHRASEMASTER"], out newPhrase);
-                                        newPhrase = '"' + newPhrase + '"';
+                                        // A missing key leaves newPhrase null, so the untranslated
+                                        // fallback below is used.
+                                        if (ChineseTraditionalTextVoicePhraseMasterMappings.TryGetValue((int)newRow["VOICEPHRASEMASTER"], out newPhrase))
+                                            newPhrase = '"' + newPhrase + '"';
                                     }
                                 }
 
