@@ -109,12 +109,12 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments
                     newPosition = 1;
                 }
                 else if (mediumPositions > offPositions && mediumPositions > smallPositions &&
-                    mediumPositions > largePositions && mediumPositions >= xLargePositions)
+                    mediumPositions >= largePositions && mediumPositions >= xLargePositions)
                 {
                     newPosition = 2;
                 }
                 else if (largePositions > offPositions && largePositions > smallPositions &&
-                    largePositions > mediumPositions && largePositions > xLargePositions)
+                    largePositions > mediumPositions && largePositions >= xLargePositions)
                 {
                     newPosition = 3;
                 }
