@@ -232,9 +232,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz
 		protected override HIANoiseOnlyGainReduction CreateNoiseOnlyGainReduction(
 			AudiologyInstrumentDefinition definition)
 		{
-			// The condition is inverted. This adjustment exists only when the definition does not
-			// support NoiseGainReductionOnDownloads.
-			if (!definition.SupportsAudiologyFeature(AudiologyFeature.NoiseGainReductionOnDownloads))
+			// This adjustment exists only when the definition supports
+			// NoiseGainReductionOnDownloads.
+			if (definition.SupportsAudiologyFeature(AudiologyFeature.NoiseGainReductionOnDownloads))
 			{
 				return new Adjustments.Topaz8NoiseGainReductionAdjustment();
 			}
