@@ -197,7 +197,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             }
 
             // We were refreshed, just initialized, so the dirty flags are not set anymore
-            SetAllDirtyFlags(false);
+            SetAllDirtyFlagsForMemory(memoryType, false);
         }
 
         public bool TryGetNominalValue(MemoryTypeID memoryType, ParamIdentifier parameterIdentifier, int channel, out double nominalValue)
