@@ -289,12 +289,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
           int toneCount = CommonAdjustmentFunctions.GetToneCountInTST(indicatorID, IndicatorPresentationType.Normal);
           for (int i = 0; i < toneCount; i++)
           {
-            // Slots are always written into TonebankHI4Memory, whatever memoryTypeID is passed in.
-            hiaInstrument.SetParamValue(MemoryTypeID.TonebankHI4Memory, 10710, toneStartIndex + i, taperValue, false);
+            // Slots are written into the memoryTypeID that is passed in.
+            hiaInstrument.SetParamValue(memoryTypeID, 10710, toneStartIndex + i, taperValue, false);
             // The double frequency is cast to int, which drops the fraction, before the channel is
             // looked up.
             int channel = hiaInstrument.GetDSPChannelFromFrequency((int)taperValue);
-            hiaInstrument.SetParamValue(MemoryTypeID.TonebankHI4Memory, 10708, toneStartIndex + i, channel, false);
+            hiaInstrument.SetParamValue(memoryTypeID, 10708, toneStartIndex + i, channel, false);
 
           }
         }
