@@ -174,6 +174,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 hia.SetParamValue(MemoryTypeIDs.Single, ParamIDs.VOLUME_RANGE_CONTROL_MIN, minVolumePositionValue);
             }
 
+            if (dtmfvc == null)
+            {
+                return;
+            }
+
             // The names are crossed on purpose. The loudest value (max) maps to the lower DTMF
             // index and the quietest (min) to the higher one. Because of that, the allowed window
             // below is tempMinPositionIndex..tempMaxPositionIndex inclusive.
