@@ -304,7 +304,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             double[] pcValues = GetMemoryParameterValuesFromXML(ParametersFactory.GetPerformanceParameters(audiologyInstrumentConfig, GetFWConfigString(engInstrument)), parameterName);
 
-            return QuantizeMemoryValues(audInst, pcValues, parameterName);
+            return pcValues == null ? null : QuantizeMemoryValues(audInst, pcValues, parameterName);
         }
 
         /// <summary>
@@ -632,8 +632,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // The return value of SetParamValue is taken as the quantized value, so nothing is
             // read back. The previous value is restored straight after with autoWrite false.
-            // pcValues must not be null; a parameter missing from the XML arrives here as null and
-            // throws.
+            // pcValues must not be null; a parameter missing from the XML is returned as null
+            // before reaching here.
             for (int i = 0; i < pcValues.Length; i++)
             {
                 double storedParam = audInst.GetParamValue(MemoryTypeID.WIDE_Memory1, paramIdentifier, i);
