@@ -68,7 +68,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 if (ai.IndicatorMgr.Indicators.ContainsKey(IndicatorID.TiMin))
                 {
                     ((ai.Adjustments["TinnitusMinIndicatorTonesEnabled"]) as HIABeepTonesEnabledAdjustmentBase).RefreshFirmwareParameterBasedOnVCIndex();
-                    ((ai.Adjustments["TinnitusMaxIndicatorTonesLevel"]) as HIABeepTonesLevelAdjustmentBase).ReCalculateFirmware();
+                    ((ai.Adjustments["TinnitusMinIndicatorTonesLevel"]) as HIABeepTonesLevelAdjustmentBase).ReCalculateFirmware();
 
                     if (oldInstrumentFlag == false)
                     {
