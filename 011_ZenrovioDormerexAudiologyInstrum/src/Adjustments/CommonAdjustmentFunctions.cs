@@ -194,8 +194,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             HIAReserveGainForDRVCAdjustment reserveGain = instrument.Adjustments[StandardHIAAdjustmentNames.RESERVE_GAIN] as HIAReserveGainForDRVCAdjustment;
             HIAVolumeControlAttenuationLimitAdjustment vcAttenuationLimit = instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_ATTENUATION_LIMIT] as HIAVolumeControlAttenuationLimitAdjustment;
             // All three adjustments must exist for this condition to hold on its own. The other
-            // two conditions can enter the block even when reserveGain is null, and reserveGain is
-            // dereferenced unconditionally below.
+            // two conditions can enter the block even when reserveGain is null, so each use of
+            // reserveGain below checks it first.
             bool vcAdjustmentExists = vcStepSize != null && reserveGain != null && vcAttenuationLimit != null;
 
             if (instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.SUPPORTS_DYNAMIC_VC_TAPERS)
@@ -204,7 +204,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 int oldStepSizeIndex = 0;
                 int newStepSizeIndex = 0;
-                int oldReserveGainIndex = reserveGain.Position;
+                int oldReserveGainIndex = reserveGain != null ? reserveGain.Position : 0;
                 int oldVcAttenuationLimitIndex = 0;
                 if (vcStepSize != null)
                 {
@@ -238,7 +238,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     vcStepSize.SetPositionInternally(newStepSizeIndex); // Actually set what we want to use
 
                     // We set the reserve gain and digital attenuator step sizes to match the volume control step size.
-                    reserveGain.StepSize = Convert.ToInt32(vcStepSize.Taper[vcStepSize.Position]);
+                    if (reserveGain != null)
+                    {
+                        reserveGain.StepSize = Convert.ToInt32(vcStepSize.Taper[vcStepSize.Position]);
+                    }
                     if (vcAttenuationLimit != null)
                     {
                         vcAttenuationLimit.StepSize = Convert.ToInt32(vcStepSize.Taper[vcStepSize.Position]);
@@ -248,7 +251,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 int desiredReserveGain = DetermineDesiredReserveGain(instrument);
                 // IndexOf returns -1 if the desired gain is not an exact taper value. Unlike the
                 // attenuation limit, this is not snapped to the nearest position.
-                int desiredReserveGainIndex = reserveGain.Taper.IndexOf(desiredReserveGain);
+                int desiredReserveGainIndex = reserveGain != null ? reserveGain.Taper.IndexOf(desiredReserveGain) : -1;
 
                 if (vcAttenuationLimit != null)
                 {
@@ -257,7 +260,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     vcAttenuationLimit.SetPositionInternally(vcAttenuationLimit.Taper.FindNearestPositionForValue(-desiredReserveGain));
                 }
 
-                reserveGain.SetPositionInternally(desiredReserveGainIndex);//Always set to the desired reserve gain
+                if (reserveGain != null)
+                {
+                    reserveGain.SetPositionInternally(desiredReserveGainIndex);//Always set to the desired reserve gain
+                }
 
                 if (vcStepSize != null)
                 {
@@ -267,8 +273,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     vcStepSize.SetPositionAndRaiseEventOnly_ForAlternatePositionSettingOnly(
                         new AdjustmentPositionChangeAttemptedEventArgs(oldStepSizeIndex, vcStepSize.Position, vcStepSize.Position));
                 }
-                reserveGain.SetPositionAndRaiseEventOnly_ForAlternatePositionSettingOnly(
-                    new AdjustmentPositionChangeAttemptedEventArgs(oldReserveGainIndex, reserveGain.Position, reserveGain.Position));
+                if (reserveGain != null)
+                {
+                    reserveGain.SetPositionAndRaiseEventOnly_ForAlternatePositionSettingOnly(
+                        new AdjustmentPositionChangeAttemptedEventArgs(oldReserveGainIndex, reserveGain.Position, reserveGain.Position));
+                }
                 if (vcAttenuationLimit != null)
                 {
                     vcAttenuationLimit.SetPositionAndRaiseEventOnly_ForAlternatePositionSettingOnly(
@@ -488,9 +497,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                             case StandardHIAAdjustmentNames.VOLUME_CONTROL_BEEP_TONES_LEVEL:
                                 // Only VOICE reaches this override; SPEECH_ALERT keeps the
                                 // averaged level. When the paired frequency adjustment is missing,
-                                // this line dereferences null, because the flag was defaulted to
-                                // true without checking the adjustment.
-                                if (isPresentationTypeVoiceOrSpeechAlert && ((instrument.Adjustments[tempAdjustmentName] as IPresentationAdjustment).CurrentPresentationType != IndicatorPresentationType.SPEECH_ALERT))
+                                // the flag defaults to true and the override applies.
+                                if (isPresentationTypeVoiceOrSpeechAlert && (instrument.Adjustments[tempAdjustmentName] == null || (instrument.Adjustments[tempAdjustmentName] as IPresentationAdjustment).CurrentPresentationType != IndicatorPresentationType.SPEECH_ALERT))
                                 {
                                     calculatedLevel = Math.Max(Corrections.FromHLToSPL(500L, (long)(responseCurveForSide[500])) + LEVEL_OFFSET_THRESHOLD_TONE, TONE_MIN_LEVEL);
                                 }
