@@ -196,13 +196,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
         private void ChangeThingsThatAffectOtherAdjustments_EnabledPropertyOnly(AdjustmentPositionChangeAttemptedEventArgs e)
         {
-            // At position 1 every memory's override is disabled; this loop does not check for a
-            // missing override adjustment.
+            // At position 1 every memory's override is disabled; memories without an override
+            // adjustment are skipped.
             if (e.NewPosition == 1)
             {
                 foreach (IMemory m in ParentInstrument.GetAllMemories())
                 {
-                    ((HIAAdjustmentBase)m.Adjustments["AudioStreamingOverrideEnabled"]).SetEnabledInternal(false);
+                    if (m.Adjustments["AudioStreamingOverrideEnabled"] != null)
+                    {
+                        ((HIAAdjustmentBase)m.Adjustments["AudioStreamingOverrideEnabled"]).SetEnabledInternal(false);
+                    }
                 }
             }
             else
