@@ -82,7 +82,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 // All() is true for an empty gesture list, so on a cap-switch receiver with no
                 // gestures, turning sleep on is also refused.
-                if (hiaInstrument.UserControlManager.GestureAdjustments.All(gesture => (gesture.GestureType == UserControlGesture.ShortPressBoth || gesture.GestureType == UserControlGesture.BeepTonesCapSwitch) && gesture.PositionAsUserControlFunction.IsDisabled()))
+                if (hiaInstrument.UserControlManager.GestureAdjustments.Where(gesture => gesture.GestureType == UserControlGesture.ShortPressBoth || gesture.GestureType == UserControlGesture.BeepTonesCapSwitch).All(gesture => gesture.PositionAsUserControlFunction.IsDisabled()))
                     disableEntirePress = true;
             }
             
