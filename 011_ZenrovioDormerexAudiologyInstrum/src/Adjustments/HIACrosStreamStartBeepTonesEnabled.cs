@@ -18,9 +18,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             m_name = "CrosStreamStartBeepTonesEnabled";
             m_enabledFirmwareParameter = ParamIdentifier.CrosStreamStartTestBeepsEnabled;
             m_frequencyAdjustmentName = "CrosStreamStartBeepTonesFrequency";
-            // The level name is set to the frequency adjustment's name, so the base class finds
-            // the frequency adjustment under both names.
-            m_levelAdjustmentName = "CrosStreamStartBeepTonesFrequency";
+            // The level name is set to the level adjustment's name, so the base class finds
+            // the level adjustment by that name.
+            m_levelAdjustmentName = "CrosStreamStartBeepTonesLevel";
 
             var toolTipText = AudiologyTranslator.GetString(AudiologyStringKeys.CrosStreamStartBeepTonesEnableToolTipText);
             m_ToolTipTextBase = toolTipText;

@@ -17,8 +17,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             m_name = "CrosStreamStopBeepTonesEnabled";
             m_enabledFirmwareParameter = ParamIdentifier.CrosStreamStopTestBeepsEnabled;
             m_frequencyAdjustmentName = "CrosStreamStopBeepTonesFrequency";
-            // As in the start version, the level name reuses the frequency adjustment's name.
-            m_levelAdjustmentName = "CrosStreamStopBeepTonesFrequency";
+            // As in the start version, the level name is the level adjustment's name.
+            m_levelAdjustmentName = "CrosStreamStopBeepTonesLevel";
 
             var toolTipText = AudiologyTranslator.GetString(AudiologyStringKeys.CrosStreamStopBeepTonesEnableToolTipText);
             m_ToolTipTextBase = toolTipText;
