@@ -153,6 +153,21 @@ namespace Tests
 			}
 		}
 
+		[Fact]
+		public void TheDemoInstrumentsDigitalVCRangeIsReadBackFromAnyGainsTheAidHolds()
+		{
+			ShippedData();
+			var ai = DemoInstrument();
+
+			// Without a digital or cap-switch control the two gains are read on the firmware VC
+			// table, which is shorter than the digital one; gains past its end count as its top.
+			ai.SetParamValue(MemoryTypeID.CurrentImage, ParamIdentifier.Cs1DigitalVolumeControl, 41);
+			ai.SetParamValue(MemoryTypeID.CurrentImage, ParamIdentifier.Cs2DigitalVolumeControl, 33);
+			var range = (HIAAdjustmentBase)ai.Adjustments["DigitalVCRange"];
+			range.SyncPositionWithParameters(true);
+			Assert.Equal(range.Taper.FindNearestPositionForValue(0), range.Position);
+		}
+
 		internal static TatraInstrument DemoInstrument()
 		{
 			return (TatraInstrument)AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(new AudiologyInstrumentConfig

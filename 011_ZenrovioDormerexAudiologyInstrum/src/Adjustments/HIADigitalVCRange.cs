@@ -218,9 +218,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // Force the user to use a valid number.
                 if ( firstDigitalVCGain >= CommonAdjustmentFunctions.firmwareVolumeControlTaper.Count )
                 {
-                    // Clamps only the first index to the firmware table. The second index is used
-                    // unclamped.
+                    // Clamps the first index to the firmware table.
                     firstDigitalVCGain = CommonAdjustmentFunctions.firmwareVolumeControlTaper.Count - 1;
+                }
+                if ( secondDigitalVCGain >= CommonAdjustmentFunctions.firmwareVolumeControlTaper.Count )
+                {
+                    secondDigitalVCGain = CommonAdjustmentFunctions.firmwareVolumeControlTaper.Count - 1;
                 }
                 volumeControlTaperFirstValue = ( (List<double>)CommonAdjustmentFunctions.firmwareVolumeControlTaper )[(int)firstDigitalVCGain];
                 volumeControlTaperSecondValue = ( (List<double>)CommonAdjustmentFunctions.firmwareVolumeControlTaper )[(int)secondDigitalVCGain];
