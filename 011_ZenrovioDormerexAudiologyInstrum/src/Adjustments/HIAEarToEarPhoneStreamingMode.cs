@@ -153,7 +153,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Make sure that the value is sensible for the instrument's current memory env.
             // Music also allows 11Khz
-            if (valueToSet == (double)E2EPhoneStreamingMode.a_11kHz
+            if (e.NewPosition == (int)E2EPhoneStreamingMode.a_11kHz
                 && memoryEnvironment != MemoryEnvironment.Music
 				&& memoryEnvironment != MemoryEnvironment.Panorama
                 && memoryEnvironment != MemoryEnvironment.PhoneTraining
@@ -163,8 +163,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // clamped to 5.6 kHz here, unlike in the sync path.
                 e.NewPosition = e.OldPosition;
             }
-            else if (valueToSet == (double)E2EPhoneStreamingMode.Fixed_3kHz ||
-                valueToSet == (double)E2EPhoneStreamingMode.Fixed_11kHz) // either of the 2 E2E phone modes
+            else if (e.NewPosition == (int)E2EPhoneStreamingMode.Fixed_3kHz ||
+                e.NewPosition == (int)E2EPhoneStreamingMode.Fixed_11kHz) // either of the 2 E2E phone modes
             {
                 if (memoryEnvironment.GetMemoryEnvironmentType() != MemoryEnvironmentType.Telecoil)
                 {
