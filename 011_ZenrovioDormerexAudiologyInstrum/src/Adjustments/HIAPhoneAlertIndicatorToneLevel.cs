@@ -68,7 +68,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
 		public IEnumerable<CrosBiCrosDeviceType> SupportedCrosDeviceTypes
 		{
-			get { return new[] {CrosBiCrosDeviceType.None, CrosBiCrosDeviceType.CrosBiCros}; }
+			get { return new[] {CrosBiCrosDeviceType.None, CrosBiCrosDeviceType.BiCros}; }
 		}
 	}
 }
