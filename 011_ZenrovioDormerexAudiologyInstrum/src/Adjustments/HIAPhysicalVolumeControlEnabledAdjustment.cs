@@ -67,8 +67,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			}
 			else
 			{
-				// When locked and the position differs, only the position and text change here.
-				if (trusted || (BudAccessoryEnabled && BudAccessoryEnabledAndT2KeyConfigured))
+				// When locked and the position differs, the position is set with parameter changes.
+				if (trusted && !(BudAccessoryEnabled && BudAccessoryEnabledAndT2KeyConfigured))
 				{
 					this.SetPositionInternallyWithoutParameterChanges(newPosition);
 					this.CalculateAndSetPerformanceString(newPosition);
@@ -110,8 +110,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (gestureVcOff != null)
             {
                 // A gesture rotate adjustment follows this control: position 2 when enabled, 0
-                // otherwise. It reads the current Position rather than e.NewPosition.
-                gestureVcOff.Position = (this.Position == 1) ? 2 : 0;
+                // otherwise. It reads e.NewPosition rather than the current Position.
+                gestureVcOff.Position = (e.NewPosition == 1) ? 2 : 0;
             }
 
             CalculateAndSetPerformanceString(e.NewPosition);
