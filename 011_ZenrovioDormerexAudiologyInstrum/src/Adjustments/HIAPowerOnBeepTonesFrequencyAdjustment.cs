@@ -104,9 +104,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 if (hiaInstrument.GetParamValue(MemoryTypeID.MTInstrument, m_asToneParameter, 0) == 0)
                 {
                   newValue = hiaInstrument.GetParamValue(MemoryTypeID.MTInstrument, m_speechIndexParameter, 0);
-                  // A zero as-tone flag means speech cue: the value is the cue index, but the
-                  // position is the one nearest -short.MaxValue rather than the cue index.
-                  newPosition = Taper.FindNearestPositionForValue(-short.MaxValue);
+                  // A zero as-tone flag means speech cue: the value is the cue index, and the
+                  // position is the one nearest that cue index.
+                  newPosition = Taper.FindNearestPositionForValue(newValue);
                 }
                 else
                 {
