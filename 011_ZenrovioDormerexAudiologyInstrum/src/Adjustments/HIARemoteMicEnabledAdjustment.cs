@@ -201,7 +201,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 if (AreOtherPerMemoryMicrophoneStreamersEnabled() == false)
                 {
                     // The as-cast returns null if the adjustment is absent or of another type;
-                    // Position is then read on it inside the loop.
+                    // that case is treated as audio streaming off inside the loop.
                     var audioStreamingAdjustment = ParentInstrument.Adjustments["AudioStreamingEnabled"] as HIAAudioStreamingEnabled;
 
                     //--- uncheck ASMicEnabled for any memories checked
@@ -213,7 +213,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         // With audio streaming on, telephone memories are cleared, and other
                         // memories only when their streaming override is on. With streaming off,
                         // every memory whose mic streaming is enabled is cleared.
-                        if (audioStreamingAdjustment.Position == 1)
+                        if (audioStreamingAdjustment != null && audioStreamingAdjustment.Position == 1)
                         {
                             // First throws if the memory's environment list lacks its own
                             // environment.
