@@ -32,9 +32,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // The current step size is read from the VolumeControlStepSize adjustment so the taper
             // matches the volume control setting.
             _stepSize = (int)ParentInstrument.Adjustments["VolumeControlStepSize"].Value;
-            // While acting like a DRUC the 2 dB taper is always used, whatever step size was read
-            // above.
-            this.m_taper = ((HIAInstrument)this.m_parentInstrument).TaperLookup.GetAdjustmentTaper(this.AdjustmentTaperNameFor2dBStepSize);
+            // While acting like a DRUC the taper for the step size read above is used.
+            LoadTapers();
             this.OnTaperChanged(System.EventArgs.Empty);
             using (var rgSync = new ReserveGainBandSynchronizer(ParentInstrument, 0))
             {
