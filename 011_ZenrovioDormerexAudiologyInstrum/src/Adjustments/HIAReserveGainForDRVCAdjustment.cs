@@ -124,6 +124,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                 using (ReserveGainBandSynchronizer reserveGainBandSynchronizer = new ReserveGainBandSynchronizer(this.ParentInstrument, 0))
                 {
+                    // Fix for 121462 - when opt-out, disable volume control by setting RG to 0
+                    if (!Enabled && ParentInstrument.HasOptOutReserveGain())
+                        e.NewPosition = 0;
+
                     if (this.Instrument.AllowReserveGainForVolumeControlChangeHandling())
                     {
                         try
@@ -149,12 +153,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         }
                     }
 
-                    // Fix for 121462 - when opt-out, disable volume control by setting RG to 0
-                    if (!Enabled && ParentInstrument.HasOptOutReserveGain())
-                        e.NewPosition = 0;
-
-                    // In opt-out mode with the control disabled, position 0 is stored whatever the
-                    // loop settled on.
+                    // In opt-out mode with the control disabled, position 0 is requested before the
+                    // loop, so the applied reserve gain matches the stored position.
                     m_position = e.NewPosition;
 
                     CalculateAndSetPerformanceString(e.NewPosition);
@@ -204,6 +204,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 if (reserveGainBandSynchronizer.SetReserveGain((int)Taper[(int)e.NewPosition]))
                 {
+                    m_position = e.NewPosition;
                     CalculateAndSetPerformanceString(e.NewPosition);
                     UpdateEnabledState();
 
