@@ -207,13 +207,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         }
 
         /// <summary>
-        /// The MDA and thresholds are updated before m_position, and dependents are updated after
-        /// it, so dependents see the new position.
+        /// m_position is updated before the MDA and thresholds, so the base's spectrum type check
+        /// reads the new position, and dependents are updated after it.
         /// </summary>
         protected override void OnSetPositionExternally(AdjustmentPositionChangeAttemptedEventArgs e)
         {
-            ChangeThingsThatAffectMyself(e);
             m_position = e.NewPosition;
+            ChangeThingsThatAffectMyself(e);
             ChangeThingsThatAffectOtherAdjustments(e);
         }
 
@@ -234,7 +234,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // When the type is Flat, the thresholds are left to the flat sliders and only the
             // label is updated.
-            if (SpectrumTypeAllowsThisToBeChangedRightNow()) // Only adjust my audiogram thresholds because its ok to use the speech to loud type taper when flats are involved
+            if (e.NewPosition >= (int)ThresholdSpectrumPosition.Soft && e.NewPosition <= (int)ThresholdSpectrumPosition.Average) // Only adjust my audiogram thresholds because its ok to use the speech to loud type taper when flats are involved
             {
                 base.ChangeThingsThatAffectMyself(e);
             }
