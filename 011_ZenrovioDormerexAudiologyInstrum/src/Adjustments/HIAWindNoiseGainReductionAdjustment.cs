@@ -119,7 +119,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(Name+nameSuffix, Taper);
                 m_performanceListFilled = true;
             }
-            SetPerformanceString(m_performanceStringList[position]);
+            SetPerformanceString(m_performanceStringList == null ? null : m_performanceStringList[position]);
         }
 
         #endregion Methods
