@@ -132,7 +132,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.CopyFittingAspects
             var instr = (EngineeringInstrument)instrument;
             // The optional blocks are added only when the firmware data reports them. With both
             // present, six memories times two limits plus five feedback values gives 17 mementos.
-            if (instr.FirmwareData.MemoryBlockExists(MemoryTypeID.FirmwareMemoryBlock81))
+            if (instr.FirmwareData.MemoryBlockExists(MemoryTypeID.MemoryBlock81))
             {
                 processedMemories.Add(MemoryTypeID.MemoryBlock81);
             }
