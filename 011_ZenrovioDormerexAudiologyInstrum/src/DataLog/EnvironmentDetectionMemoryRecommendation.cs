@@ -121,11 +121,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                     var gainPosition = ((IPositionAdjustment)gainAdjustment).Position;
                     // Adds the dynamic volume offset when that adjustment exists, else 0.
                     var DynamicVolume = (double?)((IPositionAdjustment)AudiologyInstrument.Adjustments["DynamicVolumeControl"])?.Position ?? 0;
-                    // True when the logged average VC for the class is below the current gain plus
-                    // dynamic offset, e.g. average 3 vs gain 2 plus offset 2.
+                    // True when the logged average VC for the class is above the current gain plus
+                    // dynamic offset, e.g. average 5 vs gain 2 plus offset 2.
                     conditionMet = AudiologyInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.Environment_Classifier_Based_Volume_Control) &&
                                    IsVolumeControlEnabled && _dataLogMemory.IsVolumeControlPositionValid &&
-                                   dataLogV2.AverageVCPositionPerSoundClass[envType] < gainPosition + DynamicVolume;
+                                   dataLogV2.AverageVCPositionPerSoundClass[envType] > gainPosition + DynamicVolume;
                 }
             }
             return conditionMet;
