@@ -102,7 +102,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             if (ai.Has(AudiologyFeature.AssistLoopTone))
             {
-                (ai.FittingMDA as IFittingMdaV1).FitTime = new DateTime(1970, 1, 1);
+                (initialSettingsInstrument.FittingMDA as IFittingMdaV1).FitTime = new DateTime(1970, 1, 1);
             }
 
             // This must run last: it replaces the live instrument's state with the prepared copy,
