@@ -126,8 +126,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             // the output less 77; the offset also takes away the current gain.
             double volumeOffset = averageOutput - 77.0 - averageGain;
             _referenceTestGain = averageOutput - 77.0;
-            // The offset is capped at zero, so this method only turns the volume down from the
-            // taper's first value and never above it.
+            // The offset is capped at zero, so this method only turns the volume down from its
+            // current value and never above it.
             if (volumeOffset > 0)
             {
                 volumeOffset = 0;
@@ -136,9 +136,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             if (Memories[0].Adjustments.ContainsKey("VirtualVolumeControl"))
             {
                 IAdjustment volumeAdjustment = Memories[0].Adjustments["VirtualVolumeControl"];
-                // The offset is taken relative to Taper[0], the value the volume is set to by
-                // SetToMaxGain. The result is snapped to the nearest available taper position.
-                volumeOffset = volumeAdjustment.Taper[0] + volumeOffset;
+                // The offset is taken relative to the volume's current value, at which the gain
+                // was measured. The result is snapped to the nearest available taper position.
+                volumeOffset = volumeAdjustment.Value + volumeOffset;
                 volumeAdjustment.Position = volumeAdjustment.Taper.FindNearestPositionForValue(volumeOffset);
 
                 // Memories 1 to 3 are given the memory 0 position, not one of their own, so all
@@ -183,7 +183,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     if (Adjustments.ContainsKey(volumeControl))
                     {
                         IAdjustment volumeAdjustment = Adjustments[volumeControl];
-                        volumeOffset = volumeAdjustment.Taper[0] + volumeOffset;
+                        volumeOffset = volumeAdjustment.Value + volumeOffset;
                         volumeAdjustment.Position = volumeAdjustment.Taper.FindNearestPositionForValue(volumeOffset);
                         break;
                     }
@@ -413,7 +413,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                             // The gain adjustments are set again after all three have been
                             // written, since changing one can move the others through linked
                             // constraints.
-                            if (gAvg != null)
+                            if (gAvg != null && gLoud != null)
                             {
                                 gAvg.Position = 0;
                                 gLoud.Position = 0;
