@@ -349,7 +349,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             // Update template to properly sync up the MusicGenre bit.
             mda.MusicGenreMemoryEnvSynchedUp();
 
-            if (config.ProductFamily.IsTeslaBasedWirelessProductFamily())
+            if (config.ProductFamily.IsTeslaBasedWirelessProductFamily() && mda is IFittingMdaV6)
             {
                 IFittingMdaV6 v6Mda = mda as IFittingMdaV6;
                 if (v6Mda.IsReceiveSignalMemoryEnvOutOfSync)
