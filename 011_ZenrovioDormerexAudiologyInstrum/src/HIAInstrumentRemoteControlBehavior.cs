@@ -55,7 +55,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 int newAddress = value ? BroadcastAddress : DisabledAddress;
                 // Enabling an instrument that is already enabled or paired changes nothing,
                 // because any non-disabled address already satisfies IsEnabled.
-                if (newAddress != RemoteControlAddress)
+                if (value != IsEnabled)
                 {
                     addressSetter.Invoke(new HIAWirelessAddress(newAddress));
                 }
