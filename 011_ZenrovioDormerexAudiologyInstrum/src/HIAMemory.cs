@@ -720,7 +720,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 // The source memory's channels are cast to Collection and indexed by this memory's
                 // channel index, so both memories need the same channel count.
-                var srcMaxOutputAdjustment = ((Collection<IChannel>)ParentInstrument.GetMemory(sourceMemoryIndex).Channels)[dstChan.ChannelIndex].Adjustments["HIAMaxOuputAdjustment"] as HIAMaxOutputAdjustment;
+                var srcMaxOutputAdjustment = ((Collection<IChannel>)ParentInstrument.GetMemory(sourceMemoryIndex).Channels)[dstChan.ChannelIndex].Adjustments["MaxOutput"] as HIAMaxOutputAdjustment;
 
                 ((HIAMaxOutputAdjustment)dstChan.Adjustments["MaxOutput"]).CopyOCLOffSetsFromExternalMemory(srcMaxOutputAdjustment);
             }
@@ -780,7 +780,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             HIAInstrument instrument = Instrument;
             MemoryTypeID firmwareMemoryType = CommonAdjustmentFunctions.GetFirmwareMemory(MemoryIndex);
 
-            // Directional writes no parameters. Any value outside the three modes throws.
+            // Directional clears the omnidirectional flag. Any value outside the three modes throws.
             switch (micMode)
             {
                 case MicMode.Omni:
@@ -792,6 +792,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     instrument.SetParamValue(firmwareMemoryType, ParamIdentifier.Omnidirectional, 0, 1, false);
                     break;
                 case MicMode.Directional:
+                    instrument.SetParamValue(firmwareMemoryType, ParamIdentifier.Omnidirectional, 0, 0, false);
                     break;
                 default:
                     string message = string.Format(CultureInfo.InvariantCulture, "Value of {0} ({1}) is not handled.", micMode, (int)micMode);
