@@ -609,10 +609,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 IEnumerable<IMemory> memories = m_hiaInstrument.Has(AudiologyFeature.ColdState) ? m_hiaInstrument.GetAllMemories().ToList() : m_hiaInstrument.Memories;
                 foreach (IMemory mem in memories)
                 {
-                    // This index is not bounds-checked. Memory indexes above
-                    // m_currentUpperBoundsOfBooleanArray are only valid if a queued change has
-                    // already grown the array to cover them.
-                    if (forceModelChangedEvent || m_modelChangedHasFiredForThisMemoryIndexes[mem.MemoryIndex])
+                    // Memory indexes above m_currentUpperBoundsOfBooleanArray have no queued
+                    // change, so only a forced event fires for them.
+                    if (forceModelChangedEvent || (mem.MemoryIndex <= m_currentUpperBoundsOfBooleanArray && m_modelChangedHasFiredForThisMemoryIndexes[mem.MemoryIndex]))
                     {
                         if (!preventModelChangedEvent)
                         {
@@ -634,7 +633,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     // This runs even when preventModelChangedEvent suppressed the events. A
                     // prevented flush discards the queued changes rather than carrying them over
                     // to the next sequence.
-                    m_modelChangedHasFiredForThisMemoryIndexes[mem.MemoryIndex] = false;
+                    if (mem.MemoryIndex <= m_currentUpperBoundsOfBooleanArray)
+                    {
+                        m_modelChangedHasFiredForThisMemoryIndexes[mem.MemoryIndex] = false;
+                    }
                 }
             }
 
@@ -876,16 +878,15 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                                                             select m;
                     foreach (MemoryTypeID memoryType in memoryTypes)
                     {
-                        // Unlike the checked Adds above, this Add and the one in the acoustic
-                        // parameter loop below throw ArgumentException if a beep adjustment
-                        // already captured the same key.
+                        // Unlike the checked Adds above and below, this Add throws
+                        // ArgumentException if a beep adjustment already captured the same key.
                         paramsToRebuildOnChange.Add(new Tuple<MemoryTypeID, ParamIdentifierAcoustic>(memoryType, ParamIdentifierAcoustic.DUAL_INSTR_ACTIVE), m_hiaInstrument.GetParamValue(memoryType, ParamIdentifierAcoustic.DUAL_INSTR_ACTIVE, 0));
                     }
                 }
 
                 foreach (ParamIdentifierAcoustic genLevel in acousticParams)
                 {
-                    if (m_hiaInstrument.GetParamDefinition(MemoryTypeID.mt_Instrument, genLevel, 0) != null)
+                    if (m_hiaInstrument.GetParamDefinition(MemoryTypeID.mt_Instrument, genLevel, 0) != null && !paramsToRebuildOnChange.ContainsKey(new Tuple<MemoryTypeID, ParamIdentifierAcoustic>(MemoryTypeID.mt_Instrument, genLevel)))
                     {
                         paramsToRebuildOnChange.Add(new Tuple<MemoryTypeID, ParamIdentifierAcoustic>(MemoryTypeID.mt_Instrument, genLevel), m_hiaInstrument.GetParamValue(MemoryTypeID.mt_Instrument, genLevel, 0));
                     }
