@@ -334,9 +334,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         [global::System.Reflection.Obfuscation(Exclude = true)]
         void ReadDataFromAid()
         {
-            // If the firmware busy flag is set, the flags are cleared and session data is
-            // selected, but the reads below still run and overwrite these values, so only
-            // m_useSessionData and m_needToReadFromAid keep the effect of this branch.
+            // If the firmware busy flag is set, the flags are cleared, session data is
+            // selected and no parameters are read from the device.
             if (m_ParentEngineeringInstrument.GetParamValue(S.Memory.MemoryTypeID.ControlMemory, S.ParamIdentifier.cmBusyFlag) != 0)
             {
                 m_needToReadFromAid = false;
@@ -345,6 +344,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 m_BaselineCaptured = false;
                 m_DiagnosticsCompletedState = Zenrovio.Dormerex.Audiology.Instrument.DiagnosticsCompletedState.NotCompleted;
                 m_DiagnosticsPassed = false;
+                return;
             }
             m_BaselineAttempted = (m_ParentEngineeringInstrument.GetParamValue(S.Memory.MemoryTypeID.ControlMemory, S.ParamIdentifier.cmBaselineAttempted) != 0);
             m_BaselineCaptured = false;
