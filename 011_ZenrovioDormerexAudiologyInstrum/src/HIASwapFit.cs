@@ -326,8 +326,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             }
 
             Log.Info("SwapFit - Completed SwapDevice");
-            // The defaults instrument is returned, not aiDestination.
-            return aiDefaults;
+            // The destination instrument is returned.
+            return aiDestination;
         }
 
         /// <summary>
@@ -2849,17 +2849,17 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             // HIAROX-292: Copy MECO system parameter from source to destination
             if (aiSource.Adjustments["E2EDynamicDirectionalityEnabled"] != null && aiDestination.Adjustments["E2EDynamicDirectionalityEnabled"] != null && ((IPositionAdjustment)aiDestination.Adjustments["E2EDynamicDirectionalityEnabled"]).Position == 1)
             {
-                // The source parameter id is chosen from the source Xtreme flag or the destination
+                // The source parameter id is chosen from the source Xtreme flag or the source
                 // Mobile flag, so both can fall back to typicalMode_8867.
-                ParamIdentifier pidSource = aiSource.Definition.SupportsAudiologyFeature(AudiologyFeature.Xtreme) || aiDestination.Definition.SupportsAudiologyFeature(AudiologyFeature.Mobile)
+                ParamIdentifier pidSource = aiSource.Definition.SupportsAudiologyFeature(AudiologyFeature.Xtreme) || aiSource.Definition.SupportsAudiologyFeature(AudiologyFeature.Mobile)
                     ? ParamIdentifier.typicalMode_8867 : ParamIdentifier.E2EDynamicDirectionalityEnabledDefaultAction;
                 ParamIdentifier pidDestination = aiDestination.Definition.SupportsAudiologyFeature(AudiologyFeature.Xtreme) || aiDestination.Definition.SupportsAudiologyFeature(AudiologyFeature.Mobile)
                     ? ParamIdentifier.typicalMode_8867 : ParamIdentifier.E2EDynamicDirectionalityEnabledDefaultAction;
 
                 var aiSourceHia = (HIAInstrument)aiSource;
-                // The source parameter id must exist on both instruments before any memory is
+                // Each parameter id must exist on its own instrument before any memory is
                 // copied.
-                if (aiSourceHia.GetParamDefinition(MemoryTypeID.CurrentMemory, pidSource, 0) != null && aiDestinationHia.GetParamDefinition(MemoryTypeID.CurrentMemory, pidSource, 0) != null)
+                if (aiSourceHia.GetParamDefinition(MemoryTypeID.CurrentMemory, pidSource, 0) != null && aiDestinationHia.GetParamDefinition(MemoryTypeID.CurrentMemory, pidDestination, 0) != null)
                 {
                     foreach (IMemory memory in aiDestination.GetAllMemories())
                     {
