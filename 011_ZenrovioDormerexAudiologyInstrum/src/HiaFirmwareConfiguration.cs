@@ -178,8 +178,20 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia {
         }
 
         public static bool operator ==(HiaFirmwareConfiguration config1, HiaFirmwareConfiguration config2) {
-            // Compares all five version fields; a null operand throws NullReferenceException
-            // because the fields are read without a null check.
+            // Compares all five version fields; null operands or unset configurations are equal
+            // only when both sides are null.
+            if (ReferenceEquals(config1, config2)) {
+                return true;
+            }
+
+            if ((object)config1 == null || (object)config2 == null) {
+                return false;
+            }
+
+            if ((object)config1._firmwareConfig == null || (object)config2._firmwareConfig == null) {
+                return (object)config1._firmwareConfig == null && (object)config2._firmwareConfig == null;
+            }
+
             if (config1._firmwareConfig.PlatformID == config2.FirmwareConfig.PlatformID &&
                 config1._firmwareConfig.PlatformVersion == config2.FirmwareConfig.PlatformVersion &&
                 config1._firmwareConfig.FirmwareID == config2.FirmwareConfig.FirmwareID &&
