@@ -46,7 +46,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             var gSoft = (HIAGSoftAdjustment)channel.Adjustments["GSoft"];
 
             // set GSoft position and parameters
-            int[] tentativeVotingPosition = new int[Taper.Count];
+            int[] tentativeVotingPosition = new int[gSoft.Taper.Count];
             // Each DSP channel votes for the taper position nearest its own gain. The winning vote
             // sets the single shared adjustment position.
             int votedGSoftPosition = -1;
@@ -83,7 +83,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             }
 
             // set GAverage position
-            tentativeVotingPosition = new int[Taper.Count];  // This array contains the number of votes for the position of GAverage from differnt channels
+            tentativeVotingPosition = new int[gSoft.Taper.Count];  // This array contains the number of votes for the position of GAverage from differnt channels
             int votedGAveragePosition = -1;
 
             for (var i = 0; i < numberOfDSPChannels; i++)

@@ -27,7 +27,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
 
             // One vote count per taper position. Each DSP channel votes and the most common
             // position wins, so channels that disagree still give one slider position.
-            int[] gainDistributions = new int[Taper.Count];
+            int[] gainDistributions = new int[gSoftAdjustment.Taper.Count];
             int tentativePosition = -1;
             int dspChannelsCount = tempHIAChannel.DSPChannels.Length;
 
