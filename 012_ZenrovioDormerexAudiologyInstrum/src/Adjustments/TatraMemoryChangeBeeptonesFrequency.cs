@@ -57,9 +57,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
         /// <value>All enums from this enum apply.</value>
         public IEnumerable<Zenrovio.Dormerex.Audiology.Definition.CrosBiCrosDeviceType> SupportedCrosDeviceTypes
         {
-            // A new array is built on every read; all three CROS/BiCROS device types are listed,
-            // so this adjustment is offered on each of them.
-            get { return new Zenrovio.Dormerex.Audiology.Definition.CrosBiCrosDeviceType[] { CrosBiCrosDeviceType.Transmitter, CrosBiCrosDeviceType.Receiver, CrosBiCrosDeviceType.Hybrid }; }
+            // A new array is built on every read; standard devices and all three CROS/BiCROS device
+            // types are listed, so this adjustment is offered on each of them.
+            get { return new Zenrovio.Dormerex.Audiology.Definition.CrosBiCrosDeviceType[] { CrosBiCrosDeviceType.None, CrosBiCrosDeviceType.Transmitter, CrosBiCrosDeviceType.Receiver, CrosBiCrosDeviceType.Hybrid }; }
         }
         #endregion
     }
