@@ -97,11 +97,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments {
                 {
                     newPosition = 1;
                 }
-                else if (setting2Count > setting0Count && setting2Count > setting1Count && setting2Count > setting3Count && setting2Count >= setting4Count)
+                else if (setting2Count > setting0Count && setting2Count > setting1Count && setting2Count >= setting3Count && setting2Count >= setting4Count)
                 {
                     newPosition = 2;
                 }
-                else if (setting3Count > setting0Count && setting3Count > setting1Count && setting3Count > setting2Count && setting3Count > setting4Count)
+                else if (setting3Count > setting0Count && setting3Count > setting1Count && setting3Count > setting2Count && setting3Count >= setting4Count)
                 {
                     newPosition = 3;
                 }
@@ -117,7 +117,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments {
                 {
                     // The position is unchanged, but untrusted data is still re-written so the
                     // flag and every channel's release time agree.
-                    base.OnSetPositionInternally(new AdjustmentPositionChangeAttemptedEventArgs(oldPosition, newPosition, newPosition));
+                    this.OnSetPositionInternally(new AdjustmentPositionChangeAttemptedEventArgs(oldPosition, newPosition, newPosition));
                 }
             }
             else
