@@ -142,8 +142,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 }
 
                 // Majority vote across DSP channels. Position 0 wins ties against all others, 1
-                // wins ties against higher positions, 2 wins only a tie with 4, and 3 and 4 need a
-                // strict majority. If no branch matches, the result stays 0.
+                // wins ties against higher positions, 2 wins ties with 3 and 4, 3 wins a tie with 4,
+                // and 4 needs a strict majority. If no branch matches, the result stays 0.
                 if (numAtPosition0 >= numAtPosition1 &&
                     numAtPosition0 >= numAtPosition2 &&
                     numAtPosition0 >= numAtPosition3 &&
@@ -160,7 +160,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 }
                 else if (numAtPosition2 > numAtPosition0 &&
                          numAtPosition2 > numAtPosition1 &&
-                         numAtPosition2 > numAtPosition3 &&
+                         numAtPosition2 >= numAtPosition3 &&
                          numAtPosition2 >= numAtPosition4)
                 {
                     resultPosition = 2;
@@ -168,7 +168,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 else if (numAtPosition3 > numAtPosition0 &&
                          numAtPosition3 > numAtPosition1 &&
                          numAtPosition3 > numAtPosition2 &&
-                         numAtPosition3 > numAtPosition4)
+                         numAtPosition3 >= numAtPosition4)
                 {
                     resultPosition = 3;
                 }
