@@ -70,7 +70,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
                 {
                     // Reserve gain changes the response, so gains are fine-tuned again.
                     this.TatraFineTune(
-                        instrument, targetCurves, memoryIndex, AdjustmentsToUse.GainsOnly, target.IsLinear, isSwapFit);
+                        instrument, targetCurves, memoryIndex, AdjustmentsToUse.GainsOnly, isLinearTarget, isSwapFit);
                 }
 
                 this.ApplyGainLimitsPerBand(instrument, memoryIndex, bestFitPref, target.Audiogram, otherSideACAudiogramCurve);
