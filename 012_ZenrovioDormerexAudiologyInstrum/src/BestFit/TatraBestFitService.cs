@@ -2304,7 +2304,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
 
         protected void SetVolumeControlToFullOnGain(IAudiologyInstrument instrument)
         {
-            instrument.VolumeControlManager.GainAdjustment.Position = 0;
+            var volumeControlAdjustment = instrument.VolumeControlManager.GainAdjustment;
+            if (volumeControlAdjustment != null)
+            {
+                volumeControlAdjustment.Position = 0;
+            }
         }
 
         private void InitializeChannels(IAudiologyInstrument instrument, int memoryIndex)
