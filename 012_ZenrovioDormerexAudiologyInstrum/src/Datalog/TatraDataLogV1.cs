@@ -344,6 +344,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             reader.ReadStartElement(_startTagForXML);
 
             DeserializeGlobalData(reader);
+            reader.ReadEndElement();
         }
 
         protected virtual void DeserializeGlobalData(XmlReader reader)
