@@ -451,11 +451,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                             if(reader.NodeType != XmlNodeType.EndElement)
                             {
                                 MemoryTypeInstrumentDataLogMemoryCollection hiddenMemoryArray = new MemoryTypeInstrumentDataLogMemoryCollection();
-                                foreach(int mi in _hiddenMemoryIndexes)
+                                while(reader.NodeType != XmlNodeType.EndElement)
                                 {
                                     TatraDataLogMemoryV1 dataLogMemory = new TatraDataLogMemoryV1(this);
                                     dataLogMemory.ReadFromXml(reader, this);
-                                    hiddenMemoryArray[(MemoryType)mi] = dataLogMemory;
+                                    hiddenMemoryArray[dataLogMemory.MemoryType] = dataLogMemory;
                                 }
                                 m_hiddenDataLogMemoryArray = hiddenMemoryArray;
 

@@ -276,11 +276,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                             }
 
                             MemoryTypeInstrumentDataLogMemoryCollection hiddenMemories = new MemoryTypeInstrumentDataLogMemoryCollection();
-                            // Expects one saved entry for each hidden index, in list order.
+                            // Expects one saved entry for each hidden memory that exists, in list order.
                             foreach (int myIndex in _hiddenMemoryIndexes)
                             {
+                                TatraDataLogMemoryV1 v1Mem = (TatraDataLogMemoryV1)GetDataLogMemory((MemoryType)myIndex);
+                                if (v1Mem == null)
+                                {
+                                    continue;
+                                }
                                 TatraDataLogMemoryV2 tdlMem = new TatraDataLogMemoryV2(this);
-                                tdlMem.CopyTatraDataLogMemoryV1((TatraDataLogMemoryV1)m_hiddenDataLogMemoryArray[(MemoryType)myIndex]);
+                                tdlMem.CopyTatraDataLogMemoryV1(v1Mem);
                                 tdlMem.DeserializeMemoryDataV2(reader, this);
                                 hiddenMemories[(MemoryType)myIndex] = tdlMem;
                             }
