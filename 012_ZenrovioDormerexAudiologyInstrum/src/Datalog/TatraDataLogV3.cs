@@ -150,10 +150,15 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
                                 foreach (int hiddenMemoryIndex in _hiddenMemoryIndexes)
                                 {
+                                    TatraDataLogMemoryV2 existingHiddenMemory = (TatraDataLogMemoryV2)GetDataLogMemory((MemoryType)hiddenMemoryIndex);
+                                    if (existingHiddenMemory == null)
+                                    {
+                                        continue;
+                                    }
                                     TatraDataLogMemoryV3 hiddenDataLogMemory = new TatraDataLogMemoryV3(this);
-                                    // Every hidden index is read here, so the XML must hold a
-                                    // record for each one, in index order.
-                                    hiddenDataLogMemory.CopyTatraDataLogMemoryV2((TatraDataLogMemoryV2)m_hiddenDataLogMemoryArray[(MemoryType)hiddenMemoryIndex]);
+                                    // Every hidden index with a record is read here, so the XML
+                                    // holds a record for each such index, in index order.
+                                    hiddenDataLogMemory.CopyTatraDataLogMemoryV2(existingHiddenMemory);
                                     hiddenDataLogMemory.DeserializeMemoryDataV3(reader, this);
                                     local_hiddenDataLogMemoryArray[(MemoryType)hiddenMemoryIndex] = hiddenDataLogMemory;
                                 }
