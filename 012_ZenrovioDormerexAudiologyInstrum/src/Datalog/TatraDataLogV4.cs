@@ -213,6 +213,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {
             base.DeserializeGlobalData(reader);
 
+            reader.MoveToContent();
+            bool isEmptyElement = reader.IsEmptyElement;
             reader.ReadStartElement("DataLogV4");
 
             // DataLog v4
@@ -232,6 +234,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                         reader.ReadEndElement();
                         break;
                 }
+            }
+
+            if (!isEmptyElement)
+            {
+                reader.ReadEndElement();
             }
         }
 
