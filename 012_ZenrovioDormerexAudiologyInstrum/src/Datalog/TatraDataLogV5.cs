@@ -275,6 +275,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             // call the base class method
             base.DeserializeGlobalData(reader);
 
+            reader.MoveToContent();
+            if (reader.IsEmptyElement)
+            {
+                reader.ReadStartElement("DataLogV5");
+                return;
+            }
             reader.ReadStartElement("DataLogV5");
             while (reader.NodeType != XmlNodeType.EndElement)
             {
@@ -327,6 +333,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                             MemoryTypeInstrumentDataLogMemoryCollection hiddenDlmaTemp = new MemoryTypeInstrumentDataLogMemoryCollection();
                             foreach (int memoryIndex in _hiddenMemoryIndexes)
                             {
+                                if (GetDataLogMemory((MemoryType)memoryIndex) == null)
+                                {
+                                    continue;
+                                }
                                 var dlm = new TatraDataLogMemoryV5(this);
                                 dlm.CopyTatraDataLogMemoryV3((TatraDataLogMemoryV3)m_hiddenDataLogMemoryArray[(MemoryType)memoryIndex]);
                                 dlm.DeserializeMemoryDataV5(reader, this);
