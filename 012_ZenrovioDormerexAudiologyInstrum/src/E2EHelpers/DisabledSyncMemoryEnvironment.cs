@@ -11,14 +11,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.E2EHelpers
     class DisabledSyncMemoryEnvironment : SyncMemoryEnvironmentBase, ISyncMemoryEnvironment
     {
         /// <summary>
-        /// Only memories with no environment type may be wrapped, and any other type throws during
+        /// Only memories with a disabled environment type may be wrapped, and any other type throws during
         /// construction.
         /// </summary>
         public DisabledSyncMemoryEnvironment(IMemory memory)
             : base(memory)
         {
             // Assert the memory passed in has a disabled state.
-            if (MemoryEnvironmentType != MemoryEnvironmentType.None)
+            if (MemoryEnvironmentType != MemoryEnvironmentType.Disabled)
             {
                 throw new Exception("This class can only be initialized with a disabled environment type");
             }
