@@ -38,11 +38,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.E2EHelpers
             IMemory masterMemory = Memory;
 
             // When the slave cannot take the dynamic telecoil environment it falls back to Normal.
-            // The streaming mode is not touched on this branch.
+            // The streaming mode is disabled on this branch as well.
             if (masterMemory.MemoryEnvironment == MemoryEnvironment.E2ENormalDynTelecoil && !IsMemoryEnvironmentAllowed(slaveMemory, MemoryEnvironment.E2ENormalDynTelecoil))
             {
                 // set slave memory to normal
                 SetSlaveEnvironment(slaveMemory, MemoryEnvironment.Normal);
+                UpdateE2EPhoneStreamingMode(slaveMemory, (int)E2EPhoneStreamingMode.Disabled);
             }
             else
             {
