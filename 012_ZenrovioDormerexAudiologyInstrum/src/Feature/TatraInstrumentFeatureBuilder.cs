@@ -194,7 +194,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Feature
         {
             // Composes again when no long-running discoverer was found, so an empty result retries
             // composition on every call.
-            if (_longRunningFeatureDiscoverers == null || _longRunningFeatureDiscoverers.Count == 0)
+            if (_container == null || _longRunningFeatureDiscoverers == null || _longRunningFeatureDiscoverers.Count == 0)
             {
                 this.ComposeFeatureDiscoverers();
             }
