@@ -168,7 +168,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization
             // Each repeated entry carries its own tag, so the size is summed per element; an empty
             // list adds zero.
             size += this.SelfLearningStates.Sum(selfLearningState => CodedOutputStream.ComputeObjectSize(SelfLearningStatesField, selfLearningState));
-            size += this.LinkedMemories.Sum(item => CodedOutputStream.ComputeSInt32Size(LinkedMemoriesField, item));
+            size += this.LinkedMemories.Sum(item => CodedOutputStream.ComputeInt32Size(LinkedMemoriesField, item));
             size += CodedOutputStream.ComputeObjectSize(DataLogField, this.DataLogState);
             size += CodedOutputStream.ComputeObjectSize(ModelStateField, this.ModelState);
             size += CodedOutputStream.ComputeStringSize(DateTimeStringField, this.DateTimeString);
@@ -226,8 +226,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization
                     this.SelfLearningStates.Add(stream.ReadObject(new SelfLearningBase()));
                     break;
                 case LinkedMemoriesField:
-                    // Written as Int32 in Serialize, but ComputeSize counts it as SInt32; for
-                    // negative entries the two encodings differ in length.
+                    // Written as Int32 in Serialize, and ComputeSize counts it as Int32 as well,
+                    // so both use the same encoding length.
                     this.LinkedMemories.Add(stream.ReadInt32());
                     break;
                 case DataLogField:
