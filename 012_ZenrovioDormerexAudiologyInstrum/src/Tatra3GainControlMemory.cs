@@ -229,8 +229,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     var speedUpRamp = ((lowChannelThreshold - highChannelThreshold) < 15);
 
                     // Iterates per DSP channel until CompSathold minus ExSathold is within 0.1 dB
-                    // of 15. Example: comp 60, exp 50 gives a gap of 10, so exp steps up and comp
-                    // steps down until the gap reaches 15.
+                    // of 15. Example: comp 60, exp 50 gives a gap of 10, so exp steps down and comp
+                    // steps up until the gap reaches 15.
                     while (Math.Abs(lowChannelThreshold - highChannelThreshold - 15) > .1)
                     {
                         if (lowChannelThreshold - highChannelThreshold < 15)
@@ -246,11 +246,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                             // The value returned by SetParamValue is used rather than the
                             // requested value. That keeps the local copy equal to what the
                             // parameter actually holds after any rounding or clamping.
-                            highChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, highChannelThreshold + highStep, dspupdate: false);
+                            highChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, highChannelThreshold - highStep, dspupdate: false);
                             // Comp is re-checked after exp moves, so it is not stepped once the
                             // gap is already within tolerance.
                             if (Math.Abs(lowChannelThreshold - highChannelThreshold - 15) > .1)
-                                lowChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, lowChannelThreshold - lowStep, dspupdate: false);
+                                lowChannelThreshold = hi.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, lowChannelThreshold + lowStep, dspupdate: false);
                         }
                         else
                         {
@@ -264,9 +264,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
                             // This branch writes through the engineering instrument without
                             // dspupdate: false, unlike the widening branch above.
-                            highChannelThreshold = eng.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, highChannelThreshold - highStep);
+                            highChannelThreshold = eng.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.ExSathold, ch.ChannelIndex, highChannelThreshold + highStep);
                             if (Math.Abs(lowChannelThreshold - highChannelThreshold - 15) > .1)
-                                lowChannelThreshold = eng.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, lowChannelThreshold + lowStep);
+                                lowChannelThreshold = eng.SetParamValue(firmwareMemory, (ParamIdentifier)ParamIdentifierAcoustic.CompSathold, ch.ChannelIndex, lowChannelThreshold - lowStep);
                         }
 
                     }
