@@ -492,7 +492,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
         public override void DeserializeDataWithNoMDAsInto(IContainerForFastSerialization serializedData)
         {
-            base.DeserializeDataWithNoMDAsInto(serializedData, false);
+            this.DeserializeDataWithNoMDAsInto(serializedData, false);
         }
 
         protected override void DeserializeDataWithNoMDAsInto(IContainerForFastSerialization serializedData, bool skipAidIsKingData)
