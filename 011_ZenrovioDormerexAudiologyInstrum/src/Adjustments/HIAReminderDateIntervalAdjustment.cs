@@ -84,13 +84,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Firmware is 65535 for OFF reminder date
             int currentPosition = this.Position;
-            // The firmware stores 65535 to mean "no reminder"; mapping it back to 0 lets it be
-            // compared with a computed follow-up time of 0 below.
+            // The firmware stores 65535 to mean "no reminder", the value a computed follow-up time
+            // of 0 is mapped to below, so the two are compared as they are.
             double reminderDateIntervalParameter = instrument.GetParamValue(MemoryTypeID.FollowUpTime, ParamIdentifier.FollowUpTime);
-            if (reminderDateIntervalParameter == PARAMETER_VALUE_FOR_NO_REMINDER)
-            {
-                reminderDateIntervalParameter = 0;
-            }
 
             int fittingMdaPosition = fittingMda.ReminderDateInterval;
 

@@ -76,9 +76,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // this must be zero and not max value
             if (calcParameterValue == 0)
             {
-                // A computed target of zero is stored as 65535. This keeps the comparison with the
-                // firmware value in the same units.
-                calcParameterValue = PARAMETER_VALUE_FOR_NO_REMINDER;
+                // A computed target of zero stays zero. This keeps the comparison with the
+                // firmware value, whose no-reminder value is mapped to 0 above, in the same units.
+                calcParameterValue = 0;
             }
 
             if (presentPosition == reminderPosition)
