@@ -36,6 +36,11 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 
             foreach (var f in new[] { 250, 500, 1000, 1500, 2000, 3000, 4000, 6000 })
             {
+                if (audiogram[f] == -32767)
+                {
+                    continue;
+                }
+
                 if (f == 250)
                 {
                     // Integer-style division of the threshold by three, less a low-frequency cut;
