@@ -133,7 +133,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 // the loud point is moved up 1 dB first.
                 if(i == idx)
                 {
-                    if(inMax < outMax)
+                    if(inMax <= outMax)
                     {
                         //Increments the input levels by 1
                         i++;
@@ -148,7 +148,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                             inMax = targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX][frequency] + i;
                         }
 
-                        // If inMax is still at or above outMax here, x stays NaN and its int cast
+                        // If inMax was above outMax at the soft level, x stays NaN and its int cast
                         // is undefined.
                         double m = (inMax - inMin) / (i - idx);
 
@@ -437,6 +437,11 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             if (isSpeechTargetInVoceo)
             {
                 target = ConvertCompressionTargetInSinusoidToSpeech(inputLevel, new[] { TargetInputs.SoftLevel, TargetInputs.AverageLevel, TargetInputs.LoudLevel }, TargetData.TargetCurves, TargetData.GetTargetCurve(Audiology.Constants.MAX_LEVEL_INDEX).CloneCurve());
+                target.ConstantInput = inputLevel;
+                if (TargetInputs.CouplerTargetType == CouplerTargetType.EarSimulator)
+                {
+                    target.AddCurve(TargetInputs.ReserveGain);
+                }
             }
             // Each case converts from the rule's native form to the desired target type. Pure-tone
             // gain results add the input level back because output is target plus input.
