@@ -2340,7 +2340,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         /// </summary>
         public void setBWC(int channels, ref double[] FC)
         {
-            double[] f = new double[MAXCHANNELS];
+            double[] f = new double[MAXCHANNELS + 1];
             int i, k, l;
             f[0] = 0;
             if (channels != 1)
@@ -2351,9 +2351,9 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 }
 
             }
-            // The 10000 Hz top edge is only written for 8 channels or fewer. Above that
-            // f[channels] keeps its zero initial value, so the last channel matches no band.
-            if (channels <= 8)
+            // The 10000 Hz top edge is written for up to MAXCHANNELS channels, so the last
+            // channel always closes above the highest band.
+            if (channels <= MAXCHANNELS)
             {
                 f[channels] = 10000;
             }
