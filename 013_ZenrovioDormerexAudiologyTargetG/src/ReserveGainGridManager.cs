@@ -102,8 +102,12 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             row["VolumeControl"] = volumeControl;
             row["FittingFormula"] = Enum.GetName(typeof(FittingFormula), fittingFormula);
             row["ReserveGain"] = reserveGain;
-            // Rows are appended, never updated; an existing combination keeps its earlier row
-            // first in lookups.
+            // Any earlier row for the same combination is removed, so lookups return the new
+            // value.
+            foreach (DataRow old in dt.Select(string.Format(CultureInfo.InvariantCulture, "FittingFormula='{0}' and VolumeControl='{1}' and ShellCode='{2}'", row["FittingFormula"], volumeControl, row["ShellCode"])))
+            {
+                dt.Rows.Remove(old);
+            }
             dt.Rows.Add(row);
             dt.AcceptChanges();
             // Raises the change event at once unless a transaction is open.
@@ -120,6 +124,10 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             row["VolumeControl"] = volumeControl;
             row["FittingFormula"] = Enum.GetName(typeof(FittingFormula), fittingFormula);
             row["ReserveGain"] = reserveGain;
+            foreach (DataRow old in dt.Select(string.Format(CultureInfo.InvariantCulture, "FittingFormula='{0}' and VolumeControl='{1}' and Style='{2}'", row["FittingFormula"], volumeControl, row["Style"])))
+            {
+                dt.Rows.Remove(old);
+            }
             dt.Rows.Add(row);
             dt.AcceptChanges();
             OnReserveGainGridValuesChanged();
@@ -255,8 +263,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         public int GetReserveGain(ShellCode shellCode, bool volumeControl, FittingFormula fittingFormula)
         {
             // VolumeControl is formatted as 'True' or 'False' and compared against the bool
-            // column. If several rows match, only the first added is returned, so setting the same
-            // combination twice does not replace the earlier value.
+            // column. Setting the same combination again replaces the earlier row, so at most one
+            // row matches.
             DataRow[] rows = ReserveGainDataSet.Tables["ShellCodeTable"].Select
                 (string.Format(CultureInfo.InvariantCulture, "FittingFormula='{0}' and VolumeControl='{1}' and ShellCode='{2}'",
                     Enum.GetName(typeof(FittingFormula), fittingFormula), volumeControl, Enum.GetName(typeof(ShellCode), shellCode)));
