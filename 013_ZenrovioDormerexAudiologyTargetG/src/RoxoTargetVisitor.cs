@@ -295,15 +295,18 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             int[] nalCenterFrequencyIndex = new int[NAL_THIRD_OCTAVE_FREQ_COUNT];
             double[] nalTestLevels = new double[NAL_THIRD_OCTAVE_FREQ_COUNT];
 
-            // There is no clamp for a channel without a band, unlike the other overload. In that
-            // case the index stays at 19 (NAL_THIRD_OCTAVE_FREQ_COUNT), and finalGainCurve[19]
-            // would be out of range.
+            // As in the other overload, a channel without a band is clamped to the last
+            // third-octave band, so the index stays inside finalGainCurve.
             int indexOfFirstyMatch = 0;
             for (int index = 1; index <= nalData.ChannelCount; index++)
             {
                 while (indexOfFirstyMatch < NAL_THIRD_OCTAVE_FREQ_COUNT && nalFreqInChannl[indexOfFirstyMatch] != index)
                 {
                     indexOfFirstyMatch++;
+                }
+                if (indexOfFirstyMatch >= NAL_THIRD_OCTAVE_FREQ_COUNT)
+                {
+                    indexOfFirstyMatch = NAL_THIRD_OCTAVE_FREQ_COUNT - 1;
                 }
                 nalCenterFrequencyIndex[index] = indexOfFirstyMatch;
             }
