@@ -834,11 +834,11 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             FittingFormula leftFittingFormula = m_targetWrappers[Side.Right].FittingFormula;
             FittingFormula rightFittingFormula = m_targetWrappers[Side.Left].FittingFormula;
 
-            AudiogramCurve audiogramCurveLeft = clonedAudiogram.GetATLOrBoneThresholdCurve(Side.Left, rightFittingFormula);
-            AudiogramCurve audiogramCurveRight = clonedAudiogram.GetATLOrBoneThresholdCurve(Side.Right, leftFittingFormula);
+            AudiogramCurve audiogramCurveLeft = clonedAudiogram?.GetATLOrBoneThresholdCurve(Side.Left, rightFittingFormula);
+            AudiogramCurve audiogramCurveRight = clonedAudiogram?.GetATLOrBoneThresholdCurve(Side.Right, leftFittingFormula);
             // When both ears are similar, each side wrapper gets the combined copy. Otherwise the
             // wrappers keep whatever audiogram they were last given.
-            if (AudiogramProcessor.AreAudiogramsSimilar(audiogramCurveLeft, audiogramCurveRight, rightFittingFormula, leftFittingFormula))
+            if (clonedAudiogram != null && AudiogramProcessor.AreAudiogramsSimilar(audiogramCurveLeft, audiogramCurveRight, rightFittingFormula, leftFittingFormula))
             {
                 AudiogramProcessor.CombinedAudiogram(clonedAudiogram, audiogramCurveLeft, audiogramCurveRight, rightFittingFormula);
                 m_targetWrappers[Side.Right].Audiogram = clonedAudiogram;
