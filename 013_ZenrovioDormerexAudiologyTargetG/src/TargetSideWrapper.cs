@@ -56,13 +56,14 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                     m_targetInputs.UseZenrovioRollHighAndLowFrequencyRollOff = UseZenrovioRollHighAndLowFrequencyRollOff;
                     m_targetInputs.UseZenrovioLTASS = UseZenrovioLTASS;
                     m_targetInputs.UseZenrovioCompressionThresholds = UseZenrovioCompressionThresholds;
-                    // NAL_RP replaces the input levels with the soft, average and loud music
-                    // levels; other formulas keep whatever levels the inputs already hold.
+                    // NAL_RP replaces the input levels of this target's copy with the soft, average
+                    // and loud music levels; other formulas keep whatever levels the inputs already hold.
+                    TargetInputs targetInputs = m_targetInputs.Clone() as TargetInputs;
                     if (m_fittingFormula == FittingFormula.NAL_RP)
                     {
-                        m_targetInputs.InputLevels = new[] { Zenrovio.Dormerex.Audiology.Constants.SOFT_INPUT_LEVEL_MUSIC, Zenrovio.Dormerex.Audiology.Constants.AVERAGE_INPUT_LEVEL_MUSIC, Zenrovio.Dormerex.Audiology.Constants.LOUD_INPUT_LEVEL_MUSIC };
+                        targetInputs.InputLevels = new[] { Zenrovio.Dormerex.Audiology.Constants.SOFT_INPUT_LEVEL_MUSIC, Zenrovio.Dormerex.Audiology.Constants.AVERAGE_INPUT_LEVEL_MUSIC, Zenrovio.Dormerex.Audiology.Constants.LOUD_INPUT_LEVEL_MUSIC };
                     }
-                    target.Inputs = m_targetInputs;
+                    target.Inputs = targetInputs;
                     target.FittingRule = m_fittingFormula;
                     return target;
             }
