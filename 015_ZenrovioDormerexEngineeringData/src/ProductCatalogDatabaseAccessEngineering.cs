@@ -45,7 +45,7 @@ namespace Zenrovio.Dormerex.Engineering.Data
         // this class will be a threadsafe singleton class since we want to have only one instance
         // of the database class (which may have database connections, etc.) running on this machine
         // for one session.
-        private static ProductCatalogDatabaseAccessEngineering _instance = null;
+        private static volatile ProductCatalogDatabaseAccessEngineering _instance = null;
 
 
         // a lock object to control instantiation of the singleton instance object
@@ -121,13 +121,14 @@ namespace Zenrovio.Dormerex.Engineering.Data
                             }
 
                             // create the singleton instance.
-                            _instance = new ProductCatalogDatabaseAccessEngineering();
-                            // The fields are set after _instance is assigned, so another thread
-                            // that skips the lock could see a partly set up instance.
-                            _instance.ConfigValue = strProvider;
-                            _instance.DataAccessAssembly = daAssembly;
-                            _instance.ClassNameResolver = cnResolver;
-                            _instance.AdditionalData = config.AdditionalData;
+                            var newInstance = new ProductCatalogDatabaseAccessEngineering();
+                            // The fields are set before _instance is assigned, so another thread
+                            // that skips the lock sees only a fully set up instance.
+                            newInstance.ConfigValue = strProvider;
+                            newInstance.DataAccessAssembly = daAssembly;
+                            newInstance.ClassNameResolver = cnResolver;
+                            newInstance.AdditionalData = config.AdditionalData;
+                            _instance = newInstance;
                         }
                         catch (Exception e_Generic)
                         {
