@@ -417,14 +417,17 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                         FirmwareConfigFileEntry configFileEntry = FirmwareSpecificationCollection.LoadConfigFileEntry(FirmwareConfig);
                         FirmwareConfig = configFileEntry;
 
-                        // The message and exception use FirmwareConfig after it has been found
-                        // null.
+                        // The message and exception use the config as read from the stream.
                         if (FirmwareConfig == null)
                         {
-                            throw new FirmwareDefinitionException("Failed to locate ConfigFileEntry for Firmware Configuration:  " + FirmwareConfig.ToString(), FirmwareConfig);
+                            throw new FirmwareDefinitionException("Failed to locate ConfigFileEntry for Firmware Configuration:  " + deserializedFirmwareConfig.ToString(), deserializedFirmwareConfig);
                         }
                         FirmwareSpecification = FirmwareSpecificationCollection.GetFirmwareSpecification(configFileEntry);
                     }
+                    _REMDataManager = REMDataManagerFactory.CreateREMDataManager(FirmwareConfig);
+                    _advancedREMDataManager = AdvancedREMDataManagerFactory.CreateREMDataManager(FirmwareConfig);
+                    if (MSGData == null)
+                        MSGData = new MSGDataManager();
                     break;
                 case AppendedDefinitionsField:
                     // The parameterless constructor leaves the mask null, so the first stored key
