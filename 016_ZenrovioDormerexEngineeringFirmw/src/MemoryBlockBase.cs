@@ -69,10 +69,10 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
             bool truncatedData = false;
 
             uint lSourceDataLength = (uint)source.Length;
-            // Room left from DSPAddress, keeping one word back, e.g. a 256-word buffer at address
-            // 16 gives 256 - 1 - 16 = 239 words; an address past the end wraps this uint to a huge
+            // Room left from DSPAddress, e.g. a 256-word buffer at address
+            // 16 gives 256 - 16 = 240 words; an address past the end wraps this uint to a huge
             // value, so no truncation is detected.
-            uint lDestDataLength = (uint)(this.MemoryBlockSpecification.BufferLengthInWords - 1 - DSPAddress);
+            uint lDestDataLength = (uint)(this.MemoryBlockSpecification.BufferLengthInWords - DSPAddress);
 
             if (lSourceDataLength > lDestDataLength)
             {
