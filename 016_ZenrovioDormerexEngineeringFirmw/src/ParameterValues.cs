@@ -874,13 +874,22 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                         {
                             return false;
                         }
-                        // The stored T must itself be double for any value comparison to happen.
-                        // For FlaggedValue this check is false, so only the key sets are compared.
+                        // Doubles are compared directly; FlaggedValue entries are compared by their
+                        // stored value.
                         if (_dictionary[pair.Key] is double)
                         {
                             if (
                                 !(Convert.ToDouble(_dictionary[pair.Key], CultureInfo.InvariantCulture).Equals(
                                     Convert.ToDouble(other._dictionary[pair.Key], CultureInfo.InvariantCulture))))
+                            {
+                                return false;
+                            }
+                        }
+                        else if (_dictionary[pair.Key] is FlaggedValue)
+                        {
+                            FlaggedValue mine = (object)_dictionary[pair.Key] as FlaggedValue;
+                            FlaggedValue theirs = (object)other._dictionary[pair.Key] as FlaggedValue;
+                            if (theirs == null || !mine.value.Equals(theirs.value))
                             {
                                 return false;
                             }
