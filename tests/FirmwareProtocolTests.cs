@@ -168,6 +168,25 @@ namespace Tests
             Assert.Equal("HiPro", remote.InvariantName);
         }
 
+        private static InstrumentHandle Handle(string serialNumber, ulong channel)
+        {
+            var programmer = new ProgrammerHandle(ProgrammerType.HIPRO);
+            programmer.Properties.Add("SerialNumber", serialNumber);
+            return new InstrumentHandle { FirmwareConfig = new FirmwareConfig(), FirmwareProtocol = new NullFirmwareProtocol(), Programmer = programmer, ProgrammerChannel = channel };
+        }
+
+        [Fact]
+        public void TheProtocolOfEachOfSeveralAidsIsFoundByAHandleBuiltAnewForIt()
+        {
+            // Both aids on one programmer and one on another.
+            var protocols = new FirmwareProtocolDictionary();
+            foreach (var (serial, channel) in new[] { ("A", 0ul), ("A", 1ul), ("B", 0ul) })
+            {
+                protocols[Handle(serial, channel)] = new NullFirmwareProtocol();
+            }
+            Assert.True(protocols.ContainsKey(Handle("A", 0)) && protocols.ContainsKey(Handle("A", 1)) && protocols.ContainsKey(Handle("B", 0)));
+        }
+
         [Fact]
         public void ToneSequencesCarryTheSensitivityOfTheModelLessTheLinearityOfTheFrequencysBand()
         {

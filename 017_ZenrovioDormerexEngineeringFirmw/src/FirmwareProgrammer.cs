@@ -1025,8 +1025,8 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             /// </summary>
             /// <param name="itemx">The instrument handle to compare to itemy.</param>
             /// <param name="itemy">The instrument handle to be compared to itemx.</param>
-            /// <returns>0 if the handles are equal. -1 if the firmware version or type are different, or if programmer
-            /// is different or if programmer channel is different.</returns>
+            /// <returns>0 if the handles are equal. Otherwise a consistent non-zero order based on programmer channel,
+            /// firmware fields and programmer.</returns>
             public int Compare(InstrumentHandle itemx, InstrumentHandle itemy)
             {
                 // A null handle sorts before any handle that is not null, and two nulls count as
@@ -1044,8 +1044,8 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
 
 
                 // A handle equals another only when every listed field matches. Any other pair
-                // returns -1 whatever the order of the arguments, so no ordering is defined
-                // between different handles beyond "not equal".
+                // is ordered by channel, then the firmware fields, then the programmer's type and
+                // properties, so a handle built again for the same programmer sorts the same way.
                 if ((itemx.Programmer == itemy.Programmer) &&
                     (itemx.ProgrammerChannel == itemy.ProgrammerChannel) &&
                     (itemx.FirmwareConfig.FirmwareID == itemy.FirmwareConfig.FirmwareID) &&
@@ -1055,7 +1055,26 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                     (itemx.FirmwareConfig.PlatformVersion == itemy.FirmwareConfig.PlatformVersion))
                     return 0;
 
-                return -1;
+                int result = CompareField(itemx.ProgrammerChannel, itemy.ProgrammerChannel);
+                if (result == 0)
+                    result = CompareField(itemx.FirmwareConfig.FirmwareID, itemy.FirmwareConfig.FirmwareID);
+                if (result == 0)
+                    result = CompareField(itemx.FirmwareConfig.FittingBreakingVersion, itemy.FirmwareConfig.FittingBreakingVersion);
+                if (result == 0)
+                    result = CompareField(itemx.FirmwareConfig.FittingCompatibleVersion, itemy.FirmwareConfig.FittingCompatibleVersion);
+                if (result == 0)
+                    result = CompareField(itemx.FirmwareConfig.PlatformID, itemy.FirmwareConfig.PlatformID);
+                if (result == 0)
+                    result = CompareField(itemx.FirmwareConfig.PlatformVersion, itemy.FirmwareConfig.PlatformVersion);
+                if (result == 0)
+                    result = string.CompareOrdinal(itemx.Programmer?.ToString(), itemy.Programmer?.ToString());
+
+                return result != 0 ? result : -1;
+            }
+
+            private static int CompareField<T>(T x, T y)
+            {
+                return Comparer<T>.Default.Compare(x, y);
             }
 
             #endregion
