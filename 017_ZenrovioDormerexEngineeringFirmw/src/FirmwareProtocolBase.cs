@@ -1134,9 +1134,8 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         /// <returns></returns>
         protected static int GetRangeLengthInBytes(uint lengthInWords, int bitsPerWord)
         {
-            // Integer division of bitsPerWord by 8 drops any remainder: 12-bit words count as 1
-            // byte each, so 10 words of 12 bits give 10, not 15.
-            return (int)(lengthInWords * (bitsPerWord / 8));
+            // Total bits are rounded up to whole bytes: 10 words of 12 bits give 15.
+            return (int)((lengthInWords * bitsPerWord + 7) / 8);
         }
 
         #endregion  // Shared
