@@ -188,6 +188,14 @@ namespace Tests
         }
 
         [Fact]
+        public void AnInstrumentHandleReadBackIsForwardedAsItCameIn()
+        {
+            // The protocol's type name read from the wire is written again.
+            byte[] bytes = GpbSerializer.Serialize(Handle("A", 1));
+            Assert.Equal(bytes, GpbSerializer.Serialize(GpbSerializer.Deserialize(bytes, new InstrumentHandle())));
+        }
+
+        [Fact]
         public void ToneSequencesCarryTheSensitivityOfTheModelLessTheLinearityOfTheFrequencysBand()
         {
             // The aid plays the sequence: a stand-in for its firmware commands records it.

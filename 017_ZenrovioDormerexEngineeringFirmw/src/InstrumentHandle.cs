@@ -19,6 +19,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
     {
         private FirmwareConfig m_FirmwareConfig;
         private IFirmwareProtocol _firmwareProtocol;
+        private string _firmwareProtocolTypeName;
         private ProgrammerHandle m_ProgrammerHandle;
         private ulong m_ProgrammerChannel;
 
@@ -190,10 +191,9 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             // ComputeSize must mirror Serialize field for field, or the declared length will not
             // match the bytes that are written.
             size += CodedOutputStream.ComputeObjectSize(FirmwareConfigField, this.m_FirmwareConfig.Serializer as IGpbSerializable);
-            // Only the protocol's type name is written, and DeserializeField has no case for field
-            // 3. A deserialized handle therefore has a null FirmwareProtocol, and calling
-            // ComputeSize or Serialize on it then throws.
-            size += CodedOutputStream.ComputeStringSize(FirmwareProtocolField, this.FirmwareProtocol.GetType().FullName);
+            // Only the protocol's type name is written. A deserialized handle has a null
+            // FirmwareProtocol, so the type name read from the stream is written back instead.
+            size += CodedOutputStream.ComputeStringSize(FirmwareProtocolField, this.FirmwareProtocol != null ? this.FirmwareProtocol.GetType().FullName : _firmwareProtocolTypeName);
             size += CodedOutputStream.ComputeObjectSize(ProgrammerHandleField, (IGpbSerializable)m_ProgrammerHandle);
             // The channel is sent as a 32-bit int, so values above int.MaxValue do not survive a
             // round trip.
@@ -231,6 +231,9 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                         m_FirmwareConfig = new FirmwareConfig();
                     stream.ReadObject(m_FirmwareConfig.Serializer as IGpbSerializable);
                     break;
+                case FirmwareProtocolField:
+                    _firmwareProtocolTypeName = stream.ReadString();
+                    break;
                 case ProgrammerHandleField:
                     // A handle received from the stream is always treated as a remote programmer.
                     if (m_ProgrammerHandle == null)
@@ -260,7 +263,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         {
             stream.WriteInt32(VersionField, CurrentVersion);
             stream.WriteObject(FirmwareConfigField, this.m_FirmwareConfig.Serializer as IGpbSerializable);
-            stream.WriteString(FirmwareProtocolField, this.FirmwareProtocol.GetType().FullName);
+            stream.WriteString(FirmwareProtocolField, this.FirmwareProtocol != null ? this.FirmwareProtocol.GetType().FullName : _firmwareProtocolTypeName);
             stream.WriteObject(ProgrammerHandleField, (IGpbSerializable)m_ProgrammerHandle);
             stream.WriteInt32(ProgrammerChannelField, (int)m_ProgrammerChannel);
         }
