@@ -86,8 +86,8 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
             /// </summary>
             public void RestartDSP()
             {
-                // StartDSP is called only when the DspIdle status reads false.
-                if (!FirmwareProtocol.GetStatus(this.InstrumentHandle.ProgrammerChannel, InstrumentStatus.DspIdle))
+                // StartDSP is called only when the DspIdle status reads true.
+                if (FirmwareProtocol.GetStatus(this.InstrumentHandle.ProgrammerChannel, InstrumentStatus.DspIdle))
                 {
                     FirmwareProtocol.StartDSP();
                 }
@@ -751,11 +751,11 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
                 ResetFBCInitCompleteFlag();
 
                 SaveStaticFilters();
-                SaveInitializationFlags();
                 SaveMSGCurvesData();
-                // The MSGData parameter values are written last, after SaveMSGCurvesData has
-                // attached the results to the firmware data.
+                // The MSGData parameter values are written after SaveMSGCurvesData has
+                // attached the results to the firmware data; the initialization flags come last.
                 SaveMsgDataToEEPROM();              
+                SaveInitializationFlags();
             }
 
             /// <summary>
