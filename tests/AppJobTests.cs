@@ -330,6 +330,8 @@ namespace Tests
 			// from the last memory change.
 			Until(() => Enabled("mute_button") && Enabled("leftVolumeSlider") && Enabled("rightVolumeSlider"));
 			Device.Seek("leftVolumeSlider", 150);
+			// The slider's write reaches the aid through the volume throttler, off the UI thread.
+			Until(() => ConnectionState.Instance.AidDispenser.LeftAid.Volume == 150);
 			Device.Tap("mute_button");
 			Device.Tap("Tinnitus");
 			Device.Tap("tinnitus_slider");
