@@ -521,11 +521,10 @@ firmwareProtocolx.Optimize = true;
 
                 if (definition is FirmwareDefinition)
                 {
-                    // This return leaves the whole loop, not just this aid. If the first aid's
-                    // definition already has the FBCInitData block, later aids in the list are
-                    // skipped too.
+                    // This skips only this aid. If its definition already has the FBCInitData
+                    // block, the extension is not appended again, and later aids are still handled.
                     if (definition.MemoryBlockCollection.CreateOrFind(Memory.MemoryTypeID.FBCInitData) != null)
-                        return;
+                        continue;
                 }
 
                 FirmwareDataBuilder.AppendToFirmwareDefinition(definition,
@@ -963,7 +962,7 @@ firmwareProtocolx.Optimize = true;
                 if (instrument.FirmwareData.GetParameterCollection(Memory.MemoryTypeID.GlobalParamsMemory) == null)
                 {
                     ((IRemoteableFirmwareProtocol) instrument.InstrumentHandle.FirmwareProtocol).Read(instrument.InstrumentHandle,
-                        instrument.FirmwareData, Memory.MemoryTypeID.FBCInitData, true);
+                        instrument.FirmwareData, Memory.MemoryTypeID.GlobalParamsMemory, true);
                 }
 
                 instrument.ReadCalculationResult(false);
