@@ -77,6 +77,29 @@ namespace Tests
         }
 
         [Fact]
+        public void EDFImageTakesTheAddressThatFollowsASpaceAfterTheTab()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "edf-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "block.de"), "00FF\n1234\n");
+                string path = Path.Combine(folder, "image.edf");
+                File.WriteAllText(path, "filename:\tblock.de\neeprom_address:\t 0x20000\n");
+                var image = new EDFFlashMemoryImage(path);
+                image.Load();
+
+                MemoryBlockDefinition block = image.MemoryBlocks.Single();
+                Assert.Equal(0x20000u, block.BaseInstrumentAddress);
+                Assert.Equal(MemoryTypeID.FLASH, block.MemoryType);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void EEPROMImageRoundTripsBlockHeaderAndWordsAndRejectsUnknownIds()
         {
             var block = new MemoryBlockDefinition(6, 16, true);

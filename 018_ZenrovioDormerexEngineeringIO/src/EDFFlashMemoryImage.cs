@@ -142,7 +142,10 @@ namespace Zenrovio.Dormerex.Engineering.IO
                 {
                   // The 0, x and X characters are all trimmed from the left, so "0x0" or "000"
                   // becomes empty and maps to address 0.
-                  string temp = tokens[1].TrimStart(new char[]{'0','x','X'});
+                  string addressToken = tokens[1];
+                  for (int t = 2; addressToken.Length == 0 && t < tokens.Length; t++)
+                    addressToken = tokens[t];
+                  string temp = addressToken.TrimStart(new char[]{'0','x','X'});
                   MemoryBlockDefinition mb = new MemoryBlockDefinition( );
 
                   // The width comes from the digit count on the first line of the .de file.
@@ -154,7 +157,7 @@ namespace Zenrovio.Dormerex.Engineering.IO
 
                   mb.IsBigEndian = true;
 
-                  if (tokens[1].Length > 0 && temp.Length == 0)
+                  if (addressToken.Length > 0 && temp.Length == 0)
                   {
                     mb.BaseInstrumentAddress = 0;
                   }
