@@ -123,8 +123,8 @@ namespace Zenrovio.Translation
         }
 
         /// <summary>
-        /// _Resources stays null until the first SetContext. GetObject and the override fallback in
-        /// GetString depend on it.
+        /// _Resources stays null until the first SetContext. GetObject depends on it, and the
+        /// override fallback in GetString uses it once loaded.
         /// </summary>
         private void Initialize()
         {
@@ -237,7 +237,7 @@ namespace Zenrovio.Translation
 
         /// <summary>
         /// An override bypasses the provider. If the override returns null, the text comes from
-        /// _Resources instead.
+        /// _Resources instead, or from the provider while _Resources is not loaded.
         /// </summary>
         public string GetString(string key)
         {
@@ -245,7 +245,7 @@ namespace Zenrovio.Translation
 
             if (TranslationOverride != null)
             {
-                foundText = TranslationOverride(key, TargetAudience, Locale) ?? _Resources.GetString(key);
+                foundText = TranslationOverride(key, TargetAudience, Locale) ?? (_Resources != null ? _Resources.GetString(key) : _iStringProvider.GetTranslatedText(Software, TargetAudience, Locale, key));
             }
             else
             {
