@@ -97,6 +97,28 @@ namespace Tests
         }
 
         [Fact]
+        public void PlatformOfAPartPackageLeadsToAFeaturePackageAskedForWithoutFeatures()
+        {
+            var builder = Open<SQLiteEngineeringBuilderData>();
+            InsertPlatformAndInstrument();
+            Insert("MODELPART", "ID", 100, "MODELPARTTYPE", 1);
+            Insert("MODELPARTPACKAGEITEM", "ID", 130, "MODELPARTPACKAGE", 110, "PART", 100);
+            Insert("MODELPARTPLATFORMREVMAP", "ID", 140, "MODELPART", 100, "PLATFORMREVISION", 10);
+            Insert("FIRMWAREFEATUREPACKAGE", "ID", 160);
+            Insert("FIRMWAREFEATUREPACKAGEITEM", "ID", 150, "FIRMWAREFEATUREPACKAGE", 160, "FIRMWAREFEATURE", 2);
+            Insert("FIRMWAREFEATUREPACKAGEMAP", "ID", 170, "FIRMWAREFEATUREPACKAGE", 160, "PLATFORMFIRMWAREREVISION", 40);
+
+            // The platform comes back as its version, as the other identity lookups take it.
+            int platform = 0;
+            string platformRevision = null;
+            Assert.True(builder.IdentifyFieldsToPlatform(110, 5, "3", ref platform, ref platformRevision));
+            Assert.Equal(12, platform);
+            Assert.Equal("2", platformRevision);
+
+            Assert.Equal(160, builder.GetNewFirmwareFeaturePackageID(5, 3, platform, 2, new int[0], new int[0]));
+        }
+
+        [Fact]
         public void FirmwareDefinitionPlatformAndBootloaderAreFoundForOneBuildOfAGroup()
         {
             var firmwareData = Open<SQLiteEngineeringFirmwareData>();
