@@ -181,6 +181,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PartsOfAPlatformAreFoundByThePlatformAndItsRevision()
+        {
+            var services = Open<SQLiteEngineeringDataServicesData>();
+            Insert("PLATFORMREVISION", "ID", 10, "PLATFORM", 1, "VERSION", "2");
+            Insert("MODELPART", "ID", 100, "MODELPARTTYPE", 1, "NAME", "receiver");
+            Insert("HYBRID", "ID", 180, "PLATFORMREVISION", 10);
+            Insert("MODELPARTHYBRIDMAP", "ID", 190, "MODELPART", 100, "HYBRID", 180);
+
+            using (var reader = services.GetPartsByPlatform(1, "2"))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("receiver", reader["NAME"]);
+            }
+        }
+
+        [Fact]
         public void VoiceSetDataBlockPacksPhrasesIntoTheWordSizeOfTheChip()
         {
             var voiceData = Open<SQLiteVoiceData>();

@@ -87,13 +87,13 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 		  "  AND MODELPART.ID = MODELPARTPACKAGE.PRIMARYMODELPART ORDER BY MODELPARTPACKAGE.ID ";
 
 		/// <summary>
-		/// {0} is compared with PLATFORMREVISION.ID and {1} with its VERSION text. The trailing
+		/// {0} is compared with PLATFORMREVISION.PLATFORM and {1} with its VERSION text. The trailing
 		/// ORDER BY also orders the union built in GetPartsByPlatformAndFirmware.
 		/// </summary>
 		const string GET_PARTSBYPLATFORM =
 			"SELECT MODELPART.ID, MODELPART.NAME, MODELPART.MODELPARTTYPE " +
 			"FROM MODELPART, MODELPARTHYBRIDMAP, HYBRID, PLATFORMREVISION " +
-			"WHERE PLATFORMREVISION.ID = {0} " +
+			"WHERE PLATFORMREVISION.PLATFORM = {0} " +
 			"  AND PLATFORMREVISION.VERSION = '{1}' " +
 			"  AND PLATFORMREVISION.ID = HYBRID.PLATFORMREVISION " +
 			"  AND HYBRID.ID = MODELPARTHYBRIDMAP.HYBRID " +
