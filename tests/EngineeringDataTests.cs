@@ -162,6 +162,19 @@ namespace Tests
         }
 
         [Fact]
+        public void CurrentProductionFirmwareIsTheBuildMarkedCurrentForTheInstrument()
+        {
+            var firmwareData = Open<SQLiteEngineeringFirmwareData>();
+            InsertPlatformAndInstrument();
+            InsertBuild(200, 5, 1, 11, 0, 3, "F", "Y", 7, 2);
+            InsertBuild(201, 5, 2, 0, 0, 3, "F", "Y", 7, 2);
+            Insert("FIRMWAREBUILDINSTRUMENTMAP", "ID", 1, "ENGINEERINGINSTRUMENT", 1526, "FIRMWAREBUILD", 200, "ISCURRENTVERSION", "N");
+            Insert("FIRMWAREBUILDINSTRUMENTMAP", "ID", 2, "ENGINEERINGINSTRUMENT", 1526, "FIRMWAREBUILD", 201, "ISCURRENTVERSION", "Y");
+
+            Assert.Equal(201, firmwareData.GetCurrentProductionFirmware(1526));
+        }
+
+        [Fact]
         public void FirmwareImagesAreReadByColumnPositionAndDecoded()
         {
             var firmwareData = Open<SQLiteEngineeringFirmwareData>();
