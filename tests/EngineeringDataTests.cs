@@ -210,6 +210,31 @@ namespace Tests
         }
 
         [Fact]
+        public void MeasurementSetsOfTheNewestMappedModelRevisionAndAdrsParametersInKeyOrderAreRead()
+        {
+            var modelData = Open<SQLiteModelFactoryData>();
+            // The catalog maps the demo receiver's two sets to model revision 90001; a newer
+            // revision mapped to nothing does not hide them.
+            Insert("MODELREVISION", "ID", 90002, "NAME", "newer");
+            int sets = 0;
+            using (var reader = modelData.GetModelMeasurementSets_AcousticUseCase(0, null, 0, null, 0, new[] { 90001 }))
+            {
+                while (reader.Read())
+                {
+                    Assert.Equal(90001, Convert.ToInt32(reader["MODELREVISION"]));
+                    sets++;
+                }
+            }
+            Assert.Equal(2, sets);
+
+            // ADRS measurements are keyed by frequency.
+            Insert("ACOUSTICPLUMBINGITEM", "ID", 1, "ADRSMODELMEASUREMENTSET", 500);
+            Insert("MODELMEASUREMENT", "ID", 1, "MODELMEASUREMENTSET", 500, "KEY", 1000.0, "VALUE", 2.5);
+            Insert("MODELMEASUREMENT", "ID", 2, "MODELMEASUREMENTSET", 500, "KEY", 250.0, "VALUE", 1.5);
+            Assert.Equal(new[] { 1.5, 2.5 }, modelData.GetAdrsParameters(1));
+        }
+
+        [Fact]
         public void VoiceSetDataBlockPacksPhrasesIntoTheWordSizeOfTheChip()
         {
             var voiceData = Open<SQLiteVoiceData>();
