@@ -124,6 +124,14 @@ namespace Tests
         }
 
         [Fact]
+        public void WordsThatFillTheBlockToItsEndAreAllCopied()
+        {
+            var block = new MemoryBlockDefinition(20, 16, true) { ParentMemoryType = MemoryTypeID.None };
+            block.CopyFrom(new ushort[] { 1, 2, 3, 4, 5, 6, 7, 8 }, 2);
+            Assert.Equal(8ul, block.Data(9));
+        }
+
+        [Fact]
         public void ParametersAreEncodedIntoAndDecodedFromTheirBits()
         {
             var data = NewFirmwareData();

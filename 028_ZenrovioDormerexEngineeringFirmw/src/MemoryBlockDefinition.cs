@@ -680,6 +680,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                 if (parentblock.m_MemoryId != this.m_ParentMemoryId)
                 {
                     this.m_ParentMemoryId = parentblock.MemoryID;
+                    this.m_parentMemoryTypeStale = true;
                 }
             }
             // A block with an assigned parent is served from the parent's buffer, so it is marked
@@ -879,9 +880,9 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
             bool fShortage = false;
 
             uint sourceLength = (uint)source.Length;
-            // Example: a 10-word block with DSPAddress 2 gives borderLength 9-2 = 7. A longer
-            // source writes 7 words, at addresses 2 to 8, before the exception below is thrown.
-            uint borderLength = ((uint)(BufferLengthInWords - 1)) - DSPAddress;
+            // Example: a 10-word block with DSPAddress 2 gives borderLength 10-2 = 8. A longer
+            // source writes 8 words, at addresses 2 to 9, before the exception below is thrown.
+            uint borderLength = ((uint)BufferLengthInWords) - DSPAddress;
 
             // A source that is too long is partly written first, so the block holds the truncated
             // data when the exception is raised.
@@ -2001,7 +2002,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
             // The parent link is resolved in the transaction collection, so parent blocks must be
             // cloned into it before their children. A parent that is missing there leaves the link
             // null.
-            cloneBlock.m_ParentBlock = transactionCollection.Find(this.m_ParentMemoryType);
+            cloneBlock.m_ParentBlock = transactionCollection.Find(this.m_ParentMemoryId);
 
             transactionCollection.Add(cloneBlock);
         }
@@ -2280,6 +2281,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                     if (MemoryTypeIDStrings.Instance.StringToEnumMap.Contains(value))
                     {
                         m_ParentMemoryId = (int)MemoryTypeIDStrings.Instance.StringToEnumMap[value];
+                        m_parentMemoryTypeStale = true;
                     }
                     else
                     {
