@@ -132,6 +132,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ARangeReadBackKeepsTheNameOfItsMemoryType()
+        {
+            var range = new MemoryRange { MemoryTypeID = MemoryTypeID.EEPROM_Memory1, Length = 1 };
+            var back = GpbSerializer.Deserialize(GpbSerializer.Serialize(range), new MemoryRange());
+            Assert.Equal(range.MemoryTypeName, back.MemoryTypeName);
+        }
+
+        [Fact]
         public void ParametersAreEncodedIntoAndDecodedFromTheirBits()
         {
             var data = NewFirmwareData();

@@ -79,7 +79,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
         {
             get { return m_MemoryType; }
             // Only the number changes here, and MemoryTypeName keeps its previous value.
-            // DeserializeField sets the type through this setter.
+            // DeserializeField sets the type through MemoryTypeID so the name is kept matched.
             set { m_MemoryType = value; }
         }
         /// <summary>
@@ -147,7 +147,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                         throw new System.Data.VersionNotFoundException("MemoryRange.DeserializeField: Version Mismatch");
                     break;
                 case MemoryTypeField:
-                    MemoryType = stream.ReadInt32();
+                    MemoryTypeID = (MemoryTypeID)stream.ReadInt32();
                     break;
                 case StartAddressField:
                     StartAddress = stream.ReadUInt32();
