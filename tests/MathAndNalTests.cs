@@ -79,6 +79,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Nl1AidedGainIsAGainNotAnOutputLevel()
+        {
+            NalNonLinear.InitializeNL1();
+            int[] mild = { 30, 30, 30, 30, 30, 30, 30, 30, 999 };
+            double[] insertion = new double[2], aided = new double[2];
+            NalNonLinear.GainAt(ref insertion, 65, 1, 0, 0, new[] { 0, 9 }, mild, mild, 0, 0, 1, 0, 1, 0, 0, 0);
+            NalNonLinear.GainAt(ref aided, 65, 1, 0, 1, new[] { 0, 9 }, mild, mild, 0, 0, 1, 0, 1, 0, 0, 0);
+            // Aided gain is the insertion gain plus the open ear's own gain, a few dB at 1 kHz.
+            Assert.InRange(aided[1] - insertion[1], 0, 20);
+        }
+
+        [Fact]
         public void Nl2OutputLimitAndCrossoverFollowTheAudiogram()
         {
             double[] ac = { 60, 60, 60, 60, 60, 60, 60, 60, 60 };

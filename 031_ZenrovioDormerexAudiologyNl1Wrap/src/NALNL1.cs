@@ -296,7 +296,7 @@ namespace Zenrovio.Dormerex.Audiology.Nl1Wrapper
                 {
                     double outBand = NL1DLL.rear(channel, AC_1[channel], ASTLdt, L, cochlearFilterBandwidth[channel],
                         BC_0db[channel], direction, mic, AC_2[channel], AC_other[channel], noOfAids) + L;
-                    REAR[channel] = Math.Min(outBand, resonanceResponse[channel]) + L;
+                    REAR[channel] = Math.Min(outBand, resonanceResponse[channel]);
                 }
 
             }
@@ -1477,7 +1477,7 @@ namespace Zenrovio.Dormerex.Audiology.Nl1Wrapper
                 }
                 if (selection == 1)
                 {
-                    RealEarAidedResponse(ref gains, ref AC, ref BC, inputLevel, direction, mic, limiting, channels, ref ACother, noOfAids, true, level);
+                    RealEarAidedGain(ref gains, ref AC, ref BC, inputLevel, direction, mic, limiting, channels, ref ACother, noOfAids, true, level);
                     Gain[channel] = gains[freq];
                 }
                 if (selection == 2 || selection == 3)
