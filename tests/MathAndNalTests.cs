@@ -125,5 +125,14 @@ namespace Tests
             new TargetMatchService().CalculatePointOnLine(50, 70, 90, 30, 40, 50, 100, out double y);
             Assert.Equal(55, y, 9);
         }
+
+        [Fact]
+        public void TargetMatchLineTakesTheLoudGainByDefault()
+        {
+            // Soft 30, average 25 and loud 10 dB at 50, 70 and 90 dB: least squares, slope -0.5.
+            new TargetMatchService().CalculateTwoPointsUsingBestSlopeAndRecommendedGains(new[] { 30.0 }, new[] { 25.0 }, new[] { 10.0 },
+                new[] { 50.0 }, new[] { 90.0 }, 50, 70, 90, out double[] low, out double[] high);
+            Assert.Equal(20, low[0] - high[0], 9);
+        }
     }
 }

@@ -1,7 +1,7 @@
 namespace Zenrovio.Dormerex.Audiology.TargetMatch
 {
    /// <summary>
-   /// Chooses how the compression slope is fitted when loud levels are excluded.
+   /// Chooses how the compression slope is fitted when loud levels are included.
    /// </summary>
    public enum ErrorOptimization
    {

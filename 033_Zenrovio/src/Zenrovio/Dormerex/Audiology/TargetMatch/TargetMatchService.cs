@@ -302,7 +302,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
                    iavg = inputLevelAverageGainCalc,
                    iloud = inputLevelLoudGainCalc;
 
-            if (!IncludeLoudLevelForCompressionCalculation)
+            if (IncludeLoudLevelForCompressionCalculation)
             {
                // PeakReduction takes the slope from the soft and loud gains only. The intercept
                // makes the line pass through the average of the soft and average points, using 120
@@ -322,7 +322,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
             }
             else
             {
-               // With the loud level included, the line goes exactly through the soft and average
+               // With the loud level excluded, the line goes exactly through the soft and average
                // points. For example, s = 30, a = 25 at 50 and 70 dB gives slope -0.25 and
                // intercept 42.5.
                slope = ((a - s) / (iavg - isoft));
@@ -769,7 +769,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
          {
             List<int> banddata = new List<int>();
 
-            for (int cnt = 0; cnt < keyIndex - 1; cnt++)
+            for (int cnt = 0; cnt < keyIndex; cnt++)
             {
                banddata.Add(arrBandBoundaries[cnt]);
             }
@@ -958,7 +958,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
             {
                ++b;
 
-               response_freqs_set = GetKeysInFrequencyRange(bandCrossovers[x1 + (j - 1)], bandCrossovers[x1 + j], chan == 0, frequencies);
+               response_freqs_set = GetKeysInFrequencyRange(bandCrossovers[x1 + (j - 1)], bandCrossovers[x1 + j], false, frequencies);
                
                xLoud = xAvg = xSoft = 0;
 
