@@ -89,6 +89,13 @@ namespace Tests
         }
 
         [Fact]
+        public void FootprintElementsWithoutAnIdAreSkipped()
+        {
+            string json = JsonUtils.ConvertXMLMemoryFootprintToJSON(Footprint.Replace("<Parameter ID=\"Volume\"", "<Parameter"));
+            Assert.Equal("1.5", JsonUtils.Deserialize(json)["SpeechCompressionRatio"][0]);
+        }
+
+        [Fact]
         public void AidCharacteristicsAreDecodedAndEncoded()
         {
             // Available memories: one bit per memory, least significant bit first, 8 per byte.

@@ -80,8 +80,8 @@ namespace evlaLio.Data
                         {
                             var id = reader.GetAttribute("ID");
                             // Elements without an ID attribute give null here, and
-                            // ContainsKey(null) throws ArgumentNullException.
-                            if (returnDictionary.ContainsKey(id))
+                            // are skipped.
+                            if (id != null && returnDictionary.ContainsKey(id))
                             {
                                 // A missing or non-numeric Channel attribute throws.
                                 var channel = int.Parse(reader.GetAttribute("Channel"));
