@@ -129,10 +129,23 @@ namespace evlaLio.Data
 
 		public void RefreshAllMemories()
 		{
+			var customInUse = this.CustomMemories?.FirstOrDefault(x => x.IsInUse);
+			var professionalInUse = _professionalMemories?.FirstOrDefault(x => x.IsInUse);
 			this.CustomMemories = _store.GetUserMemories();
 			this.CustomMemories.Sort((a, b) => a.SortOrder - b.SortOrder);
 			_professionalMemories = _store.GetProfessionalMemories();
 			_professionalMemories.Sort((a, b) => a.SortOrder - b.SortOrder);
+			RestoreInUse(this.CustomMemories, customInUse);
+			RestoreInUse(_professionalMemories, professionalInUse);
+		}
+
+		private static void RestoreInUse(List<IGeoMemory> memories, IGeoMemory previousInUse)
+		{
+			if (memories == null || previousInUse == null)
+				return;
+			var same = memories.FirstOrDefault(x => x.MemoryIndex == previousInUse.MemoryIndex);
+			if (same != null)
+				same.IsInUse = true;
 		}
 
 		public void RefreshCustomMemories()
@@ -348,9 +361,12 @@ namespace evlaLio.Data
 				{
 					MemoryIndex = memoryID,
 				};
-				// May return null if the store lookup or creation throws; the null is still added
+				// May return null if the store lookup or creation throws; a null is not added
 				// to the list.
 				var memory = AddJuiceToBTMemory( btMemory );
+				if ( memory == null ) {
+					return;
+				}
 				_professionalMemories.Add( memory );
 				_professionalMemories.Sort( (a, b) => a.SortOrder - b.SortOrder );
 			}
