@@ -133,8 +133,7 @@ namespace evlaLio.Data
 			// the lower-case b prefix.
 			Dictionary<string, object> properties = new Dictionary<string, object>();
 			properties.Add("Type", CouchbaseConstants.SoundPointType);
-			// MD5 is written but not read back by the dictionary constructor, so a table loaded
-			// from the document store has it null.
+			// MD5 is read back by the dictionary constructor when the key is present.
 			properties.Add("MD5", MD5);
 			properties.Add("TRows", TRows);
 			properties.Add("TCols", TCols);
@@ -153,6 +152,7 @@ namespace evlaLio.Data
 
 		public SoundPointTable(IDictionary<string, object> sourceValues)
 		{
+			this.MD5 = sourceValues.ContainsKey("MD5") ? sourceValues["MD5"] as string : null;
 			this.TRows = System.Convert.ToInt32(sourceValues["TRows"]);
 			this.TCols = System.Convert.ToInt32(sourceValues["TCols"]);
 			// Each data field is decoded from base64; a missing key or null value throws.
