@@ -113,6 +113,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Nl2EarSimulatorGainAndCouplerCurveCoverTheHighBands()
+        {
+            double[] ac = { 60, 60, 60, 60, 60, 60, 60, 60, 60 };
+            double[] bc = { 999, 999, 999, 999, 999, 999, 999, 999, 999 };
+            double[] esg = new double[19], io = new double[100], ioUnlimited = new double[100];
+            Assert.Equal(0, NalNonLinear2.EarSimulatorGain_NL2(esg, ac, bc, 65, 0, 0, 1, 1, 0, 0, new double[9], 1, 0, 0, 0, new int[19]));
+            Assert.True(esg[12] > 0);
+            // The 2 kHz coupler curve, 50 to 90 dB in.
+            Assert.Equal(0, NalNonLinear2.TccInputOutputCurve_NL2(io, ioUnlimited, ac, bc, 12, 50, 90, 1, 1, 0, 0, 0, 0, new double[9], 1, 0, 0, 0, new int[100]));
+            Assert.True(io[40] > io[0]);
+        }
+
+        [Fact]
         public void TargetMatchScoresRmsErrorAndFitsThreeLevelLine()
         {
             var response = new Curve(new[] { 1000, 4000, 8000 }, new[] { 10.0, 20.0, 50.0 });

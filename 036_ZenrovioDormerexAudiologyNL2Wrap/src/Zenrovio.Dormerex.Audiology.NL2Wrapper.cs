@@ -779,7 +779,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 					{
 						// A 999 threshold marker is passed through unchanged. It survives the
 						// clamp to 0 below.
-						if (BC_sl[m] == 999.0)
+						if (H[m] == 999.0)
 							ESG[m] = 999.0;
 						else
 							ESG[m] = Math.Min(REIG[m] + nl2.REURindiv[m] - nl2.MLE[aidType, dirmic, m] - nl2.RECDh_indiv[m] + L, SSPL[m])
@@ -794,7 +794,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 					}
 					for (m = 0; m < 19; m++)
 					{
-						if (BC_sl[m] == 999.0)
+						if (H[m] == 999.0)
 							ESG[m] = 999.0;
 						else
 							ESG[m] = Math.Min(reig[m] - nl2.MLE[aidType, dirmic, m]
@@ -1023,12 +1023,12 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 				{
 					// The level at the microphone is the input plus band correction minus CF, then
 					// minus the microphone location effect.
-					reig[m] = GainAt_NL2_Internal(graphFreq, 0, AC, BC, currLevel + nl2.BWC[graphFreq] - nl2.CF - nl2.MLE[aidType, dirmic, graphFreq], 0, channels, direction, mic, AC_slothr, noOfAids);
+					reig[m] = GainAt_NL2_Internal(graphFreq, 0, AC, BC, currLevel + nl2.BWC[graphFreq] - nl2.CF - nl2.MLE[aidType, dirmic, graphFreq], 0, channels, direction, mic, ACother, noOfAids);
 					if (target == 0) // neutral processing
 						TccIOunl[m] = reig[m] + nl2.REURindiv[graphFreq] + currLevel - nl2.MLE[aidType, dirmic, graphFreq] - nl2.RECDh_indiv[graphFreq];
 					else
 						TccIOunl[m] = reig[m] + currLevel - nl2.MLE[aidType, dirmic, graphFreq] - nl2.RECDh_indiv[graphFreq];
-					if (BC_sl[graphFreq] == 999.0)
+					if (H[graphFreq] == 999.0)
 						TccIO[m] = 999.0;
 					else
 						TccIO[m] = Math.Min(TccIOunl[m], SSPL[graphFreq]);
@@ -1125,7 +1125,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 				currLevel = startLevel;
 				for (m = 0; m < finishLevel + 1 - startLevel; m++)
 				{
-					reig[m] = GainAt_NL2_Internal(graphFreq, 0, AC, BC, currLevel + nl2.BWC[graphFreq] - nl2.CF - nl2.MLE[aidType, dirmic, graphFreq], 0, channels, direction, mic, AC_slothr, noOfAids);
+					reig[m] = GainAt_NL2_Internal(graphFreq, 0, AC, BC, currLevel + nl2.BWC[graphFreq] - nl2.CF - nl2.MLE[aidType, dirmic, graphFreq], 0, channels, direction, mic, ACother, noOfAids);
 					if (target == 0) // neutral processing
 						tccio[m] = reig[m] + nl2.REURindiv[graphFreq] + currLevel - nl2.MLE[aidType, dirmic, graphFreq] - nl2.RECDh_indiv[graphFreq];
 					else
@@ -1399,7 +1399,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 			try
 			{
 				nl2.convertToNL2Freqs(AC, AC_slHTL);
-				nl2.convertToTOF(AC, H);
+				nl2.convertToTOF(AC_slHTL, H);
 
 				// Entry 0 stays 0 Hz, so after sorting the lowest channel starts at 0. Entries the
 				// search never sets also stay 0.
