@@ -81,6 +81,19 @@ namespace Tests
         }
 
         [Fact]
+        public void BitFieldEndingInsideAByteKeepsTheBitsAfterIt()
+        {
+            // Ten bits from bit 4 of byte 0; the last two bits of byte 1 belong to the next field.
+            var buffer = new ArrayByteBuffer(new byte[] { 0x00, 0x03 });
+            var field = new BitMaskField("Gain", 0, 4, 10, true, buffer);
+
+            field.ValueAsByteArray = new byte[] { 0xFF, 0xC0 };
+
+            Assert.Equal(new byte[] { 0x0F, 0xFF }, buffer.Data);
+            Assert.Equal(new byte[] { 0xFF, 0xC0 }, field.ValueAsByteArray);
+        }
+
+        [Fact]
         public void StoredDataIsCompressedAndEncryptedWithItsTypeInTheHeader()
         {
             byte[] plain = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("memory 1 volume 12; ", 40)));

@@ -365,11 +365,10 @@ namespace Zenrovio.Framework
             {
 
                 // Each chunk is limited by the bits left in the current input byte and in the
-                // current output byte. A limit of bitsToCopy also caps the chunk, though it is not
-                // reduced by bitsCopied. Because a chunk never exceeds the bits remaining in its
-                // byte, the total stays in range.
-                int inputBits = Math.Min(8 - startInputByteBit, bitsToCopy);
-                int outputBits = Math.Min(8 - startOutputByteBit, bitsToCopy);
+                // current output byte. The bits still to be copied also cap the chunk, so the
+                // total stays in range.
+                int inputBits = Math.Min(8 - startInputByteBit, bitsToCopy - bitsCopied);
+                int outputBits = Math.Min(8 - startOutputByteBit, bitsToCopy - bitsCopied);
 
                 int bitsTransferred = Math.Min(inputBits, outputBits);
 
