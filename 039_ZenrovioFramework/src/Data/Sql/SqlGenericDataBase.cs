@@ -45,6 +45,8 @@ namespace Zenrovio.Framework.Data.Sql
             // Source=/data/app/devices.db;Version=3".
             String connectionTemplate = "Data Source={0}{1};Version=3";
             var connection = String.Format(CultureInfo.InvariantCulture, connectionTemplate, _databaseFactory.DatabasePath, databaseFileName); 
+            if (!String.IsNullOrEmpty(password))
+                connection += ";Password=" + password;
 
             IDbConnection myConnection = _databaseFactory.GetConnection(connection);
             myConnection.Open();
