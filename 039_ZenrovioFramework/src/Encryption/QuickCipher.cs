@@ -15,8 +15,9 @@ namespace Zenrovio.Framework.Encryption
 
 		public string Decrypt(byte[] encryptedBytes)
 		{
-			TransformArray(encryptedBytes);
-            return Encoding.UTF8.GetString(encryptedBytes);
+			var bytes = (byte[])encryptedBytes.Clone();
+			TransformArray(bytes);
+            return Encoding.UTF8.GetString(bytes);
 		}
 
 
