@@ -102,16 +102,21 @@ namespace Zenrovio.Framework
                 _stringToEnumMap = new StringToEnumMapCaseInsensitive(System.Enum.GetValues(_enumType).Length);
             }
 
-            // Enums with aliased values can produce duplicate keys, and Add then throws. The
-            // exception is logged and the remaining members are skipped, so the maps can end up
-            // partial.
+            // Enums with aliased values can produce duplicate keys; keys already present are
+            // skipped so the remaining members are still added.
             try
             {
                 foreach (System.Enum enumValue in System.Enum.GetValues(_enumType))
                 {
                     string bleh = enumValue.ToString();
-                    _enumToStringMap.Add(enumValue, bleh);
-                    _stringToEnumMap.Add(bleh, enumValue);
+                    if (!_enumToStringMap.Contains(enumValue))
+                    {
+                        _enumToStringMap.Add(enumValue, bleh);
+                    }
+                    if (!_stringToEnumMap.Contains(bleh))
+                    {
+                        _stringToEnumMap.Add(bleh, enumValue);
+                    }
                 }
             }
             catch (Exception ex)
