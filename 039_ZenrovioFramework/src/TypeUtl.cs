@@ -5,12 +5,14 @@ namespace Zenrovio.Framework
     public class TypeUtl
     {
         /// <summary>
-        /// SByte and Int16 are not included, so enums with those underlying types are rejected by
+        /// Returns true for every integral type that can underlie an enum accepted by
         /// GetMinAndMaxInt32EnumValues.
         /// </summary>
         public static bool IsIntegralType(System.Type type)
         {
             if ((type == typeof(System.Byte)) ||
+                (type == typeof(System.SByte)) ||
+                (type == typeof(System.Int16)) ||
                 (type == typeof(System.UInt16)) ||
                 (type == typeof(System.Int32)) ||
                 (type == typeof(System.UInt32)) ||
