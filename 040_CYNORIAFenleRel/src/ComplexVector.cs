@@ -68,9 +68,9 @@ namespace CYNORIA.FenleRel
                 throw new ArgumentException("The length of both vectors must be the same.");
             }
 
-            // Index stays -1 when element 0 holds the largest difference, so -1 means position 0,
-            // not "no difference found".
-            var index = -1;
+            // Index starts at 0, so position 0 is reported when element 0 holds the largest
+            // difference.
+            var index = 0;
             // Element 0 is read before the loop, so two empty vectors of equal length throw here
             // instead of returning.
             double max = Complex.Abs(lhs[0] - rhs[0]);
@@ -142,8 +142,14 @@ namespace CYNORIA.FenleRel
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            // The hash depends on the underlying storage object, not on the element values.
-            return Value.GetHashCode();
+            // The hash depends on the element values, matching Equals.
+            var hash = 17;
+            for (var i = 0; i < this.Length; i++)
+            {
+                hash = unchecked(hash * 31 + this[i].GetHashCode());
+            }
+
+            return hash;
         }
 
 
@@ -1071,10 +1077,10 @@ namespace CYNORIA.FenleRel
         /// <returns>The result of the operator.</returns>
         public static bool operator ==(ComplexVector lhs, ComplexVector rhs)
         {
-            // A null on either side gives false, so two nulls compare as not equal.
+            // A null on one side only gives false; two nulls compare as equal.
             if (ReferenceEquals(lhs, null))
             {
-                return false;
+                return ReferenceEquals(rhs, null);
             }
 
             if (ReferenceEquals(rhs, null))
@@ -1104,16 +1110,15 @@ namespace CYNORIA.FenleRel
         /// <returns>The result of the operator.</returns>
         public static bool operator !=(ComplexVector lhs, ComplexVector rhs)
         {
-            // Unlike ==, this throws on null instead of answering, so != is not always the
-            // negation of ==.
+            // Like ==, this answers for null operands, so != is always the negation of ==.
             if (ReferenceEquals(lhs, null))
             {
-                throw new ArgumentNullException("lhs");
+                return !ReferenceEquals(rhs, null);
             }
 
             if (ReferenceEquals(rhs, null))
             {
-                throw new ArgumentNullException("rhs");
+                return true;
             }
 
             if (lhs.Length != rhs.Length)
