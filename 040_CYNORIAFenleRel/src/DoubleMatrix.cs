@@ -124,9 +124,9 @@ namespace CYNORIA.FenleRel
                 throw new ArgumentException("The dimensions of both matrices must be the same.");
             }
 
-            // Row and column stay -1 when element (0, 0) holds the largest difference.
-            var row = -1;
-            var col = -1;
+            // Row and column start at 0, matching the initial maximum taken from element (0, 0).
+            var row = 0;
+            var col = 0;
             // Element (0, 0) is read before the loop, so empty matrices throw here.
             double max = Math.Abs(lhs[0, 0] - rhs[0, 0]);
 
@@ -219,9 +219,8 @@ namespace CYNORIA.FenleRel
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            // The hash depends on the underlying storage object, while equality uses a tolerance
-            // on values.
-            return Value.GetHashCode();
+            // The hash depends only on the dimensions, since equality uses a tolerance on values.
+            return (this.RowCount * 397) ^ this.ColumnCount;
         }
 
 
@@ -260,10 +259,10 @@ namespace CYNORIA.FenleRel
         /// <returns>The result of the operator.</returns>
         public static bool operator ==(DoubleMatrix matrix1, DoubleMatrix matrix2)
         {
-            // A null on either side gives false, so two nulls compare as not equal.
+            // A null on one side gives false; two nulls compare as equal.
             if (ReferenceEquals(matrix1, null) || ReferenceEquals(matrix2, null))
             {
-                return false;
+                return ReferenceEquals(matrix1, matrix2);
             }
 
             if (matrix1.ColumnCount != matrix2.ColumnCount || matrix1.RowCount != matrix2.RowCount)
@@ -295,7 +294,7 @@ namespace CYNORIA.FenleRel
             // Kept as the exact negation of ==, including the null case.
             if (ReferenceEquals(matrix1, null) || ReferenceEquals(matrix2, null))
             {
-                return true;
+                return !ReferenceEquals(matrix1, matrix2);
             }
 
             if (matrix1.ColumnCount != matrix2.ColumnCount || matrix1.RowCount != matrix2.RowCount)
