@@ -255,8 +255,13 @@ namespace CYNORIA.FenleRel
         /// </returns>
         public static bool operator ==(DoubleVector vector1, DoubleVector vector2)
         {
-            // A null operand makes == false even when both are null; != returns true in the same
-            // case, so the two operators stay opposite.
+            // Two null operands are equal; a single null operand makes == false, and != mirrors
+            // this, so the two operators stay opposite.
+            if (ReferenceEquals(vector1, vector2))
+            {
+                return true;
+            }
+
             if (ReferenceEquals(vector1, null) || ReferenceEquals(vector2, null))
             {
                 return false;
@@ -290,6 +295,11 @@ namespace CYNORIA.FenleRel
         /// </returns>
         public static bool operator !=(DoubleVector vector1, DoubleVector vector2)
         {
+            if (ReferenceEquals(vector1, vector2))
+            {
+                return false;
+            }
+
             if (ReferenceEquals(vector1, null) || ReferenceEquals(vector2, null))
             {
                 return true;
