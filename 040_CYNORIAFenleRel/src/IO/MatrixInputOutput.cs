@@ -1,6 +1,7 @@
 namespace CYNORIA.FenleRel.IO
 {
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Reflection;
     using System.Resources;
@@ -89,9 +90,9 @@ namespace CYNORIA.FenleRel.IO
                 {
                     for (int column = 0; column < dm.ColumnCount; column++)
                     {
-                        // Writes the value with the current culture, and reloading parses with
+                        // Writes the value with the invariant culture, and reloading parses with
                         // double.Parse under the same culture.
-                        sw.WriteLine("DOUBLE[{0},{1}]={2}", row, column, dm[row, column]);
+                        sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "DOUBLE[{0},{1}]={2}", row, column, dm[row, column]));
                     }
                 }
             }
@@ -145,7 +146,7 @@ namespace CYNORIA.FenleRel.IO
                             string[] data = trim.Split(new[] { ',' });
                             // Substring(7, len - 8) drops the 7-character "DOUBLE[" prefix and the
                             // closing "]", so "DOUBLE[2,3]" leaves "2,3".
-                            matrix[Convert.ToInt32(data[0]), Convert.ToInt32(data[1])] = double.Parse(parts[1]);
+                            matrix[Convert.ToInt32(data[0]), Convert.ToInt32(data[1])] = double.Parse(parts[1], CultureInfo.InvariantCulture);
                         }
 
                         return matrix;
