@@ -51,6 +51,21 @@ namespace Tests
         }
 
         [Fact]
+        public void MatrixCloneIsACopy()
+        {
+            // Writing the clone leaves the original as it was.
+            var integers = new IntegerMatrix(2, 2);
+            integers.Clone()[1, 1] = 5;
+            var doubles = new DoubleMatrix(2, 2);
+            doubles.Clone()[1, 1] = 5;
+            var unsigned = new UnsignedIntegerMatrix(2, 2);
+            unsigned.Clone()[1, 1] = 5;
+            Assert.Equal(0, integers[1, 1]);
+            Assert.Equal(0.0, doubles[1, 1]);
+            Assert.Equal(0u, unsigned[1, 1]);
+        }
+
+        [Fact]
         public void Nl1TargetsFollowAgeLossAndLimiting()
         {
             NalNonLinear.InitializeNL1();

@@ -685,9 +685,14 @@ namespace CYNORIA.FenleRel
         /// <inheritdoc />
         public override Matrix<double> Clone()
         {
-            // Value is converted through the jagged-array conversion rather than copied element by
-            // element here.
-            return (DoubleMatrix)Value;
+            // Each row is copied into a new array, so the clone shares no storage with this matrix.
+            var result = new double[RowCount][];
+            for (var i = 0; i < RowCount; i++)
+            {
+                result[i] = (double[])Value[i].Clone();
+            }
+
+            return new DoubleMatrix(result);
         }
     }
 }

@@ -250,9 +250,18 @@ namespace CYNORIA.FenleRel
         /// <returns>The cloned matrix.</returns>
         public override Matrix<int> Clone()
         {
-            // Value is rewrapped through the implicit cast, which does not copy, so the clone
-            // shares storage with this matrix.
-            return (IntegerMatrix)Value;
+            // The elements are copied into new storage, so the clone is independent of this matrix.
+            int[][] result = Allocate(RowCount, ColumnCount);
+
+            for (int row = 0; row < RowCount; row++)
+            {
+                for (int column = 0; column < ColumnCount; column++)
+                {
+                    result[row][column] = this[row, column];
+                }
+            }
+
+            return new IntegerMatrix(result);
         }
     }
 }

@@ -317,9 +317,11 @@ namespace CYNORIA.FenleRel
         /// <returns>A new object that is a copy of this instance.</returns>
         public override Matrix<uint> Clone()
         {
-            // Value goes back through the implicit conversion from UInt32[][], which wraps that
-            // array without copying it.
-            return (UnsignedIntegerMatrix)Value;
+            // Each row is copied into a new array, so the clone shares no storage with this matrix.
+            UInt32[][] result = new UInt32[RowCount][];
+            for (Int32 row = 0; row < RowCount; ++row)
+                result[row] = (UInt32[])Value[row].Clone();
+            return new UnsignedIntegerMatrix(result);
         }
         #endregion Methods
     }
