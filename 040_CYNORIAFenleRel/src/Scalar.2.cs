@@ -179,8 +179,8 @@ namespace CYNORIA.FenleRel
         }
         public static bool operator !=(Scalar<TValue> value1, Scalar<TValue> value2)
         {
-            // Unlike ==, this does not guard a null on the left side, so it throws for a null left
-            // operand.
+            // Like ==, this guards a null on the left side, so a null left operand does not throw.
+            if (object.ReferenceEquals(value1, null)) return !object.ReferenceEquals(value2, null);
             return value1.CompareTo(value2) != 0;
         }
         public static bool operator !=(Scalar<TValue> value1, TValue value2)
