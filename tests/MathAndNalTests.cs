@@ -7,6 +7,7 @@ using Zenrovio.Dormerex.Audiology.Nl1Wrapper;
 using Zenrovio.Dormerex.Audiology.NL2Wrapper;
 using Zenrovio.Dormerex.Audiology.TargetMatch;
 using Zenrovio.Framework.IO;
+using TalnomexV1 = CYNORIA.FenleRel.TalnomexVersion1.Talnomex;
 
 namespace Tests
 {
@@ -63,6 +64,23 @@ namespace Tests
             Assert.Equal(0, integers[1, 1]);
             Assert.Equal(0.0, doubles[1, 1]);
             Assert.Equal(0u, unsigned[1, 1]);
+        }
+
+        [Fact]
+        public void ImpulseResponseIsValidOnlyWhenItPredictsTheResponse()
+        {
+            DoubleVector stimulus = new[] { 1.0, -1.0, 2.0, 0.5 };
+            // A zero impulse response leaves the whole response as error (0 dB): not valid.
+            TalnomexV1.EvaluateImpulseResponse(stimulus, stimulus, new[] { 0.0 }, out _, out double valid);
+            Assert.Equal(0.0, valid);
+            TalnomexV1.EvaluateImpulseResponse(stimulus, stimulus, new[] { 1.0 }, out _, out valid);
+            Assert.Equal(1.0, valid);
+
+            // The damper is added once to each band, with the fixed high-frequency offset.
+            DoubleVector damper = new DoubleVector(16);
+            damper.Set(3.0);
+            TalnomexV1.CalculateDigitalGain(0, new DoubleVector(16), new DoubleVector(16), new DoubleVector(16), damper, new DoubleVector(16), out DoubleVector gain, out _);
+            Assert.Equal(3.0 - 0.2975, gain[0], 9);
         }
 
         [Fact]

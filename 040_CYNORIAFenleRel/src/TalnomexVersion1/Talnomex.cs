@@ -68,9 +68,8 @@ namespace CYNORIA.FenleRel.TalnomexVersion1
 				erledB = 10.0 * Math.Log10(erledB);
 
 			validh = 0.0;
-			// validh is 1 when the error is more than 5 dB below the response, or when the ratio
-			// hit the floor above; otherwise it is 0.
-			if (erledB <= 1e-12 || erledB > 5)
+			// validh is 1 when the error is more than 5 dB below the response; otherwise it is 0.
+			if (erledB > 5)
 				validh = 1.0;
 		}
 
@@ -792,7 +791,7 @@ namespace CYNORIA.FenleRel.TalnomexVersion1
 
 			hfDelta[hfDelta.Length - 1] = -0.5374;
 			// volumeControl is a scalar and is added to every band.
-			digitalGain16 = volumeControl + expGain + acousticDamper + manualRespShaping + responseShaping + acousticDamper + hfDelta + sliderGain;
+			digitalGain16 = volumeControl + expGain + acousticDamper + manualRespShaping + responseShaping + hfDelta + sliderGain;
 		}
 
 		/// <summary>
