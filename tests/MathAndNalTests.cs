@@ -8,6 +8,7 @@ using Zenrovio.Dormerex.Audiology.NL2Wrapper;
 using Zenrovio.Dormerex.Audiology.TargetMatch;
 using Zenrovio.Framework.IO;
 using TalnomexV1 = CYNORIA.FenleRel.TalnomexVersion1.Talnomex;
+using TalnomexV2 = CYNORIA.FenleRel.TalnomexVersion2.Talnomex;
 
 namespace Tests
 {
@@ -75,6 +76,11 @@ namespace Tests
             Assert.Equal(0.0, valid);
             TalnomexV1.EvaluateImpulseResponse(stimulus, stimulus, new[] { 1.0 }, out _, out valid);
             Assert.Equal(1.0, valid);
+            TalnomexV2.EvaluateImpulseResponse(stimulus, stimulus, new[] { 0.0 }, out _, out valid);
+            Assert.Equal(0.0, valid);
+            // Nor is one that leaves a silent response all error (the ratio at its floor).
+            TalnomexV2.EvaluateImpulseResponse(stimulus, new DoubleVector(4), new[] { 1.0 }, out _, out valid);
+            Assert.Equal(0.0, valid);
 
             // The damper is added once to each band, with the fixed high-frequency offset.
             DoubleVector damper = new DoubleVector(16);

@@ -55,9 +55,8 @@ namespace CYNORIA.FenleRel.TalnomexVersion2
             }
 
             validh = 0;
-            // validh is 1 when the ratio hit the floor or when the estimate beats the noise by
-            // more than 5 dB; otherwise it stays 0.
-            if (erledB <= 1e-12 || erledB > 5)
+            // validh is 1 when the estimate beats the noise by more than 5 dB, else it stays 0.
+            if (erledB > 5)
             {
                 validh = 1;
             }
