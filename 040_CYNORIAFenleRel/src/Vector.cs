@@ -75,17 +75,17 @@ namespace CYNORIA.FenleRel
         }
 
         /// <summary>
-        /// The checks test both offsets against this vector's length only; the source length is
-        /// never checked, so a shorter source fails when it is indexed.
+        /// The checks test the destination offset against this vector's length and the source
+        /// offset against the source's length.
         /// </summary>
         public void Copy(int numberOfElements, int firstElementDestination, int firstElementSource, Vector<TValue> source)
         {
             if (numberOfElements == 0) return;
             if (firstElementDestination >= Length) throw new ArgumentOutOfRangeException("firstElementDestination");
-            if (firstElementSource >= Length) throw new ArgumentOutOfRangeException("firstElementSource");
-            // The larger offset plus the count must fit, e.g. with length 8 and offsets 2 and 5,
+            if (firstElementSource >= source.Length) throw new ArgumentOutOfRangeException("firstElementSource");
+            // Each offset plus the count must fit its own vector, e.g. with length 8 and offset 5,
             // at most 3 elements.
-            if ((numberOfElements + Math.Max(firstElementDestination, firstElementSource)) > Length) throw new ArgumentOutOfRangeException("numberOfElements");
+            if ((numberOfElements + firstElementDestination) > Length || (numberOfElements + firstElementSource) > source.Length) throw new ArgumentOutOfRangeException("numberOfElements");
             for (int i = 0; i < numberOfElements; i++)
                 this[i + firstElementDestination] = source[i + firstElementSource];
         }
