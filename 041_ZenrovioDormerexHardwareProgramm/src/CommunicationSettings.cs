@@ -105,6 +105,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
                         // looks for "CoreBluetoothProgrammer" but the stored value goes under
                         // "Identifier".
                         case "CoreBluetoothProgrammer":
+                        case "CBProgrammer":
                             currentHandle = ProgrammerHandleFactory.Create(programmerInfo);
                             if (currentHandle.Properties.ContainsKey("CoreBluetoothProgrammer"))
                             {
@@ -123,6 +124,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
                             }
                             break;
                         case "BLEDualProgrammer":
+                        case "BLEProgrammer":
                             currentHandle = ProgrammerHandleFactory.Create(programmerInfo);
                             if (currentHandle.Properties.ContainsKey("BLEDualProgrammer"))
                             {

@@ -35,6 +35,9 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
                 case "BLEProgrammer":
                     programmerType = ProgrammerType.BLEProgrammer;
                     break;
+                case "CBProgrammer":
+                    programmerType = ProgrammerType.CBProgrammer;
+                    break;
                 default:
                     EngineeringException e = new EngineeringException("Unknown programmer type found");
                     e.AdditionalInformation.Add("Programmer type: ", data.programmerType);
