@@ -1,7 +1,7 @@
 namespace Zenrovio.Dormerex.HardwareProgrammer
 {
 	/// <summary>
-	/// The values start at 1 and run on in sequence. ResistiveIDResultsReady is pinned to 16, which
+	/// The values start at 1 and run on in sequence. ResistiveIDResultsReady is pinned to 17, which
 	/// is what the sequence already gives.
 	/// </summary>
 	public enum InstrumentStatus
@@ -22,7 +22,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
 		RF_Enabled,
 		BLEWirelessLinkSpeed,
 		SubprogramRunning,
-		ResistiveIDResultsReady = 16,
+		ResistiveIDResultsReady = 17,
 		IPhoneHSM,
 		NFMI_Enabled,
 		DspIdle,
