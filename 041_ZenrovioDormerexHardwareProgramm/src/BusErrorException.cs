@@ -15,8 +15,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// </summary>
         public BusErrorException()
         {
-            // A bus error is reported under the IOFailure code; only the constructors without a
-            // channel set it.
+            // A bus error is reported under the IOFailure code; every constructor sets it.
             this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.IOFailure;
         }
 
@@ -53,7 +52,9 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// <param name="message">The exception message.</param>
         public BusErrorException(ulong activeChannel, string message)
             : base(activeChannel, message)
-        { }
+        {
+            this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.IOFailure;
+        }
 
         /// <summary>
         /// Constructor for the BusErrorException that takes the active
@@ -64,7 +65,9 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// <param name="inner">The inner exception.</param>
         public BusErrorException(ulong activeChannel, string message, Exception inner)
             : base(activeChannel, message, inner)
-        { }
+        {
+            this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.IOFailure;
+        }
 
         /// <summary>
         /// Constructor for the BusErrorException that takes a

@@ -16,8 +16,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// </summary>
         public NoAcknowledgementException()
         {
-            // Each constructor without a channel stamps NoAcknowledge; the channel-taking ones do
-            // not and leave ProtocolError at zero.
+            // Each constructor, with or without a channel, stamps NoAcknowledge.
             this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.NoAcknowledge;
         }
 
@@ -54,7 +53,9 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// <param name="message">The exception message.</param>
         public NoAcknowledgementException(ulong activeChannel, string message)
             : base(activeChannel, message)
-        { }
+        {
+            this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.NoAcknowledge;
+        }
 
         /// <summary>
         /// Constructor for the NoAcknowledgementException that takes the active
@@ -65,7 +66,9 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// <param name="inner">The inner exception.</param>
         public NoAcknowledgementException(ulong activeChannel, string message, Exception inner)
             : base(activeChannel, message, inner)
-        { }
+        {
+            this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.NoAcknowledge;
+        }
 
         /// <summary>
         /// Constructor for the NoAcknowledgementException that takes a
