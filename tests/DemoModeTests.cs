@@ -10,6 +10,7 @@ using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
 using Zenrovio.Dormerex.Engineering.Firmware;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Dormerex.Engineering.Instrument;
+using Zenrovio.Dormerex.HardwareProgrammer;
 using FirmwareDefinitionType = Zenrovio.Framework.FirmwareDefinitionType;
 using evlaLio.Audiology;
 using Xunit;
@@ -51,6 +52,16 @@ namespace Tests
 			Assert.Equal(string.Empty, loader.SelectedClassName);
 			var refused = Assert.Throws<UnrecognizedCircuitException>(() => AudiologyInstrumentBuilder.CreateInstrumentBuilder(1));
 			Assert.Contains("product family 1", refused.Message);
+		}
+
+		[Fact]
+		public void ProgrammerDetectionSkipsATypeTheProgrammerConfigDoesNotListAndFindsTheOthers()
+		{
+			ShippedData();
+
+			// The shipped Programmer.config lists the phone's BLE programmer only.
+			var found = ProgrammerDetector.Detect(new[] { ProgrammerType.HIPRO, ProgrammerType.AndroidBLEProgrammer });
+			Assert.Equal(ProgrammerType.AndroidBLEProgrammer, Assert.Single(found).ProgrammerType);
 		}
 
 		[Fact]

@@ -111,8 +111,14 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         public override XmlElement SelectConfigEntry(string baseGroup, string baseItem, NameValueCollection Keys)
         {
             XmlElement xmlNode = null;
-            // A null result from the base lookup makes the attribute access below throw.
+            // A null result from the base lookup clears the selected names and is returned as is.
             xmlNode = base.SelectConfigEntry(baseGroup, baseItem, Keys);
+            if (xmlNode == null)
+            {
+                m_DetectorName = string.Empty;
+                m_HandleName = string.Empty;
+                return null;
+            }
 
             // Read the detector class element if there is one, otherwise clear it
             if (xmlNode.Attributes[CONFIG_DETECTOR] != null)
