@@ -66,7 +66,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
 				}
 				catch(Exception e)
 				{
-					m_log.Info("Detect - Finished detection for: " + detector.ToString());
+					m_log.Info("Detect - Finished detection for: " + progType.ToString());
 					m_log.Debug(e.Message, e);
 
 					// Swallow the exception. Some detectors will throw errors
