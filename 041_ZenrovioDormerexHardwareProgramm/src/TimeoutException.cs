@@ -16,8 +16,8 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// </summary>
         public TimeoutException()
         {
-            // Constructors without a channel stamp Timeout; the channel-taking ones do not, so
-            // their ProtocolError stays zero.
+            // Constructors without a channel stamp Timeout; the channel-taking ones do too, so
+            // their ProtocolError is Timeout as well.
             this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.Timeout;
         }
 
@@ -54,7 +54,9 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// <param name="message">The exception message.</param>
         public TimeoutException(ulong activeChannel, string message)
             : base(activeChannel, message)
-        { }
+        {
+            this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.Timeout;
+        }
 
         /// <summary>
         /// Constructor for the TimeoutException that takes the active
@@ -65,7 +67,9 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// <param name="inner">The inner exception.</param>
         public TimeoutException(ulong activeChannel, string message, Exception inner)
             : base(activeChannel, message, inner)
-        { }
+        {
+            this.ProtocolError = (int)Zenrovio.Dormerex.Engineering.ProtocolError.Timeout;
+        }
 
         /// <summary>
         /// Constructor for the TimeoutException that takes a
