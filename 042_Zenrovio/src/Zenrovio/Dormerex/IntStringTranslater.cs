@@ -113,12 +113,12 @@ namespace Zenrovio.Dormerex
 			_intToStringMap = new EnumIntDictionary(_enumType, Enum.GetValues(_enumType).Length);
 			_stringToIntMap = new Dictionary<string, int>(Enum.GetValues(_enumType).Length);
 
-			// An error part way through is written to the console and swallowed, so the maps can
-			// be left holding only some of the members.
+			// An error part way through is written to the console and thrown on to the caller.
 			try
 			{
 				foreach (Enum item in Enum.GetValues(_enumType))
 				{
+					if (_intToStringMap.Contains(item)) continue;
 					var key = item.ToString();
 					// Convert.ToInt32 throws for an enum whose value does not fit in an int, which
 					// is why only int-based enums are supported.
@@ -126,13 +126,14 @@ namespace Zenrovio.Dormerex
 
 					_intToStringMap.Add(item, key);
 					// Two members sharing one value have the same name from ToString, so the
-					// second Add throws here and is caught below.
+					// second is skipped above.
 					_stringToIntMap.Add(key, value);
 				}
 			}
 			catch (Exception exception)
 			{
 				Console.WriteLine(exception.ToString());
+				throw;
 			}
 		}
 
