@@ -191,6 +191,14 @@ namespace Tests
             Assert.Equal("HiPro", remote.InvariantName);
         }
 
+        [Fact]
+        public void AProgrammerConfigThatBreaksItsSchemaIsRefused()
+        {
+            // Every Programmer names its Assembly (Programmer.xsd); this one does not.
+            string path = WriteTempFile("<Programmers><Programmer Id=\"HIPRO\" Class=\"Hipro\" /></Programmers>");
+            Assert.Throws<Zenrovio.Dormerex.HiaException>(() => new ProgrammerConfigLoader(path, ProgrammerConfigLoader.ConfigXsd));
+        }
+
         private static InstrumentHandle Handle(string serialNumber, ulong channel)
         {
             var programmer = new ProgrammerHandle(ProgrammerType.HIPRO);

@@ -216,12 +216,12 @@ namespace Zenrovio.Dormerex
             // not a wrapped load error.
             BasicLogManager.GetLogger(GetType()).Debug("LoadAndValidateConfig::ConfigPath: " + configPath);
 			
-            // The schema is not passed to the reader, so the loaded document is not checked
+            // The schema is passed to the reader, so the loaded document is checked
             // against it.
-            XmlReader reader = ValidatingReader(configPath, null);
             // Loads that share one schema object run one at a time while the document is read.
             lock (schema)
             {
+                XmlReader reader = ValidatingReader(configPath, schema);
                 try
                 {
                     // XmlDocument2 pulls in Import files once the main file is loaded, so the
@@ -260,9 +260,16 @@ namespace Zenrovio.Dormerex
         {
             try
             {
+                XmlReaderSettings settings = null;
+                if (schema != null)
+                {
+                    settings = new XmlReaderSettings { ValidationType = ValidationType.Schema, XmlResolver = null };
+                    settings.Schemas.Add(schema);
+                }
                 // XmlResolver is null so that external entities and DTDs are not fetched while
                 // reading.
-                return new XmlTextReader(configPath) { XmlResolver = null };
+                XmlReader textReader = new XmlTextReader(configPath) { XmlResolver = null };
+                return settings == null ? textReader : XmlReader.Create(textReader, settings);
             }
             catch (Exception ex)
             {
