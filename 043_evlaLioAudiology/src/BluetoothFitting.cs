@@ -17,6 +17,7 @@ namespace evlaLio.Audiology
         /// back to zero.
         /// </summary>
         private ushort _pendingConnection;
+        private readonly object _pendingConnectionLock = new object();
         ParallelInstrumentWriter _writer = new ParallelInstrumentWriter();
 
         public BluetoothFitting()
@@ -184,7 +185,7 @@ namespace evlaLio.Audiology
             Logger.Debug("in Fitting.BindPeriperhal for side " + side);
             // Incremented before the try block, so both the success path and the catch path must
             // decrement it.
-            _pendingConnection++;
+            lock (_pendingConnectionLock) { _pendingConnection++; }
 
             try
             {
@@ -212,10 +213,12 @@ namespace evlaLio.Audiology
                     _writer.ReconnectWithAids(p, side, cancellationToken);
                 }
 
-                CreatedSides = CreatedSides.AddSide(side);
+                lock (_pendingConnectionLock) { CreatedSides = CreatedSides.AddSide(side); }
                 // When both sides bind at the same time, Created is set only once the last of them
                 // finishes.
-                if (--_pendingConnection == 0)
+                bool lastPending;
+                lock (_pendingConnectionLock) { lastPending = --_pendingConnection == 0; }
+                if (lastPending)
                 {
                     Created = true;
                 }
@@ -226,7 +229,7 @@ namespace evlaLio.Audiology
                 Logger.Error("in BluetoothFitting.BindPeriperhal, exception is " + e.Message + e.InnerException + e.StackTrace);
                 // Keeps the count balanced. Failures are always rethrown wrapped in
                 // GeneralAudiologyException.
-                --_pendingConnection; 
+                lock (_pendingConnectionLock) { --_pendingConnection; }
                 progress.Report(ProgressStatusEnum.Error);
                 throw new GeneralAudiologyException(e);
             }
