@@ -100,14 +100,18 @@ namespace Tests
 			var louderGains = map.TrackedParameters.Select(p => p.ParamValue).ToArray();
 			var louder = soundPoint.CommitSoundpoint().GetSerializedMemory(FittingSide.Left);
 
-			// A second session from the same memory builds its map from the saved matrices.
+			// A second session from the same memory builds its map from the saved matrices; memory
+			// 1's tables warming up in the background meanwhile leave the session on memory 0.
 			soundPoint.Initialize(FittingSide.Left, memory, default);
+			soundPoint.InitializeSoundPointTablesBackground(FittingSide.Left, new Memory { MemoryIndex = 1 }, default);
 			map = soundPoint.SubjectiveSpaceService(FittingSide.Left);
 			soundPoint.DoInterpolation(0f, 1f, write);
 			Assert.Equal(louderGains, map.TrackedParameters.Select(p => p.ParamValue).ToArray());
 			soundPoint.DoInterpolation(1f, 0f, write);
 			Assert.True(map.TrackedParameters[46].ParamValue - map.TrackedParameters[46].DefaultParamValue > map.TrackedParameters[0].ParamValue - map.TrackedParameters[0].DefaultParamValue);
-			var crisper = soundPoint.CommitSoundpoint().GetSerializedMemory(FittingSide.Left);
+			var crisperResults = soundPoint.CommitSoundpoint();
+			Assert.Equal(0, crisperResults.GetParentIndex(FittingSide.Left));
+			var crisper = crisperResults.GetSerializedMemory(FittingSide.Left);
 
 			// Each saved memory holds the knee gains its place gave; written to the aid, the custom
 			// memory is memory 0 with those gains, as the aid's own memory 4 reads them.

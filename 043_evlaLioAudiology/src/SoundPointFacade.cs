@@ -235,7 +235,7 @@ namespace evlaLio.Audiology
                 foreach(var s in evlaLio.Common.SideExtensions.Enumerate(side))
                 {
                     memoryFootprint[s]=_fitting.GetMemoryFootprint(s, memory.MemoryIndex);
-                    _parentIndexAtInitialization=memory.MemoryIndex;
+                    if(_ss[FittingSide.Left]==null && _ss[FittingSide.Right]==null) _parentIndexAtInitialization=memory.MemoryIndex;
                     ss[s]=GetSoundPointFeature(s, memory.MemoryIndex);
                     savedMatrices[s]=SoundPointTableFactory.GetSoundPointTable(memoryFootprint[s]);
                     // Only builds a table when none is cached, since CreateSoundPointTable throws
@@ -252,6 +252,11 @@ namespace evlaLio.Audiology
             catch(Exception ex)
             {
                 Logger.Error("Problem running soundpoint background intialization! " + ex.Message);
+            }
+            finally
+            {
+                foreach(var s in evlaLio.Common.SideExtensions.Enumerate(side))
+                    if(_ss[s]!=null) LoadExternalProviders(s, Constants.CustomMemoryIndex);
             }
         }
 
