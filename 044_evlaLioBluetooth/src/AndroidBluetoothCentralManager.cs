@@ -48,6 +48,7 @@ namespace evlaLio.Bluetooth
             if(disposing){
                 Application.Context.UnregisterReceiver(this);
                 CleanUpConnections(false);
+                foreach (var device in _devices.Values) device.Release();
             }
         }
 

@@ -83,6 +83,14 @@ namespace evlaLio.Bluetooth {
         
 
         public override void Dispose() => _bleService.Disconnect(_bleAddress);
+        /// <summary>
+        /// A disposed connection is reused when its aid connects again, so the receiver and its
+        /// thread are released only when the central manager that holds the connection is disposed.
+        /// </summary>
+        internal void Release() {
+            Application.Context.UnregisterReceiver(_broadcastReceiver);
+            _handler.Looper.Quit();
+        }
         public override DateTimeOffset ConnectionStartTime => _connectStartTime;
 
         public Byte[] ReadCharacteristic(string uuid, string serviceUuid = null) {
