@@ -28,12 +28,13 @@ namespace evlaLio.Bluetooth
         public event EventHandler<IntCharacteristicEventArgs> ActiveMemoryIndexChanged;
         public event EventHandler<ErrorMessageEventArgs> ActiveMemoryWriteFailed;
         /// <summary>
-        /// This method does not take _lock, so it can interleave with GetSelectedProgramName or
-        /// WriteCustomMemoryNameToAllPeripherals on the same device. It reports once per call,
+        /// This method holds _lock while it runs, so it cannot interleave with GetSelectedProgramName or
+        /// WriteCustomMemoryNameToAllPeripherals. It reports once per call,
         /// after all names are read.
         /// </summary>
         public async Task GetAllMemories(IBluetoothConnection peripheral, IProgress<MemoryProgress> progress)
         {
+            await _lock.WaitAsync();
             try
             {
                 var side = _peripheralProvider.GetPeripheralSide(peripheral);
@@ -80,6 +81,10 @@ namespace evlaLio.Bluetooth
             {
                 // Rethrowing with "throw e" resets the stack trace to this line.
                 throw e;
+            }
+            finally
+            {
+                _lock.Release();
             }
         }
 
@@ -205,8 +210,7 @@ namespace evlaLio.Bluetooth
         /// <summary>
         /// Only updates sent by a connection are handled. The autostream index is not passed on;
         /// instead both sides are switched to the normal program, and change events follow from
-        /// that write. Any other value is re-raised directly, which throws if there are no
-        /// subscribers.
+        /// that write. Any other value is re-raised directly to any subscribers.
         /// </summary>
         public void MemorySelectionCharacteristicUpdated(object sender, IntCharacteristicEventArgs e)
         {
@@ -219,7 +223,7 @@ namespace evlaLio.Bluetooth
                 }
                 else
                 {
-                    ActiveMemoryIndexChanged(this, e);
+                    ActiveMemoryIndexChanged.SafeInvoke(this, e);
                 }
             }
         }
