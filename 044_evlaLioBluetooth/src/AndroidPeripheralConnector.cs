@@ -86,7 +86,11 @@ namespace evlaLio.Bluetooth
             // Characteristic updates are matched to a live connection by its ToString() text, the
             // same key used in _peripheralSides; an update for an address with no connection in
             // the list is dropped.
-            IBluetoothConnection blHandler = _androidConnections.FirstOrDefault(x => x.ToString() == e.Address);
+            IBluetoothConnection blHandler;
+            lock (_connectionListLock)
+            {
+                blHandler = _androidConnections.FirstOrDefault(x => x.ToString() == e.Address);
+            }
             if (blHandler != null)
             {
                 _peripheralDataExchange.HandleCharacteristicUpdated(blHandler, e);
@@ -141,10 +145,17 @@ namespace evlaLio.Bluetooth
 
             // The first side recorded for an address wins; later calls for the same address are
             // only logged and the callback is not run.
-            if (!_peripheralSides.ContainsKey(peripheral.ToString()))
+            bool added = false;
+            lock (_connectionListLock)
             {
-                _peripheralSides.Add(peripheral.ToString(), side);
-
+                if (!_peripheralSides.ContainsKey(peripheral.ToString()))
+                {
+                    _peripheralSides.Add(peripheral.ToString(), side);
+                    added = true;
+                }
+            }
+            if (added)
+            {
                 Logger.Debug("Added side in AndroidPeripheralConnector.AddSide for peripheral " + peripheral.ToString() + " side " + side);
                 sideAddedCallback();
                 // Runs after the callback, so if two addresses now claim the same side, every
