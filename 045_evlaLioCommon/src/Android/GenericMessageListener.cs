@@ -16,8 +16,9 @@ namespace evlaLio.Common.Android
 	public class GenericMessageListener : BroadcastReceiver
 	{
 		public event EventHandler<StringEventArgs> MessagedReceived;
+		bool registered;
 		/// <summary>
-		/// An instance made this way is never registered, but Dispose still unregisters it.
+		/// An instance made this way is never registered, so Dispose does not unregister it.
 		/// </summary>
 		public GenericMessageListener() { }
 
@@ -37,13 +38,18 @@ namespace evlaLio.Common.Android
 			// Registration uses the application context, so the receiver outlives any activity
 			// until disposed.
 			Application.Context.RegisterReceiver(this, filter);
+			registered = true;
 		}
 
 		protected override void Dispose(bool disposing)
 		{
-			base.Dispose(disposing);
 			// Android throws if this receiver was never registered.
-			Application.Context.UnregisterReceiver(this);
+			if (registered)
+			{
+				registered = false;
+				Application.Context.UnregisterReceiver(this);
+			}
+			base.Dispose(disposing);
 		}
 
 		public override void OnReceive(Context context, Intent intent)
