@@ -97,6 +97,7 @@ namespace evlaLio.Common.Android
 				{ "zh-CN", "zh-CN" },
 				{ "zh-Hans", "zh-CN" },
 				{ "zh-Hant", "zh-TW" },
+				{ "zh-TW", "zh-TW" },
 			};
 		}
 	}
