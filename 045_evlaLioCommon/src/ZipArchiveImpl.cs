@@ -37,7 +37,7 @@ namespace evlaLio.Common
         {
             var filename = ZipEntry.CleanName(Path.GetFileName(file));
             var fileInfo = new FileInfo(file);
-            var entry = new ZipEntry(filename) {DateTime = fileInfo.LastWriteTime, Size = fileInfo.Length};
+            var entry = new ZipEntry(filename) {DateTime = fileInfo.LastWriteTime};
 
             try
             {
