@@ -295,12 +295,20 @@ namespace evlaLio.Location.Android
         {
             Logger.Debug("Disposing of car memory detector.");
 
+            if (_aids != null)
+            {
+                _aids.ActiveMemoryChanged -= HandleActiveMemoryChanged;
+                _aids.MemoriesReadyEvent -= HandleMemoriesReadyEvent;
+            }
+
             if (_listener != null)
             {
+                _listener.ActivityUpdated -= HandleActivityUpdated;
                 _listener.DisableCarMemory();
                 _listener.Dispose();
                 _listener = null;
             }
+            _started = false;
         }
 
         /// <summary>
