@@ -86,6 +86,24 @@ namespace Tests
 			Assert.Equal(5, log.Count);
 		}
 
+		[Fact]
+		public void LeavingARegionReplacedByANewerOneOfItsKindKeepsTheNewerActive()
+		{
+			var log = new List<string>();
+			var home = new Change("home", AutomaticMemoryChangePriority.GeofencePriority, log);
+			var work = new Change("work", AutomaticMemoryChangePriority.GeofencePriority, log);
+			AutomaticMemoryChangeProcessor.ClearAutomaticMemoryChanges();
+
+			AutomaticMemoryChangeProcessor.ApplyMemoryChangeEventually(home);
+			AutomaticMemoryChangeProcessor.ApplyMemoryChangeEventually(work);
+			AutomaticMemoryChangeProcessor.RevertMemoryChange(home);
+			// A beacon passing by hands back to the geofence still entered.
+			var beacon = new Change("beacon", AutomaticMemoryChangePriority.BeaconPriority, log);
+			AutomaticMemoryChangeProcessor.ApplyMemoryChangeEventually(beacon);
+			AutomaticMemoryChangeProcessor.RevertMemoryChange(beacon);
+			Assert.Equal(new[] { "apply home", "apply work", "apply beacon", "revert beacon False", "apply work" }, log);
+		}
+
 		class Link : IBluetooth
 		{
 			public readonly List<string> Writes = new List<string>();

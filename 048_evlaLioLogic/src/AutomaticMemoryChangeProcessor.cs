@@ -112,7 +112,9 @@ namespace evlaLio.Logic
 			{
 				// just remove the MemoryChange from the queue
 				// since it is not active now, and we just exited the region
-				_memoryChanges [automaticMemoryChange.MemoryChangePriority] = null;
+				if (_memoryChanges [automaticMemoryChange.MemoryChangePriority] == automaticMemoryChange) {
+					_memoryChanges [automaticMemoryChange.MemoryChangePriority] = null;
+				}
 			}
 
 			LogCurrentAutomaticMemoryChangeList ();
