@@ -213,9 +213,9 @@ namespace evlaLio.Logic
         }
         public override int GetHashCode()
         {
-            // Hashes the array reference, not its contents, while Equals compares contents.
-            return ((null != _bitRange ? _bitRange.GetHashCode() : 0)*397)
-                   ^ (null != _bytes ? _bytes.GetHashCode() : 0);
+            // Hashes the array contents, as Equals compares contents.
+            return unchecked(((null != _bitRange ? _bitRange.GetHashCode() : 0)*397)
+                   ^ (null != _bytes ? _bytes.Aggregate(0, (hash, b) => hash*31 + b) : 0));
         }
         private static byte[] AlignBits(byte[] unalignedBytes, AddressRange bitRange)
         {
