@@ -146,14 +146,13 @@ namespace evlaLio.Logic
                 {
                     if (range.Overlaps(segment.Location))
                     {
-                        // Pieces are gathered range by range, not in address order, and are kept
-                        // without merging; overlapping ranges can therefore yield overlapping
-                        // pieces.
+                        // Pieces are gathered range by range, not in address order, and are
+                        // merged into order when the new collection is built.
                         intersections.Add(segment.Intersect(range));
                     }
                 }
             }
-            return CreateFromDiscreteSegments(intersections);
+            return new BufferSegmentCollection(intersections);
         }
         /// <summary>
         /// Gets the difference between this Buffer Segment Collection and an Address Range.
@@ -259,9 +258,8 @@ namespace evlaLio.Logic
         }
         public override int GetHashCode()
         {
-            // Based on the list's reference, so two collections that are equal by Equals still
-            // hash differently.
-            return Segments == null ? 0 : Segments.GetHashCode();
+            // Based on the segment count, so two collections that are equal by Equals hash alike.
+            return Segments == null ? 0 : Segments.Count;
         }
     }
 }
