@@ -172,8 +172,13 @@ namespace evlaLio.Logic
                 return result;
             }
 
-            // Milestone and Revision take part only when both sides have them; otherwise the
-            // comparison skips to Build.
+            // A version missing Milestone or Revision sorts before one that has it; when both
+            // sides have them they are compared before Build.
+            if (Milestone.HasValue != other.Milestone.HasValue)
+            {
+                return Milestone.HasValue ? 1 : -1;
+            }
+
             if (Milestone != null && other.Milestone != null)
             {
                 result = Milestone.Value.CompareTo(other.Milestone.Value);
@@ -181,6 +186,11 @@ namespace evlaLio.Logic
                 {
                     return result;
                 }
+            }
+
+            if (Revision.HasValue != other.Revision.HasValue)
+            {
+                return Revision.HasValue ? 1 : -1;
             }
 
             if (Revision != null && other.Revision != null)
@@ -206,11 +216,15 @@ namespace evlaLio.Logic
         public override string ToString()
         {
             var builder = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "{0}.{1}", Platform, Program));
-            // Build is written only when milestone or revision is missing, so a five-part version
-            // prints as four parts and loses Build.
+            // With milestone and revision present, Build is written only when it is not zero, so
+            // a four-part version still prints as four parts.
             if (Milestone != null && Revision != null)
             {
                 builder.AppendFormat(".{0}.{1}", Milestone, Revision);
+                if (Build != 0)
+                {
+                    builder.AppendFormat(".{0}", Build);
+                }
             }
             else
             {
