@@ -20,6 +20,7 @@ namespace evlaLio.Logic
 
 		protected TFittingType _fitting;
 		private readonly SemaphoreSlim _lock = new SemaphoreSlim (1);
+		private readonly object _backgroundInitializationLock = new object ();
 
 		public FittingBackedHearingAidDispenser(IAidCharacteristicSource source, IBluetooth blue) : base(source, blue)
 		{
@@ -57,10 +58,12 @@ namespace evlaLio.Logic
 		{
 			// A new connection cancels any soundpoint table set-up still running from an earlier
 			// connection before availability is worked out again.
-			if (_backgroundInitializationTokenSource != null) {
-				_backgroundInitializationTokenSource.Cancel ();
-				_backgroundInitializationTokenSource.Dispose ();
-				_backgroundInitializationTokenSource = null;
+			lock (_backgroundInitializationLock) {
+				if (_backgroundInitializationTokenSource != null) {
+					_backgroundInitializationTokenSource.Cancel ();
+					_backgroundInitializationTokenSource.Dispose ();
+					_backgroundInitializationTokenSource = null;
+				}
 			}
 			_fitting.InitializeSoundPointIsAvailable (HearingAidAutostreamingSupport == FeatureSupport.Supported);
 		}
@@ -204,25 +207,32 @@ namespace evlaLio.Logic
 		///<summary> This is needed when a fitting counterpart always sets the soundpoint to be CoveredESAssignmentArea so that you can initialize it even when the aid is not really in a memory with soundpoint </summary>
 		private void InitializeSoundSpaceTablesInBackground()
 		{
-			_backgroundInitializationTokenSource = new CancellationTokenSource ();
+			var tokenSource = new CancellationTokenSource ();
+			var token = tokenSource.Token;
+			lock (_backgroundInitializationLock) {
+				_backgroundInitializationTokenSource = tokenSource;
+			}
 			Task.Run (() => {
-				// The loop stops early when the shared token is cancelled. The custom slot is
+				// The loop stops early when its token is cancelled. The custom slot is
 				// skipped because it has no tables of its own.
 				var memories = GetMemoryProvider ().ProfessionalMemories;
 				var soundpoint = GetSoundpoint ();
 				foreach (var memory in memories) {
-					if (_backgroundInitializationTokenSource.Token.IsCancellationRequested) {
+					if (token.IsCancellationRequested) {
 						break;
 					}
 					if (memory.MemoryIndex != Constants.CustomMemoryIndex) {
-						soundpoint.InitializeSoundPointTablesBackground (ActiveSide, memory.ToSoundpointProvider (), _backgroundInitializationTokenSource.Token);
+						soundpoint.InitializeSoundPointTablesBackground (ActiveSide, memory.ToSoundpointProvider (), token);
 					}
 				}
-				// The background task disposes and clears the shared token source itself.
-				// InitializeSoundPointIsAllowed may cancel and clear the same field from another
-				// thread while this loop is still running.
-				_backgroundInitializationTokenSource.Dispose ();
-				_backgroundInitializationTokenSource = null;
+				// The background task disposes and clears its token source only while it is still
+				// the current one; otherwise InitializeSoundPointIsAllowed has already done so.
+				lock (_backgroundInitializationLock) {
+					if (_backgroundInitializationTokenSource == tokenSource) {
+						_backgroundInitializationTokenSource.Dispose ();
+						_backgroundInitializationTokenSource = null;
+					}
+				}
 			});
 		}
 
@@ -232,9 +242,8 @@ namespace evlaLio.Logic
 			var currentMemory = GetMemoryProvider ().ActiveMemory;
 			var binMem = currentMemory as BinauralGeoMemory;
 			if (binMem != null) {
-				// For Both, the save only happens when neither side already has the new speed. If
-				// exactly one side matches, nothing is saved.
-				if (side == FittingSide.Both && (binMem.Right.TinnitusSpeed != speed && binMem.Left.TinnitusSpeed != speed)) {
+				// For Both, the save happens when either side does not already have the new speed.
+				if (side == FittingSide.Both && (binMem.Right.TinnitusSpeed != speed || binMem.Left.TinnitusSpeed != speed)) {
 					binMem.SetTinnitusSpeed (speed, speed);
 					binMem.IsOnHearingAid = true;
 					store.SaveMemory (binMem);
@@ -437,10 +446,10 @@ namespace evlaLio.Logic
 			bool success = false;
 
 			Logger.Debug ("await acquire of _lock in WriteActiveMemoryToAllPeripherals");
-			// The wait result is ignored, so on a timeout the write goes ahead without the lock,
-			// and the finally block still releases it. That can raise the semaphore count above
-			// one.
-			await _lock.WaitAsync (Constants.TimeMilliseconds);
+			// On a timeout the write is not attempted and false is returned.
+			if (!await _lock.WaitAsync (Constants.TimeMilliseconds)) {
+				return false;
+			}
 			try {
 				var cancellationTokens = new List<CancellationToken> ();
 				// Each write gets its own timeout token linked with the caller's token, so either
@@ -484,10 +493,22 @@ namespace evlaLio.Logic
 			WriteMemoryFootprintToFitting (potentialMemory, potentialMemorySide, 
 				(evlaLio, idx, side) => _fitting.WriteCustomMemory (evlaLio, idx, side)
 			);
+			if (IsFootprintMissing (potentialMemory)) {
+				return false;
+			}
 
 			//Set the active memory to the one we're customizing
 			GetMemoryProvider ().SetCustomMemoryOnHearingAid (potentialMemory.MemoryIndex);
 			return await Task.Run (() => _aidCharacteristicSource.WriteActiveMemoryToAllPeripherals (Constants.CustomMemoryIndex, raiseChangeEvents));
+		}
+
+		private static bool IsFootprintMissing (IGeoMemory memory)
+		{
+			var binMemory = memory as BinauralGeoMemory;
+			if (binMemory != null) {
+				return string.IsNullOrEmpty (binMemory.Right.Footprint) || string.IsNullOrEmpty (binMemory.Left.Footprint);
+			}
+			return string.IsNullOrEmpty (memory.Footprint);
 		}
 
 		private async Task<bool> WriteAutostreamMemoryToRAM (IGeoMemory potentialMemory, FittingSide potentialMemorySide, CancellationToken cancellationToken, bool raiseChangeEvents)
