@@ -164,12 +164,36 @@ namespace evlaLio.Logic
                         }
                     }
 
-                    if (!updateError)
+                    if (!updateError && !HasUnresolvedParent(customMemories))
                     {
                         Logger.Debug("Conversion from old xml footprint to new format succeeded");
                         PersistentApplicationDefaults.SetBoolForKey(false, Constants.HasOldXmlFootprint);
                     }
                 }
+            }
+
+            /// <summary>
+            /// Returns true if any memory, on either side, still has no resolved parent.
+            /// </summary>
+            private static bool HasUnresolvedParent (List<IGeoMemory> memories)
+            {
+                foreach (IGeoMemory mem in memories)
+                {
+                    BinauralGeoMemory binaural = mem as BinauralGeoMemory;
+                    if (binaural != null)
+                    {
+                        if ((binaural.Left != null && binaural.Left.ParentIndex == -1) ||
+                            (binaural.Right != null && binaural.Right.ParentIndex == -1))
+                        {
+                            return true;
+                        }
+                    }
+                    else if (mem.ParentIndex == -1)
+                    {
+                        return true;
+                    }
+                }
+                return false;
             }
 
             #endregion
