@@ -144,6 +144,12 @@ namespace Tests
 				OtherHAIdChanged(this, new StringCharacteristicEventArgs(side, otherId));
 			}
 			public void Discover(Side side) => AidDiscovered(this, new SideEventArgs(side));
+			public void Ids(Side side, string id, string otherId)
+			{
+				AidIDChanged(this, new StringCharacteristicEventArgs(side, id));
+				OtherHAIdChanged(this, new StringCharacteristicEventArgs(side, otherId));
+			}
+			public void NoiseControl(Side side, bool on) => NoiseControlChanged(this, new BoolCharacteristicEventArgs(side, on));
 			public void Disconnect(Side side) => AidDisconnected(this, new SideEventArgs(side));
 			public void Volume(Side side, int value) => VolumeChanged(this, new IntCharacteristicEventArgs(side, value));
 			public void Streaming(Side side, int value) => StreamingChanged(this, new IntCharacteristicEventArgs(side, value));
@@ -303,6 +309,22 @@ namespace Tests
 			Assert.Equal(FittingSide.None, dispenser.ActiveSide);
 			AutomaticMemoryChangeProcessor.ApplyMemoryChangeEventually(new Change("geo", AutomaticMemoryChangePriority.GeofencePriority, log));
 			Assert.Equal(new[] { "apply beacon", "apply geo" }, log);
+		}
+
+		[Fact]
+		public void AReturningAidIsHiddenUntilItsIdsAreReadAndKeepsTheNoiseControlItReportsMeanwhile()
+		{
+			FreshAppData();
+			var link = new Link();
+			var dispenser = new Dispenser(link);
+			link.Connect(Side.Left, "L1", "R1");
+			// A returning aid counts again once its IDs are read; what it reports before is kept.
+			link.Disconnect(Side.Left);
+			link.Discover(Side.Left);
+			Assert.Null(dispenser.LeftAid);
+			link.NoiseControl(Side.Left, true);
+			link.Ids(Side.Left, "L1", "R1");
+			Assert.Equal(FeatureState.On, dispenser.LeftAid.NoiseControl);
 		}
 
 		[Fact]

@@ -517,6 +517,7 @@ namespace evlaLio.Logic
 			}
 			// Recording the side lets HandleAidDiscovered treat its next discovery as a reconnect.
 			_disconnectedSides.Add (e.Side);
+			_aidsComplete[fittingSide] = false;
 			_aids.SetValue (e.Side.ToFS(), null);
 			OnVolumeChanged();
 
@@ -663,7 +664,7 @@ namespace evlaLio.Logic
 				if (ha.NoiseControl == (e.Value ? FeatureState.On : FeatureState.Off))
 					return;
 
-				Logger.Debug("in HearingAidDispenser.HandleNoiseControlChanged current NC state is " + GetAid(e.Side.ToFS()).NoiseControl.ToString());
+				Logger.Debug("in HearingAidDispenser.HandleNoiseControlChanged current NC state is " + ha.NoiseControl.ToString());
 				Logger.Debug("in HearingAidDispenser.HandleNoiseControlChanged to " + e.Value.ToString() + " for " + e.Side.ToString());
 
 				ha.SupportsNoiseControl = FeatureSupport.Supported;
