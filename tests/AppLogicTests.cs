@@ -265,6 +265,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AVersion1AidShowingAutoPathNamesNoPairedAid()
+		{
+			// Version 1 data, the auto path flag (byte 57, bit 5) set and no paired aid's address.
+			var data = new byte[61];
+			data[0] = 1;
+			data[57] = 0x20;
+			var fields = new VendorDataFieldDecoder().DecodeVendorData(data);
+			Assert.Equal(true, fields["Show Auto Path UI"]);
+			Assert.Null(fields["Paired Aid Address"]);
+		}
+
+		[Fact]
 		public void DispenserTracksAidsAsTheyConnectAndDisconnect()
 		{
 			FreshAppData();

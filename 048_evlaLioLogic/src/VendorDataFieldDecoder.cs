@@ -193,7 +193,7 @@ namespace evlaLio.Logic
                     {"Patient Name", buf => UnicodeToString(patientNameDefinition.DecodeValue(buf))},
                     {"Show Auto Path UI", CreateBooleanDecoderFunc(57, 5)},
                     {"Fitting Formula", WirelessFirmwareDataDecoder.CreateUInt32DecoderFunc(57, 4, 6)},
-                    {"Paired Aid Address", CreateNullableUInt32DecoderFunc(57, 5, 22)}
+                    {"Paired Aid Address", CreateNullableUInt32DecoderFunc(58, 6, 22)}
                 };
             }
         }
