@@ -76,7 +76,7 @@ namespace evlaLio.Logic
 
 					EventHandler<VolumeWriteEventArgs> addActionInTheProcess = (sender, e) => {
 						Logger.Debug ("AddActionsToCollection");
-						if (queueAction != null && !queueAction.IsCompleted) {
+						if (queueAction != null && !queueAction.IsAddingCompleted) {
 							if (!queueAction.TryAdd (e.VolumeWriteAction)) {
 								// save this action before forward
 								// save it irrespective of whether it is null or not
