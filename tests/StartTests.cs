@@ -27,7 +27,30 @@ namespace Tests
 			(Android.App.Application.Context as AndroidApp.GlobalApplication)?.AppAlertHandler?.UnhookEvents();
 			if (AndroidApp.ConnectionState.Instance.AidDispenser is evlaLio.Logic.FittingBackedHearingAidDispenser<evlaLio.Audiology.SimulatedFitting> demo && demo.ActiveSide != FittingSide.None)
 				WaitUntil(() => demo.CustomMemoriesReadyToWrite, "the demo aids' instruments were never built");
+			// Aids found again (the launcher started once more) have their instruments built anew
+			// while their sides already count as made, and a catalog read that the shutdown meets
+			// never ends, so the catalog must also have been left alone a while.
+			WaitUntil(() => CatalogConnections.IsEmpty && DateTime.UtcNow.Ticks - Interlocked.Read(ref _catalogChanged) > TimeSpan.FromMilliseconds(500).Ticks, "the catalog was still being read");
 			Device.Launch(application);
+		}
+
+		/// <summary>The catalog's connections (System.Data.SQLite) now open, and when one last opened
+		/// or closed.</summary>
+		static readonly System.Collections.Concurrent.ConcurrentDictionary<System.Data.SQLite.SQLiteConnection, bool> CatalogConnections = new System.Collections.Concurrent.ConcurrentDictionary<System.Data.SQLite.SQLiteConnection, bool>();
+		static long _catalogChanged;
+
+		static StartTests()
+		{
+			System.Data.SQLite.SQLiteConnection.Changed += (sender, e) =>
+			{
+				if (e.EventType == System.Data.SQLite.SQLiteConnectionEventType.Opened)
+					CatalogConnections[(System.Data.SQLite.SQLiteConnection)sender] = true;
+				else if (e.EventType == System.Data.SQLite.SQLiteConnectionEventType.Closed)
+					CatalogConnections.TryRemove((System.Data.SQLite.SQLiteConnection)sender, out _);
+				else
+					return;
+				Interlocked.Exchange(ref _catalogChanged, DateTime.UtcNow.Ticks);
+			};
 		}
 
 		static void Configure()
