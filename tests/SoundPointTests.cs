@@ -69,11 +69,11 @@ namespace Tests
 		public void TheDemoAidsSoundMapMovesTheCustomMemorysKneeGainsWhichSaveAsFootprintsAndGoBackToTheAid()
 		{
 			var folder = Directory.GetCurrentDirectory();
-			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
+			while (folder != null && !Directory.Exists(Path.Combine(folder, "AndroidApp", "Resources")))
 			{
 				folder = Path.GetDirectoryName(folder);
 			}
-			Android.StandIn.Device.Configure(typeof(AndroidApp.Resource), Path.Combine(folder, "001_AndroidApp", "Resources"), AppCommonTests.DataFolder, "androidapp");
+			Android.StandIn.Device.Configure(typeof(AndroidApp.Resource), Path.Combine(folder, "AndroidApp", "Resources"), AppCommonTests.DataFolder, "androidapp");
 			var context = Android.App.Application.Context;
 			Assert.Equal(AssetCopier.CopyResult.Success, AssetCopier.CopyAssetsToPersonalFolder.LoadAssetsToPersonalFolder(context.Assets, context));
 

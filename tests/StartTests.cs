@@ -56,12 +56,12 @@ namespace Tests
 		static void Configure()
 		{
 			var folder = Directory.GetCurrentDirectory();
-			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Resources")))
+			while (folder != null && !Directory.Exists(Path.Combine(folder, "AndroidApp", "Resources")))
 			{
 				folder = Path.GetDirectoryName(folder);
 			}
 			var app = typeof(AndroidApp.Resource).Assembly;
-			Device.Configure(app.GetType("AndroidApp.Resource"), Path.Combine(folder, "001_AndroidApp", "Resources"),
+			Device.Configure(app.GetType("AndroidApp.Resource"), Path.Combine(folder, "AndroidApp", "Resources"),
 				AppCommonTests.DataFolder, "androidapp");
 		}
 

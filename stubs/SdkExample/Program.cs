@@ -1,6 +1,6 @@
 // The short example of the SDK's own jobs on demo mode's product (the Lion flagship: family 900,
 // style 36, design group 1971, circuit 320, matrix 120/60, 24 channels), doing a caller's part only:
-// it installs the SDK's configuration the app ships (001_AndroidApp/Assets) in a data folder and makes
+// it installs the SDK's configuration the app ships (AndroidApp/Assets) in a data folder and makes
 // that the SDK's configuration folder, builds the instrument from the catalog and its firmware
 // definition, generates the NAL-NL1, NAL-NL2, DSL v5 and DSL[i/o] targets for the audiogram given on
 // the command line, best-fits the instrument's first memory to the NAL-NL2 target, and reads the data
@@ -147,11 +147,11 @@ namespace SdkExample
 		static string FindAssets()
 		{
 			string folder = AppContext.BaseDirectory;
-			while (folder != null && !Directory.Exists(Path.Combine(folder, "001_AndroidApp", "Assets")))
+			while (folder != null && !Directory.Exists(Path.Combine(folder, "AndroidApp", "Assets")))
 			{
 				folder = Path.GetDirectoryName(folder);
 			}
-			return Path.Combine(folder, "001_AndroidApp", "Assets");
+			return Path.Combine(folder, "AndroidApp", "Assets");
 		}
 	}
 }
