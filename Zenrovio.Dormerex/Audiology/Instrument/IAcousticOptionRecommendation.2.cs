@@ -1,8 +1,0 @@
-using Zenrovio.Dormerex.Audiology.Definition;
-
-namespace Zenrovio.Dormerex.Audiology.Instrument
-{
-    public partial interface IAcousticOptionRecommendation
-    {
-    }
-}
