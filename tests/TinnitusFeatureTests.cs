@@ -19,8 +19,8 @@ namespace Tests
 	[Collection("App data folder")]
 	public class TinnitusFeatureTests
 	{
-		// The Lion build stops before its memories on main, so the instrument of the demo product
-		// is put together here: its definition from the catalogs, and memories 0-4.
+		// The instrument of the demo product, put together here rather than by the Lion build:
+		// its definition from the catalogs, and memories 0-4.
 		class DemoTatraInstrument : TatraInstrument
 		{
 			public DemoTatraInstrument(AudiologyInstrumentDefinition definition) : base(definition)

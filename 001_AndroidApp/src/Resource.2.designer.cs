@@ -482,7 +482,7 @@ namespace AndroidApp
 			// aapt resource value: 0x7f04009a
 			public const int widget_loading = 2130968730;
 			
-			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// Used by the code and its resources; added by hand, with new ids in this type's range.
 			// aapt resource value: 0x7f04009b
 			public const int AutomaticMemoryLayout = 2130968731;
 			
@@ -683,7 +683,7 @@ namespace AndroidApp
 			// aapt resource value: 0x7f120009
 			public const int webview_print_menu = 2131886089;
 			
-			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// Used by the code and its resources; added by hand, with new ids in this type's range.
 			// aapt resource value: 0x7f12000a
 			public const int map_page_menu_actions = 2131886090;
 			
@@ -735,7 +735,7 @@ namespace AndroidApp
 			// aapt resource value: 0x7f090004
 			public const int wind = 2131296260;
 			
-			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// Used by the code and its resources; added by hand, with new ids in this type's range.
 			// aapt resource value: 0x7f090005
 			public const int support_offline = 2131296261;
 			

@@ -646,7 +646,7 @@ namespace AndroidApp {
 			public const int wind_information=2131559016;
 			public const int wind_noticeable=2131559019;
 			public const int wind_switch=2131558993;
-			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// Used by the code and its resources; added by hand, with new ids in this type's range.
 			public const int AppAboutLabel=2131559041;
 			public const int AppFeedbackLabel=2131559042;
 			public const int AppFindMyHearingAidLabel=2131559043;

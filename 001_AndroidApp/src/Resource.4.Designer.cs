@@ -28,7 +28,7 @@ namespace AndroidApp {
 			{
 			}
 			
-			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// Used by the code and its resources; added by hand, with new ids in this type's range.
 			// aapt resource value: 0x7f110000
 			public const int ActivityDialogWithCorners = 2131820544;
 			
@@ -73,7 +73,7 @@ namespace AndroidApp {
 			{
 			}
 			
-			// Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+			// Used by the code and its resources; added by hand, with new ids in this type's range.
 			// aapt resource value: 0x7f080005
 			public const int Settings = 2131230725;
 			

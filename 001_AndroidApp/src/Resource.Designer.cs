@@ -11,7 +11,7 @@ namespace AndroidApp {
             }
             private Drawable() {
             }
-            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            // Used by the code and its resources; added by hand, with new ids in this type's range.
             
             public const int CoachmarksDownArrowRed = 2130837504;
             
@@ -1184,7 +1184,7 @@ namespace AndroidApp {
             }
             private Id() {
             }
-            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            // Used by the code and its resources; added by hand, with new ids in this type's range.
             
             public const int Button = 2131690019;
             
@@ -1624,7 +1624,7 @@ namespace AndroidApp {
         
         public partial class Animation {
             
-            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            // Used by the code and its resources; added by hand, with new ids in this type's range.
             
             public const int abc_grow_fade_in_from_bottom = 2131034112;
             
@@ -1643,7 +1643,7 @@ namespace AndroidApp {
         
         public partial class Array {
             
-            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            // Used by the code and its resources; added by hand, with new ids in this type's range.
             
             public const int tinnitus_fragment_choices = 2131361792;
             
@@ -1656,7 +1656,7 @@ namespace AndroidApp {
         
         public partial class Attribute {
             
-            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            // Used by the code and its resources; added by hand, with new ids in this type's range.
             
             public const int comboText = 2130771968;
             
@@ -1673,7 +1673,7 @@ namespace AndroidApp {
         
         public partial class Color {
             
-            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            // Used by the code and its resources; added by hand, with new ids in this type's range.
             
             public const int Orange = 2131492864;
             
@@ -1718,7 +1718,7 @@ namespace AndroidApp {
         
         public partial class Styleable {
             
-            // Used by the code and its resources, not in the first commit's designer: new ids in this type's range.
+            // Used by the code and its resources; added by hand, with new ids in this type's range.
             
             public static int[] combobutton = new int[] {
                     2130771968,

@@ -273,7 +273,7 @@ namespace evlaLio.Common.Android {
 			// aapt resource value: 0x7f050011
 			public static int library_name = 2131034129;
 			
-			// Used by the app (XFMapFragment), not in the first commit's designer: new ids in this type's range.
+			// Used by the app (XFMapFragment); added by hand, with new ids in this type's range.
 			public static int cancel = 2131034130;
 			
 			public static int ok = 2131034131;
