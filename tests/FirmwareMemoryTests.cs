@@ -98,7 +98,7 @@ namespace Tests
             Assert.Equal(new byte[] { 0x12, 0x34, 0x56 }, block.Read(3, 3));
             var little = (IMemoryBlockData)MemoryBlockBase.CreateTemporaryBlock(new MemoryBlockSpecification { Length = 4, BitsPerWord = 16, IsBigEndian = false }, null);
             little.Data(1, 0x1234);
-            Assert.Equal(new byte[] { 0x34, 0x12 }, ((IByteBuffer)little).Read(2, 2));
+            Assert.Equal(new byte[] { 0x34, 0x12 }, little.Read(2, 2));
             Assert.Throws<IndexOutOfRangeException>(() => little.Data(2));
             Assert.Equal(0x78563412ul, UintBE32.SwapBytes(0x12345678));
         }

@@ -136,7 +136,7 @@ namespace Tests
 			var plainBuilder = new TatraInstrumentFeatureBuilder<TatraInstrument>(plain, string.Empty);
 			plain.FeatureBuilder = plainBuilder;
 			Assert.False(plainBuilder.IsFeatureSupported<ISoundPointMobileFeature>());
-			Assert.Null(((IAudiologyInstrument)plain).GetFeature<ISoundPointMobileFeature>());
+			Assert.Null(plain.GetFeature<ISoundPointMobileFeature>());
 		}
 	}
 }

@@ -82,7 +82,7 @@ namespace Tests
 				instrument.FeatureBuilder = new TatraInstrumentFeatureBuilder<TatraInstrument>(instrument, string.Empty);
 				instrument.FeatureBuilder.ComposeLongRunningFeatures();
 
-				var feature = ((IAudiologyInstrument)instrument).GetFeature<ITinnitusFeature>();
+				var feature = instrument.GetFeature<ITinnitusFeature>();
 				Assert.NotNull(feature);
 				Assert.Null(feature.GetMemoryController(7));
 				Assert.Equal(new[] { 0, 1, 2, 3 }, feature.GetFluctuationController(0).FluctuationOptions.Select(o => o.Position).ToArray());
@@ -100,7 +100,7 @@ namespace Tests
 				Assert.Equal(2, rate.Position);
 				speedControl.SetSelectedSpeed(4, 9);
 				Assert.Equal(2, speedControl.GetSelectedSpeed(4));
-				Assert.Equal(0, ((IPositionAdjustment)instrument.GetMemory(0).Adjustments["TinnitusModulationRate"]).Position);
+				Assert.Equal(0, instrument.GetMemory(0).Adjustments["TinnitusModulationRate"].Position);
 			}
 			finally
 			{

@@ -222,7 +222,7 @@ namespace AndroidApp
 
             using (var file = new Java.IO.File(logPath))
             {
-                intent.PutExtra(Intent.ExtraStream, (Android.OS.IParcelable)FileProvider.GetUriForFile(context, context.PackageName + ".fileprovider", file));
+                intent.PutExtra(Intent.ExtraStream, FileProvider.GetUriForFile(context, context.PackageName + ".fileprovider", file));
             }
         }
 

@@ -60,7 +60,7 @@ namespace AndroidApp
 			_aids.DifferentAidsConnected += HandleDifferentAidsConnected;
 			_aids.NeedToReconnect += HandleNeedToReconnect;	
 			_bluetooth.AidConnectFailure += HandleAidConnectFailure;
-			((IConnect)_bluetooth).DeviceConnected += HandleDeviceConnected;
+			_bluetooth.DeviceConnected += HandleDeviceConnected;
 			_aids.AidDisconnected += HandleAidDisconnected;
 			_aids.NewAidDiscovered += HandleNewAidDiscovered;
 			_aids.FirmwareUpgradedFromHaloToJackson += HandleFirmwareUpgradedFromHaloToJackson;
@@ -80,7 +80,7 @@ namespace AndroidApp
 			_aids.FirmwareVersionErrorOccurred -= HandleFirmwareVersionErrorOccurred;
 			_aids.DifferentAidsConnected -= HandleDifferentAidsConnected;
 			_bluetooth.AidConnectFailure -= HandleAidConnectFailure;
-			((IConnect)_bluetooth).DeviceConnected -= HandleDeviceConnected;
+			_bluetooth.DeviceConnected -= HandleDeviceConnected;
 			_aids.NeedToReconnect -= HandleNeedToReconnect;
 			_aids.AidDisconnected -= HandleAidDisconnected;
 			_aids.NewAidDiscovered -= HandleNewAidDiscovered;
@@ -162,7 +162,7 @@ namespace AndroidApp
 			// Unsubscribes itself, so the firmware error popup appears only once until events are
 			// hooked again.
 			_aids.FirmwareVersionErrorOccurred -= HandleFirmwareVersionErrorOccurred;
-			((IConnect)_bluetooth).DisconnectFromAllPeripherals();
+			_bluetooth.DisconnectFromAllPeripherals();
 			Application.Context.StartActivity (FirmwareVersionErrorPopupActivity.GetIntent ());
 		}
 
@@ -236,7 +236,7 @@ namespace AndroidApp
 
 		void DisableApp()
 		{
-			((IConnect)_bluetooth).DisconnectFromAllPeripherals ();
+			_bluetooth.DisconnectFromAllPeripherals ();
 		}
 
 		void HandleNewAidDiscovered (object sender, SideEventArgs e)

@@ -52,7 +52,7 @@ namespace evlaLio.Audiology
                 }
                 if (noiseManagement != null)
                 {
-                    ((IPositionAdjustment)noiseManagement).Position = position;
+                    noiseManagement.Position = position;
                 }
             }
         }
@@ -91,7 +91,7 @@ namespace evlaLio.Audiology
                 {
                     return 0;
                 }
-                return ((IPositionAdjustment)noiseManagement).Position;
+                return noiseManagement.Position;
             }
 
             return 0;
@@ -130,7 +130,7 @@ namespace evlaLio.Audiology
                     // An unsupported type or memory reports a maximum of 0.
                     return 0;
                 }
-                return ((IPositionAdjustment)noiseManagement).MaxPosition;
+                return noiseManagement.MaxPosition;
             }
             return 0;
         }

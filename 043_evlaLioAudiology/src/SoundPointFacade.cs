@@ -210,7 +210,7 @@ namespace evlaLio.Audiology
                             });
                         }
                     };
-                    _ss[ss].InitializeInterpolator(cancellationToken, reportProgress as IProgress<int>);
+                    _ss[ss].InitializeInterpolator(cancellationToken, reportProgress);
                     // Returns before the table is cached, so a half-built interpolator is never
                     // stored.
                     if(cancellationToken.IsCancellationRequested) return;

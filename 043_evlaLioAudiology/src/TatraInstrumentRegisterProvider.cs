@@ -88,7 +88,7 @@ namespace evlaLio.Audiology
             var powerOnLevelDbRel = (((HIAInstrument)audInst).GetParamValue(MemoryTypeID.DomainParameters, ParamIdentifier.PercentMaxOutput) - 10) * 13 / maxGattVolume;
             // Clamped to 0..1, so values below 10 give 0; a NaN fails both comparisons and passes
             // through.
-            powerOnLevelDbRel = powerOnLevelDbRel > (double)1 ? (double)1 : (powerOnLevelDbRel < (double)0 ? (double)0 : powerOnLevelDbRel);
+            powerOnLevelDbRel = powerOnLevelDbRel > 1 ? 1 : (powerOnLevelDbRel < 0 ? 0 : powerOnLevelDbRel);
             return powerOnLevelDbRel;
         }
 

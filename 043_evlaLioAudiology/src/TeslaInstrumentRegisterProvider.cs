@@ -102,7 +102,7 @@ namespace evlaLio.Audiology
             {
                 return;
             }
-            ((IPositionAdjustment)ancs).Position = position;
+            ancs.Position = position;
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace evlaLio.Audiology
             }
 
             // Position 1 means enabled, matching the value written by EnableANCSNotifications.
-            return ((IPositionAdjustment)ancs).Position == 1;
+            return ancs.Position == 1;
         }
 
         /// <summary>

@@ -498,7 +498,7 @@ namespace evlaLio.Bluetooth
 				return -1;
 			}
 
-			return (int)data[0];
+			return data[0];
 		}
 
 		/// <summary>

@@ -603,7 +603,7 @@ namespace evlaLio.Bluetooth
             }
             var side = _peripheralConnector.GetPeripheralSide(connection);
             // data[0] is read without a length check, so an empty firmware value throws here.
-            _versionPlatform = (int) data[0];
+            _versionPlatform = data[0];
 
             Logger.Debug($"Version info is {_versionPlatform}");
 

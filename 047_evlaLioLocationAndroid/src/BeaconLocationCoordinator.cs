@@ -538,7 +538,7 @@ namespace evlaLio.Location.Android
                 return;
             }
 
-            var region = new Region(memoryIndex.ToString(), Identifier.Parse(beacon.ProximityUUID.ToString()), Identifier.FromInt((int)beacon.Major), Identifier.FromInt((int)beacon.Minor));
+            var region = new Region(memoryIndex.ToString(), Identifier.Parse(beacon.ProximityUUID.ToString()), Identifier.FromInt(beacon.Major), Identifier.FromInt(beacon.Minor));
 
             _beaconManager.StartMonitoringBeaconsInRegion(region);
         }

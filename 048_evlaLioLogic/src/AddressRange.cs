@@ -391,7 +391,7 @@ namespace evlaLio.Logic
             for (var i = 0; i < segmentCount; i++)
             {
                 var offset = BitIndex + (i*segmentationSizeBits);
-                var length = (int) Math.Min(bitsRemaining, segmentationSizeBits);
+                var length = Math.Min(bitsRemaining, segmentationSizeBits);
                 segments[i] = new AddressRange(offset, length, AddressUnit.Bit);
                 bitsRemaining -= length;
             }

@@ -646,7 +646,7 @@ namespace evlaLio.Logic
                 _data[offset + index] = (byte)(_data[offset + index] & clearMask);
                 // The new data is ORed in without masking, so the segment's data must be zero
                 // outside its own bits or those bits will leak in.
-                _data[offset + index] = (byte)(_data[offset + index] | (byte)(newSegment.Data[index]));
+                _data[offset + index] = (byte)(_data[offset + index] | newSegment.Data[index]);
             }
         }
         #endregion // Private Methods

@@ -71,8 +71,8 @@ namespace evlaLio.Logic
 		{
 			// This event forwards straight to the Bluetooth object, so it must also implement
 			// IAidCharacteristicSource or the cast throws.
-			add { ((IAidCharacteristicSource)_blue).StreamingChanged += value; }
-			remove { ((IAidCharacteristicSource)_blue).StreamingChanged -= value; }
+			add { _blue.StreamingChanged += value; }
+			remove { _blue.StreamingChanged -= value; }
 		}
 
 		public event EventHandler<IntCharacteristicEventArgs> SignalStrengthChanged;
@@ -840,7 +840,7 @@ namespace evlaLio.Logic
 		public async Task GetAllMemories(Side side, Progress<MemoryProgress> progress)
 		{
 
-			await ((IAidCharacteristicSource)_blue).GetAllMemories(side, progress);
+			await _blue.GetAllMemories(side, progress);
 
 			GetAllBluetoothMemoriesComplete.SafeInvoke(this, new SideEventArgs(side));
 

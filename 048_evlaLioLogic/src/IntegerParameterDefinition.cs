@@ -218,7 +218,7 @@ namespace evlaLio.Logic
                 Array.Reverse(newBytes);
             }
 
-            return _normalizedAddressRanges.Select(range => (IBufferSegment)CreateBufferSegment(range, newBytes)).ToArray();
+            return _normalizedAddressRanges.Select(range => CreateBufferSegment(range, newBytes)).ToArray();
         }
 
         private IBufferSegment CreateBufferSegment(AddressRange range, Byte[] newBytes)

@@ -48,7 +48,7 @@ namespace evlaLio.Logic
                 // Negative when the value ends mid-byte. For example, 10 bits from bit index 7
                 // give +2 for byte 0 and -6 for byte 1.
                 _leftShifts.Add(integerBits - previousBits);
-                _bitRanges.Add(new AddressRange((_byteOffset + offset) * 8 + 8 - leastSignificant, leastSignificant - (Int32)currentMostSignificantIndex, AddressUnit.Bit));
+                _bitRanges.Add(new AddressRange((_byteOffset + offset) * 8 + 8 - leastSignificant, leastSignificant - currentMostSignificantIndex, AddressUnit.Bit));
                 // Mask with the example above: byte 0 gives 0xFF and byte 1 gives 0xC0.
                 _masks.Add((Byte)((0xFF >> currentMostSignificantIndex) & (0xFF << 8 - leastSignificant)));
                 // integerBits of 0 leaves no ranges, and decoding then always yields 0 before
@@ -149,7 +149,7 @@ namespace evlaLio.Logic
             }
 
             // Clamped before splitting. Each range gets one byte carrying its slice of the value.
-            return _bitRanges.Select((range, i) => (IBufferSegment)CreateBufferSegment(range, i, value)).ToArray();
+            return _bitRanges.Select((range, i) => CreateBufferSegment(range, i, value)).ToArray();
         }
 
         private IBufferSegment CreateBufferSegment(AddressRange range, Int32 index, UInt32 value)

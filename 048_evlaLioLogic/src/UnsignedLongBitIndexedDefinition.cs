@@ -52,7 +52,7 @@ namespace evlaLio.Logic
                 // example, with 12 bits starting at bit index 3, byte 0 gets +8 and byte 1 gets
                 // -4.
                 _leftShifts.Add(integerBits - previousBits);
-                _bitRanges.Add(new AddressRange((_byteOffset + offset) * 8 + 8 - leastSignificant, leastSignificant - (Int32)currentMostSignificantIndex, AddressUnit.Bit));
+                _bitRanges.Add(new AddressRange((_byteOffset + offset) * 8 + 8 - leastSignificant, leastSignificant - currentMostSignificantIndex, AddressUnit.Bit));
                 // Mask with the example above: byte 0 gives 0x0F and byte 1 gives 0xF0.
                 _masks.Add((Byte)((0xFF >> currentMostSignificantIndex) & (0xFF << 8 - leastSignificant)));
                 // integerBits of 0 means the loop never runs, so there are no ranges and the value
@@ -156,7 +156,7 @@ namespace evlaLio.Logic
                 value = MinValue;
             }
 
-            return _bitRanges.Select((range, i) => (IBufferSegment)CreateBufferSegment(range, i, value)).ToArray();
+            return _bitRanges.Select((range, i) => CreateBufferSegment(range, i, value)).ToArray();
         }
 
         private IBufferSegment CreateBufferSegment(AddressRange range, Int32 index, UInt64 value)

@@ -203,7 +203,7 @@ namespace AndroidApp.Activities
 			if (ConnectionState.Instance.HasConnectionOrPending ()) {
 				Finish ();
 			} else {
-				var existingPeripherals = ((IConnect)ConnectionState.Instance.Bluetooth).RetrieveConnectedPeripherals ();
+				var existingPeripherals = ConnectionState.Instance.Bluetooth.RetrieveConnectedPeripherals ();
 				// We don't care about which aid is connected, just that both are connected.
 				if (existingPeripherals != null && existingPeripherals.Count != 0 &&
 					existingPeripherals.Count == PersistentApplicationDefaults.GetSavedAddressCount ()) {

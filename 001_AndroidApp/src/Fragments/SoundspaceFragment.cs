@@ -621,8 +621,8 @@ namespace AndroidApp.Fragments
 		            int tinnitusSpeedRight = _aids.GetTinnitusSelectedSpeed(FittingSide.Right, result);
 					(memoryToEdit as BinauralGeoMemory).SetTinnitusSpeed(tinnitusSpeedLeft, tinnitusSpeedRight);
 				} else {
-					memoryToEdit.Footprint = soundPointResults.GetSerializedMemory(((evlaLio.Logic.IBringTheGeoAidsToTheParty)ConnectionState.Instance.AidDispenser).ActiveSide);
-					memoryToEdit.ParentIndex = soundPointResults.GetParentIndex(((evlaLio.Logic.IBringTheGeoAidsToTheParty)ConnectionState.Instance.AidDispenser).ActiveSide);
+					memoryToEdit.Footprint = soundPointResults.GetSerializedMemory(ConnectionState.Instance.AidDispenser.ActiveSide);
+					memoryToEdit.ParentIndex = soundPointResults.GetParentIndex(ConnectionState.Instance.AidDispenser.ActiveSide);
 
 					memoryToEdit.SoundPointXCoordinate = soundX;
 					memoryToEdit.SoundPointYCoordinate = soundY;

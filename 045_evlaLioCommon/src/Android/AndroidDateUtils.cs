@@ -14,7 +14,7 @@ namespace evlaLio.Common.Android
         public static DateTime FromAndroidDate(long time)
         {
             DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            date = date.AddMilliseconds((double)time);
+            date = date.AddMilliseconds(time);
             date = date.ToLocalTime();
             return date;
         }

@@ -239,7 +239,7 @@ namespace Com.Zenrovio.Bledevice
 		{
 			var data = new byte[102];
 			data[0] = 6;
-			data[1] = (byte)(ProductFamily >> 8);
+			data[1] = ProductFamily >> 8;
 			data[2] = ProductFamily & 0xFF;
 			if (Right)
 				data[17] |= 1 << 1;

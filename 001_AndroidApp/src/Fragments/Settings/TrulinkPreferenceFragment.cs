@@ -292,14 +292,14 @@ namespace AndroidApp.Fragments.Settings
             if (_iqPref == null) return;
 			if (!ShouldShowNoiseControl())
 			{
-                if(((PreferenceGroup)_preferenceScreen).FindPreference(_iqPref.Key) != null)
+                if(_preferenceScreen.FindPreference(_iqPref.Key) != null)
                 {
-                    ((PreferenceCategory)((PreferenceGroup)_preferenceScreen).FindPreference(Resources.GetString(Resource.String.ControlsTabName))).RemovePreference(_iqPref);
+                    ((PreferenceCategory)_preferenceScreen.FindPreference(Resources.GetString(Resource.String.ControlsTabName))).RemovePreference(_iqPref);
                 }
 			}
 			else
 			{
-                if(((PreferenceGroup)_preferenceScreen).FindPreference(_iqPref.Key) == null)
+                if(_preferenceScreen.FindPreference(_iqPref.Key) == null)
                 {
                     _preferenceScreen.AddPreference(_iqPref);
                 }
