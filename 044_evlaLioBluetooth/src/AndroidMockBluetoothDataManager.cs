@@ -213,8 +213,7 @@ namespace evlaLio.Bluetooth
 			Random rnd = new Random((int)DateTime.Now.Ticks);
 			// Result lies in [-92, -40): NextDouble is below 1.0, and the cast truncates toward
 			// zero, e.g. -92 + 0.5 * 52 = -66.
-			int num = (int)(minNum + (rnd.NextDouble() * (maxNum - minNum)));
-			return num;
+			return (int)(minNum + (rnd.NextDouble() * (maxNum - minNum)));
 		}
 
 		public void DisconnectFromAllPeripherals()
