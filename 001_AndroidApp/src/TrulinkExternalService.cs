@@ -244,7 +244,7 @@ namespace AndroidApp
                 return null;
             // Steps by 25 and clamps to 0..255; for example volume 240 up gives 255, volume 10
             // down gives 0.
-            return Math.Max(Math.Min(isUp ? aid.Volume + 25 : aid.Volume - 25, 255), 0);
+            return Math.Max(Math.Min(isUp ? aid.Volume + 25 : aid.Volume - 25, Constants.MaxVolume), Constants.MinVolume);
         }
 
 		// Also sends the unavailable message on failure, so callers need only check the result.

@@ -969,10 +969,10 @@ namespace evlaLio.Logic
 		void WriteDeviceVolume(int value, Side side)
 		{
 			// Volume is clamped to 0..255 before it is stored and written.
-			if (value < 0)
-				value = 0;
-			if (value > 255)
-				value = 255;
+			if (value < Constants.MinVolume)
+				value = Constants.MinVolume;
+			if (value > Constants.MaxVolume)
+				value = Constants.MaxVolume;
 
 
 			var ha = GetAid(side.ToFS());
