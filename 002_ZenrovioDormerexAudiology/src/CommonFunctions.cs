@@ -146,7 +146,7 @@ namespace Zenrovio.Dormerex.Audiology
             ProductFamilyExtensions.IsTopazFourMandarinProductFamily,
         };
 
-        /// The vent the model starts with when no acoustic option says otherwise (VIP-9887, at the
+        /// The vent the model starts with when no acoustic option says otherwise (at the
         /// callers): every product defaults to occluded and an open RIC to Vent 1.
         /// </summary>
         public static ModelingVent GetDefaultModelingVent(Audiogram audiogram, Matrix matrix, int styleId, RICReceiverTypeEnum receiverType,

@@ -582,16 +582,16 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
         /// from @atTarget that requires relaxations in the ORE (ORESPL) target. 
         /// The number for SoftORE is computed in the following manner for 3 situations:
         /// 
-        /// 1. FM8090 - SoftORE is set as follows
+        /// 1. SoftORE is set as follows
         /// Tecna --> OutputScaleGain set to return
         /// Final = OSG + MPO85dB + VC50dB + SoftORE 
         /// SoftORE = 112-(MPO85dB+VC50)-(OSG+8)
         /// 
-        /// 2. FM9792 - SoftORE is set as follows
+        /// 2. SoftORE is set as follows
         ///  All the devices that are not Tecna
         ///  SoftORE = 112-(MPO85dB+VC50)-10+VC50+ORNGain
         /// 
-        /// 3. FM11451 - SoftORE is set as follows
+        /// 3. SoftORE is set as follows
         /// Tecna --> OutputScaleGain set to return, return Clinicaled DC Gain before calling 
         /// SoftORE = 112-(MPO85dB+VC50)-(OSG+8)
         /// 
@@ -615,16 +615,16 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
         /// from @atTarget that requires relaxations in the ORE (ORESPL) target. 
         /// The number for SoftORE is computed in the following manner for 3 situations:
         /// 
-        /// 1. FM8090 - SoftORE is set as follows
+        /// 1. SoftORE is set as follows
         /// Tecna --> OutputScaleGain set to return
         /// Final = OSG + MPO85dB + VC50dB + SoftORE 
         /// SoftORE = 112-(MPO85dB+VC50)-(OSG+8)
         /// 
-        /// 2. FM9792 - SoftORE is set as follows
+        /// 2. SoftORE is set as follows
         ///  All the devices that are not Tecna
         ///  SoftORE = 112-(MPO85dB+VC50)-10+VC50+ORNGain
         /// 
-        /// 3. FM11451 - SoftORE is set as follows
+        /// 3. SoftORE is set as follows
         /// Tecna --> OutputScaleGain set to return, return Clinicaled DC Gain before calling 
         /// SoftORE = 112-(MPO85dB+VC50)-(OSG+8)
         /// 

@@ -10,11 +10,11 @@ using Zenrovio.Dormerex.Audiology.TargetGeneration;
 
 //
 //History:
-// May 07, 2014:                FM-8617,Influenced Gestures are taking on the default value
+// May 07, 2014:                Influenced Gestures are taking on the default value
 //                              from Style setting not from BestFit rules.
-// September 16, 2014:          FM-16229 - Stimulus Tone Volume & Frequency are not being 
+// September 16, 2014:          Stimulus Tone Volume & Frequency are not being
 //                              stored in the wireless instrument's memory.
-// January 13, 2015:            FM-18273: Introduced the variable bSuppressInstrumentAdjustment to
+// January 13, 2015:            Introduced the variable bSuppressInstrumentAdjustment to
 //                              Loadbestfitparmeters. If this flag is true, the BF should not suppress the summit constrained load of 
 //                              the instrument adjustments. On all other code paths this flag would be false.
 //

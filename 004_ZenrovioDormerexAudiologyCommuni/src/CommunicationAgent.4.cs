@@ -1708,7 +1708,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
       /// <summary>
       /// This method sets the user filter delay to align with the selected Table D159 used in computing FBC cal shifts.
       /// This is performed other than during detect or an across transaction to ensure it is available regardless
-      /// of the current view. (Supports bug 27898).  This is potentially an expensive sequence (150-1000 msec).
+      /// of the current view.  This is potentially an expensive sequence (150-1000 msec).
       /// </summary>
       public void SetCalFBCFilterDelay(Side side)
       {

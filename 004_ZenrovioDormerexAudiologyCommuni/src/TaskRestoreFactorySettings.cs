@@ -470,7 +470,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         public override void PostProcessOnMainThread()
         {
             IAudiologyInstrument ai = CommunicationAgent._instruments[Side].AudiologyInstrument;
-            //5.0 : CI-IOS-1128 Once we have restored Factory Settings/ Fit RICs, we are unmuting it automatically. Restored Factory 
+            //5.0 : Once we have restored Factory Settings/ Fit RICs, we are unmuting it automatically. Restored Factory
             //settings / Fit RIC is not intended to fix an engineering issue
             if (_restoreFactorySettingsState.processType != RestoreFactorySettingsProcessType.ReceiverGainChange
                 || !ai.IsRoxo())

@@ -390,7 +390,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         SubstitutesMachineNoiseForSMNR,
 
         /// <summary>
-        /// INS-8526: Used to indicate whether hearing instrument supports wireless programming over 900MHz.
+        /// Used to indicate whether hearing instrument supports wireless programming over 900MHz.
         /// </summary>
         Wireless900MHzProgrammingSupport,
 
@@ -490,12 +490,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         iOSDeviceCanControlVolume,
 
         /// <summary>
-        /// INS-8402 True when hearing instrument supports drag and drop user controls.
+        /// True when hearing instrument supports drag and drop user controls.
         /// </summary>
         DragAndDropUserControls,
         
         /// <summary>
-        /// INS-8801: True when hearing instrument supports snap-on receiver cables.
+        /// True when hearing instrument supports snap-on receiver cables.
         /// </summary>
         SnapFitReceiverCables,
 
@@ -523,7 +523,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         IndicatorsPlayedThroughStreamBoostMemory,
 
         /// <summary>
-        /// INS-8019 Spatial Hearing Cues (either Head Shadow or WDRC based).
+        /// Spatial Hearing Cues (either Head Shadow or WDRC based).
         /// </summary>
         SpatialHearing,
         /// <summary>
@@ -531,9 +531,9 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// </summary>
         ThreeStageDirectionalityFirmware,
 
-        //INS-1467: To get a DVC Curve, <curveID> from CDirectionalCompensation
+        //To get a DVC Curve, <curveID> from CDirectionalCompensation
         DynamicVolumeControl,
-        //LESS-5431, set VC in Memory as Zero for limiting VC feature
+        //set VC in Memory as Zero for limiting VC feature
         VolumeResetOnMemoryChange,
         /// <summary>
         /// LowLevelNoiseReduction and NaturalEar are numbered by position, like the rest of the

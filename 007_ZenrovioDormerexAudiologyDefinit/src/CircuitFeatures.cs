@@ -59,7 +59,6 @@ namespace Zenrovio.Dormerex.Audiology.Definition
 
         CapSwitchVolumeControl = 89,
 
-        //#34407
         Switched = 90,
 
         // Capacitive touch pads

@@ -15,7 +15,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
     public static partial class ProductFeatures
     {
         /// <summary>
-        /// SDB-2495 These features and their supported setting is the same for all members of the Lion family
+        /// These features and their supported setting is the same for all members of the Lion family
         /// This method would be called for any Lion family such as Anguilla, Dingo2, or Wallaby
         /// </summary>
         /// <param name="definition">containing equipmentdefinition</param>
@@ -23,10 +23,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Dictionary object</returns>
         public static Dictionary<AudiologyFeature, bool> LionFeatures(AudiologyInstrumentDefinition definition)
         {
-            // SDB-2291 AdaptiveAndDynamicSupportedPerMemoryInProduct is set to true for every "not" an entry level product which includes Diamond
+            // AdaptiveAndDynamicSupportedPerMemoryInProduct is set to true for every "not" an entry level product which includes Diamond
             var diamondProduct = definition.AudiologyInstrumentConfig.ProductFamily.Tier() != ProductTier.EntryLevel;
 
-            // SDB-3601 introduction of other FirmwareIDs from other Platforms
+            // introduction of other FirmwareIDs from other Platforms
             var isWMSoCPlatform = definition.FirmwareConfig.PlatformID == 9
                                   && definition.FirmwareConfig.FirmwareID == 1;
 
@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                   diamondProduct },
 
                 // Adjacent Channel Indicators
-                // Lynx 11 uses legacy constraints but minimum 8 dB between adjacent channels (see SDB-1565)
+                // Lynx 11 uses legacy constraints but minimum 8 dB between adjacent channels
                 { AudiologyFeature.AdjacentChannelDifferenceConstraints, true },
 
                 // If the product supports Touch Volume Control the circuit could support either
@@ -50,11 +50,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                   || definition.SupportsCircuitFeature(CircuitFeatures.TouchVolumeControl) },
 
                 // This shut off code is for what's known on the FW as the "small phone". Doesn't appear to do anything yet
-                // SDB-3044 AdvancedRealEarMeasurement feature stilled hardcoded to false until ARM functionality is ready
+                // AdvancedRealEarMeasurement feature stilled hardcoded to false until ARM functionality is ready
                 { AudiologyFeature.AdvancedRealEarMeasurement,
                   false },
 
-                // SDB-3627 Lion 6.1 firmware was bumped to MaxProductInternalFWVersion of 10 which enabled
+                // Lion 6.1 firmware was bumped to MaxProductInternalFWVersion of 10 which enabled
                 // the Auto Acclimatization support.  Hence for any firmware greater than 10 we now need
                 // to mangle the binaries to prevent it from being enabled.
                 { AudiologyFeature.AutoAcclimatization, true },
@@ -67,13 +67,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 // - OCL + GFC system active time
                 { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters, true },
 
-                // SDB-3426 Diamond / Everest products now support true External Ear2Ear Binaural Feature
+                // Diamond / Everest products now support true External Ear2Ear Binaural Feature
                 { AudiologyFeature.BinauralProcessing, true },
 
                 // The private memory past the four visible ones (AutoStreaming) is the ear-to-ear streamer's
                 { AudiologyFeature.EarToEarStreaming, true },
 
-                // SDB-3212 Bluetooth streaming allows streaming of audio from BT source devices like 
+                // Bluetooth streaming allows streaming of audio from BT source devices like
                 // cellphones, tablets, and computers
                 { AudiologyFeature.BluetoothStreaming, true },
 
@@ -94,18 +94,18 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.DerivedNormal,
                   true },
 
-                // SDB-1036 If Assistive Device is present whether or not it was actively streaming
+                // If Assistive Device is present whether or not it was actively streaming
                 // at the time of the measurement the tool should adjust the returned MPO and NFM values
                 // according to the Change in Effective Reinforced Sound Pressure measured earlier
                 { AudiologyFeature.DisplayAccessoryMicOffsetsForAutoStreamingMemory,
                   false },
 
-                // SDB-4911 Windows for DTMF remote programming
+                // Windows for DTMF remote programming
                 { AudiologyFeature.DTMFRemoteProgramming,
                   true },
 
                 // Ear2Ear Communication is a deprecated legacy feature for PARTEAR devices, incompatible with SARDINA
-                // Replace this feauture with a lightweight Ear2Ear which works on SARDINA (SDB-4800)
+                // Replace this feauture with a lightweight Ear2Ear which works on SARDINA
                 { AudiologyFeature.Ear2EarCommunication,
                   false },
 
@@ -113,7 +113,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.Ear2EarPhoneStreaming,
                   false },
 
-                // SDB-243 A new firmware parameter has been added to make the Ear 1 / 2 always on
+                // A new firmware parameter has been added to make the Ear 1 / 2 always on
                 // until overridden in the firmware logic.  This is only relevant in a binaural / ear-to-ear
                 // system as we need to ensure that the controls are always the same on BTE and RIC
                 { AudiologyFeature.EarPhoneEarAlwaysOnForUserControls,
@@ -128,11 +128,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 // traditional 2cc measurement
                 { AudiologyFeature.InSitu, true },
 
-                // SDB-1052 SDB-2146 Music Feature (NR Bypass) - Napa and Lynx 12+ FW now supports NR control of the 
+                // Music Feature (NR Bypass) - Napa and Lynx 12+ FW now supports NR control of the
                 // music bypass feature.  Currently branching for minimum FW version of Lynx (12.0)
                 { AudiologyFeature.MusicFeature, true },
 
-                // Current close coupled (RIC see SDB-1450) audiologies can reduce LF gain slightly in linear-only (gain above end of curve)
+                // Current close coupled (RIC) audiologies can reduce LF gain slightly in linear-only (gain above end of curve)
                 // to alleviate oscillations with large gain settings.  This was a sub-feature of the original Music feature.
                 { AudiologyFeature.MusicGenre,
                   false },
@@ -142,17 +142,17 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.ResistiveID, 
                   definition.AudiologyInstrumentConfig.ShellCode == ShellCode.RIC },
 
-                // SDB-3974 introduces a new parameter set (SoundPointGen2)to FW. Allows for side-loading of SoundPoint params
+                // introduces a new parameter set (SoundPointGen2)to FW. Allows for side-loading of SoundPoint params
                 // that are different from legacy for new SoundPoint - DHAP
                 { AudiologyFeature.SideLoadOfSoundPointFWDef,
                   false },
 
-                // SDB-456 introduces a new firmware parameter which must be side-loaded since tool and legacy do not 
+                // introduces a new firmware parameter which must be side-loaded since tool and legacy do not
                 // send this down by default
                 { AudiologyFeature.SideLoadOfTinnitusSoundPointFWDef,
                   false },
 
-                // Speech In Noise and Noise features are combined into one in Nov 2019 SDB-1201, but for
+                // Speech In Noise and Noise features are combined into one in Nov 2019, but for
                 // the data logging histograms we need to preserve that fact
                 { AudiologyFeature.SpeechInNoiseAndNoiseCombinedForDataLogging,
                   false },
@@ -162,12 +162,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.SpeechUsedAsNormal,
                   false },
 
-                // SDB-1172 Subjective Space feature is AEC on platforms, however it is called different things
+                // Subjective Space feature is AEC on platforms, however it is called different things
                 // On existing platforms the interface is simple, on new platforms it has been redesigned from the SARDINA work
                 { AudiologyFeature.SubjectiveSpace,
                   true },
 
-                // SDB-5363 Tweak Target Match for Lynx products
+                // Tweak Target Match for Lynx products
                 { AudiologyFeature.TargetMatchUsing2CCGainTarget,
                   true },
 
@@ -176,13 +176,13 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.Tinnitus,
                   true },
 
-                // SDB-1214 Reduce the gain to 2 dB
+                // Reduce the gain to 2 dB
                 { AudiologyFeature.VCAllows7PositionsAnd2dbStepSize,
                   false },
 
-                // SDB-5789 Two new VC indicator/tones are placed in new gains in every memory.  These gains are set to MinGainAllowed-1 dB and MinGainAllowed
+                // Two new VC indicator/tones are placed in new gains in every memory.  These gains are set to MinGainAllowed-1 dB and MinGainAllowed
 
-                // SDB-5967 Volume Control intermediate indicators are in effect for VC+ DropOut, which reuses the VC indicators
+                // Volume Control intermediate indicators are in effect for VC+ DropOut, which reuses the VC indicators
                 // To do this, similar to above, we put indications (shutoffs) at -MaxGain - 2dB and -MaxGain - 1dB
                 { AudiologyFeature.VCIntermediateIndicator,
                   true },
@@ -192,12 +192,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.VCToneIndexesGeneration2,
                   false },
 
-                // SDB-38 Generation 3.0 is enabled on all memories - feature is built independent of firmware version
+                // Generation 3.0 is enabled on all memories - feature is built independent of firmware version
                 { AudiologyFeature.VCToneIndexesGeneration3,
                   true },
 
-                // SDB-3964 Generation 4.0 is enabled on all memories across all platforms
-                // SDB-4866 Changes in LC need side-effects in the phone hence adding it here as well
+                // Generation 4.0 is enabled on all memories across all platforms
+                // Changes in LC need side-effects in the phone hence adding it here as well
                 { AudiologyFeature.VCToneIndexesGeneration4,
                   true },
 
@@ -206,12 +206,12 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.VoiceIQ2,
                   true },
 
-                // SDB-1598 SDB-1597 Expand VC table around 2 dB per step instead of 4 dB and change total range from 31 to 0 to on update 
-                // a priori nonlinear range when volume control is engaged.  SDB-1598 will expand the VC table with nonlinear parts
+                // Expand VC table around 2 dB per step instead of 4 dB and change total range from 31 to 0 to on update
+                // a priori nonlinear range when volume control is engaged.  It will expand the VC table with nonlinear parts
                 { AudiologyFeature.ExpandedVolumeControlTable,
                   true },
 
-                // SDB-5530 FixedVCdBRange is needed so that we can send a consistent control range size down to the firmware
+                // FixedVCdBRange is needed so that we can send a consistent control range size down to the firmware
                 // This is transparent in the GUI, but needed for Combination SoftwareID integrity
                 { AudiologyFeature.FixedVCdBRange,
                   true },
@@ -232,7 +232,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.DualOmniDirectionality,
                   true },
 
-                // SDB-1068 Memory change from remote is supported via PG-DTMF on this platform
+                // Memory change from remote is supported via PG-DTMF on this platform
                 { AudiologyFeature.MemoryChangeByExternalDeviceOnly, false }
             };
 
@@ -281,7 +281,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     // the EntryLevel result for this key does not change.
                     productFeatures[AudiologyFeature.DerivedNormal] = true;
 
-                    // SDB-5851 Telecoil Programming for India
+                    // Telecoil Programming for India
                     productFeatures[AudiologyFeature.DTMFRemoteProgramming] = isIndiaAudience;
 
                     // EntryLevel ends up with MusicFeature, BinauralProcessing and
@@ -343,26 +343,26 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                                 // Feature is not supported on legacy
                                 { AudiologyFeature.InSitu, false },
                                 
-                                // SDB-4533 Lynx 11 or 12 and up do not support self diagnostics
+                                // Lynx 11 or 12 and up do not support self diagnostics
                                 { AudiologyFeature.SelfDiagnostics, false },
                                 
                                 // Akela ONLY - NXA Self learning does not land in akela
                                 { AudiologyFeature.SelfLearning, false },
 
-                                // SDB-3044 SoundPoint Global Def does not exist in the legacy audiology definition
+                                // SoundPoint Global Def does not exist in the legacy audiology definition
                                 { AudiologyFeature.SideLoadOfSoundPointFWDef, false },
 
                                 { AudiologyFeature.SubjectiveSpace, false },
 
                                 { AudiologyFeature.SoundView, false },
 
-                                // SDB-4434 Akela GUI surfaces Acc Stream when a memory is able to stream
+                                // Akela GUI surfaces Acc Stream when a memory is able to stream
                                 { AudiologyFeature.StreamUserControl, config.ProductFamily.Tier() != ProductTier.EntryLevel },
 
                                 // Telecoil programming not supported in legacy
                                 { AudiologyFeature.DTMFRemoteProgramming, false },
 
-                                // SDB-5900 remove the first 3 memories gen2 on evanston
+                                // remove the first 3 memories gen2 on evanston
                                 { AudiologyFeature.VCToneIndexesGeneration3, ((IFirmwareFeatureSupport)definition.FirmwareConfig).SupportsEvanstonFeatures },
 
                                 // Not supported for legacy
@@ -377,7 +377,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         }
 
         /// <summary>
-        /// SDB-5748 to simplify Lynx code, created a new platform for MedBone
+        /// to simplify Lynx code, created a new platform for MedBone
         /// Return product features supported by the PelvitixMedBone family.
         /// This a separate version of the Lynx platform, designed to have a minimal
         /// set of features to support the mechanical needs of the product (OSTP)
@@ -399,10 +399,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         // Code dependency says that this must be false
                         { AudiologyFeature.Tinnitus, false },
 
-                        // SDB-564 Requires this to be false for Napa data logging
+                        // Requires this to be false for Napa data logging
                         { AudiologyFeature.CoburnAcousticOptions, false },
 
-                        // Must be false on NapaFW, otherwise "Choice of receiver" would be visible (SDB-606)
+                        // Must be false on NapaFW, otherwise "Choice of receiver" would be visible
                         { AudiologyFeature.ReceiverChange, false },
 
                         // Allows side loading of 4 frequency freezes (2 low freq, 2 high freq)
@@ -417,7 +417,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         }
 
         /// <summary>
-        /// SDB-1659 - Return product features supported by the Narwhal family.
+        /// Return product features supported by the Narwhal family.
         /// </summary>
         /// <param name="definition">Containing equipmentdefinition.</param>
         /// <returns>The NarwhalFeatures as a Dictionary.</returns>
@@ -435,7 +435,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                                                            && definition.AudiologyInstrumentConfig.ProductFamily.Tier()
                                                                .IsGreaterThan(ProductTier.EntryLevel);
 
-            // SDB-1022 CSR Evanston products use a style of BTE696 to indicate the new shell casing that they use.  However they
+            // CSR Evanston products use a style of BTE696 to indicate the new shell casing that they use.  However they
             // cannot really stream from the new instruments, but may be able to accept Oslo subband OCL settings
             var oslo = definition.AudiologyInstrumentConfig.Style == Style.BTE13
                        && definition.AudiologyInstrumentConfig.Matrix.Gain == 80;
@@ -444,15 +444,15 @@ namespace Zenrovio.Dormerex.Audiology.Definition
             // BTE13 with gain 70, or any other style with gain 80, gives false.
             var common = new Dictionary<AudiologyFeature, bool>
                          {
-                             // SDB-2668 New Indicators for Napa and Nishiki IMPL changes
+                             // New Indicators for Napa and Nishiki IMPL changes
                              { AudiologyFeature.LevelDependentSpeechIndicators,
                                false },
 
-                             // SDB-4101 - New Napa GUI variant IndicatorsGeneration3_1 does not use SoftVolCtrl OR the SoftVolumeControlGsi in any form
+                             // New Napa GUI variant IndicatorsGeneration3_1 does not use SoftVolCtrl OR the SoftVolumeControlGsi in any form
                              { AudiologyFeature.IndicatorsGeneration3,
                                true },
 
-                             // SDB-4202 - Napa GUI prevents navigating to Streaming VC page if StreamVC is set and there are no streaming indicators
+                             // Napa GUI prevents navigating to Streaming VC page if StreamVC is set and there are no streaming indicators
                              { AudiologyFeature.IndicatorsPlayedThroughStreamBoostMemory,
                                true },
 
@@ -479,22 +479,22 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                              { AudiologyFeature.LowLevelNoiseReduction, 
                                true },
 
-                             // Feature is not currently working well enough to support anywhere (SDB-1536)
+                             // Feature is not currently working well enough to support anywhere
                              { AudiologyFeature.AdaptiveExpansionThresholds,
                                false },
 
                              { AudiologyFeature.NaturalEar,
                                natural },
 
-                             // SDB-2556 VC indicator style is set based on presence of accessories so switching file won't change the indicators order
+                             // VC indicator style is set based on presence of accessories so switching file won't change the indicators order
                              { AudiologyFeature.NapaVCIndicatorStyleSwitching,
                                true },
 
-                             // SDB-2556 The limit indicator tones must be removed from the VC table and reintroduced as intermediate indicators associated with the VC max and min positions instead. 
+                             // The limit indicator tones must be removed from the VC table and reintroduced as intermediate indicators associated with the VC max and min positions instead.
                              { AudiologyFeature.VCIntermediateIndicator,
                                false },
 
-                             // SDB-2333 - Oslo subband OCL will use just the Phonak subband OCL sub-feature (but using 80 gain RIC affects)
+                             // Oslo subband OCL will use just the Phonak subband OCL sub-feature (but using 80 gain RIC affects)
                              { AudiologyFeature.OsloSubbandOCL,
                                oslo }
                          };
@@ -554,7 +554,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                                                             && definition.AudiologyInstrumentConfig.ProductFamily.Tier()
                                                                 .IsGreaterThan(ProductTier.EntryLevel);
 
-            // SDB-1022 CSR Evanston products use a style of BTE696 to indicate the new shell casing that they use.  However they
+            // CSR Evanston products use a style of BTE696 to indicate the new shell casing that they use.  However they
             // cannot really stream from the new instruments, but may be able to accept Oslo subband OCL settings
             var oslo = definition.AudiologyInstrumentConfig.Style == Style.BTE13
                        && definition.AudiologyInstrumentConfig.Matrix.Gain == 80;
@@ -563,15 +563,15 @@ namespace Zenrovio.Dormerex.Audiology.Definition
             // is that SeparateVolumeAndBalanceIndicators is never added.
             var common = new Dictionary<AudiologyFeature, bool>
                          {
-                             // SDB-2668 New Indicators for Napa and Nishiki IMPL changes
+                             // New Indicators for Napa and Nishiki IMPL changes
                              { AudiologyFeature.LevelDependentSpeechIndicators,
                                false },
 
-                             // SDB-4101 - New Napa GUI variant IndicatorsGeneration3_1 does not use SoftVolCtrl OR the SoftVolumeControlGsi in any form
+                             // New Napa GUI variant IndicatorsGeneration3_1 does not use SoftVolCtrl OR the SoftVolumeControlGsi in any form
                              { AudiologyFeature.IndicatorsGeneration3,
                                true },
 
-                             // SDB-4202 - Napa GUI prevents navigating to Streaming VC page if StreamVC is set and there are no streaming indicators
+                             // Napa GUI prevents navigating to Streaming VC page if StreamVC is set and there are no streaming indicators
                              { AudiologyFeature.IndicatorsPlayedThroughStreamBoostMemory,
                                true },
 
@@ -597,22 +597,22 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                              { AudiologyFeature.LowLevelNoiseReduction,
                                true },
 
-                             // Feature is not currently working well enough to support anywhere (SDB-1536)
+                             // Feature is not currently working well enough to support anywhere
                              { AudiologyFeature.AdaptiveExpansionThresholds,
                                false },
 
                              { AudiologyFeature.NaturalEar,
                                natural },
 
-                             // SDB-2556 VC indicator style is set based on presence of accessories so switching file won't change the indicators order
+                             // VC indicator style is set based on presence of accessories so switching file won't change the indicators order
                              { AudiologyFeature.NapaVCIndicatorStyleSwitching,
                                true },
 
-                             // SDB-2556 The limit indicator tones must be removed from the VC table and reintroduced as intermediate indicators associated with the VC max and min positions instead. 
+                             // The limit indicator tones must be removed from the VC table and reintroduced as intermediate indicators associated with the VC max and min positions instead.
                              { AudiologyFeature.VCIntermediateIndicator,
                                false },
 
-                             // SDB-2333 - Oslo subband OCL will use just the Phonak subband OCL sub-feature (but using 80 gain RIC affects)
+                             // Oslo subband OCL will use just the Phonak subband OCL sub-feature (but using 80 gain RIC affects)
                              { AudiologyFeature.OsloSubbandOCL,
                                oslo }
                          };
@@ -666,7 +666,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
             // even though every other tier gets the identical set.
             switch (definition.AudiologyInstrumentConfig.ProductFamily.Tier())
             {
-                // SDB-4113 Minimum OS is 3 on both of these products, but we want to send the regular parameter
+                // Minimum OS is 3 on both of these products, but we want to send the regular parameter
                 // values because they are BT capable even if we don't surface that
                 case ProductTier.Flagship:
                 case ProductTier.Mid:
@@ -682,11 +682,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.BluetoothAccessories,
                           true },
 
-                        // SDB-1673 NightHawk Accessory Streaming Dropdowns
+                        // NightHawk Accessory Streaming Dropdowns
                         { AudiologyFeature.HideAccessoriesScreen,
                           false },
 
-                        // SDB-1673 NightHawk Accessory Streaming Dropdowns
+                        // NightHawk Accessory Streaming Dropdowns
                         { AudiologyFeature.HideStreamingAccessories,
                           true },
 
@@ -694,19 +694,19 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.RemoteMicCapable, 
                           false },
 
-                        // SDB-2668 New Indicators for Napa and Nishiki IMPL changes
+                        // New Indicators for Napa and Nishiki IMPL changes
                         { AudiologyFeature.LevelDependentSpeechIndicators,
                           false },
 
-                        // SDB-4101 - New Napa GUI variant IndicatorsGeneration3_1 does not use SoftVolCtrl OR the SoftVolumeControlGsi in any form
+                        // New Napa GUI variant IndicatorsGeneration3_1 does not use SoftVolCtrl OR the SoftVolumeControlGsi in any form
                         { AudiologyFeature.IndicatorsGeneration3,
                           true },
 
-                        // SDB-4202 - Napa GUI prevents navigating to Streaming VC page if StreamVC is set and there are no streaming indicators
+                        // Napa GUI prevents navigating to Streaming VC page if StreamVC is set and there are no streaming indicators
                         { AudiologyFeature.IndicatorsPlayedThroughStreamBoostMemory,
                          true },
 
-                        // SDB-4033 Performer14 Adaptive and Dynamic v NoiseReduction Behavior
+                        // Performer14 Adaptive and Dynamic v NoiseReduction Behavior
                         { AudiologyFeature.AdaptiveAndDynamicSupportedPerMemoryInFirmware,
                           false },
 
@@ -716,7 +716,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.NaturalEar,
                           natural },
 
-                        // SDB-4579 performer natural now supports it - doesn't seem like it was added to Narwhal/Newt earlier???????
+                        // performer natural now supports it - doesn't seem like it was added to Narwhal/Newt earlier???????
                         { AudiologyFeature.LowLevelNoiseReduction,
                           true },
 
@@ -726,7 +726,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                         { AudiologyFeature.AdaptiveExpansionThresholds,
                           false },
 
-                        // SDB-4854 For Nighthawk ADD is OFF
+                        // For Nighthawk ADD is OFF
                         { AudiologyFeature.AutomaticAdaptiveDirectionalityParameters,
                           false },
                     };
@@ -742,7 +742,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         }
 
         /// <summary>
-        /// SDB-4709 Diver Down due to not only the streaming but having a whole page of volume/balance to do it.
+        /// Diver Down due to not only the streaming but having a whole page of volume/balance to do it.
         /// </summary>
         /// <param name="definition">-</param>
         /// <returns>-</returns>
@@ -752,7 +752,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
             // PowerOffUserControl is the only key for every accepted tier.
             var productFeatures = new Dictionary<AudiologyFeature, bool>
                          {
-                             // SDB-4986 Control Power Off User Control Type in Otter and Pig Family
+                             // Control Power Off User Control Type in Otter and Pig Family
                              { AudiologyFeature.PowerOffUserControl, true },
                          };
 
@@ -789,7 +789,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
             {
                 { AudiologyFeature.LowLevelNoiseReduction, false },
 
-                // SDB-3007 - Adds a new type of User Control Functionality called Auto Streaming Boost which will
+                // Adds a new type of User Control Functionality called Auto Streaming Boost which will
                 // enable the instrument to automatically boost the signal when streaming devices are active
                 { AudiologyFeature.AccessoryStreamUserControl, true },
 
@@ -800,10 +800,10 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                 { AudiologyFeature.VolumeResetOnMemoryChange, true },
                 { AudiologyFeature.DynamicVolumeControl, true },
 
-                // SDB-1430 Don't allow laria or any rincon with acc versions of wireless configuration from phone wireless config
+                // Don't allow laria or any rincon with acc versions of wireless configuration from phone wireless config
                 { AudiologyFeature.WirelessConfigurationThroughPhone, false },
 
-                // SDB-1429 NFMI rincons always use E2E
+                // NFMI rincons always use E2E
                 { AudiologyFeature.Ear2EarCommunicationsViaNFMI, true }
             };
 
@@ -862,12 +862,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     case ProductFamily.AvantePDIInstrument:
                         return 8;
 
-                    // SDB-1515 Catena PDI has two memories (supports acc PDI also)
+                    // Catena PDI has two memories (supports acc PDI also)
                     case ProductFamily.CatenaInstrument:
                     case ProductFamily.CatenaPDIInstrument:
                         return 12;
 
-                    // SDB-6693
                     case ProductFamily.MagnumEar2Platinum:
                     case ProductFamily.MagnumEar2Gold:
                     case ProductFamily.MagnumEar2Silver:
@@ -1019,12 +1018,11 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                     case ProductFamily.AvantePDIInstrument:
                         return 4;
 
-                    // SDB-1515 Catena PDI has two memories (supports acc PDI also)
+                    // Catena PDI has two memories (supports acc PDI also)
                     case ProductFamily.CatenaInstrument:
                     case ProductFamily.CatenaPDIInstrument:
                         return 8;
 
-                    // SDB-6693
                     case ProductFamily.MagnumEar2Platinum:
                     case ProductFamily.MagnumEar2Gold:
                     case ProductFamily.MagnumEar2Silver:

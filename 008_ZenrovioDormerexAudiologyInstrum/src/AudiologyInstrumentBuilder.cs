@@ -247,7 +247,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 // makes Convert throw.
                 int peakOutput = System.Convert.ToInt32(row["PEAKOUTPUT"], CultureInfo.InvariantCulture);
                 int gain = System.Convert.ToInt32(row["GAIN"], CultureInfo.InvariantCulture);
-                // #33082 hide matrices gain 71 if the gain is low for spirit style
+                // hide matrices gain 71 if the gain is low for spirit style
                 if (!validateLowGain || gain != 71)
                 {
                     RICReceiverMatrix ricReceiverMatrix = new RICReceiverMatrix(new Matrix(peakOutput, gain, row["SLOPE"]));
@@ -367,7 +367,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 int peakOutput = System.Convert.ToInt32(row["PEAKOUTPUT"], CultureInfo.InvariantCulture);
                 int gain = System.Convert.ToInt32(row["GAIN"], CultureInfo.InvariantCulture);
-                // #33082 hide matrices gain 71 if the gain is low for spirit style
+                // hide matrices gain 71 if the gain is low for spirit style
                 if (!validateLowGain || gain != 71)
                 {
                     Matrix matrix = new Matrix(peakOutput, gain, row["SLOPE"]);

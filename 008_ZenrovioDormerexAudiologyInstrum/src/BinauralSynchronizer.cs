@@ -153,7 +153,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                             //stimulus is only for wireless devices. go to the next indicator if device isn't wireless.
                             if (DeviceIsWireless(master))
                             {
-                                // TTP 580926 - 
                                 // we need to sychnronize memory 5 and 6 enable in case
                                 // trulink transition or stream boost accessories are enabled. This is a special case for
                                 // sync memory 5 and 6 Enable in case of Trulink/Stream boost accessory support because it cannot
@@ -259,7 +258,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     var masterIndicator = masterIndicatorManager.Indicators[indicatorID];
                     var slaveIndicator = slaveIndicatorManager.Indicators[indicatorID];
 
-                    // TTP 580926 - 
                     // we need to sychnronize memory 5 and 6 enable in case
                     // trulink transition is enabled. This is a special case for  sync memory 5 and 6 Enable in case of
                     // supporting Trulink accessory because it cannot be disabled in the
@@ -359,7 +357,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     || instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsWireless));
         }
 
-        // TTP 580926
         private static bool IsTrulinkOrStreamBoostMemoryIndicator(IndicatorID indicatorID)
         {
             // Only Memory5 and Memory6 get the special enable synchronization.

@@ -4,7 +4,6 @@ using System;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
-    //View TTP 571794 for more information
     //Controls both the Gsoft and GLoud tapers (Loud is controlled bu the CR)
     public class CompressionRatioAdjustment : IUpDownAdjustment, IToolTipAdjustment
     {

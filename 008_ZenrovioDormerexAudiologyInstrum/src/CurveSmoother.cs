@@ -73,7 +73,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         private static void ReplaceBandCenters(Curve curveToSmooth)
         {
-            //TTP:609978 
             //Start From Second to Second Last point (As We need to interpolate band center frequency with the even band)
             for (int i = 0; i < curveToSmooth.Count; i++)
             {

@@ -305,7 +305,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         void MusicGenreMemoryEnvSynchedUp();
 
         /// <summary>
-        /// DHA 4573 - 20191028
         /// Backup for HaLockCode Parameter to support Mega Rev-Up Lock Request functionality
         /// </summary>
         int HaLockCode { get; set; }

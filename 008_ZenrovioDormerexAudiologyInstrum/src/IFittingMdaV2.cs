@@ -43,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         bool FirstTargetMatchAppliedToMem6{ get; set; }
 
-        // DHA-3317 - Programmable Wireless Remote Microphone
+        // Programmable Wireless Remote Microphone
         /// <summary>
         /// To store actual enabled state of remote microphone
         /// </summary>

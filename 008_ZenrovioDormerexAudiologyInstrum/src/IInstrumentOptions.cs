@@ -33,7 +33,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     public interface IMaxOutputAdjustment : IChannelAdjustment, IAdjustment, IMinMaxMeasurableAdjustment, IPositionAdjustment, IUpDownAdjustment, IToolTipAdjustment
     {
         /// <summary>
-        /// Returns whether if position is in OCL+ or Peak Clipping region per OCL+ and ultimate MPO parameters (see DHA 3025)
+        /// Returns whether if position is in OCL+ or Peak Clipping region per OCL+ and ultimate MPO parameters
         /// </summary>
         bool IsInPeakClippingZone { get; }
 

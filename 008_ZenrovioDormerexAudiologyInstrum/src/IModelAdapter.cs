@@ -102,7 +102,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         string GetFBCDataTrackingData();
 
         /// <summary>
-        /// DHA 3300 - FBCData (version 2.0)
+        /// FBCData (version 2.0)
         /// Used to read the serialized Feedback Cancellation data from AR
         /// </summary>
         /// <returns>XML string of FBCData</returns>

@@ -2337,7 +2337,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 bool memoryEnvironmentChanged = (oldMemoryEnvironment != nextMemoryEnvironment);
                 try
                 {
-                    // Moved the call of disable that was in this event down, to fix bug#18818
+                    // The call of disable that was in this event is moved down
                     if (nextMemoryEnvironment != MemoryEnvironment.Unused && !memoryBase.Enabled)
                     {
                         memoryBase.SetEnabled(enableMemory);

@@ -613,7 +613,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // calculation is enough.
             if (this.m_parentInstrument.Definition.AudiologyInstrumentConfig.Firmware == Firmware.ES)
             {
-                //// HIP 10694--remove limiting CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
+                //// remove limiting CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
                 int[] theFreqs = Enumerable.ToArray(firstValue.Keys);
                 theSharedFrequencies = theFreqs;
                 theEsFrequencies = theFreqs;
@@ -647,7 +647,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
             else
             {
-                //// HIP 6163--limit CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
+                //// limit CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
                 //// Let's do the calculation twice with the shared and specific frequency sets to insure minimum NormFreqsToEng
                 modelCalculation.Calculate();
                 modelCalculation.Frequencies = theEsFrequencies.ToArray();
@@ -1768,7 +1768,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             var errorCurve = measuredResponse.CloneCurve().SubtractCurve(modelMatchingInputLevel);
             curveTracker.CalculateError.Add("Predicted - Measured", errorCurve.Clone() as Curve);
 
-            //// Normalize the error curve (OBL-1761).
+            //// Normalize the error curve
             var normalizationFactor = this.DetermineNormalizationFactor(errorCurve);
             var normalizedErrorCurve = errorCurve.SubtractCurve(normalizationFactor);
             curveTracker.CalculateError.Add("Predicted - Measured (Normalized)", normalizedErrorCurve.Clone() as Curve);
@@ -2654,7 +2654,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             Side earSide = side;
             ProductFamily productFamily = (ProductFamily)m_parentInstrument.Definition.AudiologyInstrumentConfig.ProductFamilyID;
             
-            //// VIP-9887 Default stuff to Occluded and Open RICs to Vent 1.
+            //// Default stuff to Occluded and Open RICs to Vent 1.
             ModelingVent fittingMdaDefaultModelingVent = CommonFunctions.GetDefaultModelingVent(audiogram, matrix, styleId, receiverType, side, earSide, productFamily);
 
             // For pre-V6 MDAs an Occluded default becomes Vent1Occluded.

@@ -107,7 +107,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             _AFIStateIsValid = fittingMdaV1.AFIStateIsValid;
          }
 
-         // Jira ticket AF-2661, the date returned from GetReminderDate() would not be correct
+         // the date returned from GetReminderDate() would not be correct
          // so instead save the position so that after it gets recalculated we can use it.
          reminderDateIntervalAdjustementPosition = 0;
          IAdjustment adjust = this.Adjustments["ReminderDateInterval"];

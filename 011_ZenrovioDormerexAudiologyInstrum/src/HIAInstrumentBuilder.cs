@@ -102,7 +102,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             // Parent is set before insertion; the Add cannot throw on a duplicate because any
             // existing key was removed above.
             audInst.Adjustments.Add(adj.Name, adj);
-            // Additional DSP Standard adjustments flagged as "ASSET-1980::Increase and Decrease VC
+            // Additional DSP Standard adjustments flagged as "Increase and Decrease VC
             // Indicator Level::Modified" are added to a separate collection to store adjustments that
             // will be only the ones used by the device's indicator tone engine.
             if (indicatorToneLevelAdjustment)
@@ -121,7 +121,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 		protected void SaveIncreasePlusDecreaseVCIndicatorAdjustments(HIAInstrumentAdjustmentBase adj, IAudiologyInstrument audInst)
         {
 
-            // Additional DSP Standard adjustments flagged as "ASSET-1980::Increase and Decrease VC
+            // Additional DSP Standard adjustments flagged as "Increase and Decrease VC
             // Indicator Level::Modified" are added to a separate collection to store adjustments that
             if (adj != null)
             {

@@ -528,7 +528,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 ((HIABeepTonesAlertAdjustmentBase)destDestIndicator.Alert).SetPositionInternally(alertIndex);
             }
 
-            // DE4926 always retrim music adaptation after a move memory operation
+            // always retrim music adaptation after a move memory operation
             foreach (var memory in ParentInstrument.BaseMemories.Where(memory => memory.IsMusicMECOMemory()))
             {
                 // Memories using music adaptation are resynced from untrusted parameters after
@@ -617,7 +617,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 int destLevelIndex = ((IPositionAdjustment)candidateIndicator[destID].Level).Position;
                 bool destAlertEnabled = candidateIndicator[destID].Alert.Enabled;
 
-                // DE4928 we need to save and restore the destination alert index independently from the destination freq index
+                // we need to save and restore the destination alert index independently from the destination freq index
                 int destAlertIndex = ((IPositionAdjustment)candidateIndicator[destID].Alert).Position;
 
                 // available phrases depend on preceding phrase.  Since dest index was not recently calc'd, we need to recalc available

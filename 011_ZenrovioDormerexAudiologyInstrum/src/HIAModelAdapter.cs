@@ -748,7 +748,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         /// <returns>Gets the count for the Acoustic self diag level (SPL)</returns>
         public virtual double GetAcousticSelfDiagStimuliLevel()
         {
-            // SPEC 3359, HAGAR 2370
             return m_hiaInstrument.GetParamValue(MemoryTypeID.mt_Instrument, ParamIdentifierAcoustic.SELF_DIAG_BL, 0);
         }
 
@@ -761,7 +760,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             double newValue = acousticStartingLevel + adjustment;
 
-            // SPEC 3359, HAGAR 2370
             m_hiaInstrument.SetParamValue(
                 MemoryTypeID.mt_Instrument,
                 ParamIdentifierAcoustic.ACOUSTIC_GEN_LEVEL,
@@ -777,7 +775,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         /// <param name="adjustment">The deltaOpen - deltaClosed Value to adjust the Level by</param>
         public virtual void AdjustSelfDiagnosticsLevelForOpenEar(double acousticStartingLevel, double adjustment)
         {
-            // SPEC 3359, HAGAR 2370
             m_hiaInstrument.SetParamValue(
                 MemoryTypeID.mt_Instrument,
                 ParamIdentifierAcoustic.SELF_DIAG_BL,

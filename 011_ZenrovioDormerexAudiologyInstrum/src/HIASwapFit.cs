@@ -294,7 +294,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             progressObserver?.Invoke(85, progressIDToUse);
 
-            // FIT-2014
             var oldAsIpm = aiSource.Adjustments["IncludeLastMemoryInRotation"];
             var newAsIpm = aiDestination.Adjustments["IncludeLastMemoryInRotation"];
 
@@ -2386,7 +2385,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             if (aiDestination.Definition.SupportsCircuitFeature(CircuitFeatures.DualMemoryPair) || aiDestination.Definition.SupportsCircuitFeature(CircuitFeatures.MusicOverTelephone))
             {
-                // 331268:487 - TC/ATR/None Must Support ATRSimulation
+                // TC/ATR/None Must Support ATRSimulation
                 // if ATR Sim wasn't available and was set to ATR, change to TC
                 if (eiDestination.FirmwareData.ParamExists(MemoryTypeID.Global_Memory2, ParamIdentifier.ATRSimulation, 0) &&
                     (eiDestination.GetParamValue(MemoryTypeID.Global_Memory2, ParamIdentifier.ATRSimulation) == 0))
@@ -2398,7 +2397,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             }
             else
             {
-                // 331268:487 - TC/ATR/None Must Support ATRSimulation
+                // TC/ATR/None Must Support ATRSimulation
                 // if ATR Sim was available and was set to TC, change to ATR
                 if (eiDestination.FirmwareData.ParamExists(MemoryTypeID.Global_Memory2, ParamIdentifier.ATRSimulation, 0) &&
                     (eiDestination.GetParamValue(MemoryTypeID.Global_Memory2, ParamIdentifier.ATRSimulation) == 1))

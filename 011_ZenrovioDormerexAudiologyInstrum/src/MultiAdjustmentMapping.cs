@@ -8,7 +8,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
     /// MultiAdjustmentMapping is used to allow two channel HIAAdjustmentController to synchronize channels in 
     /// HearPur as a INTERIM solution pending a converstion to HiaMultiChannelSyncronizeAdjustment. 
     /// The eventual solution should be abstracted to a valid mapping of more than two channels with respect to 
-    /// the relevant indexes in the Memory definitions. PW-4378 specifically crafted a synchronization of 
+    /// the relevant indexes in the Memory definitions. It was crafted a synchronization of
     /// the hearing aid's user function adjustment in a four memory instrument with the one-touch button adjustment
     /// in a seven memory instrument. This could be amended into a more complete set of functions, including more general 
     /// mapping of the multiple channels with respect to the HW complexity.

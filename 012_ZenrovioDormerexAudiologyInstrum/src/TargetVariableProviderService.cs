@@ -141,7 +141,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             targetCreationParameters.MemoryEnvironment = memoryEnvironment;
             Target target = targetManager.GetTarget(targetCreationParameters);
 
-            // ALD-23352: setting Mode as per View Mode as Target Manager always returns Clinician and Mixed Mode is not supported
+            // setting Mode as per View Mode as Target Manager always returns Clinician and Mixed Mode is not supported
             if (target.Mode == TargetMode.Clinician && targetVariableProvider.ViewMode == ViewMode.Consumer)
             {
                 target.Mode = TargetMode.Consumer;

@@ -1650,7 +1650,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             }
 
             //9012536 - Slider BTE with 130dB Output and 70dB Gain Need 8dB of M2 Gain Applied in Manufacturing
-            //91734 - Hacking M1 and M2 gains on a Sabah
+            //Hacking M1 and M2 gains on a Sabah
             if (
                 (Definition.AudiologyInstrumentConfig.StyleID == 2 && Definition.AudiologyInstrumentConfig.Matrix.Output == 130 && Definition.AudiologyInstrumentConfig.Matrix.Gain == 70 && speedFeature.HasFlag(FeatureOfAI.DirectionalHearingAssistance))
                  // D140_17 We are now targeting directional use in noise for the D140_17, but the firmware team does not want to use the normal
@@ -2288,14 +2288,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             return paramID;
         }
 
-        // #95482 Meco testing uses System.Thread.Thread calls, which do not play well with the managed threadpool when it runs out of
+        // Meco testing uses System.Thread.Thread calls, which do not play well with the managed threadpool when it runs out of
         // threads. Disabling this event while hardware is plugged in and connected to the instrument will allow Meco testing to
         // complete. This hack is needed until we can get a reasonable fix in the managed threadpool.
         public override void BeginModelChangedAndAdjPosChangedEventSuppression(int memoryIndex)
         {
             base.BeginModelChangedAndAdjPosChangedEventSuppression(memoryIndex);
 
-            // #95483 Meco testing also uses a Global Ref Count Min/Max adjustment that causes similar issues than ModelAdapt. Disable
+            // Meco testing also uses a Global Ref Count Min/Max adjustment that causes similar issues than ModelAdapt. Disable
             // while connected to the instrument.
             foreach (IChannel channel in this.GetMemory(memoryIndex).Channels)
             {

@@ -259,7 +259,6 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 
         /// <summary>
         /// Applies the air bone gap to a curve.
-        /// NetDevIssue#642
         /// </summary>
         /// <param name="curve">The curve.</param>
         /// <param name="fittingFormula"> </param>

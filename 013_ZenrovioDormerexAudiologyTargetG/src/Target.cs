@@ -1636,7 +1636,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             // Channels is set to.
             int int_channels = 1;
 
-            // Bug 47735 - We must use these odd sub-frequeny points in the NAL_NL2 code as it depends upon
+            // We must use these odd sub-frequeny points in the NAL_NL2 code as it depends upon
             // constellation of freuency points to work.
             var CFs = new int[Constants.NALThirdOctaveFrequencies.Length];
 

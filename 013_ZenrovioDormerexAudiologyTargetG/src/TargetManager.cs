@@ -896,7 +896,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             // starts from those levels, so the order of these two blocks matters.
             if (CommonFunctions.IsMusicMECO(targetWrapper.TargetInputs.MemoryEnvironment, targetWrapper.TargetInputs.ProductFamily))
             {
-                // due to task 190595, 'Music' MECO lowers the input levels to 50/65/80
+                // 'Music' MECO lowers the input levels to 50/65/80
                 targetWrapper.TargetInputs.InputLevels = new[] { 50, 65, 80 }; 
             }
 

@@ -4,7 +4,6 @@ using Zenrovio.Dormerex.Audiology.Instrument;
 namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 {
     /// <summary>
-    /// BG-33521 + BG-33627
     /// This task runs only if the instrument content checksums do not match
     /// These CommAgent Tasks only run on, and must be constructed from, the main thread
     /// Android doesn't set the ReadWriteFlags on the client - Reads checksums from instrument instead

@@ -64,7 +64,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Firmware holds the absolute governor value, so the base is subtracted to get back
             // the taper offset. This reverses ChangeThingsThatAffectMyself, which adds the same
             // base.
-            double newVcGovernorValFromSync = vcGovernorValFromFirmware - _defaultVCMaxIndex;//PT114248: Icon Airaudlog read write issue 
+            double newVcGovernorValFromSync = vcGovernorValFromFirmware - _defaultVCMaxIndex;//Icon Airaudlog read write issue
             int oldPosition = Position;
             double curDelta = (double)Value;
             int newTaperPosition = Taper.FindNearestPositionForValue( newVcGovernorValFromSync );            
@@ -72,7 +72,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // An untrusted sync rewrites the parameters to match the taper.
             if( oldPosition == newTaperPosition )
             {
-                // PT114248: Icon Airaudlog read write issue.
+                // Icon Airaudlog read write issue.
                 if( !trusted && curDelta != newVcGovernorValFromSync )
                 {
                     var e = new AdjustmentPositionChangeAttemptedEventArgs( oldPosition,

@@ -13,7 +13,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 		{
 			m_name = "MiniMobileEnabled";
 			m_undoTextType = UndoTextType.AdjustmentNoModuleUpdate;
-			// PT113761: Tooltips libraries should be updated.
+			// Tooltips libraries should be updated.
 			m_ToolTipTextBase = AudiologyTranslator.GetString( AudiologyStringKeys.MiniMobileEnabledToolTipString );
 			m_undoText = AudiologyTranslator.GetString( AudiologyStringKeys.MiniMobileEnabledUndoString );
 		}

@@ -92,7 +92,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 				// to all memories.
 				foreach (IMemory memory in ParentInstrument.Memories)
 				{
-					//Fix #169041
 					(m_parentInstrument.Model.ModelAdapter as HIAModelAdapter).ManuallyFireModelChangedEvent(memory.MemoryIndex);
 				}
 			}
@@ -154,7 +153,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
 			foreach (IMemory memory in m_parentInstrument.GetAllMemories())
 			{
-				//Fix #169041
 				(m_parentInstrument.Model.ModelAdapter as HIAModelAdapter).ManuallyFireModelChangedEvent(memory.MemoryIndex);
 			}
 
@@ -175,7 +173,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 				((HIAAdjustmentBase) hia.Adjustments["DTMFVolumeControl"]).SetPositionInternally(e.NewPosition);
 			}
 
-			// #92162, 92257
 			CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForVolumeIndicators(ParentInstrument,
 				true, false);
 		}

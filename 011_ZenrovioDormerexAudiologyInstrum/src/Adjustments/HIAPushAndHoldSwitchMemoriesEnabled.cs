@@ -48,7 +48,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             double currentValue = Value;
             double newValue = hiaInstrument.GetParamValue(MemoryTypeID.MTInstrument, ParamIdentifier.PIDPushButtonEnabled2);
 
-            //CR PA-6830
             if (newValue == 0x01 && ParentInstrument.Memories.Count == 4)
             {
                 //if mem 3 mapped to Accessory and pushbutton is set to outside then 

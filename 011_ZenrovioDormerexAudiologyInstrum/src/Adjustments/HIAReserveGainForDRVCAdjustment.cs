@@ -124,7 +124,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                 using (ReserveGainBandSynchronizer reserveGainBandSynchronizer = new ReserveGainBandSynchronizer(this.ParentInstrument, 0))
                 {
-                    // Fix for 121462 - when opt-out, disable volume control by setting RG to 0
+                    // when opt-out, disable volume control by setting RG to 0
                     if (!Enabled && ParentInstrument.HasOptOutReserveGain())
                         e.NewPosition = 0;
 
@@ -163,7 +163,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     // only the user-control manager and the instrument features.
                     UpdateEnabledState();
 
-                    // 116369: the VC range needs to be updated *after* the Volume Control Taper is updated
+                    // the VC range needs to be updated *after* the Volume Control Taper is updated
                     SetVolumeControlRange();
 
                     ParentInstrument.ConfigureForIndicatorPlaybackIfNecessary();
@@ -196,7 +196,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         /// </summary>
         protected override void OnSetPositionExternally(AdjustmentPositionChangeAttemptedEventArgs e)
         {
-            // Fix for 121462 - when opt-out, disable volume control by setting RG to 0
+            // when opt-out, disable volume control by setting RG to 0
             if (ParentInstrument.HasOptOutReserveGain())
                 e.NewPosition = 0;
 
@@ -208,14 +208,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     CalculateAndSetPerformanceString(e.NewPosition);
                     UpdateEnabledState();
 
-                    // 116369: the VC range needs to be updated *after* the Volume Control Taper is updated
+                    // the VC range needs to be updated *after* the Volume Control Taper is updated
                     SetVolumeControlRange();
 
                     ParentInstrument.ConfigureForIndicatorPlaybackIfNecessary();
 
                     NotifyReserveGainChanged();
 
-                    // 119082, Bug 00008944: style may rely on correct effective VC range for performance string custom tags (e.g. VCDELTA etc) - this is in place of dependencies on ordered indicator styles
+                    // style may rely on correct effective VC range for performance string custom tags (e.g. VCDELTA etc) - this is in place of dependencies on ordered indicator styles
                     HIAVolumeControlIndicatorStyle drvcStyle = ParentInstrument.Adjustments["VolumeControlIndicatorStyle"] as HIAVolumeControlIndicatorStyle;
                     if (drvcStyle != null)
                     {
@@ -246,7 +246,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (Taper[syncedPosition] > ParentInstrument.InstrumentReserveGain)
                 syncedPosition--;
 
-            // PRA aid opens in test mode for [121047, Bug 00007482] 
+            // PRA aid opens in test mode
             if (IdentityMdaV1.AidState == AidStateEnum.Test ||
                 FittingMdaV1.AidInTestMode)
             {
@@ -256,7 +256,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 return;
             }
 
-            // Fix for 121462 - when opt-out, disable volume control by setting RG to 0
+            // when opt-out, disable volume control by setting RG to 0
             if (ParentInstrument.HasOptOutReserveGain())
                 syncedPosition = 0;
 
@@ -308,7 +308,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             get
             {
-                bool isDrvcEnhanced = FittingMdaV2_OrNull?.FunctionsLikeDigitalRotaryVC ?? false; // 121780
+                bool isDrvcEnhanced = FittingMdaV2_OrNull?.FunctionsLikeDigitalRotaryVC ?? false;
                 return ParentInstrument.Adjustments.ContainsKey("DigitalVolumeControl") || isDrvcEnhanced
                     ? "HIAReserveGainAdjustment_DRVC"
                     : "HIAReserveGainAdjustment_Step2dB";
@@ -399,7 +399,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
         private IFittingMdaV2 FittingMdaV2_OrNull
         {
-            get { return ParentInstrument.FittingMDA as IFittingMdaV2; } // 121780
+            get { return ParentInstrument.FittingMDA as IFittingMdaV2; }
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			// from the taper.
 			if( oldPosition == newTaperPosition )
 			{
-				// PT114248: Icon Airaudlog read write issue.
+				// Icon Airaudlog read write issue.
 				if( !trusted && curDelta != bigNum )
 				{
 					var e = new AdjustmentPositionChangeAttemptedEventArgs( oldPosition,

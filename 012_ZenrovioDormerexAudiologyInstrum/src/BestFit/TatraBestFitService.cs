@@ -2835,7 +2835,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
 
             if (instrument.Definition.AudiologyInstrumentConfig.Firmware == Firmware.Joule)
             {
-                // account for MC-1269.  We need to set a couple of standard production values to
+                // We need to set a couple of standard production values to
                 //assist in OCL translation.
                 var mem = CommonAdjustmentFunctions.GetFirmwareMemory(memoryIndex);
 

@@ -193,7 +193,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.ModelCalculations
             ModelCalculation modelCalculation, AudiologyMetadata metadata)
         {
             EngineeringInstrument engrInstrument = (EngineeringInstrument)m_hiaInstrument;
-            // SIC-3362 - setting GetAutoAccOffsets flag in Engineering instrument
+            // setting GetAutoAccOffsets flag in Engineering instrument
             engrInstrument.GetAutoAccOffsets = modelCalculation.GetAutoAccOffsets;
             if (engrInstrument == null)
             {

@@ -223,7 +223,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
                             // cleared.
                             foreach (var instrument in m_Instruments)
                             {
-                                // MCL-1514: if MSG results are good, save it
+                                // if MSG results are good, save it
                                 if (MaxStableGainValidity.Validated == instrument.MSGResults.Validity)
                                     SaveResults(instrument);
                                 else
@@ -601,7 +601,7 @@ firmwareProtocolx.Optimize = true;
                 {
                     if (ex is ProtocolException)
                     {
-                        // MCL-3195: don't propegate this exception to the top for now
+                        // don't propegate this exception to the top for now
                         LogDebugEntry("FBCInit::RestartDSP - Eating the exception -> " + ex.ToString());
                     }
                     else
@@ -631,7 +631,7 @@ firmwareProtocolx.Optimize = true;
                 {
                     if (ex is ProtocolException)
                     {
-                        // MCL-3195: don't propegate this exception to the top for now
+                        // don't propegate this exception to the top for now
                         LogDebugEntry("FBCInit::WriteGlobalParamsRegion - Eating the exception -> " + ex.ToString());
                     }
                     else
@@ -786,7 +786,7 @@ firmwareProtocolx.Optimize = true;
                 {
                     if (ex is ProtocolException)
                     {
-                        // MCL-3195: don't propegate this exception to the top for now
+                        // don't propegate this exception to the top for now
                         LogDebugEntry("FBCInit::UnMuteTheAids - Eating the  exception -> " + ex.ToString());
                     }
                     else

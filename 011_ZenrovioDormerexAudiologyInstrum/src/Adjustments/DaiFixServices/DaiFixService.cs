@@ -14,7 +14,7 @@ using Zenrovio.Dormerex.Engineering.Firmware;
 namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.DaiFixServices
 {
     /// <summary>
-    /// Handles the firmware specifics for ensuring there are no Style/DAI2 conflicts (NEW-2137, Upliftment #9 - DND)
+    /// Handles the firmware specifics for ensuring there are no Style/DAI2 conflicts
     /// </summary>
     class DaiFixService
     {

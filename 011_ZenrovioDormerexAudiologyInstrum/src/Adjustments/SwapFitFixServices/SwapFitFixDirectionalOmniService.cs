@@ -13,8 +13,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.SwapFitFixS
 {
     /// <summary>
     /// In App - Consistency: Apply Directional To Omni, Omni to Directional
-    /// Requirement: PW-8553-4.2-9054 
-    /// Proposed Solution: See partial requirement link above for implementation details
     ///  This service has not been developed to handle custom hardware instances.
     /// </summary>
     class SwapFitFixDirectionalOmniService
@@ -96,8 +94,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.SwapFitFixS
 
         /// <summary>
         /// In App - Consistency: Apply Directional To Omni, Omni to Directional
-        /// Requirement: PW-8553-4.2-9054 
-        /// Proposed Solution: See partial requirement link above for implementation details
         /// </summary>
         public bool ErrorExists
         {

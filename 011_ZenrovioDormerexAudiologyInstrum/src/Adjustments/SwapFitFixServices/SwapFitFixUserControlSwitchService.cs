@@ -14,8 +14,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.SwapFitFixS
 {
     /// <summary>
     /// In App - Consistency: Apply UCS to Both Sides
-    /// Requirement: PW-8553-4.2-9055
-    /// Proposed Solution: See partial requirement link above for implementation details
     ///  This service has not been developed to handle custom hardware instances.
     /// </summary>
     class SwapFitFixUserControlSwitchService
@@ -61,7 +59,6 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.SwapFitFixS
 
         /// <summary>
         /// In App - Consistency: Apply UCS to Both Sides
-        /// Requirement: PW-8553-4.2-9055
         /// </summary>
         public bool ErrorExists
         {

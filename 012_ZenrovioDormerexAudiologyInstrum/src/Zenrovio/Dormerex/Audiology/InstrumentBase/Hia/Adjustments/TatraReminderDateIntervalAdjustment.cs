@@ -60,7 +60,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (parameterValue == PARAMETER_VALUE_FOR_NO_REMINDER)
             {
                 // This usage value is stored in firmware when the maximum duration selected
-                // and it bypass % listening time to remind HINT-1369
+                // and it bypass % listening time to remind
                 parameterValue = 0;
             }
             
@@ -193,7 +193,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             double daysInFirmwareUnits = (this.CalculateAverageDailyUsageInHoursPerDay()
                              * currentSelectedDaysInMDA);
 
-            // this is a special case HINT-1521
+            // this is a special case
             if (daysInFirmwareUnits == 0)
             {
                 // A zero target is written to firmware as 65535, the no-reminder value.
@@ -213,7 +213,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 (this.m_parentInstrument as HIAInstrument).SetReminderDate(DateTime.Now.AddDays(currentSelectedDaysInMDA));
             }
             else
-            {   // DE223612 - Datalog Notifications - Reminder Date keeps getting cleared
+            {   // Datalog Notifications - Reminder Date keeps getting cleared
                 // Only way to clear the Reminder Date is to set it to DateTime.MinValue.
                 // By setting it to TimeSpan.FromDays(0) we will also cause the Reminder Date to get cleared!
                 (this.m_parentInstrument as HIAInstrument).SetReminderDate(DateTime.MinValue);
@@ -269,7 +269,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
 
             if (this.ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.Indicator_ReminderDateInterval))
-            {   // DE223058 - Date reminder indicator shows green but should ignore pediatric setting.
+            {   // Date reminder indicator shows green but should ignore pediatric setting.
                 // We are also getting this bug fixed in more ways then one to ensure we handle all 
                 // the places this can cause a problem.
                 (this.ParentInstrument.IndicatorMgr.Indicators[IndicatorID.Reminder] as IndicatorBase).CalculateAvailableStateAndEnabledPosition(
