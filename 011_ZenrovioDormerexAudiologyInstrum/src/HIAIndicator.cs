@@ -194,7 +194,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 // Taper is expected to be a List<double> indexed by the level position; the cast
                 // throws for any other type.
-                double dBOffset = ((List<double>)Level.Taper)[Level.Position];
+                double dBOffset = Level.Taper[Level.Position];
                 if (dBOffset == DefaultLevel)
                     return "=";
                 // Shows the offset from the default with an explicit sign, so 3 dB above the

@@ -646,7 +646,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         // The taper length is read from channel 0 only, so all measured channels
                         // are assumed to share the same taper size. For example, a taper of 11
                         // entries gives index 10.
-                        int maxIndex = ((List<double>)memory.Channels[0].Adjustments["GSoft"].Taper).Count - 1;
+                        int maxIndex = memory.Channels[0].Adjustments["GSoft"].Taper.Count - 1;
 
                         // Min
                         foreach (int channelIndex in channelIndexesUsedToMeasureSoft)
@@ -659,7 +659,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         {
                             // MaxOutput on the minimum curve uses the last taper index, also taken
                             // from channel 0.
-                            maxIndex = ((List<double>)memory.Channels[0].Adjustments["MaxOutput"].Taper).Count - 1;
+                            maxIndex = memory.Channels[0].Adjustments["MaxOutput"].Taper.Count - 1;
                             foreach (int channelIndex in channelIndexesUsedToMeasureSoft)
                             {
                                 ((HIAMaxOutputAdjustment)memory.Channels[channelIndex].Adjustments["MaxOutput"]).Position = maxIndex;
@@ -696,7 +696,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     }
 
                     // Min.
-                    int maxIndexLoud = ((List<double>)memory.Channels[0].Adjustments["GLoud"].Taper).Count - 1;
+                    int maxIndexLoud = memory.Channels[0].Adjustments["GLoud"].Taper.Count - 1;
                     foreach (int channelIndex in channelIndexesUsedToMeasureLoud)
                     {
                         ((LoudSoftPushableCombinedAdjustment)memory.Channels[channelIndex].MultiAdjustments["LoudSoftPushableCombined"]).LoudPosition = maxIndexLoud;

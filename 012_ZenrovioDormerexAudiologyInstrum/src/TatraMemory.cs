@@ -34,7 +34,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             get 
             {
                 if ( Adjustments["VirtualVolumeControl"] != null ) 
-                    return (float)((List<double>)( Adjustments["VirtualVolumeControl"].Taper ))[0] - (float)Adjustments["VirtualVolumeControl"].Value;
+                    return (float)Adjustments["VirtualVolumeControl"].Taper[0] - (float)Adjustments["VirtualVolumeControl"].Value;
                 else
                     throw new AudiologyException("This memory has no virtual volume control.");
             }

@@ -266,7 +266,7 @@ namespace Zenrovio.Dormerex.Engineering.Data
         public object GetValue(int i)
         {
             MakeSureReadDone();
-            return (object)(this.row[i]);
+            return this.row[i];
         }
 
         public bool IsDBNull(int i)

@@ -423,7 +423,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             Func<MemoryTypeID, byte[]> getDataFunc, bool withVerify)
         {
             Dictionary<MemoryTypeID, byte[]> bufferMap = new Dictionary<MemoryTypeID, byte[]>();
-            FirmwareProtocolBase FirmwareProtocol = (FirmwareProtocolBase)(object)FirmwareProtocols[instrumentHandle];
+            FirmwareProtocolBase FirmwareProtocol = (FirmwareProtocolBase)FirmwareProtocols[instrumentHandle];
             // Name-based transactions are not supported here, and nothing is read.
             if (readTransaction.MemoryBlocks != null)
             {

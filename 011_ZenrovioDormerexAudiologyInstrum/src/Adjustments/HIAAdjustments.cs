@@ -58,13 +58,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         newPosition = 1;
       else
         newPosition = 0;
-      double num1 = this.Value;
-      double num2 = (double) ((List<double>) this.Taper)[newPosition];
+      double currentValue = this.Value;
+      double taperValue = this.Taper[newPosition];
       if (position == newPosition)
       {
         // Trusted data with an unchanged position is accepted as it is. Otherwise nothing needs
         // doing only when the current value already matches the taper value.
-        if (trusted || num1 == num2)
+        if (trusted || currentValue == taperValue)
           return;
         // Same position but a different value, so the parameters are rewritten without a position
         // change.
@@ -92,7 +92,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     private void ChangeThingsThatAffectMyself(AdjustmentPositionChangeAttemptedEventArgs e)
     {
       MemoryTypeID memoryTypeId = CommonAdjustmentFunctions.GetFirmwareMemory(this.ParentMemory.MemoryIndex);
-      double num = (double) ((List<double>) this.Taper)[e.NewPosition];
+      double taperValue = this.Taper[e.NewPosition];
       int newPosition = e.NewPosition;
       HIAInstrument parentInstrument = (HIAInstrument) this.ParentMemory.ParentInstrument;
       foreach (KeyValuePair<string, ParamIdentifier> keyValuePair in this._earToEarAdjustmentDictionary)
@@ -211,13 +211,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
       {
         // Both level parameters are always written to MemMode03, whatever memory the adjustment
         // belongs to.
-        parentInstrument.SetParamValue(MemoryTypeID.MemMode03, ParamIdentifierAcoustic.audAgc2BypassMpoRelEarOffset, 0, (double) ((List<double>) this.m_taper)[e.NewPosition]);
+        parentInstrument.SetParamValue(MemoryTypeID.MemMode03, ParamIdentifierAcoustic.audAgc2BypassMpoRelEarOffset, 0, this.m_taper[e.NewPosition]);
         ProductType key = this.ParentInstrument.Definition.AudiologyInstrumentConfig.ShellCode.ConvertToProductType();
-        double val1 = parentInstrument.MaxIndicatorSpeechLevelIn_dB(key);
+        double maxSpeechLevel = parentInstrument.MaxIndicatorSpeechLevelIn_dB(key);
         // The speech level written is the taper value capped at the maximum indicator speech level
         // for this product type.
-        double num = Math.Min((double) this.Taper[e.NewPosition], val1);
-        parentInstrument.SetParamValue(MemoryTypeID.MemMode03, ParamIdentifierAcoustic.audAgc2TkDetHistRelSmallThrsh, 0, num);
+        double speechLevel = Math.Min(this.Taper[e.NewPosition], maxSpeechLevel);
+        parentInstrument.SetParamValue(MemoryTypeID.MemMode03, ParamIdentifierAcoustic.audAgc2TkDetHistRelSmallThrsh, 0, speechLevel);
         base.ChangeThingsThatAffectMyself(e);
       }
     }
@@ -386,8 +386,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     protected override void OnSyncPositionWithParameters(bool trusted)
     {
       HIAInstrument parentInstrument = (HIAInstrument) this.ParentInstrument;
-      double num1 = parentInstrument.GetParamValue(MemoryTypeID.MemMode05, ParamIdentifier.VolCtrltemporaryOverrideAR_ER, 0);
-      double num2 = parentInstrument.GetParamValue(MemoryTypeID.MemMode03, ParamIdentifier.VolCtrlEasyContGainMax);
+      double overridePosition = parentInstrument.GetParamValue(MemoryTypeID.MemMode05, ParamIdentifier.VolCtrltemporaryOverrideAR_ER, 0);
+      double maxGainPosition = parentInstrument.GetParamValue(MemoryTypeID.MemMode03, ParamIdentifier.VolCtrlEasyContGainMax);
       int stepSize = this._stepSize;
       // Step size is reloaded before LoadTapers so the taper used for the nearest-position lookup
       // matches the instrument's current step size.
@@ -395,10 +395,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
       this.LoadTapers();
       // The raw parameter values are used directly as indices into the digital VC taper, so they
       // must be whole positions inside its range.
-      double num3 = (double) this._digitalVCTaper[(int) num1];
-      double num4 = (double) this._digitalVCTaper[(int) num2];
+      double overrideGain = this._digitalVCTaper[(int) overridePosition];
+      double maxGain = this._digitalVCTaper[(int) maxGainPosition];
       int position1 = this.Position;
-      int position2 = this.Taper.FindNearestPositionForValue(num4 - num3);
+      int position2 = this.Taper.FindNearestPositionForValue(maxGain - overrideGain);
       // When the position is unchanged, the change handler is still run so the VC range parameters
       // are rewritten from the current position.
       if (position1 == position2)
@@ -535,55 +535,55 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     {
       if (baseName == null)
         throw new ArgumentNullException("baseName");
-      string str;
+      string taperName;
       switch (stepSize)
       {
         case 2:
-          str = baseName + "_Step2dB";
+          taperName = baseName + "_Step2dB";
           break;
         case 4:
         default:
-          str = baseName + "_Step4dB";
+          taperName = baseName + "_Step4dB";
           break;
       }
       if (hasAnalogVolumeControl)
       {
-        str += "_AnalogVC";
+        taperName += "_AnalogVC";
         // With a null reserve gain no "_RG" suffix is added at all, which is how LoadTapers always
         // asks for the taper without it.
         if (reserveGain != null)
         {
-          double num = reserveGain.Value;
+          double reserveGainValue = reserveGain.Value;
           // Reserve gain is matched on its invariant-culture text, so only whole values 2 to 12 in
           // steps of 2 get their own suffix; 0, fractions and anything else map to "_RG0".
-          switch (num.ToString((IFormatProvider) CultureInfo.InvariantCulture))
+          switch (reserveGainValue.ToString(CultureInfo.InvariantCulture))
           {
             case "2":
-              str += "_RG2";
+              taperName += "_RG2";
               break;
             case "4":
-              str += "_RG4";
+              taperName += "_RG4";
               break;
             case "6":
-              str += "_RG6";
+              taperName += "_RG6";
               break;
             case "8":
-              str += "_RG8";
+              taperName += "_RG8";
               break;
             case "10":
-              str += "_RG10";
+              taperName += "_RG10";
               break;
             case "12":
-              str += "_RG12";
+              taperName += "_RG12";
               break;
             case "0":
             default:
-              str += "_RG0";
+              taperName += "_RG0";
               break;
           }
         }
       }
-      return str;
+      return taperName;
     }
   }
 }

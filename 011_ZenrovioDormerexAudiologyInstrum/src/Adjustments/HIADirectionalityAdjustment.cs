@@ -178,7 +178,7 @@ using System.Text;
 
             // The taper value is read after the position is corrected, so it matches what is
             // written.
-            double directionalityValue = ((List<double>)this.Taper)[e.NewPosition];
+            double directionalityValue = this.Taper[e.NewPosition];
 
             if (firmwareParameters.Definition.SupportsAudiologyFeature(AudiologyFeature.AutomaticAdaptiveFixedDirectionalityAvailable))
             {

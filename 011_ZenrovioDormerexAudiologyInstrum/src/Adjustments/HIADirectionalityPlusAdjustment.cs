@@ -87,7 +87,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 targetPosition = 0;
                 Enable(false);
             }
-            targetVal = ((List<double>)this.Taper)[targetPosition];
+            targetVal = this.Taper[targetPosition];
             if (currentPosition == targetPosition)
             {
                 // Same position but a different value on an untrusted sync rewrites the parameter
@@ -121,7 +121,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             HIAInstrument firmwareParameters = (HIAInstrument)ParentMemory.ParentInstrument;
             MemoryTypeID currentFirmwareMemory = CommonAdjustmentFunctions.GetFirmwareMemory(ParentMemory.MemoryIndex);
-            double DirPlusVal = ((List<double>)Taper)[e.NewPosition];
+            double DirPlusVal = Taper[e.NewPosition];
             
             // No need to check if DirecitonalityPlus is enabled. 0 is fine to undo the change regardless...
             if (e.NewPosition == 0)

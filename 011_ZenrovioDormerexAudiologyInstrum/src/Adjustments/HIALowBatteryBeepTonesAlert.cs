@@ -24,8 +24,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
             // The value is read back after the base write, so the ANYTIME copy gets the stored
             // value, not the requested one.
             if (ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.Indicators)) {
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_STYLE_ANYTIME,
-                                                     ((object)ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_STYLE));
+                (ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_STYLE_ANYTIME,
+                                                     (ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_STYLE));
             }
         }
     }

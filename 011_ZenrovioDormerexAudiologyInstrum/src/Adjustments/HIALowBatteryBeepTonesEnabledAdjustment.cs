@@ -25,8 +25,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
         protected override void ChangeThingsThatAffectMyself_AdditionalParameters(AdjustmentPositionChangeAttemptedEventArgs e) {
             // The enabled parameter is copied to ANYTIME after the base write, so both stay equal.
             if (ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.Indicators)) {
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_ENABLED_ANYTIME,
-                                                     ((object)ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_ENABLED));
+                (ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_ENABLED_ANYTIME,
+                                                     (ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_ENABLED));
             }
         }
     }

@@ -34,22 +34,22 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
         /// </summary>
         protected override void ChangeThingsThatAffectMyself_AdditionalParameters(AdjustmentPositionChangeAttemptedEventArgs e) {
             if (ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.Indicators)) {
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ_INTERNAL_ANYTIME, 0, 
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ_INTERNAL, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_INTERNAL_ANYTIME, 0,
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_INTERNAL, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_INTERNAL_ANYTIME, 0,
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_INTERNAL, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_AS_TONE_ANYTIME, 0,
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_AS_TONE, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_VOICE_INDEX_ANYTIME, 0,
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_VOICE_INDEX, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_ANYTIME, 0,
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_ANYTIME, 0,
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ_ANYTIME, 0,
-                            ((object)ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ_INTERNAL_ANYTIME, 0, 
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ_INTERNAL, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_INTERNAL_ANYTIME, 0,
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_INTERNAL, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_INTERNAL_ANYTIME, 0,
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_INTERNAL, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_AS_TONE_ANYTIME, 0,
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_AS_TONE, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_VOICE_INDEX_ANYTIME, 0,
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_VOICE_INDEX, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_ANYTIME, 0,
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_ANYTIME, 0,
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ_ANYTIME, 0,
+                            (ParentInstrument as HIAInstrument).GetParamValue(MemoryTypeID.MemTypeCPModified, ParamIdentifier.Hia_PRM_LOW_BATTERY_ALERT_TONE_FREQ, 0), false);
             }
         }
 

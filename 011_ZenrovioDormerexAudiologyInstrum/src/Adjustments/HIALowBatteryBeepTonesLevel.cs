@@ -25,10 +25,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
             // Both levels are copied on every change, so ANYTIME matches even when only one of
             // them moved.
             if (ParentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.Indicators)) {
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_ANYTIME, 0,
-                                            ((object)ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL, 0), false);
-                ((object)ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_ANYTIME, 0,
-                                            ((object)ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL_ANYTIME, 0,
+                                            (ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_TONE_LEVEL, 0), false);
+                (ParentInstrument as HIAInstrument).SetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL_ANYTIME, 0,
+                                            (ParentInstrument as HIAInstrument).GetParamValue(m_memoryTypeID, ParamIdentifier.Hia_ACU_LOW_BATTERY_ALERT_VOICE_LEVEL, 0), false);
             }
         }
     }
