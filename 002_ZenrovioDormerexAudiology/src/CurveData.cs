@@ -1526,8 +1526,7 @@ namespace Zenrovio.Dormerex.Audiology
             }
 
             var originalCurve = new Curve(@keys, tempData);
-            var output = Curve.SpectralConvert(originalCurve, outputKeys);
-            return output;
+            return Curve.SpectralConvert(originalCurve, outputKeys);
         }
 
 

@@ -364,8 +364,7 @@ namespace Zenrovio.Dormerex.Audiology
                 // The cache is shared, so callers get a copy.
                 // SpeechSpectrumHundredHzSpecificOverallInput shifts the returned curve in place,
                 // and without the copy it would shift the cache.
-                var ret = _DSLv5SpeechSpectrum100hz.CloneCurve();
-                return ret;
+                return _DSLv5SpeechSpectrum100hz.CloneCurve();
             }
         }
 

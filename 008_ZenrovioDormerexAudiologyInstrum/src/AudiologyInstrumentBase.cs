@@ -1210,8 +1210,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         protected virtual IUserControlManager CreateAppropriateUserControlManager()
         {
-            IUserControlManager umc = new UserControlManager(this);
-            return umc;
+            return new UserControlManager(this);
         }
 
         public abstract IByteBuffer GetByteBufferForMda(AudiologyIdentityMdaType mdaType);

@@ -108,8 +108,7 @@ namespace CYNORIA.FenleRel
             fourierTransform.Run(resultComplex, true);
             // Only the first half of the input length is kept; an odd length is rounded down.
             resultComplex.Resize(u.Length/2);
-            var result = (DoubleVector) resultComplex;
-            return result;
+            return (DoubleVector) resultComplex;
         }
         /// <summary>
         /// Gets the fft length.

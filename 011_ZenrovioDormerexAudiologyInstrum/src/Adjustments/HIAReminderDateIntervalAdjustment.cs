@@ -172,8 +172,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 DateTime numMonthAdded = DateTime.Now.AddMonths(tw[currentPosition]);
 
                 TimeSpan dttdiff = numMonthAdded.Subtract(DateTime.Now);
-                int d1 = dttdiff.Days;
-                return d1;
+                return dttdiff.Days;
             }
             else
             {

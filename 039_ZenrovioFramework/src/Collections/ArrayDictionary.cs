@@ -69,8 +69,7 @@ namespace Zenrovio.Framework.Collections
         /// <returns></returns>
         public virtual IDictionaryEnumerator GetEnumerator()
         {
-            ArrayDictionaryEnumerator retVal = new ArrayDictionaryEnumerator(this);
-            return retVal;
+            return new ArrayDictionaryEnumerator(this);
         }
 
         /// <summary>
@@ -254,8 +253,7 @@ namespace Zenrovio.Framework.Collections
         /// <returns></returns>
         IEnumerator IEnumerable.GetEnumerator()
         {
-            ArrayDictionaryEnumerator retVal = new ArrayDictionaryEnumerator(this);
-            return retVal;
+            return new ArrayDictionaryEnumerator(this);
         }
 
         /// <summary>
