@@ -1915,10 +1915,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // version.
             string firmwareVersionSummary = (versionInfo != null) ? versionInfo.FormattedForDisplay() : VersionExtensions.UnknownFirmwareDisplayString(versionInfo);
 
-            string value3 = Zenrovio.Framework.ConfigurationManagerProxy.GetConfigurationValue("ReadAllBrands");
+            string readAllBrands = Zenrovio.Framework.ConfigurationManagerProxy.GetConfigurationValue("ReadAllBrands");
             // The setting is compared to "True" ignoring case. When it is set, the untranslated
             // catalog name is appended in brackets after the firmware version.
-            if (value3 != null && string.Compare(value3, "True", true, CultureInfo.InvariantCulture) == 0)
+            if (readAllBrands != null && string.Compare(readAllBrands, "True", true, CultureInfo.InvariantCulture) == 0)
             {
                 // This cast assumes the identity implements IAudiologyIdentityMdaV1.
                 string productLineName = Naming.GetUntranslatedCatalogNameForProductLineInclude(((IAudiologyIdentityMdaV1)identity).ProductLineId);

@@ -557,10 +557,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 // when that gives an empty string, which happens when the block does not exist.
                 if (Definition.SupportsAudiologyFeature(AudiologyFeature.RfModuleAddress))
                 {
-                    string value1 = GetInstrumentAddress(MemoryTypeID.MEMORY_TYPE_DEVICE_M__B__ADJUSTMENTS);
-                    if (string.IsNullOrEmpty(value1))
+                    string address = GetInstrumentAddress(MemoryTypeID.MEMORY_TYPE_DEVICE_M__B__ADJUSTMENTS);
+                    if (string.IsNullOrEmpty(address))
                         return GetInstrumentAddress(MemoryTypeID.MEMORY_TYPE_IN_SESSION_DEVICE_L__S_MEMORY);
-                    return value1;
+                    return address;
                 }
                 else
                 {

@@ -98,27 +98,27 @@ namespace CYNORIA.FenleRel.TalnomexVersion1
 			// wins.
 			int idx = Array.IndexOf((double[])(Vector<double>)avgEnergy, max_value);
 
-			double temp2 = 0;
-			double temp3 = 0;
+			double weightedSum = 0;
+			double magnitudeSum = 0;
 			// This is the centroid of |h| inside the 20-sample window that starts at the peak.
-			// Weights run 1 to 20, so temp4 lies between 1 and 20. Because idx is at most n-21, i
+			// Weights run 1 to 20, so centroid lies between 1 and 20. Because idx is at most n-21, i
 			// + idx never passes n-1.
 			for (int i = 0; i < 20; i++)
 			{
-				double sqr = Math.Abs(impulseResponse[i + idx]);
-				temp2 += sqr * (i + 1);
-				temp3 += sqr;
+				double magnitude = Math.Abs(impulseResponse[i + idx]);
+				weightedSum += magnitude * (i + 1);
+				magnitudeSum += magnitude;
 			}
 
-			double temp4 = Math.Floor( temp2 / temp3);
-			double index = idx + temp4;
+			double centroid = Math.Floor( weightedSum / magnitudeSum);
+			double index = idx + centroid;
 			// A total of 12 samples is taken off the centroid position, and the result is clamped
 			// at 0. For example, idx = 30 and a centroid of 5 give 35 - 12 = 23.
-			double index1 = Math.Max(index + (-4) - 8, 0);
+			double bulkDelay = Math.Max(index + (-4) - 8, 0);
 
 			// The value is a non-negative whole number here, so the conversion only changes its
 			// type.
-			return Convert.ToUInt32(index1);
+			return Convert.ToUInt32(bulkDelay);
 		}
 
 		/// <summary>

@@ -225,17 +225,17 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory
 
                     //  Set the gain target maximum using a number based off of our gain curves.
                     //  Luckily we can just use the average.
-                    var i1 = channel.Adjustments["GLoud"] as IMusicChannelAdjustment;
-                    if (i1 != null)
+                    var gLoudAdjustment = channel.Adjustments["GLoud"] as IMusicChannelAdjustment;
+                    if (gLoudAdjustment != null)
                     {
                         var average = loudArrayForChan.Average();
-                        i1.GainTarget = average;
+                        gLoudAdjustment.GainTarget = average;
                     }
 
-                    var i2 = channel.Adjustments["GSoft"] as IMusicChannelAdjustment;
-                    if (i2 != null)
+                    var gSoftAdjustment = channel.Adjustments["GSoft"] as IMusicChannelAdjustment;
+                    if (gSoftAdjustment != null)
                     {
-                        i2.GainTarget = avgArrayForChan.Average();
+                        gSoftAdjustment.GainTarget = avgArrayForChan.Average();
                     }
                 }
             }
