@@ -169,9 +169,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 // Month lengths differ, so the number of days is measured from now, e.g. one month
                 // from 31 January gives 28 or 29 days.
-                DateTime numMonthAdded = DateTime.Now.AddMonths(tw[currentPosition]);
+                DateTime reminderDate = DateTime.Now.AddMonths(tw[currentPosition]);
 
-                TimeSpan dttdiff = numMonthAdded.Subtract(DateTime.Now);
+                TimeSpan dttdiff = reminderDate.Subtract(DateTime.Now);
                 return dttdiff.Days;
             }
             else

@@ -32,15 +32,15 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         /// </summary>
         protected override bool GainReductionConditionMet()
         {
-            bool geOneDecibelinOneChannel = false;
+            bool threeToSixInOneChannel = false;
             int numOfChannels = this.AudiologyInstrument.GetMemory(this.MemoryIndex).Channels.Count;
 
-            for (int i = 0; i < numOfChannels && !geOneDecibelinOneChannel; i++)				
+            for (int i = 0; i < numOfChannels && !threeToSixInOneChannel; i++)				
             {
                 double gainReductionValue = this._dataLogMemory.MachineNoiseGainReductionPerChannel[i];
-                geOneDecibelinOneChannel = (gainReductionValue <= -3 && gainReductionValue > -6);
+                threeToSixInOneChannel = (gainReductionValue <= -3 && gainReductionValue > -6);
             }
-            return (geOneDecibelinOneChannel
+            return (threeToSixInOneChannel
                 && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.MachineNoise));
         }
 

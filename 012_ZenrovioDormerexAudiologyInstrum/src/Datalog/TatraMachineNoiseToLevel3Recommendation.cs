@@ -22,14 +22,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         /// </summary>
         protected override bool GainReductionConditionMet()
         {
-            bool lessThanEightbutGreaterThanOrEqualToElevenInOneChannel = false;
+            bool eightToElevenInOneChannel = false;
             int numOfChannels = this.AudiologyInstrument.GetMemory(this.MemoryIndex).Channels.Count;
-            for (int i = 0; i < numOfChannels && !lessThanEightbutGreaterThanOrEqualToElevenInOneChannel; i++)
+            for (int i = 0; i < numOfChannels && !eightToElevenInOneChannel; i++)
             {
-                lessThanEightbutGreaterThanOrEqualToElevenInOneChannel = (this._dataLogMemory.MachineNoiseGainReductionPerChannel[i] <= -8 && this._dataLogMemory.MachineNoiseGainReductionPerChannel[i] > -11);
+                eightToElevenInOneChannel = (this._dataLogMemory.MachineNoiseGainReductionPerChannel[i] <= -8 && this._dataLogMemory.MachineNoiseGainReductionPerChannel[i] > -11);
             }
 
-            return (lessThanEightbutGreaterThanOrEqualToElevenInOneChannel
+            return (eightToElevenInOneChannel
                 && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.MachineNoise));
         }
 

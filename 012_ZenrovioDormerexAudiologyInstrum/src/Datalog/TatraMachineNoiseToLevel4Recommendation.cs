@@ -22,14 +22,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         /// </summary>
         protected override bool GainReductionConditionMet()
         {
-            bool geElevenInOneChannel = false;
+            bool geThirteenInOneChannel = false;
             int numOfChannels = this.AudiologyInstrument.GetMemory(this.MemoryIndex).Channels.Count;
-            for (int i = 0; i < numOfChannels && !geElevenInOneChannel; i++)
+            for (int i = 0; i < numOfChannels && !geThirteenInOneChannel; i++)
             {
-                geElevenInOneChannel = (this._dataLogMemory.MachineNoiseGainReductionPerChannel[i] <= -13);
+                geThirteenInOneChannel = (this._dataLogMemory.MachineNoiseGainReductionPerChannel[i] <= -13);
             }
 
-            return (geElevenInOneChannel
+            return (geThirteenInOneChannel
                 && ((TatraDataLogMemoryV1)(this._dataLogMemory)).HasValidAGRCount(EnvironmentType.MachineNoise));
         }
 

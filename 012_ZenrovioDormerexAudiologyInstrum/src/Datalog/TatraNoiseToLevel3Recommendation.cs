@@ -18,14 +18,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         }
         protected override bool GainReductionConditionMet()
         {
-            bool numberOfSpeechDetector = false;
-            for (int gainReductionIndex = 0; gainReductionIndex < AudiologyInstrument.GetMemory(MemoryIndex).Channels.Count && !numberOfSpeechDetector; gainReductionIndex++)
+            bool eightToElevenCheck = false;
+            for (int gainReductionIndex = 0; gainReductionIndex < AudiologyInstrument.GetMemory(MemoryIndex).Channels.Count && !eightToElevenCheck; gainReductionIndex++)
             {
                 // One channel in the band -8 dB (inclusive) to -11 dB (exclusive) is enough, e.g.
                 // -10.9 dB matches and -11.0 dB does not.
-                numberOfSpeechDetector = _dataLogMemory.NoiseOnlyGainReductionPerChannel[gainReductionIndex] <= -8.0 && _dataLogMemory.NoiseOnlyGainReductionPerChannel[gainReductionIndex] > -11.0;
+                eightToElevenCheck = _dataLogMemory.NoiseOnlyGainReductionPerChannel[gainReductionIndex] <= -8.0 && _dataLogMemory.NoiseOnlyGainReductionPerChannel[gainReductionIndex] > -11.0;
             }
-            return numberOfSpeechDetector && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.SpeechOnly);
+            return eightToElevenCheck && ((TatraDataLogMemoryV1)_dataLogMemory).HasValidAGRCount(EnvironmentType.SpeechOnly);
         }
         protected override bool AdjPositionConditionMet()
         {
