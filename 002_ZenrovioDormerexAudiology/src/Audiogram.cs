@@ -1130,12 +1130,12 @@ namespace Zenrovio.Dormerex.Audiology
                 // curves share one key set. It is the same marker
                 // InterpolateCurveToAllAudiometricFrequencies uses for "no point here". Real
                 // values overwrite it in the loops below.
-                temporaryCurve.Add(frequency, -32767);
+                temporaryCurve.Add(frequency, Constants.UNUSED_DATA);
             }
             foreach (int frequency in curve2.Keys)
             {
                 if (!temporaryCurve.Contains(frequency))
-                    temporaryCurve.Add(frequency, -32767);
+                    temporaryCurve.Add(frequency, Constants.UNUSED_DATA);
             }
 
             // This curve is built from the union of both curves' frequencies. The comparison loop
@@ -1640,7 +1640,7 @@ namespace Zenrovio.Dormerex.Audiology
                 if (!audiogramCurve.ContainsKey(frequency))
                 {
                     // indicate we don't have a point
-                    audiogramCurve.Add(frequency, new AudiogramPoint(-32767, AudiogramPointType.Normal));
+                    audiogramCurve.Add(frequency, new AudiogramPoint(Constants.UNUSED_DATA, AudiogramPointType.Normal));
                 }
                 // Measured values are copied unchanged. Missing frequencies carry the marker into
                 // the conversion.

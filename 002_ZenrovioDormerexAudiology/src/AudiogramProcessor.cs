@@ -106,7 +106,7 @@ namespace Zenrovio.Dormerex.Audiology
 			{
 				// Every missing frequency is added before any interpolation, so each estimate is
 				// made over the same frequency set.
-				audiogramCurveToFill.Add(frequency, -32767.0);
+				audiogramCurveToFill.Add(frequency, Constants.INVALID_FREQUENCY_DOUBLE);
 			}
 
 			foreach (int frequency in frequenices)

@@ -847,9 +847,9 @@ namespace Zenrovio.Dormerex.Audiology
                     break;
                 }
                 int dslmetadatafreq = DSLIOMetadataFrequencies[x];
-                if (dslmetadatafreq == -32767)
+                if (dslmetadatafreq == Constants.UNUSED_DATA)
                 {
-                    SetByIndex(x, -32767);
+                    SetByIndex(x, Constants.UNUSED_DATA);
                     continue;
                 }
                 double level = values[dslmetadatafreq];

@@ -329,7 +329,7 @@ namespace Zenrovio.Dormerex.Audiology
                         // with the real level.
                         if (!_DSLv5SpeechSpectrum100hz.ContainsKey(freqKey))
                         {
-                            _DSLv5SpeechSpectrum100hz.Add(freqKey, -32767d);
+                            _DSLv5SpeechSpectrum100hz.Add(freqKey, Constants.INVALID_FREQUENCY_DOUBLE);
                         }
                         _DSLv5SpeechSpectrum100hz[freqKey] = curveOfByrneLTASS[freqKey];
                     }
@@ -405,7 +405,7 @@ namespace Zenrovio.Dormerex.Audiology
                 {
                     // -32767 marks a band with no level. Such bands are left as they are rather
                     // than corrected.
-                    if (curve[key] != -32767d)
+                    if (curve[key] != Constants.INVALID_FREQUENCY_DOUBLE)
                     {
                         curve[key] += speechNarrowBand[key];
                     }

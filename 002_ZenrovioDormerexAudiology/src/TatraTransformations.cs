@@ -225,7 +225,7 @@ namespace Zenrovio.Dormerex.Audiology
             {
                 // -32767 marks a point with no value, so it is left unchanged rather than shifted.
                 // Frequencies missing from the conversion curve are also skipped.
-                if (conversion.ContainsKey(i) && curve[i] != -32767.0)
+                if (conversion.ContainsKey(i) && curve[i] != Constants.INVALID_FREQUENCY_DOUBLE)
                 {   // subtract wideband 70dB Speech input from sinusoid target
                     // This changes the given curve in place and returns the same instance.
                     curve[i] -= conversion[i];

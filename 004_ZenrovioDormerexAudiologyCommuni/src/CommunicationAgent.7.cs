@@ -410,9 +410,9 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 				pureToneAverage = double.MinValue;
 				// All three frequencies must be present and none may hold the -32767 marker, or no
 				// average is taken and the caller falls back to another source.
-				if (atlCurve.ContainsKey(500) && atlCurve[500].Value != -32767d
-					&& atlCurve.ContainsKey(1000) && atlCurve[1000].Value != -32767d
-					&& atlCurve.ContainsKey(2000) && atlCurve[2000].Value != -32767d)
+				if (atlCurve.ContainsKey(500) && atlCurve[500].Value != Constants.INVALID_FREQUENCY_DOUBLE
+					&& atlCurve.ContainsKey(1000) && atlCurve[1000].Value != Constants.INVALID_FREQUENCY_DOUBLE
+					&& atlCurve.ContainsKey(2000) && atlCurve[2000].Value != Constants.INVALID_FREQUENCY_DOUBLE)
 				{
 					// The average of the 500, 1000 and 2000 Hz thresholds is rounded to a whole
 					// number, halves away from zero, then raised by 25. Example: 40, 45 and 52

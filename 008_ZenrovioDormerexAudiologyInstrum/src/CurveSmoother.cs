@@ -46,7 +46,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // InteroplateMissing then fills from the remaining points.
             foreach (int freq in curveToSmooth.GetKeysInFrequencyRange(501, 999))
             {
-                curveToSmooth[freq] = -32767d;
+                curveToSmooth[freq] = Constants.INVALID_FREQUENCY_DOUBLE;
             }
             curveToSmooth.InteroplateMissing();
         }

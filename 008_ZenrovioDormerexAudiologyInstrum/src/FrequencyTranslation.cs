@@ -237,11 +237,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             int[] frequencies = Audiogram.FREQUENCIES;
             Curve audiogramConvertedToKHz = new Curve(frequencies);
             // -32767 marks a missing threshold, so frequencies absent from the input stay invalid.
-            audiogramConvertedToKHz.SetAllTo(-32767d);
+            audiogramConvertedToKHz.SetAllTo(Constants.INVALID_FREQUENCY_DOUBLE);
             foreach (int frequency in frequencies)
             {
                 // Copy the valid thresholds of the input audiogram.
-                if (audiogram.ContainsKey(frequency) && audiogram[frequency] != -32767d)
+                if (audiogram.ContainsKey(frequency) && audiogram[frequency] != Constants.INVALID_FREQUENCY_DOUBLE)
                 {
                     audiogramConvertedToKHz[frequency] = audiogram[frequency];
                 }

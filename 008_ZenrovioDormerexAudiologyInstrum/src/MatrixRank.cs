@@ -52,7 +52,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // were actually entered.
             if (supportedFrequencies.Contains(frequencyPointPair.Key) &&
                 ((frequencyPointPair.Value.AudiogramPointType == AudiogramPointType.Air) || (frequencyPointPair.Value.AudiogramPointType == AudiogramPointType.UncomfortableLevel)) &&
-                frequencyPointPair.Value.Value != -32767)  // -32767 == no data was entered.
+                frequencyPointPair.Value.Value != Constants.UNUSED_DATA)  // -32767 == no data was entered.
             {
                 return true;
             }

@@ -156,7 +156,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     var measuredResponse = realEarResponse[frequency];
                     // Points equal to -32767 are left untouched, so only real measured values get
                     // the direct path added.
-                    if (measuredResponse != -32767)
+                    if (measuredResponse != Constants.UNUSED_DATA)
                     {
                         // The three dB terms are summed first and converted to linear power once.
                         // For example, REUG 10 + vent-in -5 + input 45 gives 50 dB, which is 10^5
@@ -1303,31 +1303,31 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     // them. Existing measured values there are kept.
                     if (!this.m_measuredRECDInterpolatedCurve.ContainsKey(125))
                     {
-                        this.m_measuredRECDInterpolatedCurve.Add(125, -32767);
+                        this.m_measuredRECDInterpolatedCurve.Add(125, Constants.UNUSED_DATA);
                     }
 
                     if (!this.m_measuredRECDInterpolatedCurve.ContainsKey(250))
                     {
-                        this.m_measuredRECDInterpolatedCurve.Add(250, -32767);
+                        this.m_measuredRECDInterpolatedCurve.Add(250, Constants.UNUSED_DATA);
                     }
 
                     if (!this.m_measuredRECDInterpolatedCurve.ContainsKey(750))
                     {
-                        this.m_measuredRECDInterpolatedCurve.Add(750, -32767);
+                        this.m_measuredRECDInterpolatedCurve.Add(750, Constants.UNUSED_DATA);
                     }
 
                     //// NOTE: Need to add a point in the interpolated curve so DevEasyLink reconizes it as a hand set RECD curve and not the 
                     //// AutoRECD
-                    this.m_measuredRECDInterpolatedCurve[HEADROOM_CURVE_INPUT] = -32767;                    
+                    this.m_measuredRECDInterpolatedCurve[HEADROOM_CURVE_INPUT] = Constants.UNUSED_DATA;                    
 
                     //// There is a bug in DSLV5.sdll that makes it produce wrong values at these frequencies when the input is headroom.
                     //// Because headrrom produces low output values at low frequencies.
-                    this.m_measuredRECDInterpolatedCurve[300] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[400] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[600] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[700] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[800] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[900] = -32767;               
+                    this.m_measuredRECDInterpolatedCurve[300] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[400] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[600] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[700] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[800] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[900] = Constants.UNUSED_DATA;               
 
                     // Interpolation runs after all the points above have been set to -32767, so it
                     // covers the added and overwritten points together.

@@ -585,8 +585,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // equal to -32767.
             return Target != null
                 && Target.FittingRule == FittingFormula.NAL_NL1
-                && (Target.Audiogram[250] < 50 && Target.Audiogram[250] != -32767
-                || Target.Audiogram[500] < 50 && Target.Audiogram[500] != -32767);
+                && (Target.Audiogram[250] < 50 && Target.Audiogram[250] != Constants.UNUSED_DATA
+                || Target.Audiogram[500] < 50 && Target.Audiogram[500] != Constants.UNUSED_DATA);
         }
 
         /// <summary>

@@ -1200,7 +1200,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             // The linear copy that follows overwrites it with interpolated limits.
             for (int i = 0; i < perFreqRULFreqs.Length; i++)
             {
-                allData.Add(perFreqRULFreqs[i], -32767);
+                allData.Add(perFreqRULFreqs[i], Constants.UNUSED_DATA);
             }
 
             // Copy full playable range to allData Limits.

@@ -366,7 +366,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             // Only a percentage of the gap is added. For example, a 30 dB gap at 50 percent adds
             // 15 dB. Points below 15 dB and unset points (-32767) are skipped.
             var airBonePercentage = m_targetInputs.AirBoneGapPercent/100.0;
-            foreach (var frequency in adjKeys.Where(key => airBoneCurve[key] >= 15).Where(key => curve[key] != -32767.0))
+            foreach (var frequency in adjKeys.Where(key => airBoneCurve[key] >= 15).Where(key => curve[key] != Constants.INVALID_FREQUENCY_DOUBLE))
             {
                 curve[frequency] +=  airBoneCurve[frequency] * airBonePercentage;
             }
@@ -383,7 +383,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 {
                     return false;
                 }
-                if (boneThresholds[freqkey] == -32767.0)
+                if (boneThresholds[freqkey] == Constants.INVALID_FREQUENCY_DOUBLE)
                 {
                     return false;
                 }
@@ -516,7 +516,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             maxTargetCurve.ConstantInput = 90;
             // Every point starts unset (-32767) at 90 dB SPL input. Sources below overwrite only
             // the points they have.
-            maxTargetCurve.SetAllTo(-32767.0);
+            maxTargetCurve.SetAllTo(Constants.INVALID_FREQUENCY_DOUBLE);
 
             // At least two measured UCL points are needed to use them; they are then converted to
             // SPL using RETSPL, and also RECD when an IEC 711 coupler is used.
@@ -551,7 +551,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 if (m_targetInputs.MeasuredUCL != null && m_targetInputs.MeasuredUCL.CountOfValid > 0)
                 {
                     var uclThresholds = new Curve( m_targetInputs.MeasuredUCL.Keys.ToArray() );
-                    uclThresholds.SetAllTo(-32767.0);
+                    uclThresholds.SetAllTo(Constants.INVALID_FREQUENCY_DOUBLE);
                     m_targetInputs.UCLThreadHolds = uclThresholds;
                 }
                 var fittingRuleUCL = Target.GetUCLThresholdsInternal(this.TargetInputs.Coupler, this.TargetInputs,

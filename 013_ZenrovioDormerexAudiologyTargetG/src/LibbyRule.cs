@@ -18,25 +18,25 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         {
             // -32767 marks a missing audiogram point; every frequency read below except 1500 must
             // hold a real threshold.
-            if (audiogram[250] == -32767 ||
-                audiogram[500] == -32767 ||
-                audiogram[1000] == -32767 ||
-                audiogram[2000] == -32767 ||
-                audiogram[3000] == -32767 ||
-                audiogram[4000] == -32767 ||
-                audiogram[6000] == -32767)
+            if (audiogram[250] == Constants.UNUSED_DATA ||
+                audiogram[500] == Constants.UNUSED_DATA ||
+                audiogram[1000] == Constants.UNUSED_DATA ||
+                audiogram[2000] == Constants.UNUSED_DATA ||
+                audiogram[3000] == Constants.UNUSED_DATA ||
+                audiogram[4000] == Constants.UNUSED_DATA ||
+                audiogram[6000] == Constants.UNUSED_DATA)
             {
                 throw new AudiologyException("Audiogram at 250,500,1k,2k,3k,4k,6k must have valid data points");
             }
 
             // Clears every point to the missing marker first, so frequencies outside the list
             // below stay undefined instead of keeping stale values.
-            realEarInsertionGain.SetAllTo(-32767);
+            realEarInsertionGain.SetAllTo(Constants.UNUSED_DATA);
 
 
             foreach (var f in new[] { 250, 500, 1000, 1500, 2000, 3000, 4000, 6000 })
             {
-                if (audiogram[f] == -32767)
+                if (audiogram[f] == Constants.UNUSED_DATA)
                 {
                     continue;
                 }

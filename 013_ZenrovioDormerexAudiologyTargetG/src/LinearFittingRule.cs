@@ -31,7 +31,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 //target-rule correction
                 foreach (var key in curveToCorrect)
                 {
-                    if (curveToCorrect[key] != -32767.0)
+                    if (curveToCorrect[key] != Constants.INVALID_FREQUENCY_DOUBLE)
                         curveToCorrect[key] -= 6;
                 }
             }

@@ -65,9 +65,9 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 throw new System.ArgumentException("REIG curve input invalid");
             }
 
-            if (audiogram[500] == -32767 ||
-                audiogram[1000] == -32767 ||
-                audiogram[2000] == -32767)
+            if (audiogram[500] == Constants.UNUSED_DATA ||
+                audiogram[1000] == Constants.UNUSED_DATA ||
+                audiogram[2000] == Constants.UNUSED_DATA)
             {
                 throw new AudiologyException("Audiogram at 500, 1k and 2k must have valid data points");
             }
@@ -134,9 +134,9 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             var profoundCorrection = 0;
 
             //Check for invalid
-            if (audiogramThreshold == -32767)
+            if (audiogramThreshold == Constants.UNUSED_DATA)
             {
-                return -32767;
+                return Constants.UNUSED_DATA;
             }
 
             //Threshold gte 95

@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 {
                     foreach (var key in curveToCorrect)
                     {
-                        if (curveToCorrect[key] != -32767.0)
+                        if (curveToCorrect[key] != Constants.INVALID_FREQUENCY_DOUBLE)
                             curveToCorrect[key] -= 4;
                     }
                 }
@@ -33,7 +33,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 {
                     foreach (var key in curveToCorrect)
                     {
-                        if (curveToCorrect[key] != -32767.0)
+                        if (curveToCorrect[key] != Constants.INVALID_FREQUENCY_DOUBLE)
                             curveToCorrect[key] -= 8;
                     }
                 }

@@ -51,7 +51,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             {
                 // Only air-conduction points are kept. The value -32767 marks a point that has no
                 // threshold.
-                if (kvp.Value.AudiogramPointType == AudiogramPointType.AC && kvp.Value.Value != -32767d)
+                if (kvp.Value.AudiogramPointType == AudiogramPointType.AC && kvp.Value.Value != Constants.INVALID_FREQUENCY_DOUBLE)
                 {
                     channelIndexedThresholds.Add(kvp.Key, kvp.Value.Value);
                 }

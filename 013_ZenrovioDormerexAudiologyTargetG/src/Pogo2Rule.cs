@@ -17,14 +17,14 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         internal override void CalculateLinearTarget(Curve audiogram, Curve realEarInsertionGain)
         {
             // Only 500, 1k and 2k are checked, yet 250, 1500, 3000 and 4000 are also read below.
-            if (audiogram[500] == -32767 ||
-                audiogram[1000] == -32767 ||
-                audiogram[2000] == -32767)
+            if (audiogram[500] == Constants.UNUSED_DATA ||
+                audiogram[1000] == Constants.UNUSED_DATA ||
+                audiogram[2000] == Constants.UNUSED_DATA)
             {
                 throw new AudiologyException("Audiogram at 500, 1k and 2k must have valid data points");
             }
 
-            realEarInsertionGain.SetAllTo(-32767);
+            realEarInsertionGain.SetAllTo(Constants.UNUSED_DATA);
 
             var pogTwoStandardFreqs = new[] { 250, 500, 1000, 1500, 2000, 3000, 4000 };
             // Despite the name, these are per-frequency dB subtractions lining up with the
@@ -58,9 +58,9 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         private static double CalculatePogo2Point(double threshold, int frequency)
         {
             //Check for invalid
-            if (threshold == -32767)
+            if (threshold == Constants.UNUSED_DATA)
             {
-                return -32767;
+                return Constants.UNUSED_DATA;
             }
 
             //Perform a multiply

@@ -72,7 +72,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             double[] nalCrossOver = new double[Constants.NALThirdOctaveFrequencies.Length];
             for (int index = 0; index < nalCrossOver.Length; index++)
             {
-                nalCrossOver[index] = -32767.0;
+                nalCrossOver[index] = Constants.INVALID_FREQUENCY_DOUBLE;
             }
 
             // -32767 marks a third-octave band that no channel owns, so it never matches a channel
@@ -80,7 +80,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             int[] nalFreqInChannl = new int[Constants.NALThirdOctaveFrequencies.Length];
             for (int index = 0; index < nalFreqInChannl.Length; index++)
             {
-                nalFreqInChannl[index] = -32767;
+                nalFreqInChannl[index] = Constants.UNUSED_DATA;
             }
 
             // Crossover frequencies
@@ -211,13 +211,13 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             double[] nalCrossOver = new double[Constants.NALThirdOctaveFrequencies.Length];
             for (int index = 0; index < nalCrossOver.Length; index++)
             {
-                nalCrossOver[index] = -32767.0;
+                nalCrossOver[index] = Constants.INVALID_FREQUENCY_DOUBLE;
             }
 
             int[] nalFreqInChannl = new int[Constants.NALThirdOctaveFrequencies.Length];
             for (int index = 0; index < nalFreqInChannl.Length; index++)
             {
-                nalFreqInChannl[index] = -32767;
+                nalFreqInChannl[index] = Constants.UNUSED_DATA;
             }
 
             int aidTargetType = NalSelectionFromTargetType(nalData.TargetType);
@@ -417,7 +417,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             {
                 // Bone values are filled from air only where air was measured and bone is still
                 // missing after interpolation.
-                if (nalFreqAudioGram[frequency] != -32767.0 && boneThresholds[frequency] == -32767.0)
+                if (nalFreqAudioGram[frequency] != Constants.INVALID_FREQUENCY_DOUBLE && boneThresholds[frequency] == Constants.INVALID_FREQUENCY_DOUBLE)
                 {
                     boneThresholds[frequency] = nalFreqAudioGram[frequency];
                 }
@@ -425,8 +425,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
 
             // NAL expects 999 for "no data", so the internal -32767.0 marker is swapped just
             // before the values are converted to ints.
-            boneThresholds.Replace(-32767.0, 999.0);
-            nalFreqAudioGram.Replace(-32767.0, 999.0);
+            boneThresholds.Replace(Constants.INVALID_FREQUENCY_DOUBLE, 999.0);
+            nalFreqAudioGram.Replace(Constants.INVALID_FREQUENCY_DOUBLE, 999.0);
             
             // Convert Audiology Style to NAL Style
             NalStyle nalStyle = Corrections.ConvertAudiologyStyleToNalStyle(m_nalNonLinearRule.TargetInputs.Style);
@@ -517,7 +517,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 for (int i = 0; i < pureToneGain.Length; i++)
                 {
                     // These values are overwritten right away by the PopulateGainCurve result.
-                    pureToneGain[i] = -32767.0;
+                    pureToneGain[i] = Constants.INVALID_FREQUENCY_DOUBLE;
                 }
 
                 // Populate Pure Tone gain array.
@@ -526,7 +526,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 var pureToneCurve = new Curve(Constants.NALThirdOctaveFrequencies);
                 pureToneCurve.TransferValuesIn(Constants.NALThirdOctaveFrequencies, pureToneGain);
                 // Turns the NAL no-data value back into the internal -32767.0 marker.
-                pureToneCurve.Replace(999, -32767.0);
+                pureToneCurve.Replace(999, Constants.INVALID_FREQUENCY_DOUBLE);
 
                 var pureToneGenMidPoints = new Curve(BOISE_DESTINY_FREQUENCIES);
                 Curve preProcess = new Curve(Constants.NALThirdOctaveFrequencies);
@@ -610,15 +610,15 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             //For some reason, if the measured bone thresholds are missing, they get assigned the air thresholds
             foreach (int frequency in nalData.NAL_AudioGram.Keys)
             {
-                if (nalData.NAL_AudioGram[frequency] != -32767.0
-                    && nalData.BoneThresholds[frequency] == -32767.0)
+                if (nalData.NAL_AudioGram[frequency] != Constants.INVALID_FREQUENCY_DOUBLE
+                    && nalData.BoneThresholds[frequency] == Constants.INVALID_FREQUENCY_DOUBLE)
                 {
                     nalData.BoneThresholds[frequency] = nalData.NAL_AudioGram[frequency];
                 }
             }
             // The 999 no-data value must be in place before the int arrays are built below.
-            nalData.BoneThresholds.Replace(-32767.0, 999);
-            nalData.NAL_AudioGram.Replace(-32767.0, 999);
+            nalData.BoneThresholds.Replace(Constants.INVALID_FREQUENCY_DOUBLE, 999);
+            nalData.NAL_AudioGram.Replace(Constants.INVALID_FREQUENCY_DOUBLE, 999);
             nalData.Air_thresholds = new int[Constants.NALFrequencies.Length];
             for (int i = 0; i < nalData.NAL_AudioGram.Count; i++)
             {
@@ -702,14 +702,14 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             // These local arrays are not passed to PopulateGainCurve, which builds its own.
             double[] nalCrossOver = new double[Constants.NALThirdOctaveFrequencies.Length];
             int i1 = 0;
-            Array.ForEach(nalCrossOver, r => nalCrossOver[i1++] = -32767.0);
+            Array.ForEach(nalCrossOver, r => nalCrossOver[i1++] = Constants.INVALID_FREQUENCY_DOUBLE);
 
             int[] nalFreqInChannl = new int[Constants.NALThirdOctaveFrequencies.Length];
             i1 = 0;
-            Array.ForEach(nalFreqInChannl, r => nalFreqInChannl[i1++] = -32767);
+            Array.ForEach(nalFreqInChannl, r => nalFreqInChannl[i1++] = Constants.UNUSED_DATA);
             for (int index = 0; index < nalFreqInChannl.Length; index++)
             {
-                nalFreqInChannl[index] = -32767;
+                nalFreqInChannl[index] = Constants.UNUSED_DATA;
             }
 
             // Calculate Pure Tone gain from NAL library.
@@ -725,14 +725,14 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 i1 = 0;
                 double[] pureToneGainInit = nalData.Pure_Tone_Gain;
                 // These values are replaced right away by the PopulateGainCurve result.
-                Array.ForEach(pureToneGainInit, r => pureToneGainInit[i1++] = -32767.0);
+                Array.ForEach(pureToneGainInit, r => pureToneGainInit[i1++] = Constants.INVALID_FREQUENCY_DOUBLE);
                 // Populate Pure Tone gain array.
                 nalData.Pure_Tone_Gain = PopulateGainCurve(ref nalData);
 
                 var pureToneCurve = new Curve(Constants.NALThirdOctaveFrequencies);
 
                 pureToneCurve.TransferValuesIn(Constants.NALThirdOctaveFrequencies, nalData.Pure_Tone_Gain);
-                pureToneCurve.Replace(999, -32767.0);
+                pureToneCurve.Replace(999, Constants.INVALID_FREQUENCY_DOUBLE);
 
                 // Desination gain curve
                 var pureToneGenMidPoints = new Curve(Audiology.Constants.DEFAULT_FREQUENCIES);
@@ -931,7 +931,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             // the Seewald calculation. If the audiogram clone is null, the max target stays all
             // -32767.0.
             var nalMaxTarget = (Curve)rule.TargetData.GetTargetCurve(Audiology.Constants.MAX_LEVEL_INDEX).Clone();
-            nalMaxTarget.SetAllTo(-32767.0);
+            nalMaxTarget.SetAllTo(Constants.INVALID_FREQUENCY_DOUBLE);
             var audiogram = targetInputs.Audiogram.Clone() as Curve;
             if (audiogram != null)
             {
@@ -1072,7 +1072,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             var styleShellCode = targetInputs.Style.StyleToShellCode();
             if (!realEarInsertionGain.ContainsKey(5000))
             {
-                realEarInsertionGain.Add(5000, -32767.0);
+                realEarInsertionGain.Add(5000, Constants.INVALID_FREQUENCY_DOUBLE);
                 realEarInsertionGain.InterpolateMissingUsingLog10();
             }
 
@@ -1373,7 +1373,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                         {
                             if (!dslOutputCurves.ContainsKey(key))
                             {
-                                dslOutputCurves.Add(key, -32767.0);
+                                dslOutputCurves.Add(key, Constants.INVALID_FREQUENCY_DOUBLE);
                             }
                         }
 
@@ -1435,7 +1435,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                         {
                             if (!dslOutputCurves.ContainsKey(key))
                             {
-                                dslOutputCurves.Add(key, -32767.0);
+                                dslOutputCurves.Add(key, Constants.INVALID_FREQUENCY_DOUBLE);
                             }
                         }
 
@@ -1530,7 +1530,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         {
             if (frequency < 0)
             {
-                return -32767.0;
+                return Constants.INVALID_FREQUENCY_DOUBLE;
             }
             var targetCurves = targetData.TargetCurves;
             double output;
@@ -1549,12 +1549,12 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 }
                 else
                 {
-                    output = Corrections.SmartRound(targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX].Inputs[frequency]) == inputLevel ? targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX][frequency] : -32767.0;
+                    output = Corrections.SmartRound(targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX].Inputs[frequency]) == inputLevel ? targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX][frequency] : Constants.INVALID_FREQUENCY_DOUBLE;
                 }
             }
             else if (targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX].ContainsKey(frequency))
             {
-                bool isLoudAValidNumber = targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX][frequency] != -32767.0;
+                bool isLoudAValidNumber = targetCurves[Audiology.Constants.LOUD_LEVEL_INDEX][frequency] != Constants.INVALID_FREQUENCY_DOUBLE;
 
                 // The loud curve must hold a value at this frequency and the average curve must
                 // hold an input for it; otherwise the result is -32767.0.
@@ -1580,12 +1580,12 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 }
                 else
                 {
-                    output = -32767.0;
+                    output = Constants.INVALID_FREQUENCY_DOUBLE;
                 }
             }
             else
             {
-                output = -32767.0;
+                output = Constants.INVALID_FREQUENCY_DOUBLE;
             }
 
             return output;
@@ -1600,8 +1600,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         /// </summary>
         private static double InterpolateOrExtrapolatePoint(double input1, double output1, double input2, double output2, int desiredInput)
         {
-            double output = -32767.0;
-            if (input1 != -32767.0 && output1 != -32767.0 && input2 != -32767.0 && output2 != -32767.0 && input1 != input2)
+            double output = Constants.INVALID_FREQUENCY_DOUBLE;
+            if (input1 != Constants.INVALID_FREQUENCY_DOUBLE && output1 != Constants.INVALID_FREQUENCY_DOUBLE && input2 != Constants.INVALID_FREQUENCY_DOUBLE && output2 != Constants.INVALID_FREQUENCY_DOUBLE && input1 != input2)
             {
                 double deltaInput = input2 - input1;
                 double targetedDeltaInput = desiredInput - input1;

@@ -564,7 +564,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
 
                     int bestFitAdjustmentPosition = 0;
                     // -32767 means no limit for that DSP channel and gives position 0.
-                    if (limit != -32767d)
+                    if (limit != Constants.INVALID_FREQUENCY_DOUBLE)
                     {
                         var ch = hiaChannelFrequency.ChannelIndex;
                         var limitMaxGain = energy.ConvertAcousticToDigital(memblock, ParamIdentifierAcoustic.MaximumOutputATC, limit, ch);
