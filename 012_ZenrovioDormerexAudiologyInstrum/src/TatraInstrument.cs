@@ -1074,7 +1074,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             if (((calibrationType & CalibrationType.PRISM) == CalibrationType.PRISM) ||
                 ((calibrationType & CalibrationType.PinnaCompensation) == CalibrationType.PinnaCompensation))
             {
-                return (YesNoUnknown)2;
+                return YesNoUnknown.No;
             }
 
             //default value is true...
@@ -1142,8 +1142,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     ParamIdentifier.NRTTT_UsedForCal);
             }
 
-            // Only an exact 1.0 counts as Yes. Any other stored value returns (YesNoUnknown)2.
-            return (isCalibrated == 1.0) ? YesNoUnknown.Yes : (YesNoUnknown)2;
+            // Only an exact 1.0 counts as Yes. Any other stored value returns No.
+            return (isCalibrated == 1.0) ? YesNoUnknown.Yes : YesNoUnknown.No;
         }
 
         public override void GetRawPlayableRangesForInSituByInstrumentConfig(
@@ -1646,7 +1646,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             {
                 // Every memory starts in the quiet environment. The per-feature environments below
                 // are applied only after the gain changes and the sync.
-                SetHIAMemoryEnvironment(memory.MemoryIndex, (MemoryEnvironment)1); //quiet environment
+                SetHIAMemoryEnvironment(memory.MemoryIndex, MemoryEnvironment.Quiet);
             }
 
             //9012536 - Slider BTE with 130dB Output and 70dB Gain Need 8dB of M2 Gain Applied in Manufacturing

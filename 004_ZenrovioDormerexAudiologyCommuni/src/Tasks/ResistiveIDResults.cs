@@ -122,8 +122,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 
         private void SetDefaults()
         {
-            Side = (Side)0;
-            ReceiverType = (RICReceiverTypeEnum)0;
+            Side = Side.None;
+            ReceiverType = RICReceiverTypeEnum.Unknown;
             Output = 0;
             Gain = 0;
             Status = ResistiveIDStatus.UnableToDetermineReceiver;
