@@ -247,7 +247,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 // makes Convert throw.
                 int peakOutput = System.Convert.ToInt32(row["PEAKOUTPUT"], CultureInfo.InvariantCulture);
                 int gain = System.Convert.ToInt32(row["GAIN"], CultureInfo.InvariantCulture);
-                // #33082 hide matrices gain 71 if the gain is low for spirit style
+                // hide matrices gain 71 if the gain is low for spirit style
                 if (!validateLowGain || gain != 71)
                 {
                     RICReceiverMatrix ricReceiverMatrix = new RICReceiverMatrix(new Matrix(peakOutput, gain, row["SLOPE"]));
@@ -367,7 +367,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             {
                 int peakOutput = System.Convert.ToInt32(row["PEAKOUTPUT"], CultureInfo.InvariantCulture);
                 int gain = System.Convert.ToInt32(row["GAIN"], CultureInfo.InvariantCulture);
-                // #33082 hide matrices gain 71 if the gain is low for spirit style
+                // hide matrices gain 71 if the gain is low for spirit style
                 if (!validateLowGain || gain != 71)
                 {
                     Matrix matrix = new Matrix(peakOutput, gain, row["SLOPE"]);
@@ -1915,10 +1915,10 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // version.
             string firmwareVersionSummary = (versionInfo != null) ? versionInfo.FormattedForDisplay() : VersionExtensions.UnknownFirmwareDisplayString(versionInfo);
 
-            string value3 = Zenrovio.Framework.ConfigurationManagerProxy.GetConfigurationValue("ReadAllBrands");
+            string readAllBrands = Zenrovio.Framework.ConfigurationManagerProxy.GetConfigurationValue("ReadAllBrands");
             // The setting is compared to "True" ignoring case. When it is set, the untranslated
             // catalog name is appended in brackets after the firmware version.
-            if (value3 != null && string.Compare(value3, "True", true, CultureInfo.InvariantCulture) == 0)
+            if (readAllBrands != null && string.Compare(readAllBrands, "True", true, CultureInfo.InvariantCulture) == 0)
             {
                 // This cast assumes the identity implements IAudiologyIdentityMdaV1.
                 string productLineName = Naming.GetUntranslatedCatalogNameForProductLineInclude(((IAudiologyIdentityMdaV1)identity).ProductLineId);

@@ -46,7 +46,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // InteroplateMissing then fills from the remaining points.
             foreach (int freq in curveToSmooth.GetKeysInFrequencyRange(501, 999))
             {
-                curveToSmooth[freq] = -32767d;
+                curveToSmooth[freq] = Constants.INVALID_FREQUENCY_DOUBLE;
             }
             curveToSmooth.InteroplateMissing();
         }
@@ -73,7 +73,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         private static void ReplaceBandCenters(Curve curveToSmooth)
         {
-            //TTP:609978 
             //Start From Second to Second Last point (As We need to interpolate band center frequency with the even band)
             for (int i = 0; i < curveToSmooth.Count; i++)
             {

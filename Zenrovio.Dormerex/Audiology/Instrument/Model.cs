@@ -156,7 +156,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     var measuredResponse = realEarResponse[frequency];
                     // Points equal to -32767 are left untouched, so only real measured values get
                     // the direct path added.
-                    if (measuredResponse != -32767)
+                    if (measuredResponse != Constants.UNUSED_DATA)
                     {
                         // The three dB terms are summed first and converted to linear power once.
                         // For example, REUG 10 + vent-in -5 + input 45 gives 50 dB, which is 10^5
@@ -613,7 +613,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // calculation is enough.
             if (this.m_parentInstrument.Definition.AudiologyInstrumentConfig.Firmware == Firmware.ES)
             {
-                //// HIP 10694--remove limiting CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
+                //// remove limiting CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
                 int[] theFreqs = Enumerable.ToArray(firstValue.Keys);
                 theSharedFrequencies = theFreqs;
                 theEsFrequencies = theFreqs;
@@ -647,7 +647,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
             else
             {
-                //// HIP 6163--limit CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
+                //// limit CurveCalculation to key points between 200-7500Hz when input resolution is 500Hz (i.e. 2nd octave)
                 //// Let's do the calculation twice with the shared and specific frequency sets to insure minimum NormFreqsToEng
                 modelCalculation.Calculate();
                 modelCalculation.Frequencies = theEsFrequencies.ToArray();
@@ -1303,31 +1303,31 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     // them. Existing measured values there are kept.
                     if (!this.m_measuredRECDInterpolatedCurve.ContainsKey(125))
                     {
-                        this.m_measuredRECDInterpolatedCurve.Add(125, -32767);
+                        this.m_measuredRECDInterpolatedCurve.Add(125, Constants.UNUSED_DATA);
                     }
 
                     if (!this.m_measuredRECDInterpolatedCurve.ContainsKey(250))
                     {
-                        this.m_measuredRECDInterpolatedCurve.Add(250, -32767);
+                        this.m_measuredRECDInterpolatedCurve.Add(250, Constants.UNUSED_DATA);
                     }
 
                     if (!this.m_measuredRECDInterpolatedCurve.ContainsKey(750))
                     {
-                        this.m_measuredRECDInterpolatedCurve.Add(750, -32767);
+                        this.m_measuredRECDInterpolatedCurve.Add(750, Constants.UNUSED_DATA);
                     }
 
                     //// NOTE: Need to add a point in the interpolated curve so DevEasyLink reconizes it as a hand set RECD curve and not the 
                     //// AutoRECD
-                    this.m_measuredRECDInterpolatedCurve[HEADROOM_CURVE_INPUT] = -32767;                    
+                    this.m_measuredRECDInterpolatedCurve[HEADROOM_CURVE_INPUT] = Constants.UNUSED_DATA;                    
 
                     //// There is a bug in DSLV5.sdll that makes it produce wrong values at these frequencies when the input is headroom.
                     //// Because headrrom produces low output values at low frequencies.
-                    this.m_measuredRECDInterpolatedCurve[300] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[400] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[600] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[700] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[800] = -32767;
-                    this.m_measuredRECDInterpolatedCurve[900] = -32767;               
+                    this.m_measuredRECDInterpolatedCurve[300] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[400] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[600] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[700] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[800] = Constants.UNUSED_DATA;
+                    this.m_measuredRECDInterpolatedCurve[900] = Constants.UNUSED_DATA;               
 
                     // Interpolation runs after all the points above have been set to -32767, so it
                     // covers the added and overwritten points together.
@@ -1768,7 +1768,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             var errorCurve = measuredResponse.CloneCurve().SubtractCurve(modelMatchingInputLevel);
             curveTracker.CalculateError.Add("Predicted - Measured", errorCurve.Clone() as Curve);
 
-            //// Normalize the error curve (OBL-1761).
+            //// Normalize the error curve
             var normalizationFactor = this.DetermineNormalizationFactor(errorCurve);
             var normalizedErrorCurve = errorCurve.SubtractCurve(normalizationFactor);
             curveTracker.CalculateError.Add("Predicted - Measured (Normalized)", normalizedErrorCurve.Clone() as Curve);
@@ -2654,7 +2654,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             Side earSide = side;
             ProductFamily productFamily = (ProductFamily)m_parentInstrument.Definition.AudiologyInstrumentConfig.ProductFamilyID;
             
-            //// VIP-9887 Default stuff to Occluded and Open RICs to Vent 1.
+            //// Default stuff to Occluded and Open RICs to Vent 1.
             ModelingVent fittingMdaDefaultModelingVent = CommonFunctions.GetDefaultModelingVent(audiogram, matrix, styleId, receiverType, side, earSide, productFamily);
 
             // For pre-V6 MDAs an Occluded default becomes Vent1Occluded.

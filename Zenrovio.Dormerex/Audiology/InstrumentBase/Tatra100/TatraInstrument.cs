@@ -1074,7 +1074,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             if (((calibrationType & CalibrationType.PRISM) == CalibrationType.PRISM) ||
                 ((calibrationType & CalibrationType.PinnaCompensation) == CalibrationType.PinnaCompensation))
             {
-                return (YesNoUnknown)2;
+                return YesNoUnknown.No;
             }
 
             //default value is true...
@@ -1142,8 +1142,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     ParamIdentifier.NRTTT_UsedForCal);
             }
 
-            // Only an exact 1.0 counts as Yes. Any other stored value returns (YesNoUnknown)2.
-            return (isCalibrated == 1.0) ? YesNoUnknown.Yes : (YesNoUnknown)2;
+            // Only an exact 1.0 counts as Yes. Any other stored value returns No.
+            return (isCalibrated == 1.0) ? YesNoUnknown.Yes : YesNoUnknown.No;
         }
 
         public override void GetRawPlayableRangesForInSituByInstrumentConfig(
@@ -1200,7 +1200,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             // The linear copy that follows overwrites it with interpolated limits.
             for (int i = 0; i < perFreqRULFreqs.Length; i++)
             {
-                allData.Add(perFreqRULFreqs[i], -32767);
+                allData.Add(perFreqRULFreqs[i], Constants.UNUSED_DATA);
             }
 
             // Copy full playable range to allData Limits.
@@ -1646,11 +1646,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             {
                 // Every memory starts in the quiet environment. The per-feature environments below
                 // are applied only after the gain changes and the sync.
-                SetHIAMemoryEnvironment(memory.MemoryIndex, (MemoryEnvironment)1); //quiet environment
+                SetHIAMemoryEnvironment(memory.MemoryIndex, MemoryEnvironment.Quiet);
             }
 
             //9012536 - Slider BTE with 130dB Output and 70dB Gain Need 8dB of M2 Gain Applied in Manufacturing
-            //91734 - Hacking M1 and M2 gains on a Sabah
+            //Hacking M1 and M2 gains on a Sabah
             if (
                 (Definition.AudiologyInstrumentConfig.StyleID == 2 && Definition.AudiologyInstrumentConfig.Matrix.Output == 130 && Definition.AudiologyInstrumentConfig.Matrix.Gain == 70 && speedFeature.HasFlag(FeatureOfAI.DirectionalHearingAssistance))
                  // D140_17 We are now targeting directional use in noise for the D140_17, but the firmware team does not want to use the normal
@@ -2288,14 +2288,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             return paramID;
         }
 
-        // #95482 Meco testing uses System.Thread.Thread calls, which do not play well with the managed threadpool when it runs out of
+        // Meco testing uses System.Thread.Thread calls, which do not play well with the managed threadpool when it runs out of
         // threads. Disabling this event while hardware is plugged in and connected to the instrument will allow Meco testing to
         // complete. This hack is needed until we can get a reasonable fix in the managed threadpool.
         public override void BeginModelChangedAndAdjPosChangedEventSuppression(int memoryIndex)
         {
             base.BeginModelChangedAndAdjPosChangedEventSuppression(memoryIndex);
 
-            // #95483 Meco testing also uses a Global Ref Count Min/Max adjustment that causes similar issues than ModelAdapt. Disable
+            // Meco testing also uses a Global Ref Count Min/Max adjustment that causes similar issues than ModelAdapt. Disable
             // while connected to the instrument.
             foreach (IChannel channel in this.GetMemory(memoryIndex).Channels)
             {
