@@ -1740,7 +1740,7 @@ namespace AndroidApp {
             }
         }
         
-        // Gives the library resource classes compiled into the app (the coachmarks, 014; 045) the app's
+        // Gives the library resource classes compiled into the app (Coachmarks, evlaLio.Common) the app's
         // values for the resources they use, as the generated designer does; ResourceIdManager calls it.
         public static void UpdateIdValues() {
             global::Coachmarks.Google.Resource.Color.black = global::AndroidApp.Resource.Color.black;

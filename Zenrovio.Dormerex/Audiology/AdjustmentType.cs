@@ -46,9 +46,9 @@ namespace Zenrovio.Dormerex.Audiology
 		NonPositional = 1202,
 		UpDown = 1203,
 		Immediate = 1204,
-		// An adjustment the user switches on or off (h011 block).
+		// An adjustment the user switches on or off.
 		UserEnable = 20000,
-		// Names the Opal (009) files use (h009 value block).
+		// Names the Opal files use.
 		InstrumentAdjustmentType = 22000,
 		General = 22001,
 		InstrumentBased = 22002,

@@ -2522,13 +2522,13 @@ namespace Zenrovio.Dormerex.Audiology
         ToolTip_QuietGainReductionAdaptation_VeryStrong = 1342028,
         WindNoiseActivationRecommendationMessage = 1342029,
         hdlld = 1342030,
-        // Keys the HIA adjustments name (h011 block).
+        // Keys the HIA adjustments name.
         IDS_ToolTip_GP_OW_NoiseBlocker = 1500000,
         IDS_UI_PERFORMANCE_SUPERFINE_ON_OFF = 1500001,
         IDS_VC_INDICATOR_MODE = 1500002,
         IDS_VC_INDICATOR_FREQUENCY = 1500003,
         IDS_UI_VOLUME_LIMIT = 1500004,
-        // Names the Opal (009) files use (h009 value block).
+        // Names the Opal files use.
         AdjustingThe = 1520000,
         ChangeAdjustment = 1520001,
         E2EMachineNoise = 1520002,
@@ -2549,7 +2549,7 @@ namespace Zenrovio.Dormerex.Audiology
         ts_directionality_syncBothOn_tooltip = 1520017,
         ts_dynaDirc_syncBothTurnOn_tooltip = 1520018,
         ts_wirelessEnabled = 1520019,
-        // Names the Topaz (010) files use (h010 value block).
+        // Names the Topaz files use.
         AGC_Performance_Less = 1530000,
         AGC_Performance_Medium = 1530001,
         AGC_Performance_More = 1530002,

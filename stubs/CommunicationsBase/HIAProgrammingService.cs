@@ -1,7 +1,7 @@
 // Stand-in for the maker's CommunicationsBase.Hia assembly (the HIA programming service), which
-// is not among the project's parts: 004 loads it by name (ProgrammingServiceFactory,
+// is not among the project's parts: the SDK's communications load it by name (ProgrammingServiceFactory,
 // ProgrammerDetectorFactory, ManufacturerUpdateServiceFactory) and the app's InstrumentWriter
-// creates it. It opens and closes the programmer it is given (the BLE programmer of 032) and
+// creates it. It opens and closes the programmer it is given (the app's BLE programmer, AndroidBLEProgrammer) and
 // hands it out, and tells whether an aid is connected on a side from that programmer's channels; the
 // instrument protocol it would run over that programmer is absent, so it detects no instrument, reads
 // and writes nothing and reports defaults.

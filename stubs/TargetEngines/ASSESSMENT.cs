@@ -1,5 +1,5 @@
 // Stand-in for the NAL-NL2 engine's band positions (ASSESSMENT), part of the NAL-NL2 library that
-// is not among the parts; 036's NL2 wrapper reads 19-band tables at the nine assessment frequencies
+// is not among the parts; the SDK's NL2 wrapper reads 19-band tables at the nine assessment frequencies
 // through it.
 namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 {

@@ -1,6 +1,6 @@
 // Stand-in for the NAL-NL2 engine (the third-party NAL-NL2 library, CNL2), which is not among the
-// parts; 036's NL2 wrapper (NalNonLinear2) calls it. Without the NL2 network weights and NL2-only
-// tables, it works on the SDK's managed NAL-NL1 engine (013 NL1DLL): its NL2 answers are the NL1
+// parts; the SDK's NL2 wrapper (NalNonLinear2) calls it. Without the NL2 network weights and NL2-only
+// tables, it works on the SDK's managed NAL-NL1 engine (NL1DLL): its NL2 answers are the NL1
 // formula's (see the class remarks).
 using System;
 using System.IO;

@@ -1023,14 +1023,14 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         FirstTargetMatch,
         WirelessSwitchingDevice,
         SummitAAR,
-        // Features the HIA adjustments check (h011 block).
+        // Features the HIA adjustments check.
         HasSettableExtendedDynamicDirectionality = 20000,
         SupportsOwigoPremiums = 20001,
         /// <summary>
         /// Coil and loop memories take their own MECO gain parameters.
         /// </summary>
         UniqueMECOGainParametersForTelecoilMemory = 20002,
-        // Names the Opal (009) files use (h009 value block).
+        // Names the Opal files use.
         AudioDeviceStreamingOverrideCommonCircuit = 22000,
         AudioDeviceStreamingOverrideCpedCircuit = 22001,
         DirectionalityOne = 22002,
@@ -1053,7 +1053,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         WirelessCPED = 22019,
         WirelessE2ESelfCheck = 22020,
         WirelessTECPED = 22021,
-        // Names the Topaz (010) files use (h010 value block).
+        // Names the Topaz files use.
         DynamicDirectionalSwitchingUsingCIC = 23000,
         NALNL2 = 23001,
         NoiseGainReductionOnDownloads = 23002,

@@ -186,7 +186,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         /// Catalog of data not released for production.
         /// </summary>
         NonProductionData = 1200,
-        // Names the Topaz (010) files use (h010 value block).
+        // Names the Topaz files use.
         Dlux720 = 23000,
     }
 }

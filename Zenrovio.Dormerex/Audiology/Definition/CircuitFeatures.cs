@@ -217,7 +217,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         PushButtonPrimaryAndSecondaryParameters = 12009,
         PushButtonSimple = 12010,
         RockerSwitchAndRelatedAdjustments = 12011,
-        // Names the Opal (009) files use (h009 value block).
+        // Names the Opal files use.
         CommonCircuit = 22000,
         DynamicDirectionalityOnClassic = 22001,
         E2EWireless = 22002,

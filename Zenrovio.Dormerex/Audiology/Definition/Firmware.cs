@@ -86,7 +86,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Titan = 13,
         Agilis = 14,
         AO = 15,
-        // Names the Opal (009) files use (h009 value block).
+        // Names the Opal files use.
         Dclass = 22000,
     }
 }

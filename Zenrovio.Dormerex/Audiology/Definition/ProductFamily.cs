@@ -720,7 +720,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Ogre_880_RIC_MVDA78 = 12026,
         Ogre_881_RIC_MVDA71 = 12027,
         Ogre_882_RIC_MVDA61 = 12028,
-        // Names the Opal (009) files use (h009 value block).
+        // Names the Opal files use.
         Tatra100 = 22000,
     }
 

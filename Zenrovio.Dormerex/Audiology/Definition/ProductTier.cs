@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         Power = 17,
         Balanced = 18,
         Sophos = 19,
-        // Names the Opal (009) files use (h009 value block).
+        // Names the Opal files use.
         Standard = 22000,
     }
 }

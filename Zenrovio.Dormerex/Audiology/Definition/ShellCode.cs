@@ -61,7 +61,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
         xRT = 12002,
         HanleyAndroid = 12003,
         Coburn = 12004,
-        // Names the Topaz (010) files use (h010 value block).
+        // Names the Topaz files use.
         BTE13 = 23000,
         BTEOM = 23001,
         OpenBTE = 23002,

@@ -235,7 +235,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         VCPlus,
         // Indicators the Tatra adjustments name (values kept apart from the other additions).
         AverageCue = 1200,
-        // Names the Topaz (010) files use (h010 value block).
+        // Names the Topaz files use.
         Feedback = 23000,
         HearingAid1 = 23001,
         HearingAid2 = 23002,

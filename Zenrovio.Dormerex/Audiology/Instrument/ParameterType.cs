@@ -14,7 +14,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         /// <summary>Parameter is learned by the instrument while it is worn (trained)</summary>
         Trained = 22000,
-        // Kinds the Opal (009) adjustments name (h009 value block).
+        // Kinds the Opal adjustments name.
         ParameterDefinition = 22001,
         Firmware = 22002,
         Live = 22003

@@ -57,7 +57,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         UpdatingParameters = 4416,
         // Undo text kind the Tatra adjustments name (value kept apart from the other additions).
         RemoteControl = 1200,
-        // Names the Opal (009) files use (h009 value block).
+        // Names the Opal files use.
         UseBaseText = 22000,
         IndividualBased = 22001,
         Success = 22002,

@@ -977,7 +977,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware
         TatraDirectionalCount = 912004,
         RemoteProgrammingSessionCount = 912005,
 
-        // HIA directional low-frequency roll-off (free value, h011 block).
+        // HIA directional low-frequency roll-off (free value).
         DirectionalLowFrequencyRollOff = 960000,
 
         // The firmware version's parts, one a channel, that TatraInstrument.GetFirmwareVersion reads.

@@ -13,7 +13,7 @@ using Android.OS;
 
 namespace Com.Zenrovio.Bledevice
 {
-	/// <summary>The GATT names of the aids' service and characteristics: the app's (044 constants.cs);
+	/// <summary>The GATT names of the aids' service and characteristics: the app's (evlaLio.Common/Constants.Bluetooth.cs);
 	/// the app names no long SSI characteristics, which no stand-in aid offers.</summary>
 	public static class SHIPGattAttributes
 	{

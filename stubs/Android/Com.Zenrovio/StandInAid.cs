@@ -1,6 +1,6 @@
 // Stands in for the hearing aids themselves (a device, reached through the BLE binding in Bledevice.cs):
 // each aid the host pairs is bonded with the phone and in range until taken away, and holds the values
-// of its GATT characteristics under the app's identifiers (044 constants.cs), in the byte formats the
+// of its GATT characteristics under the app's identifiers (evlaLio.Common/Constants.Bluetooth.cs), in the byte formats the
 // app's readers take. A write changes the value held, a read returns it; the host changes the battery
 // level, which the aid notifies when the app listens to it. Aids pair in twos: the first
 // of two is a left aid, the second its right partner, and each holds its own id (its Bluetooth address
@@ -232,7 +232,7 @@ namespace Com.Zenrovio.Bledevice
 		}
 
 		/// <summary>The HA info: a byte that counts what follows, then V6 vendor data (the layout of
-		/// 048 VendorDataFieldDecoder's BluetoothV6Decoders): version, product family, the right-side
+		/// evlaLio.Logic's VendorDataFieldDecoder.BluetoothV6Decoders): version, product family, the right-side
 		/// flag, and the aid's own and its partner's id as ASCII digits (wireless and paired aid
 		/// address).</summary>
 		byte[] VendorData()

@@ -1,5 +1,5 @@
 // Stand-in for the DSL[i/o] library's v4.1 engine (DSLIOWrapper.DslioAPI), third-party code that is
-// not among the parts; 013's DSL[i/o] rule (DSLIORule) calls it. It works the DSL input/output rule
+// not among the parts; the SDK's DSL[i/o] rule (DSLIORule) calls it. It works the DSL input/output rule
 // of DslioData on the record set it is given.
 using System;
 using System.Linq;

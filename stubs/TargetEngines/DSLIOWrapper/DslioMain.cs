@@ -1,5 +1,5 @@
 // Stand-in for the DSL[i/o] library's DSL v5 engine (DSLIOWrapper.DslioMain), third-party code that
-// is not among the parts; 013's DSL v5 rule, 002's Corrections and CurveData and 008's Model call it.
+// is not among the parts; the SDK's DSL v5 rule, Corrections, CurveData and Model call it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
