@@ -73,7 +73,7 @@ namespace CYNORIA.FenleRel
             ulong largeRandB = _fixedRandom ? FixedRandB : (ulong)Math.Floor(_random.NextDouble() * UInt64.MaxValue);
             // Going through float rounds seeds above 2^24, so nearby seeds can give the same
             // sequence.
-            float seed = (float)_seed;
+            float seed = _seed;
             double[] noise = new double[noiseBlockLen];
             ulong x, r;
             x = (ulong)seed;

@@ -217,7 +217,7 @@ namespace CYNORIA.FenleRel
             var conjVector = inData.ConjugateVector;
             // Doubling 16 gives 32, which matches the inverse FFT length. The input must therefore
             // have fftLength / 2 + 1 elements.
-            inData.Resize((int)(inData.Length * 2));
+            inData.Resize(inData.Length * 2);
             // Fills bins 17..31 with the conjugates of bins 15..1, so the spectrum is Hermitian
             // and the inverse FFT gives a real signal. Bin 0 is not mirrored.
             for (int i = 1; i < conjVector.Length; i++)

@@ -135,7 +135,7 @@ namespace CYNORIA.FenleRel
                 {
                     // Element sums wrap modulo 2^32 on overflow in the same way as the scalar
                     // form.
-                    result[row][column] = (UInt32)(matrix1[row, column] + matrix2[row, column]);
+                    result[row][column] = matrix1[row, column] + matrix2[row, column];
                 }
             }
             return new UnsignedIntegerMatrix(result);
@@ -159,7 +159,7 @@ namespace CYNORIA.FenleRel
                 {
                     // Subtracting more than the element wraps around instead of going negative: 3
                     // - 5 gives 4294967294.
-                    result[row][column] = (UInt32)(matrix[row, column] - value);
+                    result[row][column] = matrix[row, column] - value;
                 }
             }
             return new UnsignedIntegerMatrix(result);
@@ -184,7 +184,7 @@ namespace CYNORIA.FenleRel
                     // Order matters here: each result is value minus element, not element minus
                     // value, so this cannot delegate to the matrix-minus-scalar form. 2 - 7 wraps
                     // to 4294967291.
-                    result[row][column] = (UInt32)(value - matrix[row, column]);
+                    result[row][column] = value - matrix[row, column];
                 }
             }
             return new UnsignedIntegerMatrix(result);
@@ -215,7 +215,7 @@ namespace CYNORIA.FenleRel
                 {
                     // An element of matrix2 larger than the one in matrix1 wraps around: 1 - 2
                     // gives 4294967295.
-                    result[row][column] = (UInt32)(matrix1[row, column] - matrix2[row, column]);
+                    result[row][column] = matrix1[row, column] - matrix2[row, column];
                 }
             }
             return new UnsignedIntegerMatrix(result);
@@ -239,7 +239,7 @@ namespace CYNORIA.FenleRel
                 {
                     // Products past UInt32.MaxValue keep only their low 32 bits: 65536 * 65536
                     // gives 0.
-                    result[row][column] = (UInt32)(matrix[row, column] * value);
+                    result[row][column] = matrix[row, column] * value;
                 }
             }
             return new UnsignedIntegerMatrix(result);
@@ -278,7 +278,7 @@ namespace CYNORIA.FenleRel
                 {
                     // Integer division truncates toward zero: 7 / 2 gives 3. A value of zero
                     // throws DivideByZeroException on the first element.
-                    result[row][column] = (uint)(matrix[row, column] / value);
+                    result[row][column] = matrix[row, column] / value;
                 }
             }
             return new UnsignedIntegerMatrix(result);
@@ -302,7 +302,7 @@ namespace CYNORIA.FenleRel
                 {
                     // Any zero element in the matrix throws DivideByZeroException; elements larger
                     // than value give 0.
-                    result[row][column] = (uint)(value / matrix[row, column]);
+                    result[row][column] = value / matrix[row, column];
                 }
             }
             return new UnsignedIntegerMatrix(result);

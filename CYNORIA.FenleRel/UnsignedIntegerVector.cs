@@ -111,7 +111,7 @@ namespace CYNORIA.FenleRel
             for (Int32 i = 0; i < result.Length; i++)
             {
                 // Sums past UInt32.MaxValue wrap around: 4294967295 + 1 gives 0.
-                result[i] = (UInt32)(vector1[i] + vector2[i]);
+                result[i] = vector1[i] + vector2[i];
             }
             return new UnsignedIntegerVector(result);
         }
@@ -140,7 +140,7 @@ namespace CYNORIA.FenleRel
             {
                 // Each element wraps modulo 2^32 on overflow; an empty vector gives an empty
                 // result.
-                result[i] = (UInt32)(vector[i] + value);
+                result[i] = vector[i] + value;
             }
             return new UnsignedIntegerVector(result);
         }
@@ -201,7 +201,7 @@ namespace CYNORIA.FenleRel
             {
                 // If vector2[i] is larger than vector1[i], the result wraps around: 1 - 2 gives
                 // 4294967295.
-                result[i] = (UInt32)(vector1[i] - vector2[i]);
+                result[i] = vector1[i] - vector2[i];
             }
             return new UnsignedIntegerVector(result);
         }
@@ -229,7 +229,7 @@ namespace CYNORIA.FenleRel
             for (Int32 i = 0; i < result.Length; i++)
             {
                 // Subtracting more than the element wraps around: 0 - 1 gives 4294967295.
-                result[i] = (UInt32)(vector[i] - value);
+                result[i] = vector[i] - value;
             }
             return new UnsignedIntegerVector(result);
         }
@@ -258,7 +258,7 @@ namespace CYNORIA.FenleRel
             {
                 // Order matters: each result is value minus element, so this cannot reuse the
                 // vector-minus-scalar form.
-                result[i] = (UInt32)(value - vector[i]);
+                result[i] = value - vector[i];
             }
             return new UnsignedIntegerVector(result);
         }
@@ -298,7 +298,7 @@ namespace CYNORIA.FenleRel
             {
                 // This is an element-wise product, not a dot product; only the low 32 bits are
                 // kept.
-                result[i] = (UInt32)(vector1[i] * vector2[i]);
+                result[i] = vector1[i] * vector2[i];
             }
             return new UnsignedIntegerVector(result);
         }
@@ -325,7 +325,7 @@ namespace CYNORIA.FenleRel
             for (Int32 i = 0; i < result.Length; i++)
             {
                 // Overflowing products keep their low 32 bits: 65536 * 65536 gives 0.
-                result[i] = (UInt32)(vector[i] * value);
+                result[i] = vector[i] * value;
             }
             return new UnsignedIntegerVector(result);
         }
@@ -384,7 +384,7 @@ namespace CYNORIA.FenleRel
             {
                 // A zero in vector2 throws DivideByZeroException; quotients are truncated, so 5 /
                 // 2 gives 2.
-                result[i] = (UInt32)(vector1[i] / vector2[i]);
+                result[i] = vector1[i] / vector2[i];
             }
             return new UnsignedIntegerVector(result);
         }
@@ -413,7 +413,7 @@ namespace CYNORIA.FenleRel
             {
                 // A value of zero throws DivideByZeroException unless the vector is empty, in
                 // which case the loop never runs.
-                result[i] = (UInt32)(vector[i] / value);
+                result[i] = vector[i] / value;
             }
             return new UnsignedIntegerVector(result);
         }
@@ -442,7 +442,7 @@ namespace CYNORIA.FenleRel
             {
                 // Any zero element throws DivideByZeroException; elements larger than value give
                 // 0.
-                result[i] = (UInt32)(value / vector[i]);
+                result[i] = value / vector[i];
             }
             return new UnsignedIntegerVector(result);
         }

@@ -204,7 +204,7 @@ namespace CYNORIA.FenleRel
             TValue[] tmp = new TValue[size];
             int min = Math.Min(size, Length);
             for (int i = 0; i < size; i++)
-                tmp[i] = i >= min ? new TValue() : (TValue)this[i];
+                tmp[i] = i >= min ? new TValue() : this[i];
             Value = tmp;
         }
 

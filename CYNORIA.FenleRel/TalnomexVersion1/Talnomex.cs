@@ -96,7 +96,7 @@ namespace CYNORIA.FenleRel.TalnomexVersion1
 			double max_value = avgEnergy.Max();
 			// IndexOf returns the first position of the maximum, so with ties the earliest window
 			// wins.
-			int idx = Array.IndexOf((double[])(Vector<double>)avgEnergy, max_value);
+			int idx = Array.IndexOf((double[])avgEnergy, max_value);
 
 			double weightedSum = 0;
 			double magnitudeSum = 0;

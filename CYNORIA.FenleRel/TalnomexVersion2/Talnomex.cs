@@ -85,7 +85,7 @@ namespace CYNORIA.FenleRel.TalnomexVersion2
             double averageOverWindowMax = averageOverWindow.Max();
             // IndexOf returns the first window holding the maximum, so ties resolve to the
             // earliest position.
-            int localMaxInIr = Array.IndexOf((double[])(Vector<double>)averageOverWindow, averageOverWindowMax);
+            int localMaxInIr = Array.IndexOf((double[])averageOverWindow, averageOverWindowMax);
 
             double totalWeight = 0;
             double totalIr = 0;
