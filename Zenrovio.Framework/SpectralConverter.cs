@@ -151,7 +151,7 @@ namespace Zenrovio.Framework
                 double xUpper = sourceFrequenciesFiltered[upperIndex];
                 double yLower = sourceValuesFiltered[lowerIndex];
                 double yUpper = sourceValuesFiltered[upperIndex];
-                double xInside = (double)destinationFrequencies[i];
+                double xInside = destinationFrequencies[i];
 
                 // Duplicate source frequencies would give a zero-width interval and a division by
                 // zero in the log slope.
