@@ -781,12 +781,12 @@ namespace Zenrovio.Dormerex.Audiology
             // The == operator compares only the ATL curves. Bone threshold, UCL and in-situ UCL
             // are compared here on both sides.
             return a == b &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.m_BoneThresholdCurve_Left, (SortedList<int, AudiogramPoint>)b.m_BoneThresholdCurve_Left) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.m_BoneThresholdCurve_Right, (SortedList<int, AudiogramPoint>)b.m_BoneThresholdCurve_Right) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.m_UCLCurve_Left, (SortedList<int, AudiogramPoint>)b.m_UCLCurve_Left) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.m_UCLCurve_Right, (SortedList<int, AudiogramPoint>)b.m_UCLCurve_Right) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.m_InSituUCLCurve_Left, (SortedList<int, AudiogramPoint>)b.m_InSituUCLCurve_Left) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.m_InSituUCLCurve_Right, (SortedList<int, AudiogramPoint>)b.m_InSituUCLCurve_Right);
+                CurvesAreEqual(a.m_BoneThresholdCurve_Left, b.m_BoneThresholdCurve_Left) &&
+                CurvesAreEqual(a.m_BoneThresholdCurve_Right, b.m_BoneThresholdCurve_Right) &&
+                CurvesAreEqual(a.m_UCLCurve_Left, b.m_UCLCurve_Left) &&
+                CurvesAreEqual(a.m_UCLCurve_Right, b.m_UCLCurve_Right) &&
+                CurvesAreEqual(a.m_InSituUCLCurve_Left, b.m_InSituUCLCurve_Left) &&
+                CurvesAreEqual(a.m_InSituUCLCurve_Right, b.m_InSituUCLCurve_Right);
         }
 
         /// <summary>
@@ -932,10 +932,10 @@ namespace Zenrovio.Dormerex.Audiology
             // All four curves of the chosen sides must match. aSide and bSide may differ, which
             // allows left to be compared against right.
             return
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.GetATLCurve(aSide), (SortedList<int, AudiogramPoint>)b.GetATLCurve(bSide), skipNoResponsePoints) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.GetBoneThresholdCurve(aSide), (SortedList<int, AudiogramPoint>)b.GetBoneThresholdCurve(bSide), skipNoResponsePoints) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.GetInSituUCLCurve(aSide), (SortedList<int, AudiogramPoint>)b.GetInSituUCLCurve(bSide), skipNoResponsePoints) &&
-                CurvesAreEqual((SortedList<int, AudiogramPoint>)a.GetUCLCurve(aSide), (SortedList<int, AudiogramPoint>)b.GetUCLCurve(bSide), skipNoResponsePoints)
+                CurvesAreEqual(a.GetATLCurve(aSide), b.GetATLCurve(bSide), skipNoResponsePoints) &&
+                CurvesAreEqual(a.GetBoneThresholdCurve(aSide), b.GetBoneThresholdCurve(bSide), skipNoResponsePoints) &&
+                CurvesAreEqual(a.GetInSituUCLCurve(aSide), b.GetInSituUCLCurve(bSide), skipNoResponsePoints) &&
+                CurvesAreEqual(a.GetUCLCurve(aSide), b.GetUCLCurve(bSide), skipNoResponsePoints)
                 ;
         }
 
@@ -956,7 +956,7 @@ namespace Zenrovio.Dormerex.Audiology
             {
                 return false;
             }
-            return CurvesAreEqual((SortedList<int, AudiogramPoint>)a.GetATLCurve(side), (SortedList<int, AudiogramPoint>)b.GetATLCurve(side));
+            return CurvesAreEqual(a.GetATLCurve(side), b.GetATLCurve(side));
         }
 
         /// <summary>
@@ -976,7 +976,7 @@ namespace Zenrovio.Dormerex.Audiology
             {
                 return false;
             }
-            return CurvesAreEqual((SortedList<int, AudiogramPoint>)a.GetUCLCurve(side), (SortedList<int, AudiogramPoint>)b.GetUCLCurve(side));
+            return CurvesAreEqual(a.GetUCLCurve(side), b.GetUCLCurve(side));
         }
 
         /// <summary>
@@ -996,7 +996,7 @@ namespace Zenrovio.Dormerex.Audiology
             {
                 return false;
             }
-            return CurvesAreEqual((SortedList<int, AudiogramPoint>)a.GetBoneThresholdCurve(side), (SortedList<int, AudiogramPoint>)b.GetBoneThresholdCurve(side));
+            return CurvesAreEqual(a.GetBoneThresholdCurve(side), b.GetBoneThresholdCurve(side));
         }
 
         /// <summary>

@@ -671,7 +671,7 @@ namespace Zenrovio.Dormerex.Audiology
             foreach (int key in this)
             {
                 double curveValue = this[key];
-                if (curveValue != Constants.UNUSED_DATA && value != (int)Constants.UNUSED_DATA)
+                if (curveValue != Constants.UNUSED_DATA && value != Constants.UNUSED_DATA)
                 {
                     this[key] = curveValue - value;
                 }

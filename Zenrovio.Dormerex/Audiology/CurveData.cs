@@ -1060,7 +1060,7 @@ namespace Zenrovio.Dormerex.Audiology
                 {
                     // Converts the key into a count of third-octave bands above THIRDOCT_125. For
                     // example, a key exactly one octave above it gives 3.
-                    double octave = 3.0 * Math.Log10((double)key / (double)Constants.THIRDOCT_125) / log10Of2;
+                    double octave = 3.0 * Math.Log10((double)key / Constants.THIRDOCT_125) / log10Of2;
                     // The attenuation is a Gaussian bump with a peak of 8.77 at band 15.61, since
                     // -0.5 + 9.27 = 8.77. Far from the peak it settles at -0.5.
                     double att = -.5 + 9.27 * Math.Exp(-0.204 * Math.Pow((octave - 15.61), 2));

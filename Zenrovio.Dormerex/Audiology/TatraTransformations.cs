@@ -119,7 +119,7 @@ namespace Zenrovio.Dormerex.Audiology
         {
             public FixedFrequencySetCurve GetAndCacheCorrectionCurve(string correctionName, Func<Curve> getCurveIfNotAlreadyCached)
             {
-                return new FixedFrequencySetCurve((SortedList<int, double>)getCurveIfNotAlreadyCached());
+                return new FixedFrequencySetCurve(getCurveIfNotAlreadyCached());
             }
         }
 

@@ -190,27 +190,27 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
                         // The DW4 Directional Max (4 Microphone mode) can handle the maximum reduction for stability
                         if (instrument.Definition.AudiologyInstrumentConfig.ProductFamily.ToFirmware() == Firmware.Baker)
                         {
-                            ((IPositionAdjustment)directionality).Position = 2;
+                            directionality.Position = 2;
                         }
                         else if (instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DirectionalityAdaptation))
                         {
-                            ((IPositionAdjustment)directionality).Position = 0;
+                            directionality.Position = 0;
                         }
                         else if (memory.IsMusicMECOMemory())
                         {
-                            ((IPositionAdjustment)directionality).Position = 0;
+                            directionality.Position = 0;
                         }
                         else
                         {
                             //Set adaptation high if the adjustment has the upper position available. 
-                            ((IPositionAdjustment)directionality).Position = (directionality.Taper.Count > 3) ? 3 : 2;
+                            directionality.Position = (directionality.Taper.Count > 3) ? 3 : 2;
                         }
                     }
 
                     // Summit devices do not support feedback cancellation by default
                     if (feedbackCancellation != null && feedbackCancellation.Enabled)
                     {
-                        ((IPositionAdjustment)feedbackCancellation).Position = 1;
+                        feedbackCancellation.Position = 1;
                     }
 
                     //Turn directional low frequency roll-off off if the device is not Baker based.
@@ -242,13 +242,13 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
                     //All Post-Topaz 16NX devices.
                     if (directionality != null && directionality.Enabled)
                     {
-                        ((IPositionAdjustment)directionality).Position = 0;
+                        directionality.Position = 0;
                     }
 
                     // Summit devices do not support feedback cancellation by default
                     if (feedbackCancellation != null && feedbackCancellation.Enabled)
                     {
-                        ((IPositionAdjustment)feedbackCancellation).Position = 1;
+                        feedbackCancellation.Position = 1;
                     }
 
                     //Hide all noise reduction features from this pediatric group
@@ -267,13 +267,13 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
                     if (directionality != null && directionality.Enabled)
                     {
                         //Set adaptation to light if the adjustment has the adaptation set available.
-                        ((IPositionAdjustment)directionality).Position = 0;
+                        directionality.Position = 0;
                     }
 
                     // Summit devices do not support feedback cancellation by default
                     if (feedbackCancellation != null && feedbackCancellation.Enabled)
                     {
-                        ((IPositionAdjustment)feedbackCancellation).Position = 1;
+                        feedbackCancellation.Position = 1;
                     }
 
                     //Turn quiet gain reduction off for this pediatric group
@@ -302,13 +302,13 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
                     if (directionality != null && directionality.Enabled)
                     {
                         //Set adaptation to light if the adjustment has the adaptation set available.
-                        ((IPositionAdjustment)directionality).Position = 0;
+                        directionality.Position = 0;
                     }
 
                     // Summit devices do not support feedback cancellation by default
                     if (feedbackCancellation != null && feedbackCancellation.Enabled)
                     {
-                        ((IPositionAdjustment)feedbackCancellation).Position = 1;
+                        feedbackCancellation.Position = 1;
                     }
 
                     //Set quiet gain reduction to moderate in this pediatric group.
@@ -345,8 +345,8 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
             {
                 //  Summit devices should always have Natural Ear turned off.
                 int position = ((instrument.Definition.AudiologyInstrumentConfig.Style.ConvertToProductType() != ProductType.Summit) &&
-                    ((IAdjustment)naturalEar).Enabled == true) ? 1 : 0;
-                ((IPositionAdjustment)naturalEar).Position = position;
+                    naturalEar.Enabled == true) ? 1 : 0;
+                naturalEar.Position = position;
             }
         }
 #endregion
@@ -465,7 +465,7 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
         {
             if (adjustment != null)
             {
-                ((IPositionAdjustment)adjustment).Position = position;
+                adjustment.Position = position;
             }
         }
 
@@ -491,7 +491,7 @@ namespace Zenrovio.Dormerex.Audiology.BestFit
                     positionToSet = desiredPosition;
                 }
 
-                ((IPositionAdjustment)adjustment).Position = positionToSet;
+                adjustment.Position = positionToSet;
             }
         }
 

@@ -706,7 +706,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
             // The task itself is the IAsyncResult to pass to EndExecuteTask with the same type
             // argument.
-            return task as IAsyncResult;
+            return task;
         }
 
         /// <summary>

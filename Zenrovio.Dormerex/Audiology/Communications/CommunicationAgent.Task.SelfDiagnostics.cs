@@ -100,7 +100,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     //this so we need to update the PC.
                     if (audiologyInstrument.SelfDiagnostics.BaselineCaptured)
                     {
-                        ((IPositionAdjustment)audiologyInstrument.Adjustments["SelfDiagEnable"]).Position = 0;
+                        audiologyInstrument.Adjustments["SelfDiagEnable"].Position = 0;
                     }
                 }
                 finally

@@ -43,8 +43,8 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 {
                     // The snapshot is taken before VoiceLanguage is changed so that
                     // PostProcessOnMainThread can restore the settings exactly as they were.
-                    _audInstrument = ((IUndoItem)audiologyInstrument).SerializeForUndo();
-                    ((IPositionAdjustment)audiologyInstrument.Adjustments["VoiceLanguage"]).Position = 0;
+                    _audInstrument = audiologyInstrument.SerializeForUndo();
+                    audiologyInstrument.Adjustments["VoiceLanguage"].Position = 0;
 
                     // The GlobalParameters write with VoiceLanguage set to 0 is done here only
                     // when the agent is not multi-threaded.
@@ -129,7 +129,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
                 if (!audiologyInstrument.Has(AudiologyFeature.FittingVoiceYoga))
                 {
-                    ((IUndoItem)audiologyInstrument).DeserializeIntoForUndo(_audInstrument);
+                    audiologyInstrument.DeserializeIntoForUndo(_audInstrument);
                     // Restoring the snapshot changes only the model. Writing GlobalParameters here
                     // is skipped when the agent is multi-threaded.
                     if(!CommunicationAgent.IsMultiThreaded)

@@ -523,7 +523,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 				}
 				catch
 				{
-					((Zenrovio.Framework.Logging.ILog)Zenrovio.Framework.Logging.BasicLogManager.GetLogger(base.GetType())).SwallowedExceptionDebug(1, "");
+					Zenrovio.Framework.Logging.BasicLogManager.GetLogger(base.GetType()).SwallowedExceptionDebug(1, "");
 				}
 			}
 

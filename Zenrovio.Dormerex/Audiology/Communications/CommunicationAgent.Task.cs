@@ -717,11 +717,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     {
                         if (_waitHandle is ManualResetEvent)
                         {
-                            ((_waitHandle as ManualResetEvent) as EventWaitHandle).Set();
+                            (_waitHandle as ManualResetEvent).Set();
                         }
                         else if (_waitHandle is AutoResetEvent)
                         {
-                            ((_waitHandle as AutoResetEvent) as EventWaitHandle).Set();
+                            (_waitHandle as AutoResetEvent).Set();
                         }
 
                         else
@@ -1035,7 +1035,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         public void ProcessFailedTransaction(IInstrumentWriteTransaction writeTransaction)
         {
             // Nothing is restored when no initialized programming service exists.
-            IProgrammingService iProgrammingService = (IProgrammingService)GetInitializedProgrammingService();
+            IProgrammingService iProgrammingService = GetInitializedProgrammingService();
 
             if (iProgrammingService != null)
             {

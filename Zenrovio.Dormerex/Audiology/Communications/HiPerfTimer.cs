@@ -79,7 +79,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 {
                     // Example: with freq 10,000,000 and a difference of 25,000,000 ticks, this
                     // gives 2.5 seconds.
-                    return (double)(stopTime - startTime) / (double)freq;
+                    return (double)(stopTime - startTime) / freq;
                 }
                 else
                 {
@@ -117,7 +117,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
             // The test is strictly greater than, so an exact half rounds down: 2.5 gives 2 and
             // 2.51 gives 3.
-            if ((dValue - (long)dValueInt) > 0.5)
+            if ((dValue - dValueInt) > 0.5)
                 dValueInt++;
 
             return dValueInt;
@@ -159,7 +159,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
                     // This is the absolute counter reading scaled to seconds, not a time since
                     // Start, so it means something only when compared with another snapshot.
-                    return (double)iEnd / (double)freq;
+                    return (double)iEnd / freq;
                 }
                 else
                 {
@@ -183,7 +183,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
 
                     // Here 1000d forces double arithmetic before the multiply, so this line cannot
                     // overflow the way the product in DurationInMs can.
-                    return 1000d * iEnd / (double)freq;
+                    return 1000d * iEnd / freq;
                 }
                 else
                 {

@@ -429,7 +429,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 if (span < 0 && end > start)
                 {
                     // the value 4294967295 is "0xFFFFFFFF", can't use the hex value, though, as it is unchecked and will throw an overflow exception
-                    span += (long)UInt32.MaxValue;
+                    span += UInt32.MaxValue;
                 }
                 // The result must fit an int TimeDiff. Callers that can hit this range, such as
                 // the comm thread's timeout computation, catch OverflowException and fall back to
@@ -449,7 +449,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 // example, Int32.MaxValue - 10 plus 15 ms yields Int32.MinValue + 5.
                 if (value >= Int32.MaxValue)
                 {
-                    value = Int32.MinValue + ((long)value - Int32.MaxValue);
+                    value = Int32.MinValue + (value - Int32.MaxValue);
                 }
 
                 return new TimeStamp((int)value);
@@ -509,7 +509,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         // wrapped to negative still counts as later. For example, 2147483000 vs
                         // -2147483000: the gap is 4294966000, which exceeds half, so -2147483000
                         // compares as later.
-                        long half = ((long)MaxValue._timestamp - (long)MinValue._timestamp) >> 1;
+                        long half = ((long)MaxValue._timestamp - MinValue._timestamp) >> 1;
 
                         int min, max;
                         if (_timestamp < other)
@@ -525,7 +525,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                             cmp = 1;
                         }
 
-                        if ((long)max - (long)min > half)
+                        if ((long)max - min > half)
                         {
                             cmp = -cmp;
                         }

@@ -385,7 +385,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                     // i.e. the same receiver was fitted earlier in the session.
                     bool autofitHasRun =
                         _restoreFactorySettingsState.sessionMatrix != null
-                        && (Matrix)_restoreFactorySettingsState.sessionMatrix == _restoreFactorySettingsState.newMatrix;
+                        && _restoreFactorySettingsState.sessionMatrix == _restoreFactorySettingsState.newMatrix;
 
                     ((IFittingMdaV1)ai.FittingMDA).AutoFitHasRun = autofitHasRun;
                 }

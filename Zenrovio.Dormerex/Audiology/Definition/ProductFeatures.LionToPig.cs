@@ -363,7 +363,7 @@ namespace Zenrovio.Dormerex.Audiology.Definition
                                 { AudiologyFeature.DTMFRemoteProgramming, false },
 
                                 // remove the first 3 memories gen2 on evanston
-                                { AudiologyFeature.VCToneIndexesGeneration3, ((IFirmwareFeatureSupport)definition.FirmwareConfig).SupportsEvanstonFeatures },
+                                { AudiologyFeature.VCToneIndexesGeneration3, definition.FirmwareConfig.SupportsEvanstonFeatures },
 
                                 // Not supported for legacy
                                 { AudiologyFeature.VerifyLoudness, false }

@@ -169,9 +169,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                         // DualPsp packages and b one of the OpusDirect packages, never the
                         // reverse.
                         ProductFamily pg = ((ProductFamily)a.ProductFamilyId);
-                        bool isAxiomProductFamilyGroup = ((ProductFamilyGroup)pg.GetProductFamilyGroup() == ProductFamilyGroup.Iros3 ||
-                                                         (ProductFamilyGroup)pg.GetProductFamilyGroup() == ProductFamilyGroup.Iros2);
-                        bool is105 =((ShellCode)((Style)a.StyleId).StyleToShellCode() == ShellCode._105);
+                        bool isAxiomProductFamilyGroup = (pg.GetProductFamilyGroup() == ProductFamilyGroup.Iros3 ||
+                                                         pg.GetProductFamilyGroup() == ProductFamilyGroup.Iros2);
+                        bool is105 =(((Style)a.StyleId).StyleToShellCode() == ShellCode._105);
                         bool isMaracasOrCobra = (a.ProductFamilyId == (uint)ProductFamily.Maracas || a.ProductFamilyId == (uint)ProductFamily.Cobra);
                         bool isMaracasCobraCircuitPackageCompatible =CommonFunctions.ConvertandCompareCircuitFeaturePackages((ProductFamily)a.ProductFamilyId, (CircuitFeaturePackageID)b.CircuitFeaturePackageId, (CircuitFeaturePackageID)a.CircuitFeaturePackageId);
                         bool isAxiomStyle15 = isAxiomProductFamilyGroup && a.StyleId == 15;

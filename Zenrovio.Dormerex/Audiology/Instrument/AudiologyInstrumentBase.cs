@@ -995,12 +995,12 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
         public void GetAdjustmentMinMaxRangeOutput(int memoryIndex, IMinMaxMeasurableAdjustment[] adjustmentsUsedToMeasure, InputLevel inputLevel, Curve maxCurve, Curve minCurve)
         {
-            GetAdjustmentMinMaxRangeOutput(memoryIndex, adjustmentsUsedToMeasure, (double)m_model.GetInputLevelFromEnum(inputLevel, memoryIndex), maxCurve, minCurve);
+            GetAdjustmentMinMaxRangeOutput(memoryIndex, adjustmentsUsedToMeasure, m_model.GetInputLevelFromEnum(inputLevel, memoryIndex), maxCurve, minCurve);
         }
 
         public void GetAdjustmentMinMaxRangeGain(int memoryIndex, IMinMaxMeasurableAdjustment[] adjustmentsUsedToMeasure, InputLevel inputLevel, Curve maxCurve, Curve minCurve)
         {
-            GetAdjustmentMinMaxRangeGain(memoryIndex, adjustmentsUsedToMeasure, (double)m_model.GetInputLevelFromEnum(inputLevel, memoryIndex), maxCurve, minCurve);
+            GetAdjustmentMinMaxRangeGain(memoryIndex, adjustmentsUsedToMeasure, m_model.GetInputLevelFromEnum(inputLevel, memoryIndex), maxCurve, minCurve);
         }
 
         public virtual void ChangeMultipleAdjustments(IAdjustment[] adjustmentsToChange, int[] newPositions)
@@ -1204,7 +1204,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             // A fitting is copied by round-tripping through the undo serialization format with
             // aid-is-king data skipped. The target takes the source's undo state, apart from
             // whatever the snapshot aspect restores afterwards.
-            byte[] serializedState = ((IUndoItem)sourceInstrument).SerializeForUndo();
+            byte[] serializedState = sourceInstrument.SerializeForUndo();
             ((IUndoItem)clone).DeserializeIntoForUndo(serializedState, true);
         }
 

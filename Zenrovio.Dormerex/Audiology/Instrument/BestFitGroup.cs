@@ -111,7 +111,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
 
             // Check for FT configured but not engaged
-            var audiologyInstrument = (IAudiologyInstrument)Memory.ParentInstrument;
+            var audiologyInstrument = Memory.ParentInstrument;
             // The explicit cast yields null for a null parent, which the first check covers.
             // Frequency translation is forced on (1) only when every condition holds, and never
             // for the "VA" audience.

@@ -1348,7 +1348,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     {
                         if (1 != _side.ValueAsUInt)
                         {
-                            _side.ValueAsUInt = (uint)1;
+                            _side.ValueAsUInt = 1;
                             OnChanged();
                         }
                     }

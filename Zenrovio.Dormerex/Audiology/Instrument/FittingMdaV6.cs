@@ -540,7 +540,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                     int level = mdaElement.ConvertChildText(name, XmlConvert.ToInt32);
                     // A level equal to MDA_NULL_AUDIOGRAM_LEVEL marks the point as overridden
                     // rather than measured.
-                    bool overriden = (level == (int)MDA_NULL_AUDIOGRAM_LEVEL);
+                    bool overriden = (level == MDA_NULL_AUDIOGRAM_LEVEL);
                     // Consume the audiogram change event we'll raise when the overall change is done.  (since we're syncing from MDA, we're writing
                     //           to Firmware memory, which we already have the correct value for)
                     SetAudiogramThreshold(audiogramPointIndex, level, overriden);
@@ -551,7 +551,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 {
                     string name = string.Format(CultureInfo.InvariantCulture, "BoneConductionThreshold{0}", audiogramPointIndex);
                     int level = mdaElement.ConvertChildText(name, XmlConvert.ToInt32);
-                    bool overriden = (level == (int)MDA_NULL_AUDIOGRAM_LEVEL);
+                    bool overriden = (level == MDA_NULL_AUDIOGRAM_LEVEL);
                     // Consume the audiogram change event we'll raise when the overall change is done.  (since we're syncing from MDA, we're writing
                     //           to Firmware memory, which we already have the correct value for)
                     SetBoneConductionThreshold(audiogramPointIndex, level, overriden);
@@ -562,7 +562,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 {
                     string name = string.Format(CultureInfo.InvariantCulture, "UCL{0}", uclPointIndex);
                     int level = mdaElement.ConvertChildText(name, XmlConvert.ToInt32);
-                    bool overriden = (level == (int)MDA_NULL_AUDIOGRAM_LEVEL);
+                    bool overriden = (level == MDA_NULL_AUDIOGRAM_LEVEL);
                     // Consume the audiogram change event we'll raise when the overall change is done.  (since we're syncing from MDA, we're writing
                     //           to Firmware memory, which we already have the correct value for)
                     SetUCL(uclPointIndex, level, overriden);

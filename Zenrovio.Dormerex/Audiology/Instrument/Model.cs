@@ -819,7 +819,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <returns>The gain</returns>
         public double GetAcousticGain(int memoryIndex, ModelConsumerType modelConsumerType, InputLevel inputLevel, int frequency)
         {
-            return GetAcousticGain(memoryIndex, modelConsumerType, (double)GetInputLevelFromEnum(inputLevel, memoryIndex), frequency);
+            return GetAcousticGain(memoryIndex, modelConsumerType, GetInputLevelFromEnum(inputLevel, memoryIndex), frequency);
         }
 
         /// <summary>
@@ -831,7 +831,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// <param name="curve">Curve to use for comparison</param>
         public void GetAcousticGain(int memoryIndex, ModelConsumerType modelConsumerType, InputLevel inputLevel, Curve curve)
         {
-            GetAcousticGain(memoryIndex, modelConsumerType, (double)GetInputLevelFromEnum(inputLevel, memoryIndex), curve);
+            GetAcousticGain(memoryIndex, modelConsumerType, GetInputLevelFromEnum(inputLevel, memoryIndex), curve);
         }
 
         /// <summary>

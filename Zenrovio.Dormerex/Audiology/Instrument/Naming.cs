@@ -1246,8 +1246,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 }
                 // Platform 5 with firmware 6 is the config-based counterpart of version 1.6.13
                 // above.
-                if (style == (int) Style.InsertPhone && (int) firmwareConfig.PlatformID == 5 &&
-                    (int) firmwareConfig.FirmwareID == 6)
+                if (style == (int) Style.InsertPhone && firmwareConfig.PlatformID == 5 &&
+                    firmwareConfig.FirmwareID == 6)
                 {
                     return ModifiedNaming.SoundLens1Firmware;
                 }

@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 			else
 			{
 				for (int m = 0; m < 19; m++)
-					RECDh[m] = (double)(nl2.RECDh_indiv[m]);
+					RECDh[m] = nl2.RECDh_indiv[m];
 			}
 
 			for (int m = 0; m < 19; m++)
@@ -101,10 +101,10 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 					{
 						if (earpiece == 0)
 						{
-							RECDt[m] = (RECDt[m] - nl2.GetRECD_MoldFoam(m)) + (double)nl2.HA1_HA2[m];
+							RECDt[m] = (RECDt[m] - nl2.GetRECD_MoldFoam(m)) + nl2.HA1_HA2[m];
 						}
 						else
-							RECDt[m] = RECDt[m] + (double)nl2.HA1_HA2[m];
+							RECDt[m] = RECDt[m] + nl2.HA1_HA2[m];
 					}
 				}
 				else
@@ -114,10 +114,10 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 					{
 						if (earpiece == 0)
 						{
-							RECDt[m] = (double)(nl2.RECDt_indiv[m] - nl2.GetRECD_MoldFoam(m) + nl2.HA1_HA2[m]);
+							RECDt[m] = nl2.RECDt_indiv[m] - nl2.GetRECD_MoldFoam(m) + nl2.HA1_HA2[m];
 						}
 						else
-							RECDt[m] = (double)(nl2.RECDt_indiv[m] + nl2.HA1_HA2[m]);
+							RECDt[m] = nl2.RECDt_indiv[m] + nl2.HA1_HA2[m];
 					}
 				}
 			}
@@ -136,7 +136,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 				else
 				{ // measurement
 					for (int m = 0; m < 19; m++)
-						RECDt[m] = (double)(nl2.RECDt_indiv[m]);
+						RECDt[m] = nl2.RECDt_indiv[m];
 				}
 				for (int m = 0; m < 19; m++)
 				{
@@ -152,7 +152,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 						// With a measured RECD and coupler 0, the stored measurement is used
 						// unchanged.
 						if (coupler == 0)
-							RECDt[m] = (double)(nl2.RECDt_indiv[m]);
+							RECDt[m] = nl2.RECDt_indiv[m];
 						else
 						{
 							RECDt[m] += nl2.HA1_HA2[m];
@@ -243,12 +243,12 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 			if (defValues == 0)
 			{
 				for (m = 0; m < 19; m++)
-					REDD[m] = (double)(nl2.REDDvalues[m]);
+					REDD[m] = nl2.REDDvalues[m];
 			}
 			else
 			{
 				for (m = 0; m < 19; m++)
-					REDD[m] = (double)(nl2.REDDindiv[m]);
+					REDD[m] = nl2.REDDindiv[m];
 			}
 			return (0);
 		} // end of GetREDDindiv(double REDD[], int defValues)
@@ -298,12 +298,12 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 					offset = nl2.getDirMicOffset(direction, mic);
 
 					for (m = 0; m < 19; m++)
-						REUR[m] = (double)(nl2.REURvalues[index, offset, m]);
+						REUR[m] = nl2.REURvalues[index, offset, m];
 				}
 				else
 				{
 					for (m = 0; m < 19; m++)
-						REUR[m] = (double)(nl2.REURindiv[m]);
+						REUR[m] = nl2.REURindiv[m];
 				}
 				return (0);
 			}
@@ -360,7 +360,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 			if (defValues == 0)
 			{
 				for (m = 0; m < 19; m++)
-					nl2.REDDindiv[m] = (double)nl2.REDDvalues[m] + nl2.RECDt_indiv[m] - nl2.GetRECDaa(m);
+					nl2.REDDindiv[m] = nl2.REDDvalues[m] + nl2.RECDt_indiv[m] - nl2.GetRECDaa(m);
 			}
 			else
 			{
@@ -378,7 +378,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 			if (defValues == 0)
 			{
 				for (m = 0; m < 19; m++)
-					nl2.REDDindiv[m] = (double)nl2.REDDvalues[m] + nl2.RECDt_indiv[m] - nl2.GetRECDaa(m);
+					nl2.REDDindiv[m] = nl2.REDDvalues[m] + nl2.RECDt_indiv[m] - nl2.GetRECDaa(m);
 			}
 			else
 			{
@@ -1343,7 +1343,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 					}
 					else
 					{
-						K[m] = (double)(0.0);
+						K[m] = 0.0;
 					}
 				}
 
@@ -1559,7 +1559,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 					double step = Math.Pow(Math.Sqrt(8e+07) / lowEdge, 1.0 / channels);
 					for (ch = 1; ch < channels; ch++)
 					{
-						CFArray[ch] = lowEdge * Math.Pow(step, (double)ch);
+						CFArray[ch] = lowEdge * Math.Pow(step, ch);
 					}
 				}
 				return (0);
@@ -1917,7 +1917,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int i = 0; i < 19; i++)
 			{
-				MLE[i] = (double)nl2.MLE[aidType, dirmic, i];
+				MLE[i] = nl2.MLE[aidType, dirmic, i];
 			}
 			return (0);
 		} // end of GetMLE
@@ -2127,7 +2127,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 				{
 					for (int i = 0; i < 19; i++)
 					{
-						RECD[i] = (double)(nl2.RECDh_indiv[i]);
+						RECD[i] = nl2.RECDh_indiv[i];
 						// HA1_HA2 is added to the stored RECD only for measurement type 2.
 						if (RECDmeasType == 2)
 							RECD[i] += nl2.HA1_HA2[i];
@@ -2161,7 +2161,7 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 			{
 				for (int i = 0; i < 19; i++)
 				{
-					outRECD[i] = (double)(nl2.RECDh_indiv[i]);
+					outRECD[i] = nl2.RECDh_indiv[i];
 					if (RECDmeasType == 2)
 						outRECD[i] += nl2.HA1_HA2[i];
 				}
@@ -2192,9 +2192,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			RealEarInsertionGain_NL2(REIG, newAC, newBC, L, limiting, channels, direction, mic, newACother, noOfAids);
@@ -2211,9 +2211,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			RealEarAidedGain_NL2(REAG, newAC, newBC, L, limiting, channels, direction, mic, newACother, noOfAids);
@@ -2234,9 +2234,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			TccCouplerGain_NL2(TccCG, newAC, newBC, L, limiting, channels, direction, mic, target, aidType, newACother, noOfAids,
@@ -2260,9 +2260,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 
@@ -2283,9 +2283,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			RealEarInputOutputCurve_NL2(REIO, REIOunl, newAC, newBC, graphFreq, startLevel, finishLevel,
@@ -2307,9 +2307,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			TccInputOutputCurve_NL2(TccIO, TccIOunl, newAC, newBC, graphFreq, startLevel, finishLevel,
@@ -2332,9 +2332,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			EarSimulatorInputOutputCurve_NL2(ESIO, ESIOunl, newAC, newBC, graphFreq, startLevel, finishLevel,
@@ -2352,9 +2352,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			CompressionRatio_NL2(CR, channels, centreFreq, newAC, newBC, direction, mic, limiting, newACother, noOfAids);
@@ -2369,8 +2369,8 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
 			}
 
 			getMPO_NL2(MPO, type, newAC, newBC, channels, limiting);
@@ -2408,8 +2408,8 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
 			}
 
 			CrossOverFrequencies_NL2(CFArray, channels, newAC, newBC, FreqInCh);
@@ -2426,9 +2426,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			// Limiting is fixed at 0 and channels at 1 for this wrapper.
@@ -2446,9 +2446,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int m = 0; m < 9; m++)
 			{
-				newAC[m] = (double)(AC[m]);
-				newBC[m] = (double)(BC[m]);
-				newACother[m] = (double)(ACother[m]);
+				newAC[m] = AC[m];
+				newBC[m] = BC[m];
+				newACother[m] = ACother[m];
 			}
 
 			AidedThreshold_NL2(AT, newAC, newBC, CT, dbOption, newACother, noOfAids, 0, 1, direction, mic);
@@ -2499,9 +2499,9 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 
 			for (int i = 0; i < 9; i++)
 			{
-				dbl_AC[i] = (double)(AC[i]);
-				dbl_BC[i] = (double)(BC[i]);
-				dbl_ACother[i] = (double)(ACother[i]);
+				dbl_AC[i] = AC[i];
+				dbl_BC[i] = BC[i];
+				dbl_ACother[i] = ACother[i];
 			}
 
 			// convert AC and ACother to NL2 frequencies
@@ -2901,14 +2901,14 @@ namespace Zenrovio.Dormerex.Audiology.NL2Wrapper
 		public static void test_get_uCT(double[] uct)
 		{
 			for (int m = 0; m < 19; m++)
-				uct[m] = (double)(nl2.uCT[m]);
+				uct[m] = nl2.uCT[m];
 		} // end of test_get_uCT
 
 		// test function
 		public static void test_get_BWC(double[] bwc)
 		{
 			for (int m = 0; m < 19; m++)
-				bwc[m] = (double)(nl2.BWC[m]);
+				bwc[m] = nl2.BWC[m];
 		} // end of test_get_BWC
 
 		public const uint REIG = 0; //!< Real Ear Insertion Gain paradigm flag

@@ -286,7 +286,7 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
                 {
                     // Gain is turned into an output level by adding the input level L and the
                     // REURaa term, so it can be compared with the output limit MCL.
-                    double temp = m_objNl1.reir(i, (int)AC19[i], meanAC, L, RTS[i], BC19[i], otherAC19[i],
+                    double temp = m_objNl1.reir(i, AC19[i], meanAC, L, RTS[i], BC19[i], otherAC19[i],
                                          slope[i], noOfAids) + L + m_objNl1.REURaa[dirMicOffset, i];
                     REIR[i] = System.Math.Min(temp, MCL[i]);
                     // Taking L and the REURaa term back off returns the capped output to a gain.

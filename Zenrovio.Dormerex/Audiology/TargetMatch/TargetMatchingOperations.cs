@@ -24,8 +24,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
             int intMaxVal = int.MinValue;
 
             for (int iIndex = arr.Length - 1; iIndex >= 0; iIndex--)
-                if (intMaxVal < (int)arr[iIndex])
-                    intMaxVal = (int)arr[iIndex];
+                if (intMaxVal < arr[iIndex])
+                    intMaxVal = arr[iIndex];
 
             return intMaxVal;
         }
@@ -39,8 +39,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
 
             for (int iIndex = arr.Length - 1; iIndex >= 0; iIndex--)
             {
-                if (dblMaxVal < (double)arr[iIndex])
-                    dblMaxVal = (double)(arr[iIndex]);
+                if (dblMaxVal < arr[iIndex])
+                    dblMaxVal = arr[iIndex];
             }
             return dblMaxVal;
         }
@@ -55,10 +55,10 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
 
             for (int iIndex = arr.Length - 1; iIndex >= 0; iIndex--)
             {
-                if (tmpVal < (int)arr[iIndex])
+                if (tmpVal < arr[iIndex])
                 {
                     Val_low = iIndex;
-                    tmpVal = (int)arr[iIndex];
+                    tmpVal = arr[iIndex];
                 }
             }
             return Val_low;
@@ -72,8 +72,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
 
             for (int iIndex = 0; iIndex < arr.Length; iIndex++)
             {
-                if (intMinVal > (int)arr[iIndex])
-                    intMinVal = (int)arr[iIndex];
+                if (intMinVal > arr[iIndex])
+                    intMinVal = arr[iIndex];
             }
             return intMinVal;
         }
@@ -88,10 +88,10 @@ namespace Zenrovio.Dormerex.Audiology.TargetMatch
 
             for (int iIndex = 0; iIndex < arr.Length; iIndex++)
             {
-                if (tmpVal > (int)arr[iIndex])
+                if (tmpVal > arr[iIndex])
                 {
                     Val_low = iIndex;
-                    tmpVal = (int)arr[iIndex];
+                    tmpVal = arr[iIndex];
                 }
             }
             return Val_low;

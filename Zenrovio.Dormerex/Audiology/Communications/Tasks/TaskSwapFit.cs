@@ -237,7 +237,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                 int languagePosition = -1;
                 if(audiologyInstrument.Adjustments["VoiceLanguage"] != null)
                 {
-                    languagePosition = ((IPositionAdjustment)audiologyInstrument.Adjustments["VoiceLanguage"]).Position;
+                    languagePosition = audiologyInstrument.Adjustments["VoiceLanguage"].Position;
                 }
 
                 // The swap may need the opposite ear's instrument. A provider is registered only
@@ -273,7 +273,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 
                     (new HIASwapFit()).SwapDevice(_aiSource, audiologyInstrument, _connector, _vent, _apiId,
                                                     _earpiece, _earbud, _tubeSize, _ricReceiverType,
-                                                    (SwapFitBase.UpdateProgressDelegate)_progressObserver.UpdateProgress,
+                                                    _progressObserver.UpdateProgress,
                                                     3,
                                                     retainRigSettingForShallowLimit,
                                                     swapFitUserAction,
@@ -292,14 +292,14 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                             // memories are skipped and keep the value the swap gave them.
                             if (adj != null && _restoreFactorySettingsState.QuietGainReductionPositions[mem.MemoryIndex] != -1 && aiFittingMdaV1.GetMemoryEnvironment(mem.MemoryIndex) != MemoryEnvironment.Super)
                             {
-                                ((IPositionAdjustment)adj).Position = _restoreFactorySettingsState.QuietGainReductionPositions[mem.MemoryIndex];
+                                adj.Position = _restoreFactorySettingsState.QuietGainReductionPositions[mem.MemoryIndex];
                             }
                         }
                         foreach (KeyValuePair<string, int> indicatorPosition in _restoreFactorySettingsState.IndicatorPositions)
                         {
                             if (audiologyInstrument.Adjustments[indicatorPosition.Key] != null && indicatorPosition.Value != -1)
                             {
-                                ((IPositionAdjustment)audiologyInstrument.Adjustments[indicatorPosition.Key]).Position = indicatorPosition.Value;
+                                audiologyInstrument.Adjustments[indicatorPosition.Key].Position = indicatorPosition.Value;
                             }
                         }
                     }
@@ -332,10 +332,10 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
                 {
                     // Speech indicators are downloaded only when the language changed during the
                     // swap and the new position is not 0.
-                    if (languagePosition != ((IPositionAdjustment)audiologyInstrument.Adjustments["VoiceLanguage"]).Position
-                        && ((IPositionAdjustment)audiologyInstrument.Adjustments["VoiceLanguage"]).Position != 0)
+                    if (languagePosition != audiologyInstrument.Adjustments["VoiceLanguage"].Position
+                        && audiologyInstrument.Adjustments["VoiceLanguage"].Position != 0)
                     {
-                        programmingService.DownloadSpeechIndicators(Side, audiologyInstrumentHandle, audiologyInstrument, Convert.ToInt32(((IAdjustment)audiologyInstrument.Adjustments["VoiceLanguage"]).Value), false);
+                        programmingService.DownloadSpeechIndicators(Side, audiologyInstrumentHandle, audiologyInstrument, Convert.ToInt32(audiologyInstrument.Adjustments["VoiceLanguage"].Value), false);
                         instrumentContentTypes |= InstrumentContentTypes.VoiceNotificationWaveData | InstrumentContentTypes.VoiceNotificationSet | InstrumentContentTypes.VoiceNotificationWaveData;
                     }
                 }

@@ -275,7 +275,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.InstrumentCommands
                         // Example: a source position of 12 with a POSITIONCHANGE of -3 gives 9.
                         // The base comes from the snapshot, not the current source, so edits made
                         // earlier in this loop do not compound.
-                        int newPosition = (int) sourceMemorysBaseValues[counter] + Convert.ToInt32(item["POSITIONCHANGE"], CultureInfo.InvariantCulture);
+                        int newPosition = sourceMemorysBaseValues[counter] + Convert.ToInt32(item["POSITIONCHANGE"], CultureInfo.InvariantCulture);
 
                         destinationAdjustment.Position = newPosition;
 

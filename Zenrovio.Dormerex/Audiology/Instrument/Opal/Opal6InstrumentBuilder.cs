@@ -162,11 +162,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
             // Beep Tone base adjustments are necessary, because Opal is the only Instrument to not have the NeedsTo... flag set to "Yes"
             if (HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigher(audInst) == true && audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.SupportsAudioStreamMicrophoneEnabled) == false)
             {
-                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateSpecialFeatureBeepToneEnabledAdjustment((IAudiologyInstrument)audInst),
+                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateSpecialFeatureBeepToneEnabledAdjustment(audInst),
                     audInst);
-                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateSpecialFeatureBeepToneFrequencyAdjustment((IAudiologyInstrument)audInst),
+                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateSpecialFeatureBeepToneFrequencyAdjustment(audInst),
                     audInst);
-                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateSpecialFeatureUnlockBeepToneLevelAdjustment((IAudiologyInstrument)audInst),
+                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateSpecialFeatureUnlockBeepToneLevelAdjustment(audInst),
                     audInst);
 
                 // Phone alert settings need all three: CPED support at that firmware level, a
@@ -176,15 +176,15 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal
                 if (HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigherAndSupportsCPED(audInst) == true && TranslationManager.IsTargetAudienceKorea() == false && audInst.Definition.SupportsAudiologyFeature(AudiologyFeature.HasProcessOutWirelessVolume) == false)
                 {
                     // cellphone alert setting
-                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateCpedEnabledAdjustment((IAudiologyInstrument)audInst),
+                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreateCpedEnabledAdjustment(audInst),
                         audInst);
                     // The enabled, frequency and level tone settings are added together, so any
                     // one appears only with the other two.
-                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreatePhoneAlertIndicatorToneEnabledAdjustment((IAudiologyInstrument)audInst),
+                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreatePhoneAlertIndicatorToneEnabledAdjustment(audInst),
                         audInst);
-                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreatePhoneAlertIndicatorToneFrequencyAdjustment((IAudiologyInstrument)audInst),
+                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreatePhoneAlertIndicatorToneFrequencyAdjustment(audInst),
                         audInst);
-                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreatePhoneAlertIndicatorToneLevelAdjustment((IAudiologyInstrument)audInst),
+                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(CreatePhoneAlertIndicatorToneLevelAdjustment(audInst),
                         audInst);
                 }
             }

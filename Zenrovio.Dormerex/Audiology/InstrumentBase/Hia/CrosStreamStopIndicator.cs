@@ -28,12 +28,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             // Memories that lack a CrosBiCrosMode adjustment are skipped. With no memories at all,
             // the result is false.
-            bool available = m_parentInstrument.Memories.Any(memory => memory.Adjustments["CrosBiCrosMode"] != null && ((IPositionAdjustment)memory.Adjustments["CrosBiCrosMode"]).Position > 0);
+            bool available = m_parentInstrument.Memories.Any(memory => memory.Adjustments["CrosBiCrosMode"] != null && memory.Adjustments["CrosBiCrosMode"].Position > 0);
             SetIsIndicatorAvailableProperty(available);
 
             if (setEnabledPositionAlso)
             {
-                ((IPositionAdjustment)Enable).Position = available ? (int)AdjustmentOption.On : (int)AdjustmentOption.Off;
+                Enable.Position = available ? (int)AdjustmentOption.On : (int)AdjustmentOption.Off;
             }
         }
 

@@ -73,7 +73,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 voiceLanguage.SuppressPositionChangeAttemptedEvent = true;
                 // The live instrument's language is kept through the reset. The suppress flag must
                 // surround this assignment so no position-change event reaches the user.
-                voiceLanguage.Position = (ai.Adjustments["VoiceLanguage"] as IPositionAdjustment).Position;
+                voiceLanguage.Position = ai.Adjustments["VoiceLanguage"].Position;
                 voiceLanguage.SuppressPositionChangeAttemptedEvent = false;
             }
 
@@ -92,7 +92,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
             if (initialSettingsInstrument.Adjustments.ContainsKey("IncludeLastMemoryInRotation"))
             {
-                (initialSettingsInstrument.Adjustments["IncludeLastMemoryInRotation"] as IPositionAdjustment).Position = 0;
+                initialSettingsInstrument.Adjustments["IncludeLastMemoryInRotation"].Position = 0;
             }
 
             if (ai.Has(AudiologyFeature.AutoPathConfigMethod))

@@ -31,7 +31,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             //Determine the output adjustment (add_dB) that will be needed to apply to the gain.
             //There is a discrepancy between the simulated aid response and the loaded part response.
             //Current gain (15dB) + offset to fix that discrepancy.
-            double currentAverageGain = ai.Model.GetAcousticGain(0, ModelConsumerType.TuningTool, (double)ai.Model.SoftInputLevel).Values.Average();
+            double currentAverageGain = ai.Model.GetAcousticGain(0, ModelConsumerType.TuningTool, ai.Model.SoftInputLevel).Values.Average();
             // This is the offset that brings the average soft-input gain of memory 0 to 15 dB. For
             // example, if the average is 22 dB the difference is -7, and -7 dB is applied to every
             // memory.

@@ -22,7 +22,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             if (setEnabledPositionAlso)
             {
-                ((IPositionAdjustment)Enable).Position = 1;
+                Enable.Position = 1;
             }
             SetIsIndicatorAvailableProperty(true);
         }

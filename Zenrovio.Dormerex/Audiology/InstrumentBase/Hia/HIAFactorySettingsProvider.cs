@@ -173,7 +173,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 				// A value of 0 is replaced by the device default position.
 				if (newAi.Adjustments["VoiceLanguage"].Value == 0)
 				{
-					((IPositionAdjustment) newAi.Adjustments["VoiceLanguage"]).Position = newAi.DefaultVoiceLanguagePosition;
+					newAi.Adjustments["VoiceLanguage"].Position = newAi.DefaultVoiceLanguagePosition;
 				}
 			}
 

@@ -167,7 +167,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             get
             {
-                return ((IToolTipAdjustment)Frequency).ToolTipTextWithSide;
+                return Frequency.ToolTipTextWithSide;
             }
         }
 
@@ -176,7 +176,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             get
             {
-                return ((IToolTipAdjustment)Frequency).ToolTipTextBase;
+                return Frequency.ToolTipTextBase;
             }
         }
 
@@ -184,7 +184,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             get
             {
-                return ((IUpDownAdjustment)Frequency).UndoText;
+                return Frequency.UndoText;
             }
         }
 

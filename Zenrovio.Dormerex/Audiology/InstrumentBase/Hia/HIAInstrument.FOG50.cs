@@ -49,8 +49,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                     foreach (IChannel ch in memory.Channels)
                     {
-                        IChannelAdjustment gLoud = (IChannelAdjustment)ch.Adjustments["GLoud"];
-                        IChannelAdjustment mcl = (IChannelAdjustment)ch.Adjustments["MaxOutput"];
+                        IChannelAdjustment gLoud = ch.Adjustments["GLoud"];
+                        IChannelAdjustment mcl = ch.Adjustments["MaxOutput"];
                         IAdjustment gain = memory.Bands[ch.ChannelIndex].Adjustment;
 
                         gLoudBefore.Add(gLoud.Position);
@@ -135,8 +135,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                         foreach (IChannel ch in memory.Channels)
                         {
-                            IChannelAdjustment gLoud = (IChannelAdjustment)ch.Adjustments["GLoud"];
-                            IChannelAdjustment mcl = (IChannelAdjustment)ch.Adjustments["MaxOutput"];
+                            IChannelAdjustment gLoud = ch.Adjustments["GLoud"];
+                            IChannelAdjustment mcl = ch.Adjustments["MaxOutput"];
                             IAdjustment gain = memory.Bands[ch.ChannelIndex].Adjustment;
 
                             // Restore runs in reverse order of forcing: gain before GLoud, then

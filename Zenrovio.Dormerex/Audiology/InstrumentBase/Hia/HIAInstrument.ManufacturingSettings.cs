@@ -85,8 +85,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             if (Definition.SupportsCircuitFeature(CircuitFeatures.AudioGestureCapacitiveSwitch))
             {
-                ((IPositionAdjustment)Adjustments["GestureShortPress"]).Position = 1;
-                ((IPositionAdjustment)Adjustments["GestureCapacativeSweep"]).Position = 2;
+                Adjustments["GestureShortPress"].Position = 1;
+                Adjustments["GestureCapacativeSweep"].Position = 2;
             }
         }
 
@@ -444,7 +444,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         if (Adjustments["ExperienceManagerLevel"] != null)
                         {
                             int load = Definition.SupportsAudiologyFeature(AudiologyFeature.ExperienceManager) ? 3 : 2;
-                            ((IPositionAdjustment)Adjustments["ExperienceManagerLevel"]).Position = load;
+                            Adjustments["ExperienceManagerLevel"].Position = load;
                         }
                         Memories[0].SetEnvironment(MemoryEnvironment.Audio, 0);
                     }
@@ -468,7 +468,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     // values.
                     SetToFullOnGainWithRemovalList(removalList);
 
-                    if (Memories[0].Adjustments["MusicAdaptation"] != null) ((IPositionAdjustment)Memories[0].Adjustments["MusicAdaptation"]).Position = 0;
+                    if (Memories[0].Adjustments["MusicAdaptation"] != null) Memories[0].Adjustments["MusicAdaptation"].Position = 0;
 
                     if ((Definition.AudiologyInstrumentConfig.ProductFamilyID == (int)ProductFamily.XPhone) || (Definition.AudiologyInstrumentConfig.ProductFamilyID == (int)ProductFamily.XMini) ||
                         (Definition.AudiologyInstrumentConfig.ProductFamilyID == (int)ProductFamily.XPhonePlus) || (Definition.AudiologyInstrumentConfig.ProductFamilyID == (int)ProductFamily.XMiniPlus) ||
@@ -483,22 +483,22 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                             foreach (var chan in Memories[0].Channels)
                             {
 
-                                ((IPositionAdjustment)chan.Adjustments["GSoft"]).Position = 0;
-                                ((IPositionAdjustment)chan.Adjustments["GLoud"]).Position = 0;
+                                chan.Adjustments["GSoft"].Position = 0;
+                                chan.Adjustments["GLoud"].Position = 0;
 
                             }
                         }
                     }
-                    if (Memories[0].Adjustments["NoiseManagement"] != null) ((IPositionAdjustment)Memories[0].Adjustments["NoiseManagement"]).Position = 0;
+                    if (Memories[0].Adjustments["NoiseManagement"] != null) Memories[0].Adjustments["NoiseManagement"].Position = 0;
 
                     if ((Definition.AudiologyInstrumentConfig.StyleID == (int)Style.Ric))
                     {
                         if ((Definition.AudiologyInstrumentConfig.ProductFamilyGroup == ProductFamilyGroup.EvanstonCosmo))
                         {
                             if (Memories[0].Adjustments["QuietGainReduction"] != null)
-                                ((IPositionAdjustment)Memories[0].Adjustments["QuietGainReduction"]).Position = 0;
+                                Memories[0].Adjustments["QuietGainReduction"].Position = 0;
                             if (Memories[0].Adjustments["Expansion"] != null)
-                                ((IPositionAdjustment)Memories[0].Adjustments["Expansion"]).Position = 0;
+                                Memories[0].Adjustments["Expansion"].Position = 0;
                         }
                     }
 
@@ -507,7 +507,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     // QuietGainReduction stay in place.
                     if (HIAInstrumentBuilder.IsEvanstonFirmwareVersionOrHigher(this) &&
                         Memories[0].Adjustments["QuietGainReduction"] != null &&
-                        ((IPositionAdjustment)Memories[0].Adjustments["QuietGainReduction"]).Position != 0)
+                        Memories[0].Adjustments["QuietGainReduction"].Position != 0)
                     {
                         ((HIAAdjustmentBase)Memories[0].Adjustments["QuietGainReduction"])
                             .SetPositionInternallyWithoutParameterChanges(0);
@@ -518,7 +518,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     if (ProductFamilyExtensions.IsHumpbackProductFamily(
                             Definition.AudiologyInstrumentConfig.ProductFamily))
                     {
-                        ((IPositionAdjustment)Memories[0].Adjustments["Directionality"]).Position = 0;
+                        Memories[0].Adjustments["Directionality"].Position = 0;
                     }
                     TurnOffFrequencyTranslationForAllMemories();
 
@@ -554,7 +554,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     IAdjustment freqXlatEnabled = memory.Adjustments["FrequencyTranslationEnabled"];
                     if (memory.Enabled && freqXlatEnabled != null)
                     {
-                        ((IPositionAdjustment)freqXlatEnabled).Position = 0;
+                        freqXlatEnabled.Position = 0;
                     }
                 }
             }
@@ -603,7 +603,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             IMemoryAdjustment adaptiveAdjustment = memory.Adjustments[adaptiveAdjustmentName];
             if ((adaptiveAdjustment != null) && adaptiveAdjustment.Enabled)
             {
-                ((IPositionAdjustment)adaptiveAdjustment).Position = 0;
+                adaptiveAdjustment.Position = 0;
             }
         }
     }

@@ -797,7 +797,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             IMemory memory = GetMemory(memoryIndex);
             // A missing memory or a missing Directionality adjustment counts as not directional.
             if (memory != null && memory.Adjustments["Directionality"] != null &&
-                ((IPositionAdjustment)memory.Adjustments["Directionality"]).Position == (int)DirectionalityMode.Directional)
+                memory.Adjustments["Directionality"].Position == (int)DirectionalityMode.Directional)
                 return true;
 
             return false;
@@ -887,8 +887,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             }
 
             //let the devices know how many assets there are
-            SetParamValue(MemoryTypeID.MEMORY_TYPE_SETTINGS_3__RAM, ParamIdentifier.NUMBER_MEMORIES, (double)GetAllMemories().Count());
-            SetParamValue(MemoryTypeID.MEMORY_TYPE_SETTINGS_1__COMMON, ParamIdentifier.NUMBER_MEMORIES, (double)GetAllMemories().Count());
+            SetParamValue(MemoryTypeID.MEMORY_TYPE_SETTINGS_3__RAM, ParamIdentifier.NUMBER_MEMORIES, GetAllMemories().Count());
+            SetParamValue(MemoryTypeID.MEMORY_TYPE_SETTINGS_1__COMMON, ParamIdentifier.NUMBER_MEMORIES, GetAllMemories().Count());
         }
 
         public void DisableiOSTemporaryMemory()

@@ -85,7 +85,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
 			// The memory block is created if it does not yet exist; the buffer is written from
 			// offset 0.
-			IByteBuffer storage = (IByteBuffer)engineeringInstrument.FirmwareData.MemoryBlockCollection.CreateOrFind(memTypeId);
+			IByteBuffer storage = engineeringInstrument.FirmwareData.MemoryBlockCollection.CreateOrFind(memTypeId);
 			storage.Write(MdaBuffer, 0);
 		}
 
@@ -283,8 +283,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 			{
 				// The address is restored only when either remote control or the cell phone device
 				// adjustment is at position 1; otherwise remote control is switched off.
-				if ((Adjustments["RemoteControlEnabled"] != null && ((IPositionAdjustment)Adjustments["RemoteControlEnabled"]).Position == 1)
-					|| (Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null && ((IPositionAdjustment)Adjustments["CellPhoneEntertainmentDeviceEnabled"]).Position == 1))
+				if ((Adjustments["RemoteControlEnabled"] != null && Adjustments["RemoteControlEnabled"].Position == 1)
+					|| (Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null && Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position == 1))
 				{
 					double[] preservedAddress = this.DoubleToWirelessRemoteAddressArray(sessionRemoteControlAddress);
 

@@ -423,7 +423,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 IAdjustment nonMeasurableAdjustment = GetMemory(memoryIndex).Adjustments["MusicAdaptation"];
                 if (nonMeasurableAdjustment != null)
                 {
-                    ((IMinMaxMeasurableAdjustment)nonMeasurableAdjustment).BeginMinMaxMeasurement();
+                    nonMeasurableAdjustment.BeginMinMaxMeasurement();
                 }
 
                 try
@@ -521,7 +521,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                     if (nonMeasurableAdjustment != null)
                     {
-                        ((IMinMaxMeasurableAdjustment)nonMeasurableAdjustment).EndMinMaxMeasurement();
+                        nonMeasurableAdjustment.EndMinMaxMeasurement();
                     }
                 }
             }

@@ -290,12 +290,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         {
                             if (GetParamDefinition(MemoryTypeID.Global, ParamIdentifier.AudioSource_Memory, m.MemoryIndex) != null)
                             {
-                                SetParamValue(MemoryTypeID.Global, ParamIdentifier.AudioSource_Memory, m.MemoryIndex, (double)m.MemoryIndex, false);
+                                SetParamValue(MemoryTypeID.Global, ParamIdentifier.AudioSource_Memory, m.MemoryIndex, m.MemoryIndex, false);
                             }
                         }
                         else
                         {
-                            SetParamValue(memId, ParamIdentifier.ASIC, (double)m.MemoryIndex);
+                            SetParamValue(memId, ParamIdentifier.ASIC, m.MemoryIndex);
                         }
                         break;
 
@@ -390,7 +390,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                             IAdjustment maxAdj = ch.Adjustments["MaxOutput"];
                             if ((maxAdj) != null)
                             {
-                                ((IMinMaxMeasurableAdjustment)ch.Adjustments["MaxOutput"]).SetToMax();
+                                ch.Adjustments["MaxOutput"].SetToMax();
                             }
                         }
 

@@ -272,10 +272,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
          // indexer is not null-checked, unlike the one below.
          if (!baselineCaptured)
          {
-            ((IPositionAdjustment)Adjustments["SelfDiagEnable"]).Position = 0;
+            Adjustments["SelfDiagEnable"].Position = 0;
             if (Adjustments["E2ESelfCheckInitializationEnabled"] != null)
             {
-               ((IPositionAdjustment)Adjustments["E2ESelfCheckInitializationEnabled"]).Position = 0;
+               Adjustments["E2ESelfCheckInitializationEnabled"].Position = 0;
             }
          }
 

@@ -266,7 +266,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
       }
       IDirectionalityManager instance = CreateDirectionalityManager(parentInstrument, hiaMemory);
       hiaMemory.SetDirectionalityManager(instance);
-      return (IMemory) hiaMemory;
+      return hiaMemory;
     }
 
     /// <summary>

@@ -269,7 +269,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia {
                 if (memoryAdjustments[AdjustmentTag.Directionality] != null) {
                     var directivityIndexType = 0;
                     //two microphone directionality
-                    if (((IPositionAdjustment)memoryAdjustments[AdjustmentTag.Directionality]).Position == 1 || ((IPositionAdjustment)memoryAdjustments[AdjustmentTag.Directionality]).Position == 2) {
+                    if (memoryAdjustments[AdjustmentTag.Directionality].Position == 1 || memoryAdjustments[AdjustmentTag.Directionality].Position == 2) {
                         directivityIndexType = 1;
                     }
                     memories.RecalculateDirectivityIndexes(directivityIndexType);

@@ -596,7 +596,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                 // Self-diagnostic adjustments are refreshed from whether a baseline has been
                 // captured, and only when the instrument has that feature.
-                if (((IAudiologyInstrument)hiaInstrument).Has(AudiologyFeature.SelfDiagnostics))
+                if (hiaInstrument.Has(AudiologyFeature.SelfDiagnostics))
                     hiaInstrument.RefreshSelfDiagnosticAdjustments(((IAudiologyInstrument)hiaInstrument).SelfDiagnostics.BaselineCaptured);
 
 

@@ -111,9 +111,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 foreach (IChannel chan in mem.Channels)
                 {
                     // GLoud must start at or above GSoft. Equal positions are allowed.
-                    if (((IPositionAdjustment)chan.Adjustments["GLoud"]).Position < ((IPositionAdjustment)chan.Adjustments["GSoft"]).Position)
+                    if (chan.Adjustments["GLoud"].Position < chan.Adjustments["GSoft"].Position)
                     {
-                        sbBadMemTypes.AppendFormat(CultureInfo.CurrentCulture, "  Mem[{0}].Chan[{1}].GLoud starts at {2} which cannot be less than GSoft which starts at {3}.\r\n", mem.MemoryIndex, chan.ChannelIndex, ((IPositionAdjustment)chan.Adjustments["GLoud"]).Position, ((IPositionAdjustment)chan.Adjustments["GSoft"]).Position);
+                        sbBadMemTypes.AppendFormat(CultureInfo.CurrentCulture, "  Mem[{0}].Chan[{1}].GLoud starts at {2} which cannot be less than GSoft which starts at {3}.\r\n", mem.MemoryIndex, chan.ChannelIndex, chan.Adjustments["GLoud"].Position, chan.Adjustments["GSoft"].Position);
                     }
                     bool bFoundMatch = false;
                     // sbTemp is reused for each channel and cleared here, so the band list in the
@@ -130,26 +130,26 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                             // band may start below it. For example, GSoft 10 with bands at 10 and
                             // 12 passes. Bands at 11 and 12 report a missing match. A band at 9
                             // reports a band below GSoft.
-                            if (((IPositionAdjustment)band.Adjustment).Position == ((IPositionAdjustment)chan.Adjustments["GSoft"]).Position)
+                            if (band.Adjustment.Position == chan.Adjustments["GSoft"].Position)
                             {
                                 bFoundMatch = true;
                             }
-                            if (((IPositionAdjustment)band.Adjustment).Position < ((IPositionAdjustment)chan.Adjustments["GSoft"]).Position)
+                            if (band.Adjustment.Position < chan.Adjustments["GSoft"].Position)
                             {
-                                sbBadMemTypes.AppendFormat(CultureInfo.CurrentCulture, "  Mem[{0}].Band[{1}] starts at {2} which cannot be less than GSoft which starts at {3}.\r\n", mem.MemoryIndex, band.BandIndex, ((IPositionAdjustment)band.Adjustment).Position, ((IPositionAdjustment)chan.Adjustments["GSoft"]).Position);
+                                sbBadMemTypes.AppendFormat(CultureInfo.CurrentCulture, "  Mem[{0}].Band[{1}] starts at {2} which cannot be less than GSoft which starts at {3}.\r\n", mem.MemoryIndex, band.BandIndex, band.Adjustment.Position, chan.Adjustments["GSoft"].Position);
                             }
                             if (sbTemp.Length != 0)
                             {
                                 sbTemp.Append(", ");
                             }
-                            sbTemp.AppendFormat(CultureInfo.CurrentCulture, "[{0}]={1}", band.BandIndex, ((IPositionAdjustment)band.Adjustment).Position);
+                            sbTemp.AppendFormat(CultureInfo.CurrentCulture, "[{0}]={1}", band.BandIndex, band.Adjustment.Position);
                         }
                     }
                     // A channel that covers no bands also has no match, so it is reported with an
                     // empty band list.
                     if (!bFoundMatch)
                     {
-                        sbBadMemTypes.AppendFormat(CultureInfo.CurrentCulture, "  Mem[{0}].Chan[{1}].GSoft starts at {2} and the bands in this channel start at {3}.  One of the bands MUST have the same Position.\r\n", mem.MemoryIndex, chan.ChannelIndex, ((IPositionAdjustment)chan.Adjustments["GSoft"]).Position, sbTemp);
+                        sbBadMemTypes.AppendFormat(CultureInfo.CurrentCulture, "  Mem[{0}].Chan[{1}].GSoft starts at {2} and the bands in this channel start at {3}.  One of the bands MUST have the same Position.\r\n", mem.MemoryIndex, chan.ChannelIndex, chan.Adjustments["GSoft"].Position, sbTemp);
                     }
                 }
             }

@@ -209,7 +209,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 // Keys are made unique per channel by appending the channel index, e.g.
                 // "MaxOutput" on channel 2 gives "MaxOutput2". Every channel must have a
                 // "MaxOutput" adjustment of a position type or this throws.
-                adjOverallMaxOutput.Adjustments.Add(channel.Adjustments["MaxOutput"].Name + channel.ChannelIndex, (IPositionAdjustment)channel.Adjustments["MaxOutput"]);
+                adjOverallMaxOutput.Adjustments.Add(channel.Adjustments["MaxOutput"].Name + channel.ChannelIndex, channel.Adjustments["MaxOutput"]);
             }
         }
 

@@ -186,7 +186,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 IInstrumentAdjustment dso7cdrcSetting = hiaInstrument.Adjustments["GMRActiveInactive"];
                 if (dso7cdrcSetting != null)
                 {
-                    ((IPositionAdjustment)dso7cdrcSetting).Position = 0;
+                    dso7cdrcSetting.Position = 0;
                 }
             }
 
@@ -235,7 +235,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 // A position is copied only when both memories have the adjustment.
                 if (Adjustments[adjToCopy] != null && destinationMemory.Adjustments[adjToCopy] != null)
                 {
-                    ((IPositionAdjustment)destinationMemory.Adjustments[adjToCopy]).Position = ((IPositionAdjustment)Adjustments[adjToCopy]).Position;
+                    destinationMemory.Adjustments[adjToCopy].Position = Adjustments[adjToCopy].Position;
                 }
             }
         }
@@ -416,7 +416,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 {
                     if (m_parentInstrument.GetMemory(movedIndex).Adjustments[memoryAdjName] != null)
                     {
-                        affectedMemoryAdjustmentStates.Add(new Tuple<int, string, int>(movedIndex, memoryAdjName, ((IPositionAdjustment)m_parentInstrument.GetMemory(movedIndex).Adjustments[memoryAdjName]).Position));
+                        affectedMemoryAdjustmentStates.Add(new Tuple<int, string, int>(movedIndex, memoryAdjName, m_parentInstrument.GetMemory(movedIndex).Adjustments[memoryAdjName].Position));
                     }
                 }
             }
@@ -494,7 +494,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         if (m_parentInstrument.GetMemory(movedIndex).Adjustments[adjToSave] != null && adjustmentsToRestoreToDestMemory.Any(adj => adj.Item1 == adjToSave))
                         {
                             Tuple<string, int> adjSettingToRestore = adjustmentsToRestoreToDestMemory.Where(adj => adj.Item1 == adjToSave).First();
-                            ((IPositionAdjustment)m_parentInstrument.GetMemory(movedIndex).Adjustments[adjToSave]).Position = adjSettingToRestore.Item2;
+                            m_parentInstrument.GetMemory(movedIndex).Adjustments[adjToSave].Position = adjSettingToRestore.Item2;
                         }
                     }
                 }
@@ -508,10 +508,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 // These are read from the source's indicator before the swaps overwrite it.
                 // Afterwards they are written to the destination indicator, which completes the
                 // rotation.
-                int freqIndex = ((IPositionAdjustment)destIndicator.Frequency).Position;
-                int levelIndex = ((IPositionAdjustment)destIndicator.Level).Position;
+                int freqIndex = destIndicator.Frequency.Position;
+                int levelIndex = destIndicator.Level.Position;
                 bool enable = destIndicator.Alert.Enabled;
-                int alertIndex = ((IPositionAdjustment)destIndicator.Alert).Position;
+                int alertIndex = destIndicator.Alert.Position;
 
                 // Each step swaps neighbouring indicators, so the chain carries the indicator
                 // states along in the same order as the parameters.
@@ -594,16 +594,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 bool enableSource = false;
                 bool enableDestination = false;
 
-                if (((IPositionAdjustment)((IndicatorBase)candidateIndicator[sourceID]).Enable).Position == 0 && ((IPositionAdjustment)((IndicatorBase)candidateIndicator[destID]).Enable).Position == 0)
+                if (((IndicatorBase)candidateIndicator[sourceID]).Enable.Position == 0 && ((IndicatorBase)candidateIndicator[destID]).Enable.Position == 0)
                 {
                     enableSource = true;
                     enableDestination = true;
                 }
-                else if (((IPositionAdjustment)((IndicatorBase)candidateIndicator[sourceID]).Enable).Position == 0 && ((IPositionAdjustment)((IndicatorBase)candidateIndicator[destID]).Enable).Position != 0)
+                else if (((IndicatorBase)candidateIndicator[sourceID]).Enable.Position == 0 && ((IndicatorBase)candidateIndicator[destID]).Enable.Position != 0)
                 {
                     enableDestination = true;
                 }
-                else if (((IPositionAdjustment)((IndicatorBase)candidateIndicator[sourceID]).Enable).Position != 0 && ((IPositionAdjustment)((IndicatorBase)candidateIndicator[destID]).Enable).Position == 0)
+                else if (((IndicatorBase)candidateIndicator[sourceID]).Enable.Position != 0 && ((IndicatorBase)candidateIndicator[destID]).Enable.Position == 0)
                 {
                     enableSource = true;
                 }
@@ -613,22 +613,22 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                 // The destination's values are captured before they are overwritten with the
                 // source's. The alert index is kept separate from the frequency index.
-                int destFreqIndex = ((IPositionAdjustment)candidateIndicator[destID].Frequency).Position;
-                int destLevelIndex = ((IPositionAdjustment)candidateIndicator[destID].Level).Position;
+                int destFreqIndex = candidateIndicator[destID].Frequency.Position;
+                int destLevelIndex = candidateIndicator[destID].Level.Position;
                 bool destAlertEnabled = candidateIndicator[destID].Alert.Enabled;
 
                 // we need to save and restore the destination alert index independently from the destination freq index
-                int destAlertIndex = ((IPositionAdjustment)candidateIndicator[destID].Alert).Position;
+                int destAlertIndex = candidateIndicator[destID].Alert.Position;
 
                 // available phrases depend on preceding phrase.  Since dest index was not recently calc'd, we need to recalc available
                 // to ensure that the reference is valid
                 ((IMemoryVoicePhraseAdjustment)candidateIndicator[destID].Frequency).RefreshAvailableIndicators();
 
                 // This prevents the indicator from hard failing if we have an unconventional indicator
-                ((HIABeepTonesFrequencyAdjustmentBase)candidateIndicator[destID].Frequency).SetPositionInternally(((IPositionAdjustment)candidateIndicator[sourceID].Frequency).Position);
-                ((HIABeepTonesLevelAdjustmentBase)candidateIndicator[destID].Level).SetPositionInternally(((IPositionAdjustment)candidateIndicator[sourceID].Level).Position);
+                ((HIABeepTonesFrequencyAdjustmentBase)candidateIndicator[destID].Frequency).SetPositionInternally(candidateIndicator[sourceID].Frequency.Position);
+                ((HIABeepTonesLevelAdjustmentBase)candidateIndicator[destID].Level).SetPositionInternally(candidateIndicator[sourceID].Level.Position);
                 ((HIABeepTonesAlertAdjustmentBase)candidateIndicator[destID].Alert).SetEnabledInternal(candidateIndicator[sourceID].Alert.Enabled);
-                ((HIABeepTonesAlertAdjustmentBase)candidateIndicator[destID].Alert).SetPositionInternally(((IPositionAdjustment)candidateIndicator[sourceID].Alert).Position);
+                ((HIABeepTonesAlertAdjustmentBase)candidateIndicator[destID].Alert).SetPositionInternally(candidateIndicator[sourceID].Alert.Position);
 
                 ((IMemoryVoicePhraseAdjustment)candidateIndicator[sourceID].Frequency).RefreshAvailableIndicators();
                 ((HIABeepTonesFrequencyAdjustmentBase)candidateIndicator[sourceID].Frequency).SetPositionInternally(destFreqIndex);
@@ -637,12 +637,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 ((HIABeepTonesAlertAdjustmentBase)candidateIndicator[sourceID].Alert).SetPositionInternally(destAlertIndex);
                 if (enableSource)
                 {
-                    ((IPositionAdjustment)((IndicatorBase)candidateIndicator[sourceID]).Enable).Position = 0;
+                    ((IndicatorBase)candidateIndicator[sourceID]).Enable.Position = 0;
                 }
 
                 if (enableDestination)
                 {
-                    ((IPositionAdjustment)((IndicatorBase)candidateIndicator[destID]).Enable).Position = 0;
+                    ((IndicatorBase)candidateIndicator[destID]).Enable.Position = 0;
                 }
             }
         }

@@ -147,7 +147,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                         m_BaselineFailureReason = (int)m_ParentEngineeringInstrument.GetParamValue(S.Memory.MemoryTypeID.ControlMemory, S.ParamIdentifier.cmBaselineFailureReason);
                     }
                 }
-                return (int)m_BaselineFailureReason;
+                return m_BaselineFailureReason;
             }
         }
 
@@ -159,7 +159,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             get
             {
-                return (Zenrovio.Dormerex.Audiology.Instrument.DiagnosticsCompletedState)m_DiagnosticsCompletedState;
+                return m_DiagnosticsCompletedState;
             }
             set
             {

@@ -1719,7 +1719,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             if (sourceAdjExists && destinationAdjExists)
             {
                 // the user control functions are compatible is the destination gesture has the user control function available for selection.  
-                return destinationAdjustment.Taper.EnabledStates[((IPositionAdjustment)sourceAdjustment).Position];
+                return destinationAdjustment.Taper.EnabledStates[sourceAdjustment.Position];
             }
 
             if (!sourceAdjExists)
@@ -1728,7 +1728,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             }
 
             // A gesture only on the source is compatible only when it is unassigned (position 0).
-            return ((IPositionAdjustment)sourceAdjustment).Position == 0;
+            return sourceAdjustment.Position == 0;
         }
 
         /// <summary>
@@ -1793,14 +1793,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 foreach (IMemory memory in aiSource.Memories)
                 {
-                    if (memory.Adjustments["Directionality"] != null && ((IPositionAdjustment)memory.Adjustments["Directionality"]).Position != 0)
+                    if (memory.Adjustments["Directionality"] != null && memory.Adjustments["Directionality"].Position != 0)
                     {
                         if (fittingMDASource.GetMemoryEnvironment(memory.MemoryIndex) == MemoryEnvironment.None)
                         {
                             continue;
                         }
 
-                        ((IPositionAdjustment)memory.Adjustments["Directionality"]).Position = 0;
+                        memory.Adjustments["Directionality"].Position = 0;
                     }
                 }
             }
@@ -1809,10 +1809,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 // Missing switching thresholds on the destination make the source go to the middle
                 // of its taper; for example, a count of 7 gives 3.
-                int midIndex = ((IAdjustment)aiSource.Adjustments["DynDirSwitchingThresholds"]).Taper.Count / 2;
-                if (((IPositionAdjustment)aiSource.Adjustments["DynDirSwitchingThresholds"]).Position != midIndex)
+                int midIndex = aiSource.Adjustments["DynDirSwitchingThresholds"].Taper.Count / 2;
+                if (aiSource.Adjustments["DynDirSwitchingThresholds"].Position != midIndex)
                 {
-                    ((IPositionAdjustment)aiSource.Adjustments["DynDirSwitchingThresholds"]).Position = midIndex;
+                    aiSource.Adjustments["DynDirSwitchingThresholds"].Position = midIndex;
                 }
             }
 
@@ -1824,14 +1824,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 {
                     // Every source memory is assumed to have the adjustment, because only memory 0
                     // was checked; a memory without it throws.
-                    if (((IPositionAdjustment)memory.Adjustments["WindNoiseGainReduction"]).Position != 0)
+                    if (memory.Adjustments["WindNoiseGainReduction"].Position != 0)
                     {
                         if (fittingMDASource.GetMemoryEnvironment(memory.MemoryIndex) == MemoryEnvironment.None)
                         {
                             continue;
                         }
 
-                        ((IPositionAdjustment)memory.Adjustments["WindNoiseGainReduction"]).Position = 0;
+                        memory.Adjustments["WindNoiseGainReduction"].Position = 0;
                     }
                 }
             }
@@ -1842,23 +1842,23 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 foreach (IMemory memory in aiSource.Memories)
                 {
-                    if (((IPositionAdjustment)memory.Adjustments["MachineNoiseGainReduction"]).Position != 0)
+                    if (memory.Adjustments["MachineNoiseGainReduction"].Position != 0)
                     {
                         if (fittingMDASource.GetMemoryEnvironment(memory.MemoryIndex) == MemoryEnvironment.None)
                         {
                             continue;
                         }
 
-                        ((IPositionAdjustment)memory.Adjustments["MachineNoiseGainReduction"]).Position = 0;
+                        memory.Adjustments["MachineNoiseGainReduction"].Position = 0;
                     }
                 }
             }
 
             // A 2-memory source moving to 4 memories drops the last memory from rotation before
             // mapping.
-            if (aiSource.Memories.Count == 2 && aiDestination.BaseMemories.Count() == 4 && aiSource.Adjustments["IncludeLastMemoryInRotation"] != null && ((IPositionAdjustment)aiSource.Adjustments["IncludeLastMemoryInRotation"]).Position == 1)
+            if (aiSource.Memories.Count == 2 && aiDestination.BaseMemories.Count() == 4 && aiSource.Adjustments["IncludeLastMemoryInRotation"] != null && aiSource.Adjustments["IncludeLastMemoryInRotation"].Position == 1)
             {
-                ((IPositionAdjustment)aiSource.Adjustments["IncludeLastMemoryInRotation"]).Position = 0;
+                aiSource.Adjustments["IncludeLastMemoryInRotation"].Position = 0;
             }
         }
 
@@ -2312,7 +2312,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 //after all other indicators have been handled, to make sure the state is complete.
                 if (ai.IndicatorMgr.Indicators.ContainsKey(IndicatorID.DigitalVolumeControlDecrease))
                 {
-                    var enablePosition = ((IPositionAdjustment)ai.IndicatorMgr.Indicators[IndicatorID.DigitalVolumeControlDecrease].Enable).Position;
+                    var enablePosition = ai.IndicatorMgr.Indicators[IndicatorID.DigitalVolumeControlDecrease].Enable.Position;
                     if (enablePosition == 1)
                     {
                         CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForVolumeIndicators(ai, true, false);
@@ -2321,7 +2321,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                 if (ai.IndicatorMgr.Indicators.ContainsKey(IndicatorID.BalanceRight))
                 {
-                    var enablePosition = ((IPositionAdjustment)ai.IndicatorMgr.Indicators[IndicatorID.BalanceRight].Enable).Position;
+                    var enablePosition = ai.IndicatorMgr.Indicators[IndicatorID.BalanceRight].Enable.Position;
                     if (enablePosition == 1)
                     {
                         CommonAdjustmentFunctions.CalculateAvailableStateAndEnabledPositionForBalanceIndicators(ai, true, false);
@@ -2561,34 +2561,34 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     // E2E vcBmethod applies for Linea2 and iConnect (Linea3), we need to disable all VC indicator
                     if (aiDestination.Adjustments["VCMaxBeepTonesEnabled"] != null)
                     {
-                        ((IPositionAdjustment)aiDestination.Adjustments["VCMaxBeepTonesEnabled"]).Position = 0;
+                        aiDestination.Adjustments["VCMaxBeepTonesEnabled"].Position = 0;
                     }
 
                     if (aiDestination.Adjustments["VCMinBeepTonesEnabled"] != null)
                     {
-                        ((IPositionAdjustment)aiDestination.Adjustments["VCMinBeepTonesEnabled"]).Position = 0;
+                        aiDestination.Adjustments["VCMinBeepTonesEnabled"].Position = 0;
                     }
 
                     if (aiDestination.Adjustments["VCIncreaseBeepTonesEnabled"] != null)
                     {
-                        ((IPositionAdjustment)aiDestination.Adjustments["VCIncreaseBeepTonesEnabled"]).Position = 0;
+                        aiDestination.Adjustments["VCIncreaseBeepTonesEnabled"].Position = 0;
                     }
 
                     if (aiDestination.Adjustments["VCDecreaseBeepTonesEnabled"] != null)
                     {
-                        ((IPositionAdjustment)aiDestination.Adjustments["VCDecreaseBeepTonesEnabled"]).Position = 0;
+                        aiDestination.Adjustments["VCDecreaseBeepTonesEnabled"].Position = 0;
                     }
 
                     if (aiDestination.Adjustments["VCIntermediateBeepTonesEnabled"] != null)
                     {
-                        ((IPositionAdjustment)aiDestination.Adjustments["VCIntermediateBeepTonesEnabled"]).Position = 0;
+                        aiDestination.Adjustments["VCIntermediateBeepTonesEnabled"].Position = 0;
                     }
 
                     // This is a very special case here when destination has no VC indicators at all, need to turn off Global VC Indicator
                     // and reset to factory
                     if (aiDestination.Adjustments["VolumeControlBeepTonesEnabled"] != null)
                     {
-                        ((IPositionAdjustment)aiDestination.Adjustments["VolumeControlBeepTonesEnabled"]).Position = 0;
+                        aiDestination.Adjustments["VolumeControlBeepTonesEnabled"].Position = 0;
                     }
                 }
             }
@@ -2846,7 +2846,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             var aiDestinationHia = (HIAInstrument)aiDestination;
 
             // HIAROX-292: Copy MECO system parameter from source to destination
-            if (aiSource.Adjustments["E2EDynamicDirectionalityEnabled"] != null && aiDestination.Adjustments["E2EDynamicDirectionalityEnabled"] != null && ((IPositionAdjustment)aiDestination.Adjustments["E2EDynamicDirectionalityEnabled"]).Position == 1)
+            if (aiSource.Adjustments["E2EDynamicDirectionalityEnabled"] != null && aiDestination.Adjustments["E2EDynamicDirectionalityEnabled"] != null && aiDestination.Adjustments["E2EDynamicDirectionalityEnabled"].Position == 1)
             {
                 // The source parameter id is chosen from the source Xtreme flag or the source
                 // Mobile flag, so both can fall back to typicalMode_8867.
@@ -2880,14 +2880,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 var sourceMemInstr = sourceMemIndex == -1 ? null : aiSource.GetMemory(sourceMemIndex);
                 // A source index of -1 is mapped to a null memory, so AutoPhone memories with no
                 // source counterpart are skipped.
-                if (sourceMemInstr?.Adjustments["ATREnabled"] != null && ((IPositionAdjustment)sourceMemInstr.Adjustments["ATREnabled"]).Position == 1)
+                if (sourceMemInstr?.Adjustments["ATREnabled"] != null && sourceMemInstr.Adjustments["ATREnabled"].Position == 1)
                 {
                     if (aiDestination.Has(AudiologyFeature.DynamicDigitalVolumeControl))
                     {
                         // The indicator name is built from the 1-based memory number, for example
                         // index 2 gives "Memory3"; Enum.Parse throws if no such member exists.
                         var currentTelecoil = (IndicatorID)Enum.Parse(typeof(IndicatorID), "Memory" + (destInstrument.MemoryIndex + 1));
-                        ((IPositionAdjustment)aiDestination.IndicatorMgr.Indicators[currentTelecoil].Enable).Position = 1;
+                        aiDestination.IndicatorMgr.Indicators[currentTelecoil].Enable.Position = 1;
                     }
                     else
                     {
@@ -2958,7 +2958,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 switch (transferType)
                 {
                     case UserControlTransferType.DestinationDefaults:
-                        destinationGesture.Position = ((IPositionAdjustment)aiDefaults.Adjustments[destinationGesture.Name]).Position;
+                        destinationGesture.Position = aiDefaults.Adjustments[destinationGesture.Name].Position;
                         break;
                     case UserControlTransferType.DirectCopy:
 
@@ -3011,7 +3011,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                     {
                         if (aiDefaults.Adjustments[adjName] != null)
                         {
-                            aiDestination.Adjustments[adjName].Position = ((IPositionAdjustment)aiDefaults.Adjustments[adjName]).Position;
+                            aiDestination.Adjustments[adjName].Position = aiDefaults.Adjustments[adjName].Position;
                         }
                     }
                 }
@@ -3026,7 +3026,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             // VC. Either instrument having remote VC counts.
             if (haveValidDestinations && destinationHasRemoteVC)
             {
-                ((IPositionAdjustment)aiDestination.Adjustments["ReserveGain"]).Position = 0;
+                aiDestination.Adjustments["ReserveGain"].Position = 0;
             }
 
             //// Copy position otherwise and the destination user control button is enabled and allowed for selection else leave it have the factory setting

@@ -43,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             if (base.PreventManualChanges)
             {
                 if (m_parentInstrument.Adjustments["TruLinkStreamBoostMemoryChangeBeepToneEnabled"] != null &&
-                    ((IPositionAdjustment) m_parentInstrument.Adjustments["TruLinkStreamBoostMemoryChangeBeepToneEnabled"]).Position == (int) AdjustmentOption.On)
+                    m_parentInstrument.Adjustments["TruLinkStreamBoostMemoryChangeBeepToneEnabled"].Position == (int) AdjustmentOption.On)
                 {
                     SetIsIndicatorAvailableProperty(true);
                 }
@@ -68,7 +68,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 // available.
                 if (setEnabledPositionAlso)
                 {
-                    ((IPositionAdjustment)Enable).Position = available && pediatricGroup == PediatricGroup.Geriatric ? (int)AdjustmentOption.On : (int)AdjustmentOption.Off;
+                    Enable.Position = available && pediatricGroup == PediatricGroup.Geriatric ? (int)AdjustmentOption.On : (int)AdjustmentOption.Off;
                 }
                 SetIsIndicatorAvailableProperty(available);
             }

@@ -31,14 +31,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 {
                     if (setEnabledPositionAlso)
                     {
-                        ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.On;
+                        Enable.Position = (int)AdjustmentOption.On;
                     }
                 }
                 else
                 {
                     if (setEnabledPositionAlso)
                     {
-                        ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.Off;
+                        Enable.Position = (int)AdjustmentOption.Off;
                     }
                 }
             }
@@ -50,14 +50,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 {
                     if (setEnabledPositionAlso)
                     {
-                        ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.On;
+                        Enable.Position = (int)AdjustmentOption.On;
                     }
                 }
                 else
                 {
                     if (setEnabledPositionAlso)
                     {
-                        ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.Off;
+                        Enable.Position = (int)AdjustmentOption.Off;
                     }
                 }
             }
@@ -67,7 +67,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                 if (setEnabledPositionAlso)
                 {
-                    ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.Off;
+                    Enable.Position = (int)AdjustmentOption.Off;
                 }
             }
 

@@ -140,7 +140,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         {
             IAdjustment dtmfVC = m_parentInstrument.Adjustments["DTMFVolumeControlEnabled"];
             if (m_parentInstrument.Definition.SupportsAudiologyFeature(AudiologyFeature.DTMF) && dtmfVC != null &&
-                ((IPositionAdjustment)dtmfVC).Position == (int)AdjustmentOption.On)
+                dtmfVC.Position == (int)AdjustmentOption.On)
             {
                 if (m_parentInstrument.VolumeControlManager.DistanceFromBottom >= 40)
                 {

@@ -58,14 +58,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 {
                     if (setEnabledPositionAlso)
                     {
-                        ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.On;
+                        Enable.Position = (int)AdjustmentOption.On;
                     }
                 }
                 else
                 {
                     if (setEnabledPositionAlso)
                     {
-                        ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.Off;
+                        Enable.Position = (int)AdjustmentOption.Off;
                     }
                 }
             }
@@ -75,7 +75,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
  
                 if (setEnabledPositionAlso)
                 {
-                    ((IPositionAdjustment)Enable).Position = (int)AdjustmentOption.Off;
+                    Enable.Position = (int)AdjustmentOption.Off;
                 }
             }
         }

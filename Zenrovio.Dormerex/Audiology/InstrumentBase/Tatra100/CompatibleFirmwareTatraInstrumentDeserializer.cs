@@ -589,7 +589,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 // self-diagnostics are kept.
                 if (!String.IsNullOrEmpty(selfDiagXML))
                 {
-                    ((AudiologyInstrumentBase)m_tatraInstrument).SelfDiagnostics.DeserializeInto(selfDiagXML);
+                    m_tatraInstrument.SelfDiagnostics.DeserializeInto(selfDiagXML);
                 }
             }
         }
@@ -607,7 +607,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 // An empty model section leaves the live model untouched.
                 if (!String.IsNullOrEmpty(modelXML))
                 {
-                    ((AudiologyInstrumentBase)m_tatraInstrument).Model.DeserializeInto(modelXML);
+                    m_tatraInstrument.Model.DeserializeInto(modelXML);
                 }
             }
         }
@@ -653,7 +653,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 // here.
                 string linkedMemoriesXml = ((XmlElement)readLinkedMemories[0]).InnerXml;
                 // Set and apply the state of the linked memories.
-                ((AudiologyInstrumentBase)m_tatraInstrument).Memories.LinkedMemories.SetState(linkedMemoriesXml);
+                m_tatraInstrument.Memories.LinkedMemories.SetState(linkedMemoriesXml);
             }
         }
 

@@ -81,7 +81,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             }
             else
             {
-                ((IManufacturerDataArea)m_tatraInstrument.FittingMDA).WriteXml(xmlWriter);
+                m_tatraInstrument.FittingMDA.WriteXml(xmlWriter);
             }
 
             SerializationObject.FittingMDA = sb.ToString();

@@ -105,7 +105,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             if (tatraParamExpThreshArray == null || tatraParamExpThreshArray.Count() == 0)
                 throw new AudiologyException("No ExpansionThreshold parameters found for this instrument. Please contact the guys that do parameters!");
 
-            var memory = ((AudiologyInstrumentBase) hiaInstrument).GetMemory(MemoryIndex);
+            var memory = hiaInstrument.GetMemory(MemoryIndex);
             foreach (var chan in memory.Channels)
             {
                 foreach (var cf in ((HIAChannel) chan).DSPChannels)
@@ -125,7 +125,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             var aic = hiaInstrument.Definition.AudiologyInstrumentConfig;
             // Only IIC fits with a nonzero fit depth get a correction. Every other style keeps the
             // defaults unchanged.
-            if (aic.Style != Style.IIC || (int) aic.FitDepth == 0)
+            if (aic.Style != Style.IIC || aic.FitDepth == 0)
                 return;
 
             var eng = (Engineering.Instrument.EngineeringInstrument)(HIAInstrument)hiaInstrument;

@@ -97,10 +97,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             // Each value falls back to -1 when the adjustment or the wireless feature is missing
             // on that instrument. These are read when the aspect is built, which is before the
             // copy changes the destination.
-            int destCPEDAdjPos = (aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null) ? ((IPositionAdjustment)aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"]).Position : -1;
-            int sourceCPEDAdjPos = (aiSource.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null) ? ((IPositionAdjustment)aiSource.Adjustments["CellPhoneEntertainmentDeviceEnabled"]).Position : -1;
-            int destRCAdjPos = (aiDest.Adjustments["RemoteControlEnabled"] != null) ? ((IPositionAdjustment)aiDest.Adjustments["RemoteControlEnabled"]).Position : -1;
-            int sourceRCAdjPos = (aiSource.Adjustments["RemoteControlEnabled"] != null) ? ((IPositionAdjustment)aiSource.Adjustments["RemoteControlEnabled"]).Position : -1;
+            int destCPEDAdjPos = (aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null) ? aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position : -1;
+            int sourceCPEDAdjPos = (aiSource.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null) ? aiSource.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position : -1;
+            int destRCAdjPos = (aiDest.Adjustments["RemoteControlEnabled"] != null) ? aiDest.Adjustments["RemoteControlEnabled"].Position : -1;
+            int sourceRCAdjPos = (aiSource.Adjustments["RemoteControlEnabled"] != null) ? aiSource.Adjustments["RemoteControlEnabled"].Position : -1;
             int destRCAddress = (aiDest.Definition.SupportsAudiologyFeature(AudiologyFeature.PremiumWreless)) ? aiDest.InstrumentRemoteControlFeature.RemoteControlAddress : -1;
             int sourceRCAddress = (aiSource.Definition.SupportsAudiologyFeature(AudiologyFeature.PremiumWreless)) ? aiSource.InstrumentRemoteControlFeature.RemoteControlAddress : -1;
 
@@ -110,7 +110,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             {
                 //No getter delegate required because source instrument is irrelevant to this operation
             },
-            (Action)(() =>
+            () =>
             {
                 HandleRemoteControlRestoreBehavior(aiDest, () =>
                 {
@@ -118,7 +118,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     // refresh sees the restored positions and address.
                     ExecuteLogicInUC73_299(aiDest, destCPEDAdjPos, sourceCPEDAdjPos, destRCAdjPos, sourceRCAdjPos, destRCAddress, sourceRCAddress);
                 });
-            }))
+            })
             ).OnlyIf(() => aiDest.Definition.SupportsAudiologyFeature(AudiologyFeature.PremiumWreless));
         }
 
@@ -142,13 +142,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 if (sourceCPEDAdjPos != -1)
                 {
                     //---Update CPED Adjustment on destination and RC Address---
-                    ((IPositionAdjustment)aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"]).Position = sourceCPEDAdjPos;
+                    aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position = sourceCPEDAdjPos;
                     aiDest.InstrumentRemoteControlFeature.RemoteControlAddress = sourceRCAddress;
                 }
                 else if (sourceRCAdjPos != -1)
                 {
                     //---Update RC Adjustment on destination and RC Address---
-                    ((IPositionAdjustment)aiDest.Adjustments["RemoteControlEnabled"]).Position = sourceRCAdjPos;
+                    aiDest.Adjustments["RemoteControlEnabled"].Position = sourceRCAdjPos;
                     aiDest.InstrumentRemoteControlFeature.RemoteControlAddress = sourceRCAddress;
                 }
             }
@@ -159,13 +159,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 if (destCPEDAdjPos == 1)//If destination CPED is ON
                 {
                     //---Keep destination CPED Adjustment and RC address---
-                    ((IPositionAdjustment)aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"]).Position = destCPEDAdjPos;
+                    aiDest.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position = destCPEDAdjPos;
                     aiDest.InstrumentRemoteControlFeature.RemoteControlAddress = destRCAddress;
                 }
                 else if (destRCAdjPos == 1)//If destination RC is ON
                 {
                     //---Keep destination RC Adjustment and RC address---
-                    ((IPositionAdjustment)aiDest.Adjustments["RemoteControlEnabled"]).Position = destRCAdjPos;
+                    aiDest.Adjustments["RemoteControlEnabled"].Position = destRCAdjPos;
                     aiDest.InstrumentRemoteControlFeature.RemoteControlAddress = destRCAddress;
                 }
             }
@@ -344,7 +344,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 // destination.
                 sourceInstrument = i;
             },
-            (Action)(() =>
+            () =>
             {
                 // The DAI sync runs only after a forced-compatibility copy on an instrument with
                 // the Advanced DAI feature.
@@ -352,7 +352,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 {
                     SynchDAIModeForAllTelephonicMemories(instrument);
                 }
-            }));
+            });
         }
 
         private static void SynchDAIModeForAllTelephonicMemories(TatraInstrument instrument)

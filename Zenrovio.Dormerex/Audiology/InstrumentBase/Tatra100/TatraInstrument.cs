@@ -95,7 +95,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             base.ChildDispose();
             if (FeatureBuilder != null)
             {
-                ((IDisposable)FeatureBuilder).Dispose();
+                FeatureBuilder.Dispose();
             }
         }
 
@@ -713,7 +713,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
                         // Each byte is written without firing an event. A single change
                         // notification follows after the loop.
-                        SetParamValue(MemoryTypeID.EEPROM_WirelessInformation1, ParamIdentifier.BtSubjectData, i, (double)currentNameByte, false);
+                        SetParamValue(MemoryTypeID.EEPROM_WirelessInformation1, ParamIdentifier.BtSubjectData, i, currentNameByte, false);
                     }
 
                     FireParameterDataChanged();
@@ -787,7 +787,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     for (var i = 0; i < 20; i++)
                     {
                         var byteToSave = i < buffer.Length ? buffer[i] : (byte)0;
-                        SetParamValue(MemoryTypeID.EEPROM_WirelessInformation1, ParamIdentifier.BtPairingAddress, i, (double)byteToSave, false);
+                        SetParamValue(MemoryTypeID.EEPROM_WirelessInformation1, ParamIdentifier.BtPairingAddress, i, byteToSave, false);
                     }
                     FireParameterDataChanged();
                 }
@@ -1175,7 +1175,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             // adjustment exists and sits at position 1, and the model data holds that set.
             if (Definition.SupportsAudiologyFeature(AudiologyFeature.OCL_For2_4) &&
                  Adjustments["WidebandOCLPlusEnabled"] != null &&
-                 ((IPositionAdjustment)Adjustments["WidebandOCLPlusEnabled"]).Position == 1 &&
+                 Adjustments["WidebandOCLPlusEnabled"].Position == 1 &&
                  model.Model.ModelData.Contains(ModelDataComponent.HBXLOverrideMaxOutputWBPlus))
             {
                 upperLimitAt1000 = model.Model.ModelData.GetValueSet(ModelDataComponent.HBXLOverrideMaxOutputWBPlus);
@@ -1289,7 +1289,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             SetParamValue(
                 (MemoryTypeID)551,
                 ParamIdentifier.IND_MECO_AUGMENTED_CHANNEL_ENABLE,
-                (double)(this.Definition.SupportsAudiologyFeature(AudiologyFeature.DspWidePriorityRegion) ? 0 : value));
+                (this.Definition.SupportsAudiologyFeature(AudiologyFeature.DspWidePriorityRegion) ? 0 : value));
         }
 
         public override void ExitTestMode()
@@ -1593,7 +1593,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             }
             else
             {
-                ((IUndoItem)this).DeserializeIntoForUndo(((IUndoItem)sourceInstrument).SerializeForUndo(), true);
+                ((IUndoItem)this).DeserializeIntoForUndo(sourceInstrument.SerializeForUndo(), true);
             }
         }
         protected override CopyFittingMementoAspect GetCopyFittingAspect(IAudiologyInstrument sourceInstrument)
@@ -1820,7 +1820,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 int memoryIndex = memory.MemoryIndex;
                 bool isTelephoneEnv = this.SwitchToMemoryIndexPlaysTelephoneBeepTone(memoryIndex);
                 bool isTelephoneBeepEnabled = this.Adjustments["TelephoneBeepTonesEnabled"] != null &&
-                                              ((IPositionAdjustment)this.Adjustments["TelephoneBeepTonesEnabled"]).Position ==
+                                              this.Adjustments["TelephoneBeepTonesEnabled"].Position ==
                                               1;
                 // Sync Beep Enabled
                 IAdjustment beepToneEnabledToSync = this.GetBeepTonesEnabledAdjustmentToSync(paramsToSync, isTelephoneEnv, isTelephoneBeepEnabled);
@@ -1910,10 +1910,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 if (beepLevelAdjToSync != null)
                 {
                     ProductType productType = this.Definition.AudiologyInstrumentConfig.ProductType;
-                    ((IPositionAdjustment)beepLevelAdjToSync).Position = this.SetIndicatorLevel(
+                    beepLevelAdjToSync.Position = this.SetIndicatorLevel(
                         (MemoryTypeID)503,
                         memoryIndex,
-                        ((IPositionAdjustment)beepLevelAdjToSync).Position,
+                        beepLevelAdjToSync.Position,
                         beepLevelAdjToSync.Taper,
                         ParamIdentifierAcoustic.GlobalMaxAudioDACOutputLevel,
                         ParamIdentifierAcoustic.CM3RemoteBeepTonesVolume,
@@ -1927,7 +1927,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     {
                         // These two conditions were returning Fail - this SetParamValue will be back-writing the position to the
                         // fitting data, and the value returned should be the actual hardware value
-                        syncedBeepToneIndicatorPosition = ((IPositionAdjustment)beepLevelAdjToSync).Position;
+                        syncedBeepToneIndicatorPosition = beepLevelAdjToSync.Position;
                     }
                 }
             }
@@ -1993,7 +1993,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             }
             // The MDA is written at offset 0 of the block, and the block is created if it is
             // missing.
-            IByteBuffer buffer = (IByteBuffer)engInstr.FirmwareData.MemoryBlockCollection.CreateOrFind(memTypeId);
+            IByteBuffer buffer = engInstr.FirmwareData.MemoryBlockCollection.CreateOrFind(memTypeId);
             // RS We assume this is always offset 0?
             buffer.Write(MdaBuffer, 0);
         }
@@ -2314,7 +2314,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
             foreach (IChannel channel in this.GetMemory(memoryIndex).Channels)
             {
-                IMinMaxMeasurableAdjustment adj = (IMinMaxMeasurableAdjustment)channel.Adjustments["MaxOutput"];
+                IMinMaxMeasurableAdjustment adj = channel.Adjustments["MaxOutput"];
                 adj.EndMinMaxMeasurement();
             }
 
@@ -2368,7 +2368,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 {
                     if (this.m_gainMovedByMemory.ContainsKey(memory.MemoryIndex) && this.m_gainMovedByMemory[memory.MemoryIndex])
                     {
-                        CommonAdjustmentFunctions.RefreshSelfLearningAfterGainChange((HIAInstrument)this, memory.MemoryIndex);
+                        CommonAdjustmentFunctions.RefreshSelfLearningAfterGainChange(this, memory.MemoryIndex);
                         this.m_gainMovedByMemory[memory.MemoryIndex] = false;
                     }
                 }
@@ -2399,7 +2399,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 IAdjustment adj = channel.Adjustments["LowThreshold"];
                 if (adj != null)
                 {
-                    ((IPositionAdjustment)adj).Position = ((HIALowThresholdAdjustment)adj).GetDefaultLTASSPosition();
+                    adj.Position = ((HIALowThresholdAdjustment)adj).GetDefaultLTASSPosition();
                 }
             }
         }

@@ -982,7 +982,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
             {
                 // Gorilla families skip the input routing and only change the primary enable and
                 // T_Enable.
-                if (!ProductFamilyExtensions.IsGorillaProductFamily(((AudiologyInstrumentBase)hiaintrument).Definition.AudiologyInstrumentConfig.ProductFamily))
+                if (!ProductFamilyExtensions.IsGorillaProductFamily(hiaintrument.Definition.AudiologyInstrumentConfig.ProductFamily))
                 {
                     hiaintrument.SetParamValue(procMemType, ParamIdentifier._InputSelectSecondary, 0, 2, false);
                     hiaintrument.SetParamValue(procMemType, ParamIdentifier._InputSelectSecondary, 2, 3, false);
@@ -999,13 +999,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
                 // The primary microphone stays on with the coil only when the EnableMT adjustment
                 // exists and is above position 0.
-                bool enableMTisOn = enableMTADJ != null && ((IPositionAdjustment)enableMTADJ).Position > 0;
+                bool enableMTisOn = enableMTADJ != null && enableMTADJ.Position > 0;
                 hiaintrument.SetParamValue(procMemType, ParamIdentifier._InputEnablePrimary, enableMTisOn ? 1 : 0);
                 hiaintrument.SetParamValue(procMemType, ParamIdentifier._T_Enable, 1);
             }
             else
             {
-                if (!ProductFamilyExtensions.IsGorillaProductFamily(((AudiologyInstrumentBase)hiaintrument).Definition.AudiologyInstrumentConfig.ProductFamily))
+                if (!ProductFamilyExtensions.IsGorillaProductFamily(hiaintrument.Definition.AudiologyInstrumentConfig.ProductFamily))
                 {
                     hiaintrument.SetParamValue(procMemType, ParamIdentifier._InputSelectSecondary, 0, 3, false);
                     hiaintrument.SetParamValue(procMemType, ParamIdentifier._InputSelectSecondary, 2, 2, false);
@@ -1045,7 +1045,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     {
                         // On Gorilla only position 1 gives directional weighting. On other
                         // families any non-zero position does.
-                        if (((IPositionAdjustment)(Adjustments[AdjustmentTypes.ProcessingAdjustmentType.Directionality.ToString()])).Position == 1)
+                        if (Adjustments[AdjustmentTypes.ProcessingAdjustmentType.Directionality.ToString()].Position == 1)
                         {
                             hiaintrument.SetParamValue(procMemType, ParamIdentifier._InputSignalWeightingFactor, 0.999);
                         }
@@ -1112,7 +1112,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 IAdjustment adjustment = m_parentInstrument.Adjustments["TelephoneBeepTonesEnabled"];
                 // Tones are enabled only when the instrument-level TelephoneBeepTonesEnabled
                 // adjustment exists and is at position 1.
-                if (adjustment != null && ((IPositionAdjustment)adjustment).Position == 1)
+                if (adjustment != null && adjustment.Position == 1)
                 {
                     parentInstrument.SetParamValue(MemoryTypeID.CircuitConfig, ParamIdentifier._MemoryChangeEnable, MemoryIndex, 1.0, false);
                     parentInstrument.SetParamValue(MemoryTypeID.CircuitConfig, ParamIdentifier._MemoryChangeToneEnable, MemoryIndex, 1.0, false);
@@ -1189,7 +1189,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                 //We cannot use the enable check, because BestFit can fitToAny() the memory if they are on (and overwrite the targetMemoryEnvironment), 
                 //potentially messing up this loop.
                 var audioStreamingEnabledAdj = memory.Adjustments["AudioStreamingOverrideEnabled"];
-                if(audioStreamingEnabledAdj == null || ((IPositionAdjustment)audioStreamingEnabledAdj).Position == 0)
+                if(audioStreamingEnabledAdj == null || audioStreamingEnabledAdj.Position == 0)
                 {
                     //for listening check, there is no audio streaming adjustment
                     return true;

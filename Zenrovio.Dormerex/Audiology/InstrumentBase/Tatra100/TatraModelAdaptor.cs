@@ -1235,7 +1235,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
 
             foreach (var matrix in matricies)
             {
-                RICReceiverMatrix thisMatrix = (RICReceiverMatrix)matrix.Key;
+                RICReceiverMatrix thisMatrix = matrix.Key;
                 //make EI id
                 int newEiId = ada.AudiologyConfigToEngineeringInstrumentID(
                     config.ProductFamilyID, config.StyleID,

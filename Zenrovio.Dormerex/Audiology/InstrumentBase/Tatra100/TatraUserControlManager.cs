@@ -55,7 +55,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100
                     if (value == false)
                     {
                         // are we trying to make them unlinked. Then... if rocker e2e is active ignore this call.
-                        if (this._instrument.Adjustments["GMRActiveE2E"] == null || ((IPositionAdjustment)this._instrument.Adjustments["GMRActiveE2E"]).Position != 1)
+                        if (this._instrument.Adjustments["GMRActiveE2E"] == null || this._instrument.Adjustments["GMRActiveE2E"].Position != 1)
                         {
                             this._hiaInstrument.SetParamValue(ActiveUserMemory, E2EMemoryParamId, 0);
                         }

@@ -206,7 +206,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                         // as is and only the stream mode is updated.
                         if (!CommonAdjustmentFunctions.IsRemoteMicOrMiniMobileEnabled(ParentInstrument))
                         {
-                            if (((IPositionAdjustment) streamingEnable).Position == 1)
+                            if (streamingEnable.Position == 1)
                             {
                                 // Telephone memories lose the streaming microphone whenever
                                 // streaming is on; other memories lose it only when the override

@@ -110,13 +110,13 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                 IMemory otherMemory;
                 foreach (IMemory myMemory in myHia.GetAllMemories())
                 {
-                    var myValue = ((IPositionAdjustment)myMemory.Adjustments["Directionality"]).Position;
+                    var myValue = myMemory.Adjustments["Directionality"].Position;
                     // Memories the other instrument lacks are skipped and their parameter is left
                     // untouched.
                     otherMemory = otherInstrument.GetMemory(myMemory.MemoryIndex);
                     if (otherMemory != null)
                     {
-                        var otherValue = ((IPositionAdjustment)otherMemory.Adjustments["Directionality"]).Position;
+                        var otherValue = otherMemory.Adjustments["Directionality"].Position;
                         int turnOnForOtherEar;
                         // The other ear is enabled per memory only when both Directionality
                         // positions match and the memory is not a cell phone memory; for example

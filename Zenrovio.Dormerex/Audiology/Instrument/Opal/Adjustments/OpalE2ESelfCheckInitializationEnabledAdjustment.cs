@@ -37,9 +37,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 
                 // Turning this switch off also forces the remote feature off if it was on, since
                 // that remote position depends on this switch.
-                if (e.NewPosition != 1 && ((IPositionAdjustment)remote).Position == 1)
+                if (e.NewPosition != 1 && remote.Position == 1)
                 {
-                    ((IPositionAdjustment)remote).Position = 0;
+                    remote.Position = 0;
                 }
             }
             base.OnSetPositionExternally(e);

@@ -43,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
         {
             base.OnParentSet();
 
-            m_taper = (Taper)((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(AdjustmentNameForTaper);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(AdjustmentNameForTaper);
             m_performanceStringList = ((HIAInstrument)m_parentInstrument).TaperLookup.FillPerformanceStringList(AdjustmentNameForPerformanceString, Taper);
             CalculateAndSetPerformanceString(m_position);
             UpdatePerformanceString(false, false);
@@ -147,7 +147,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             {
                 // On other firmware, choosing Tinnitus also writes the Live diag playback levels;
                 // Florence and newer use a different level-1 value.
-                if (ParentHIAInstrument.Definition.AudiologyInstrumentConfig.Firmware != (Definition.Firmware)Definition.Firmware.Dclass)  //Dclass uses different DiagParam values for Low-Power. Do not change them.
+                if (ParentHIAInstrument.Definition.AudiologyInstrumentConfig.Firmware != Definition.Firmware.Dclass)  //Dclass uses different DiagParam values for Low-Power. Do not change them.
                 {
                     if (HIAInstrumentBuilder.IsFlorenceFirmwareVersionOrHigher(ParentInstrument))
                     {
@@ -327,7 +327,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                 var enabledAdjustment = (IPositionAdjustment)memory.Adjustments["TinnitusEnabled"];
 
                 // Memories without a TinnitusEnabled adjustment count as not enabled.
-                if ((int?)enabledAdjustment?.Position == (int)HIAEnableAdjustment.Enabled)
+                if (enabledAdjustment?.Position == (int)HIAEnableAdjustment.Enabled)
                 {
                     return true;
                 }
@@ -384,7 +384,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                     // supports the tinnitus option.
                     foreach (var memory in ParentInstrument.Memories)
                     {
-                        ((IPositionAdjustment)memory.Adjustments["TinnitusEnabled"]).PositionChangeAttempted += TinnitusEnabledAdjustment_PositionChangeAttempted;
+                        memory.Adjustments["TinnitusEnabled"].PositionChangeAttempted += TinnitusEnabledAdjustment_PositionChangeAttempted;
                     }
                 }
 
@@ -410,7 +410,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                 {
                     foreach (var memory in ParentInstrument.Memories)
                     {
-                        ((IPositionAdjustment)memory.Adjustments["TinnitusEnabled"]).PositionChangeAttempted -= TinnitusEnabledAdjustment_PositionChangeAttempted;
+                        memory.Adjustments["TinnitusEnabled"].PositionChangeAttempted -= TinnitusEnabledAdjustment_PositionChangeAttempted;
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
 
         protected override void OnParentSet()
         {
-            m_taper = (Taper)((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
+            m_taper = ((HIAInstrument)m_parentInstrument).TaperLookup.GetAdjustmentTaper(m_name);
             CalculateAndSetPerformanceString(m_position);
         }
 
@@ -52,7 +52,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
             int myParameterValue = (int)Value;
 
             int wirelessRemoteType = (int)((IFittingMdaV2)((HIAInstrument)ParentInstrument).FittingMDA).WirelessRemoteType;
-            int newPosition = Taper.FindNearestPositionForValue((double)wirelessRemoteType);
+            int newPosition = Taper.FindNearestPositionForValue(wirelessRemoteType);
 
             if (Position == newPosition)
             {
@@ -92,7 +92,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                         otherAdj.SetPositionToNoneAndDisable();
                     }
                 }
-                else if (((IPositionAdjustment)ParentInstrument.Adjustments["RemoteControlEnabled"]).Position == (int)HIAEnableAdjustment.Enabled
+                else if (ParentInstrument.Adjustments["RemoteControlEnabled"].Position == (int)HIAEnableAdjustment.Enabled
                     && !otherAdj.Enabled)
                 {
                     otherAdj.Enable();

@@ -128,7 +128,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments
 
                         // A newly speech-capable indicator is moved to the global speech default
                         // level so it is audible at a comparable loudness.
-                        UpdateIndicatorLevelToAverageSpeechLevel((IndicatorID)ind, indicator);
+                        UpdateIndicatorLevelToAverageSpeechLevel(ind, indicator);
                     }
                     else if (wentOff)
                     {
@@ -158,7 +158,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Topaz.Adjustments
                         }
                         // Tone levels are recalculated for every indicator that lost speech, even
                         // if its frequency position was not touched.
-                        UpdateIndicatorLevelToAverageToneLevel((IndicatorID)ind, indicator);
+                        UpdateIndicatorLevelToAverageToneLevel(ind, indicator);
                     }
 
 

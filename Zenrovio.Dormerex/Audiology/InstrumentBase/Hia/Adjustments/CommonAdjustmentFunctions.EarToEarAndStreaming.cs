@@ -317,8 +317,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 IAdjustment dvc = ai.Adjustments["DigitalVolumeControlEnabled"];
 
                 // force the enable pseudo child into a 1 if pbm or dvc is 1
-                if (dvc != null && ((IPositionAdjustment)dvc).Position == 1 ||
-                        pbm != null && ((IPositionAdjustment)pbm).Position == 1)
+                if (dvc != null && dvc.Position == 1 ||
+                        pbm != null && pbm.Position == 1)
                 {
                     return 1;
                 }
@@ -341,7 +341,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 IAdjustment soms = ai.Adjustments["PushAndHoldSwitchPowerOnOffEnabled"];
 
                 // force the enable pseudo child into a 1 if the push and hold power switch is 1
-                if (soms != null && ((IPositionAdjustment)soms).Position == 1)
+                if (soms != null && soms.Position == 1)
                 {
                     return 1;
                 }
@@ -372,7 +372,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         {
                             if (mem.Adjustments["AudioStreamingOverrideEnabled"] != null)
                             {
-                                ((IPositionAdjustment)mem.Adjustments["AudioStreamingOverrideEnabled"]).Position = 1;
+                                mem.Adjustments["AudioStreamingOverrideEnabled"].Position = 1;
                                 ((HIAAdjustmentBase)mem.Adjustments["AudioStreamingOverrideEnabled"]).SetEnabledInternal(false);
                             }
                             // The per-memory streaming mic is reset only when no remote mic, mini
@@ -394,7 +394,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                             {
                                 if (mem.Adjustments["AudioStreamingOverrideEnabled"] != null)
                                 {
-                                    ((IPositionAdjustment)mem.Adjustments["AudioStreamingOverrideEnabled"]).Position = 1;
+                                    mem.Adjustments["AudioStreamingOverrideEnabled"].Position = 1;
                                     ((HIAAdjustmentBase)mem.Adjustments["AudioStreamingOverrideEnabled"]).SetEnabledInternal(false);
                                 }
                                 if (!IsAMicrophoneStreamerEnabled(ai))
@@ -408,7 +408,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                                 // user-editable unless the memory streams automatically.
                                 if (mem.Adjustments["AudioStreamingOverrideEnabled"] != null)
                                 {
-                                    ((IPositionAdjustment)mem.Adjustments["AudioStreamingOverrideEnabled"]).Position = 0;
+                                    mem.Adjustments["AudioStreamingOverrideEnabled"].Position = 0;
                                     ((HIAAdjustmentBase)mem.Adjustments["AudioStreamingOverrideEnabled"]).SetEnabledInternal(!mem.IsAutoStreamingMemory);
                                 }
                                 if (!IsAMicrophoneStreamerEnabled(ai))
@@ -431,7 +431,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                             {
                                 if (mem.Adjustments["AudioStreamingOverrideEnabled"] != null)
                                 {
-                                    ((IPositionAdjustment)mem.Adjustments["AudioStreamingOverrideEnabled"]).Position = 1;
+                                    mem.Adjustments["AudioStreamingOverrideEnabled"].Position = 1;
                                     ((HIAAdjustmentBase)mem.Adjustments["AudioStreamingOverrideEnabled"]).SetEnabledInternal(false);
                                 }
                                 if (!IsAMicrophoneStreamerEnabled(ai))
@@ -443,7 +443,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                             {
                                 if (mem.Adjustments["AudioStreamingOverrideEnabled"] != null)
                                 {
-                                    ((IPositionAdjustment)mem.Adjustments["AudioStreamingOverrideEnabled"]).Position = 0;
+                                    mem.Adjustments["AudioStreamingOverrideEnabled"].Position = 0;
                                     ((HIAAdjustmentBase)mem.Adjustments["AudioStreamingOverrideEnabled"]).SetEnabledInternal(!mem.IsAutoStreamingMemory);
                                 }
                                 if (!IsAMicrophoneStreamerEnabled(ai))
@@ -464,7 +464,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                             {
                                 if (mem.Adjustments["AudioStreamingOverrideEnabled"] != null)
                                 {
-                                    ((IPositionAdjustment)mem.Adjustments["AudioStreamingOverrideEnabled"]).Position = 1;
+                                    mem.Adjustments["AudioStreamingOverrideEnabled"].Position = 1;
                                 }
                                 if (!IsAMicrophoneStreamerEnabled(ai))
                                 {
@@ -556,14 +556,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // feature is moved to position 2 instead. With the remote control off or absent,
                 // streaming mode is dropped to 0.
                 if (ai.Adjustments["RemoteControlEnabled"] != null &&
-                    ((IPositionAdjustment)ai.Adjustments["RemoteControlEnabled"]).Position == 1)
+                    ai.Adjustments["RemoteControlEnabled"].Position == 1)
                 {
                     if (ai.Adjustments["RemoteControlSpecialFeature"] != null)
                     {
                         //force SFtype to be Start Stop aud Strm
-                        if (((IPositionAdjustment)ai.Adjustments["RemoteControlSpecialFeature"]).Position != 2)
+                        if (ai.Adjustments["RemoteControlSpecialFeature"].Position != 2)
                         {
-                            ((IPositionAdjustment)ai.Adjustments["RemoteControlSpecialFeature"]).Position = 2;
+                            ai.Adjustments["RemoteControlSpecialFeature"].Position = 2;
                             // The AS result is reported only when the position really moves away
                             // from something other than 2. An instrument already at 2 keeps the
                             // plain OpalDefaultFixForDenver result.
@@ -573,7 +573,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 }
                 else
                 {
-                    ((IPositionAdjustment)ai.Adjustments["AudioStreamingMode"]).Position = 0;
+                    ai.Adjustments["AudioStreamingMode"].Position = 0;
                     retVal = ForcedChangeType.OpalDefaultFixForDenverAS;
                 }
             }
@@ -601,8 +601,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Remote control device enabled
             {
                 if (ai.Adjustments["RemoteControlEnabled"] != null && (
-                    ((IPositionAdjustment)ai.Adjustments["RemoteControlEnabled"]).Position ==1 &&
-                    ((IPositionAdjustment)ai.Adjustments["RemoteControlType"]).Position == 0))  // Skype
+                    ai.Adjustments["RemoteControlEnabled"].Position ==1 &&
+                    ai.Adjustments["RemoteControlType"].Position == 0))  // Skype
                 {
                     HIAAdjustmentBase RCSpecialFeature = ai.Adjustments["RemoteControlSpecialFeature"] as HIAAdjustmentBase;
                     const int StratStopStreaming = 2;
@@ -613,9 +613,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     }
                 }
             }
-            else if (((IPositionAdjustment)ai.Adjustments["CellPhoneEntertainmentDeviceEnabled"]).Position == 1 ||
+            else if (ai.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position == 1 ||
                      (ai.Adjustments["RemoteControlEnabled"] != null 
-                     && ((IPositionAdjustment)ai.Adjustments["RemoteControlEnabled"]).Position == 1))
+                     && ai.Adjustments["RemoteControlEnabled"].Position == 1))
                 // Cell phone device enabled
             {
                 HIAAdjustmentBase RCSpecialFeature = ai.Adjustments["RemoteControlSpecialFeature"] as HIAAdjustmentBase;
@@ -635,7 +635,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (ai != null)
             {
                 if (ai.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null 
-                    && ((IPositionAdjustment)ai.Adjustments["CellPhoneEntertainmentDeviceEnabled"]).Position == 1)
+                    && ai.Adjustments["CellPhoneEntertainmentDeviceEnabled"].Position == 1)
                 {
                     CPEDEnabled = true;
                 }
@@ -653,7 +653,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 return true;
             }
 
-            return mmEnabled != null && ((IPositionAdjustment)mmEnabled).Position == 1;
+            return mmEnabled != null && mmEnabled.Position == 1;
         }
 
         public static bool IsAMicrophoneStreamerEnabled(IAudiologyInstrument ai)

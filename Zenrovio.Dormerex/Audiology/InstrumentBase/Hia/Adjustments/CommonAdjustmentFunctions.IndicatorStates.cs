@@ -140,7 +140,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 }                
             }
             else if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.DTMFToneAdjAvailable) &&
-                    ((Instrument.IPositionAdjustment)ai.Adjustments["DTMFVolumeControlEnabled"]).Position == 1)
+                    ai.Adjustments["DTMFVolumeControlEnabled"].Position == 1)
             {
                 // This branch is only reached when DTMF tone adjustment is available and its
                 // VC-enabled position is 1. The lookup and cast of DTMFVolumeControlEnabled happen

@@ -240,10 +240,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // A missing adjustment counts as off, so coil parameters are switched on when either
             // autocoil or telecoil has a position above zero and off otherwise.
             var vifthAutoTelecoil = memoryToSet.Adjustments["AutocoilEnabled"];
-            bool autocoil = vifthAutoTelecoil != null ? ((IPositionAdjustment)vifthAutoTelecoil).Position > 0 : false;
+            bool autocoil = vifthAutoTelecoil != null ? vifthAutoTelecoil.Position > 0 : false;
 
             var vifthTelecoilEnable = memoryToSet.Adjustments["TelecoilEnabled"];
-            bool telecoil = vifthTelecoilEnable != null ? ((IPositionAdjustment)vifthTelecoilEnable).Position > 0 : false;
+            bool telecoil = vifthTelecoilEnable != null ? vifthTelecoilEnable.Position > 0 : false;
 
             if (autocoil || telecoil)
             {
@@ -326,7 +326,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         (int)firmwareData.GetParamValue(MemoryTypeID.PresetSpecification, ParamIdentifier.GMPatchVoicePhraseNotificationData, 4)
                     };
 
-                    ushort[] notificationData = vpDataHandler.GetVoiceNotificationData(actualNotificationDataMemory.MemoryBlockSpecification.BaseInstrumentAddress, (uint)((IByteBuffer)actualNotificationDataMemory).Length, patches);
+                    ushort[] notificationData = vpDataHandler.GetVoiceNotificationData(actualNotificationDataMemory.MemoryBlockSpecification.BaseInstrumentAddress, (uint)actualNotificationDataMemory.Length, patches);
 
                     // Each ushort is narrowed to a byte by dropping its upper 8 bits. A null
                     // result from the handler is returned as null.
@@ -686,7 +686,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 {
                     bool bte = hiaInstrument.Definition.AudiologyInstrumentConfig.Style.ConvertToProductType() == ProductType.BTE;
                     IMemoryAdjustment directionality = memory.Adjustments["Directionality"];
-                    int directionalityPos = directionality != null ? ((IPositionAdjustment)directionality).Position : 0;
+                    int directionalityPos = directionality != null ? directionality.Position : 0;
                     bool isNaturalEarActive = memory.DirectionalityManager.IsNaturalEarActive;
                     // Directionality position 1 or an active natural-ear mode raises the location
                     // offset by 3 only on BTE style; every other case writes zeros.

@@ -73,8 +73,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
             double gHi = ai.GetParamValue(mem, ParamIdentifier.GHI, channelIndex);
 
             StringBuilder sb = new StringBuilder("Mem " + (memoryIndex + 1) + " Channel " + (channelIndex + 1) + "\r\n");
-            sb.Append("  Soft Position = " + ((IPositionAdjustment)ai.GetMemory(memoryIndex).Channels[channelIndex].Adjustments["GSoft"]).Position
-                + "   Loud Position = " + ((IPositionAdjustment)ai.GetMemory(memoryIndex).Channels[channelIndex].Adjustments["GLoud"]).Position + "\r\n");
+            sb.Append("  Soft Position = " + ai.GetMemory(memoryIndex).Channels[channelIndex].Adjustments["GSoft"].Position
+                + "   Loud Position = " + ai.GetMemory(memoryIndex).Channels[channelIndex].Adjustments["GLoud"].Position + "\r\n");
             foreach (var band in (ai.GetMemory(memoryIndex).Channels[channelIndex] as HIAChannel).GetContainedBands()) {
                 sb.Append("  Band" + band.BandIndex + " Position" + band.Position + "\r\n");
             }
@@ -257,8 +257,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
 
                         feedbackCancel.SetEnabledInternal(true);
                     }
-                    else if (adjustments["E2EPhoneStreamingMicGain"] != null && ((IPositionAdjustment)adjustments["E2EPhoneStreamingMicGain"]).Position != 4
-                        && adjustments["E2EPhoneStreamingMode"] != null && ((IPositionAdjustment)adjustments["E2EPhoneStreamingMode"]).Position != 0) {
+                    else if (adjustments["E2EPhoneStreamingMicGain"] != null && adjustments["E2EPhoneStreamingMicGain"].Position != 4
+                        && adjustments["E2EPhoneStreamingMode"] != null && adjustments["E2EPhoneStreamingMode"].Position != 0) {
                         feedbackCancel.SetEnabledInternal(true);
                     }
                     else {
@@ -567,8 +567,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
                         // always enabled. Inside it, the same mic-gain and mode rule as above
                         // applies.
                         if (memory.TargetMemoryEnvironment != MemoryEnvironment.E2E_PHONE_STREAMING
-                            || (adjustments["E2EPhoneStreamingMicGain"] != null && ((IPositionAdjustment)adjustments["E2EPhoneStreamingMicGain"]).Position != 4
-                            && adjustments["E2EPhoneStreamingMode"] != null && ((IPositionAdjustment)adjustments["E2EPhoneStreamingMode"]).Position != 0))
+                            || (adjustments["E2EPhoneStreamingMicGain"] != null && adjustments["E2EPhoneStreamingMicGain"].Position != 4
+                            && adjustments["E2EPhoneStreamingMode"] != null && adjustments["E2EPhoneStreamingMode"].Position != 0))
                         {
                             feedbackCancel.SetEnabledInternal(true);
                         }
@@ -637,7 +637,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
 
                         //Set on if either is enabled.
                         if (instDtmfVolumeControlEnabled != null && instDtmfRemoteProgramming != null) {
-                            if (((IPositionAdjustment)instDtmfVolumeControlEnabled).Position == 1 || ((IPositionAdjustment)instDtmfRemoteProgramming).Position == 1) {
+                            if (instDtmfVolumeControlEnabled.Position == 1 || instDtmfRemoteProgramming.Position == 1) {
                                 multiMemory.Position = 1;
                             }
                         }
@@ -645,13 +645,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
                         //DtmfVolumeControlEnabled is not found in firmware.
                         //Set Enable_MT according to Remote Programming only.
                         if (instDtmfVolumeControlEnabled == null && instDtmfRemoteProgramming != null) {
-                            multiMemory.Position = ((IPositionAdjustment)instDtmfRemoteProgramming).Position;
+                            multiMemory.Position = instDtmfRemoteProgramming.Position;
                         }
 
                         //RemoteProgrammingEnabled is not found in firmware.
                         //Set Enable_MT according to DtmfVolumeControlEnabled only.                        
                         if (instDtmfVolumeControlEnabled != null && instDtmfRemoteProgramming == null) {
-                            multiMemory.Position = ((IPositionAdjustment)instDtmfVolumeControlEnabled).Position;
+                            multiMemory.Position = instDtmfVolumeControlEnabled.Position;
                         }
                     }
                 }
@@ -670,7 +670,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
                 // This cast to IFittingMdaV2 followed by member access throws if FittingMDA does
                 // not implement that interface.
                 bool instPushButtonMixed = (hiaInstrument.FittingMDA as IFittingMdaV2).PushButtonMixed == 1;
-                bool instRemote = hiaInstrument.Adjustments["RemoteControlEnabled"] != null && (((IPositionAdjustment)hiaInstrument.Adjustments["RemoteControlEnabled"]).Position == 1);
+                bool instRemote = hiaInstrument.Adjustments["RemoteControlEnabled"] != null && (hiaInstrument.Adjustments["RemoteControlEnabled"].Position == 1);
 
                 // The single | operator evaluates every operand with no short-circuiting. That is
                 // harmless here because each operand is a plain bool. Only a memory still in
@@ -701,7 +701,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
         /// </summary>
         public static bool DoesTouchVCAllowVolumeControlChanges(HIAInstrument hiaInstrument) {
             IInstrumentAdjustment dtmfVolCtrl = hiaInstrument.Adjustments["DTMFVolumeControlEnabled"];
-            if (dtmfVolCtrl != null && ((IPositionAdjustment)dtmfVolCtrl).Position == 1) {
+            if (dtmfVolCtrl != null && dtmfVolCtrl.Position == 1) {
                 return true;
             }
 
@@ -720,7 +720,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
                 }
 
                 IInstrumentAdjustment ebw3RemoteControl = hiaInstrument.Adjustments["RemoteControlEnabled"];
-                if (ebw3RemoteControl != null && ((IPositionAdjustment)ebw3RemoteControl).Position == 1) {
+                if (ebw3RemoteControl != null && ebw3RemoteControl.Position == 1) {
                     return true;
                 }
             }
@@ -740,7 +740,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
             }
 
             IInstrumentAdjustment dtmfVolCtrl = hiaInstrument.Adjustments["DTMFVolumeControlEnabled"];
-            if (dtmfVolCtrl != null && ((IPositionAdjustment)dtmfVolCtrl).Position == 1) {
+            if (dtmfVolCtrl != null && dtmfVolCtrl.Position == 1) {
                 return true;
             }
 
@@ -751,7 +751,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
                 }
 
                 IInstrumentAdjustment ebw3RemoteControl = hiaInstrument.Adjustments["RemoteControlEnabled"];
-                if (ebw3RemoteControl != null && ((IPositionAdjustment)ebw3RemoteControl).Position == 1) {
+                if (ebw3RemoteControl != null && ebw3RemoteControl.Position == 1) {
                     return true;
                 }
             }
@@ -766,7 +766,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
         /// </summary>
         private static bool IsPushButtonMixedON(HIAInstrument ai) {
             IInstrumentAdjustment pushButtonMixed = ai.Adjustments["PushButtonMixed"];
-            if (pushButtonMixed != null && ((IPositionAdjustment)pushButtonMixed).Position == 1) {
+            if (pushButtonMixed != null && pushButtonMixed.Position == 1) {
                 return true;
             }
             return false;

@@ -236,11 +236,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // No physical VC, or the DTMF VC is enabled
             if ((hi.Adjustments["PhysicalVolumeControl"] == null)
-                || (hi.Adjustments["DTMFVolumeControlEnabled"] != null && ((IAdjustment)hi.Adjustments["DTMFVolumeControlEnabled"]).Value == 1))
+                || (hi.Adjustments["DTMFVolumeControlEnabled"] != null && hi.Adjustments["DTMFVolumeControlEnabled"].Value == 1))
             {
                 // The beep tone position is written as the enable value of every click and tone
                 // parameter. A position of 0 turns them all off.
-                double vcBeepTonesPosition = ((IPositionAdjustment)hi.Adjustments["VolumeControlBeepTonesEnabled"]).Position;
+                double vcBeepTonesPosition = hi.Adjustments["VolumeControlBeepTonesEnabled"].Position;
                 // Set VC Physical beep through adjust
                 hi.SetParamValue(MemoryTypeIDs.Single, ParamIDs.VolumeControlClickEnabled, vcBeepTonesPosition);
                 // Set software beep tone enabled
@@ -282,13 +282,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             int position;
             if (hia.Adjustments["CapSwitchVolumeControl"] != null)
             {
-                position = ((IPositionAdjustment)hia.Adjustments["CapSwitchVolumeControl"]).Position;
+                position = hia.Adjustments["CapSwitchVolumeControl"].Position;
             }
             else
             {
                 // Without a cap switch this path is reached only with NumericDigitalVC, and the
                 // DTMF control's position stands in.
-                position = ((IPositionAdjustment)hia.Adjustments["DTMFVolumeControl"]).Position;
+                position = hia.Adjustments["DTMFVolumeControl"].Position;
             }
 
             // New, old and attempted positions are all the current position, so the tones are
@@ -457,7 +457,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (paramIndex != (ParamIdentifier)(-1) && (int)paramLevel != -1)
             {
                 // If the position is at either end, set it to the higher level
-                if (e.NewPosition == 0 || e.NewPosition == ((IPositionAdjustment)csvc).MaxPosition)
+                if (e.NewPosition == 0 || e.NewPosition == csvc.MaxPosition)
                 {
                     levelValue = useNoAlerts ? 18 : (useModifiedVCLogic ? 14 : 8);
                 }
@@ -483,11 +483,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCDecreaseBeepTonesLevel");
             {
                 // Min Position
-                if (e.NewPosition == ((IPositionAdjustment)csvc).MaxPosition)
+                if (e.NewPosition == csvc.MaxPosition)
                 {
                     levelValue = useModifiedVCLogic ? 14 : 8;
                 }
-                else if (e.NewPosition >= ((IPositionAdjustment)csvc).MaxPosition - mid)
+                else if (e.NewPosition >= csvc.MaxPosition - mid)
                 {
                     levelValue = useModifiedVCLogic ? 13 : 9;
                 }
@@ -514,11 +514,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             paramLevel = (ParamIdentifierAcoustic)GetFirmwareParameterBasedOnVCIndexAndAdj(hia, "VCMinBeepTonesLevel");
             {
                 // Min Position
-                if (e.NewPosition == ((IPositionAdjustment)csvc).MaxPosition)
+                if (e.NewPosition == csvc.MaxPosition)
                 {
                     levelValue = useNoAlerts ? 17 : (useModifiedVCLogic ? 14 : 8);
                 }
-                else if (e.NewPosition >= ((IPositionAdjustment)csvc).MaxPosition - mid)
+                else if (e.NewPosition >= csvc.MaxPosition - mid)
                 {
                     levelValue = useNoAlerts ? 17 : (useModifiedVCLogic ? 13 : 9);
                 }
@@ -613,11 +613,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // is no digital VC.
             if (hia.Adjustments["DigitalVolumeControl"] != null)
             {
-                position = ((IPositionAdjustment)hia.Adjustments["DigitalVolumeControl"]).Position;
+                position = hia.Adjustments["DigitalVolumeControl"].Position;
             }
             else
             {
-                position = ((IPositionAdjustment)hia.Adjustments["DTMFVolumeControl"]).Position;
+                position = hia.Adjustments["DTMFVolumeControl"].Position;
             }
 
             // Passing the same position three times makes the call behave as touch and release

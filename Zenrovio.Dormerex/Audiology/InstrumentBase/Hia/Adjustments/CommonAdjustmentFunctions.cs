@@ -108,7 +108,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     {
                         // Position 0 with more than one step option gives 4 dB. A single-entry
                         // taper or any other position gives 8 dB.
-                        if (((IPositionAdjustment)instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE]).Position == 0)
+                        if (instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE].Position == 0)
                         {
                             if (instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE].Taper.Count <= 1)
                             {
@@ -138,7 +138,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     {
                         if (instrument.VolumeControlManager.IsAnyVolumeControlEnabled)
                         {
-                            if (((IPositionAdjustment)instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE]).Position == 0)
+                            if (instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE].Position == 0)
                             {
                                 if (instrument.Adjustments[StandardHIAAdjustmentNames.VOLUME_CONTROL_STEP_SIZE].Taper.Count <= 1)
                                 {
@@ -298,7 +298,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 if (adjustment is HIABeepTonesEnabledAdjustmentBase)
                 {
-                    ((IPositionAdjustment)adjustment).Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
+                    adjustment.Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
                 }
             }
 
@@ -306,20 +306,20 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             var memoryChangeBeepTonesEnabled = instrument.Adjustments[StandardHIAAdjustmentNames.MEMORY_CHANGE_BEEP_TONES_ENABLED];
             if (memoryChangeBeepTonesEnabled != null)
             {
-                ((IPositionAdjustment)memoryChangeBeepTonesEnabled).Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
+                memoryChangeBeepTonesEnabled.Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
             }
 
             var telephoneBeepTonesEnabled = instrument.Adjustments[StandardHIAAdjustmentNames.TELEPHONE_BEEP_TONES_ENABLED];
             if (telephoneBeepTonesEnabled != null)
             {
-                ((IPositionAdjustment)telephoneBeepTonesEnabled).Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
+                telephoneBeepTonesEnabled.Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
             }
 
             // Self-diagnosis enable is switched off together with the beep tones.
             var selfDiagEnabled = instrument.Adjustments[StandardHIAAdjustmentNames.SELFDIAG_ENABLED];
             if (selfDiagEnabled != null)
             {
-                ((IPositionAdjustment)selfDiagEnabled).Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
+                selfDiagEnabled.Position = 0;       // All the beep tones taper have zero as off so setting to zero will turn off the beep tone.
             }
         }
 
@@ -637,7 +637,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 {
                     // The flag is on if any listed adjustment is away from position 0. When no
                     // adjustment exists, the parameter is not written at all.
-                    isNoiseEnvironmentEnabled |= (((IPositionAdjustment)adjustment).Position != 0);
+                    isNoiseEnvironmentEnabled |= (adjustment.Position != 0);
                 }
 
                 hiaInstrument.SetParamValue(fwMemory, ParamIdentifier.EXP_NOISE_ENVIRONMENT_ENABLE, 0, isNoiseEnvironmentEnabled ? 1 : 0, false);
@@ -651,7 +651,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     bool isBeamFormingEnabled = false;
                     foreach (IAdjustment adjustment in beamformingAdjustmentsToCheck)
                     {
-                        isBeamFormingEnabled |= (((IPositionAdjustment)adjustment).Position != 0);
+                        isBeamFormingEnabled |= (adjustment.Position != 0);
                     }
 
                     hiaInstrument.SetParamValue(fwMemory, ParamIdentifier.EXP_BEAMFORMING_ENABLE, 0, isBeamFormingEnabled ? 1 : 0, false); // the HIGH_POS will always send 0 for non evanston hardware
@@ -668,7 +668,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     bool isDirectionalSpeechEnhancementEnabled = false;
                     foreach (IAdjustment adjustment in directionalSpeechEnhancementAdjustmentsToCheck)
                     {
-                        isDirectionalSpeechEnhancementEnabled |= (((IPositionAdjustment)adjustment).Position != 0);
+                        isDirectionalSpeechEnhancementEnabled |= (adjustment.Position != 0);
                     }
 
                     hiaInstrument.SetParamValue(fwMemory, ParamIdentifier.EXP_DIRECTIONAL_SPEECH_ENABLE, 0, isDirectionalSpeechEnhancementEnabled ? 1 : 0, false);
@@ -679,7 +679,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     bool isOninaEnabled = false;
                     foreach (IAdjustment adjustment in oninaAdjustmentsToCheck)
                     {
-                        isOninaEnabled |= (((IPositionAdjustment)adjustment).Position != 0);
+                        isOninaEnabled |= (adjustment.Position != 0);
                     }
 
                     hiaInstrument.SetParamValue(fwMemory, ParamIdentifier.EXP_IO_NOISE_ENABLE, 0, isOninaEnabled ? 1 : 0, false);

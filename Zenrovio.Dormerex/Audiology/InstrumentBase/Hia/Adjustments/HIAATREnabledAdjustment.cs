@@ -113,7 +113,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                 // Re-enabling ATR on the memory that already has it passes, so repeating the same
                 // request does not fail.
-                if (otherATR != 0.0 && otherATR != (double)memoryIndex)
+                if (otherATR != 0.0 && otherATR != memoryIndex)
                 {
                     // Un-Change the value.
                     e.NewPosition = e.OldPosition;

@@ -478,7 +478,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     /// </summary>
     public void StartFunctioningLikeDRUC(int newPosition)
     {
-      this._stepSize = (int) ((IAdjustment) this.m_parentInstrument.Adjustments["VolumeControlStepSize"]).Value;
+      this._stepSize = (int) this.m_parentInstrument.Adjustments["VolumeControlStepSize"].Value;
       this.m_taper = ((HIAInstrument) this.m_parentInstrument).TaperLookup.GetAdjustmentTaper(this.m_name + "_Step2dB");
       this.OnTaperChanged(EventArgs.Empty);
       this.m_performanceListFilled = false;
@@ -494,7 +494,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
     /// </summary>
     public void StopFunctioningLikeDRUC(int newPosition)
     {
-      this._stepSize = (int) ((IAdjustment) this.m_parentInstrument.Adjustments["VolumeControlStepSize"]).Value;
+      this._stepSize = (int) this.m_parentInstrument.Adjustments["VolumeControlStepSize"].Value;
       this.LoadTapers();
       this.OnTaperChanged(EventArgs.Empty);
       this.m_performanceListFilled = false;

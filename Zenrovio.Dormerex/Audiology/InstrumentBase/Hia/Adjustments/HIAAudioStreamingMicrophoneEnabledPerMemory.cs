@@ -118,11 +118,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // mobile is enabled; otherwise EntermMicMode stays 1.0, which is treated as Off.
             if (instrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"] != null || remoteMicOrMiniMobileEnabled)
             {
-                EntermMicMode = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicMode);
+                EntermMicMode = instrument.GetParamValue(memoryType, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicMode);
             }
 
             bool streamingOptionEnabled = false;
-            double streamingOption = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem);
+            double streamingOption = instrument.GetParamValue(memoryType, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.AudioStreamingOptionInMem);
             // AudioStreamingOptionInMem values 1.0 and 2.0 both count as streaming on; 0.0 means
             // the memory has no streaming override.
             if (streamingOption == 2.0 || streamingOption == 1.0)
@@ -140,7 +140,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
             else if (cpedEnabled || streamingOptionEnabled || remoteMicOrMiniMobileEnabled)
             {
-                imValue = instrument.GetParamValue(memoryType, (ParamIdentifier)Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicVolumeControl);
+                imValue = instrument.GetParamValue(memoryType, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicVolumeControl);
                 {
                     // CPED or remote mic takes priority over the per-memory streaming option when
                     // both are on.
@@ -418,7 +418,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 return;
 
             // first check.  If the CPED mode or remote mic are enabled AND the mic is off, the streamer mic mode will be set to on
-            int tsMuteMicOn = ((((cpedAdjustment != null && ((IPositionAdjustment)cpedAdjustment).Position == 1) /*always on*/) || remoteMicOrMiniMobileEnabled) && (base.Position == MIC_OFF)) ? 1 : 0;
+            int tsMuteMicOn = ((((cpedAdjustment != null && cpedAdjustment.Position == 1) /*always on*/) || remoteMicOrMiniMobileEnabled) && (base.Position == MIC_OFF)) ? 1 : 0;
 
             MemoryTypeID memory = CommonAdjustmentFunctions.GetFirmwareMemory(MemoryIndex);
             instrument.SetParamValue(memory, Zenrovio.Dormerex.Engineering.Firmware.ParamIdentifier.StreamerMicMode, tsMuteMicOn);
@@ -544,7 +544,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Check to see if tinnitus is on.
             IMemoryAdjustment adjustment = memory.Adjustments["TinnitusEnabled"];
-            if (adjustment == null || ((IPositionAdjustment)adjustment).Position == 0)
+            if (adjustment == null || adjustment.Position == 0)
             {
                 return false;
             }

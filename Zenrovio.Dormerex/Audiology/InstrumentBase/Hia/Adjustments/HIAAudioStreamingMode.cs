@@ -99,7 +99,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Override enable states are only recalculated while audio streaming is enabled on the
             // instrument.
-            if (((IPositionAdjustment)ParentInstrument.Adjustments["AudioStreamingEnabled"]).Position == 1)
+            if (ParentInstrument.Adjustments["AudioStreamingEnabled"].Position == 1)
             {
                 ChangeThingsThatAffectOtherAdjustments_EnabledPropertyOnly(new AdjustmentPositionChangeAttemptedEventArgs(valuePosition, valuePosition, valuePosition));
             }

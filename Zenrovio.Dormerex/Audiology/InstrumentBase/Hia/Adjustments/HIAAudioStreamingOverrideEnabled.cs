@@ -42,7 +42,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // When audio streaming is off on the instrument the change is rejected by restoring
             // the old position.
-            if (((Instrument.IPositionAdjustment)instrument.Adjustments["AudioStreamingEnabled"]).Position == 0/*Off*/)
+            if (instrument.Adjustments["AudioStreamingEnabled"].Position == 0/*Off*/)
             {
                 e.NewPosition = e.OldPosition;
                 return;
@@ -68,7 +68,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             }
             else
             {
-                int modeIndex = ((Instrument.IPositionAdjustment)this.ParentMemory.Adjustments["AudioStreamingMicrophoneEnabledPerMemory"]).Position;
+                int modeIndex = this.ParentMemory.Adjustments["AudioStreamingMicrophoneEnabledPerMemory"].Position;
                 // Mic positions 0 to 3 map to Always (2) and MIC_OFF (4) maps to Never (1); any
                 // other index leaves -1.
                 if (modeIndex == 0 || modeIndex == 1 || modeIndex == 2 || modeIndex == 3) // MIC ON; mic on persistent.
@@ -76,7 +76,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 else if (modeIndex == 4) // MIC OFF
                     paramValue = 1;//InMemStreamerBehaviors.Never;
 
-                int programmerAudioStreamingModeValue = ((Instrument.IPositionAdjustment)((HIAInstrument)this.ParentMemory.ParentInstrument).Adjustments["AudioStreamingMode"]).Position;
+                int programmerAudioStreamingModeValue = ((HIAInstrument)this.ParentMemory.ParentInstrument).Adjustments["AudioStreamingMode"].Position;
                 // Instrument mode 0 makes the override editable and mode 1 locks it.
                 switch (programmerAudioStreamingModeValue)
                 {
@@ -150,7 +150,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                             {
                                 Instrument.IMemoryAdjustment overrideAdjustment = m.Adjustments["AudioStreamingOverrideEnabled"];
                                 if (overrideAdjustment == null ||
-                                    ((Instrument.IPositionAdjustment)overrideAdjustment).Position == 0 /*Active*/)
+                                    overrideAdjustment.Position == 0 /*Active*/)
                                 {
                                     numAudioStreamingMemories++;
                                 }

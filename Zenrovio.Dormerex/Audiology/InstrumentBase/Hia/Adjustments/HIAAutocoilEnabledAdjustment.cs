@@ -120,7 +120,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 double otherAutocoil =
                     instrument.GetParamValue(MemoryTypeID.UserPresetMemoryIndex0, ParamIdentifier.AutocoilEnabled0);
 
-                if (otherAutocoil != 0.0 && otherAutocoil != (double)memoryIndex)
+                if (otherAutocoil != 0.0 && otherAutocoil != memoryIndex)
                 {
                     // Un-Change the value.
                     e.NewPosition = e.OldPosition;
@@ -170,7 +170,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             IAdjustment telecoilEnabledAdjustment = ParentMemory.Adjustments["TelecoilEnabled"];
             if (telecoilEnabledAdjustment != null)
             {
-                isAcoustic = isAcoustic || (((IPositionAdjustment)telecoilEnabledAdjustment).Position == 1);
+                isAcoustic = isAcoustic || (telecoilEnabledAdjustment.Position == 1);
             }
             isAcoustic |= ParentMemory.TargetMemoryEnvironment.IsReceiveStreamFromNonAcousticEnvironment();
 

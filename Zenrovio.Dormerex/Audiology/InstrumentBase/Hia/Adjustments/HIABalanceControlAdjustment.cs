@@ -141,7 +141,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // to Cros. Memories without one are ignored.
             bool crosIsEnabled = ParentInstrument.Memories.Any(memory =>
                 memory.Adjustments["CrosBiCrosMode"] != null
-                && ((IPositionAdjustment)memory.Adjustments["CrosBiCrosMode"]).Position ==
+                && memory.Adjustments["CrosBiCrosMode"].Position ==
                     (int)CrosBiCrosPosition.Cros);
             SetEnabled(crosIsEnabled);
         }

@@ -192,7 +192,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                 // The VoiceLanguage taper value at its current position decides the speech branch
                 // below.
-                double vcValue = vCAdjustment.Taper[((IPositionAdjustment)vCAdjustment).Position];
+                double vcValue = vCAdjustment.Taper[vCAdjustment.Position];
 
                 // For these four language values the speech index is looked up in the speech-tone
                 // alert table to see which module case applies.
@@ -551,14 +551,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                                 
                                 if (m_indicatorLevelAdjustmentName != "")
                                 {
-                                    double speechLevel = ((IAdjustment)m_parentInstrument.Adjustments[m_indicatorLevelAdjustmentName]).Value;
+                                    double speechLevel = m_parentInstrument.Adjustments[m_indicatorLevelAdjustmentName].Value;
                                     speechLevel = Math.Min(speechLevel, maxSpeechLevelIn_db);
                                     inst.SetParamValue(currentMemId, m_speechLevelParameter, chan, speechLevel);
                                 }
 
                                 if (m_indicatorLevelAdjustmentName2 != "")
                                 {
-                                    double speechLevel2 = ((IAdjustment)m_parentInstrument.Adjustments[m_indicatorLevelAdjustmentName2]).Value;
+                                    double speechLevel2 = m_parentInstrument.Adjustments[m_indicatorLevelAdjustmentName2].Value;
                                     speechLevel2 = Math.Min(speechLevel2, maxSpeechLevelIn_db);
                                     inst.SetParamValue(currentMemId, m_speechLevelParameter2, chan, speechLevel2);
                                 }
@@ -682,7 +682,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     // The DSP channel is derived from the frequency, so it must be set after the
                     // frequency taper value is known.
                     int dspChannel = inst.GetDSPChannelFromFrequency((int)Taper[newPosition]);
-                    inst.SetParamValue(m_memoryTypeID, this.m_chanIndexFirmwareParameter, chan, (double)dspChannel, false);
+                    inst.SetParamValue(m_memoryTypeID, this.m_chanIndexFirmwareParameter, chan, dspChannel, false);
                 }
                 // For these two channel parameters the unique tone enable is forced to 1,
                 // overriding the m_uniqueEnable written just above.

@@ -559,10 +559,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (areDynamicTapersSupported())
             {
                 ModelData modelData = ((HIAInstrument)ParentInstrument).EngineeringInstrument.Model.ModelData;
-                Curve outputCurve = new Curve((IDictionary<int, double>)modelData.GetValueSet(ModelDataComponent.MaxOutput));
+                Curve outputCurve = new Curve(modelData.GetValueSet(ModelDataComponent.MaxOutput));
                 if (modelData.Contains(ModelDataComponent.MaxOutputOffset))
                 {
-                    Curve offsetCurve = new Curve((IDictionary<int, double>)modelData.GetValueSet(ModelDataComponent.MaxOutputOffset));
+                    Curve offsetCurve = new Curve(modelData.GetValueSet(ModelDataComponent.MaxOutputOffset));
                     outputCurve.AddCurve(offsetCurve);
                 }
 

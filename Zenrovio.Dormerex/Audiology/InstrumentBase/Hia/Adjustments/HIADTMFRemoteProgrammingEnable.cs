@@ -122,7 +122,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 IAdjustment dtmfVolumeControlEnabledAdjustment = ParentInstrument.Adjustments["DTMFVolumeControlEnabled"];
                 // A missing volume-control adjustment counts the same as volume control turned
                 // off.
-                if (dtmfVolumeControlEnabledAdjustment == null || ((IPositionAdjustment)dtmfVolumeControlEnabledAdjustment).Position == 0)
+                if (dtmfVolumeControlEnabledAdjustment == null || dtmfVolumeControlEnabledAdjustment.Position == 0)
                 {
                     CommonAdjustmentFunctions.SetT2KeyMappings(hia, false);
                 }
@@ -132,7 +132,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 hia.SetParamValue(MemoryTypeID.eMemoryTypeIdAdaptiveProcessingGlobal, ParamIdentifier.eParamID_1406, Convert.ToDouble(e.NewPosition));
 
                 IAdjustment dtmfVolumeControlEnabledAdjustment = ParentInstrument.Adjustments["DTMFVolumeControlEnabled"];
-                if (dtmfVolumeControlEnabledAdjustment == null || ((IPositionAdjustment)dtmfVolumeControlEnabledAdjustment).Position == 0)
+                if (dtmfVolumeControlEnabledAdjustment == null || dtmfVolumeControlEnabledAdjustment.Position == 0)
                 {
                     hia.SetParamValue(MemoryTypeID.eMemoryTypeIdAdaptiveProcessingGlobal, ParamIdentifier.eParamID_1250, 0);
                 }
@@ -185,7 +185,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                 //  Otherwise, if Volume Control is also disabled, again - we need to take care of MuteTime
                 IAdjustment dtmfVolumeControlEnabledAdjustment = ParentInstrument.Adjustments["DTMFVolumeControlEnabled"];
-                if (dtmfVolumeControlEnabledAdjustment == null || ((IPositionAdjustment)dtmfVolumeControlEnabledAdjustment).Position == 0)
+                if (dtmfVolumeControlEnabledAdjustment == null || dtmfVolumeControlEnabledAdjustment.Position == 0)
                 {
                     return true;
                 }

@@ -40,7 +40,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // The lock parameters are written only when the special-feature beep adjustment is
             // missing or disabled.
             if (ParentInstrument.Adjustments["SpecialFeatureBeepToneEnabled"] == null ||
-                (ParentInstrument.Adjustments["SpecialFeatureBeepToneEnabled"] != null && !((IAdjustment)ParentInstrument.Adjustments["SpecialFeatureBeepToneEnabled"]).Enabled))
+                (ParentInstrument.Adjustments["SpecialFeatureBeepToneEnabled"] != null && !ParentInstrument.Adjustments["SpecialFeatureBeepToneEnabled"].Enabled))
             {
                 this.SetDTMFLockParameters(hia, e.NewPosition);
             }

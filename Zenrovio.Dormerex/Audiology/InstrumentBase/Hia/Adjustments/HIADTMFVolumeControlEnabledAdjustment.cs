@@ -133,7 +133,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 if (dtmfRemoteEnabled != null)
                 {
                     //dont restore what UI says if RemProg is enabled.
-                    if (((IPositionAdjustment)dtmfRemoteEnabled).Position == 1)
+                    if (dtmfRemoteEnabled.Position == 1)
                     {
                         hiaInstrument.SetParamValue(MemoryTypeID.HardwareAbstraction, ParamIdentifier.KeyMappingsEnableP2, 1);
                         CommonAdjustmentFunctions.SetT2KeyMappings(hiaInstrument, false);
@@ -169,16 +169,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 if (hiaInstrument.Adjustments["PhysicalVolumeControlEnabled"] != null)
                 {
-                    ((IPositionAdjustment)hiaInstrument.Adjustments["PhysicalVolumeControlEnabled"]).Position = 0;
+                    hiaInstrument.Adjustments["PhysicalVolumeControlEnabled"].Position = 0;
                 }
 
                 if (hiaInstrument.UserControlManager.IsAnalogRotaryVolumeControlEnabled)
                 {
-                    ((IPositionAdjustment)hiaInstrument.Adjustments["GestureRotate"]).Position = 0;
+                    hiaInstrument.Adjustments["GestureRotate"].Position = 0;
                 }
                 if (hiaInstrument.Adjustments["VolumeControlBeepTonesEnabled"] != null)
                 {
-                    ((IPositionAdjustment)hiaInstrument.Adjustments["VolumeControlBeepTonesEnabled"]).Position = 1;
+                    hiaInstrument.Adjustments["VolumeControlBeepTonesEnabled"].Position = 1;
                 }
             }
 

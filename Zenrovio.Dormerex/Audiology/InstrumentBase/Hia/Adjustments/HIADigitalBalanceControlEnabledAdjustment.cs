@@ -59,7 +59,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Capture the side before subscribing, so the first Changed event compares against the
             // current side rather than the default value.
             _instrumentSide = ParentInstrument.Side;
-            ((IManufacturerDataArea) ParentInstrument.FittingMDA).Changed += FittingMDA_Changed;
+            ParentInstrument.FittingMDA.Changed += FittingMDA_Changed;
             // Tapers depend on the side and product type, so they can only be chosen once the
             // parent is known.
             SetTapers();
@@ -279,7 +279,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Unsubscribe so the disposed adjustment no longer reacts to fitting MDA changes.
             if (ParentInstrument != null && ParentInstrument.FittingMDA != null)
             {
-                ((IManufacturerDataArea) ParentInstrument.FittingMDA).Changed -= FittingMDA_Changed;
+                ParentInstrument.FittingMDA.Changed -= FittingMDA_Changed;
             }
             base.PerformDispose();
         }

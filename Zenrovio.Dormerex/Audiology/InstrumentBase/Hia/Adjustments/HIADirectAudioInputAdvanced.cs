@@ -118,7 +118,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         private bool IsDynamicAdvantageOn()
         {
             IAdjustment dynamicAdvantage = ParentMemory.Adjustments["DynamicAdvantage"];
-            return dynamicAdvantage != null && dynamicAdvantage.Enabled && ((IPositionAdjustment)dynamicAdvantage).Position == 1;
+            return dynamicAdvantage != null && dynamicAdvantage.Enabled && dynamicAdvantage.Position == 1;
         }
 
         private void ChangeThingsThatAffectMyself(AdjustmentPositionChangeAttemptedEventArgs e)

@@ -54,7 +54,7 @@ using System.Text;
                         // The automatic adaptive taper is used only while the "AADAvailable"
                         // adjustment sits at position 1; if that adjustment is missing, the plain
                         // name is kept.
-                        if (aadAdjustment != null && ((IPositionAdjustment)aadAdjustment).Position == 1)
+                        if (aadAdjustment != null && aadAdjustment.Position == 1)
                         {
                             taperName = "AutomaticAdaptive" + m_name;
                         }

@@ -72,7 +72,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             HIAInstrument firmwareParameters = (HIAInstrument)m_parentInstrument;
             // The directionality position is read as a DirectionalityMode, so both adjustments
             // must share that numbering.
-            DirectionalityMode directionalityMode = ((DirectionalityMode)((IPositionAdjustment)ParentMemory.Adjustments["Directionality"]).Position);
+            DirectionalityMode directionalityMode = ((DirectionalityMode)ParentMemory.Adjustments["Directionality"].Position);
             if (!directionalityMode.IsFixed())
             {
                 MemoryTypeID firmwareMemory = CommonAdjustmentFunctions.GetFirmwareMemory(ParentMemory.MemoryIndex);
@@ -131,7 +131,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             else
             {
                 var directionalityAdjustment = ParentMemory.Adjustments["Directionality"];
-                if (directionalityAdjustment != null && ((DirectionalityMode)((IPositionAdjustment)directionalityAdjustment).Position).IsFixed())
+                if (directionalityAdjustment != null && ((DirectionalityMode)directionalityAdjustment.Position).IsFixed())
                 {// Revert position untill Directionality is not fixed mode.
                     // In a fixed mode the request is rejected by keeping the old position, and no
                     // parameter is written.

@@ -215,7 +215,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // Determine maximum VC dB per band
             Band band = memory.Bands[channel.ChannelIndex];
-            IPositionAdjustment adjustment = (IPositionAdjustment)band.Adjustment;
+            IPositionAdjustment adjustment = band.Adjustment;
 
             // The max position of the adjustment is equal to (gain limit in dB) / dB per band adjustment position.
             int maxLimitdBPerBand = adjustment.Position * DB_PER_BAND_ADJUSTMENT_POSITION;

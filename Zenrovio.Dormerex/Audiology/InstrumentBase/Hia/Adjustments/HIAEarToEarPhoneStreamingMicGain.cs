@@ -145,14 +145,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 {
                     int starNormalMemoryIndex = m_parentInstrument.FindStarNormalMemoryIndex();
                     IMemory starNormalMemory = m_parentInstrument.GetMemory(starNormalMemoryIndex);
-                    fbc.SetPositionInternally(((IPositionAdjustment)starNormalMemory.Adjustments["FeedbackCancellation"]).Position);
+                    fbc.SetPositionInternally(starNormalMemory.Adjustments["FeedbackCancellation"].Position);
 
                     if (e.OldPosition == (int)MicModes.DualModeDA)
                     {
                         if (this.ParentMemory.Adjustments["FeedbackCancellationSensitivity"] != null)
                         {
                             HIAFBCSensitivityAdjustment fbcSensitivity = (HIAFBCSensitivityAdjustment)this.ParentMemory.Adjustments["FeedbackCancellationSensitivity"];
-                            fbcSensitivity.SetPositionInternally(((IPositionAdjustment)starNormalMemory.Adjustments["FeedbackCancellationSensitivity"]).Position);
+                            fbcSensitivity.SetPositionInternally(starNormalMemory.Adjustments["FeedbackCancellationSensitivity"].Position);
                             fbcSensitivity.RefreshTaperEnabledStates();
                         }
                     }

@@ -228,11 +228,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         // Default sensitivity is 1 for MECO memories and 0 for all others.
                         if (isMECO)
                         {
-                            ((IPositionAdjustment)FBCSensitivityAdj).Position = 1;
+                            FBCSensitivityAdj.Position = 1;
                         }
                         else
                         {
-                            ((IPositionAdjustment)FBCSensitivityAdj).Position = 0;
+                            FBCSensitivityAdj.Position = 0;
                         }
                     }
                 }

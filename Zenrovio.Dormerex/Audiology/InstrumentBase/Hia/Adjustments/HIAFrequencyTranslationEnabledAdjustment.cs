@@ -63,7 +63,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             if (e.NewPosition == (byte)StateOrSetting.On && spatialHearingAdjustment != null)
             {
-                ((IPositionAdjustment)spatialHearingAdjustment).Position = (byte)StateOrSetting.Off;
+                spatialHearingAdjustment.Position = (byte)StateOrSetting.Off;
             }
         }
 
@@ -106,8 +106,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 IAdjustment ftGainAdjustment = ParentMemory.Adjustments[AudiologyString.Adjustment.FrequencyTranslationGain];
                 IAdjustment ftRangeAdjustment = ParentMemory.Adjustments[AudiologyString.Adjustment.FrequencyTranslationRange];
 
-                if (((IPositionAdjustment)ftGainAdjustment).Position != 0 ||
-                    ((IPositionAdjustment)ftRangeAdjustment).Position != 0)
+                if (ftGainAdjustment.Position != 0 ||
+                    ftRangeAdjustment.Position != 0)
                     return;
 
                 // This assumes FittingMDA is present. A null value would throw here.
@@ -144,13 +144,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // Apply the Results
                 if (isNormal)
                 {
-                    ((IPositionAdjustment)ftGainAdjustment).Position = FrequencyTranslation.BestFitGainPosition;
-                    ((IPositionAdjustment)ftRangeAdjustment).Position = FrequencyTranslation.BestFitNormalCandidateRangePosition;
+                    ftGainAdjustment.Position = FrequencyTranslation.BestFitGainPosition;
+                    ftRangeAdjustment.Position = FrequencyTranslation.BestFitNormalCandidateRangePosition;
                 }
                 else if (isBorderline)
                 {
-                    ((IPositionAdjustment)ftGainAdjustment).Position = FrequencyTranslation.BestFitGainPosition;
-                    ((IPositionAdjustment)ftRangeAdjustment).Position = FrequencyTranslation.BestFitBorderlineCandidateRangePosition;
+                    ftGainAdjustment.Position = FrequencyTranslation.BestFitGainPosition;
+                    ftRangeAdjustment.Position = FrequencyTranslation.BestFitBorderlineCandidateRangePosition;
                 }
             }
         }

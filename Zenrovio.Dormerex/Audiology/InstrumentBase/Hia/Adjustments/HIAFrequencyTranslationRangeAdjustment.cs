@@ -211,7 +211,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     hiaInstrument.SetParamValue(ftMemId, 
                                                 ParamIdentifier.FrequencyTranslationSplittingFilter, 
                                                 i, 
-                                                (double)splittingValues[i],
+                                                splittingValues[i],
                                                 false); // <- Bypass the Refresh(). We'll Refresh later.
                 }
                 _splittingFrequency = _rangeParamSet.SplittingFrequency;

@@ -144,7 +144,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             foreach (string participatingAdjName in participatingEnvDetectionEnabledFlagAdjustments)
             {
                 IAdjustment participatingAdj = ParentMemory.Adjustments[participatingAdjName];
-                anyEnabled |= ((IPositionAdjustment)participatingAdj).Position != 0;
+                anyEnabled |= participatingAdj.Position != 0;
             }
             engineeringInstrument.SetParamValue(currentMemory, ParamIdentifier.EnvironmentDetectionEnableFlag, 0, anyEnabled ? 1 : 0, false);
         }
@@ -155,7 +155,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             foreach (string participatingAdjName in participatingEnvAdaptationEnabledFlagAdjustments)
             {
                 IAdjustment participatingAdj = ParentMemory.Adjustments[participatingAdjName];
-                anyEnabled |= ((IPositionAdjustment)participatingAdj).Position != 0;
+                anyEnabled |= participatingAdj.Position != 0;
             }
             engineeringInstrument.SetParamValue(currentMemory, ParamIdentifier.EnvironmentAdaptationEnableFlag, 0, anyEnabled ? 1 : 0, false);
         }
@@ -166,7 +166,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             foreach (string participatingAdjName in participatingEnvDetWindMachNoiseEnabledFlagAdjustments)
             {
                 IAdjustment participatingAdj = ParentMemory.Adjustments[participatingAdjName];
-                anyEnabled |= ((IPositionAdjustment)participatingAdj).Position != 0;
+                anyEnabled |= participatingAdj.Position != 0;
             }
             engineeringInstrument.SetParamValue(currentMemory, ParamIdentifier.EnvDetWindMachNoiseEnableFlag, 0, anyEnabled ? 1 : 0, false);
         }

@@ -21,7 +21,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
         protected override void AdditionalPositionChangeLogic() {
             if(!m_supportsSSICommand) {
                 if(ParentInstrument.Adjustments["ReminderBeepTonesLevel"] != null) {
-                    ((IPositionAdjustment)ParentInstrument.Adjustments["ReminderBeepTonesLevel"]).Position = Position;
+                    ParentInstrument.Adjustments["ReminderBeepTonesLevel"].Position = Position;
                 }
             }
         }

@@ -74,7 +74,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             foreach (var channel in memory.Channels)
             {
-                var LowThresholdPosition = ((IPositionAdjustment)channel.Adjustments["LowThreshold"]).Position;
+                var LowThresholdPosition = channel.Adjustments["LowThreshold"].Position;
                 // Only 0, 2, 4 and 6 correspond to presets; any odd or other value stops the scan.
                 if (LowThresholdPosition == 0 || LowThresholdPosition == 2 || LowThresholdPosition == 4 || LowThresholdPosition == 6)
                 {

@@ -72,7 +72,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // and a VoiceLanguage adjustment is present.
             if (instrument.GetParamDefinition(MemoryTypeID.CURRENTMEMORY, m_asToneParameter, 0) != null && instrument.GetParamValue(MemoryTypeID.CURRENTMEMORY, m_asToneParameter, 0) == (double)ParameterValue_V2.UNCHECKED && VoiceLanguageAdjustment != null)
             {
-                double voice = VoiceLanguageAdjustment.Taper[((IPositionAdjustment)VoiceLanguageAdjustment).Position];
+                double voice = VoiceLanguageAdjustment.Taper[VoiceLanguageAdjustment.Position];
                 if (voice == (double)MemoryVoices.ANDROID ||
                       voice == (double)MemoryVoices.ANDROIDMALECHILD ||
                         voice == (double)MemoryVoices.SPANISHANDROIDSECONDARY ||

@@ -40,13 +40,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 		{
 			// Check if other per-memory microphone streamers are enabled
 			IPositionAdjustment cpedEnabled =
-				(IPositionAdjustment)ParentInstrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"];
+				ParentInstrument.Adjustments["CellPhoneEntertainmentDeviceEnabled"];
 			IInstrumentAdjustment remoteMicEnabled = ParentInstrument.Adjustments["RemoteMicEnabled"];
 
 			// Either adjustment may be absent on a given instrument; a missing one counts as not
 			// enabled.
 			return cpedEnabled?.Position == 1 || (remoteMicEnabled != null
-				&& ( (IPositionAdjustment)remoteMicEnabled ).Position == 1);
+				&& remoteMicEnabled.Position == 1);
 		}
 	}
 }

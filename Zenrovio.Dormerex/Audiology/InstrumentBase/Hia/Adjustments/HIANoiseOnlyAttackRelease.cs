@@ -29,13 +29,13 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
         protected override void OnSetPositionExternally(AdjustmentPositionChangeAttemptedEventArgs e)
         {
-            ((IPositionAdjustment)m_parentInstrument.Adjustments["OtherSpeechAttackRelease"]).Position = e.NewPosition;
+            m_parentInstrument.Adjustments["OtherSpeechAttackRelease"].Position = e.NewPosition;
             base.OnSetPositionExternally(e);
         }
 
         protected override void OnSetPositionInternally(AdjustmentPositionChangeAttemptedEventArgs e)
         {
-            ((IPositionAdjustment)m_parentInstrument.Adjustments["OtherSpeechAttackRelease"]).Position = e.NewPosition;
+            m_parentInstrument.Adjustments["OtherSpeechAttackRelease"].Position = e.NewPosition;
             base.OnSetPositionInternally(e);            
         }
     }

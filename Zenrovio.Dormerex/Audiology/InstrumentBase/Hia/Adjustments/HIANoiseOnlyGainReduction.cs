@@ -178,7 +178,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             //Keep OtherSpeechGainReduction synchronized with this adjustment
             if (ParentMemory.Adjustments.ContainsKey("OtherSpeechGainReduction"))
             {
-                ((IPositionAdjustment)ParentMemory.Adjustments["OtherSpeechGainReduction"]).Position = e.NewPosition;
+                ParentMemory.Adjustments["OtherSpeechGainReduction"].Position = e.NewPosition;
             }
         }
 

@@ -61,14 +61,14 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // The partner adjustment is optional. NoiseOnly sets this adjustment's Position back,
             // and that loop is assumed to stop when the position is unchanged.
             if (ParentInstrument.Adjustments.ContainsKey("NoiseOnlyAttackRelease"))
-                ((IPositionAdjustment)m_parentInstrument.Adjustments["NoiseOnlyAttackRelease"]).Position = e.NewPosition;
+                m_parentInstrument.Adjustments["NoiseOnlyAttackRelease"].Position = e.NewPosition;
             base.OnSetPositionExternally(e);
         }
 
         protected override void OnSetPositionInternally(AdjustmentPositionChangeAttemptedEventArgs e)
         {
             if (ParentInstrument.Adjustments.ContainsKey("NoiseOnlyAttackRelease"))
-                ((IPositionAdjustment)m_parentInstrument.Adjustments["NoiseOnlyAttackRelease"]).Position = e.NewPosition;
+                m_parentInstrument.Adjustments["NoiseOnlyAttackRelease"].Position = e.NewPosition;
             base.OnSetPositionInternally(e);
         }
     }

@@ -216,7 +216,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             //Keep NoiseOnlyGainReduction synchronized with this adjustment
             if (ParentMemory.Adjustments.ContainsKey("NoiseOnlyGainReduction"))
             {
-                ((IPositionAdjustment)ParentMemory.Adjustments["NoiseOnlyGainReduction"]).Position = e.NewPosition;
+                ParentMemory.Adjustments["NoiseOnlyGainReduction"].Position = e.NewPosition;
             }
         }
 

@@ -125,7 +125,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			if (hia.Definition.SupportsAudiologyFeature(AudiologyFeature.HasfullRangeDTMFVolumeControl) &&
 				 e.NewPosition == 1)
 			{
-				IPositionAdjustment dtmfAdjustment = (IPositionAdjustment)hia.Adjustments["DTMFVolumeControlEnabled"];
+				IPositionAdjustment dtmfAdjustment = hia.Adjustments["DTMFVolumeControlEnabled"];
 				dtmfAdjustment.Position = 0;
 
 				HIAInstrumentAdjustmentBase digitalVolumeControlRange =

@@ -130,7 +130,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             
             if (longPressAdjustment != null)
             {
-                ((IPositionAdjustment)longPressAdjustment).Position = this.Position == 1 ? 20 : 0;
+                longPressAdjustment.Position = this.Position == 1 ? 20 : 0;
 
                 
             }

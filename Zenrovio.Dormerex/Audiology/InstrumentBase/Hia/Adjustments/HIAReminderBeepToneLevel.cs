@@ -28,7 +28,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // levels for ReminderBeep are common to SSI package so manage it when SSI not supported.
             if (!m_supportsSSICommand && ParentInstrument.Adjustments["SelfDiagFailBeepToneLevel"] != null)
             {
-                ((IPositionAdjustment)ParentInstrument.Adjustments["SelfDiagFailBeepToneLevel"]).Position = Position;
+                ParentInstrument.Adjustments["SelfDiagFailBeepToneLevel"].Position = Position;
             }
         }
     }

@@ -245,7 +245,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Force the beeps to on if the reminder date is turned on in the fitting
             if (this.ParentInstrument.Adjustments.ContainsKey("ReminderBeepTonesEnabled") && e.NewPosition != (int)ReminderDateInterval.Off)
             {
-                ((IPositionAdjustment)this.ParentInstrument.Adjustments["ReminderBeepTonesEnabled"]).Position = (int)ReminderDateIntervalBeeps.On;
+                this.ParentInstrument.Adjustments["ReminderBeepTonesEnabled"].Position = (int)ReminderDateIntervalBeeps.On;
             }
 
             // The usage duration indicator depends on the reminder setting, so its available state

@@ -224,7 +224,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                                     CommonAdjustmentFunctions.SetAudioStreamingMicEnabledToDefault(memory, false);
                                 }
                             }
-                            else if (((IPositionAdjustment) memory.Adjustments["AudioStreamingOverrideEnabled"]).Position == 1 && audioStreamingMicEnabledPerMemoryAdjustment.Enabled)
+                            else if (memory.Adjustments["AudioStreamingOverrideEnabled"].Position == 1 && audioStreamingMicEnabledPerMemoryAdjustment.Enabled)
                             {
                                 CommonAdjustmentFunctions.SetAudioStreamingMicEnabledToDefault(memory, false);
                             }
@@ -258,7 +258,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 var miniMobileEnabled = ParentInstrument.Adjustments["MiniMobileEnabled"];
                 // A missing MiniMobile adjustment counts as disabled.
-                return miniMobileEnabled != null ? ((IPositionAdjustment) miniMobileEnabled).Position == 1 : false;
+                return miniMobileEnabled != null ? miniMobileEnabled.Position == 1 : false;
             }
 
             return true;

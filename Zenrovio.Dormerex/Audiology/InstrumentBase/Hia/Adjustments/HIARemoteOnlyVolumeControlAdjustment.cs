@@ -87,7 +87,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 // Regardless of whether or not trusted is set, we need to make sure we set the memory volume control value
                 foreach (IMemory memory in this.ParentInstrument.Memories)
                 {
-                    (m_parentInstrument.Model.ModelAdapter as HIAModelAdapter).ManuallyFireModelChangedEvent((int)memory.MemoryIndex);
+                    (m_parentInstrument.Model.ModelAdapter as HIAModelAdapter).ManuallyFireModelChangedEvent(memory.MemoryIndex);
                 }
             }
         }
@@ -133,7 +133,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             foreach (IMemory memory in this.ParentInstrument.GetAllMemories())
             {
-                MemoryTypeID typeID = CommonAdjustmentFunctions.GetFirmwareMemory((int)memory.MemoryIndex);
+                MemoryTypeID typeID = CommonAdjustmentFunctions.GetFirmwareMemory(memory.MemoryIndex);
                 // Each memory's feedback safety parameter follows the volume step so gain limits
                 // track the current volume.
                 hiaInstrument.SetParamValue(typeID, ParamIdentifier.EarGainFeedbackSafety, firmwarePosition);
@@ -145,7 +145,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // attenuation.
             foreach (IMemory memory in this.m_parentInstrument.GetAllMemories())
             {
-                (m_parentInstrument.Model.ModelAdapter as HIAModelAdapter).ManuallyFireModelChangedEvent((int)memory.MemoryIndex);
+                (m_parentInstrument.Model.ModelAdapter as HIAModelAdapter).ManuallyFireModelChangedEvent(memory.MemoryIndex);
             }
 
             // Don't write to the Fitting MDA here, because the model is out of sync.

@@ -202,7 +202,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             using (ReserveGainBandSynchronizer reserveGainBandSynchronizer = new ReserveGainBandSynchronizer(this.ParentInstrument, 0))
             {
-                if (reserveGainBandSynchronizer.SetReserveGain((int)Taper[(int)e.NewPosition]))
+                if (reserveGainBandSynchronizer.SetReserveGain((int)Taper[e.NewPosition]))
                 {
                     m_position = e.NewPosition;
                     CalculateAndSetPerformanceString(e.NewPosition);

@@ -109,12 +109,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 if(instrument.Adjustments[AdjustmentNames.SelfDiagPassBeepTonesEnabled] != null)
                 {
-                     ((IPositionAdjustment)instrument.Adjustments[AdjustmentNames.SelfDiagPassBeepTonesEnabled]).Position = 0;
+                     instrument.Adjustments[AdjustmentNames.SelfDiagPassBeepTonesEnabled].Position = 0;
                 }
 
                 if(instrument.Adjustments[AdjustmentNames.SelfDiagFailBeepTonesEnabled] != null)
                 {
-                    ((IPositionAdjustment)instrument.Adjustments[AdjustmentNames.SelfDiagFailBeepTonesEnabled]).Position = 0;
+                    instrument.Adjustments[AdjustmentNames.SelfDiagFailBeepTonesEnabled].Position = 0;
                 }
             }
 

@@ -27,7 +27,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         protected override void ChangeThingsThatAffectMyself(AdjustmentPositionChangeAttemptedEventArgs e)
         {
             var selfDiagEnabledAdjustment = ParentInstrument.Adjustments[AdjustmentNames.SelfDiagEnable];
-            if(selfDiagEnabledAdjustment != null && ((IPositionAdjustment)selfDiagEnabledAdjustment).Position == 0  /* remove selfDiagEnable grouping link as per e2ewp 7.3 spreadsheet*/)
+            if(selfDiagEnabledAdjustment != null && selfDiagEnabledAdjustment.Position == 0  /* remove selfDiagEnable grouping link as per e2ewp 7.3 spreadsheet*/)
             {
                 e.NewPosition = 0;
             }

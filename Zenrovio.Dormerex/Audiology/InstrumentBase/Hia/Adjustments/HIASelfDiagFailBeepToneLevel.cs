@@ -24,7 +24,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             if (!m_supportsSSICommand && ParentInstrument.Adjustments["ReminderBeepTonesLevel"] != null)
             {
-                ((IPositionAdjustment) ParentInstrument.Adjustments["ReminderBeepTonesLevel"]).Position = Position;
+                ParentInstrument.Adjustments["ReminderBeepTonesLevel"].Position = Position;
             }
         }
     }

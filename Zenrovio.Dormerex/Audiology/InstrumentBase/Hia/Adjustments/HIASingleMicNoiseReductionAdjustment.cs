@@ -96,7 +96,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			CalculateAndSetPerformanceString(e.NewPosition);
 
 			// Runs last so the environment flags see the parameter values just written.
-			CommonAdjustmentFunctions.SetCommonEnvironmentFlags((HIAInstrument)parentInstrument, ParentMemory.MemoryIndex);
+			CommonAdjustmentFunctions.SetCommonEnvironmentFlags(parentInstrument, ParentMemory.MemoryIndex);
 
 		}
 

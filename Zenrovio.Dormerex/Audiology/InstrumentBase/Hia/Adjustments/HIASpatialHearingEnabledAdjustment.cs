@@ -117,7 +117,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
 			// Turning spatial hearing on switches off frequency translation in this memory.
 			// Turning it off leaves frequency translation alone.
 			if( e.NewPosition == 1 && adj != null ) {
-				( (IPositionAdjustment)adj ).Position = 0;
+				adj.Position = 0;
 			}
 		}
 

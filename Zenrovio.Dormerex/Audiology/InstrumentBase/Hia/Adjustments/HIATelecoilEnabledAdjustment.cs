@@ -110,7 +110,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 			IAdjustment autocoilEnabledAdjustment = ParentMemory.Adjustments["AutocoilEnabled"];
 			if (autocoilEnabledAdjustment != null)
 			{
-				computedTelecoilEnabled = (computedTelecoilEnabled || ((IPositionAdjustment)autocoilEnabledAdjustment).Position == 1);
+				computedTelecoilEnabled = (computedTelecoilEnabled || autocoilEnabledAdjustment.Position == 1);
 			}
 			computedTelecoilEnabled |= ParentMemory.TargetMemoryEnvironment.IsReceiveStreamFromNonAcousticEnvironment();
 

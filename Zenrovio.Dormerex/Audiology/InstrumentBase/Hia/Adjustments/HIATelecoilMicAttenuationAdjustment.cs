@@ -169,7 +169,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         //--- coming back from MT and need to reset the feedback switch
                         int starMemIndex = m_parentInstrument.FindStarNormalMemoryIndex();
                         var memory = m_parentInstrument.GetMemory(starMemIndex);
-                        var newfeedbackswitch = ((IPositionAdjustment) memory.Adjustments["FeedbackCancellation"]).Position;
+                        var newfeedbackswitch = memory.Adjustments["FeedbackCancellation"].Position;
 
                         featureback.SetPositionInternally(newfeedbackswitch);
 
@@ -179,7 +179,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         {
                             var fsens = (HIAFBCSensitivityAdjustment) ParentMemory.Adjustments[
                                 "FeedbackCancellationSensitivity"];
-                            fsens.SetPositionInternally(((IPositionAdjustment) memory.Adjustments["FeedbackCancellationSensitivity"]).Position);
+                            fsens.SetPositionInternally(memory.Adjustments["FeedbackCancellationSensitivity"].Position);
                             // Enabled states are refreshed after the position is copied, so the
                             // sensitivity taper matches the restored feedback switch.
                             fsens.RefreshTaperEnabledStates();
@@ -198,8 +198,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     {
                         // && binds tighter than ||, so the test reads (telecoil on) or (autocoil
                         // on). A missing adjustment counts as off.
-                        if(telecoilenabled != null && ((IPositionAdjustment) telecoilenabled).Position == 1 ||
-                           autocoilenabled != null && ((IPositionAdjustment) autocoilenabled).Position == 1)
+                        if(telecoilenabled != null && telecoilenabled.Position == 1 ||
+                           autocoilenabled != null && autocoilenabled.Position == 1)
                         {
                             // Position 0 is set before disabling, so feedback is off and also
                             // locked.

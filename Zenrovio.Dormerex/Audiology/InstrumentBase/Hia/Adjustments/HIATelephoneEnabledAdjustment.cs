@@ -85,8 +85,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
 			// Telecoil counts as enabled when autocoil or telecoil is at position 1, or when the
 			// memory streams from a non-acoustic source.
-			bool computedTelecoilEnabled = (autocoilEnabledAdjustment != null && ((IPositionAdjustment)autocoilEnabledAdjustment).Position == 1)
-				|| (telecoilEnabledAdjustment != null && ((IPositionAdjustment)telecoilEnabledAdjustment).Position == 1);
+			bool computedTelecoilEnabled = (autocoilEnabledAdjustment != null && autocoilEnabledAdjustment.Position == 1)
+				|| (telecoilEnabledAdjustment != null && telecoilEnabledAdjustment.Position == 1);
 			computedTelecoilEnabled |= ParentMemory.TargetMemoryEnvironment.IsReceiveStreamFromNonAcousticEnvironment();
 
 

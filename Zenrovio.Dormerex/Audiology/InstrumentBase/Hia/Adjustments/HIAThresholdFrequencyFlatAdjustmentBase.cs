@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             if (ParentMemory.Adjustments[CommonStrings.kWCTaThresholdSpectrumTypeAdjustmentName] != null)
             {
                 return
-                    ((IPositionAdjustment)ParentMemory.Adjustments[CommonStrings.kWCTaThresholdSpectrumTypeAdjustmentName]).Position == (int)ThresholdSpectrumPosition.Flat;
+                    ParentMemory.Adjustments[CommonStrings.kWCTaThresholdSpectrumTypeAdjustmentName].Position == (int)ThresholdSpectrumPosition.Flat;
             }
             return true;
         }

@@ -69,10 +69,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         protected override bool SpectrumTypeAllowsThisToBeChangedRightNow()
         {
             return
-                ((IPositionAdjustment)ParentMemory.Adjustments[CommonStrings.kWCTaThresholdSpectrumTypeAdjustmentName])
+                ParentMemory.Adjustments[CommonStrings.kWCTaThresholdSpectrumTypeAdjustmentName]
                     .Position >=
                 (int)ThresholdSpectrumPosition.Soft &&
-                ((IPositionAdjustment)ParentMemory.Adjustments[CommonStrings.kWCTaThresholdSpectrumTypeAdjustmentName])
+                ParentMemory.Adjustments[CommonStrings.kWCTaThresholdSpectrumTypeAdjustmentName]
                     .Position <= (int)ThresholdSpectrumPosition.Average;
         }
 

@@ -266,7 +266,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Adjust the repeats based on the adjustment values
             var adjustments = ParentInstrument.Adjustments;
             // Reserve gain positions are 0 = off, 1 = unpaired, and anything higher = paired.
-            int rgPosition = ((IPositionAdjustment)adjustments["ReserveGain"]).Position;
+            int rgPosition = adjustments["ReserveGain"].Position;
 
             switch (rgPosition)
             {
@@ -291,7 +291,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
             // The attenuation position is shifted to be 1-based, so position 0 gives a limit of 1,
             // which puts one repeat on min; any higher limit puts one repeat on decrement instead.
-            var attenuationLimit = ((IPositionAdjustment)adjustments["VolumeControlAttenuationLimit"]).Position + 1;
+            var attenuationLimit = adjustments["VolumeControlAttenuationLimit"].Position + 1;
 
             if (attenuationLimit == 1)
             {
@@ -374,8 +374,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             // Get all the relevant values from the HI screen for this scheme to work
             var adjustments = ParentInstrument.Adjustments;
 
-            int reserveGainPosition = ((IPositionAdjustment)adjustments["ReserveGain"]).Position;
-            int attenuationLimit = ((IPositionAdjustment)adjustments["VolumeControlAttenuationLimit"]).Position + 1;
+            int reserveGainPosition = adjustments["ReserveGain"].Position;
+            int attenuationLimit = adjustments["VolumeControlAttenuationLimit"].Position + 1;
 
             bool isEnabled, isVisible;
             MemoryTypeID holderKeyForValue;

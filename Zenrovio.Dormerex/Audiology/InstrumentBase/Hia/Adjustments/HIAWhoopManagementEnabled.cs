@@ -129,7 +129,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                 {
                     // Position 1 is taken to mean feedback cancellation is on. Memories without
                     // that adjustment are skipped.
-                    if (memory.Adjustments["FeedbackCancellation"] != null && ((IPositionAdjustment)memory.Adjustments["FeedbackCancellation"]).Position == 1)
+                    if (memory.Adjustments["FeedbackCancellation"] != null && memory.Adjustments["FeedbackCancellation"].Position == 1)
                     {
                         feedbackCancellerisOn = true;
                         break;
@@ -164,7 +164,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 IAdjustment feedbackCancellerAdj = memory.Adjustments["FeedbackCancellation"];
 
-                if (feedbackCancellerAdj != null && ((IPositionAdjustment)feedbackCancellerAdj).Position == 1)
+                if (feedbackCancellerAdj != null && feedbackCancellerAdj.Position == 1)
                 {
                     feedbackCancellerisOn = true;
                     break;

@@ -61,7 +61,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
 
                 // The XML index must be a valid channel index in this memory, otherwise the
                 // indexer fails.
-                IAdjustment gsoft = (IAdjustment)mem.Channels[channelIndex].Adjustments["GSoft"];
+                IAdjustment gsoft = mem.Channels[channelIndex].Adjustments["GSoft"];
 
                 // Key example: a channel with index 3 gives "<gsoft name>#3". The number is
                 // formatted with the invariant culture so keys stay stable across locales.

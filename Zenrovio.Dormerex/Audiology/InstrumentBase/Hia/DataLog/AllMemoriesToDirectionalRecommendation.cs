@@ -43,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                     // mic must be fully failed, and the directional mic must not be.
                     conditionMet |= _directionalityAdj != null &&
                                     _directionalityAdj.Enabled && memory.Enabled &&
-                                    ((IPositionAdjustment)_directionalityAdj).Position != 1 &&
+                                    _directionalityAdj.Position != 1 &&
                                     AudiologyInstrument.SelfDiagnostics.OmniMicPercentGood == 0 &&
                                     AudiologyInstrument.SelfDiagnostics.DirMicPercentGood != 0;
                 }
@@ -65,7 +65,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 if (_directionalityAdj != null &&
                     _directionalityAdj.Enabled && memory.Enabled)
                 {
-                    ((IPositionAdjustment)_directionalityAdj).Position = 1; // Dir
+                    _directionalityAdj.Position = 1; // Dir
                 }
             }
         }

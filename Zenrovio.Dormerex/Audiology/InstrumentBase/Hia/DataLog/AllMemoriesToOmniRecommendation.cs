@@ -43,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                     // still has some good result.
                     conditionMet |= _directionalityAdj != null &&
                                     _directionalityAdj.Enabled && memory.Enabled &&
-                                    ((IPositionAdjustment)_directionalityAdj).Position != 0 &&
+                                    _directionalityAdj.Position != 0 &&
                                     AudiologyInstrument.SelfDiagnostics.DirMicPercentGood == 0 &&
                                     AudiologyInstrument.SelfDiagnostics.OmniMicPercentGood != 0;
                 }
@@ -65,7 +65,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 if (_directionalityAdj != null &&
                     _directionalityAdj.Enabled && memory.Enabled)
                 {
-                    ((IPositionAdjustment)_directionalityAdj).Position = 0; // Omni
+                    _directionalityAdj.Position = 0; // Omni
                 }
             }
         }

@@ -46,7 +46,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                     // Any one enabled memory with directionality at position 1 or 2 is enough,
                     // since results are OR-ed; the mic check needs exactly 50.0 percent good, an
                     // exact double comparison.
-                    conditionMet |= _directionalityAdj != null && (((IPositionAdjustment)_directionalityAdj).Position == 1 || ((IPositionAdjustment)_directionalityAdj).Position == 2)
+                    conditionMet |= _directionalityAdj != null && (_directionalityAdj.Position == 1 || _directionalityAdj.Position == 2)
                                     && AudiologyInstrument.SelfDiagnostics.DirMicPercentGood == 50.0 && memory.Enabled;
                 }
             }

@@ -45,7 +45,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                     // AND-ed over all memories, so one disabled memory, missing directionality or
                     // position other than 0 hides the tip; with no memories the earlier result
                     // stands.
-                    conditionMet &= _directionalityAdj != null && memory.Enabled && ((IPositionAdjustment)_directionalityAdj).Position == 0;
+                    conditionMet &= _directionalityAdj != null && memory.Enabled && _directionalityAdj.Position == 0;
                 }
             }
             // Assigned after the loop, replacing any earlier value.

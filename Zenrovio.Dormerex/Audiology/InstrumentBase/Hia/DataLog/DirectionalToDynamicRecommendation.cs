@@ -31,7 +31,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             // Shown to the user one-based: memory index 0 appears as memory 1.
             _displayText = string.Format(CultureInfo.CurrentCulture, AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationBtn3Init), memoryIndex + 1);
             // Falls back to a fixed undo string when the memory has no directionality adjustment.
-            _undoText = _directionalityAdj != null ? ((IUpDownAdjustment)_directionalityAdj).UndoText : AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationUndoBtn3);
+            _undoText = _directionalityAdj != null ? _directionalityAdj.UndoText : AudiologyTranslator.GetString(AudiologyStringKeys.DataLogRecommendationUndoBtn3);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             ConditionMet = DataLog.GetMemoryPercentageValue(MemoryType) > 0.0 && _directionalityAdj != null &&
                        _directionalityAdj.Enabled && AudiologyInstrument.GetMemory(MemoryIndex).Enabled && AudiologyInstrument.Definition.SupportsCircuitFeature(CircuitFeatures.AvantDynamicAdaptivFiltering)
                        && !AudiologyInstrument.IsFixedDirectional && _dataLogMemory.DirectionalPercentage < 0.98 && AudiologyInstrument.GetMemory(MemoryIndex).MemoryEnvironment != MemoryEnvironment.Eccidental 
-                       && !CommonAdjustmentFunctions.IsCoilMemoryEnvironment(AudiologyInstrument.GetMemory(MemoryIndex).MemoryEnvironment) && AudiologyInstrument.GetMemory(MemoryIndex).MemoryEnvironment != MemoryEnvironment.Coil_Mimic && ((IPositionAdjustment)_directionalityAdj).Position == 1;
+                       && !CommonAdjustmentFunctions.IsCoilMemoryEnvironment(AudiologyInstrument.GetMemory(MemoryIndex).MemoryEnvironment) && AudiologyInstrument.GetMemory(MemoryIndex).MemoryEnvironment != MemoryEnvironment.Coil_Mimic && _directionalityAdj.Position == 1;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         /// </summary>
         public override void ApplyRecommendation()
         {
-            ((IPositionAdjustment)_directionalityAdj).Position = 2;
+            _directionalityAdj.Position = 2;
         }
     }
 }

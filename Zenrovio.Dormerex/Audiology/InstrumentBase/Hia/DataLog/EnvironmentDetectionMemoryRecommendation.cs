@@ -60,7 +60,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             // Does nothing when no adjustment was assigned.
             if (_adjustment != null)
             {
-                ((IPositionAdjustment)_adjustment).Position = _newPositionForTheApply;
+                _adjustment.Position = _newPositionForTheApply;
             }
         }
 
@@ -118,7 +118,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 IAdjustment gainAdjustment = AudiologyInstrument.VolumeControlManager.GainAdjustment;
                 if (gainAdjustment != null)
                 {
-                    var gainPosition = ((IPositionAdjustment)gainAdjustment).Position;
+                    var gainPosition = gainAdjustment.Position;
                     // Adds the dynamic volume offset when that adjustment exists, else 0.
                     var DynamicVolume = (double?)((IPositionAdjustment)AudiologyInstrument.Adjustments["DynamicVolumeControl"])?.Position ?? 0;
                     // True when the logged average VC for the class is above the current gain plus

@@ -179,8 +179,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 
                 // Only base memory indexes are restored; hidden memories keep whatever state they
                 // already have.
-                dlm.DecreaseGainRecommendationHasBeenApplied = state.DecreaseHasBeenApplied((int)memoryIndex);
-                dlm.IncreaseGainRecommendationHasBeenApplied = state.IncreaseHasBeenApplied((int)memoryIndex);
+                dlm.DecreaseGainRecommendationHasBeenApplied = state.DecreaseHasBeenApplied(memoryIndex);
+                dlm.IncreaseGainRecommendationHasBeenApplied = state.IncreaseHasBeenApplied(memoryIndex);
             }
         }
 

@@ -33,7 +33,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
 
             // Without the adjustment, the standard undo text for machine noise gain reduction is
             // used.
-            _undoText = _adjustment != null ? ((IUpDownAdjustment)_adjustment).UndoText : AudiologyTranslator.GetString(AudiologyStringKeys.UndoMachineNoiseGainReduction);
+            _undoText = _adjustment != null ? _adjustment.UndoText : AudiologyTranslator.GetString(AudiologyStringKeys.UndoMachineNoiseGainReduction);
         }
 
         protected override bool EnvPercentageConditionMet()

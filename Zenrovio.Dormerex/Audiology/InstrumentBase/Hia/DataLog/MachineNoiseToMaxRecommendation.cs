@@ -67,7 +67,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             if (_machineNoiseAdj != null && _machineNoiseAdj.Taper.Count > 0)
             {
 
-                ((IPositionAdjustment)_machineNoiseAdj).Position = _machineNoiseAdj.Taper.Count - 1;
+                _machineNoiseAdj.Position = _machineNoiseAdj.Taper.Count - 1;
             }
         }
 

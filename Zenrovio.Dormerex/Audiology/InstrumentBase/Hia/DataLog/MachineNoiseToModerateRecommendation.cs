@@ -50,7 +50,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                 AudiologyInstrument.Memories[MemoryIndex].MemoryEnvironment != MemoryEnvironment.Telecoil &&
                 AudiologyInstrument.Memories[MemoryIndex].MemoryEnvironment != MemoryEnvironment.TelecoilFlipbeam &&
                 AudiologyInstrument.Memories[MemoryIndex].MemoryEnvironment != MemoryEnvironment.FrequencyTransposition &&
-                ((IPositionAdjustment)_machineNoiseAdj).Position == 1 && // Moderate
+                _machineNoiseAdj.Position == 1 && // Moderate
                 GainReductionConditionMet();
             
         }
@@ -60,7 +60,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             // Sets position 2 directly and does not check the taper length.
             if (_machineNoiseAdj != null)
             {
-                ((IPositionAdjustment)_machineNoiseAdj).Position = 2;  // Max
+                _machineNoiseAdj.Position = 2;  // Max
             }
         }
     }

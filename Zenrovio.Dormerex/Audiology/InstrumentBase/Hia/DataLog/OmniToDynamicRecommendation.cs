@@ -29,7 +29,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             _directionalityAdj = AudiologyInstrument.GetMemory(MemoryIndex).Adjustments[AdjustmentTypeKeys.Directionality];
 
             _undoText = (_directionalityAdj == null) ? AudiologyTranslator.GetString(AudiologyStringKeys.ToOff) :
-                        ((IUpDownAdjustment)_directionalityAdj).UndoText;
+                        _directionalityAdj.UndoText;
 
             // The one-based memory number is used; for example index 0 displays as memory 1 when
             // INDEX_TO_MEMORY_PROPERTY is 1.

@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
             // Without either adjustment the undo text is the generic "to off" string; a found
             // adjustment must implement IUpDownAdjustment.
             _undoText = (_adjustment == null) ? AudiologyTranslator.GetString(AudiologyStringKeys.ToOff) :
-                        ((IUpDownAdjustment)_adjustment).UndoText;
+                        _adjustment.UndoText;
         }
     }
 }

@@ -12,18 +12,18 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
     public enum FirmParameters
     {
         /// <summary>Gain at the compression threshold (the kneepoint), set from GSoft.</summary>
-        gainAtOutputCompressionThreshold = (int)ParamIdentifier.HearingAids_HearingAidsDefineAdaptiveExpansion_GainAtCompressionThr,
+        gainAtOutputCompressionThreshold = ParamIdentifier.HearingAids_HearingAidsDefineAdaptiveExpansion_GainAtCompressionThr,
 
         /// <summary>Gain at the expansion threshold, set from GAverage.</summary>
-        gainAtOutputExpansionThreshold = (int)ParamIdentifier.HearingAids_HearingAidsDefineAdaptiveExpansion_GainAtAdaptiveExpansionThr,
+        gainAtOutputExpansionThreshold = ParamIdentifier.HearingAids_HearingAidsDefineAdaptiveExpansion_GainAtAdaptiveExpansionThr,
 
         /// <summary>Compression ratio for speech between the two thresholds (ratio = 1 / (slope + 1)).</summary>
-        kSpeech = (int)ParamIdentifier.HearingAids_ExpandoCompress_Ratio,
+        kSpeech = ParamIdentifier.HearingAids_ExpandoCompress_Ratio,
 
         /// <summary>Expansion threshold in dB SPL.</summary>
-        expansionThreshold = (int)ParamIdentifierAcoustic.EXPANSION_THRESHOLD,
+        expansionThreshold = ParamIdentifierAcoustic.EXPANSION_THRESHOLD,
 
         /// <summary>Compression threshold in dB SPL.</summary>
-        kneepoint = (int)ParamIdentifierAcoustic.COMPRESSION_THRESHOLD,
+        kneepoint = ParamIdentifierAcoustic.COMPRESSION_THRESHOLD,
     }
 }

@@ -238,7 +238,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
                 // Writes 1 only for a volume-control gesture whose direction is increase; every
                 // other choice writes 0.
                 int value = gesture.PositionAsUserControlFunction.IsVolumeControl() && gesture.IsDirectionIncrease ? 1 : 0;
-                hearingInstrument.SetParamValue(MemoryTypeID.MEMORY_GENERAL, ParamIdentifier.VC_TAP_DIRECTION, (double)value);
+                hearingInstrument.SetParamValue(MemoryTypeID.MEMORY_GENERAL, ParamIdentifier.VC_TAP_DIRECTION, value);
             }
         }
 

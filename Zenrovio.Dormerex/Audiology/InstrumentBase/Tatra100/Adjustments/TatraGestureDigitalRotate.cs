@@ -58,7 +58,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // enabled state is refreshed afterwards.
             if (E2EAdjustment != null)
             {
-                ((IPositionAdjustment)E2EAdjustment).Position = PositionAsUserControlFunction.IsDisabled() ? 0 : 1;
+                E2EAdjustment.Position = PositionAsUserControlFunction.IsDisabled() ? 0 : 1;
                 E2EAdjustment.UpdateEnabledState();
             }
 

@@ -304,19 +304,19 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             if (m_parentMemory.Adjustments.ContainsKey(HIAAdjustmentNameStrings.NoiseOnlyGainReduction))
             {
                 var noiseOnlyGainReductionAdjustment = m_parentMemory.Adjustments[HIAAdjustmentNameStrings.NoiseOnlyGainReduction];
-                int noiseOnlyGainReductionAdjustmentPosition = ((IPositionAdjustment)noiseOnlyGainReductionAdjustment).Position;
+                int noiseOnlyGainReductionAdjustmentPosition = noiseOnlyGainReductionAdjustment.Position;
 
                 // The noise position is pulled up to the speech position, or down to at most
                 // speech + 3, and is otherwise left alone.
                 if (e.NewPosition > noiseOnlyGainReductionAdjustmentPosition)
                 {
-                    ((IPositionAdjustment)noiseOnlyGainReductionAdjustment).Position = e.NewPosition;
+                    noiseOnlyGainReductionAdjustment.Position = e.NewPosition;
                 }
                 else if (e.NewPosition < noiseOnlyGainReductionAdjustmentPosition)
                 {
                     if ((noiseOnlyGainReductionAdjustmentPosition - e.NewPosition) > MAX_DIFFERENCE_IN_SPEECHINNOISE_AND_NOISE_POSITIONS_ALLOWED)
                     {
-                        ((IPositionAdjustment)noiseOnlyGainReductionAdjustment).Position = e.NewPosition + MAX_DIFFERENCE_IN_SPEECHINNOISE_AND_NOISE_POSITIONS_ALLOWED;
+                        noiseOnlyGainReductionAdjustment.Position = e.NewPosition + MAX_DIFFERENCE_IN_SPEECHINNOISE_AND_NOISE_POSITIONS_ALLOWED;
                     }
                 }
             }

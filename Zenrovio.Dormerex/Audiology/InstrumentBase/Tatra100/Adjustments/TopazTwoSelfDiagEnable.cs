@@ -102,8 +102,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Adjustments
             // does not turn them on.
             if (e.NewPosition == 0)
             {
-                ((IPositionAdjustment)hiaInstrument.Adjustments["SelfDiagPassBeepTonesEnabled"]).Position = e.NewPosition;
-                ((IPositionAdjustment)hiaInstrument.Adjustments["SelfDiagFailBeepTonesEnabled"]).Position = e.NewPosition;
+                hiaInstrument.Adjustments["SelfDiagPassBeepTonesEnabled"].Position = e.NewPosition;
+                hiaInstrument.Adjustments["SelfDiagFailBeepTonesEnabled"].Position = e.NewPosition;
             }
 
             // The pass and fail indicator states are recalculated only when the definition

@@ -150,7 +150,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
 
                 // In music mode the soft target is a copy of the average target, so soft and
                 // average gains come out identical.
-                Curve softTargetCurve = (musicMECOMemory) ? (Curve)averageTargetCurve.CloneCurve() :
+                Curve softTargetCurve = (musicMECOMemory) ? averageTargetCurve.CloneCurve() :
                     Curve.SpectralConvert(target.SoftTargetCurve, dspFrequencies);
                 Curve loudTargetCurve =
                     Curve.SpectralConvert(target.LoudTargetCurve, dspFrequencies);
@@ -228,8 +228,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
             // any fine tune reads differences from it.
             TatraCoarseTune(instrument, targetCurves, memoryIndex, isLinearTarget, target, isSwapFit);
 
-            int[] inputFrequencies = ((SortedList<int, double>)instrument.Model.GetInputResolutionCurve()).Keys.ToArray();
-            int[] displayFrequencies = ((SortedList<int, double>)instrument.Model.GetDisplayResolutionCurve()).Keys.ToArray();
+            int[] inputFrequencies = instrument.Model.GetInputResolutionCurve().Keys.ToArray();
+            int[] displayFrequencies = instrument.Model.GetDisplayResolutionCurve().Keys.ToArray();
             CacheModelResult(inputFrequencies, displayFrequencies);
 
             int targetLevelIndex = Constants.SOFT_LEVEL_INDEX;
@@ -448,7 +448,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
             for (int channelIndex = 0; channelIndex < numChannels; channelIndex++)
             {
                 IChannel channel = memory.Channels[channelIndex];
-                IAdjustment adj = (IAdjustment)channel.Adjustments[adjName];
+                IAdjustment adj = channel.Adjustments[adjName];
                 AdjustGainCurveToOptimal(channel, memory, targetCurve, adj, modelCurveIndex);
             }
         }

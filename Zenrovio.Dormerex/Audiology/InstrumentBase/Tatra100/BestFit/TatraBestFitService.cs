@@ -727,10 +727,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
                             //the last channel is tied to channel 14
                             var rightChannel = memory.Channels[14];
                             var leftChannel = memory.Channels[15];
-                            ((IPositionAdjustment)leftChannel.Adjustments[ChannelAdjustment.GLoud]).Position = ((IPositionAdjustment)rightChannel.Adjustments[ChannelAdjustment.GLoud]).Position;
-                            ((IPositionAdjustment)leftChannel.Adjustments[ChannelAdjustment.GSoft]).Position = ((IPositionAdjustment)rightChannel.Adjustments[ChannelAdjustment.GSoft]).Position;
-                            ((IPositionAdjustment)leftChannel.Adjustments[ChannelAdjustment.GLoud]).Position = ((IPositionAdjustment)rightChannel.Adjustments[ChannelAdjustment.GLoud]).Position;
-                            ((IPositionAdjustment)leftChannel.Adjustments[ChannelAdjustment.GSoft]).Position = ((IPositionAdjustment)rightChannel.Adjustments[ChannelAdjustment.GSoft]).Position;
+                            leftChannel.Adjustments[ChannelAdjustment.GLoud].Position = rightChannel.Adjustments[ChannelAdjustment.GLoud].Position;
+                            leftChannel.Adjustments[ChannelAdjustment.GSoft].Position = rightChannel.Adjustments[ChannelAdjustment.GSoft].Position;
+                            leftChannel.Adjustments[ChannelAdjustment.GLoud].Position = rightChannel.Adjustments[ChannelAdjustment.GLoud].Position;
+                            leftChannel.Adjustments[ChannelAdjustment.GSoft].Position = rightChannel.Adjustments[ChannelAdjustment.GSoft].Position;
 
                             var rightMax = (IMaxOutputAdjustment)rightChannel.Adjustments[ChannelAdjustment.MaxOutput];
                             var leftMax = (IMaxOutputAdjustment)leftChannel.Adjustments[ChannelAdjustment.MaxOutput];
@@ -1596,7 +1596,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
                                 // minimum.
                                 foreach (var band in bands)
                                 {
-                                    ((IMinMaxMeasurableAdjustment)band.Adjustment).SetToMin();
+                                    band.Adjustment.SetToMin();
                                 }
                             }
                         }
@@ -1984,7 +1984,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.BestFit
                             new AdjustmentPositionChangeAttemptedEventArgs(
                                 (reserveGainAdjustment.Position == 0) ? 1 : 0, reserveGainAdjustment.Position, reserveGainAdjustment.Position));
 
-                        bool rgPosMoved = ((origRGPos != ((IPositionAdjustment)instrument.Adjustments[InstrumentAdjustment.ReserveGain]).Position));
+                        bool rgPosMoved = ((origRGPos != instrument.Adjustments[InstrumentAdjustment.ReserveGain].Position));
                         int volLimit = origVCALPos;
                         bool vcalMoved = volLimit != ((IPositionAdjustment)instrument.Adjustments[InstrumentAdjustment.VolumeControlAttenuationLimit])?.Position &&
                             instrument.Definition.AudiologyInstrumentConfig.ProductFamily.IsNarwhalOrNewerProductFamily();

@@ -55,10 +55,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.CompetitiveFit
             // with virtual device attachment, 3 otherwise.
             if (ai.Definition.SupportsAudiologyFeature(AudiologyFeature.VirtualDeviceAttachment))
             {
-                return ((IPositionAdjustment)ai.Adjustments["ExperienceManagerLevel"]).Position == 5;
+                return ai.Adjustments["ExperienceManagerLevel"].Position == 5;
             }
 
-            return ((IPositionAdjustment)ai.Adjustments["ExperienceManagerLevel"]).Position == 3;
+            return ai.Adjustments["ExperienceManagerLevel"].Position == 3;
         }
 
         private static bool TargetMatchAllUsingCompetitiveFitTarget(

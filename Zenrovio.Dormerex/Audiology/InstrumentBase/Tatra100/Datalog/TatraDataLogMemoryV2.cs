@@ -59,8 +59,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
                 case MemoryType.CustomMemory_2: this._dataLogMemoryBlock = MemoryTypeID.CustomMemory2; break;
             }
 
-            this._FSMNRNoiseInSpeechInNoiseGainReduction = new double[(int)m_numberOfChannels];
-            this._FSMNRSpeechInSpeechInNoiseGainReduction = new double[(int)m_numberOfChannels];
+            this._FSMNRNoiseInSpeechInNoiseGainReduction = new double[m_numberOfChannels];
+            this._FSMNRSpeechInSpeechInNoiseGainReduction = new double[m_numberOfChannels];
 
             base.Initialize(ai, useSampleLogData, memoryType, parentDataLog);
         }
@@ -269,8 +269,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             base.LoadData_GainReductionArrays(ai);
             EngineeringInstrument instrument = (EngineeringInstrument)(HIAInstrument)ai;
 
-            this._FSMNRNoiseInSpeechInNoiseGainReduction = new double[(int)m_numberOfChannels];
-            this._FSMNRSpeechInSpeechInNoiseGainReduction = new double[(int)m_numberOfChannels];
+            this._FSMNRNoiseInSpeechInNoiseGainReduction = new double[m_numberOfChannels];
+            this._FSMNRSpeechInSpeechInNoiseGainReduction = new double[m_numberOfChannels];
 
             var param = ParamIdentifier.SPNRActive;
 
@@ -352,7 +352,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             // Firmware taper values include the dynamic volume control offset, so that offset is
             // subtracted before converting to a position. When the adjustment is missing, nothing
             // is subtracted.
-            IAdjustment dynamicVolumeControlAdjustment = (IAdjustment)ai.Adjustments["DynamicVolumeControl"];
+            IAdjustment dynamicVolumeControlAdjustment = ai.Adjustments["DynamicVolumeControl"];
             if (null != dynamicVolumeControlAdjustment)
             {
                 dynamicVolumeControlValue = dynamicVolumeControlAdjustment.Value;
@@ -574,8 +574,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
         {
             base.LoadSampleData();
 
-            _FSMNRNoiseInSpeechInNoiseGainReduction = new double[(int)m_numberOfChannels];
-            _FSMNRSpeechInSpeechInNoiseGainReduction = new double[(int)m_numberOfChannels];
+            _FSMNRNoiseInSpeechInNoiseGainReduction = new double[m_numberOfChannels];
+            _FSMNRSpeechInSpeechInNoiseGainReduction = new double[m_numberOfChannels];
             _feedbackDetectionHistogram = new double[channelsForFBC];
             _feedbackFalseAlarmHistogram = new double[channelsForFBC];
             // Both populate methods write indexes 0–3 without checking the length, so they assume

@@ -155,7 +155,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
 					// A memory counts only with a positive epoch count and TinnitusEnabled at
 					// position 1 on the instrument.
-					if(memoryDataLog.IsAverageTinnitusStimulusLevelValid && ((IPositionAdjustment)ai.GetMemory((int)memoryType).Adjustments["TinnitusEnabled"]).Position == 1)
+					if(memoryDataLog.IsAverageTinnitusStimulusLevelValid && ai.GetMemory((int)memoryType).Adjustments["TinnitusEnabled"].Position == 1)
 					{
 						// Weights by each memory's usage share. Example: levels 4 and 10 with
 						// shares 0.75 and 0.25 give (3 + 2.5) / 1.0 = 5.5, rounded to 6.
@@ -266,7 +266,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
 				// Not valid or is simulated instrument... disable not active or not sufficient data logged per memory.
                 if (!IsAverageTinnitusStimulusLevelValid ||
-                    (_instrument != null && ((IPositionAdjustment)_instrument.GetMemory((int)m_memoryType).Adjustments["TinnitusEnabled"]).Position != 1) ||
+                    (_instrument != null && _instrument.GetMemory((int)m_memoryType).Adjustments["TinnitusEnabled"].Position != 1) ||
                     (m_parentDataLog.SufficientDataLogged() == false) ||
                     Math.Floor(m_parentDataLog.MemoryPercentage[m_memoryType] * 100.0) == 0.0)
 				{

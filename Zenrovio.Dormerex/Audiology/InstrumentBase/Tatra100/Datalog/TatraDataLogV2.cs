@@ -461,7 +461,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             int AvgBatteryCompleteMinutes = 0;
             if (m_batteryCount != 0)
             {
-                AvgBatteryCompleteMinutes = (int)Math.Round((double)_currentBatteryHours / (double)m_batteryCount, 
+                AvgBatteryCompleteMinutes = (int)Math.Round((double)_currentBatteryHours / m_batteryCount, 
                                                             MidpointRounding.AwayFromZero);
             }
             // The rounded value goes into the hours argument of the TimeSpan.

@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             {
                 this._dataLogMemory.DecreaseGainRecommendationHasBeenApplied = true;
 
-                IAdjustment dvc = AudiologyInstrument.Adjustments["DynamicVolumeControl"] as IAdjustment;
+                IAdjustment dvc = AudiologyInstrument.Adjustments["DynamicVolumeControl"];
                 double dvcFixedOffset = ((dvc != null) ? dvc.Value : 0d);
   
                 // Half of the gap between the VC value and the taper at the logged position (plus
@@ -45,7 +45,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
         protected override bool VolumeControlConditionMet()
         {
-            IAdjustment dvcAdjustment = AudiologyInstrument.Adjustments["DynamicVolumeControl"] as IAdjustment;
+            IAdjustment dvcAdjustment = AudiologyInstrument.Adjustments["DynamicVolumeControl"];
             double dvcFixedOffset = ((dvcAdjustment != null) ? dvcAdjustment.Value : 0d);
 
             // True only when the VC value, less the DVC offset, exceeds the logged taper point by

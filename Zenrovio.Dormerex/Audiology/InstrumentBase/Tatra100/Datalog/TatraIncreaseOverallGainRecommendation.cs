@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             {
                 this._dataLogMemory.IncreaseGainRecommendationHasBeenApplied = true;
 
-                IAdjustment dvc = AudiologyInstrument.Adjustments["DynamicVolumeControl"] as IAdjustment;
+                IAdjustment dvc = AudiologyInstrument.Adjustments["DynamicVolumeControl"];
                 double dvcFixedOffset = ((dvc != null) ? dvc.Value : 0d);
 
                 // The DVC offset is truncated to an int before the halving; the half of the gap is
@@ -43,7 +43,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
 
         protected override bool VolumeControlConditionMet()
         {
-            IAdjustment dvcAdjustment = AudiologyInstrument.Adjustments["DynamicVolumeControl"] as IAdjustment;
+            IAdjustment dvcAdjustment = AudiologyInstrument.Adjustments["DynamicVolumeControl"];
             double dvcFixedOffset = ((dvcAdjustment != null) ? dvcAdjustment.Value : 0d);
 
             // True only when the logged taper point exceeds the VC value by more than 2, after the

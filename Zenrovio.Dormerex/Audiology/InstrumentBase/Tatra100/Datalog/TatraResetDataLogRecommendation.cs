@@ -31,8 +31,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog
             // simulated data is never offered a reset.
             ConditionMet = (usageCheck || dateCheck)
                 && !DataLog.ResetDataLogRecommendationHasBeenApplied
-                && !((IDataLog)DataLog).IsDataRetrieved
-                && !((IDataLog)DataLog).IsDataSimulated;
+                && !DataLog.IsDataRetrieved
+                && !DataLog.IsDataSimulated;
         }
 
         public override void ApplyRecommendation()

@@ -108,7 +108,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.E2EHelpers
         {
             return memory != null
                 && memory.Adjustments["E2EPhoneStreamingMode"] != null
-                && ((IPositionAdjustment)memory.Adjustments["E2EPhoneStreamingMode"]).Position == (int)E2EPhoneStreamingMode.Sender;
+                && memory.Adjustments["E2EPhoneStreamingMode"].Position == (int)E2EPhoneStreamingMode.Sender;
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.E2EHelpers
         {
             if (memory != null && memory.Adjustments["E2EPhoneStreamingMode"] != null)
             {
-                ((IPositionAdjustment)memory.Adjustments["E2EPhoneStreamingMode"]).Position = newPosition;
+                memory.Adjustments["E2EPhoneStreamingMode"].Position = newPosition;
             }
         }
 

@@ -90,7 +90,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.ModelCalculations
                 // For HiN13+, Synch mics offset is needed
                 if (((IFittingMdaV1)m_hiaInstrument.FittingMDA).FittingFormula.IsSpatialHearingSupported() &&
                     hiaInstrument.GetMemory(modelCalculation.MemoryIndex).Adjustments["SpatialHearingEnabled"] != null &&
-                    ((IPositionAdjustment)
+                    (
                         hiaInstrument.GetMemory(modelCalculation.MemoryIndex).Adjustments["SpatialHearingEnabled"])
                     .Position == 1)
                     // 1 since the Position maps to enums UserTestState (Disable=0,Enable=1) present under Fitting.Instrument namespace. 

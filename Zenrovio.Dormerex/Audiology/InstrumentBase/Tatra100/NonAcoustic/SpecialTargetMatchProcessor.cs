@@ -94,7 +94,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.NonAcoustic
             var spatialHearingShouldBeEnabled = Tesla.DoesCurrentInstrumentStateSupportSpatialHearing(instrument, newEnvironment) ? 1 : 0;
 
             // If the enabled state has changed, then we need to do a target match
-            if (spatialHearingShouldBeEnabled != ((IPositionAdjustment)normalMemorySpatialHearingAdjustment).Position &&
+            if (spatialHearingShouldBeEnabled != normalMemorySpatialHearingAdjustment.Position &&
                 newEnvironment != MemoryEnvironment.SingingTraining &&
                 targetVariableProvider != null &&
                 targetVariableProvider.GetIsInstrumentReady(instrument.Side))
@@ -266,11 +266,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.NonAcoustic
             // Max output is raised per channel only when the instrument-level adjustment exists
             // and sits at position 1; any other position leaves channels unchanged.
             if (currentOclPlusEnabledAdjustment != null &&
-                ((IPositionAdjustment)currentOclPlusEnabledAdjustment).Position == 1)
+                currentOclPlusEnabledAdjustment.Position == 1)
             {
                 foreach (var channel in memory.Channels)
                 {
-                    ((IMinMaxMeasurableAdjustment)channel.Adjustments["MaxOutput"]).SetToMax();
+                    channel.Adjustments["MaxOutput"].SetToMax();
                 }
             }
         }

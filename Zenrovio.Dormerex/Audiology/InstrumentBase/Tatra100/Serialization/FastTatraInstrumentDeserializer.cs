@@ -36,7 +36,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization
         {
             _tatraInstrument = tatraInstrument;
             _serializationHelper = serializationHelper;
-            _destEngineeringInstrument = (EngineeringInstrument)(HIAInstrument)tatraInstrument;
+            _destEngineeringInstrument = (EngineeringInstrument)tatraInstrument;
 
             _serializedData = serializedData;
 
@@ -60,7 +60,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization
 
             _tatraInstrument = tatraInstrument;
             _serializationHelper = serializationHelper;
-            _destEngineeringInstrument = (EngineeringInstrument)(HIAInstrument)tatraInstrument;
+            _destEngineeringInstrument = (EngineeringInstrument)tatraInstrument;
 
             // The product family id stored in the outer container is not read here; only the inner
             // instrument data is used.

@@ -25,7 +25,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization
         public FastTatraInstrumentSerializer( TatraInstrument tatraInstrument, SerializationType serializeType )
         {
             _tatraInstrument = tatraInstrument;
-            _engineeringInstrument = ( EngineeringInstrument ) ( HIAInstrument ) _tatraInstrument;
+            _engineeringInstrument = ( EngineeringInstrument ) _tatraInstrument;
 
             _dataBucket = new TatraDataForGpbSerialization();
 
@@ -101,7 +101,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization
             {
                 foreach( IMemory memory in _tatraInstrument.Memories.Where( mem => ( mem.SelfLearning != null ) ) )
                 {
-                    _dataBucket.SelfLearningStates.Add( ( IGpbSerializable ) memory.SelfLearning );
+                    _dataBucket.SelfLearningStates.Add( memory.SelfLearning );
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Serialization
 
         public void SerializeSelfDiagnostics()
         {
-            _dataBucket.SelfDiagnostics = GpbSerializer.Serialize( ( IGpbSerializable ) _tatraInstrument.SelfDiagnostics );
+            _dataBucket.SelfDiagnostics = GpbSerializer.Serialize( _tatraInstrument.SelfDiagnostics );
         }
 
 

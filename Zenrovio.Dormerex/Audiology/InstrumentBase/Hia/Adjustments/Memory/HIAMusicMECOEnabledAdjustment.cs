@@ -164,7 +164,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory
             // Nothing to update unless music MECO is supported and on, and any target uses a high-slope rule.
             var shouldBeDefaultGainTarget =
                 !instrument.Definition.SupportsAudiologyFeature(AudiologyFeature.MusicMeco)
-                || (((IPositionAdjustment)meco).Position != (int)OnOff.On)
+                || (meco.Position != (int)OnOff.On)
                 || (target != null && target.FittingRule != FittingFormula.DslHighSlope && target.FittingRule != FittingFormula.FirstFitHighSlope);
 
             if (shouldBeDefaultGainTarget)

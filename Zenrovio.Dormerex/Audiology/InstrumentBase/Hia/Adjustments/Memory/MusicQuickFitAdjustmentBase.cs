@@ -23,7 +23,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments.Memory
         {
             // Throws if the name is already present, or if the adjustment does not also implement
             // IPositionAdjustment.
-            Adjustments.Add(name, (IPositionAdjustment)adjustment);
+            Adjustments.Add(name, adjustment);
         }
 
         public override void Increment()

@@ -52,8 +52,8 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tesla.TinnitusUserContro
         public override void SetTinnitusLevelControlRangeParameters()
         {
             var parentInstrument = (HIAInstrument)ParentInstrument;
-            int reserveOutputPosition = ((IPositionAdjustment)ParentInstrument.Adjustments["TinnitusLevelControlReserveOutput"]).Position;
-            int attenuationLimitPosition = ((IPositionAdjustment)ParentInstrument.Adjustments["TinnitusLevelControlAttenuationLimit"]).Position;
+            int reserveOutputPosition = ParentInstrument.Adjustments["TinnitusLevelControlReserveOutput"].Position;
+            int attenuationLimitPosition = ParentInstrument.Adjustments["TinnitusLevelControlAttenuationLimit"].Position;
 
             parentInstrument.SetParamValue(MemoryTypeID.ActiveMemory, ParamIdentifier.Instrument12, 18);
             int paramPosition = (int)parentInstrument.GetParamValue(MemoryTypeID.ActiveMemory, ParamIdentifier.Instrument12);
@@ -120,7 +120,7 @@ namespace Zenrovio.Dormerex.Audiology.Feature.Providers.Tesla.TinnitusUserContro
         {
             int maxReserveOutputPosition = 0;
             if (ParentInstrument.Adjustments["TinnitusLevelControlAttenuationLimit"] != null)
-                maxReserveOutputPosition = ((IPositionAdjustment)ParentInstrument.Adjustments["TinnitusLevelControlAttenuationLimit"]).Position;
+                maxReserveOutputPosition = ParentInstrument.Adjustments["TinnitusLevelControlAttenuationLimit"].Position;
 
             var stepsUpAndDown = new StepsUpAndDownBasedOnStepSizeAndReserveOutput
             {
