@@ -21,12 +21,12 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
         /// <summary>
         /// Track the number of bytes transmitted.
         /// </summary>
-        private ulong _bytesTransmitted = (ulong)0;
+        private ulong _bytesTransmitted = 0;
 
         /// <summary>
         /// Track the number of bytes received.
         /// </summary>
-        private ulong _bytesReceived = (ulong)0;
+        private ulong _bytesReceived = 0;
 
         /// <summary>
         /// Track the current programmer type being used (Hipro, Noahlink, CF2, etc...).

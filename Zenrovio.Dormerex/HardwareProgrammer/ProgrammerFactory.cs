@@ -77,7 +77,7 @@ namespace Zenrovio.Dormerex.HardwareProgrammer
 			{
 				// Assumes every Programmer element has an Id attribute, otherwise this throws a
 				// NullReferenceException.
-				string id = ((XmlNode)xmlList[i].Attributes["Id"]).Value.ToString();  
+				string id = xmlList[i].Attributes["Id"].Value.ToString();  
 
 				// The legacy HiPro entry is left out of detection, and the comparison ignores
 				// case.

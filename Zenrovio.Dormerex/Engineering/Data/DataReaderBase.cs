@@ -183,7 +183,7 @@ namespace Zenrovio.Dormerex.Engineering.Data
         public long GetBytes(int i, long fieldoffset, byte[] buffer, int length, int bufferoffset)
         {
             NotSupported();
-            return (long)0;
+            return 0;
         }
 
         public char GetChar(int i)
@@ -195,7 +195,7 @@ namespace Zenrovio.Dormerex.Engineering.Data
         public long GetChars(int i, long fieldoffset, char[] buffer, int length, int bufferoffset)
         {
             NotSupported();
-            return (long)0;
+            return 0;
         }
 
         public IDataReader GetData(int i)

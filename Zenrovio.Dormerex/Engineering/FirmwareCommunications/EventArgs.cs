@@ -79,7 +79,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             // Gives a fraction from 0 to 1, not a percentage: 50 of 200 words gives 0.25. A total
             // of zero gives NaN or infinity rather than throwing, because the division is done in
             // double.
-            get { return (double)CompletedWords / (double)TotalWords; }
+            get { return (double)CompletedWords / TotalWords; }
         }
     }
 }

@@ -308,7 +308,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             foreach (MemoryTypeID block in firmwareDef.GetCriticalMemoryBlocks())
             {
                 m_log.Info("Read - MemoryBlock to be read: " + block.ToString());
-                Read(instrumentHandle, (IFirmwareData)firmwareDef, block, true);
+                Read(instrumentHandle, firmwareDef, block, true);
             }
         }
 
@@ -326,7 +326,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             foreach (MemoryTypeID block in firmwareDef.GetCriticalMemoryBlocks())
             {
                 m_log.Info("Read - MemoryBlock to be read: " + block.ToString());
-                Read(instrumentHandle, (IFirmwareData)firmwareDef, block, withVerify);
+                Read(instrumentHandle, firmwareDef, block, withVerify);
             }
         }
 
@@ -342,7 +342,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             IMemoryBlockData mb = firmwareData.MemoryBlockCollection.CreateOrFind(memtype);
             IPhysicalMemoryBlockCollection liveBlocks = instrumentHandle.GetLiveInstrumentMemoryBlocks(mb);
 
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Read(instrumentHandle, mb, liveBlocks, withVerify);
+            FirmwareProtocols[instrumentHandle].Read(instrumentHandle, mb, liveBlocks, withVerify);
             // With EEPROM updates enabled, the freshly read RAM block is copied into its paired
             // EEPROM type in the live blocks. This keeps both in step without a second read. RAM
             // types with no pair in RamEepromSpecification are left alone.
@@ -367,7 +367,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         {
             // The string must be a key in StringToEnumMap, otherwise the lookup throws.
             MemoryTypeID mTypeID = (MemoryTypeID)MemoryTypeIDStrings.Instance.StringToEnumMap[memtype];
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Read(instrumentHandle, (IMemoryBlockDataCollection)firmwareDef.MemoryBlocks, mTypeID, withVerify);
+            FirmwareProtocols[instrumentHandle].Read(instrumentHandle, firmwareDef.MemoryBlocks, mTypeID, withVerify);
 
             // This is the same RAM-to-EEPROM mirroring as above, driven by the string-keyed map of
             // the definition.
@@ -399,7 +399,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                     // The block name must match a MemoryTypeID enum member exactly. Enum.Parse
                     // throws for anything else.
                     MemoryTypeID mTypeID = (MemoryTypeID)Enum.Parse(typeof(MemoryTypeID), memName);
-                    Read(instrumentHandle, (IMemoryBlockDataCollection)readTransaction.MemoryBlocks, mTypeID, withVerify);
+                    Read(instrumentHandle, readTransaction.MemoryBlocks, mTypeID, withVerify);
                 }
             }
             else
@@ -407,7 +407,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                 foreach (MemoryTypeID mTypeID in readTransaction.BlocksReadByID)
                 {
                     Read(instrumentHandle, readTransaction.MemoryBlockCollection,
-                        (IPhysicalMemoryBlockCollection)((MemoryDataReadTransaction)readTransaction).LiveMemoryBlocks, mTypeID, withVerify);
+                        ((MemoryDataReadTransaction)readTransaction).LiveMemoryBlocks, mTypeID, withVerify);
                 }
             }
         }
@@ -482,7 +482,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             IMemoryBlockData memBlock = memoryBlocks.CreateOrFind(memtype);
             IPhysicalMemoryBlockCollection liveBlocks = instrumentHandle.GetLiveInstrumentMemoryBlocks(memBlock);
 
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Read(instrumentHandle, memBlock,
+            FirmwareProtocols[instrumentHandle].Read(instrumentHandle, memBlock,
                 liveBlocks, withVerify);
         }
 
@@ -497,7 +497,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             IPhysicalMemoryBlockCollection liveMemoryBlocks, MemoryTypeID memtype, bool withVerify)
         {
             IMemoryBlockData memBlock = memoryBlocks.CreateOrFind(memtype);
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Read(instrumentHandle, memBlock,
+            FirmwareProtocols[instrumentHandle].Read(instrumentHandle, memBlock,
                 liveMemoryBlocks, withVerify);
         }
 
@@ -512,7 +512,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             string memtype, bool withVerify)
         {
             MemoryTypeID mTypeID = (MemoryTypeID)MemoryTypeIDStrings.Instance.StringToEnumMap[memtype];
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Read(instrumentHandle, (IMemoryBlockDataCollection)memoryBlocks,
+            FirmwareProtocols[instrumentHandle].Read(instrumentHandle, memoryBlocks,
                 mTypeID, withVerify);
         }
 
@@ -525,7 +525,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         public void Write(InstrumentHandle instrumentHandle, FirmwareDefinition firmwareDef)
         {
             m_log.Debug("Write - InstrumentHandle: " + instrumentHandle.ToString());
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Write(instrumentHandle, firmwareDef,
+            FirmwareProtocols[instrumentHandle].Write(instrumentHandle, firmwareDef,
                 firmwareDef.GetCriticalMemoryBlocks(), true, true);
         }
 
@@ -539,7 +539,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         public void Write(InstrumentHandle instrumentHandle, FirmwareDefinition firmwareDef, bool commit)
         {
             m_log.Debug("Write - InstrumentHandle: " + instrumentHandle.ToString());
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Write(instrumentHandle, firmwareDef,
+            FirmwareProtocols[instrumentHandle].Write(instrumentHandle, firmwareDef,
                 firmwareDef.GetCriticalMemoryBlocks(), commit, true);
         }
 
@@ -555,7 +555,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         {
             m_log.Debug("Write - InstrumentHandle: " + instrumentHandle.ToString());
             m_log.Debug("Write - MemoryTypeID: " + memtype.ToString());
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Write(instrumentHandle, firmwareData,
+            FirmwareProtocols[instrumentHandle].Write(instrumentHandle, firmwareData,
                 memtype, true, verify, false);
         }
 
@@ -572,7 +572,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         {
             m_log.Debug("Write - InstrumentHandle: " + instrumentHandle.ToString());
             m_log.Debug("Write - MemoryTypeID: " + memtype.ToString());
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Write(instrumentHandle, firmwareDef,
+            FirmwareProtocols[instrumentHandle].Write(instrumentHandle, firmwareDef,
                 memtype, commit, verify, forceWrite);
         }
 
@@ -619,10 +619,10 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                         {
                             if (FirmwareProtocols.ContainsKey(instrumentHandle))
                             {
-                                ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Write(
+                                FirmwareProtocols[instrumentHandle].Write(
                                     instrumentHandle, 
-                                    (IMemoryBlockDataCollection)writeTransaction.MemoryBlocks, 
-                                    instrumentHandle.GetLiveInstrumentMemoryBlocks((IMemoryBlockData)mb), 
+                                    writeTransaction.MemoryBlocks, 
+                                    instrumentHandle.GetLiveInstrumentMemoryBlocks(mb), 
                                     memTypeID, writeTransaction.RamEepromSpecification, writeTransaction.CommitRamToEeprom, 
                                     verify, 
                                     forceWrite);
@@ -673,10 +673,10 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                         {
                             if (FirmwareProtocols.ContainsKey(instrumentHandle))
                             {
-                                ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Write(
+                                FirmwareProtocols[instrumentHandle].Write(
                                     instrumentHandle, 
                                     writeTransaction.MemoryBlockCollection, 
-                                    (IPhysicalMemoryBlockCollection)((MemoryDataWriteTransaction)writeTransaction).LiveMemoryBlocks,
+                                    ((MemoryDataWriteTransaction)writeTransaction).LiveMemoryBlocks,
                                     memTypeID, writeTransaction.RamEepromSpecification, writeTransaction.CommitRamToEeprom,
                                     verify,
                                     forceWrite);
@@ -766,7 +766,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             // The name must map to a MemoryTypeID. The string map is converted to an ID map before
             // the protocol write.
             MemoryTypeID mTypeID = (MemoryTypeID)MemoryTypeIDStrings.Instance.StringToEnumMap[memtype];
-            ((IRemoteableFirmwareProtocol)FirmwareProtocols[instrumentHandle]).Write(instrumentHandle, (IMemoryBlockDataCollection)memCollection, 
+            FirmwareProtocols[instrumentHandle].Write(instrumentHandle, memCollection, 
                 instrumentHandle.GetLiveInstrumentMemoryBlocks((IFirmwareData)null), mTypeID, ramEepromMap.ConvertToMemoryBlockMap(), commit, verify,
                 forceWrite);
         }
@@ -879,7 +879,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                     try
                     { 
                         m_log.Debug("WriteFlashImage - Starting FirmwareProtocol.Write");
-                        ((IRemoteableFirmwareProtocol)protocol).Write(instrumentHandle, (IFirmwareData)firmwareDef, memRange,
+                        protocol.Write(instrumentHandle, firmwareDef, memRange,
                         writeWithVerify);
                     }
                     catch (Exception ex)

@@ -190,11 +190,11 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
             size += CodedOutputStream.ComputeInt32Size(VersionField, CurrentVersion);
             // ComputeSize must mirror Serialize field for field, or the declared length will not
             // match the bytes that are written.
-            size += CodedOutputStream.ComputeObjectSize(FirmwareConfigField, this.m_FirmwareConfig.Serializer as IGpbSerializable);
+            size += CodedOutputStream.ComputeObjectSize(FirmwareConfigField, this.m_FirmwareConfig.Serializer);
             // Only the protocol's type name is written. A deserialized handle has a null
             // FirmwareProtocol, so the type name read from the stream is written back instead.
             size += CodedOutputStream.ComputeStringSize(FirmwareProtocolField, this.FirmwareProtocol != null ? this.FirmwareProtocol.GetType().FullName : _firmwareProtocolTypeName);
-            size += CodedOutputStream.ComputeObjectSize(ProgrammerHandleField, (IGpbSerializable)m_ProgrammerHandle);
+            size += CodedOutputStream.ComputeObjectSize(ProgrammerHandleField, m_ProgrammerHandle);
             // The channel is sent as a 32-bit int, so values above int.MaxValue do not survive a
             // round trip.
             size += CodedOutputStream.ComputeInt32Size(ProgrammerChannelField, (int)m_ProgrammerChannel);
@@ -229,7 +229,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
                 case FirmwareConfigField:
                     if (m_FirmwareConfig == null)
                         m_FirmwareConfig = new FirmwareConfig();
-                    stream.ReadObject(m_FirmwareConfig.Serializer as IGpbSerializable);
+                    stream.ReadObject(m_FirmwareConfig.Serializer);
                     break;
                 case FirmwareProtocolField:
                     _firmwareProtocolTypeName = stream.ReadString();
@@ -262,9 +262,9 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications
         public void Serialize(CodedOutputStream stream)
         {
             stream.WriteInt32(VersionField, CurrentVersion);
-            stream.WriteObject(FirmwareConfigField, this.m_FirmwareConfig.Serializer as IGpbSerializable);
+            stream.WriteObject(FirmwareConfigField, this.m_FirmwareConfig.Serializer);
             stream.WriteString(FirmwareProtocolField, this.FirmwareProtocol != null ? this.FirmwareProtocol.GetType().FullName : _firmwareProtocolTypeName);
-            stream.WriteObject(ProgrammerHandleField, (IGpbSerializable)m_ProgrammerHandle);
+            stream.WriteObject(ProgrammerHandleField, m_ProgrammerHandle);
             stream.WriteInt32(ProgrammerChannelField, (int)m_ProgrammerChannel);
         }
         #endregion

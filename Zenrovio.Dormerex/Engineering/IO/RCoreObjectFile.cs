@@ -227,7 +227,7 @@ namespace Zenrovio.Dormerex.Engineering.IO
                 {
                     // The size is given as length × 2, i.e. two bytes per 16-bit word: a 100-word
                     // range makes a 200-byte block.
-                    MemoryBlockDefinition flashMemoryBlock = new MemoryBlockDefinition((uint)objectFileRange.LengthInWords * 2, 16, false);
+                    MemoryBlockDefinition flashMemoryBlock = new MemoryBlockDefinition(objectFileRange.LengthInWords * 2, 16, false);
 
                     flashMemoryBlock.BaseInstrumentAddress = objectFileRange.StartAddress;
                     flashMemoryBlock.MemoryType = objectFileRange.MemoryTypeID;

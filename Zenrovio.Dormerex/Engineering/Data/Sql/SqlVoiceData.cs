@@ -298,7 +298,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 						// multiple of 4 and must fit within the words reserved for this phrase, or
 						// Substring or the array index throws.
 						CopyWaveData(voiceNotificationData,
-							(uint)DataOffset, VoiceData);
+							DataOffset, VoiceData);
 
 						// The address and the array offset advance together in words, so each
 						// entry points at its phrase's data.
@@ -385,7 +385,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 					// The hex string supplies only DATASIZEINBYTES bytes. Bytes beyond that up to
 					// the word boundary keep their zero value.
 					CopyWaveData(voiceNotificationData2,
-						(uint)DataOffset, VoiceData);
+						DataOffset, VoiceData);
 
 					// Unlike the 2-byte layout, both the address and the offset advance in bytes,
 					// using the padded size. The pad bytes stay zero.

@@ -364,7 +364,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
         {
             int size = 0;
             size += CodedOutputStream.ComputeInt32Size(VersionField, Version);
-            size += CodedOutputStream.ComputeObjectSize(FirmwareConfigField, FirmwareConfig.Serializer as IGpbSerializable);
+            size += CodedOutputStream.ComputeObjectSize(FirmwareConfigField, FirmwareConfig.Serializer);
             // Every mask key is written as its own field 5 entry, including the base file, so one
             // entry per key is stored.
             foreach (string fileName in _validFirmwareFileMask)
@@ -378,7 +378,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
         public void Serialize(CodedOutputStream stream)
         {
             stream.WriteInt32(VersionField, Version);
-            stream.WriteObject(FirmwareConfigField, FirmwareConfig.Serializer as IGpbSerializable);
+            stream.WriteObject(FirmwareConfigField, FirmwareConfig.Serializer);
             // Definition keys are written before parameter values and blocks, so when read back in
             // stream order the mask is rebuilt before those are deserialized.
             foreach (string fileName in _validFirmwareFileMask)
@@ -403,7 +403,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                     break;
                 case FirmwareConfigField:
                     FirmwareConfig deserializedFirmwareConfig = new FirmwareConfig();
-                    stream.ReadObject<IGpbSerializable>(deserializedFirmwareConfig.Serializer as IGpbSerializable);
+                    stream.ReadObject<IGpbSerializable>(deserializedFirmwareConfig.Serializer);
                     FirmwareConfig = deserializedFirmwareConfig;
 
                     // Instances built by the parameterless constructor have no specification, so

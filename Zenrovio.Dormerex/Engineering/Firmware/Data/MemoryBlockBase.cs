@@ -96,7 +96,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                     {
                         // Writes go through Data, which is the parameter-updating path, unlike the
                         // IByteBuffer Write/Read methods.
-                        this.Data(destAddress, (ulong)source[x]);
+                        this.Data(destAddress, source[x]);
                         destAddress++;
                     }
                     catch (Exception exn)
@@ -223,10 +223,10 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
         {
             // Rounds up to whole bytes: 5 words of 12 bits is 60 bits, 7 full bytes plus a
             // remainder of 4 bits, so 8 bytes.
-            uint length = (uint)(((long)lengthInWords * _memoryBlockSpecification.BitsPerWord) / 8);
+            uint length = (uint)((lengthInWords * _memoryBlockSpecification.BitsPerWord) / 8);
             // The product is taken as long so large word counts cannot overflow before the
             // division.
-            if (((long)lengthInWords * _memoryBlockSpecification.BitsPerWord) % 8 != 0)
+            if ((lengthInWords * _memoryBlockSpecification.BitsPerWord) % 8 != 0)
                 ++length;
 
             return length;

@@ -652,8 +652,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 
                 foreach (var pair in _digitalValues.StorageDictionary)
                 {
-                    size += CodedOutputStream.ComputeInt32SizeWithoutTag((int)pair.Key.MemoryType);
-                    size += CodedOutputStream.ComputeInt32SizeWithoutTag((int)pair.Key.ParamId);
+                    size += CodedOutputStream.ComputeInt32SizeWithoutTag(pair.Key.MemoryType);
+                    size += CodedOutputStream.ComputeInt32SizeWithoutTag(pair.Key.ParamId);
                     size += CodedOutputStream.ComputeInt32SizeWithoutTag(pair.Key.Channel);
                     size += CodedOutputStream.ComputeDoubleSizeWithoutTag(pair.Value.value);
                     size += CodedOutputStream.ComputeBoolSizeWithoutTag(pair.Value.dirtyFlag);
@@ -673,8 +673,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                 stream.WriteInt32(DictionaryCountField, _digitalValues.StorageDictionary.Count);
                 foreach (var pair in _digitalValues.StorageDictionary)
                 {
-                    stream.WriteInt32WithoutTag((int)pair.Key.MemoryType);
-                    stream.WriteInt32WithoutTag((int)pair.Key.ParamId);
+                    stream.WriteInt32WithoutTag(pair.Key.MemoryType);
+                    stream.WriteInt32WithoutTag(pair.Key.ParamId);
                     stream.WriteInt32WithoutTag(pair.Key.Channel);
                     stream.WriteDoubleWithoutTag(pair.Value.value);
                     stream.WriteBoolWithoutTag(pair.Value.dirtyFlag);

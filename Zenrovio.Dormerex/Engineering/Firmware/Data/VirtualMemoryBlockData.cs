@@ -510,10 +510,10 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                 case 16:
                     if (byteAddress + 1 < _buffer.Length)
                     {
-                        returnValue = (UInt64)(_buffer[byteAddress]);
+                        returnValue = _buffer[byteAddress];
                         // The bytes are assembled low byte first. For example, buffer bytes 0x34
                         // then 0x12 give 0x1234 before any swap.
-                        returnValue += (UInt64)(_buffer[byteAddress + 1]) * (UInt64)256;
+                        returnValue += (UInt64)(_buffer[byteAddress + 1]) * 256;
                         //swap the bytes if needed here...
                         if (_memoryBlockSpecification.IsBigEndian)
                             returnValue = UintBE16.SwapBytes((UInt16)returnValue);
@@ -525,10 +525,10 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                     //this is only used on the sound address counters when the AKRecord is used...
                     if (byteAddress + 2 < _buffer.Length)
                     {
-                        returnValue = (UInt64)(_buffer[byteAddress]);
-                        returnValue += (UInt64)(_buffer[byteAddress + 1]) * (UInt64)256;
+                        returnValue = _buffer[byteAddress];
+                        returnValue += (UInt64)(_buffer[byteAddress + 1]) * 256;
                         // For a 24-bit word, bytes 0x01, 0x02, 0x03 give 0x030201 before any swap.
-                        returnValue += (UInt64)(_buffer[byteAddress + 2]) * (UInt64)65536;
+                        returnValue += (UInt64)(_buffer[byteAddress + 2]) * 65536;
                         //swap the bytes if needed here...
                         if (_memoryBlockSpecification.IsBigEndian)
                             returnValue = UintBE24.SwapBytes(returnValue);
@@ -539,12 +539,12 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                 case 32:
                     if (byteAddress + 3 < _buffer.Length)
                     {
-                        returnValue = (UInt64)(_buffer[byteAddress]);
-                        returnValue += (UInt64)(_buffer[byteAddress + 1]) * (UInt64)256;
-                        returnValue += (UInt64)(_buffer[byteAddress + 2]) * (UInt64)65536;
+                        returnValue = _buffer[byteAddress];
+                        returnValue += (UInt64)(_buffer[byteAddress + 1]) * 256;
+                        returnValue += (UInt64)(_buffer[byteAddress + 2]) * 65536;
                         // The 32-bit value is built little-endian and then swapped only for
                         // big-endian specs. The result always fits in the low 32 bits.
-                        returnValue += (UInt64)(_buffer[byteAddress + 3]) * (UInt64)16777216;
+                        returnValue += (UInt64)(_buffer[byteAddress + 3]) * 16777216;
                         //swap the bytes if needed here...
                         if (_memoryBlockSpecification.IsBigEndian)
                             returnValue = UintBE32.SwapBytes(returnValue);

@@ -250,7 +250,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
 
                     if (_memoryBlockSpecification.BitsPerWord == 8)
                     {
-                        result = (ulong)(parentbuffer[0]);
+                        result = parentbuffer[0];
                     }
                     else if (_memoryBlockSpecification.BitsPerWord == 16)
                     {
@@ -283,7 +283,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
                             {
                                 // Parent bytes are put together little-endian first. SwapData then
                                 // applies the child's byte order.
-                                result += (ulong)(parentData.GetDataWithoutParameterUpdate((uint)(parentChildAddress + x)) << (8 * x));
+                                result += parentData.GetDataWithoutParameterUpdate((uint)(parentChildAddress + x)) << (8 * x);
                             }
                             result = SwapData(result);
                             break;
@@ -540,7 +540,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Data
         internal int ParentByteAddress(int byteOffset)
         {
             return (int) (
-                (uint) GetParentBlockSpecification().CalcByteAddress(
+                GetParentBlockSpecification().CalcByteAddress(
                     _memoryBlockSpecification.BaseInstrumentAddress)) + byteOffset;
         }
 

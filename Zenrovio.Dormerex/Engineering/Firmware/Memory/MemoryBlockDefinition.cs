@@ -330,10 +330,10 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                     // BaseInstrumentAddress 4 in a 16-bit parent, reading address 3, gives
                     // destByteOffset 3 and srcByteOffset 4*16/8 = 8, so byte 11 of the parent is
                     // read.
-                    uint destByteOffset = ((uint)DSPAddress * (uint)BitsPerWord) / 8;
+                    uint destByteOffset = (DSPAddress * (uint)BitsPerWord) / 8;
                     // The child's base address is scaled by the parent's word width, so the base
                     // is counted in parent words.
-                    uint srcByteOffset = ((uint)BaseInstrumentAddress * (uint)m_ParentBlock.BitsPerWord) / 8;
+                    uint srcByteOffset = (BaseInstrumentAddress * (uint)m_ParentBlock.BitsPerWord) / 8;
 
                     byte[] data = new byte[destByteLength];
                     if (!updateBuffer)
@@ -491,8 +491,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                         destByteLength++;
                     }
 
-                    uint destByteOffset = ((uint)DSPAddress * (uint)BitsPerWord) / 8;
-                    uint srcByteOffset = ((uint)BaseInstrumentAddress * (uint)m_ParentBlock.BitsPerWord) / 8;
+                    uint destByteOffset = (DSPAddress * (uint)BitsPerWord) / 8;
+                    uint srcByteOffset = (BaseInstrumentAddress * (uint)m_ParentBlock.BitsPerWord) / 8;
 
                     byte[] data = new byte[destByteLength];
 
@@ -829,7 +829,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
             // Both ends are inclusive instrument addresses. The copy covers the overlap of the two
             // address ranges, starting at the larger base.
             uint srcEndAddress = BaseInstrumentAddress + (uint)this.BufferLengthInWords - 1;
-            uint destEndAddress = (uint)source.BaseInstrumentAddress + (uint)source.BufferLengthInWords - 1;
+            uint destEndAddress = source.BaseInstrumentAddress + (uint)source.BufferLengthInWords - 1;
             // Example: this block spans 0x100-0x10F and the source spans 0x108-0x117. The copy
             // starts at 0x108 and copies 0x10F-0x108+1 = 8 words.
             if (source.BaseInstrumentAddress > this.BaseInstrumentAddress)
@@ -1037,7 +1037,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                 {
                     // The long cast keeps the bit count from overflowing for large ranges.
                     // Example: 5 words of 24 bits over a 16-bit parent give ceil(120/16) = 8.
-                    length = Convert.ToUInt32(Math.Ceiling((double)(BitsPerWord * (long)length) / (double)parent.BitsPerWord));
+                    length = Convert.ToUInt32(Math.Ceiling((double)(BitsPerWord * (long)length) / parent.BitsPerWord));
                 }
             }
             return length;
@@ -1410,7 +1410,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                     {
                         // Same scaling as CalcParentAddress: only the offset inside the block is
                         // scaled, and the base is added unscaled.
-                        calcAddr = ((uint)address * (uint)BitsPerWord) / (uint)parentBlock.BitsPerWord;
+                        calcAddr = (address * (uint)BitsPerWord) / (uint)parentBlock.BitsPerWord;
                     }
                     parentAddress = calcAddr + this.BaseInstrumentAddress - parentBlock.BaseInstrumentAddress;
                     parentBlock.MarkLocationClean(parentAddress);
@@ -1820,16 +1820,16 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                     }
                     break;
                 case 16:
-                    if ((uint)(bufferBytePosition + 1) < m_currentBuffer.Length)
+                    if ((bufferBytePosition + 1) < m_currentBuffer.Length)
                     {
                         if (checkSetting == false)
                         {
-                            retVal = ((ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition)));
-                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate((uint)(bufferBytePosition + 1))) * 256;
+                            retVal = m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition);
+                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition + 1)) * 256;
                         }
                         else
                         {
-                            retVal = ((ulong)(m_currentBuffer[bufferBytePosition]));
+                            retVal = m_currentBuffer[bufferBytePosition];
                             retVal += (ulong)(m_currentBuffer[bufferBytePosition + 1]) * 256;
                         }
                         // The bytes are put together little-endian and then swapped, the reverse
@@ -1847,17 +1847,17 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                     }
                     break;
                 case 24:
-                    if ((uint)(bufferBytePosition + 2) < m_currentBuffer.Length)
+                    if ((bufferBytePosition + 2) < m_currentBuffer.Length)
                     {
                         if (!checkSetting)
                         {
-                            retVal = ((ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition)));
-                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate((uint)(bufferBytePosition + 1))) * 256;
-                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate((uint)(bufferBytePosition + 2))) * 65536;
+                            retVal = m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition);
+                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition + 1)) * 256;
+                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition + 2)) * 65536;
                         }
                         else
                         {
-                            retVal = ((ulong)(m_currentBuffer[bufferBytePosition]));
+                            retVal = m_currentBuffer[bufferBytePosition];
                             retVal += (ulong)(m_currentBuffer[bufferBytePosition + 1]) * 256;
                             retVal += (ulong)(m_currentBuffer[bufferBytePosition + 2]) * 65536;
                         }
@@ -1874,18 +1874,18 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                     }
                     break;
                 case 32:
-                    if ((uint)(bufferBytePosition + 3) < m_currentBuffer.Length)
+                    if ((bufferBytePosition + 3) < m_currentBuffer.Length)
                     {
                         if (!checkSetting)
                         {
-                            retVal = ((ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition)));
-                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate((uint)(bufferBytePosition + 1))) * 256;
-                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate((uint)(bufferBytePosition + 2))) * (256 * 256);
-                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate((uint)(bufferBytePosition + 3))) * (256 * 256 * 256);
+                            retVal = m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition);
+                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition + 1)) * 256;
+                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition + 2)) * (256 * 256);
+                            retVal += (ulong)(m_currentBuffer.GetByteWithoutUpdate(bufferBytePosition + 3)) * (256 * 256 * 256);
                         }
                         else
                         {
-                            retVal = ((ulong)(m_currentBuffer[bufferBytePosition]));
+                            retVal = m_currentBuffer[bufferBytePosition];
                             retVal += (ulong)(m_currentBuffer[bufferBytePosition + 1]) * 256;
                             retVal += (ulong)(m_currentBuffer[bufferBytePosition + 2]) * (256 * 256);
                             retVal += (ulong)(m_currentBuffer[bufferBytePosition + 3]) * (256 * 256 * 256);
@@ -2330,7 +2330,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Memory
                 // words give 2.5, so 3 words.
                 float bytelength = ((float)m_Length * 8) / m_BitsPerWord;
                 m_BufferLengthInWords = (int)bytelength;
-                m_BufferLengthInWords += ((bytelength - m_BufferLengthInWords) > 0 ? (int)1 : (int)0);
+                m_BufferLengthInWords += ((bytelength - m_BufferLengthInWords) > 0 ? 1 : 0);
                 return m_BufferLengthInWords;
             }
             set

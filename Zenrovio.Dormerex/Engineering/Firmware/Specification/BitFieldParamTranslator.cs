@@ -26,7 +26,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
             ParamDefinition definition = AsBitField(paramDefinition);
             ulong field = (definition.BitOffset + definition.NumberOfBits <= memorySpecification.BitsPerWord)
                 ? ((ulong)dspValue >> definition.BitOffset) & Mask(definition.NumberOfBits)
-                : (ulong)dspValue & Mask(definition.NumberOfBits);
+                : dspValue & Mask(definition.NumberOfBits);
             return Decode(definition, field);
         }
 

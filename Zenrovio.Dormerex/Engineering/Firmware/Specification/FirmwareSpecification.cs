@@ -408,8 +408,8 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
                     foreach (ParamDefinition parameter in parameters.Where(p => Visible(p.SourceKey, mask)))
                     {
                         int words = (parameter.BitOffset + parameter.NumberOfBits + child.BitsPerWord - 1) / child.BitsPerWord;
-                        long start = childStart + ((long)parameter.BlockAddressPlusOffset * child.BitsPerWord) / 8;
-                        long end = childStart + (((long)parameter.BlockAddressPlusOffset + words) * child.BitsPerWord + 7) / 8;
+                        long start = childStart + (parameter.BlockAddressPlusOffset * child.BitsPerWord) / 8;
+                        long end = childStart + ((parameter.BlockAddressPlusOffset + words) * child.BitsPerWord + 7) / 8;
                         if (start < byteOffset + length && end > byteOffset)
                         {
                             List<ParameterKey> keys;

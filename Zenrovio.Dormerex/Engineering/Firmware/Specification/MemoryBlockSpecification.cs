@@ -82,7 +82,7 @@ namespace Zenrovio.Dormerex.Engineering.Firmware.Specification
             uint parentAddress = address + BaseInstrumentAddress;
             if (BitsPerWord != parentSpecification.BitsPerWord)
             {
-                parentAddress = (uint)(((long)BitsPerWord * address) / parentSpecification.BitsPerWord) + BaseInstrumentAddress;
+                parentAddress = (uint)((BitsPerWord * address) / parentSpecification.BitsPerWord) + BaseInstrumentAddress;
             }
             return parentAddress - parentSpecification.BaseInstrumentAddress;
         }

@@ -368,7 +368,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
                     }
                 }
 
-                IParameterCollection FBC_SteeringVector_InitValues = (IParameterCollection)m_FirmwareData.GetParameterCollection(MemoryTypeID.FBC_SteeringVector);
+                IParameterCollection FBC_SteeringVector_InitValues = m_FirmwareData.GetParameterCollection(MemoryTypeID.FBC_SteeringVector);
                 if (FBC_SteeringVector_InitValues == null)
                 {
                     // When the firmware has no steering vector collection, both vectors are nulled
@@ -579,7 +579,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
 
                    // JMA Algorithm -- Extraction of Firmware Weights
 
-                   IParameterCollection JMA_Weights_InitValues = (IParameterCollection)m_FirmwareData.GetParameterCollection(MemoryTypeID.JMA_Weights);
+                   IParameterCollection JMA_Weights_InitValues = m_FirmwareData.GetParameterCollection(MemoryTypeID.JMA_Weights);
 
                    double scaleValues1 = 1.0;
                    // This throws if the firmware has no JMA_Weights collection, since the
@@ -1131,7 +1131,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
 
             private void ReadReceiverAndMicrophoneCalibrationData(bool bReadRcvMicCalData, ref double[] ReceiverData, ref double[] MicrophoneData)
             {
-                IParameterCollection calParamCollection = (IParameterCollection)this.m_FirmwareData.GetParameterCollection(MemoryTypeID.CAL) as IParameterCollection;
+                IParameterCollection calParamCollection = this.m_FirmwareData.GetParameterCollection(MemoryTypeID.CAL);
                 MemoryTypeID memoryTypeID = MemoryTypeID.CAL;
 
                 if (calParamCollection != null)
@@ -1146,7 +1146,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
                     // When there is no CAL collection, calibration is taken from JMA_Weights,
                     // which is not read from the aid here. This throws if that collection is also
                     // missing.
-                    calParamCollection = (IParameterCollection)m_FirmwareData.GetParameterCollection(MemoryTypeID.JMA_Weights);
+                    calParamCollection = m_FirmwareData.GetParameterCollection(MemoryTypeID.JMA_Weights);
                     memoryTypeID = MemoryTypeID.JMA_Weights;
                 }
 
@@ -1178,7 +1178,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
                     m_FirmwareData.ParameterValues.SetParamValue(MemoryTypeID.BulkDelay, def.ParameterIdentifier, (int)def.Channel, def.Default);
                 }
 
-                ((IRemoteableFirmwareProtocol)FirmwareProtocol).Write(this.InstrumentHandle, m_FirmwareData.MemoryBlockCollection, this.InstrumentHandle.GetLiveInstrumentMemoryBlocks(m_FirmwareData),
+                FirmwareProtocol.Write(this.InstrumentHandle, m_FirmwareData.MemoryBlockCollection, this.InstrumentHandle.GetLiveInstrumentMemoryBlocks(m_FirmwareData),
                     MemoryTypeID.BulkDelay, m_FirmwareData.FirmwareSpecification.RamEepromSpecification, true, false, true);
             }
 
@@ -1188,7 +1188,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
             /// </summary>
             private void ResetFBCMSGData()
             {
-                IParameterCollection paramCollection = (IParameterCollection)m_FirmwareData.GetParameterCollection(MemoryTypeID.MSGData);
+                IParameterCollection paramCollection = m_FirmwareData.GetParameterCollection(MemoryTypeID.MSGData);
 
                 if (paramCollection != null)
                 {
@@ -1197,7 +1197,7 @@ namespace Zenrovio.Dormerex.Engineering.FirmwareCommunications.Tatra
                         m_FirmwareData.ParameterValues.SetParamValue(MemoryTypeID.MSGData, def.ParameterIdentifier, (int)def.Channel, def.Default);
                     }
 
-                    ((IRemoteableFirmwareProtocol)FirmwareProtocol).Write(this.InstrumentHandle, m_FirmwareData.MemoryBlockCollection, this.InstrumentHandle.GetLiveInstrumentMemoryBlocks(m_FirmwareData),
+                    FirmwareProtocol.Write(this.InstrumentHandle, m_FirmwareData.MemoryBlockCollection, this.InstrumentHandle.GetLiveInstrumentMemoryBlocks(m_FirmwareData),
                         MemoryTypeID.MSGData, m_FirmwareData.FirmwareSpecification.RamEepromSpecification, true, false, true);
                 }
             }

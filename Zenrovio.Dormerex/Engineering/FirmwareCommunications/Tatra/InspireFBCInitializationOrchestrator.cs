@@ -961,7 +961,7 @@ firmwareProtocolx.Optimize = true;
                 // If the MCL INS file did not supply the Global Parameters region, we must to read it here.
                 if (instrument.FirmwareData.GetParameterCollection(Memory.MemoryTypeID.GlobalParamsMemory) == null)
                 {
-                    ((IRemoteableFirmwareProtocol) instrument.InstrumentHandle.FirmwareProtocol).Read(instrument.InstrumentHandle,
+                    instrument.InstrumentHandle.FirmwareProtocol.Read(instrument.InstrumentHandle,
                         instrument.FirmwareData, Memory.MemoryTypeID.GlobalParamsMemory, true);
                 }
 
