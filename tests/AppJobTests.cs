@@ -342,6 +342,30 @@ namespace Tests
 			Assert.Equal(150, Device.Run(() => ((AndroidApp.Views.CustomVolumeSlider)Device.FindView("leftVolumeSlider")).Progress));
 		}
 
+		[Fact]
+		public void ThePersonalizePageOfTheStartStaysWhenTheTinnitusPageComesAfterIt()
+		{
+			// Aids seen before had SoundSpace but no tinnitus control: the next start shows the
+			// personalize page at once, and the tinnitus page once the demo aids report theirs.
+			DemoMode();
+			PersistentApplicationDefaults.SetBoolForKey(true, Constants.ShowPersonalizeTabKey);
+			PersistentApplicationDefaults.SetBoolForKey(false, Constants.ShowTinnitusTabKey);
+			DemoMode();
+			Until(() => StartTests.Shown("Tinnitus"));
+			Device.WaitIdle();
+
+			// The pager finds its pages' fragments under their item ids: one personalize page, the
+			// one the start made, attached (not a second one beside it).
+			var personalize = Device.Run(() =>
+			{
+				var main = (AndroidApp.Activities.MainActivity)Device.CurrentActivity;
+				var pager = main.FindViewById(Resource.Id.main_viewpager).Id;
+				return Enumerable.Range(0, 8).Select(id => main.SupportFragmentManager.FindFragmentByTag("android:switcher:" + pager + ":" + id)).OfType<AndroidApp.Fragments.PersonalizeFragment>().ToList();
+			});
+			Assert.False(Assert.Single(personalize).IsDetached);
+			Assert.Empty(Device.TakeCrashes());
+		}
+
 		static void Until(Func<bool> shown)
 		{
 			var clock = Stopwatch.StartNew();

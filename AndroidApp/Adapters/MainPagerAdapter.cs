@@ -225,14 +225,16 @@ namespace AndroidApp.Adapters
         }
 
         /// <summary>
-        /// Personalize gets its own id, Count + 1, because it may take over the position tinnitus
-        /// used. Without this, the fragment cached under that position id would be reused.
+        /// Personalize gets its own id, 3, past the positions of the at most three pages, because it
+        /// may take over the position tinnitus used. Without this, the fragment cached under that
+        /// position id would be reused. The id stays when tinnitus is added after personalize, so
+        /// its fragment is found again.
         /// </summary>
         public override long GetItemId(int position)
         {
             if(position == personalizeIndex)
             {
-                return Count + 1;
+                return 3;
             }
 
             return base.GetItemId(position);
