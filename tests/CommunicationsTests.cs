@@ -139,5 +139,27 @@ namespace Tests
             Assert.Throws<ProtocolException>(() => _agent.WriteTransaction(write));
             Assert.Equal(new[] { "MuteBeforeWrite", "CreateLock", "OnBeforeWrite", "WriteTransaction", "IsProgrammerWireless", "RestoreInstrumentStateGivenFailedTransaction" }, Seen());
         }
+
+        [Fact]
+        public void AWriteThatDependsOnTheChecksumChecksTheAidOfItsOwnSide()
+        {
+            // Each side's aid answers with its own handle.
+            IFirmwareDefinitionHandle right = Stand.For<IFirmwareDefinitionHandle>(new List<string>(), new Dictionary<string, Func<object[], object>> { { "get_FirmwareDefinitionSupport", a => _handle.FirmwareDefinitionSupport } });
+            _aid["Detect"] = a => (Side)a[0] == Side.Right ? right : _handle;
+            _agent.GetCurrentProgrammerStatus();
+            _agent.GetCurrentInstrumentConnectionStatus(Side.Left);
+            _agent.GetCurrentInstrumentConnectionStatus(Side.Right);
+            object[] checkArgs = null;
+            _aid["VerifyChecksum"] = a => { checkArgs = a; return true; };
+
+            foreach (var side in new[] { Side.Right, Side.Left })
+            {
+                var instructions = new WriteTransactionInstructions(side, InstrumentContentTypes.Memory1Parameters, InstrumentWriteOptions.VolatileAndNonVolatile);
+                IInstrumentWriteTransaction write = Stand.For<IInstrumentWriteTransaction>(new List<string>(), new Dictionary<string, Func<object[], object>> { { "get_Instructions", a => instructions } });
+                checkArgs = null;
+                _agent.EndWriteTransaction(_agent.BeginWriteTransactionWithChecksum(write, null, null));
+                Assert.Same(side == Side.Right ? right : _handle, checkArgs[0]);
+            }
+        }
     }
 }

@@ -419,7 +419,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             ///    }
 
             ///    // pass it down
-            ///    PreProcessOnMainThread(leftInstrument, rightInstrument);
+            ///    PreProcessOnMainThread(rightInstrument, leftInstrument);
             ///}
             ///</code>
             ///
@@ -440,7 +440,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 }
 
                 // pass it down
-                PreProcessOnMainThread(leftInstrument, rightInstrument);
+                PreProcessOnMainThread(rightInstrument, leftInstrument);
             }
 
             internal virtual void PreProcessOnMainThread(Instrument rightInstrument, Instrument leftInstrument)
@@ -454,13 +454,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 // determine the correct instrument based on the side
                 if (this.Side == Side.Both || this.Side == Side.Right)
                 {
-                    // The right instrument's handle goes into iHandleLeft and the left into
-                    // iHandleRight, and the pair is then passed in the order (right, left).
-                    iHandleLeft = this.CommunicationAgent._instruments[Side.Right].HiaAudiologyInstrumentHandle;
+                    iHandleRight = this.CommunicationAgent._instruments[Side.Right].HiaAudiologyInstrumentHandle;
                 }
                 if (this.Side == Side.Both || this.Side == Side.Left)
                 {
-                    iHandleRight = this.CommunicationAgent._instruments[Side.Left].HiaAudiologyInstrumentHandle;
+                    iHandleLeft = this.CommunicationAgent._instruments[Side.Left].HiaAudiologyInstrumentHandle;
                 }
 
                 // pass it down
@@ -492,7 +490,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 }
 
                 // pass it down
-                PostProcessOnMainThread(leftInstrument, rightInstrument);
+                PostProcessOnMainThread(rightInstrument, leftInstrument);
             }
 
             internal virtual void PostProcessOnMainThread(Instrument rightInstrument, Instrument leftInstrument)

@@ -220,11 +220,11 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
 
             // Response quality exceptions are not firmware but still need to cause the whole process to fail
             // in cases where the response quality is poor.
-            if ((rightException == null) && (leftInstrument != null) && (!leftInstrument.FirmwareDefinitionSupport.TestAdvancedREMResponseQuality(_softLevelEnable, _averageLevelEnable, _loudLevelEnable)))
+            if ((rightException == null) && (rightInstrument != null) && (!rightInstrument.FirmwareDefinitionSupport.TestAdvancedREMResponseQuality(_softLevelEnable, _averageLevelEnable, _loudLevelEnable)))
             {
                 rightException = new REMResponseQualityException(Side.Right, null);
             }
-            if ((leftException == null) && (rightInstrument != null) && (!rightInstrument.FirmwareDefinitionSupport.TestAdvancedREMResponseQuality(_softLevelEnable, _averageLevelEnable, _loudLevelEnable)))
+            if ((leftException == null) && (leftInstrument != null) && (!leftInstrument.FirmwareDefinitionSupport.TestAdvancedREMResponseQuality(_softLevelEnable, _averageLevelEnable, _loudLevelEnable)))
             {
                 leftException = new REMResponseQualityException(Side.Left, null);
             }
