@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Communications;
+using Zenrovio.Dormerex.Audiology.Communications.Tasks;
+using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Framework;
 using Xunit;
 
@@ -160,6 +162,23 @@ namespace Tests
                 _agent.EndWriteTransaction(_agent.BeginWriteTransactionWithChecksum(write, null, null));
                 Assert.Same(side == Side.Right ? right : _handle, checkArgs[0]);
             }
+        }
+
+        [Fact]
+        public void WirelessMonitoringGoesOnAfterAFirstRunWhoseStartingStatisticsFail()
+        {
+            IAudiologyInstrument aid = Stand.For<IAudiologyInstrument>(new List<string>(), new Dictionary<string, Func<object[], object>>());
+            var task = new TaskCheckWirelessCommunications(null, null, _agent, aid, TimeSpan.FromMinutes(1), TimeSpan.FromHours(1), r => { });
+
+            // The first run's starting statistics meet a protocol error: one failed read.
+            _aid["GetWirelessProgrammerStatistics"] = a => { throw new ProtocolException("no answer"); };
+            task.Execute();
+            Assert.Equal(100, task.FailedTransactionPercentage);
+
+            // The hour of monitoring has only begun, so the next run reads again.
+            _aid.Remove("GetWirelessProgrammerStatistics");
+            task.Execute();
+            Assert.Equal(50, task.FailedTransactionPercentage);
         }
     }
 }

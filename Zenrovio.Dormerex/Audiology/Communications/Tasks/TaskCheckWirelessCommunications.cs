@@ -119,17 +119,17 @@ namespace Zenrovio.Dormerex.Audiology.Communications.Tasks
             {
                 try
                 {
+                    if (_startTime == DateTime.MinValue)
+                    {
+                        _startTime = DateTime.Now;
+                    }
+
                     // Starting statistics are taken only on the first run. Later runs find them
                     // set and skip the fetch.
                     if (_programmerStartingStats == null && _aidStartingStats == null)
                     {
                         _programmerStartingStats = programmingService.GetWirelessProgrammerStatistics();
                         _aidStartingStats = programmingService.GetWirelessAidStatistics(CommunicationAgent.WirelessDiagnosticsInstrumentHandle, _instrument, _instrument.InstrumentAddress);
-                    }
-
-                    if (_startTime == DateTime.MinValue)
-                    {
-                        _startTime = DateTime.Now;
                     }
 
                     ReadTransactionInstructions readTransactions = new ReadTransactionInstructions(_instrumentSide, _commAgent.ProgrammerHandle, 
