@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Zenrovio.Dormerex.Audiology.Communications
 {
@@ -28,6 +29,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         public CommunicationsException() : base() { }
         public CommunicationsException(String message) : base(message) { }
         public CommunicationsException(String message, Exception inner) : base(message, inner) { }
+        protected CommunicationsException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 
         #region Constructors that include Side
         public CommunicationsException(Side side, String message) : base(message) { _side = side; }
@@ -42,6 +44,7 @@ namespace Zenrovio.Dormerex.Audiology.Communications
         #region Constructors
         public ProgrammerException(String message) : base(message) { }
         public ProgrammerException(String message, Exception inner) : base(message, inner) { }
+        protected ProgrammerException(SerializationInfo info, StreamingContext context) : base(info, context) { }
         #endregion
 
         #region Constructors that include Side

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Runtime.Serialization;
 
 namespace Zenrovio.Dormerex.Audiology.Communications
 {
@@ -58,6 +59,29 @@ namespace Zenrovio.Dormerex.Audiology.Communications
             // error kept here.
             ServerType = serverType;
             RemoteProgrammerError = error;
+        }
+
+        /// <summary>
+        /// Serialization constructor. Restores the server type and error that GetObjectData wrote.
+        /// </summary>
+        /// <param name="info">The SerializationInfo.</param>
+        /// <param name="context">The StreamingContext.</param>
+        protected RemoteProgrammerException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            ServerType = (RemoteProgrammerServerType)info.GetInt32("ServerType");
+            RemoteProgrammerError = (RemoteProgrammerError)info.GetInt32("RemoteProgrammerError");
+        }
+
+        /// <summary>
+        /// Adds the server type and error to the base exception's data, under the keys the
+        /// serialization constructor reads.
+        /// </summary>
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("ServerType", (int)ServerType);
+            info.AddValue("RemoteProgrammerError", (int)RemoteProgrammerError);
         }
     }
 }
