@@ -277,6 +277,46 @@ namespace Tests
             lookup.CatalogID = 9;
             Assert.Equal(-1, selection.GetProductLineID(lookup));
         }
+
+        [Fact]
+        public void ProductGroupsIncludingInternalMatricesAreListedInSortOrder()
+        {
+            var selection = Open<SQLiteProductSelectionData>();
+            // Group 1 holds item 2, whose master product line 3 is included in catalog 8 with an
+            // instrument of lifecycle 1 (no start rows, so always on sale).
+            Insert("PFSPRODUCTSELECTIONGROUP", "ID", 1, "TEXT", "Group");
+            Insert("PFSPRODUCTSELECTIONGROUPITEM", "ID", 2, "TEXT", "Item");
+            Insert("PFSPRODUCTSELECTIONGROUPITEMS", "PFSPRODUCTSELECTIONGROUP", 1, "PFSPRODUCTSELECTIONGROUPITEM", 2, "SORTORDER", 1);
+            Insert("PFSPRODUCTSELECTIONGROUPMAP", "ID", 1, "SORTORDER", 1, "PFSPRODUCTSELECTIONGROUP", 1, "CATALOGEDITION", 8);
+            Insert("PFSPRODUCTSELECTIONGROUPITMMAP", "MASTERPRODUCTLINE", 3, "PFSPRODUCTSELECTIONGROUPITEM", 2);
+            Insert("MASTERPRODUCTLINE", "ID", 3);
+            Insert("PRODUCTLINEINCLUDE", "ID", 5, "CATALOGEDITION", 8, "MASTERPRODUCTLINE", 3, "LIFECYCLE", 1);
+            Insert("LIFECYCLE", "ID", 1);
+            Insert("CATALOGITEM", "ID", 100, "HEARINGINSTRUMENT", 10, "PRODUCTLINE", 5, "LIFECYCLE", 1);
+            InsertInstrument(10, 700, 35, 1, 2, null);
+            Insert("DESIGN", "ID", 20, "HEARINGINSTRUMENT", 10, "DESIGNGROUP", 3);
+            Insert("AUDIOLOGYINSTRUMENT", "ID", 30, "DESIGN", 20, "CIRCUITFEATUREPACKAGE", 9);
+
+            // The instrument is not mapped to the catalog, so only the variant that includes
+            // internal matrices lists it.
+            var table = new DataTable();
+            table.Load(selection.GetProductGroupsAndItems(8, null));
+            Assert.Empty(table.Rows);
+            Zenrovio.Framework.ConfigurationManager.AppSettings["IncludeInternalMatricesInProductSelection"] = "true";
+            try
+            {
+                table = new DataTable();
+                table.Load(selection.GetProductGroupsAndItems(8, null));
+                var row = Assert.Single(table.Rows.Cast<DataRow>());
+                Assert.Equal("Group", row["GroupText"]);
+                Assert.Equal("Item", row["ItemText"]);
+            }
+            finally
+            {
+                Zenrovio.Framework.ConfigurationManager.AppSettings.Remove("IncludeInternalMatricesInProductSelection");
+            }
+        }
+
         [Fact]
         public void MemoryEnvironmentOffsetsAreReadForTheStyleGroupInSortOrder()
         {
