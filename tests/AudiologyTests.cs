@@ -318,6 +318,27 @@ namespace Tests
         }
 
         [Fact]
+        public void StyleRepairModificationsAreTheProductsOfTheCatalogsFamilies()
+        {
+            var repair = Open<SQLiteRepairSelectionData>();
+            // Recommended product 1 goes with family 700, which has an instrument in catalog 8.
+            Insert("CATALOGEDITION", "ID", 8, "NAME", "Catalog");
+            Insert("PRODUCTFAMILY", "ID", 700, "NAME", "Family");
+            Insert("PRODUCTLINEINCLUDE", "ID", 5, "CATALOGEDITION", 8, "MASTERPRODUCTLINE", 3);
+            InsertInstrument(10, 700, 35, 1, 2, null);
+            Insert("CATALOGITEM", "ID", 100, "HEARINGINSTRUMENT", 10, "PRODUCTLINE", 5);
+            Insert("RECOMMENDPRODUCT", "ID", 1, "NAME", "Product", "VALUE", 2.0);
+            Insert("RECOMMENDPRODUCTFAMILYMAP", "PRODUCTFAMILY", 700, "RECOMMENDPRODUCT", 1);
+
+            var table = new DataTable();
+            table.Load(repair.GetStyleRepairModifications(8));
+            Assert.Equal("Product", Assert.Single(table.Rows.Cast<DataRow>())["NAME"]);
+            table = new DataTable();
+            table.Load(repair.GetStyleRepairModifications(9));
+            Assert.Empty(table.Rows);
+        }
+
+        [Fact]
         public void MemoryEnvironmentOffsetsAreReadForTheStyleGroupInSortOrder()
         {
             var environments = Open<SQLiteAudiologyMemoryEnvironmentData>();

@@ -8,7 +8,7 @@ namespace Zenrovio.Dormerex.Audiology.Data
 		/// Lookup lists for repair orders. Each reader is owned by the caller.
 		/// </summary>
 		IDataReader GetCircuitRepairModifications();
-		IDataReader GetStyleRepairModifications();
+		IDataReader GetStyleRepairModifications(int catalogID);
 		IDataReader GetStyles(int catalogID);
 		IDataReader GetVolumeControlSettings();
 		IDataReader GetWarranties();

@@ -33,7 +33,7 @@ namespace Zenrovio.Dormerex.Audiology.Data.Sql
         /// Reads recommendation products whose family has an instrument in a catalogue edition,
         /// highest VALUE first.
         /// </summary>
-        public IDataReader GetStyleRepairModifications()
+        public IDataReader GetStyleRepairModifications(int catalogID)
         {
             const string WHERE_CRITERIA = @"
             SELECT  p.ID,
@@ -50,11 +50,16 @@ namespace Zenrovio.Dormerex.Audiology.Data.Sql
                                                      ON PRODUCTFAMILY.ID = HEARINGINSTRUMENT.PRODUCTFAMILY)
                             INNER JOIN RECOMMENDPRODUCTFAMILYMAP ON PRODUCTFAMILY.ID = RECOMMENDPRODUCTFAMILYMAP.PRODUCTFAMILY) 
                                                                  ON CATALOGEDITION.ID = PRODUCTLINEINCLUDE.CATALOGEDITION
-                            WHERE CATALOGEDITION.ID = {0}   )
+                            WHERE CATALOGEDITION.ID = @CatalogID   )
             ORDER BY p.VALUE DESC";
 
             string command = string.Format(CultureInfo.InvariantCulture, WHERE_CRITERIA);
-            return this.CreateDataReader(command, CommandBehavior.CloseConnection);
+            IDbCommand dbCommand = this.CreateCommand(command, this.EstablishConnection());
+            IDbDataParameter catalog = dbCommand.CreateParameter();
+            catalog.ParameterName = "@CatalogID";
+            catalog.Value = catalogID;
+            dbCommand.Parameters.Add(catalog);
+            return dbCommand.ExecuteReader(CommandBehavior.CloseConnection);
         }
         /// <summary>
         /// Lists styles used by instruments in the given catalogue edition, in SORTORDER, without
