@@ -7,6 +7,7 @@ using System.Xml;
 using Xunit;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.Instrument.CopyFittingAspects;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.Datalog;
@@ -61,6 +62,39 @@ namespace Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void CopyFitLeavesOutTheParametersOfAnAspectMadeAtItsSnapshot()
+        {
+            // As the Tatra copy fit reads them: the snapshot first, then the excluded parameters.
+            var aspect = new CompositeCopyFittingAspect(new LazyCopyFittingAspect(() => new ExcludingAspect(ParamIdentifier.DataLogEnable)));
+            aspect.TakePreCopySnapshot(null);
+            Assert.Equal(new[] { ParamIdentifier.DataLogEnable }, aspect.GetExcludedParameters());
+        }
+
+        // An aspect that keeps nothing and leaves its parameter out of the copy.
+        class ExcludingAspect : CopyFittingMementoAspect
+        {
+            readonly ParamIdentifier _parameter;
+
+            public ExcludingAspect(ParamIdentifier parameter)
+            {
+                _parameter = parameter;
+            }
+
+            public override void TakePreCopySnapshot(IAudiologyInstrument sourceInstrument)
+            {
+            }
+
+            public override void RestoreSnapshotData()
+            {
+            }
+
+            public override List<ParamIdentifier> GetExcludedParameters()
+            {
+                return new List<ParamIdentifier> { _parameter };
             }
         }
 

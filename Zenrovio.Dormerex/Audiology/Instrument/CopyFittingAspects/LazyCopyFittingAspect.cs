@@ -1,8 +1,10 @@
 namespace Zenrovio.Dormerex.Audiology.Instrument.CopyFittingAspects
 {
     using System;
+    using System.Collections.Generic;
+    using Zenrovio.Dormerex.Engineering.Firmware;
     /// <summary>
-    /// GetExcludedParameters is not forwarded, so this aspect always reports an empty list.
+    /// GetExcludedParameters is forwarded to the inner aspect, which the first snapshot creates.
     /// </summary>
     public class LazyCopyFittingAspect : CopyFittingMementoAspect
     {
@@ -40,6 +42,11 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.CopyFittingAspects
                 throw new InvalidOperationException( RestoreMustHappenAfterSnapshotMessage );
             }
             instance.RestoreSnapshotData();
+        }
+
+        public override List<ParamIdentifier> GetExcludedParameters()
+        {
+            return instance.GetExcludedParameters();
         }
     }
 }
