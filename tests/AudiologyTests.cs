@@ -183,6 +183,18 @@ namespace Tests
             Assert.Contains(750, new EightkHzBandwidthFrequencySetProvider().Audiometric100HzThirdOctaveCurveFrequencies);
         }
 
+        [Fact]
+        public void InputLevelValuesAreKeptPerInputLevel()
+        {
+            var levels = new Zenrovio.Dormerex.Audiology.Instrument.InputLevelDoubleCollection();
+            levels[InputLevel.Soft] = 55.0;
+            levels[InputLevel.Loud] = 80.0;
+            double soft = levels[InputLevel.Soft];
+            double loud = levels[InputLevel.Loud];
+            Assert.Equal(new[] { 55.0, 80.0 }, new[] { soft, loud });
+            Assert.Equal(new object[] { (int)InputLevel.Soft, (int)InputLevel.Loud }, levels.Keys.Cast<object>());
+        }
+
         private string CatalogConnection()
         {
             return "Data Source=" + Path.Combine(_folder, "ProductCatalogCache_Audiology.db") + ";Version=3;";

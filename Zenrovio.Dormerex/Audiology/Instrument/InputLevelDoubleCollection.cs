@@ -4,11 +4,11 @@ using Zenrovio.Framework.Collections;
 namespace Zenrovio.Dormerex.Audiology.Instrument
 {
     /// <summary>
-    /// Keyed by the InputLevel type that is resolved by name at load.
+    /// Keyed by InputLevel.
     /// </summary>
     public class InputLevelDoubleCollection : ArrayDictionary
     {
-        private static Type _baseIndexType = System.Type.GetType("Zenrovio.Hia.Audiology.InputLevel, Zenrovio.Hia.Audiology");
+        private static Type _baseIndexType = typeof(InputLevel);
 
         public InputLevelDoubleCollection()
             : base(_baseIndexType)
@@ -24,7 +24,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             }
         }
 
-        public double this[MemoryType index]
+        public double this[InputLevel index]
         {
             get
             {
