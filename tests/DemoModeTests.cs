@@ -4,6 +4,7 @@ using Zenrovio.Dormerex.Audiology.Data;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.Instrument.Indicators;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100;
@@ -162,6 +163,21 @@ namespace Tests
 				volumeBeeps.Position = position;
 				Assert.Equal(position, ai.GetParamValue(MemoryTypeID.Single, ParamIdentifier.VolumeControlClickEnabled));
 			}
+		}
+
+		[Fact]
+		public void TheIndicatorSoundsSelectedAreReadOutAndSetIntoOtherIndicators()
+		{
+			ShippedData();
+			// A tone chosen for one set of indicators is read out and set into another set.
+			var chosen = new Indicators(1);
+			var volume = chosen[VoiceIndicator.VolumeControl];
+			volume.SelectedSound = volume.Sounds.Values.Single(sound => sound.Id == 1500);
+
+			var selections = chosen.GetSelectedIndicators();
+			var other = new Indicators(1);
+			other.SetSelectedIndicators(selections);
+			Assert.Equal(1500, other[VoiceIndicator.VolumeControl].SelectedSound.Id);
 		}
 
 		[Fact]

@@ -230,7 +230,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
         /// <summary>
         /// Get all indicators that are selected.
         /// </summary>
-        public void GetSelectedIndicators()
+        public IndicatorSelections GetSelectedIndicators()
         {
 			IndicatorSelections indicatorSelections = new IndicatorSelections(LanguageId);
             foreach ( Indicator indicator in Values )
@@ -240,6 +240,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
                     indicatorSelections.Selections.Add( indicator.VoiceIndicator, new SoundKey( indicator.SelectedSound.SoundType, indicator.SelectedSound.Id ) );
                 }
             }
+			return indicatorSelections;
 		}
 
 		/// <summary>
