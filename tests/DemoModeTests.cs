@@ -205,6 +205,57 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMemoryWideCrosOnlyOffsetKeepsItsAdjustmentWhileNoChannelPassesTheRatioCeiling()
+		{
+			ShippedData();
+			var ai = DemoInstrument();
+			// A CROS-only row of the demo product's quiet environment for the memory-wide expansion
+			// (channel index -1), with a compression ratio ceiling of 2.5; the demo channels' ratio is 1.
+			string[] rows =
+			{
+				"INSERT INTO ADJUSTMENT (ID, NAME) VALUES (9001, 'Expansion')",
+				"INSERT INTO ENVIRONMENTSTYLEGROUPITEM (ENVIRONMENTSTYLEGROUP, STYLE) VALUES (9002, 36)",
+				"INSERT INTO ENVIRONMENTADJUSTMENTMAP (ADJUSTMENT, CHANNELINDEX, ENVIRONMENT, ENVIRONMENTCHANGETYPE, ENVIRONMENTSTYLEGROUP, INCLUDEINTARGETMATCH, POSITIONCHANGE, PRODUCTFAMILY, SORTORDER) VALUES (9001, -1, 1, 3, 9002, 'N', 25, 900, 1)",
+			};
+			string[] removal =
+			{
+				"DELETE FROM ADJUSTMENT WHERE ID = 9001",
+				"DELETE FROM ENVIRONMENTSTYLEGROUPITEM WHERE ENVIRONMENTSTYLEGROUP = 9002",
+				"DELETE FROM ENVIRONMENTADJUSTMENTMAP WHERE ENVIRONMENTSTYLEGROUP = 9002",
+			};
+			var catalog = "Data Source=" + Path.Combine(Android.App.Application.Context.FilesDir.AbsolutePath, "ProductCatalogCache_Audiology.db");
+			void run(string[] statements)
+			{
+				using (var connection = new System.Data.SQLite.SQLiteConnection(catalog))
+				{
+					connection.Open();
+					foreach (var statement in statements)
+					{
+						using (var command = new System.Data.SQLite.SQLiteCommand(statement, connection))
+						{
+							command.ExecuteNonQuery();
+						}
+					}
+				}
+			}
+			run(rows);
+			try
+			{
+				var helper = new Zenrovio.Dormerex.Audiology.Instrument.InstrumentCommands.MemoryBaseEnvironmentSettingsHelper();
+				helper.LoadEnvironmentData(MemoryEnvironment.Quiet, ai);
+				var expansion = ai.Memories[1].Adjustments["Expansion"];
+				int before = expansion.Position;
+				Assert.True(before > 0);
+				helper.ApplyEnvironmentOffsets(false, ai.Memories[0], ai.Memories[1]);
+				Assert.Equal(before, expansion.Position);
+			}
+			finally
+			{
+				run(removal);
+			}
+		}
+
+		[Fact]
 		public void NoiseManagementOnTheDemoCustomMemoryOffersThePagesLevelsAndIsReadBackFromTheAid()
 		{
 			ShippedData();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using Zenrovio.Dormerex.Audiology.Data;
 
 namespace Zenrovio.Dormerex.Audiology.Instrument.InstrumentCommands
@@ -327,8 +328,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.InstrumentCommands
                             throw (new AudiologyException("Requested compression ratio is < 1.0 or > 3.5, database entry must be 10 to 35, because the database field is an int which we divide by 10 in SetEnvironment"));
                         }
 
-                        //In while loop, position reduced by 1 step until the compression ratio =< ctrlVol.
-                        while (destinationAdjustment.Position > 0 && destinationMemory.Channels[channelIndex].CompressionRatio > ctrlVol)
+                        //In while loop, position reduced by 1 step until the compression ratio =< ctrlVol (for a memory-wide row, that of every channel).
+                        while (destinationAdjustment.Position > 0 && (channelIndex == -1 ? destinationMemory.Channels.Any(channel => channel.CompressionRatio > ctrlVol) : destinationMemory.Channels[channelIndex].CompressionRatio > ctrlVol))
                         {
                             int last = destinationAdjustment.Position;
                             destinationAdjustment.Position--;
