@@ -181,6 +181,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ListenersToTheDemoModelSeeTheInsertRECDOfTheBirthDateJustSet()
+		{
+			ShippedData();
+			var ai = DemoInstrument();
+			ai.Model.BirthDate = new System.DateTime(1960, 1, 1);
+			var adult = ai.Model.GetCurrentlyUsedInsertRECDCurve;
+			var seen = new System.Collections.Generic.List<Zenrovio.Dormerex.Audiology.Curve>();
+			ai.Model.ModelChanged += (s, e) => seen.Add(ai.Model.GetCurrentlyUsedInsertRECDCurve);
+
+			ai.Model.BirthDate = System.DateTime.Today.AddYears(-1);
+
+			var child = ai.Model.GetCurrentlyUsedInsertRECDCurve;
+			Assert.NotEqual(adult.Values, child.Values);
+			Assert.NotEmpty(seen);
+			Assert.All(seen, curve => Assert.Equal(child.Values, curve.Values));
+		}
+
+		[Fact]
 		public void TheDemoInstrumentsDigitalVCRangeIsReadBackFromAnyGainsTheAidHolds()
 		{
 			ShippedData();

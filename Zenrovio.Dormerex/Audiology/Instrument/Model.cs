@@ -527,9 +527,9 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
                 // Setting the birth date invalidates the cached insert RECD. A null adapter would
                 // throw before that cache is cleared.
                 this.m_birthDate = value;
-                GlobalInputHasChanged();
                 this.m_modelAdapter.SetBirthdate(value);
                 this.m_cachedInsertRECD = null;
+                GlobalInputHasChanged();
             }
         }
 
