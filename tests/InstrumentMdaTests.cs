@@ -67,6 +67,19 @@ namespace Tests
         }
 
         [Fact]
+        public void WirelessDiscoveryMdaV1KeepsThePairedAddressApartFromTheAutoPathFlagAndFittingFormula()
+        {
+            var mda = new WirelessDiscoveryMdaV1(null);
+            mda.PairStarcomAddress = "2ABCDE";
+            mda.ShowAutoPathUI = 1;
+            mda.FittingFormulaID = 5;
+
+            Assert.Equal("2ABCDE", mda.PairStarcomAddress);
+            Assert.Equal(1, mda.ShowAutoPathUI);
+            Assert.Equal(5, mda.FittingFormulaID);
+        }
+
+        [Fact]
         public void FittingMdaV5FieldsLeaveTheAudiogramAloneAndAudiogramLevelsStoreIn5dBSteps()
         {
             var audiogram = new Audiogram();

@@ -147,7 +147,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         {
             // The buffer must be attached before BindFields, because every BitMaskField is created
             // over base.ByteBuffer. When no buffer is given, an internal one is created for
-            // development version 2, which is 60 bytes.
+            // development version 2, which is 61 bytes.
             if (byteBuffer == null)
             {
                 AttachToInternalBuffer(_currentDevelopmentVersion);
@@ -174,14 +174,14 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         public static int GetMdaSize(UInt32 developmentVersion)
         {
             // Sizes are given in bytes for each development version: version 1 is 18 bytes and
-            // version 2 is 60 bytes. Any other version is logged as a warning and then rejected
+            // version 2 is 61 bytes. Any other version is logged as a warning and then rejected
             // with MdaHasInvalidDevelopmentVersionException.
             switch (developmentVersion)
             {
                 case 0x01:
                     return 18;
                 case 0x02:
-                    return 60;
+                    return 61;
                 default:
                     String message = String.Format(CultureInfo.InvariantCulture,
                         "WirelessDiscoveryMda [WirelessDiscoveryMdaV1] has Invalid Development Version: {0}", developmentVersion);
@@ -195,7 +195,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
         /// </summary>
         public static int NewMdaSize
         {
-            // Always reflects the current development version (2), giving 60 bytes.
+            // Always reflects the current development version (2), giving 61 bytes.
             get { return GetMdaSize(_currentDevelopmentVersion); }
         }
 
@@ -1003,7 +1003,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             _customerName = new BitMaskField("CustomerName", 17, 2, 320, true, base.ByteBuffer);
             _showAutoPathUI = new BitMaskField("ShowAutoPathUI", 57, 2, 1, true, base.ByteBuffer);
             _fittingFormulaID = new BitMaskField("FittingFormulaID", 57, 3, 6, true, base.ByteBuffer);
-            _pairStarcomAddress = new BitMaskField("PairStarcomAddress", 57, 2, 22, true, base.ByteBuffer);
+            _pairStarcomAddress = new BitMaskField("PairStarcomAddress", 58, 1, 22, true, base.ByteBuffer);
         }
 
         /// <summary>
