@@ -1,11 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Xunit;
+using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.Instrument.CopyFittingAspects;
 using Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
+using Zenrovio.Dormerex.Engineering.Firmware;
+using Zenrovio.Dormerex.Engineering.Firmware.Memory;
 using Zenrovio.Translation;
 
 namespace Tests
@@ -18,8 +24,12 @@ namespace Tests
         {
             private readonly HashSet<AudiologyFeature> features;
 
-            public FeatureDefinition(params AudiologyFeature[] features)
-                : base(new AudiologyInstrumentConfig(ProductFamily.OpalTwo8Instrument, Style.RIC13, new Matrix(120, 60), 1971, 320, FitDepth.Aperture, 0x3F99), null, new CircuitDefinition(new CircuitFeatures[0]), Catalog.ZenrovioOpenMarket)
+            public FeatureDefinition(params AudiologyFeature[] features) : this(ProductFamily.OpalTwo8Instrument, features)
+            {
+            }
+
+            public FeatureDefinition(ProductFamily family, params AudiologyFeature[] features)
+                : base(new AudiologyInstrumentConfig(family, Style.RIC13, new Matrix(120, 60), 1971, 320, FitDepth.Aperture, 0x3F99), null, new CircuitDefinition(new CircuitFeatures[0]), Catalog.ZenrovioOpenMarket)
             {
                 this.features = new HashSet<AudiologyFeature>(features);
             }
@@ -41,6 +51,47 @@ namespace Tests
                 ((Aid)(object)ai).Definition = new FeatureDefinition(features);
                 return ai;
             }
+        }
+
+        // A memory without adjustments.
+        public class BareMemory : DispatchProxy
+        {
+            private readonly MemoryAdjustments adjustments = new MemoryAdjustments();
+
+            protected override object Invoke(MethodInfo method, object[] args) =>
+                method.Name == "get_Adjustments" ? adjustments : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+        }
+
+        // An Opal aid of a family and features, whose parameters are a plain table and which has
+        // no paired aid's address.
+        private sealed class Opal : HIAInstrument
+        {
+            private readonly Dictionary<(ParamIdentifier, int), double> values = new Dictionary<(ParamIdentifier, int), double>();
+
+            public Opal(ProductFamily family, params AudiologyFeature[] features) : base(new FeatureDefinition(family, features)) { m_taperLookup = new HIATaperLookup(); }
+
+            public override bool IsE2EPairAddressValid() => false;
+            public override double GetParamValue(MemoryTypeID m, ParamIdentifier p) => GetParamValue(m, p, 0);
+            public override double GetParamValue(MemoryTypeID m, ParamIdentifier p, int channel) => values.TryGetValue((p, channel), out var v) ? v : 0;
+            public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, double value) => SetParamValue(m, p, 0, value);
+            public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, int channel, double value, bool clip = false) => values[(p, channel)] = value;
+
+            protected override string GetFFUPostProcessingFilename() => null;
+            protected override string Serialize(bool serializingFromUndo) => null;
+            protected override string Reserialize(string serializedData) => null;
+            public override void GetRawPlayableRangesForInSituByInstrumentConfig(out Curve upperLimit, out Curve lowerLimit) { upperLimit = lowerLimit = null; }
+            protected override void SetThresholdsToDefault(int memoryIndex) { }
+            public override IDataLog AttachDataLogToInstrument(IDataLog dataLog) => dataLog;
+            public override IDataLog ConstructDataLog(bool useSampleLogData) => null;
+            public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog) => null;
+            public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog, MemoryType memoryType) => null;
+            protected override CopyFittingMementoAspect GetCopyFittingAspect(IAudiologyInstrument sourceInstrument) => null;
+            public override IDataLog GetDataLog() => null;
+            public override Version GetFirmwareVersion() => new Version(1, 0);
+            protected override void OnSetCrossoversToDefaults(int memoryIndex) { }
+            public override bool PrivateFirmwareAccessEnabled { get; set; }
+            public override bool DigitalDampingOffered => false;
+            public override string Serialize(SerializationType serializationType) => null;
         }
 
         private static string[] Names(IEnumerable<HIAInstrumentAdjustmentBase> adjustments) => adjustments.Select(a => a.Name).ToArray();
@@ -69,6 +120,35 @@ namespace Tests
 
                 // A hardwired product has none of them.
                 Assert.Empty(OpalCommonAdjustments.GetOpalCommonAdjustments(Aid.With(AudiologyFeature.HardwiredProductShouldIgnoreThisFeature, AudiologyFeature.RemoteMic)));
+            }
+            finally
+            {
+                TranslationManager.TranslationOverride = null;
+            }
+        }
+
+        [Fact]
+        public void TheSelfCheckSwitchRefusedForWantOfAPairedAidLeavesTheRemoteSelfCheckAlone()
+        {
+            TranslationManager.TranslationOverride = (key, audience, locale) => key;
+            try
+            {
+                var aid = new Opal(ProductFamily.OpalTwo8Instrument);
+                aid.Memories.Add(DispatchProxy.Create<IMemory, BareMemory>());
+                var remote = new OpalRemoteControlSpecialFeatureAdjustment();
+                var selfCheck = new OpalE2ESelfCheckInitializationEnabledAdjustment();
+                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(remote, aid);
+                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(selfCheck, aid);
+                selfCheck.SetPositionInternallyWithoutParameterChanges(1);
+                remote.SetPositionInternallyWithoutParameterChanges((int)RemoteControlSpecialFeature.SelfCheck);
+                ((ITaperAndPerformanceStringUpdateable)remote).UpdateTaperAndPerformanceString(true);
+
+                // Without a paired aid's address the switch stays on, and so does the remote's self check.
+                selfCheck.Position = 0;
+
+                Assert.Equal(1, selfCheck.Position);
+                Assert.Equal((int)RemoteControlSpecialFeature.SelfCheck, remote.Position);
+                Assert.True(remote.Taper.EnabledStates[(int)RemoteControlSpecialFeature.SelfCheck]);
             }
             finally
             {

@@ -25,11 +25,12 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
         }
 
         /// <summary>
-        /// This runs before the base handler, so the remote is updated even if the base later
-        /// vetoes the change through the pairing check.
+        /// The base handler runs first, so the remote follows the position it leaves after the
+        /// pairing check, not one that check vetoed.
         /// </summary>
         protected override void OnSetPositionExternally(AdjustmentPositionChangeAttemptedEventArgs e)
         {
+            base.OnSetPositionExternally(e);
             var remote = ParentInstrument.Adjustments["RemoteControlSpecialFeature"];
             if (remote != null)
             {
@@ -42,7 +43,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                     remote.Position = 0;
                 }
             }
-            base.OnSetPositionExternally(e);
         }
     }
 }
