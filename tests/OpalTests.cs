@@ -5,6 +5,7 @@ using System.Reflection;
 using Xunit;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Definition;
+using Zenrovio.Dormerex.Audiology.Feature.Providers.Tatra.Tinnitus;
 using Zenrovio.Dormerex.Audiology.Instrument;
 using Zenrovio.Dormerex.Audiology.Instrument.CopyFittingAspects;
 using Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments;
@@ -53,13 +54,15 @@ namespace Tests
             }
         }
 
-        // A memory without adjustments.
+        // A memory of an instrument, with only the adjustments put into it.
         public class BareMemory : DispatchProxy
         {
             private readonly MemoryAdjustments adjustments = new MemoryAdjustments();
+            public IAudiologyInstrument Instrument;
 
             protected override object Invoke(MethodInfo method, object[] args) =>
-                method.Name == "get_Adjustments" ? adjustments : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                method.Name == "get_Adjustments" ? adjustments : method.Name == "get_ParentInstrument" ? Instrument
+                : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
         }
 
         // An Opal aid of a family and features, whose parameters are a plain table and which has
@@ -149,6 +152,40 @@ namespace Tests
                 Assert.Equal(1, selfCheck.Position);
                 Assert.Equal((int)RemoteControlSpecialFeature.SelfCheck, remote.Position);
                 Assert.True(remote.Taper.EnabledStates[(int)RemoteControlSpecialFeature.SelfCheck]);
+            }
+            finally
+            {
+                TranslationManager.TranslationOverride = null;
+            }
+        }
+
+        [Fact]
+        public void ATinnitusChangeStillReachesTheRemoteFeaturesOfAThreeMemoryAidDesynchronizedAndSynchronizedAgain()
+        {
+            TranslationManager.TranslationOverride = (key, audience, locale) => key;
+            try
+            {
+                var aid = new Opal(ProductFamily.IndriMidLevelInstrument, AudiologyFeature.TinnitusGenerator);
+                for (int i = 0; i < 3; i++)
+                {
+                    var memory = DispatchProxy.Create<IMemory, BareMemory>();
+                    ((BareMemory)(object)memory).Instrument = aid;
+                    var tinnitus = new TinnitusEnabledAdjustment();
+                    memory.Adjustments.Add(tinnitus.Name, tinnitus);
+                    tinnitus.SetParentMemory(memory);
+                    aid.Memories.Add(memory);
+                }
+                var remote = new OpalRemoteControlSpecialFeatureAdjustment();
+                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(remote, aid);
+                int updates = 0;
+                remote.TaperChanged += (s, e) => updates++;
+
+                remote.ProcessMemoriesSynchronized();
+                remote.DesynchronizeMemories();
+                remote.ProcessMemoriesSynchronized();
+                aid.Memories[0].Adjustments["TinnitusEnabled"].Position = 1;
+
+                Assert.Equal(1, updates);
             }
             finally
             {

@@ -403,7 +403,6 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                 if (ParentInstrument.BaseMemories.Count() == 4)
                 {
                     ParentInstrument.GetMemory(3).MemoryEnvironmentPartiallyChanged -= Memory4_MemoryEnvironmentPartiallyChanged;
-                    m_MemoryChangeEventHandlerInitialized = false;
                 }
 
                 if (DeviceSupportsTinnitusRemoteControlOption())
@@ -413,6 +412,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Opal.Adjustments
                         memory.Adjustments["TinnitusEnabled"].PositionChangeAttempted -= TinnitusEnabledAdjustment_PositionChangeAttempted;
                     }
                 }
+
+                m_MemoryChangeEventHandlerInitialized = false;
             }
         }
     }
