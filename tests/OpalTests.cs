@@ -67,34 +67,11 @@ namespace Tests
 
         // An Opal aid of a family and features, whose parameters are a plain table and which has
         // no paired aid's address.
-        private sealed class Opal : HIAInstrument
+        private sealed class Opal : PlainParameterAid
         {
-            private readonly Dictionary<(ParamIdentifier, int), double> values = new Dictionary<(ParamIdentifier, int), double>();
-
-            public Opal(ProductFamily family, params AudiologyFeature[] features) : base(new FeatureDefinition(family, features)) { m_taperLookup = new HIATaperLookup(); }
+            public Opal(ProductFamily family, params AudiologyFeature[] features) : base(new FeatureDefinition(family, features)) { }
 
             public override bool IsE2EPairAddressValid() => false;
-            public override double GetParamValue(MemoryTypeID m, ParamIdentifier p) => GetParamValue(m, p, 0);
-            public override double GetParamValue(MemoryTypeID m, ParamIdentifier p, int channel) => values.TryGetValue((p, channel), out var v) ? v : 0;
-            public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, double value) => SetParamValue(m, p, 0, value);
-            public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, int channel, double value, bool clip = false) => values[(p, channel)] = value;
-
-            protected override string GetFFUPostProcessingFilename() => null;
-            protected override string Serialize(bool serializingFromUndo) => null;
-            protected override string Reserialize(string serializedData) => null;
-            public override void GetRawPlayableRangesForInSituByInstrumentConfig(out Curve upperLimit, out Curve lowerLimit) { upperLimit = lowerLimit = null; }
-            protected override void SetThresholdsToDefault(int memoryIndex) { }
-            public override IDataLog AttachDataLogToInstrument(IDataLog dataLog) => dataLog;
-            public override IDataLog ConstructDataLog(bool useSampleLogData) => null;
-            public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog) => null;
-            public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog, MemoryType memoryType) => null;
-            protected override CopyFittingMementoAspect GetCopyFittingAspect(IAudiologyInstrument sourceInstrument) => null;
-            public override IDataLog GetDataLog() => null;
-            public override Version GetFirmwareVersion() => new Version(1, 0);
-            protected override void OnSetCrossoversToDefaults(int memoryIndex) { }
-            public override bool PrivateFirmwareAccessEnabled { get; set; }
-            public override bool DigitalDampingOffered => false;
-            public override string Serialize(SerializationType serializationType) => null;
         }
 
         private static string[] Names(IEnumerable<HIAInstrumentAdjustmentBase> adjustments) => adjustments.Select(a => a.Name).ToArray();

@@ -17,6 +17,36 @@ using Xunit;
 
 namespace Tests
 {
+    // An HIA aid whose parameters are a plain table and whose other members do nothing.
+    internal abstract class PlainParameterAid : HIAInstrument
+    {
+        public readonly Dictionary<(ParamIdentifier, int), double> Values = new Dictionary<(ParamIdentifier, int), double>();
+
+        protected PlainParameterAid(AudiologyInstrumentDefinition definition) : base(definition) { m_taperLookup = new HIATaperLookup(); }
+
+        public override double GetParamValue(MemoryTypeID m, ParamIdentifier p) => GetParamValue(m, p, 0);
+        public override double GetParamValue(MemoryTypeID m, ParamIdentifier p, int channel) => Values.TryGetValue((p, channel), out var v) ? v : 0;
+        public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, double value) => SetParamValue(m, p, 0, value);
+        public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, int channel, double value, bool clip = false) => Values[(p, channel)] = value;
+
+        protected override string GetFFUPostProcessingFilename() => null;
+        protected override string Serialize(bool serializingFromUndo) => null;
+        protected override string Reserialize(string serializedData) => null;
+        public override void GetRawPlayableRangesForInSituByInstrumentConfig(out Curve upperLimit, out Curve lowerLimit) { upperLimit = lowerLimit = null; }
+        protected override void SetThresholdsToDefault(int memoryIndex) { }
+        public override IDataLog AttachDataLogToInstrument(IDataLog dataLog) => dataLog;
+        public override IDataLog ConstructDataLog(bool useSampleLogData) => null;
+        public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog) => null;
+        public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog, MemoryType memoryType) => null;
+        protected override CopyFittingMementoAspect GetCopyFittingAspect(IAudiologyInstrument sourceInstrument) => null;
+        public override IDataLog GetDataLog() => null;
+        public override Version GetFirmwareVersion() => new Version(1, 0);
+        protected override void OnSetCrossoversToDefaults(int memoryIndex) { }
+        public override bool PrivateFirmwareAccessEnabled { get; set; }
+        public override bool DigitalDampingOffered => false;
+        public override string Serialize(SerializationType serializationType) => null;
+    }
+
     // The tinnitus level user control: its step size (2 or 4 dB, fixed to 2 where the device
     // decides it), and the level table around the use output that the step size, the reserve
     // output and the attenuation limit write into the aid.
@@ -30,11 +60,9 @@ namespace Tests
         }
 
         // An HIA aid whose parameters are a plain table (index 18 anchors the level table).
-        private sealed class Aid : HIAInstrument
+        private sealed class Aid : PlainParameterAid
         {
-            public readonly Dictionary<(ParamIdentifier, int), double> Values = new Dictionary<(ParamIdentifier, int), double>();
-
-            public Aid(params CircuitFeatures[] circuit) : base(Definition(circuit)) { m_taperLookup = new HIATaperLookup(); }
+            public Aid(params CircuitFeatures[] circuit) : base(Definition(circuit)) { }
 
             private static AudiologyInstrumentDefinition Definition(CircuitFeatures[] circuit)
             {
@@ -43,28 +71,6 @@ namespace Tests
             }
 
             public double[] Table => Enumerable.Range(0, 35).Select(i => GetParamValue(MemoryTypeID.ActiveMemory, ParamIdentifier.Instrument2, i)).ToArray();
-
-            public override double GetParamValue(MemoryTypeID m, ParamIdentifier p) => GetParamValue(m, p, 0);
-            public override double GetParamValue(MemoryTypeID m, ParamIdentifier p, int channel) => Values.TryGetValue((p, channel), out var v) ? v : 0;
-            public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, double value) => SetParamValue(m, p, 0, value);
-            public override double SetParamValue(MemoryTypeID m, ParamIdentifier p, int channel, double value, bool clip = false) => Values[(p, channel)] = value;
-
-            protected override string GetFFUPostProcessingFilename() => null;
-            protected override string Serialize(bool serializingFromUndo) => null;
-            protected override string Reserialize(string serializedData) => null;
-            public override void GetRawPlayableRangesForInSituByInstrumentConfig(out Curve upperLimit, out Curve lowerLimit) { upperLimit = lowerLimit = null; }
-            protected override void SetThresholdsToDefault(int memoryIndex) { }
-            public override IDataLog AttachDataLogToInstrument(IDataLog dataLog) => dataLog;
-            public override IDataLog ConstructDataLog(bool useSampleLogData) => null;
-            public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog) => null;
-            public override IRecommendationsManager ConstructRecommendationsManager(IDataLog dataLog, MemoryType memoryType) => null;
-            protected override CopyFittingMementoAspect GetCopyFittingAspect(IAudiologyInstrument sourceInstrument) => null;
-            public override IDataLog GetDataLog() => null;
-            public override Version GetFirmwareVersion() => new Version(1, 0);
-            protected override void OnSetCrossoversToDefaults(int memoryIndex) { }
-            public override bool PrivateFirmwareAccessEnabled { get; set; }
-            public override bool DigitalDampingOffered => false;
-            public override string Serialize(SerializationType serializationType) => null;
         }
 
         // The attenuation limit: only its position is read.
