@@ -322,5 +322,17 @@ namespace Tests
 				ai.ConstructRecommendationsManager(sample).GetRecommendations(all).Cast<object>()
 					.Select(r => r.GetType().Name + (r is Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog.MemoryRecommendationBase m ? " " + (m.MemoryIndex + 1) : "")));
 		}
+
+		[Fact]
+		public void TheDisableMemoryRecommendationTurnsItsMemoryOff()
+		{
+			ShippedData();
+			IAudiologyInstrument ai = DemoInstrument();
+			var sample = (IDataLogV1)ai.ConstructDataLog(true);
+
+			new Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog.DisableMemoryRecommendation(ai, sample, 3).ApplyRecommendation();
+			Assert.Equal(MemoryEnvironment.Unused, ai.GetMemory(3).MemoryEnvironment);
+			Assert.False(ai.GetMemory(3).Enabled);
+		}
 	}
 }

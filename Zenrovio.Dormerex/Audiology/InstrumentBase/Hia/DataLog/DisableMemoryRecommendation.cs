@@ -46,6 +46,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
                            && envType != MemoryEnvironment.Eccidental
                            && envType != MemoryEnvironment.ExternalMicrophone
                            && envType !=  MemoryEnvironment.Coil_Mimic
+                           && envType != MemoryEnvironment.Unused
                            && MemoryIndex != 0
                            && !IsStarNormalMemory()
                            && DataLog.MemoryPercentage[MemoryType] < 0.05;
@@ -56,9 +57,9 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.DataLog
         /// </summary>
         public override void ApplyRecommendation()
         {
-            // Disabling is done by setting the environment to ExternalMicrophone, which the check
-            // above excludes, so the tip drops once applied.
-            AudiologyInstrument.GetMemory(MemoryIndex).MemoryEnvironment = MemoryEnvironment.ExternalMicrophone;
+            // Disabling is done by setting the environment to Unused, which the check above
+            // excludes, so the tip drops once applied.
+            AudiologyInstrument.GetMemory(MemoryIndex).MemoryEnvironment = MemoryEnvironment.Unused;
         }
 
         /// <summary>
