@@ -69,8 +69,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
                 }
             }
 
-            // Both readings at 0 end here as NoAnswer; No is returned only when the feature export
-            // block is absent.
+            // Both readings at 0 give No, as an absent feature export block does.
+            if (compensationSupported == 0) return YesNoUnknown.No;
             if (compensationSupported != 1) return YesNoUnknown.NoAnswer;
 
             return YesNoUnknown.Yes;
