@@ -10,11 +10,12 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
         { }
 
         /// <summary>
-        /// Only the dependent indicators are synced. CalculateIndicatorGenericFail is not called
-        /// here, so availability is not set by this method.
+        /// The indicator is always available; its own state is settled before the dependent
+        /// indicators are synced.
         /// </summary>
         public override void CalculateAvailableStateAndEnabledPosition(bool setEnabledPositionAlso, PediatricGroup pediatricGroup)
         {
+            CalculateIndicatorGenericFail(setEnabledPositionAlso);
             SyncDependentIndicators(setEnabledPositionAlso); 
         }
 
