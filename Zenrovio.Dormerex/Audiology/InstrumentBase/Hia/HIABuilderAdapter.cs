@@ -276,9 +276,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
             {
                 case (int)StyleID.BTE:
                 case (int)StyleID.MiniBTE:
-                case (int)StyleID.MicroRIC:                    
                 case (int)StyleID.ITC:
-                case (int)StyleID.CustomIIC:
                     return ShellCode.Vertical;
 
                 case (int)StyleID.ITE:
@@ -292,6 +290,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                 case (int)StyleID.MiniCanal:
                 case (int)StyleID.SlimFit2:
+                case (int)StyleID.MicroRIC:                    
+                case (int)StyleID.CustomIIC:
                     return ShellCode.Microcanal_MicroRIC_CustomIIC;
 
                 case (int)StyleID.RIC:
