@@ -134,6 +134,14 @@ namespace Tests
         }
 
         [Fact]
+        public void CompetitiveFitSpeechTargetsCanBeAskedForOneLevel()
+        {
+            var sloping = Points((250, 30), (500, 40), (1000, 50), (2000, 60), (4000, 70), (8000, 75));
+            SortedList<int, SortedList<int, double>> speech = new PhonakTargetGenerator(sloping).GetReigSpeechTargetCurves(new[] { 65 }, new[] { 1000, 2000 });
+            Assert.Equal(new[] { 65 }, speech.Keys.ToArray());
+        }
+
+        [Fact]
         public void BestFitRulesOfAFamilyAreReadSectionBySectionWithTheirDefaults()
         {
             // The best fit rules come from the configuration folder: Defaults, TargetMatching and

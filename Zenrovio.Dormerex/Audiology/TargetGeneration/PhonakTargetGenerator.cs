@@ -209,8 +209,8 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
             returnTargetCurves = phonakSinToSpeechTargetConverter.GetReigSpeechCurves(requestedInputLevels, requestedFrequencies);
             // Clean up the target curves after having them calculated (before returning them)
             this.ApplyCompetitiveTargetExperienceOffset(returnTargetCurves);
-            // This assumes there are at least three requested input levels. The lowest three, in
-            // ascending order, are treated as soft, average and loud.
+            // With at least three requested input levels, the lowest three, in ascending order,
+            // are treated as soft, average and loud; fewer are left as they are.
             this.CorrectOverlappingTargets(returnTargetCurves);
 
             return returnTargetCurves;
@@ -273,6 +273,10 @@ namespace Zenrovio.Dormerex.Audiology.TargetGeneration
         /// </summary>
         protected void CorrectOverlappingTargets(SortedList<int, SortedList<int, double>> targetCurves)
         {
+            if (targetCurves.Count < 3)
+            {
+                return;
+            }
             // Overwrite the points in the soft curve that are below the average curve with the average curve points
             int softInputLevel = targetCurves.Keys[0];
             int averageInputLevel = targetCurves.Keys[1];
