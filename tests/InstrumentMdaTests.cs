@@ -80,6 +80,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AWirelessDiscoveryMdaV2BlockOfItsOwnSizeReadsItsFirmwareVersion()
+        {
+            // A version 2 block of its own 24 bytes, the version in byte 0.
+            byte[] buffer = new byte[24];
+            buffer[0] = 2;
+            buffer[22] = 3;
+            var mda = WirelessDiscoveryMdaBase.CreateFromBuffer(new ByteBuffer(buffer));
+            Assert.Equal(3, mda.FirmwareVersionMajor);
+            Assert.Equal(0, mda.FirmwareVersionBuild);
+        }
+
+        [Fact]
         public void FittingMdaV5FieldsLeaveTheAudiogramAloneAndAudiogramLevelsStoreIn5dBSteps()
         {
             var audiogram = new Audiogram();

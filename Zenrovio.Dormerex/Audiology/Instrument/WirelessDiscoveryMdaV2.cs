@@ -236,7 +236,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
       public override int FirmwareVersionBuild
       {
-         get { return (int)this._firmwareVersionBuild.ValueAsUInt; }
+         get { return this.GetByteBuffer().Length > WirelessDiscoveryMdaV2.GetMdaSize(WirelessDiscoveryMdaV2._currentDevelopmentVersion) ? (int)this._firmwareVersionBuild.ValueAsUInt : 0; }
          set { throw new NotImplementedException(string.Format(CultureInfo.CurrentCulture, "WirelessDiscoveryMdaV2.FirmwareVersionBuild (SET) is not implemented")); }
       }
 
@@ -303,7 +303,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
          this._firmwareVersionMajor = new BitMaskField("FirmwareVersionMajor", 22, 0, 8, true, this.ByteBuffer);
          this._firmwareVersionMinor = new BitMaskField("FirmwareVersionMinor", 23, 0, 8, true, this.ByteBuffer);
          // The build field sits at byte 24, which is one past the 24 bytes reported by GetMdaSize
-         // for this version.
+         // for this version; its getter checks the real buffer length first.
          this._firmwareVersionBuild = new BitMaskField("FirmwareVersionBuild", 24, 0, 8, true, this.ByteBuffer);
 
          // Remove names since the fields are gone
