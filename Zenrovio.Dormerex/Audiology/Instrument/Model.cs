@@ -552,8 +552,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             set
             {
                 this.m_gender = value;
-                this.GlobalInputHasChanged();
                 m_cachedInsertRECD = null;
+                this.GlobalInputHasChanged();
             }
         }
 
