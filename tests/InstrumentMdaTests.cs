@@ -92,6 +92,17 @@ namespace Tests
         }
 
         [Fact]
+        public void WirelessDiscoveryMdaBlocksFromVersion2OnReportTheirVersion()
+        {
+            foreach ((uint version, int size) in new[] { (2u, 24), (3u, 69), (4u, 75), (5u, 115) })
+            {
+                byte[] buffer = new byte[size];
+                buffer[0] = (byte)version;
+                Assert.Equal(version, WirelessDiscoveryMdaBase.CreateFromBuffer(new ByteBuffer(buffer)).DevelopmentVersion);
+            }
+        }
+
+        [Fact]
         public void FittingMdaV5FieldsLeaveTheAudiogramAloneAndAudiogramLevelsStoreIn5dBSteps()
         {
             var audiogram = new Audiogram();

@@ -280,6 +280,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
 
       protected override void BindFields(uint developmentVersion)
       {
+         base.BindFields(developmentVersion);
          // Each field is given as name, start byte, start bit, width in bits, a flag, and the
          // buffer. The offsets here make up the version 2 map that later versions rebind.
          this._version = new BitMaskField("Version", 0, 0, 8, true, this.ByteBuffer);

@@ -121,6 +121,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
       /// </summary>
       protected override void BindFields(uint developmentVersion)
       {
+         base.BindFields(developmentVersion);
          this._version = new BitMaskField("Version", 0, 0, 8, true, this.ByteBuffer);
          this._productFamilyId = new BitMaskField("ProductFamilyID", 1, 4, 10, true, this.ByteBuffer);
          this._productLineId = new BitMaskField("ProductLine", 2, 6, 15, true, this.ByteBuffer);

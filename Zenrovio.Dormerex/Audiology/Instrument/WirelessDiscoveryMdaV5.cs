@@ -206,6 +206,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
     /// </summary>
     protected override void BindFields(uint developmentVersion)
     {
+      base.BindFields(developmentVersion);
       _version = new BitMaskField("Version", 0, 0, 8, true, base.ByteBuffer);
       _productFamilyId = new BitMaskField("ProductFamilyID", 1, 4, 10, true, base.ByteBuffer);
       _productLineId = new BitMaskField("ProductLine", 2, 6, 15, true, base.ByteBuffer);
