@@ -366,6 +366,19 @@ namespace Tests
 			Assert.Empty(Device.TakeCrashes());
 		}
 
+		[Fact]
+		public void TheMemorySummaryListKeepsTheNoLocationPromptWhileLocationIsOn()
+		{
+			DemoMode();
+			Device.Locate(47.3769, 8.5417);
+
+			// The list shows no prompt with location on, so the map may still show it if location
+			// goes off later.
+			Device.StartActivity(typeof(AndroidApp.Activities.MemorySummaryActivity));
+			StartTests.WaitFor("summaryList");
+			Assert.False(Device.Run(() => ((AndroidApp.Activities.IHaveShownMapErrorPrompt)Device.CurrentActivity).HaveShownNoLocationPrompt));
+		}
+
 		static void Until(Func<bool> shown)
 		{
 			var clock = Stopwatch.StartNew();

@@ -185,9 +185,6 @@ namespace AndroidApp.Fragments
                     parent.HaveShownNoNetworkPrompt = true;
                 }
             }
-            // Set on every pass, so the no-location prompt is never shown later, even if location
-            // fails after this check.
-            parent.HaveShownNoLocationPrompt = true;
         }
 
         private void HandleAidDisconnected(object sender, SideEventArgs e)
