@@ -48,12 +48,12 @@ namespace AndroidApp
 
 		public MemoryListItem (Context context, IAttributeSet attrs) : base (context, attrs)
 		{
-			Initialize ();
+			Initialize_MemorySummaryItem ();
 		}
 
 		public MemoryListItem (Context context, IAttributeSet attrs, int defStyle) : base (context, attrs, defStyle)
 		{
-			Initialize ();
+			Initialize_MemorySummaryItem ();
 		}
 			
 		void Initialize() {
