@@ -216,6 +216,12 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                         try
                         {
                             programmerThread.SetAidSide(_audInstHandle, _audiologyInstrument, _newSide);
+                        }
+                        finally
+                        {
+                            // Whether SetAidSide succeeds or fails, the caller is called back and
+                            // the connection, the instrument slot and the repeats are always
+                            // ended, because the aid is assigned a new side.
                             try
                             {
                                 if (this._oneTimeSuccessFailCallback != null)
@@ -227,12 +233,6 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                             {
                                 BasicLogManager.GetLogger(this.GetType()).SwallowedExceptionDebug(1, "");
                             }
-                        }
-                        finally
-                        {
-                            // Whether SetAidSide succeeds or fails, the connection, the instrument
-                            // slot and the repeats are always ended, because the aid is assigned a
-                            // new side.
                             programmerThread.StopOneConnection(this._aidDiscoveryInfo.ConnectionAddress);
                             try
                             {
