@@ -213,6 +213,20 @@ namespace Tests
 			Assert.Equal(range.Taper.FindNearestPositionForValue(0), range.Position);
 		}
 
+		[Fact]
+		public void TheDemoAidsCompressionAndExpansionThresholdsAreLookedUpInItsParameterSetsWhenNotReadFromTheAid()
+		{
+			ShippedData();
+			var ai = DemoInstrument();
+			var config = ai.Definition.AudiologyInstrumentConfig;
+
+			// Only the input, mid and full-on thresholds are computed on the Tesla firmware; the
+			// compression and expansion thresholds come from the parameter sets, of which the
+			// demo product has none.
+			Assert.Null(CommonAdjustmentFunctions.GetCompressionThresholdsFromPC(ai, false, config, ai.EngineeringInstrument));
+			Assert.Null(CommonAdjustmentFunctions.GetExpansionThresholdsFromPC(ai, false, config, ai.EngineeringInstrument));
+		}
+
 		internal static TatraInstrument DemoInstrument()
 		{
 			return (TatraInstrument)AudiologyInstrumentBuilder.CreateInstrumentWithFirmwareData(new AudiologyInstrumentConfig

@@ -444,7 +444,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                     }
                 }
             }
-            else if (audiologyInstrumentConfig.ProductFamily.ToFirmware().IsGreaterThanOrEqualTo(Zenrovio.Dormerex.Audiology.Definition.Firmware.Second))
+            else if (audiologyInstrumentConfig.ProductFamily.ToFirmware().IsGreaterThanOrEqualTo(Zenrovio.Dormerex.Audiology.Definition.Firmware.Second)
+                && thresholdParam != ParamIdentifierAcoustic.EXPANSION_THRESHOLD && thresholdParam != ParamIdentifierAcoustic.COMPRESSION_THRESHOLD)
             {
                 // Compute the auto input targets from Tatra Curves
                 Zenrovio.Dormerex.Audiology.Instrument.IMemory currentMemory = audInst.GetMemory(memoryIndex);
@@ -458,7 +459,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
                         // Broadband input levels per threshold: input is 55 for coil, loop or
                         // non-acoustic streaming and 50 otherwise, mid is 65, full-on is 80. The
                         // expansion and compression thresholds passed by the public wrappers are
-                        // not handled here and throw on this path.
+                        // read from the XML below instead.
                         broadBand = (EnumExtensions.IsCoilOrLoopEnvironment(memoryEnvironment) || EnumExtensions.IsReceiveStreamFromNonAcousticEnvironment(memoryEnvironment)) ? 55 : 50;
                         break;
                     case (int)ParamIdentifierAcoustic.MID_THRESHOLD:
