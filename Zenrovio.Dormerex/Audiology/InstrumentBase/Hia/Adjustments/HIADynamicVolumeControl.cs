@@ -132,8 +132,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         /// </summary>
         private void RefreshMaxVCDBTable()
         {
-            // A positive offset gives per-band limits; zero or a negative offset puts every
-            // channel back to the default max.
+            // A positive offset gives per-band limits (telecoil memories keep the default max);
+            // zero or a negative offset puts every channel back to the default max.
             if( Value > 0 )
             {
                 CalculateAndSetMaxVCDBTable();
@@ -189,7 +189,16 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             {
                 if( memory.Enabled )
                 {
-                    CalculateAndSetMaxVCDBTableForOneMemory( memory );
+                    // Telecoil memories keep the default max, as the environment change handler
+                    // gives them.
+                    if( memory.MemoryEnvironment == MemoryEnvironment.MEMORY_ENVIRONMENT_TELECOIL )
+                    {
+                        ResetMaxVCDBTableForOneMemory( memory );
+                    }
+                    else
+                    {
+                        CalculateAndSetMaxVCDBTableForOneMemory( memory );
+                    }
                 }
             }
         }
