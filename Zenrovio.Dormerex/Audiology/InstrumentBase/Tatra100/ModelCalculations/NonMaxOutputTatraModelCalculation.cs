@@ -368,11 +368,11 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Tatra100.ModelCalculations
             switch (inputStimulus)
             {
                 case InputStimulus.Broadband:
-                    // Broadband input maps to SpeechIn3rdOctave and speech maps to BroadBand. Any
+                    // Broadband input maps to BroadBand and speech maps to SpeechIn3rdOctave. Any
                     // other stimulus throws.
-                    return StimulisMode.SpeechIn3rdOctave;
-                case InputStimulus.Speech:
                     return StimulisMode.BroadBand;
+                case InputStimulus.Speech:
+                    return StimulisMode.SpeechIn3rdOctave;
                 default:
                     throw new ArgumentException("Cannot convert InputStimulus to StimulisMode: " + inputStimulus);
             }
