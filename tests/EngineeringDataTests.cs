@@ -194,6 +194,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FirmwareImagesAskedByMajorMinorAndBuildAreThoseOfRevisionZero()
+        {
+            var firmwareData = Open<SQLiteEngineeringFirmwareData>();
+            InsertPlatformAndInstrument();
+            InsertBuild(200, 5, 1, 11, 0, 3, "F", "Y", 7, 2);
+            Insert("FIRMWAREBUILDINSTRUMENTMAP", "ID", 1, "ENGINEERINGINSTRUMENT", 1526, "FIRMWAREBUILD", 200, "ISCURRENTVERSION", "Y");
+            string image = Convert.ToBase64String(new DataEncryptor().Encrypt(new byte[] { 1, 2, 3 }, "", EncryptionType.PlainText));
+            Insert("FIRMWAREIMAGE", "ID", 300, "FIRMWAREBUILD", 200, "MEMORYTYPE", "EEPROM", "ADDRESS", 0x100, "LENGTH", 3, "WORDLENGTH", 2, "IMAGE", image);
+
+            Assert.Equal(300, firmwareData.GetFirmwareImages(5, 1, 11, true).Single().FirmwareProgramID);
+            Assert.Equal(300, firmwareData.GetFirmwareImages(1526, 5, 1, 11, true).Single().FirmwareProgramID);
+        }
+
+        [Fact]
         public void PartsOfAPlatformAreFoundByThePlatformAndItsRevision()
         {
             var services = Open<SQLiteEngineeringDataServicesData>();

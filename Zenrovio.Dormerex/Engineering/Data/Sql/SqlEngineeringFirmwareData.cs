@@ -428,8 +428,8 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 
 		public MemoryBlockDTO[] GetFirmwareImages(int EngineeringInstrumentID, int FirmwareMajorVersion, int FirmwareMinorVersion, int FirmwareBuildVersion, bool production)
 		{
-			// Revision is left at -1 by the three-part Version, and Group at -1, so the EID query
-			// receives -1 for REVISIONVERSION.
+			// Revision is left at -1 by the three-part Version, and Group at -1; the EID query
+			// looks the build up as revision 0.
 			return GetFirmwareImages(EngineeringInstrumentID, new HiaEngineering.FirmwareVersion(new Version(FirmwareMajorVersion, FirmwareMinorVersion, FirmwareBuildVersion), -1), production).ToArray();
 		}
 
@@ -897,11 +897,11 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 			List<MemoryBlockDTO> memBlockList = new List<MemoryBlockDTO>();
 			try
 			{
-				// Revision is passed unclamped, so a version built from three parts matches
-				// REVISIONVERSION = -1.
+				// A version built from three parts has no revision; it is looked up as
+				// REVISIONVERSION = 0.
 				string sql = string.Format(CultureInfo.InvariantCulture, LOAD_FIRMWAREIMAGES_BY_EID_FWVERSION_IMAGE_AND_CONFIG,
 					EngineeringInstrumentID, firmwareVersion.Major, firmwareVersion.Minor, firmwareVersion.Build, 
-					firmwareVersion.Revision, production ? "F" : "T", memBlockImageTypeId);
+					Math.Max(0, firmwareVersion.Revision), production ? "F" : "T", memBlockImageTypeId);
 				reader = CreateDataReader(sql);
 
 				while (reader.Read())
@@ -960,7 +960,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 			List<MemoryBlockDTO> memBlockList = new List<MemoryBlockDTO>();
 			try{
 				string sql = string.Format(CultureInfo.InvariantCulture, LOAD_FIRMWAREIMAGES_FWVERSION,
-					firmwareVersion.Major, firmwareVersion.Minor, firmwareVersion.Build, firmwareVersion.Revision, production ? "F" : "T");
+					firmwareVersion.Major, firmwareVersion.Minor, firmwareVersion.Build, Math.Max(0, firmwareVersion.Revision), production ? "F" : "T");
 				reader = CreateDataReader(sql);
 
 				while (reader.Read())
@@ -1020,7 +1020,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 				// exist in both.
 				string sql = string.Format(CultureInfo.InvariantCulture, LOAD_FIRMWAREIMAGES_BY_EID_AND_FWVERSION,
 					EngineeringInstrumentID, firmwareVersion.Major, firmwareVersion.Minor, firmwareVersion.Build, 
-					firmwareVersion.Revision, production ? "F" : "T");
+					Math.Max(0, firmwareVersion.Revision), production ? "F" : "T");
 				reader = CreateDataReader(sql);
 
 				while (reader.Read())
@@ -1153,7 +1153,7 @@ namespace Zenrovio.Dormerex.Engineering.Data.Sql
 				// this instrument return images.
 				string sql = string.Format(CultureInfo.InvariantCulture, LOAD_HYBRID_LAB_FIRMWAREIMAGES_BY_EID_AND_FWVERSION,
 					EngineeringInstrumentID, firmwareVersion.Major, firmwareVersion.Minor, firmwareVersion.Build, 
-					firmwareVersion.Revision, production ? "F" : "T");
+					Math.Max(0, firmwareVersion.Revision), production ? "F" : "T");
 				reader = CreateDataReader(sql);
 
 				while (reader.Read())
