@@ -56,5 +56,27 @@ namespace Tests
 
             Assert.Throws<ArgumentOutOfRangeException>(() => MatrixRank.Rank(null, new string[0], Style.BTE, out index, out appropriate));
         }
+
+        [Fact]
+        public void ClearingTheMeasuredRecdLeavesListenersNoInterpolatedCurve()
+        {
+            DemoModeTests.ShippedData();
+            Model model = DemoModeTests.DemoInstrument().Model;
+            var measured = new Curve { { 500, 4 }, { 1000, 6 }, { 1500, 8 }, { 2000, 10 }, { 4000, 12 } };
+            model.ModelAdapter = EngineeringInstrumentTests.Fake<IModelAdapter>.Create(new Dictionary<string, Func<object[], object>>
+            {
+                ["add_ModelChanged"] = a => null,
+                ["GetRECDMeasuredCurve"] = a => measured,
+                ["ClearRECDAvailableFlag"] = a => null,
+            });
+            model.LoadRECDMeasuredCurveFromEngineering();
+            Curve seen = model.MeasuredRECDInterpolatedCurve;
+            Assert.NotNull(seen);
+            model.RECDMeasuredCurveChanged += (sender, e) => seen = model.MeasuredRECDInterpolatedCurve;
+
+            model.ClearRECDMeasuredCurve();
+
+            Assert.Null(seen);
+        }
     }
 }

@@ -1260,8 +1260,8 @@ namespace Zenrovio.Dormerex.Audiology.Instrument
             if (this.m_measuredRawRECDFromAid != null)
             {
                 this.ModelAdapter.ClearRECDAvailableFlag();
-                this.SetRECDMeasuredCurveAndFireChangedEvent(null);
                 this.m_measuredRECDInterpolatedCurve = null;
+                this.SetRECDMeasuredCurveAndFireChangedEvent(null);
             }
         }
 
