@@ -258,7 +258,7 @@ namespace Zenrovio.Translation
         public object GetObject(string key)
         {
             object rval;
-            rval = _Resources.GetObject(key);
+            rval = _Resources != null ? _Resources.GetObject(key) : null;
             return rval;
         }
 

@@ -94,6 +94,12 @@ namespace Tests
         }
 
         [Fact]
+        public void ATranslationManagerWithNoResourcesLoadedFindsNoObject()
+        {
+            Assert.Null(new Zenrovio.Translation.TranslationManager().GetObject("AnyKey"));
+        }
+
+        [Fact]
         public void StoredDataIsCompressedAndEncryptedWithItsTypeInTheHeader()
         {
             byte[] plain = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("memory 1 volume 12; ", 40)));
