@@ -285,10 +285,10 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia
 
                 case (int)StyleID.Canal:
                 case (int)StyleID.IIC:
-                case (int)StyleID.MicroCanal:
+                case (int)StyleID.MiniCanal:
                     return ShellCode.Minicanal;
 
-                case (int)StyleID.MiniCanal:
+                case (int)StyleID.MicroCanal:
                 case (int)StyleID.SlimFit2:
                 case (int)StyleID.MicroRIC:                    
                 case (int)StyleID.CustomIIC:
