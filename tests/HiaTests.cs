@@ -1,8 +1,12 @@
 using System;
+using System.Reflection;
 using Zenrovio.Dormerex.Audiology;
+using Zenrovio.Dormerex.Audiology.Definition;
 using Zenrovio.Dormerex.Audiology.Instrument;
+using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia;
 using Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments;
 using Zenrovio.Dormerex.Engineering.Firmware.Memory;
+using Zenrovio.Translation;
 using Xunit;
 
 namespace Tests
@@ -64,6 +68,39 @@ namespace Tests
             Assert.Equal(1, CommonAdjustmentFunctions.VoteOnPosition(new[] { 2, 5, 5 }));
             Assert.Equal(2, CommonAdjustmentFunctions.VoteOnPosition(new[] { 0, 1, 3 }));
             Assert.Equal(-1, CommonAdjustmentFunctions.VoteOnPosition(new int[0]));
+        }
+
+        // An HIA aid whose parameters are a plain table.
+        private sealed class Aid : PlainParameterAid
+        {
+            public Aid() : base(new AudiologyInstrumentDefinition(new AudiologyInstrumentConfig(ProductFamily.LionFlagship, Style.RIC13, new Matrix(120, 60), 1971, 320, FitDepth.Aperture, 0x3F99), DispatchProxy.Create<IFirmwareConfiguration, TinnitusTests.NoFirmwareFeatures>(), new CircuitDefinition(new CircuitFeatures[0]), Catalog.ZenrovioOpenMarket)) { }
+        }
+
+        [Fact]
+        public void ABeepToneSwitchFindsTheFrequencyAndLevelOfItsIndicator()
+        {
+            TranslationManager.TranslationOverride = (key, audience, locale) => key;
+            try
+            {
+                // Each switch reaches its indicator's frequency and level by their names.
+                foreach (var (enabled, frequency, level) in new (HIABeepTonesEnabledAdjustmentBase, HIAInstrumentAdjustmentBase, HIAInstrumentAdjustmentBase)[]
+                {
+                    (new HIAGenericFailBeepToneEnabled(), new HIAGenericFailBeepToneFrequency(), new HIAGenericFailBeepToneLevel()),
+                })
+                {
+                    var aid = new Aid();
+                    aid.Adjustments.Add(frequency.Name, frequency);
+                    aid.Adjustments.Add(level.Name, level);
+                    HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(enabled, aid);
+
+                    Assert.Same(frequency, enabled.FrequencyAdjustment);
+                    Assert.Same(level, enabled.LevelAdjustment);
+                }
+            }
+            finally
+            {
+                TranslationManager.TranslationOverride = null;
+            }
         }
     }
 }

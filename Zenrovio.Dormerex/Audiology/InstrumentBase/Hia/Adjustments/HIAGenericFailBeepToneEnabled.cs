@@ -11,8 +11,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments {
         public HIAGenericFailBeepToneEnabled() {
             m_name = "GenericFailBeepToneEnabled";
             m_enabledFirmwareParameter = ParamIdentifier.Hia_PRM_FAIL_UI_ALERT_TONE_ENABLED;
-            m_frequencyAdjustmentName = "GenericFailBeepTonesFrequency";
-            m_levelAdjustmentName = "GenericFailBeepTonesLevel";
+            m_frequencyAdjustmentName = "GenericFailBeepToneFrequency";
+            m_levelAdjustmentName = "GenericFailBeepToneLevel";
             m_ToolTipTextBase = "zzzGenericFailBeepToneEnabled";
         }
 
