@@ -86,6 +86,7 @@ namespace Tests
                 foreach (var (enabled, frequency, level) in new (HIABeepTonesEnabledAdjustmentBase, HIAInstrumentAdjustmentBase, HIAInstrumentAdjustmentBase)[]
                 {
                     (new HIAGenericFailBeepToneEnabled(), new HIAGenericFailBeepToneFrequency(), new HIAGenericFailBeepToneLevel()),
+                    (new HIASelfDiagPassBeepToneEnabled(), new HIASelfDiagPassBeepToneFrequency(), new HIASelfDiagPassBeepToneLevel()),
                 })
                 {
                     var aid = new Aid();

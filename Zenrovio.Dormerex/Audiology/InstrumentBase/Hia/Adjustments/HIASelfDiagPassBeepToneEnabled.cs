@@ -9,8 +9,8 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
         {
             m_name = AdjustmentNames.SelfDiagPassBeepTonesEnabled;
             m_enabledFirmwareParameter = ParamIdentifier.SelfDiagPassBeepToneEnable;
-            m_frequencyAdjustmentName = "SelfDiagPassBeepTonesFrequency";
-            m_levelAdjustmentName = "SelfDiagPassBeepTonesLevel";
+            m_frequencyAdjustmentName = "SelfDiagPassBeepToneFrequency";
+            m_levelAdjustmentName = "SelfDiagPassBeepToneLevel";
             m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.IntToolTipMenuSelfDiagPassBeepToneEnabled);
         }
 
