@@ -97,6 +97,14 @@ namespace Tests
                     Assert.Same(frequency, enabled.FrequencyAdjustment);
                     Assert.Same(level, enabled.LevelAdjustment);
                 }
+
+                // The self-check fail switch finds its level too.
+                var failAid = new Aid();
+                var failLevel = new HIASelfDiagFailBeepToneLevel();
+                failAid.Adjustments.Add(failLevel.Name, failLevel);
+                var fail = new HIASelfDiagFailBeepToneEnabled();
+                HIAInstrumentBuilder.AddInstrumentAdjustmentToInstrument(fail, failAid);
+                Assert.Same(failLevel, fail.LevelAdjustment);
             }
             finally
             {

@@ -10,7 +10,7 @@ namespace Zenrovio.Dormerex.Audiology.InstrumentBase.Hia.Adjustments
             m_name = AdjustmentNames.SelfDiagFailBeepTonesEnabled;
             m_enabledFirmwareParameter = ParamIdentifier.SelfDiagFailBeepToneEnable;
             m_frequencyAdjustmentName = "SelfDiagFailBeepTonesFrequency";
-            m_levelAdjustmentName = "SelfDiagFailBeepTonesLevel";
+            m_levelAdjustmentName = "SelfDiagFailBeepToneLevel";
             m_ToolTipTextBase = AudiologyTranslator.GetString(AudiologyStringKeys.IntToolTipMenuSelfDiagFailBeepToneEnabled);
         }
 
