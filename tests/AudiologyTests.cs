@@ -7,7 +7,9 @@ using System.Linq;
 using Xunit;
 using Zenrovio.Dormerex.Audiology;
 using Zenrovio.Dormerex.Audiology.Data.SQLite;
+using Zenrovio.Dormerex.Audiology.Instrument.Indicators;
 using Zenrovio.Framework.Data.Sql;
+using Zenrovio.Translation;
 
 namespace Tests
 {
@@ -154,6 +156,27 @@ namespace Tests
             Assert.False(MemoryEnvironment.ReceiveStreamingFromAcoustic.IsNonSupportedReceiveStreamOffsetEnvironment());
             Assert.False(MemoryEnvironment.Streaming.IsSpatialHearingSupported());
             Assert.True(MemoryEnvironment.Quiet.IsSpatialHearingSupported());
+        }
+
+        // An indicator known only by its kind.
+        private sealed class KindOfIndicator : Indicator
+        {
+            public KindOfIndicator(VoiceIndicator kind) { VoiceIndicator = kind; }
+        }
+
+        [Fact]
+        public void SelfCheckPassAndFailIndicatorsAreNamedApart()
+        {
+            // No string tables ship with the tests: a name reads as its key.
+            TranslationManager.TranslationOverride = (key, audience, locale) => key;
+            try
+            {
+                Assert.NotEqual(new KindOfIndicator(VoiceIndicator.SelfCheckPass).Name, new KindOfIndicator(VoiceIndicator.SelfCheckFail).Name);
+            }
+            finally
+            {
+                TranslationManager.TranslationOverride = null;
+            }
         }
 
         [Fact]

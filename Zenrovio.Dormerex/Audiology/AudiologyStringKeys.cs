@@ -1884,6 +1884,7 @@ namespace Zenrovio.Dormerex.Audiology
         LowBattery = 1317314,
         MemoryChange = 1317315,
         Reminder = 1317316,
+        SelfDiagnosticFail = 1317359,
         SelfDiagnosticPass = 1317317,
         Shutdown = 1317318,
         Standby = 1317319,

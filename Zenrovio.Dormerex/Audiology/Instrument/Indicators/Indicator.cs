@@ -162,9 +162,7 @@ namespace Zenrovio.Dormerex.Audiology.Instrument.Indicators
                         name = AudiologyTranslator.GetString(AudiologyStringKeys.SelfDiagnosticPass);
                         break;
                     case VoiceIndicator.SelfCheckFail :
-                        // Self-check fail uses the pass label, so both indicators show the same
-                        // name.
-                        name = AudiologyTranslator.GetString(AudiologyStringKeys.SelfDiagnosticPass);
+                        name = AudiologyTranslator.GetString(AudiologyStringKeys.SelfDiagnosticFail);
                         break;
                     case VoiceIndicator.LowBattery : 
                         name = AudiologyTranslator.GetString(AudiologyStringKeys.LowBattery);
