@@ -388,7 +388,7 @@ namespace evlaLio.Location.Android
 				RemoveAllGeofences();
 			}
 
-			if (_pendingActivityRecognitionConnection)
+			if (_pendingActivityRecognitionConnection && _activityRecognitionClient.IsConnected)
 			{
 				Logger.Debug("Calling RegisterActivityRecognition");
 				RegisterActivityRecognition();
