@@ -150,6 +150,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ALoneAidNeverLocatedIsToldOfOnTheMap()
+		{
+			// Setup lists a lone aid for the user to choose.
+			StartTests.StartWithAids(new[] { "00:11:22:33:44:01" });
+			StartTests.WaitFor("Aid 01");
+			Device.Tap("checkbox");
+			Device.Tap("Connect");
+			StartTests.WaitFor("Normal");
+			// The phone has no fix yet and no place was ever kept for the aid.
+			GeoLocationCoordinator.Instance.MostRecentLocation = null;
+			HALocationDataAccess.RemoveHALocation(Side.Left);
+
+			Device.StartActivity(typeof(AndroidApp.Activities.FindHearingAidActivity));
+			StartTests.WaitFor("No locations");
+			StartTests.ForgetAids();
+		}
+
+		[Fact]
 		public void ABeaconsMemoryIsTakenInItsRangeAndLeftWhenTheBeaconGoes()
 		{
 			StartTests.StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });

@@ -252,7 +252,7 @@ namespace AndroidApp.Fragments.Settings
 				var side = ConnectionState.Instance.DisplaySide;
 				haLocation = GetHALocation(side == FittingSide.Left ? Side.Left : Side.Right);
 
-				if (haLocation.DisconnectDateTime == DateTime.MinValue)
+				if (haLocation == null || haLocation.DisconnectDateTime == DateTime.MinValue)
 				{
 					PromptForNoLocations();
 					return;
