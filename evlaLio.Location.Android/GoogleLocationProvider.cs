@@ -367,13 +367,13 @@ namespace evlaLio.Location.Android
 				StartListeningForUpdates();
 			}
 
-			if (_pendingGeofenceToAdd.Count > 0)
+			if (_pendingGeofenceToAdd.Count > 0 && _locationClient.IsConnected)
 			{
 				Logger.Debug("Calling AddPendingGeofence in OnConnected");
 				AddPendingGeofence();
 			}
 
-			if (_pendingGeofenceToRemove.Count > 0)
+			if (_pendingGeofenceToRemove.Count > 0 && _locationClient.IsConnected)
 			{
 				Logger.Debug("Calling RemovePendingGeofence in OnConnected");
 				RemovePendingGeofence();
