@@ -282,6 +282,7 @@ namespace evlaLio.Location.Android
 			if (_timer != null)
 			{
 				_timer.Dispose();
+				_timer = null;
 			}
 
 			if (_locationClient != null && _locationClient.IsConnected)

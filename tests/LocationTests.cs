@@ -196,6 +196,13 @@ namespace Tests
 			StartTests.ForgetAids();
 		}
 
+		[Fact]
+		public void AProviderDisposedBeforeItConnectsStartsNoTimer()
+		{
+			Device.Run(() => LocationFactory.GetLocationProvider(Android.App.Application.Context, null, null, 30).DisconnectAndDispose());
+			Assert.Empty(Device.TakeCrashes());
+		}
+
 		class Regions : ICommonLocationStrategy
 		{
 			public readonly List<string> Crossed = new List<string>();
