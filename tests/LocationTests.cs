@@ -167,6 +167,36 @@ namespace Tests
 			StartTests.ForgetAids();
 		}
 
+		sealed class MapReady : Java.Lang.Object, Android.Gms.Maps.IOnMapReadyCallback
+		{
+			public Android.Gms.Maps.GoogleMap Map;
+			public void OnMapReady(Android.Gms.Maps.GoogleMap googleMap) { Map = googleMap; }
+		}
+
+		[Fact]
+		public void TheMapZoomsToTheRightAidWhenTheLeftHasNoPlace()
+		{
+			// The left aid goes and no place is kept for it (as when the phone had no fix); the right
+			// one stays with the phone.
+			StartTests.StartWithAids(new[] { "00:11:22:33:44:01", "00:11:22:33:44:02" });
+			StartTests.WaitFor("Normal");
+			Device.Locate(47.38, 8.52);
+			Device.TakeAway("00:11:22:33:44:01");
+			StartTests.WaitUntil(() => HALocationDataAccess.RetreieveHALocation(Side.Left)?.Latitude == "47.38", "the left aid's place was never kept");
+			HALocationDataAccess.RemoveHALocation(Side.Left);
+			Device.Locate(47.39, 8.55);
+
+			Device.StartActivity(typeof(AndroidApp.Activities.FindHearingAidActivity));
+			StartTests.WaitFor("OK");
+			Device.Tap("OK");
+			Device.Tap("Map");
+			StartTests.WaitUntil(() => Device.Screen().Contains("marker 47.39,8.55"), "the map never marked the right aid");
+			var ready = new MapReady();
+			Device.Run(() => ((Android.Gms.Maps.MapView)((Android.Views.ViewGroup)Device.FindView("mapFragmentContainer")).GetChildAt(0)).GetMapAsync(ready));
+			StartTests.WaitUntil(() => Math.Round(ready.Map.CameraPosition.Target.Latitude, 3) == 47.393, "the map never zoomed to the right aid");
+			StartTests.ForgetAids();
+		}
+
 		[Fact]
 		public void ABeaconsMemoryIsTakenInItsRangeAndLeftWhenTheBeaconGoes()
 		{

@@ -177,7 +177,7 @@ namespace AndroidApp.Fragments.Settings
 		private void SetInitialZoom()
 		{
 			// Both the OneAid and default cases zoom on the left marker first. In the separate
-			// state the right aid never drives the zoom.
+			// state the right aid drives the zoom only when the left has no marker.
 			switch (_state)
 			{
 				case FMHAMapState.OneAid:
@@ -201,6 +201,10 @@ namespace AndroidApp.Fragments.Settings
 					if (_leftAnnotation != null)
 					{
 						ZoomIn(new GoogleLatLng(_leftAnnotation.Coordinates));
+					}
+					else if (_rightAnnotation != null)
+					{
+						ZoomIn(new GoogleLatLng(_rightAnnotation.Coordinates));
 					}
 					break;
 			}
