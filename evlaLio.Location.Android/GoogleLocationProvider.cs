@@ -150,11 +150,13 @@ namespace evlaLio.Location.Android
 
 				lock (_removeLock)
 				{
-					// The whole pending id list is cleared and success is reported before the
-					// status is checked, so a failed remove-all raises both the success callback
-					// and the error callback.
+					// The whole pending id list is cleared before the status is checked; success is
+					// reported only for a remove-all that succeeded.
 					_parent._pendingGeofenceToRemove.Clear();
-					_parent.InvokeUnregistrationSuccess();
+					if (results.StatusCode == CommonStatusCodes.Success)
+					{
+						_parent.InvokeUnregistrationSuccess();
+					}
 				}
 				if (results.StatusCode != CommonStatusCodes.Success)
 				{
