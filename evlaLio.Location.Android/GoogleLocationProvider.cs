@@ -465,9 +465,7 @@ namespace evlaLio.Location.Android
 				try
 				{
 					p0.StartResolutionForResult((Activity)_context, CONNECTION_FAILURE_RESOLUTION_REQUEST);
-					// Called directly, not through InvokeError, so it throws if the provider has
-					// already been disposed.
-					_errorCallback(AndroidLocationError.MustDownloadGooglePlayServices);
+					InvokeError(AndroidLocationError.MustDownloadGooglePlayServices);
 				}
 				catch (IntentSender.SendIntentException) { }
 			}
