@@ -165,6 +165,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWaitHandleOfAFinishedWriteIsSet()
+        {
+            _agent.GetCurrentProgrammerStatus();
+            _agent.GetCurrentInstrumentConnectionStatus(Side.Right);
+            var instructions = new WriteTransactionInstructions(Side.Right, InstrumentContentTypes.Memory1Parameters, InstrumentWriteOptions.VolatileAndNonVolatile);
+            IInstrumentWriteTransaction write = Stand.For<IInstrumentWriteTransaction>(new List<string>(), new Dictionary<string, Func<object[], object>> { { "get_Instructions", a => instructions } });
+
+            // A single-threaded agent runs the write before Begin returns; waiting on it then
+            // returns at once.
+            IAsyncResult done = _agent.BeginWriteTransaction(write, null, null);
+            Assert.True(done.IsCompleted);
+            Assert.True(done.AsyncWaitHandle.WaitOne(0));
+        }
+
+        [Fact]
         public void WirelessMonitoringGoesOnAfterAFirstRunWhoseStartingStatisticsFail()
         {
             IAudiologyInstrument aid = Stand.For<IAudiologyInstrument>(new List<string>(), new Dictionary<string, Func<object[], object>>());

@@ -157,15 +157,15 @@ namespace Zenrovio.Dormerex.Audiology.Communications
                 get
                 {
                     // The handle is created lazily and only when someone waits. Execute sets it
-                    // only if it exists by then.
+                    // only if it exists by then, so one created after the task completed starts set.
                     if (_waitHandle == null)
                     {
                         // UseAutoResetEvent must be chosen before the first access, because the
                         // handle type is fixed once created.
                         if (UseAutoResetEvent)
-                            _waitHandle = new AutoResetEvent(false);
+                            _waitHandle = new AutoResetEvent(_Completed);
                         else
-                            _waitHandle = new ManualResetEvent(false);
+                            _waitHandle = new ManualResetEvent(_Completed);
                     }
                     return this._waitHandle;
                 }
